@@ -1,0 +1,110 @@
+// Version 3.3.0.0
+namespace EnterpriseDT.Net.FtpServer.Trigger
+{
+    using System;
+    using EnterpriseDT.Net.FtpServer.Core;
+
+    /// <summary>
+    /// Issued by the server to all <see cref="ITriggerReceiver"/> on the site when something
+    /// interesting happens, e.g. a user logs in or a file is downloaded
+    /// </summary>
+    public class TriggerEvent
+    {
+        /// <summary>
+        /// Enumerates server events
+        /// </summary>
+        public enum Type {
+            /// <summary>Server started</summary>
+            StartServer, 
+            /// <summary>Server stopped</summary>
+            StopServer, 
+            /// <summary>Site started</summary>
+            StartSite, 
+            /// <summary>Site stopped</summary>
+            StopSite, 
+            /// <summary>User has logged in</summary>
+            LogIn, 
+            /// <summary>User has logged out</summary>
+            LogOut,
+            /// <summary>Client has changed current directory</summary>
+            ChangeDirectory, 
+            /// <summary>A file has been uploaded</summary>
+            UploadFile, 
+            /// <summary>A file has been downloaded</summary>
+            DownloadFile, 
+            /// <summary>A file has been renamed or moved</summary>
+            MoveFile, 
+            /// <summary>A file has been deleted</summary>
+            DeleteFile, 
+            /// <summary>A folder has been created</summary>
+            CreateFolder, 
+            /// <summary>A folder has been removed</summary>
+            DeleteFolder, 
+            /// <summary>A folder has been renamed or moved</summary>
+            MoveFolder
+        }
+
+        private Type m_type;
+        private string m_oldPath;
+        private string m_path;
+        private ISession m_session;
+
+        internal TriggerEvent(
+            Type type, 
+            ISession session,
+            string path) 
+        {
+            // The three-argument form leaves m_oldPath null, so OldPath is null for every event
+            // except moves built with the four-argument form.
+            this.m_type = type;
+            this.m_session = session;
+            this.m_path = path;
+        } 
+
+        /// <summary>
+        /// Chains to the three-argument constructor so type, session and path are set before the
+        /// old path is added.
+        /// </summary>
+        internal TriggerEvent(
+            Type type, 
+            ISession session,
+            string path,
+            string oldPath)
+            : this(type, session, path) 
+        {
+            this.m_oldPath = oldPath;
+        } 
+
+        /// <summary>
+        /// Gets the type of event
+        /// </summary>
+        public Type EventType 
+        {
+            // Events are immutable once built. Receivers can read the type, session and paths but
+            // cannot change them.
+            get { return m_type; }
+        }
+
+        /// <summary>
+        /// Gets the session associated with this event
+        /// </summary>
+        public ISession Session 
+        {
+            get { return m_session; }
+        }
+        /// <summary>
+        /// Gets the old path - for MoveFile and MoveFolder only
+        /// </summary>
+        public string OldPath 
+        {
+            get { return m_oldPath; }
+        }
+        /// <summary>
+        /// Gets the path or file name
+        /// </summary>
+        public string Path 
+        {
+            get { return m_path; }
+        }
+    }
+}

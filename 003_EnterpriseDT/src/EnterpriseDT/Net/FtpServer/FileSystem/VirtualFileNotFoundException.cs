@@ -1,0 +1,19 @@
+using System;
+
+namespace EnterpriseDT.Net.FtpServer.FileSystem
+{
+	public class VirtualFileNotFoundException: VirtualNotFoundException
+	{
+		/// <summary>
+		/// The path alone is passed on to the base not-found exception.
+		/// </summary>
+		public VirtualFileNotFoundException(string path): base(path)
+		{
+		}
+
+		public VirtualFileNotFoundException(Exception innerException, string messageFormat, params object[] messageArgs)
+			: base(innerException, String.Format(messageFormat, messageArgs))
+		{
+		}
+	}
+}

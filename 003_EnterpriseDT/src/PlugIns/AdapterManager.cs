@@ -1,0 +1,190 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using EnterpriseDT.Net.FtpServer.Core;
+using EnterpriseDT.Net.FtpServer.Config;
+using EnterpriseDT.Util.Debug;
+
+namespace PlugIns
+{
+    /// <summary>
+    /// Indexes configured plug-in rows by name, resolves their classes by type name, and creates
+    /// and initializes instances.
+    /// </summary>
+    class AdapterManager
+    {
+        /// <summary>
+        /// Asks primary first, then secondary, and never returns null. Primary may be null.
+        /// Secondary is always used when primary yields nothing.
+        /// </summary>
+        private class FallbackObjectProvider : IObjectProvider
+        {
+            #region -- Vars --
+            IObjectProvider secondary;
+            IObjectProvider primary;
+            #endregion
+
+            public FallbackObjectProvider
+            (
+                IObjectProvider  primary ,
+                IObjectProvider  secondary
+            )
+            {
+                this.primary = primary ;
+                this.secondary = secondary ;
+            }
+
+            #region IObjectProvider Members
+
+            public object GetObject
+                (
+                    string  name
+                )
+            {
+                if  ( null != primary )
+                {
+                    object  obj =  primary.GetObject ( name ) ;
+                    if ( obj != null)
+                        return obj ;
+                }
+
+                object fallbackObj =  secondary.GetObject ( name ) ;
+
+                if ( fallbackObj != null)
+                    return fallbackObj ;
+
+                // Reached only when neither provider returns an object.
+                throw new ServerErrorException("No such object: {0}", name);
+            }
+
+            #endregion
+
+
+        }
+
+        private IObjectProvider objectProvider;
+        private Logger log = Logger.GetLogger("PlugInManager");
+        private Dictionary<string, ConfigDataSet.PlugInRow> plugIns = new Dictionary<string, ConfigDataSet.PlugInRow>();
+
+        internal AdapterManager(IObjectProvider objectProvider, ConfigDataSet config)
+        {
+            foreach (ConfigDataSet.PlugInRow row in config.PlugIn)
+            {
+                // With duplicate names, the later row replaces the earlier one.
+                plugIns[row.Name] = row;
+            }
+
+            this.objectProvider = objectProvider ;
+            // Attaches to a process-wide event. Each manager adds its own handler for the rest of
+            // the domain's life.
+            AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler ( OnAssemblyResolve ) ;
+        }
+
+        private Assembly OnAssemblyResolve( object sender, ResolveEventArgs args)
+        {
+            log.Log( Level.ALL , "Resolving {0}", args.Name);
+
+            // Any requested assembly whose name contains this text is served with this assembly,
+            // so plug-in references to it bind here.
+            if (args.Name.Contains("CompleteFTPManager"))
+            {
+                return typeof(AdapterManager).Assembly;
+            }
+
+            // Null lets the load fail normally or lets other handlers answer.
+            return null;
+        }
+
+        public Type GetPlugInType(string name , bool editorClass)
+        {
+            if (!plugIns.ContainsKey(name))
+            {
+                throw new ServerErrorException("No such plug-in: {0}", name);
+            }
+
+            ConfigDataSet.PlugInRow row = plugIns[name];
+            Type type = null;
+            string typeName = !editorClass ? row.ClassName : row.EditorClassName ;
+
+            // A type name that is not assembly-qualified is looked up only in the calling assembly
+            // and mscorlib.
+            type = Type.GetType(typeName);
+
+            if (type == null)
+            {
+                throw new ServerErrorException("Plug-in {0}: Could not find class {1}", row.Name, typeName);
+            }
+            else if (type.GetInterface(typeof(IPlugIn).Name) == null)
+            {
+                throw new ServerErrorException("Plug-in {0}: Class {1} does not implement {2}", row.Name, typeName, typeof(IPlugIn).FullName);
+            }
+
+            return type;
+        }
+
+        public IPlugIn CreatePlugIn(IObjectProvider objectProvider, string name, bool editorClass)
+        {
+            Type type = GetPlugInType(name , editorClass);
+            ConfigDataSet.PlugInRow row = plugIns[name] ;
+
+            IPlugIn plugInObj;
+            try
+            {
+                // The class needs a public parameterless constructor. A failed cast is also caught
+                // below.
+                plugInObj = (IPlugIn)Activator.CreateInstance(type);
+
+                log.Debug( "Added plug-in {0} with class {1}", row.Name, !editorClass ? row.ClassName : row.EditorClassName );
+            }
+            catch (Exception e)
+            {
+                throw new ServerErrorException("Plug-in {0}: Error while instantiating class {1}\n{2}: {3}\n{4}", row.Name, row.ClassName, e.GetType().FullName, e.Message, e.StackTrace);
+            }
+            try
+            {
+                // Uses the provider passed in, not the one given to the constructor.
+                plugInObj.Initialize(objectProvider, row);
+            }
+            catch (Exception e)
+            {
+                throw new ServerErrorException("Plug-in {0}: Error while initializing plug-in {1}\n{2}: {3}\n{4}", row.Name, row.ClassName, e.GetType().FullName, e.Message, e.StackTrace);
+            }
+            return plugInObj;
+        }
+
+        public List<string> GetPlugInNames()
+        {
+            List<string> list = new List<string>();
+
+            // Order follows the dictionary, not the configuration.
+            list.AddRange(plugIns.Keys);
+
+            return list;
+        }
+
+        public string[] GetPlugInNamesOfType(int plugInType)
+        {
+            List<string> list = new List<string>();
+            foreach (ConfigDataSet.PlugInRow row in plugIns.Values)
+            {
+                // Each row needs a parent PlugInTypeRow.
+                if (row.PlugInTypeRow.PlugInTypeID == plugInType)
+                {
+                    list.Add(row.Name);
+                }
+            }
+            return list.ToArray();
+        }
+
+        public bool HasPlugIn(string name)
+        {
+            return plugIns.ContainsKey(name);
+        }
+
+        public ConfigDataSet.PlugInRow GetPlugInRow(string name)
+        {
+            // An unknown name throws KeyNotFoundException here, not ServerErrorException.
+            return plugIns[name];
+        }
+    }
+}

@@ -1,0 +1,125 @@
+using System.IO;
+using System.Text;
+using EnterpriseDT.Net.Ftp.Ssh;
+using EnterpriseDT.Net.Ssh.Tallelio.PKI;
+using EnterpriseDT.Net.Ssh.Tallelio.SSHC;
+using EnterpriseDT.Net.Ssh.Tallelio.SSHCV2;
+using EnterpriseDT.Util;
+using EnterpriseDT.Util.Debug;
+using Transforms;
+
+namespace PublicKeyReaders
+{
+	/// <summary>
+	/// Reads public keys held in SSH or X.509 format
+	/// </summary>
+	internal class PublicKeyReader
+	{
+		private static Logger log = Logger.GetLogger("PublicKeyFactory");
+
+		private IDataTransform sshFormat = new SshKeyFormat();
+		private IDataTransform x509Format = new X509KeyFormat();
+
+		/// <summary>
+		/// Converts SSH or X.509 input into an SSH key blob first, so both formats are parsed by
+		/// one path with no algorithm check.
+		/// </summary>
+		internal PublicKey ParsePublicKey(byte[] data)
+		{
+			byte[] keyBlob = DetectFormat(data);
+			return ParseSshPublicKey(keyBlob, null);
+		}
+
+		/// <summary>
+		/// Reads the whole file in 1024-byte chunks. The finally block closes the stream even when
+		/// parsing throws.
+		/// </summary>
+		internal PublicKey ReadPublicKeyFile(string path)
+		{
+			FileStream input = null;
+			try
+			{
+				byte[] buffer = new byte[1024];
+				MemoryStream contents = new MemoryStream();
+				input = new FileStream(path, FileMode.Open, FileAccess.Read);
+				int count;
+				while ((count = input.Read(buffer, 0, buffer.Length)) != 0)
+				{
+					contents.Write(buffer, 0, count);
+				}
+				return ParsePublicKey(contents.ToArray());
+			}
+			finally
+			{
+				if (input != null)
+				{
+					input.Close();
+				}
+			}
+		}
+
+		/// <summary>
+		/// The blob starts with the algorithm name as an SSH string. Algorithms other than DSA and
+		/// RSA return null instead of throwing.
+		/// </summary>
+		internal PublicKey ParseSshPublicKey(byte[] keyBlob, string expectedAlgorithm)
+		{
+			SSH2DataReader reader = new SSH2DataReader(keyBlob);
+			string algorithmName = Encoding.ASCII.GetString(reader.ReadString());
+			PublicKeyAlgorithm algorithm = KeyAlgorithmNames.ToAlgorithm(algorithmName);
+			// Names are compared after mapping to an algorithm, so two different names for the
+			// same algorithm are accepted.
+			if (expectedAlgorithm != null &&
+				KeyAlgorithmNames.ToAlgorithm(algorithmName) != KeyAlgorithmNames.ToAlgorithm(expectedAlgorithm))
+			{
+				throw new SFTPException("Mismatching algorithms in known hosts file");
+			}
+
+			PublicKey key = null;
+			if (algorithm == PublicKeyAlgorithm.DSA)
+			{
+				// Values are read in wire order p, q, g, y, but the constructor takes them as p,
+				// g, q, y.
+				BigInteger p = reader.ReadMPInt();
+				BigInteger q = reader.ReadMPInt();
+				BigInteger g = reader.ReadMPInt();
+				BigInteger y = reader.ReadMPInt();
+				key = new DsaPublicKey(p, g, q, y);
+			}
+			else if (algorithm == PublicKeyAlgorithm.RSA)
+			{
+				// The RSA blob holds the exponent before the modulus, and this read order must
+				// follow it.
+				BigInteger exponent = reader.ReadMPInt();
+				BigInteger modulus = reader.ReadMPInt();
+				key = new RsaPublicKey(exponent, modulus);
+			}
+			return key;
+		}
+
+		internal byte[] DetectFormat(byte[] data)
+		{
+			IDataTransform format = FindFormat(data);
+			return format.Transform(data);
+		}
+
+		/// <summary>
+		/// The SSH format is tried before X.509, so data that passes both checks is treated as SSH.
+		/// Data that passes neither is logged and raises SFTPException.
+		/// </summary>
+		private IDataTransform FindFormat(byte[] data)
+		{
+			if (sshFormat.Validate(data))
+			{
+				return sshFormat;
+			}
+			if (x509Format.Validate(data))
+			{
+				return x509Format;
+			}
+			string message = "Failed to recognize public key format";
+			log.Error(message);
+			throw new SFTPException(message);
+		}
+	}
+}

@@ -1,0 +1,65 @@
+using System;
+using EnterpriseDT.Util.Debug;
+using EnterpriseDT.Net.FtpServer.Core;
+using EnterpriseDT.Net.FtpServer.Configuration;
+using EnterpriseDT.Net.FtpServer.Ftp;
+using EnterpriseDT.Net.FtpServer;
+using EnterpriseDT.Net.FtpServer.Plugin;
+using FtpReplies;
+using FtpServer.Commands;
+using FtpSessions;
+using SiteCommands2;
+using Ftp = EnterpriseDT.Net.FtpServer.Ftp;
+
+
+namespace App.Commands.Site
+{
+	/// <summary>
+	/// Passes the SITE arguments to the plugin command processor and returns that processor's
+	/// string result in a 200 reply.
+	/// </summary>
+	internal class SiteCommand : FtpCommandBase
+	{
+		private Logger log;
+        private SiteCommandProcessor m_pluginContext;
+
+		internal static readonly String verb = "SITE";
+		internal static String[] Aliases = { verb };	
+
+		/// <summary>
+		/// Constructs with the site instance
+		/// </summary>
+		public SiteCommand(EnterpriseDT.Net.FtpServer.Core.Site aSite) : base(aSite)
+		{
+			log = Logger.GetLogger("SiteCommand");
+
+            m_pluginContext = new SiteCommandProcessor(new FtpServerPluginHelper(site.User));
+		}
+
+		internal override FtpReply Process(FtpSession aSession, String commandString, String params_Renamed)
+		{
+			try
+			{
+                string s = m_pluginContext.ExecuteCommand(params_Renamed, aSession);
+                return CreateResponse(Ftp.CommandState.AwaitCommand
+                    , Ftp.FTPResponseCode.C_200_CommandOK
+                    , MessageID.SiteReturnValue
+                    , new Object[] { s });
+			}
+            catch (PlugInPermissionException e)
+            {
+                log.Error(e);
+                return CreateResponse(Ftp.CommandState.AwaitCommand
+                    , Ftp.FTPResponseCode.C_550_TLSRequired
+                    , MessageID.OperationNotPermitted
+                    , new Object[] { commandString });
+            }
+			catch (Exception e)
+			{
+				log.Error("site command failed", e);
+				return CreateResponse(Ftp.CommandState.AwaitCommand, Ftp.FTPResponseCode.C_501_SyntaxErrorInParameters
+					, MessageID.SiteCommandError, new Object[]{e.Message});
+			}
+		}
+	}
+}

@@ -1,0 +1,183 @@
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using EnterpriseDT.Util.Debug;
+using EnterpriseDT.Net.FtpServer;
+using EnterpriseDT.Net.FtpServer.Core;
+using EnterpriseDT.Net.FtpServer.Utility;
+using EnterpriseDT.Net.FtpServer.IO;
+using EnterpriseDT.Net.FtpServer.SFtp;
+using EnterpriseDT.Net.Ftp.Ssh;
+using EnterpriseDT.Net.Ftp.Ssh.Algorithm;
+
+namespace App.Sessions
+{
+    using EnterpriseDT.Util.Debug;
+    using EnterpriseDT.Net.Ftp.Ssh;
+    using EnterpriseDT.Net.FtpServer.Core;
+    using PlugInHosts;
+    using Connections2;
+    using Directories2;
+    using SftpServer;
+
+    /// <summary>
+    /// Session of a user connected over SFTP.
+    /// </summary>
+    internal class SftpSession : IUserSession
+    {
+
+        /// <summary>
+        /// Each session gets its own logger field rather than a shared static one.
+        /// </summary>
+        private Logger log = Logger.GetLogger("SFTPSession");
+
+        /// <summary>settings</summary>
+        private CultureInfo dateStringCulture;
+
+        internal SftpSession(Site site, SftpConnection connection)
+            : base(site, (ConnectionBase)connection)
+        {
+            // Every session starts with the site's default culture until Culture is set.
+            dateStringCulture = site.Configuration.DefaultCulture;
+        }
+
+        internal SftpConnection SFTPConnection
+        {
+            get
+            {
+                // The base class keeps the connection as ConnectionBase; the cast relies on the
+                // constructor having been given an SftpConnection.
+                return (SftpConnection)this.connection;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the name of the user.
+        /// </summary>
+        internal string UserName { get; set; }
+
+        #region Protocol State properties
+
+        private ProtocolState state;
+        private ProtocolState previousState;
+
+        /// <summary>
+        /// Gets the state that was current before the last change.
+        /// </summary>
+        /// <value></value>
+        internal ProtocolState PreviousState
+        {
+            get
+            {
+                return previousState;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the current state.
+        /// </summary>
+        /// <value></value>
+        internal ProtocolState State
+        {
+            get
+            {
+                // The getter takes the same lock as the setter, so a reader never sees state
+                // mid-change.
+                lock (this)
+                {
+                    return state;
+                }
+            }
+
+            set
+            {
+                lock (this)
+                {
+                    // previousState is written under the lock along with state, so the pair always
+                    // reflects one transition; reading PreviousState itself takes no lock.
+                    previousState = state;
+                    log.Debug("setting state to " + value);
+                    state = value;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets whether the user has been authenticated.
+        /// </summary>
+        /// <value></value>
+        internal bool IsAuthenticated { get; set; }
+
+        /// <summary>
+        /// Gets or sets the sequence number.
+        /// </summary>
+        /// <value></value>
+        internal int SequenceNumber { get; set; }
+
+        /// <summary>
+        /// Gets or sets the authenticator.
+        /// </summary>
+        /// <value></value>
+        internal VirtualFile Authenticator { get; set; }
+
+        /// <summary>
+        /// Gets or sets the culture for time stamps.
+        /// </summary>
+        /// <value></value>
+        internal CultureInfo Culture
+        {
+            get
+            {
+                return dateStringCulture;
+            }
+
+            set
+            {
+                // An unsupported culture throws and leaves the current one unchanged.
+                if (!writeOptions.CultureExists(value))
+                {
+                    throw new System.NotSupportedException(
+                        "Culture, " + value.Name + ", is not supported.");
+                }
+                dateStringCulture = value;
+            }
+        }
+
+        #endregion
+
+        internal override void StartLoginTimeout()
+        {
+            int time = ServerContext.SFTPConfiguration.TimeoutLogin;
+            // A zero or negative TimeoutLogin disables the timeout, so nothing is scheduled.
+            if (time > 0)
+            {
+                log.Log(Level.DEBUG, "Launching login timeout ({0} ms): {1}", time, Name);
+                // The callback fires after the delay without checking IsAuthenticated here, so
+                // whatever schedules or cancels it must keep authenticated sessions from being
+                // closed.
+                ServerContext.Server.Idler.Schedule(time, SessionName, new Runner(this.onTimeoutLogin));
+            }
+        }
+
+        private void onTimeoutLogin()
+        {
+            // The tag is set first so the log lines from this callback are attributed to the
+            // session.
+            Logger.SetTag(LogTag);
+
+            try
+            {
+                log.Warn("TimeoutLogin: {0}", null, SessionName);
+                this.Close();
+            }
+            catch (Exception e)
+            {
+                // Exceptions from Close are logged and swallowed so they do not escape into the
+                // idler thread, and the tag is always cleared afterwards.
+                log.Error("OnIdleTimeout", e);
+            }
+
+            Logger.ClearTag();
+        }
+    }
+}
