@@ -31,8 +31,8 @@ namespace ActivationKeys {
     private bool machineValid;
     private String errorString;
 
-    internal ActivationKeyReader(String publicKey, String activationKey, String machineID,
-        MachineIDType? machineIDType) {
+    internal ActivationKeyReader(String publicKey, String activationKey, String machineID = null,
+        MachineIDType? machineIDType = MachineIDType.SID) {
       logger = Logger.GetLogger("ActivationKeyReader");
       if (publicKey == null || activationKey == null) {
         throw new ArgumentNullException();

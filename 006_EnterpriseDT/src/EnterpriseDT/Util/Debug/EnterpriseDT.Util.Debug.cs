@@ -1,4 +1,5 @@
 using System;
+using EnterpriseDT.Net.FtpServer.Admin;
 
 
 namespace EnterpriseDT.Util.Debug
