@@ -154,7 +154,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
         }
         
         [GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "2.0.0.0")]
-        public class AuthorizationTypeRow : DataRow {
+        public partial class AuthorizationTypeRow : DataRow {
             
             private AuthorizationTypeDataTable authorizationTypeTable;
             
@@ -240,7 +240,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
         }
         
         [GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "2.0.0.0")]
-        public class AuthorizationTypeRowChangeEvent : EventArgs {
+        public partial class AuthorizationTypeRowChangeEvent : EventArgs {
             
             private AuthorizationTypeRow row;
 
@@ -269,7 +269,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
         [SerializableAttribute]
         [XmlSchemaProviderAttribute("GetTypedTableSchema")]
         [GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "2.0.0.0")]
-        public class GlobalDataTable : DataTable, System.Collections.IEnumerable {
+        public partial class GlobalDataTable : DataTable, System.Collections.IEnumerable {
             private DataColumn columnGlobalID;
             private DataColumn columnStorePasswords;
             private DataColumn columnApplyPasswordPolicy;
@@ -575,7 +575,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
         }
         
         [GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "2.0.0.0")]
-        public class GlobalRow : DataRow {
+        public partial class GlobalRow : DataRow {
             
             private GlobalDataTable globalTable;
             
@@ -627,7 +627,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
         }
         
         [GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "2.0.0.0")]
-        public class GlobalRowChangeEvent : EventArgs {
+        public partial class GlobalRowChangeEvent : EventArgs {
             
             private GlobalRow row;
 

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Data;
-using System.Data.SqlServerCe;
 using System.Xml.Serialization;
 using EnterpriseDT.Net.Ftp;
 
@@ -132,14 +131,6 @@ namespace EnterpriseDT.Net.FtpServer.Config {
             } 
         }
 
-        /// <summary>
-        /// Determine based on whether a preference has been set
-        /// </summary>
-        internal bool ApplyPasswordPolicy { 
-            get { 
-                return ((bool)(GetRuntimeRow().ApplyPasswordPolicy)); 
-            } 
-        }
 
         /// <summary>
         /// Converts a column's default value to text. Strings are wrapped in backslash characters,
@@ -866,6 +857,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
 			this.relationFK_User_UserPlugInPermission = this.Relations["FK_User_UserPlugInPermission"];
 			this.relationSite_IPFilter = this.Relations["Site_IPFilter"];
 			this.relationIPFilter_IPFilterRule = this.Relations["IPFilter_IPFilterRule"];
+			this.InitVarsMain(initTable);
 		}
 	}
 }

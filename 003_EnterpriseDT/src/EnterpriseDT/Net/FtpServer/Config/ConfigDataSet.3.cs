@@ -12,7 +12,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
 
 		#region Nested type: IPFilterRow
 		[System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "2.0.0.0")]
-		public class IPFilterRow : DataRow {
+		public partial class IPFilterRow : DataRow {
 			
 			private IPFilterDataTable ipFilterTable;
 			
@@ -129,7 +129,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
 		
 		#region Nested type: GroupRowChangeEvent
 		[System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "2.0.0.0")]
-		public class GroupRowChangeEvent : EventArgs {
+		public partial class GroupRowChangeEvent : EventArgs {
 			
 			private GroupRow groupRow;
 			
@@ -159,7 +159,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
 		
 		#region Nested type: IPFilterRowChangeEvent
 		[System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "2.0.0.0")]
-		public class IPFilterRowChangeEvent : EventArgs {
+		public partial class IPFilterRowChangeEvent : EventArgs {
 			
 			private IPFilterRow ipFilterRow;
 			
@@ -191,7 +191,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
 		[System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "2.0.0.0")]
 		[Serializable()]
 		[XmlSchemaProvider("GetTypedTableSchema")]
-		public class IPFilterDataTable : DataTable, System.Collections.IEnumerable {
+		public partial class IPFilterDataTable : DataTable, System.Collections.IEnumerable {
 			
 			private DataColumn columnIPFilterID;
 			

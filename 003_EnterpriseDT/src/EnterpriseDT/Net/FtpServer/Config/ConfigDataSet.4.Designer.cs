@@ -163,32 +163,32 @@ namespace EnterpriseDT.Net.FtpServer.Config {
             [System.Diagnostics.DebuggerNonUserCodeAttribute()]
             protected override void OnRowChanged(System.Data.DataRowChangeEventArgs e) {
                 base.OnRowChanged(e);
-                if ((this.SiteRowChanged != null)) {
-                    this.SiteRowChanged(this, new SiteRowChangeEvent(((SiteRow)(e.Row)), e.Action));
+                if ((this.siteRowChangedHandler != null)) {
+                    this.siteRowChangedHandler(this, new SiteRowChangeEvent(((SiteRow)(e.Row)), e.Action));
                 }
             }
             
             [System.Diagnostics.DebuggerNonUserCodeAttribute()]
             protected override void OnRowChanging(System.Data.DataRowChangeEventArgs e) {
                 base.OnRowChanging(e);
-                if ((this.SiteRowChanging != null)) {
-                    this.SiteRowChanging(this, new SiteRowChangeEvent(((SiteRow)(e.Row)), e.Action));
+                if ((this.siteRowChangingHandler != null)) {
+                    this.siteRowChangingHandler(this, new SiteRowChangeEvent(((SiteRow)(e.Row)), e.Action));
                 }
             }
             
             [System.Diagnostics.DebuggerNonUserCodeAttribute()]
             protected override void OnRowDeleted(System.Data.DataRowChangeEventArgs e) {
                 base.OnRowDeleted(e);
-                if ((this.SiteRowDeleted != null)) {
-                    this.SiteRowDeleted(this, new SiteRowChangeEvent(((SiteRow)(e.Row)), e.Action));
+                if ((this.siteRowDeletedHandler != null)) {
+                    this.siteRowDeletedHandler(this, new SiteRowChangeEvent(((SiteRow)(e.Row)), e.Action));
                 }
             }
             
             [System.Diagnostics.DebuggerNonUserCodeAttribute()]
             protected override void OnRowDeleting(System.Data.DataRowChangeEventArgs e) {
                 base.OnRowDeleting(e);
-                if ((this.SiteRowDeleting != null)) {
-                    this.SiteRowDeleting(this, new SiteRowChangeEvent(((SiteRow)(e.Row)), e.Action));
+                if ((this.siteRowDeletingHandler != null)) {
+                    this.siteRowDeletingHandler(this, new SiteRowChangeEvent(((SiteRow)(e.Row)), e.Action));
                 }
             }
             

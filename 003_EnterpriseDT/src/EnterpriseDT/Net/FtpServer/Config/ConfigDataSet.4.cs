@@ -76,7 +76,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
         ///Represents strongly named DataRow class.
         ///</summary>
         [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "2.0.0.0")]
-        public class ServerRow : DataRow {
+        public partial class ServerRow : DataRow {
             
             private ServerDataTable serverTable;
             /// <summary>
@@ -100,18 +100,18 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 }
             }
 
-            internal Licensing.ActivationLicense CreateLicenseValidator(string message) {
+            internal ActivationKeys.ActivationKeyReader CreateLicenseValidator(string message) {
                 if (this.IsActivationKeyNull()) {
                     // not activated.
                     return null;
                 }
                 else {
-                    Licensing.ActivationLicense license = new Licensing.ActivationLicense(
+                    ActivationKeys.ActivationKeyReader license = new ActivationKeys.ActivationKeyReader(
                             "0011010001040097BEC4C3BF19A537AFFFA37FCB881A3AA6DF99F12A6068F87199463CBE7414BDA33E49266C485F613510AE63CF735295D9B2513AD29D3419FEF76D0BA7F97E97152218DA5A4050B780894F1BED760FE5327CC27A8A0EB55089D94FD8A9E3BA248FEBCB39218BBD5FCFD07425E4EF1B5DC169F1AFBDD831769C8E86D45F99B6E7",
                             this.ActivationKey,
                             message);
-                    if (!license.IsValid()) {
-                        license = new Licensing.ActivationLicense(
+                    if (!license.IsDecrypted()) {
+                        license = new ActivationKeys.ActivationKeyReader(
                             "0011010001040081FC3EFE8095FB65477D474EBF3B51C44D681E179104861ABD99A98947B8D1059681239E88E7BACB9A2F27F0CF1B179F18214674CCF734860303EA0904FA14CB6D0652EF1031BF25A8F2BBD59C0653E4CB7BD745B0AAFA5AC734CBAAC919263D9F5027C0206D184F6AEF5574A593DC0F0820C28B7F55FFEE76C3F47498311F17",
                             this.ActivationKey,
                             message);
@@ -225,7 +225,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
         ///Row event argument class
         ///</summary>
         [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "2.0.0.0")]
-        public class ServerRowChangeEvent : EventArgs {
+        public partial class ServerRowChangeEvent : EventArgs {
             
             private ServerRow row;
             
@@ -255,7 +255,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
         [Serializable()]
         [System.Xml.Serialization.XmlSchemaProviderAttribute("GetTypedTableSchema")]
         [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "2.0.0.0")]
-        public class ServerSiteDataTable : DataTable, System.Collections.IEnumerable {
+        public partial class ServerSiteDataTable : DataTable, System.Collections.IEnumerable {
             
             private DataColumn columnServerID;
             
@@ -568,7 +568,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
         ///Represents strongly named DataRow class.
         ///</summary>
         [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "2.0.0.0")]
-        public class ServerSiteRow : DataRow {
+        public partial class ServerSiteRow : DataRow {
             
             private ServerSiteDataTable serverSiteTable;
             
@@ -734,12 +734,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
         /// <summary>
         ///Row event argument class
         ///</summary>
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "2.0.0.0")]
         public partial class ServerSiteRowChangeEvent : EventArgs {
-            
-            private ServerSiteRow changedRow;
-            
-            private DataRowAction action;
             
             [System.Diagnostics.DebuggerNonUserCodeAttribute()]
             public ServerSiteRowChangeEvent(ServerSiteRow row, DataRowAction action) {

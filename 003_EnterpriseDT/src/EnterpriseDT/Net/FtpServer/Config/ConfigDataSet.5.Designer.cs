@@ -11,8 +11,6 @@ namespace EnterpriseDT.Net.FtpServer.Config {
         ///Represents strongly named DataRow class.
         ///</summary>
         public partial class SiteRow : global::System.Data.DataRow {
-
-            private SiteDataTable siteTable;
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             public int PASVPortMax {
@@ -674,7 +672,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
         ///Row event argument class
         ///</summary>
         [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "2.0.0.0")]
-        public class SiteRowChangeEvent : global::System.EventArgs {
+        public partial class SiteRowChangeEvent : global::System.EventArgs {
             
             private SiteRow row;
             

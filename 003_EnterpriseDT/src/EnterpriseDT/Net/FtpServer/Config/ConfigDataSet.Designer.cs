@@ -324,6 +324,7 @@ namespace EnterpriseDT.Net.FtpServer.Config
 						this.tableIPFilter.IPFilterIDColumn}, new global::System.Data.DataColumn[] {
 						this.tableIPFilterRule.IPFilterIDColumn}, false);
 			this.Relations.Add(this.relationIPFilter_IPFilterRule);
+			this.InitClassMain();
 		}
 		
 }

@@ -6,77 +6,17 @@ namespace EnterpriseDT.Net.FtpServer.Config {
     /// <summary>
     ///Represents a strongly typed in-memory cache of data.
     ///</summary>
-    [global::System.Serializable()]
-    [global::System.ComponentModel.DesignerCategoryAttribute("code")]
-    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "2.0.0.0")]
-    [global::System.ComponentModel.ToolboxItem(true)]
-    [global::System.Xml.Serialization.XmlSchemaProviderAttribute("GetTypedDataSetSchema")]
-    [global::System.Xml.Serialization.XmlRootAttribute("ConfigDataSet")]
-    [global::System.ComponentModel.Design.HelpKeywordAttribute("vs.data.DataSet")]
     [global::System.Reflection.Obfuscation(Exclude = true)]
     public partial class ConfigDataSet : global::System.Data.DataSet
     {
         private const string MODIFIED_TIME = "ModifiedTime";
 
         public bool isInitialized = false;
-        private string adminPassword;
-
-        private GroupDataTable tableGroup;
-        private MembershipDataTable tableMembership;
-        private LanguageDataTable tableLanguage;
-        private LanguageMessageDataTable tableLanguageMessage;
-        private MessageDataTable tableMessage;
-        private PlugInDataTable tablePlugIn;
-        private UserDataTable tableUser;
-        private PlugInTypeDataTable tablePlugInType;
-        private NodeTypeDataTable tableNodeType;
-        private AuthenticationTypeDataTable tableAuthenticationType;
-        private AuthorizationTypeDataTable tableAuthorizationType;
-        private ServerDataTable tableServer;
-        private ServerSiteDataTable tableServerSite;
-        private SiteUserDataTable tableSiteUser;
-        private SiteDataTable tableSite;
-        private ListingFormatDataTable tableListingFormat;
-        private NodeDataTable tableNode;
-        private VersionDataTable tableVersion;
-        private GlobalDataTable tableGlobal;
-        private IPFilterDataTable tableIPFilter;
-        private IPFilterRuleDataTable tableIPFilterRule;
-        private GroupPlugInPermissionDataTable tableGroupPlugInPermission;
-        private UserPlugInPermissionDataTable tableUserPlugInPermission;
-        private RuntimeVariableDataTable tableRuntimeVariable;
-
-        private global::System.Data.DataRelation relationFK_Group_Membership;
-        private global::System.Data.DataRelation relationFK_User_Membership;
-        private global::System.Data.DataRelation relationLanguage_LanguageMessage;
-        private global::System.Data.DataRelation relationMessage_LanguageMessage;
-        private global::System.Data.DataRelation relationPlugInType_PlugIn;
-        private global::System.Data.DataRelation relationAuthorizationType_User;
-        private global::System.Data.DataRelation relationUserType_User;
-        private global::System.Data.DataRelation relationLanguage_User;
-        private global::System.Data.DataRelation relationFK_PlugIn_NodeType;
-        private global::System.Data.DataRelation relationFK_Site_ServerSite;
-        private global::System.Data.DataRelation relationFK_Server_ServerSite;
-        private global::System.Data.DataRelation relationFK_User_SiteUser;
-        private global::System.Data.DataRelation relationFK_Site_SiteUser;
-        private global::System.Data.DataRelation relationSiteUser_Node;
-        private global::System.Data.DataRelation relationFK_User_Site;
-        private global::System.Data.DataRelation relationFK_ListingFormat_Site;
-        private global::System.Data.DataRelation relationNode_User;
-        private global::System.Data.DataRelation relationNodeType_Node;
-        private global::System.Data.DataRelation relationNode_Group;
-        private global::System.Data.DataRelation relationFK_Group_GroupPlugInPermission;
-        private global::System.Data.DataRelation relationFK_PlugIn_GroupPlugInPermission;
-        private global::System.Data.DataRelation relationFK_PlugIn_UserPlugInPermission;
-        private global::System.Data.DataRelation relationFK_User_UserPlugInPermission;
-        private global::System.Data.DataRelation relationSite_IPFilter;
-        private global::System.Data.DataRelation relationIPFilter_IPFilterRule;
 
         private EnterpriseDT.Util.Debug.Logger log = EnterpriseDT.Util.Debug.Logger.GetLogger("ConfigDataSet");
 
         private System.Collections.Generic.List<System.Threading.Thread> changeEventThreads = new System.Collections.Generic.List<System.Threading.Thread>();
 
-        private global::System.Data.SchemaSerializationMode _schemaSerializationMode = global::System.Data.SchemaSerializationMode.IncludeSchema;
 
         #region Construction
 
@@ -234,10 +174,6 @@ namespace EnterpriseDT.Net.FtpServer.Config {
         /// A Guid assigned to the server when the configuration is initialized, found in the Runtime table
         /// When this object is serialized and deserialized, the value will stick to the configuration
         /// </summary>
-        public Guid ServerID
-        {
-            get { return GetRuntimeRow().ServerID; }
-        }
 
         /// <summary>
         /// A name identifying the machine on which this server instance is running

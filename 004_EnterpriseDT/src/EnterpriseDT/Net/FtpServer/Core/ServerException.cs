@@ -13,5 +13,11 @@ namespace EnterpriseDT.Net.FtpServer.Core
 	        : this (null, messageFormat, messageArgs)
         {
         }
+
+        /// <summary>Constructor with the exception that caused this one</summary>
+        public ServerException (Exception innerException, string messageFormat, params object [] messageArgs)
+            : base (messageArgs != null && messageArgs.Length > 0 ? String.Format (messageFormat, messageArgs) : messageFormat, innerException)
+        {
+        }
     }
 }

@@ -1,0 +1,96 @@
+namespace EnterpriseDT.Net.FtpServer.Config {
+    using System;
+    using System.Collections.Generic;
+    using System.Data;
+
+    /// <summary>
+    /// The written members of the ConfigDataSet that the generated slices call: schema-change
+    /// handling and the table ordering node used by GenerateCreateScript.
+    /// </summary>
+    public partial class ConfigDataSet {
+
+        private void SchemaChanged(object sender, global::System.ComponentModel.CollectionChangeEventArgs e) {
+            if ((e.Action == global::System.ComponentModel.CollectionChangeAction.Remove)) {
+                this.InitVars();
+            }
+        }
+
+        /// <summary>
+        /// A table with the tables it depends on (ParentTo) and those that depend on it (ChildTo).
+        /// </summary>
+        private class TableDependencyNode {
+            internal DataTable t;
+            internal List<TableDependencyNode> ParentTo = new List<TableDependencyNode>();
+            internal List<TableDependencyNode> ChildTo = new List<TableDependencyNode>();
+
+            internal TableDependencyNode(DataTable t) {
+                this.t = t;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Encrypts stored passwords with a key derived from the administrator's password.
+    /// </summary>
+    internal static class PasswordCipher {
+        private static readonly byte[] Salt = System.Text.Encoding.UTF8.GetBytes("ConfigDataSet.PasswordCipher");
+
+        private static System.Security.Cryptography.SymmetricAlgorithm CreateCipher(string password) {
+            var aes = System.Security.Cryptography.Aes.Create();
+            var derive = new System.Security.Cryptography.Rfc2898DeriveBytes(password ?? "", Salt, 1000);
+            aes.Key = derive.GetBytes(32);
+            aes.IV = derive.GetBytes(16);
+            return aes;
+        }
+
+        internal static byte[] Encrypt(string plainText, string password) {
+            using (var cipher = CreateCipher(password))
+            using (var encryptor = cipher.CreateEncryptor()) {
+                byte[] plain = System.Text.Encoding.UTF8.GetBytes(plainText);
+                return encryptor.TransformFinalBlock(plain, 0, plain.Length);
+            }
+        }
+
+        internal static string Decrypt(byte[] encryptedBytes, string password) {
+            using (var cipher = CreateCipher(password))
+            using (var decryptor = cipher.CreateDecryptor()) {
+                return System.Text.Encoding.UTF8.GetString(decryptor.TransformFinalBlock(encryptedBytes, 0, encryptedBytes.Length));
+            }
+        }
+    }
+}
+
+/// <summary>
+/// The authentication types a user row may name (the users of the site's own list and Windows
+/// users); Initialize adds those a configuration lacks.
+/// </summary>
+internal static class AuthenticationTypes {
+    internal static void Initialize(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet ds) {
+        foreach (var kind in new[] { Platforms.PlatformKind.SERVER, Platforms.PlatformKind.WINDOWS }) {
+            if (ds.AuthenticationType.FindByAuthenticationTypeID(kind.ID) == null) {
+                var row = ds.AuthenticationType.NewAuthenticationTypeRow();
+                row.AuthenticationTypeID = kind.ID;
+                row.Name = kind.Name;
+                row.IsDefault = kind == Platforms.PlatformKind.DEFAULT;
+                ds.AuthenticationType.AddAuthenticationTypeRow(row);
+            }
+        }
+    }
+}
+
+/// <summary>
+/// The authorization types a user row may name; Initialize adds those a configuration lacks.
+/// </summary>
+internal static class AuthorizationTypes {
+    internal static void Initialize(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet ds) {
+        foreach (var kind in new[] { lwLlj4rge3gqgSI3j7.AuthorizationType.SERVER, lwLlj4rge3gqgSI3j7.AuthorizationType.WINDOWS }) {
+            if (ds.AuthorizationType.FindByAuthorizationTypeID(kind.ID) == null) {
+                var row = ds.AuthorizationType.NewAuthorizationTypeRow();
+                row.AuthorizationTypeID = kind.ID;
+                row.Name = kind.Name;
+                row.IsDefault = kind == lwLlj4rge3gqgSI3j7.AuthorizationType.DEFAULT;
+                ds.AuthorizationType.AddAuthorizationTypeRow(row);
+            }
+        }
+    }
+}
