@@ -1,95 +1,212 @@
 -- The configuration schema: one table per table of the typed ConfigDataSet
--- (EnterpriseDT.Net.FtpServer.Config), with its columns. Make a config.db with:
+-- (EnterpriseDT.Net.FtpServer.Config), with its columns, keys and defaults; the server's
+-- configuration store (ClusterHost) reads and writes these tables. Make a config.db with:
 --   sqlite3 config.db < config/schema.sql
 
 CREATE TABLE [Group] (
-  [GroupID] GUID PRIMARY KEY,
+  [GroupID] GUID NOT NULL,
   [Name] TEXT,
   [CreatedTime] DATETIME,
   [ModifiedTime] DATETIME,
-  [System] BOOLEAN
+  [System] BOOLEAN NOT NULL DEFAULT 0,
+  [Description] TEXT,
+  PRIMARY KEY ([GroupID])
 );
 
 CREATE TABLE [Membership] (
-  [GroupID] GUID,
-  [UserID] GUID
+  [UserID] GUID NOT NULL,
+  [GroupID] GUID NOT NULL,
+  [CreatedTime] DATETIME,
+  [ModifiedTime] DATETIME,
+  [LastChangeID] GUID,
+  PRIMARY KEY ([UserID], [GroupID])
 );
 
 CREATE TABLE [Language] (
-  [LanguageID] TEXT PRIMARY KEY
+  [LanguageID] TEXT NOT NULL,
+  [Name] TEXT,
+  PRIMARY KEY ([LanguageID])
 );
 
 CREATE TABLE [LanguageMessage] (
-  [LanguageID] TEXT,
-  [MessageID] TEXT
+  [MessageID] TEXT NOT NULL,
+  [LanguageID] TEXT NOT NULL,
+  [Text] TEXT,
+  PRIMARY KEY ([MessageID], [LanguageID])
 );
 
 CREATE TABLE [Message] (
-  [MessageID] TEXT PRIMARY KEY
-);
-
-CREATE TABLE [PlugIn] (
-  [PlugInTypeID] TEXT,
-  [PlugInID] GUID PRIMARY KEY
-);
-
-CREATE TABLE [User] (
-  [UserID] GUID PRIMARY KEY,
-  [AuthorizationTypeID] TEXT,
-  [AuthenticationTypeID] TEXT,
-  [LanguageID] TEXT
+  [MessageID] TEXT NOT NULL,
+  [Description] TEXT,
+  PRIMARY KEY ([MessageID])
 );
 
 CREATE TABLE [PlugInType] (
-  [PlugInTypeID] TEXT PRIMARY KEY
+  [PlugInTypeID] TEXT NOT NULL,
+  [Name] TEXT,
+  PRIMARY KEY ([PlugInTypeID])
+);
+
+CREATE TABLE [PlugIn] (
+  [PlugInID] GUID NOT NULL,
+  [PlugInTypeID] TEXT,
+  [Name] TEXT,
+  [ClassName] TEXT,
+  [Configuration] TEXT,
+  [System] BOOLEAN NOT NULL DEFAULT 0,
+  [CreatedTime] DATETIME,
+  [ModifiedTime] DATETIME,
+  PRIMARY KEY ([PlugInID])
+);
+
+CREATE TABLE [User] (
+  [UserID] GUID NOT NULL,
+  [UserName] TEXT,
+  [FullName] TEXT,
+  [Email] TEXT,
+  [Description] TEXT,
+  [AuthenticationTypeID] TEXT,
+  [AuthorizationTypeID] TEXT,
+  [LanguageID] TEXT,
+  [Enabled] BOOLEAN NOT NULL DEFAULT 1,
+  [System] BOOLEAN NOT NULL DEFAULT 0,
+  [ExpiryDate] DATETIME,
+  [PasswordHash] TEXT,
+  [PasswordEncrypted] BLOB,
+  [FTPEnabled] BOOLEAN NOT NULL DEFAULT 1,
+  [FTPSEnabled] BOOLEAN NOT NULL DEFAULT 1,
+  [HTTPEnabled] BOOLEAN NOT NULL DEFAULT 1,
+  [HTTPSEnabled] BOOLEAN NOT NULL DEFAULT 1,
+  [SFTPEnabled] BOOLEAN NOT NULL DEFAULT 1,
+  [SCPEnabled] BOOLEAN NOT NULL DEFAULT 1,
+  [SSHTerminalEnabled] BOOLEAN NOT NULL DEFAULT 1,
+  [SSHTerminalShell] TEXT,
+  [SSHForwardingEnabled] BOOLEAN NOT NULL DEFAULT 0,
+  [JSSEnabled] BOOLEAN NOT NULL DEFAULT 0,
+  [SharingEnabled] BOOLEAN NOT NULL DEFAULT 0,
+  [SSHPublicKeyDSA] TEXT,
+  [SSHPublicKeyRSA] TEXT,
+  [SSHAuthTypes] INTEGER,
+  [QuotaStorage] INTEGER,
+  [QuotaSpeedUpload] INTEGER,
+  [QuotaSpeedDownload] INTEGER,
+  [Permissions] TEXT,
+  [CreatedTime] DATETIME,
+  [ModifiedTime] DATETIME,
+  PRIMARY KEY ([UserID])
 );
 
 CREATE TABLE [NodeType] (
+  [NodeTypeID] GUID NOT NULL,
   [PlugInID] GUID,
-  [NodeTypeID] TEXT PRIMARY KEY
+  [Name] TEXT,
+  [Description] TEXT,
+  PRIMARY KEY ([NodeTypeID])
 );
 
 CREATE TABLE [AuthenticationType] (
-  [AuthenticationTypeID] TEXT PRIMARY KEY
+  [AuthenticationTypeID] TEXT NOT NULL,
+  [Name] TEXT,
+  [CreatedTime] DATETIME,
+  [ModifiedTime] DATETIME,
+  [IsDefault] BOOLEAN,
+  PRIMARY KEY ([AuthenticationTypeID])
 );
 
 CREATE TABLE [AuthorizationType] (
-  [AuthorizationTypeID] TEXT PRIMARY KEY,
+  [AuthorizationTypeID] TEXT NOT NULL,
   [Name] TEXT,
   [CreatedTime] DATETIME,
+  [ModifiedTime] DATETIME,
   [IsDefault] BOOLEAN,
-  [ModifiedTime] DATETIME
+  PRIMARY KEY ([AuthorizationTypeID])
+);
+
+CREATE TABLE [ChangeSet] (
+  [ChangeSetID] GUID NOT NULL,
+  [CreatedTime] DATETIME,
+  [ServerID] GUID,
+  [Description] TEXT,
+  PRIMARY KEY ([ChangeSetID])
 );
 
 CREATE TABLE [Server] (
-  [ServerID] GUID PRIMARY KEY,
+  [ServerID] GUID NOT NULL,
   [Name] TEXT,
   [MachineName] TEXT,
   [CreatedTime] DATETIME,
   [ModifiedTime] DATETIME,
   [ActivationKey] TEXT,
-  [LogLevel] TEXT
+  [LogLevel] TEXT,
+  PRIMARY KEY ([ServerID])
 );
 
 CREATE TABLE [ServerSite] (
   [ServerID] GUID,
   [SiteID] GUID,
   [CreatedTime] DATETIME,
+  [ModifiedTime] DATETIME,
   [FTPInterfaces] TEXT,
   [SFTPInterfaces] TEXT,
-  [ModifiedTime] DATETIME
+  PRIMARY KEY ([ServerID], [SiteID])
 );
 
 CREATE TABLE [SiteUser] (
-  [SiteID] GUID,
-  [UserID] GUID,
+  [SiteID] GUID NOT NULL,
+  [UserID] GUID NOT NULL,
   [CreatedTime] DATETIME,
   [ModifiedTime] DATETIME,
-  [NodeID] GUID
+  [NodeID] GUID,
+  [Enabled] BOOLEAN NOT NULL DEFAULT 1,
+  [LastChangeID] GUID,
+  PRIMARY KEY ([SiteID], [UserID])
+);
+
+CREATE TABLE [ListingFormat] (
+  [ListingFormatID] TEXT NOT NULL,
+  [Name] TEXT,
+  [IsDefault] BOOLEAN NOT NULL DEFAULT 0,
+  PRIMARY KEY ([ListingFormatID])
+);
+
+CREATE TABLE [Node] (
+  [NodeID] GUID NOT NULL,
+  [ParentNodeID] GUID,
+  [Name] TEXT,
+  [NodeTypeID] GUID,
+  [OwnerID] GUID,
+  [GroupID] GUID,
+  [Permissions] TEXT,
+  [Configuration] TEXT,
+  [Hidden] BOOLEAN NOT NULL DEFAULT 0,
+  [System] BOOLEAN NOT NULL DEFAULT 0,
+  [CreatedTime] DATETIME,
+  [ModifiedTime] DATETIME,
+  PRIMARY KEY ([NodeID])
+);
+
+CREATE TABLE [Version] (
+  [Major] INTEGER NOT NULL,
+  [Middle] INTEGER NOT NULL,
+  [Minor] INTEGER NOT NULL,
+  [Edition] INTEGER NOT NULL DEFAULT 0,
+  PRIMARY KEY ([Major], [Middle], [Minor])
+);
+
+CREATE TABLE [GroupPlugInPermission] (
+  [GroupID] GUID NOT NULL,
+  [PlugInID] GUID NOT NULL,
+  PRIMARY KEY ([GroupID], [PlugInID])
+);
+
+CREATE TABLE [UserPlugInPermission] (
+  [UserID] GUID NOT NULL,
+  [PlugInID] GUID NOT NULL,
+  PRIMARY KEY ([UserID], [PlugInID])
 );
 
 CREATE TABLE [Site] (
-  [SiteID] GUID PRIMARY KEY,
+  [SiteID] GUID,
   [Name] TEXT,
   [Enabled] BOOLEAN,
   [PortFTP] INTEGER,
@@ -139,50 +256,34 @@ CREATE TABLE [Site] (
   [HomeDirIsRoot] BOOLEAN,
   [AutoBanTriggerCount] INTEGER,
   [AutoBanTriggerPeriod] INTEGER,
-  [AutoBanDuration] INTEGER
-);
-
-CREATE TABLE [ListingFormat] (
-  [ListingFormatID] TEXT PRIMARY KEY
-);
-
-CREATE TABLE [Node] (
-  [NodeID] GUID PRIMARY KEY,
-  [OwnerID] GUID,
-  [NodeTypeID] TEXT,
-  [GroupID] GUID
+  [AutoBanDuration] INTEGER,
+  PRIMARY KEY ([SiteID])
 );
 
 CREATE TABLE [Global] (
-  [GlobalID] INTEGER PRIMARY KEY,
+  [GlobalID] INTEGER,
   [StorePasswords] BOOLEAN,
   [ApplyPasswordPolicy] BOOLEAN,
-  [AllowChangePassword] BOOLEAN
+  [AllowChangePassword] BOOLEAN,
+  PRIMARY KEY ([GlobalID])
 );
 
 CREATE TABLE [IPFilter] (
-  [IPFilterID] GUID PRIMARY KEY,
+  [IPFilterID] GUID,
   [Name] TEXT,
   [IsDenyBeforeAllow] BOOLEAN,
   [CreatedTime] DATETIME,
-  [ModifiedTime] DATETIME
+  [ModifiedTime] DATETIME,
+  PRIMARY KEY ([IPFilterID])
 );
 
 CREATE TABLE [IPFilterRule] (
-  [IPFilterRuleID] GUID PRIMARY KEY,
+  [IPFilterRuleID] GUID,
   [IPFilterID] GUID,
   [Mask] TEXT,
   [IsDeny] BOOLEAN,
   [CreatedTime] DATETIME,
-  [ModifiedTime] DATETIME
+  [ModifiedTime] DATETIME,
+  PRIMARY KEY ([IPFilterRuleID])
 );
 
-CREATE TABLE [GroupPlugInPermission] (
-  [GroupID] GUID,
-  [PlugInID] GUID
-);
-
-CREATE TABLE [UserPlugInPermission] (
-  [PlugInID] GUID,
-  [UserID] GUID
-);
