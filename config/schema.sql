@@ -115,9 +115,9 @@ CREATE TABLE [AuthenticationType] (
 
 CREATE TABLE [AuthorizationType] (
   [AuthorizationTypeID] TEXT NOT NULL,
-  [Name] TEXT,
-  [CreatedTime] DATETIME,
-  [ModifiedTime] DATETIME,
+  [Name] TEXT NOT NULL,
+  [CreatedTime] DATETIME NOT NULL,
+  [ModifiedTime] DATETIME NOT NULL,
   [IsDefault] BOOLEAN,
   PRIMARY KEY ([AuthorizationTypeID])
 );
@@ -142,10 +142,10 @@ CREATE TABLE [Server] (
 );
 
 CREATE TABLE [ServerSite] (
-  [ServerID] GUID,
-  [SiteID] GUID,
-  [CreatedTime] DATETIME,
-  [ModifiedTime] DATETIME,
+  [ServerID] GUID NOT NULL,
+  [SiteID] GUID NOT NULL,
+  [CreatedTime] DATETIME NOT NULL,
+  [ModifiedTime] DATETIME NOT NULL,
   [FTPInterfaces] TEXT,
   [SFTPInterfaces] TEXT,
   PRIMARY KEY ([ServerID], [SiteID])
@@ -206,11 +206,11 @@ CREATE TABLE [UserPlugInPermission] (
 );
 
 CREATE TABLE [Site] (
-  [SiteID] GUID,
-  [Name] TEXT,
-  [Enabled] BOOLEAN,
-  [PortFTP] INTEGER,
-  [PortFTPSImplicit] INTEGER,
+  [SiteID] GUID NOT NULL,
+  [Name] TEXT NOT NULL,
+  [Enabled] BOOLEAN NOT NULL,
+  [PortFTP] INTEGER NOT NULL,
+  [PortFTPSImplicit] INTEGER NOT NULL,
   [WelcomeMessage] TEXT,
   [MaxConnections] INTEGER,
   [MaxLoginAttempts] INTEGER,
@@ -218,26 +218,26 @@ CREATE TABLE [Site] (
   [TimeoutIdle] INTEGER,
   [TimeoutLogin] INTEGER,
   [TimeoutPassiveWait] INTEGER,
-  [FTPSVerifyClient] BOOLEAN,
+  [FTPSVerifyClient] BOOLEAN NOT NULL,
   [AnonymousMaxConnections] INTEGER,
   [DefaultCulture] TEXT,
-  [FTPEnabled] BOOLEAN,
-  [FTPSEnabled] BOOLEAN,
-  [SFTPEnabled] BOOLEAN,
-  [PortSFTP] INTEGER,
+  [FTPEnabled] BOOLEAN NOT NULL,
+  [FTPSEnabled] BOOLEAN NOT NULL,
+  [SFTPEnabled] BOOLEAN NOT NULL,
+  [PortSFTP] INTEGER NOT NULL,
   [SSLCertificate] BLOB,
   [SSLCertificatePassword] TEXT,
   [AnonymousUserID] GUID,
-  [FTPSImplicitEnabled] BOOLEAN,
+  [FTPSImplicitEnabled] BOOLEAN NOT NULL,
   [AnonymousEnabled] BOOLEAN,
-  [CreatedTime] DATETIME,
-  [ModifiedTime] DATETIME,
+  [CreatedTime] DATETIME NOT NULL,
+  [ModifiedTime] DATETIME NOT NULL,
   [DefaultHomeDirID] GUID,
   [PASVPortMin] INTEGER,
   [PASVPortMax] INTEGER,
   [PASVIP] TEXT,
-  [System] BOOLEAN,
-  [ListingFormatID] TEXT,
+  [System] BOOLEAN NOT NULL,
+  [ListingFormatID] TEXT NOT NULL,
   [Encoding] TEXT,
   [SSHKeyPairRSA] BLOB,
   [SSHKeyPairDSA] BLOB,
@@ -249,40 +249,47 @@ CREATE TABLE [Site] (
   [SSHAuthTypes] INTEGER,
   [SSHKeyExchange] INTEGER,
   [IPFilterID] GUID,
-  [SCPEnabled] BOOLEAN,
+  [SCPEnabled] BOOLEAN NOT NULL,
   [DefaultWindowsUserID] GUID,
-  [DefaultWindowsUserEnabled] BOOLEAN,
+  [DefaultWindowsUserEnabled] BOOLEAN NOT NULL,
   [DefaultWindowsUserGroups] TEXT,
-  [HomeDirIsRoot] BOOLEAN,
-  [AutoBanTriggerCount] INTEGER,
-  [AutoBanTriggerPeriod] INTEGER,
-  [AutoBanDuration] INTEGER,
+  [HomeDirIsRoot] BOOLEAN NOT NULL,
+  [AutoBanTriggerCount] INTEGER NOT NULL,
+  [AutoBanTriggerPeriod] INTEGER NOT NULL,
+  [AutoBanDuration] INTEGER NOT NULL,
+  [MaxConnectionsPerUser] INTEGER,
+  [PortHTTP] INTEGER,
+  [PortHTTPS] INTEGER,
+  [HTTPEnabled] BOOLEAN NOT NULL DEFAULT 0,
+  [HTTPSEnabled] BOOLEAN NOT NULL DEFAULT 0,
+  [HideProductVersion] BOOLEAN NOT NULL DEFAULT 0,
+  [AllowRemoteAdmin] BOOLEAN NOT NULL DEFAULT 0,
   PRIMARY KEY ([SiteID])
 );
 
 CREATE TABLE [Global] (
-  [GlobalID] INTEGER,
-  [StorePasswords] BOOLEAN,
-  [ApplyPasswordPolicy] BOOLEAN,
-  [AllowChangePassword] BOOLEAN,
+  [GlobalID] INTEGER NOT NULL,
+  [StorePasswords] BOOLEAN NOT NULL,
+  [ApplyPasswordPolicy] BOOLEAN NOT NULL,
+  [AllowChangePassword] BOOLEAN NOT NULL,
   PRIMARY KEY ([GlobalID])
 );
 
 CREATE TABLE [IPFilter] (
-  [IPFilterID] GUID,
-  [Name] TEXT,
-  [IsDenyBeforeAllow] BOOLEAN,
-  [CreatedTime] DATETIME,
+  [IPFilterID] GUID NOT NULL,
+  [Name] TEXT NOT NULL,
+  [IsDenyBeforeAllow] BOOLEAN NOT NULL,
+  [CreatedTime] DATETIME NOT NULL,
   [ModifiedTime] DATETIME,
   PRIMARY KEY ([IPFilterID])
 );
 
 CREATE TABLE [IPFilterRule] (
-  [IPFilterRuleID] GUID,
-  [IPFilterID] GUID,
-  [Mask] TEXT,
-  [IsDeny] BOOLEAN,
-  [CreatedTime] DATETIME,
+  [IPFilterRuleID] GUID NOT NULL,
+  [IPFilterID] GUID NOT NULL,
+  [Mask] TEXT NOT NULL,
+  [IsDeny] BOOLEAN NOT NULL,
+  [CreatedTime] DATETIME NOT NULL,
   [ModifiedTime] DATETIME,
   PRIMARY KEY ([IPFilterRuleID])
 );

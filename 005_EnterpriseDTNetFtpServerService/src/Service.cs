@@ -110,7 +110,7 @@ namespace EnterpriseDT.Net.FtpServer.Service
 		/// <param name="args">Startup arguments</param>
 		protected override void OnStart(string[] args)
 		{
-			Debug.Logger.SetTag(logTag);
+			Logger.SetTag(logTag);
 			try
 			{
                 string commonApplicationDataFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
@@ -154,7 +154,7 @@ namespace EnterpriseDT.Net.FtpServer.Service
 			finally
 			{
 				// Cleared in finally so the tag never stays set after a failed start.
-				Debug.Logger.ClearTag();
+				Logger.ClearTag();
 			}
 		}
 	
@@ -163,7 +163,7 @@ namespace EnterpriseDT.Net.FtpServer.Service
 		/// </summary>
 		protected override void OnStop()
 		{
-			Debug.Logger.SetTag(logTag);
+			Logger.SetTag(logTag);
 			try
 			{
 				if (server != null)
@@ -176,7 +176,7 @@ namespace EnterpriseDT.Net.FtpServer.Service
 			}
 			finally
 			{
-				Debug.Logger.ClearTag();
+				Logger.ClearTag();
 			}
 		}
 	}

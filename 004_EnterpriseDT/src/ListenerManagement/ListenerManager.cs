@@ -1,10 +1,8 @@
 namespace ListenerManagement {
     using EnterpriseDT.Net.FtpServer.Core;
     using EnterpriseDT.Util.Debug;
-    using qeECJQ7YtWWRt4ytMGX;
     using System;
     using System.Collections.Generic;
-    using UwmBA37uxFDEbZrZZJV;
 
     /// <summary>
     /// Keeps listeners in the order they were added, alongside a per-listener status map; nothing
@@ -22,12 +20,12 @@ namespace ListenerManagement {
 
         internal void AddListener(Listener listener) {
             this.listeners.Add(listener);
-            this.statuses[listener] = listener.G4eyBCnO6u();
+            this.statuses[listener] = listener.GetStatus();
         }
 
         internal void RemoveListener(Listener listener) {
             // A listener is closed before removal only when the check reports it as started.
-            if (listener.c3ifXC8fZd()) {
+            if (listener.IsListening()) {
                 listener.Close();
             }
             this.listeners.Remove(listener);
@@ -47,7 +45,7 @@ namespace ListenerManagement {
         internal void StartListeners() {
             foreach (Listener listener in this.listeners) {
                 try {
-                    if (!listener.c3ifXC8fZd()) {
+                    if (!listener.IsListening()) {
                         ListenerManager.log.Info("Starting listener: {0}", new object[] { listener.Description });
                         listener.Listen();
                     } else {
@@ -90,7 +88,7 @@ namespace ListenerManagement {
         public int GetConnectionCount() {
             int count = 0;
             foreach (Listener listener in this.listeners) {
-                count += listener.PjMyUm9jjG();
+                count += listener.GetConnectionCount();
             }
             return count;
         }

@@ -5,7 +5,6 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Util.Debug;
-using F6rxCV7vW8sJ5LvDGZh;
 using FtpSessions;
 using TransferCommands;
 using Users2;

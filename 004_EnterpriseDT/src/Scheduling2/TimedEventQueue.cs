@@ -10,7 +10,7 @@ namespace Scheduling2
   /// <summary>
   /// Event queue that raises queued events on the thread pool once their time has come.
   /// </summary>
-	internal class TimedEventThread : eLNcsbWx4pO3NdMkPcl.BackgroundThread 
+	internal class TimedEventThread : BackgroundThread 
 	{
     /// <summary>
     /// Member for storing Debug of type Logger

@@ -14,9 +14,7 @@ using EnterpriseDT.Util.Debug;
 using FtpReplies;
 using FtpServer.Commands;
 using FtpSessions;
-using JOT1CjicD4ZCppOKr1N;
 using Sockets2;
-using WSBtWCiJGHDll964tuU;
 
 namespace TransferCommands
 {

@@ -424,7 +424,7 @@ namespace UploadCommands
 			}
 		}
 
-		internal override Stream WrapStream(Stream stream)
+		internal override Stream CreateCompressedStream(Stream stream)
 		{
 			// decompress incoming data
 			return new EnterpriseDT.Net.Zlib.ZInputStream(dataStream);

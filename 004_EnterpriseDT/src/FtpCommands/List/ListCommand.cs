@@ -297,7 +297,7 @@ namespace FtpCommands.List
 		/// </summary>
 		/// <param name="outstm">Output stream.</param>
 		/// <returns>Output stream.</returns>
-		internal override Stream GetListOutputStream(Stream outstm)
+		internal override Stream CreateCompressedStream(Stream outstm)
 		{
 			return new ZOutputStream(DirSocket, state.GetBufferSize());
 		}

@@ -91,7 +91,7 @@ namespace FtpServer.Commands
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		protected W56UlE7WhwZHEJwABmV.IMessageTranslator GetServerContext()
+		protected Messages.IMessageTranslator GetServerContext()
 		{
 			return site.Server.y1Ay4Zq9Xk();
 		}

@@ -236,7 +236,7 @@ namespace App.Commands.Retrieve
 		}
 
 		internal override 
-			System.IO.Stream PushOutputStream(System.IO.Stream 
+			System.IO.Stream CreateCompressedStream(System.IO.Stream 
 			aNextStream)
 		{
 			// The argument passed in is not used. The compressing stream always wraps the current

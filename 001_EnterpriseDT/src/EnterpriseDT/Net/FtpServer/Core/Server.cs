@@ -7,19 +7,13 @@ using System.Threading;
 
 using EnterpriseDT.Net.FtpServer.Config;
 using EnterpriseDT.Util.Debug;
-using EnterpriseDT.Net.Ftp;
-using EnterpriseDT.Net.FtpServer.DataConnection;
-using EnterpriseDT.Net.FtpServer.FileSystem;
-using EnterpriseDT.Net.FtpServer.PlugIn;
-using App.Ftp.Users;
 using App.Text;
-using Licensing.Validation;
-using Sites;
-using Timeouts;
-using TriggerHosting;
 using Windows.Identity;
 using System.Collections.Generic;
 using System.Diagnostics;
+using ActivationKeys;
+using Messages;
+using Scheduling2;
 
 #endregion
 
@@ -39,6 +33,10 @@ namespace EnterpriseDT.Net.FtpServer.Core
         internal const int                  DefaultPortLimit                = 25;
         internal const int                  ListenBacklog                   = 40;
 
+        /// <summary>The product name and version that greetings and SYST/FEAT show</summary>
+        internal static readonly string     ServerName                      = "CompleteFTP";
+        internal static readonly string     ServerVersion                   = typeof( Server ).Assembly.GetName().Version.ToString();
+
         /// <summary>
         /// Logger
         /// </summary>
@@ -49,32 +47,35 @@ namespace EnterpriseDT.Net.FtpServer.Core
         /// </summary>
         private static ManualResetEvent     stopRequestEvent                = new ManualResetEvent( false );
 
-        // The virtual file-system
-        private VirtualFileSystem           fileSystem                      = null;
-        // The manager for users
-        private SecurityPolicy              userManager                     = null;
-        // The manager for plug-ins
-        private PlugInManager               plugInManager                   = null;
-        // The trigger manager
-        private TriggerRegistry             triggerManager                  = null;
+        // The configuration store and the configuration it loaded
+        private ClusterHost                 configStore                     = null;
+        private ConfigDataSet               config                          = null;
+        // Translates reply messages
+        private IMessageTranslator          messageTranslator               = null;
         // License mode
         private string                      licenseMessage                  = null;
+        // Set when a valid license was found at start; without one only local connections are allowed
+        private bool                        licensed                        = false;
 
         // The windows identity of the user that launched the server - ie. us
         private WindowsIdentity             launchIdentity                  = null;
         private EventLog                    eventLog                        = new EventLog();
         // Timeout handling
-        private TimeoutManager              timeoutManager                  = new TimeoutManager();
+        private TimedEventThread            timeoutManager                  = new TimedEventThread( new LogTag( "Timeouts" ) );
         // Sites managed by this server
-        private List<SiteRunner>            sites                           = new List<SiteRunner>();
+        private List<Site>                  sites                           = new List<Site>();
 
         #region Constructors
 
         /// <summary>
-        /// Create an FTP server instance. Not started or listening yet
+        /// Create an FTP server instance for the configuration at configPath. Not started or
+        /// listening yet. When the configuration does not exist and schemaPath names a schema
+        /// script, the configuration is created from it.
         /// </summary>
-        public Server()
+        public Server( string configPath, string schemaPath = null )
         {
+            configStore = new ClusterHost( configPath, schemaPath );
+
             // Subscribed for the whole application domain, so an unhandled exception on any thread
             // is logged here. The handler only logs and does not keep the process alive.
             System.AppDomain.CurrentDomain.UnhandledException += OnUnhandledException;
@@ -121,14 +122,17 @@ namespace EnterpriseDT.Net.FtpServer.Core
             // the caller still sees the failure.
             try
             {
-                configDataSet = ConfigStore.Instance.DataSet;
+                configDataSet = configStore.Load();
+                config = configDataSet;
+                messageTranslator = new MessageTranslator( configDataSet );
                 // Cleared first so the admin messages afterwards come only from this start: the
                 // edition error and each site's display key.
                 configDataSet.ClearServerMessages();
 
                 log.Info( "Starting server" );
-                log.Info( "Config version = {0}.{1}.{2}",
-                    configDataSet.VersionMajor, configDataSet.VersionMiddle, configDataSet.VersionMinor );
+                if ( configDataSet.Version.Count > 0 )
+                    log.Info( "Config version = {0}.{1}.{2}",
+                        configDataSet.VersionMajor, configDataSet.VersionMiddle, configDataSet.VersionMinor );
 
                 ThreadPool.GetMaxThreads( out maxThreads, out completionMaxThreads );
                 log.Info( "Using " + maxThreads + " worker threads, " + completionMaxThreads + " completion port threads" );
@@ -151,7 +155,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
                 {
                     // A log level that cannot be mapped is only logged, and startup continues at
                     // the level already in force.
-                    Logger.CurrentLevel = Level.GetLevel( LogLevelHelper.GetLogLevel( serverRow.LogLevel ) );
+                    Logger.CurrentLevel = Level.GetLevel( serverRow.LogLevel );
                     log.Info( "Logging level = " + Logger.CurrentLevel );
                 }
                 catch ( Exception e )
@@ -165,25 +169,26 @@ namespace EnterpriseDT.Net.FtpServer.Core
                 // restrictedMode false.
                 try
                 {
-                    LicenseKey license = serverRow.GetLicense( RuntimeInfoProvider.GetUniqueIdentifier() );
+                    ActivationKeyReader license = serverRow.CreateLicenseValidator( null );
                     if ( license == null )
                     {
                         log.Warn( "No license found - running in RESTRICTED MODE" );
                     }
-                    else if ( license.GetIsValid() )
+                    else if ( license.IsDecrypted() && license.IsMachineValid() )
                     {
+                        licensed = true;
                         // IsFirstFlagSet only picks the trial or production wording; it does not
                         // affect startup.
-                        log.Info( "{0} {1} license found", license.GetEdition().ToString(), (license.IsFirstFlagSet() ? "trial" : "production") );
+                        log.Info( "{0} {1} license found", license.EditionLevel().ToString(), (license.IsTrial() ? "trial" : "production") );
 
                         // is the license edition satisfactory?
-                        if ( (int)license.GetEdition() < (int)configDataSet.ConfigEdition )
+                        if ( configDataSet.Version.Count > 0 && (int)license.EditionLevel() < (int)configDataSet.ConfigEdition )
                         {
                             // Running a lower edition than configured
-                            string error = String.Format( "The server was not started because the installed license is for a lower edition.  {0} features have been enabled, but the installed license is only for the {1} edition.", configDataSet.ConfigEdition, license.GetEdition() );
+                            string error = String.Format( "The server was not started because the installed license is for a lower edition.  {0} features have been enabled, but the installed license is only for the {1} edition.", configDataSet.ConfigEdition, license.EditionLevel() );
                             // The null Exception argument sits before the format values for {0}
                             // and {1}.
-                            log.Warn( "License edition, {0}, is less than config edition, {1}.", (Exception)null, license.GetEdition(), configDataSet.ConfigEdition );
+                            log.Warn( "License edition, {0}, is less than config edition, {1}.", (Exception)null, license.EditionLevel(), configDataSet.ConfigEdition );
                             log.Error( error );
                             // Editions are compared by their integer values, so a license edition
                             // numerically below the configured one holds back every non-system
@@ -194,7 +199,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
                     }
                     else
                     {
-                        log.Warn( "No valid license found - running in RESTRICTED MODE.  License message: {0}", (Exception)null, license.GetErrorMessage() );
+                        log.Warn( "No valid license found - running in RESTRICTED MODE.  License message: {0}", (Exception)null, license.LastError() );
                     }
                 }
                 catch ( Exception e )
@@ -225,10 +230,10 @@ namespace EnterpriseDT.Net.FtpServer.Core
                         log.Debug( "Creating site: {0}", siteRow.Name );
                         // The runner is built even for sites that restricted mode will skip,
                         // because IsSystem is asked of the runner.
-                        SiteRunner site = new SiteRunner( siteRow, this );
+                        Site site = new Site( siteRow, this );
                         // In restricted mode only system sites are kept. Skipped sites are not
                         // added, so they never count towards the check after the loop.
-                        if (restrictedMode == true && site.IsSystem() == false) 
+                        if (restrictedMode == true && site.IsSystemSite == false) 
                         {
                             log.Info( "Not starting site: {0}", siteRow.Name );
                             continue;
@@ -274,25 +279,6 @@ namespace EnterpriseDT.Net.FtpServer.Core
                 }
 
                 WriteEventEntry( "Started sites: " + ListJoiner.JoinItems( sites, ", " ), EventLogEntryType.Information );
-
-                // create plug-in manager
-                log.Debug( "Creating plug-in manager" );
-                // These are created after the sites start, so during site start-up the plug-in,
-                // trigger, file-system and user-manager accessors return null. The plug-in manager
-                // comes first because the trigger registry and file system are built from it.
-                plugInManager = new PlugInManager( this, configDataSet );
-
-                // create trigger manager
-                log.Debug( "Creating trigger manager" );
-                triggerManager = new TriggerRegistry( plugInManager, this );
-
-                // create virtual file-system
-                log.Debug( "Creating virtual file-system" );
-                fileSystem = new VirtualFileSystem( plugInManager, configDataSet );
-
-                // create user-manager
-                log.Debug( "Creating user-manager" );
-                userManager = new SecurityPolicy( this );
 
                 // Started last; if any step above throws, the timeout manager is never started.
                 timeoutManager.Start();
@@ -340,7 +326,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
         {
             log.Info( "Stopping server" );
 
-            foreach ( SiteRunner site in sites )
+            foreach ( Site site in sites )
             {
                 // Each site gets CloseAll before Stop. Sites skipped or failed at start are not in
                 // the list and are not touched.
@@ -379,34 +365,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
 
         #endregion
 
-        #region Initialize
-
-        /// <summary>
-        /// Initializes the message-store
-        /// </summary>
-        public static void Initialize()
-        {
-            log.Info( "Initializing message-store" );
-            MessageStore.Initialize();
-        }
-
-        public static void Initialize(string configPath)
-        {
-            // Path.Combine returns a rooted configPath unchanged and resolves a relative one
-            // against the current directory. For example, data\config.sdf under C:\svc becomes
-            // C:\svc\data\config.sdf.
-            configPath = Path.Combine(Directory.GetCurrentDirectory(), configPath);
-            // Checked before either store is touched, so a missing file leaves both uninitialized.
-            if (!File.Exists(configPath)) throw new FileNotFoundException(configPath);
-            Initialize();
-            log.Info("Loading configuration from " + configPath);
-            // The full path becomes a SQL Server Compact connection string of the form Data
-            // Source=path.
-            ConfigStore.InitializeInstance("Data Source=" + configPath);
-        }
-
-
-        #endregion        
+        
 
         #region CheckLicense
 
@@ -421,20 +380,20 @@ namespace EnterpriseDT.Net.FtpServer.Core
             {
                 // Only existence and validity are checked; the edition comparison made in Start is
                 // not repeated here.
-                LicenseKey license = ConfigStore.Instance.DataSet.MachineServerRow.GetLicense( RuntimeInfoProvider.GetUniqueIdentifier() );
+                ActivationKeyReader license = config.MachineServerRow.CreateLicenseValidator( null );
                 if ( license == null )
                 {
                     licenseMessage = "No license found for this server";
                     return true;
                 }
-                else if ( license.GetIsValid() )
+                else if ( license.IsDecrypted() && license.IsMachineValid() )
                 {
                     licenseMessage = "License OK";
                     return false;
                 }
                 else
                 {
-                    licenseMessage = license.GetErrorMessage();
+                    licenseMessage = license.LastError();
                     return true;
                 }
             }
@@ -451,38 +410,53 @@ namespace EnterpriseDT.Net.FtpServer.Core
 
         #region Accessors	
 
-        // access to timeout manager
-        internal TimeoutManager GetConnectionManager()
+        // access to timed events (timeouts)
+        internal TimedEventThread GetTimedEventThread()
         {
             return timeoutManager;
         }
 
-        // access to virtual file-system
-        internal VirtualFileSystem GetVirtualFileSystem()
+        // the configuration store
+        internal ClusterHost ConfigStore
         {
-            return fileSystem;
+            get { return configStore; }
         }
 
-        // access to user manager
-        internal SecurityPolicy GetUserManager()
+        // the loaded configuration
+        internal ConfigDataSet Config
         {
-            return userManager;
+            get { return config; }
         }
 
-        // access to plug-in manager
-        internal PlugInManager GetPlugInManager()
+        internal ConfigDataSet GetConfigSet()
         {
-            return plugInManager;
+            return config;
         }
 
-        // access to trigger manager
-        internal TriggerRegistry GetTriggerManager()
+        // translates the messages of replies
+        internal IMessageTranslator GetMessageTranslator()
         {
-            return triggerManager;
-        }        
+            return messageTranslator;
+        }
+
+        // Without a valid license only connections from this machine are allowed
+        internal bool LocalOnly()
+        {
+            return !licensed;
+        }
+
+        internal bool IsRestrictedMode
+        {
+            get { return LocalOnly(); }
+        }
+
+        internal ServerMode Mode()
+        {
+            return licensed ? ServerMode.Normal : ServerMode.RestrictedMode;
+        }
 
         // list of sites
-        internal List<SiteRunner> GetSites()
+        internal List<Site> GetSites()
         {
             return sites;
         }
@@ -492,7 +466,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
         {
             int count = 0;
 
-            foreach ( SiteRunner site in sites )
+            foreach ( Site site in sites )
             {
                 // Counts only sites in the list, which holds just those kept by Start.
                 count += site.CountActiveSessions();
@@ -507,11 +481,11 @@ namespace EnterpriseDT.Net.FtpServer.Core
         }
 
         // accessor to get a site by ID
-        internal SiteRunner GetSiteById( Guid siteID )
+        internal Site GetSiteById( Guid siteID )
         {
-            foreach ( SiteRunner site in sites )
+            foreach ( Site site in sites )
             {
-                if ( site.SiteId() == siteID )
+                if ( site.SiteID == siteID )
                 {
                     return site;
                 }
@@ -534,8 +508,6 @@ namespace EnterpriseDT.Net.FtpServer.Core
             {
                 case "server":
                     return this;
-                case "filesystem":
-                    return fileSystem;
             }
 
             return null;

@@ -625,6 +625,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 this.columnAutoBanTriggerCount = base.Columns["AutoBanTriggerCount"];
                 this.columnAutoBanTriggerPeriod = base.Columns["AutoBanTriggerPeriod"];
                 this.columnAutoBanDuration = base.Columns["AutoBanDuration"];
+                this.InitVarsMain();
             }
         }
     }

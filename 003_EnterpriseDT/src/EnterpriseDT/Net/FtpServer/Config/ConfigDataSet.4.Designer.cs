@@ -143,6 +143,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 this.columnAutoBanTriggerCount.AllowDBNull = false;
                 this.columnAutoBanTriggerPeriod.AllowDBNull = false;
                 this.columnAutoBanDuration.AllowDBNull = false;
+                this.InitClassMain();
             }
             
             [System.Diagnostics.DebuggerNonUserCodeAttribute()]

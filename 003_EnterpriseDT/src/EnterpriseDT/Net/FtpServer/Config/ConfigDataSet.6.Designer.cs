@@ -3530,24 +3530,6 @@ namespace EnterpriseDT.Net.FtpServer.Config {
         }
 
         public partial class AuthorizationTypeRow {
-            public bool IsNameNull() {
-                return this.IsNull(this.authorizationTypeTable.NameColumn);
-            }
-            public void SetNameNull() {
-                this[this.authorizationTypeTable.NameColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsCreatedTimeNull() {
-                return this.IsNull(this.authorizationTypeTable.CreatedTimeColumn);
-            }
-            public void SetCreatedTimeNull() {
-                this[this.authorizationTypeTable.CreatedTimeColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsModifiedTimeNull() {
-                return this.IsNull(this.authorizationTypeTable.ModifiedTimeColumn);
-            }
-            public void SetModifiedTimeNull() {
-                this[this.authorizationTypeTable.ModifiedTimeColumn] = global::System.Convert.DBNull;
-            }
         }
 
         public partial class AuthorizationTypeRowChangeEvent {
@@ -4027,30 +4009,6 @@ namespace EnterpriseDT.Net.FtpServer.Config {
         }
 
         public partial class ServerSiteRow {
-            public bool IsServerIDNull() {
-                return this.IsNull(this.serverSiteTable.ServerIDColumn);
-            }
-            public void SetServerIDNull() {
-                this[this.serverSiteTable.ServerIDColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsSiteIDNull() {
-                return this.IsNull(this.serverSiteTable.SiteIDColumn);
-            }
-            public void SetSiteIDNull() {
-                this[this.serverSiteTable.SiteIDColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsCreatedTimeNull() {
-                return this.IsNull(this.serverSiteTable.CreatedTimeColumn);
-            }
-            public void SetCreatedTimeNull() {
-                this[this.serverSiteTable.CreatedTimeColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsModifiedTimeNull() {
-                return this.IsNull(this.serverSiteTable.ModifiedTimeColumn);
-            }
-            public void SetModifiedTimeNull() {
-                this[this.serverSiteTable.ModifiedTimeColumn] = global::System.Convert.DBNull;
-            }
         }
 
         public partial class ServerSiteRowChangeEvent {
@@ -5968,9 +5926,175 @@ namespace EnterpriseDT.Net.FtpServer.Config {
         public delegate void SiteRowChangeEventHandler(object sender, SiteRowChangeEvent e);
 
         public partial class SiteDataTable {
+            private global::System.Data.DataColumn columnMaxConnectionsPerUser;
+            private global::System.Data.DataColumn columnPortHTTP;
+            private global::System.Data.DataColumn columnPortHTTPS;
+            private global::System.Data.DataColumn columnHTTPEnabled;
+            private global::System.Data.DataColumn columnHTTPSEnabled;
+            private global::System.Data.DataColumn columnHideProductVersion;
+            private global::System.Data.DataColumn columnAllowRemoteAdmin;
+            public global::System.Data.DataColumn MaxConnectionsPerUserColumn {
+                get {
+                    return this.columnMaxConnectionsPerUser;
+                }
+            }
+            public global::System.Data.DataColumn PortHTTPColumn {
+                get {
+                    return this.columnPortHTTP;
+                }
+            }
+            public global::System.Data.DataColumn PortHTTPSColumn {
+                get {
+                    return this.columnPortHTTPS;
+                }
+            }
+            public global::System.Data.DataColumn HTTPEnabledColumn {
+                get {
+                    return this.columnHTTPEnabled;
+                }
+            }
+            public global::System.Data.DataColumn HTTPSEnabledColumn {
+                get {
+                    return this.columnHTTPSEnabled;
+                }
+            }
+            public global::System.Data.DataColumn HideProductVersionColumn {
+                get {
+                    return this.columnHideProductVersion;
+                }
+            }
+            public global::System.Data.DataColumn AllowRemoteAdminColumn {
+                get {
+                    return this.columnAllowRemoteAdmin;
+                }
+            }
+            internal void InitVarsMain() {
+                this.columnMaxConnectionsPerUser = base.Columns["MaxConnectionsPerUser"];
+                this.columnPortHTTP = base.Columns["PortHTTP"];
+                this.columnPortHTTPS = base.Columns["PortHTTPS"];
+                this.columnHTTPEnabled = base.Columns["HTTPEnabled"];
+                this.columnHTTPSEnabled = base.Columns["HTTPSEnabled"];
+                this.columnHideProductVersion = base.Columns["HideProductVersion"];
+                this.columnAllowRemoteAdmin = base.Columns["AllowRemoteAdmin"];
+            }
+            private void InitClassMain() {
+                this.columnMaxConnectionsPerUser = new global::System.Data.DataColumn("MaxConnectionsPerUser", typeof(int), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnMaxConnectionsPerUser);
+                this.columnPortHTTP = new global::System.Data.DataColumn("PortHTTP", typeof(int), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnPortHTTP);
+                this.columnPortHTTPS = new global::System.Data.DataColumn("PortHTTPS", typeof(int), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnPortHTTPS);
+                this.columnHTTPEnabled = new global::System.Data.DataColumn("HTTPEnabled", typeof(bool), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnHTTPEnabled);
+                this.columnHTTPSEnabled = new global::System.Data.DataColumn("HTTPSEnabled", typeof(bool), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnHTTPSEnabled);
+                this.columnHideProductVersion = new global::System.Data.DataColumn("HideProductVersion", typeof(bool), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnHideProductVersion);
+                this.columnAllowRemoteAdmin = new global::System.Data.DataColumn("AllowRemoteAdmin", typeof(bool), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnAllowRemoteAdmin);
+                this.columnHTTPEnabled.AllowDBNull = false;
+                this.columnHTTPEnabled.DefaultValue = ((bool)(false));
+                this.columnHTTPSEnabled.AllowDBNull = false;
+                this.columnHTTPSEnabled.DefaultValue = ((bool)(false));
+                this.columnHideProductVersion.AllowDBNull = false;
+                this.columnHideProductVersion.DefaultValue = ((bool)(false));
+                this.columnAllowRemoteAdmin.AllowDBNull = false;
+                this.columnAllowRemoteAdmin.DefaultValue = ((bool)(false));
+            }
         }
 
         public partial class SiteRow {
+            public int MaxConnectionsPerUser {
+                get {
+                    try {
+                        return ((int)(this[this.siteTable.MaxConnectionsPerUserColumn]));
+                    }
+                    catch (global::System.InvalidCastException e) {
+                        throw new global::System.Data.StrongTypingException("The value for column \'MaxConnectionsPerUser\' in table \'Site\' is DBNull.", e);
+                    }
+                }
+                set {
+                    this[this.siteTable.MaxConnectionsPerUserColumn] = value;
+                }
+            }
+            public int PortHTTP {
+                get {
+                    try {
+                        return ((int)(this[this.siteTable.PortHTTPColumn]));
+                    }
+                    catch (global::System.InvalidCastException e) {
+                        throw new global::System.Data.StrongTypingException("The value for column \'PortHTTP\' in table \'Site\' is DBNull.", e);
+                    }
+                }
+                set {
+                    this[this.siteTable.PortHTTPColumn] = value;
+                }
+            }
+            public int PortHTTPS {
+                get {
+                    try {
+                        return ((int)(this[this.siteTable.PortHTTPSColumn]));
+                    }
+                    catch (global::System.InvalidCastException e) {
+                        throw new global::System.Data.StrongTypingException("The value for column \'PortHTTPS\' in table \'Site\' is DBNull.", e);
+                    }
+                }
+                set {
+                    this[this.siteTable.PortHTTPSColumn] = value;
+                }
+            }
+            public bool HTTPEnabled {
+                get {
+                    try {
+                        return ((bool)(this[this.siteTable.HTTPEnabledColumn]));
+                    }
+                    catch (global::System.InvalidCastException e) {
+                        throw new global::System.Data.StrongTypingException("The value for column \'HTTPEnabled\' in table \'Site\' is DBNull.", e);
+                    }
+                }
+                set {
+                    this[this.siteTable.HTTPEnabledColumn] = value;
+                }
+            }
+            public bool HTTPSEnabled {
+                get {
+                    try {
+                        return ((bool)(this[this.siteTable.HTTPSEnabledColumn]));
+                    }
+                    catch (global::System.InvalidCastException e) {
+                        throw new global::System.Data.StrongTypingException("The value for column \'HTTPSEnabled\' in table \'Site\' is DBNull.", e);
+                    }
+                }
+                set {
+                    this[this.siteTable.HTTPSEnabledColumn] = value;
+                }
+            }
+            public bool HideProductVersion {
+                get {
+                    try {
+                        return ((bool)(this[this.siteTable.HideProductVersionColumn]));
+                    }
+                    catch (global::System.InvalidCastException e) {
+                        throw new global::System.Data.StrongTypingException("The value for column \'HideProductVersion\' in table \'Site\' is DBNull.", e);
+                    }
+                }
+                set {
+                    this[this.siteTable.HideProductVersionColumn] = value;
+                }
+            }
+            public bool AllowRemoteAdmin {
+                get {
+                    try {
+                        return ((bool)(this[this.siteTable.AllowRemoteAdminColumn]));
+                    }
+                    catch (global::System.InvalidCastException e) {
+                        throw new global::System.Data.StrongTypingException("The value for column \'AllowRemoteAdmin\' in table \'Site\' is DBNull.", e);
+                    }
+                }
+                set {
+                    this[this.siteTable.AllowRemoteAdminColumn] = value;
+                }
+            }
             public NodeRow DefaultHomeDirRow {
                 get {
                     return ((NodeRow)(this.GetParentRow(this.Table.ParentRelations["Site_DefaultHomeDir"])));
@@ -5979,131 +6103,23 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                     this.SetParentRow(value, this.Table.ParentRelations["Site_DefaultHomeDir"]);
                 }
             }
-            public bool IsSiteIDNull() {
-                return this.IsNull(this.siteTable.SiteIDColumn);
+            public bool IsMaxConnectionsPerUserNull() {
+                return this.IsNull(this.siteTable.MaxConnectionsPerUserColumn);
             }
-            public void SetSiteIDNull() {
-                this[this.siteTable.SiteIDColumn] = global::System.Convert.DBNull;
+            public void SetMaxConnectionsPerUserNull() {
+                this[this.siteTable.MaxConnectionsPerUserColumn] = global::System.Convert.DBNull;
             }
-            public bool IsNameNull() {
-                return this.IsNull(this.siteTable.NameColumn);
+            public bool IsPortHTTPNull() {
+                return this.IsNull(this.siteTable.PortHTTPColumn);
             }
-            public void SetNameNull() {
-                this[this.siteTable.NameColumn] = global::System.Convert.DBNull;
+            public void SetPortHTTPNull() {
+                this[this.siteTable.PortHTTPColumn] = global::System.Convert.DBNull;
             }
-            public bool IsEnabledNull() {
-                return this.IsNull(this.siteTable.EnabledColumn);
+            public bool IsPortHTTPSNull() {
+                return this.IsNull(this.siteTable.PortHTTPSColumn);
             }
-            public void SetEnabledNull() {
-                this[this.siteTable.EnabledColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsPortFTPNull() {
-                return this.IsNull(this.siteTable.PortFTPColumn);
-            }
-            public void SetPortFTPNull() {
-                this[this.siteTable.PortFTPColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsPortFTPSImplicitNull() {
-                return this.IsNull(this.siteTable.PortFTPSImplicitColumn);
-            }
-            public void SetPortFTPSImplicitNull() {
-                this[this.siteTable.PortFTPSImplicitColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsFTPSVerifyClientNull() {
-                return this.IsNull(this.siteTable.FTPSVerifyClientColumn);
-            }
-            public void SetFTPSVerifyClientNull() {
-                this[this.siteTable.FTPSVerifyClientColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsFTPEnabledNull() {
-                return this.IsNull(this.siteTable.FTPEnabledColumn);
-            }
-            public void SetFTPEnabledNull() {
-                this[this.siteTable.FTPEnabledColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsFTPSEnabledNull() {
-                return this.IsNull(this.siteTable.FTPSEnabledColumn);
-            }
-            public void SetFTPSEnabledNull() {
-                this[this.siteTable.FTPSEnabledColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsSFTPEnabledNull() {
-                return this.IsNull(this.siteTable.SFTPEnabledColumn);
-            }
-            public void SetSFTPEnabledNull() {
-                this[this.siteTable.SFTPEnabledColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsPortSFTPNull() {
-                return this.IsNull(this.siteTable.PortSFTPColumn);
-            }
-            public void SetPortSFTPNull() {
-                this[this.siteTable.PortSFTPColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsFTPSImplicitEnabledNull() {
-                return this.IsNull(this.siteTable.FTPSImplicitEnabledColumn);
-            }
-            public void SetFTPSImplicitEnabledNull() {
-                this[this.siteTable.FTPSImplicitEnabledColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsCreatedTimeNull() {
-                return this.IsNull(this.siteTable.CreatedTimeColumn);
-            }
-            public void SetCreatedTimeNull() {
-                this[this.siteTable.CreatedTimeColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsModifiedTimeNull() {
-                return this.IsNull(this.siteTable.ModifiedTimeColumn);
-            }
-            public void SetModifiedTimeNull() {
-                this[this.siteTable.ModifiedTimeColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsSystemNull() {
-                return this.IsNull(this.siteTable.SystemColumn);
-            }
-            public void SetSystemNull() {
-                this[this.siteTable.SystemColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsListingFormatIDNull() {
-                return this.IsNull(this.siteTable.ListingFormatIDColumn);
-            }
-            public void SetListingFormatIDNull() {
-                this[this.siteTable.ListingFormatIDColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsSCPEnabledNull() {
-                return this.IsNull(this.siteTable.SCPEnabledColumn);
-            }
-            public void SetSCPEnabledNull() {
-                this[this.siteTable.SCPEnabledColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsDefaultWindowsUserEnabledNull() {
-                return this.IsNull(this.siteTable.DefaultWindowsUserEnabledColumn);
-            }
-            public void SetDefaultWindowsUserEnabledNull() {
-                this[this.siteTable.DefaultWindowsUserEnabledColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsHomeDirIsRootNull() {
-                return this.IsNull(this.siteTable.HomeDirIsRootColumn);
-            }
-            public void SetHomeDirIsRootNull() {
-                this[this.siteTable.HomeDirIsRootColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsAutoBanTriggerCountNull() {
-                return this.IsNull(this.siteTable.AutoBanTriggerCountColumn);
-            }
-            public void SetAutoBanTriggerCountNull() {
-                this[this.siteTable.AutoBanTriggerCountColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsAutoBanTriggerPeriodNull() {
-                return this.IsNull(this.siteTable.AutoBanTriggerPeriodColumn);
-            }
-            public void SetAutoBanTriggerPeriodNull() {
-                this[this.siteTable.AutoBanTriggerPeriodColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsAutoBanDurationNull() {
-                return this.IsNull(this.siteTable.AutoBanDurationColumn);
-            }
-            public void SetAutoBanDurationNull() {
-                this[this.siteTable.AutoBanDurationColumn] = global::System.Convert.DBNull;
+            public void SetPortHTTPSNull() {
+                this[this.siteTable.PortHTTPSColumn] = global::System.Convert.DBNull;
             }
         }
 
@@ -6117,30 +6133,6 @@ namespace EnterpriseDT.Net.FtpServer.Config {
         }
 
         public partial class GlobalRow {
-            public bool IsGlobalIDNull() {
-                return this.IsNull(this.globalTable.GlobalIDColumn);
-            }
-            public void SetGlobalIDNull() {
-                this[this.globalTable.GlobalIDColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsStorePasswordsNull() {
-                return this.IsNull(this.globalTable.StorePasswordsColumn);
-            }
-            public void SetStorePasswordsNull() {
-                this[this.globalTable.StorePasswordsColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsApplyPasswordPolicyNull() {
-                return this.IsNull(this.globalTable.ApplyPasswordPolicyColumn);
-            }
-            public void SetApplyPasswordPolicyNull() {
-                this[this.globalTable.ApplyPasswordPolicyColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsAllowChangePasswordNull() {
-                return this.IsNull(this.globalTable.AllowChangePasswordColumn);
-            }
-            public void SetAllowChangePasswordNull() {
-                this[this.globalTable.AllowChangePasswordColumn] = global::System.Convert.DBNull;
-            }
         }
 
         public partial class GlobalRowChangeEvent {
@@ -6154,30 +6146,6 @@ namespace EnterpriseDT.Net.FtpServer.Config {
 
         public partial class IPFilterRow {
             private IPFilterDataTable iPFilterTable;
-            public bool IsIPFilterIDNull() {
-                return this.IsNull(this.iPFilterTable.IPFilterIDColumn);
-            }
-            public void SetIPFilterIDNull() {
-                this[this.iPFilterTable.IPFilterIDColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsNameNull() {
-                return this.IsNull(this.iPFilterTable.NameColumn);
-            }
-            public void SetNameNull() {
-                this[this.iPFilterTable.NameColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsIsDenyBeforeAllowNull() {
-                return this.IsNull(this.iPFilterTable.IsDenyBeforeAllowColumn);
-            }
-            public void SetIsDenyBeforeAllowNull() {
-                this[this.iPFilterTable.IsDenyBeforeAllowColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsCreatedTimeNull() {
-                return this.IsNull(this.iPFilterTable.CreatedTimeColumn);
-            }
-            public void SetCreatedTimeNull() {
-                this[this.iPFilterTable.CreatedTimeColumn] = global::System.Convert.DBNull;
-            }
         }
 
         public partial class IPFilterRowChangeEvent {
@@ -6302,36 +6270,6 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 set {
                     this.SetParentRow(value, this.Table.ParentRelations["IPFilter_IPFilterRule"]);
                 }
-            }
-            public bool IsIPFilterRuleIDNull() {
-                return this.IsNull(this.iPFilterRuleTable.IPFilterRuleIDColumn);
-            }
-            public void SetIPFilterRuleIDNull() {
-                this[this.iPFilterRuleTable.IPFilterRuleIDColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsIPFilterIDNull() {
-                return this.IsNull(this.iPFilterRuleTable.IPFilterIDColumn);
-            }
-            public void SetIPFilterIDNull() {
-                this[this.iPFilterRuleTable.IPFilterIDColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsMaskNull() {
-                return this.IsNull(this.iPFilterRuleTable.MaskColumn);
-            }
-            public void SetMaskNull() {
-                this[this.iPFilterRuleTable.MaskColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsIsDenyNull() {
-                return this.IsNull(this.iPFilterRuleTable.IsDenyColumn);
-            }
-            public void SetIsDenyNull() {
-                this[this.iPFilterRuleTable.IsDenyColumn] = global::System.Convert.DBNull;
-            }
-            public bool IsCreatedTimeNull() {
-                return this.IsNull(this.iPFilterRuleTable.CreatedTimeColumn);
-            }
-            public void SetCreatedTimeNull() {
-                this[this.iPFilterRuleTable.CreatedTimeColumn] = global::System.Convert.DBNull;
             }
             public bool IsModifiedTimeNull() {
                 return this.IsNull(this.iPFilterRuleTable.ModifiedTimeColumn);

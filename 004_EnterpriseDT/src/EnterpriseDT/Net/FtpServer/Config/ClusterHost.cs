@@ -90,7 +90,14 @@ namespace EnterpriseDT.Net.FtpServer.Config
                     }
                 }
             }
-            ds.EnforceConstraints = true;
+            try
+            {
+                ds.EnforceConstraints = true;
+            }
+            catch (ConstraintException e)
+            {
+                throw new ConfigException(e, "Invalid configuration {0}: {1}{2}", configPath, e.Message, ds.GetErrors());
+            }
             ds.AcceptChanges();
 
             ConfigDataSet.ServerRow serverRow = null;

@@ -21,3 +21,23 @@ namespace EnterpriseDT.Net.FtpServer.Core
         }
     }
 }
+
+namespace EnterpriseDT.Net.FtpServer.Core
+{
+    /// <summary>
+    /// An error of the server's own state or configuration (as opposed to a client's request).
+    /// </summary>
+    [Serializable]
+    public class ServerErrorException : ServerException
+    {
+        public ServerErrorException (string messageFormat, params object [] messageArgs)
+            : base (messageFormat, messageArgs)
+        {
+        }
+
+        public ServerErrorException (Exception innerException, string messageFormat, params object [] messageArgs)
+            : base (innerException, messageFormat, messageArgs)
+        {
+        }
+    }
+}

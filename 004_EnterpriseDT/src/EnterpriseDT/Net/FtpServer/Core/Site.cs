@@ -1,0 +1,187 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using Connections2;
+using EnterpriseDT.Net.FtpServer.Config;
+using EnterpriseDT.Util.Debug;
+using FtpConfiguration;
+using ListenerManagement;
+
+namespace EnterpriseDT.Net.FtpServer.Core
+{
+    /// <summary>
+    /// A site of the server, configured by its row of the configuration: it listens on the
+    /// ports its row enables (on the interfaces its ServerSite row names) and makes the
+    /// protocol's connection for each accepted socket.
+    /// </summary>
+    internal class Site
+    {
+        private static Logger log = Logger.GetLogger("Site");
+
+        private ConfigDataSet.SiteRow siteRow;
+        private Server server;
+        private SiteConfigBase configuration;
+        private ListenerManager listeners = new ListenerManager();
+
+        internal Site(ConfigDataSet.SiteRow siteRow, Server server)
+        {
+            this.siteRow = siteRow;
+            this.server = server;
+            this.configuration = new SiteConfigBase(siteRow);
+        }
+
+        internal Server Server
+        {
+            get { return server; }
+        }
+
+        internal string Name
+        {
+            get { return siteRow.Name; }
+        }
+
+        internal Guid SiteID
+        {
+            get { return siteRow.SiteID; }
+        }
+
+        internal ConfigDataSet.SiteRow SiteRow
+        {
+            get { return siteRow; }
+        }
+
+        /// <summary>
+        /// The settings every protocol of the site shares.
+        /// </summary>
+        internal SiteConfigBase Configuration
+        {
+            get { return configuration; }
+        }
+
+        /// <summary>
+        /// A system site (such as the admin site) runs even in restricted mode.
+        /// </summary>
+        internal bool IsSystemSite
+        {
+            get { return siteRow.System; }
+        }
+
+        /// <summary>
+        /// Whether the site accepts administration from other machines while the server only
+        /// allows local connections.
+        /// </summary>
+        internal bool AllowRemoteAdmin()
+        {
+            return siteRow.AllowRemoteAdmin;
+        }
+
+        internal ListenerManager GetListeners()
+        {
+            return listeners;
+        }
+
+        /// <summary>
+        /// Opens a listener for each protocol the site enables. Fails when none could be opened.
+        /// </summary>
+        internal void Start()
+        {
+            listeners.ClearListeners();
+            ConfigDataSet.ServerSiteRow serverSiteRow = server.Config.ServerSite.FindByServerIDSiteID(server.Config.ServerID, SiteID);
+            IPAddress[] ftpAddresses = ParseAddresses(serverSiteRow != null && !serverSiteRow.IsFTPInterfacesNull() ? serverSiteRow.GetFTPInterfaces() : null);
+            AddListeners(siteRow.FTPEnabled || siteRow.FTPSEnabled, ConnectionContext.FTPProtocolName, ftpAddresses, siteRow.PortFTP);
+            listeners.StartListeners();
+            int listening = 0;
+            foreach (Listener listener in listeners)
+            {
+                if (listener.IsListening())
+                    listening++;
+            }
+            if (listening == 0)
+                throw new ServerException("Site {0} failed to start any listeners", Name);
+            log.Info("Site {0} started", Name);
+        }
+
+        private void AddListeners(bool enabled, string protocol, IPAddress[] addresses, int port)
+        {
+            if (!enabled)
+                return;
+            if (addresses == null)
+                addresses = new IPAddress[] { IPAddress.Any };
+            foreach (IPAddress address in addresses)
+                listeners.AddListener(new Listener(this, protocol, address, port));
+        }
+
+        /// <summary>
+        /// Stops accepting connections.
+        /// </summary>
+        internal void Stop()
+        {
+            listeners.StopListeners();
+            log.Info("Site {0} stopped", Name);
+        }
+
+        /// <summary>
+        /// Closes every connection of the site.
+        /// </summary>
+        internal void CloseAll()
+        {
+            foreach (Listener listener in listeners)
+                listener.CloseConnections();
+        }
+
+        internal int CountActiveSessions()
+        {
+            return listeners.GetConnectionCount();
+        }
+
+        /// <summary>
+        /// The reasons the site's listeners could not start, one per line, for the
+        /// administrator; empty when all started.
+        /// </summary>
+        internal string DisplayKey()
+        {
+            StringBuilder errors = new StringBuilder();
+            foreach (ProtocolStatus status in listeners.GetStatuses().Values)
+            {
+                if (status.Error != null)
+                    errors.AppendFormat("Port {0} could not be opened for {1} on site {2}: {3}", status.Port, status.Protocol, Name, status.Error).AppendLine();
+            }
+            return errors.ToString();
+        }
+
+        /// <summary>
+        /// Makes the connection of the listener's protocol for an accepted socket.
+        /// </summary>
+        internal ConnectionBase CreateConnection(Listener listener, Socket socket, bool useSsl, ILogTag logTag)
+        {
+            switch (listener.Protocol)
+            {
+                default:
+                    throw new ServerException("No connection for protocol {0}", listener.Protocol);
+            }
+        }
+
+        private static IPAddress[] ParseAddresses(string[] interfaces)
+        {
+            if (interfaces == null)
+                return null;
+            List<IPAddress> list = new List<IPAddress>();
+            foreach (string text in interfaces)
+            {
+                IPAddress address;
+                if (IPAddress.TryParse(text, out address))
+                    list.Add(address);
+                else
+                    log.Log(Level.ERROR, "Invalid IP address for interface: {0}", text);
+            }
+            return list.Count > 0 ? list.ToArray() : null;
+        }
+
+        public override string ToString()
+        {
+            return siteRow.Name;
+        }
+    }
+}

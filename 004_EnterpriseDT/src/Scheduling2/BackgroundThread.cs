@@ -1,0 +1,38 @@
+using System.Threading;
+
+namespace Scheduling2
+{
+    /// <summary>
+    /// A named background thread that runs until Stop is called: its loop checks IsAlive.
+    /// </summary>
+    internal abstract class BackgroundThread
+    {
+        private string name;
+        private Thread thread;
+        private volatile bool alive;
+
+        protected BackgroundThread(string name)
+        {
+            this.name = name;
+        }
+
+        internal bool IsAlive
+        {
+            get { return alive; }
+        }
+
+        protected void Start(ThreadStart start)
+        {
+            alive = true;
+            thread = new Thread(start);
+            thread.Name = name;
+            thread.IsBackground = true;
+            thread.Start();
+        }
+
+        internal virtual void Stop()
+        {
+            alive = false;
+        }
+    }
+}

@@ -1,0 +1,251 @@
+-- A starting configuration, run after schema.sql: one server, the admin site and a site with
+-- FTP, SFTP and HTTP on ports above 1024, an administrator and a test user, a folder mapped to
+-- the local directory ftproot (relative to the server's working directory), and the reply
+-- texts that MessageID values translate to.
+--   sqlite3 config.db < config/schema.sql && sqlite3 config.db < config/config.sql
+
+INSERT INTO [Version] ([Major], [Middle], [Minor], [Edition]) VALUES (1, 0, 0, 0);
+INSERT INTO [Global] ([GlobalID], [StorePasswords], [ApplyPasswordPolicy], [AllowChangePassword]) VALUES (1, 0, 0, 1);
+INSERT INTO [Server] ([ServerID], [Name], [CreatedTime], [ModifiedTime], [LogLevel])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000001', 'Server', '2026-01-01 00:00:00', '2026-01-01 00:00:00', 'INFO');
+
+INSERT INTO [ListingFormat] ([ListingFormatID], [Name], [IsDefault]) VALUES ('UNIX', 'Unix', 1);
+INSERT INTO [ListingFormat] ([ListingFormatID], [Name], [IsDefault]) VALUES ('WINDOWS', 'Windows', 0);
+INSERT INTO [ListingFormat] ([ListingFormatID], [Name], [IsDefault]) VALUES ('FILENAME', 'FilenameOnly', 0);
+INSERT INTO [AuthenticationType] ([AuthenticationTypeID], [Name], [IsDefault], [CreatedTime], [ModifiedTime]) VALUES ('SERVER', 'Non-Windows', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [AuthenticationType] ([AuthenticationTypeID], [Name], [IsDefault], [CreatedTime], [ModifiedTime]) VALUES ('WINDOWS', 'Windows', 0, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [AuthorizationType] ([AuthorizationTypeID], [Name], [IsDefault], [CreatedTime], [ModifiedTime]) VALUES ('SERVER', 'Non-Windows', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [AuthorizationType] ([AuthorizationTypeID], [Name], [IsDefault], [CreatedTime], [ModifiedTime]) VALUES ('WINDOWS', 'Windows', 0, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+
+-- Sites: the admin site (SFTP, for the manager) and the file-transfer site.
+INSERT INTO [Site] ([SiteID], [Name], [Enabled], [System], [PortFTP], [PortFTPSImplicit], [PortSFTP], [PortHTTP], [PortHTTPS],
+  [FTPEnabled], [FTPSEnabled], [FTPSImplicitEnabled], [FTPSVerifyClient], [SFTPEnabled], [SCPEnabled], [HTTPEnabled], [HTTPSEnabled],
+  [WelcomeMessage], [MaxLoginAttempts], [TimeoutLogin], [TimeoutIdle], [TimeoutStalled], [TimeoutPassiveWait], [PASVPortMin], [PASVPortMax],
+  [DefaultCulture], [ListingFormatID], [DefaultHomeDirID], [DefaultWindowsUserEnabled], [HomeDirIsRoot],
+  [AutoBanTriggerCount], [AutoBanTriggerPeriod], [AutoBanDuration], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000010', 'Admin', 1, 1, 0, 0, 14983, 0, 0,
+  0, 0, 0, 0, 1, 0, 0, 0,
+  'Administration', 3, 60000, 600000, 60000, 60000, 0, 0,
+  'en', 'UNIX', 'a3b2c1d0-0000-4000-8000-000000000101', 0, 0,
+  10, 60, 600, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [Site] ([SiteID], [Name], [Enabled], [System], [PortFTP], [PortFTPSImplicit], [PortSFTP], [PortHTTP], [PortHTTPS],
+  [FTPEnabled], [FTPSEnabled], [FTPSImplicitEnabled], [FTPSVerifyClient], [SFTPEnabled], [SCPEnabled], [HTTPEnabled], [HTTPSEnabled],
+  [WelcomeMessage], [MaxLoginAttempts], [TimeoutLogin], [TimeoutIdle], [TimeoutStalled], [TimeoutPassiveWait], [PASVPortMin], [PASVPortMax],
+  [DefaultCulture], [ListingFormatID], [DefaultHomeDirID], [DefaultWindowsUserEnabled], [HomeDirIsRoot],
+  [AutoBanTriggerCount], [AutoBanTriggerPeriod], [AutoBanDuration], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000011', 'Default Site', 1, 0, 2121, 9990, 2222, 8080, 8443,
+  1, 1, 0, 0, 1, 1, 1, 0,
+  'Welcome', 3, 60000, 600000, 60000, 60000, 50000, 50100,
+  'en', 'UNIX', 'a3b2c1d0-0000-4000-8000-000000000101', 0, 0,
+  10, 60, 600, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [ServerSite] ([ServerID], [SiteID], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000001', 'a3b2c1d0-0000-4000-8000-000000000010', '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [ServerSite] ([ServerID], [SiteID], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000001', 'a3b2c1d0-0000-4000-8000-000000000011', '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+
+-- The virtual file-system: the root folder and the Home folder mapped to the local directory
+-- ftproot, which holds the users' home folders.
+INSERT INTO [NodeType] ([NodeTypeID], [Name]) VALUES ('a3b2c1d0-0000-4000-8000-000000000201', 'Virtual folder');
+INSERT INTO [NodeType] ([NodeTypeID], [Name]) VALUES ('a3b2c1d0-0000-4000-8000-000000000202', 'Windows folder');
+INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [Permissions], [Configuration], [Hidden], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000100', NULL, '', 'a3b2c1d0-0000-4000-8000-000000000201', '755', NULL, 0, 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [Permissions], [Configuration], [Hidden], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000101', 'a3b2c1d0-0000-4000-8000-000000000100', 'Home', 'a3b2c1d0-0000-4000-8000-000000000202', '755', 'ftproot', 0, 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+
+INSERT INTO [Language] ([LanguageID], [Name]) VALUES ('en', 'English');
+INSERT INTO [Message] ([MessageID]) VALUES ('ChangedDir');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('ChangedDir', 'en', 'Directory changed to {0}');
+INSERT INTO [Message] ([MessageID]) VALUES ('PrintDir');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('PrintDir', 'en', '"{0}" is current directory');
+INSERT INTO [Message] ([MessageID]) VALUES ('OutOfSequence');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('OutOfSequence', 'en', 'Command {0} out of sequence');
+INSERT INTO [Message] ([MessageID]) VALUES ('NoSuchFile');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('NoSuchFile', 'en', '{0}: No such file or directory');
+INSERT INTO [Message] ([MessageID]) VALUES ('CantOpenData');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('CantOpenData', 'en', 'Can''t open data connection');
+INSERT INTO [Message] ([MessageID]) VALUES ('NoCommand');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('NoCommand', 'en', 'No command given');
+INSERT INTO [Message] ([MessageID]) VALUES ('NotImplemented');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('NotImplemented', 'en', 'Command {0} not implemented');
+INSERT INTO [Message] ([MessageID]) VALUES ('NotEnabled');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('NotEnabled', 'en', 'Command {0} not enabled');
+INSERT INTO [Message] ([MessageID]) VALUES ('DirNotExist');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('DirNotExist', 'en', 'Directory does not exist');
+INSERT INTO [Message] ([MessageID]) VALUES ('CreatedDir');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('CreatedDir', 'en', '"{0}" directory created');
+INSERT INTO [Message] ([MessageID]) VALUES ('FailListDir');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('FailListDir', 'en', 'Failed to list directory');
+INSERT INTO [Message] ([MessageID]) VALUES ('FailDeleteDirectory');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('FailDeleteDirectory', 'en', 'Failed to delete directory {0}');
+INSERT INTO [Message] ([MessageID]) VALUES ('FailOpenFile');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('FailOpenFile', 'en', 'Failed to open file');
+INSERT INTO [Message] ([MessageID]) VALUES ('FailDeleteFile');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('FailDeleteFile', 'en', 'Failed to delete file {0}');
+INSERT INTO [Message] ([MessageID]) VALUES ('FileNotExist');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('FileNotExist', 'en', 'File does not exist');
+INSERT INTO [Message] ([MessageID]) VALUES ('IllegalPort');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('IllegalPort', 'en', 'Illegal PORT command');
+INSERT INTO [Message] ([MessageID]) VALUES ('LoginIncorrect');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('LoginIncorrect', 'en', 'Login incorrect');
+INSERT INTO [Message] ([MessageID]) VALUES ('HomeDirNotSet');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('HomeDirNotSet', 'en', 'Home directory not set');
+INSERT INTO [Message] ([MessageID]) VALUES ('LoggedIn');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('LoggedIn', 'en', 'User {0} logged in');
+INSERT INTO [Message] ([MessageID]) VALUES ('NoopOK');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('NoopOK', 'en', 'NOOP command successful');
+INSERT INTO [Message] ([MessageID]) VALUES ('OpeningDataForFile');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('OpeningDataForFile', 'en', 'Opening {0} mode data connection for {1}');
+INSERT INTO [Message] ([MessageID]) VALUES ('OpeningDataForList');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('OpeningDataForList', 'en', 'Opening {0} mode data connection for file list');
+INSERT INTO [Message] ([MessageID]) VALUES ('PasswordRequired');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('PasswordRequired', 'en', 'Password required for {0}');
+INSERT INTO [Message] ([MessageID]) VALUES ('AnonPasswordRequired');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('AnonPasswordRequired', 'en', 'Anonymous login ok, send your e-mail address as password');
+INSERT INTO [Message] ([MessageID]) VALUES ('PleaseLogin');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('PleaseLogin', 'en', 'Please login with USER and PASS');
+INSERT INTO [Message] ([MessageID]) VALUES ('CommandOK');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('CommandOK', 'en', '{0} command successful');
+INSERT INTO [Message] ([MessageID]) VALUES ('TransferAborted');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('TransferAborted', 'en', 'Connection closed; transfer aborted');
+INSERT INTO [Message] ([MessageID]) VALUES ('TransferComplete');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('TransferComplete', 'en', 'Transfer complete');
+INSERT INTO [Message] ([MessageID]) VALUES ('TypeNotUnderstood');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('TypeNotUnderstood', 'en', 'Type {0} not understood');
+INSERT INTO [Message] ([MessageID]) VALUES ('TypeSet');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('TypeSet', 'en', 'Type set to {0}');
+INSERT INTO [Message] ([MessageID]) VALUES ('MissingArgument');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('MissingArgument', 'en', 'Missing argument');
+INSERT INTO [Message] ([MessageID]) VALUES ('InvalidFileOrFolderName');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('InvalidFileOrFolderName', 'en', 'Invalid file or folder name');
+INSERT INTO [Message] ([MessageID]) VALUES ('InvalidDirectoryName');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('InvalidDirectoryName', 'en', 'Invalid directory name');
+INSERT INTO [Message] ([MessageID]) VALUES ('InvalidLangName');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('InvalidLangName', 'en', 'Invalid language name');
+INSERT INTO [Message] ([MessageID]) VALUES ('InvalidDateTime');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('InvalidDateTime', 'en', 'Invalid date/time {0}');
+INSERT INTO [Message] ([MessageID]) VALUES ('NotImplementedForParameter');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('NotImplementedForParameter', 'en', 'Command not implemented for parameter {0}');
+INSERT INTO [Message] ([MessageID]) VALUES ('LangOK');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('LangOK', 'en', 'Language set to {0}');
+INSERT INTO [Message] ([MessageID]) VALUES ('Welcome');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Welcome', 'en', '{0}
+{1} {2} server ready');
+INSERT INTO [Message] ([MessageID]) VALUES ('Goodbye');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Goodbye', 'en', 'Goodbye');
+INSERT INTO [Message] ([MessageID]) VALUES ('EnteringPassiveMode');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('EnteringPassiveMode', 'en', 'Entering Passive Mode ({0})');
+INSERT INTO [Message] ([MessageID]) VALUES ('ServiceNotAvailable');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('ServiceNotAvailable', 'en', 'Service not available, closing control connection');
+INSERT INTO [Message] ([MessageID]) VALUES ('RestartMarkerInvalid');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('RestartMarkerInvalid', 'en', 'Invalid restart marker');
+INSERT INTO [Message] ([MessageID]) VALUES ('RestartMarker');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('RestartMarker', 'en', 'Restarting at {0}. Send STORE or RETRIEVE to initiate transfer');
+INSERT INTO [Message] ([MessageID]) VALUES ('FileSize');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('FileSize', 'en', '{0}');
+INSERT INTO [Message] ([MessageID]) VALUES ('Features');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Features', 'en', 'Features:{0}End');
+INSERT INTO [Message] ([MessageID]) VALUES ('FileTimestamp');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('FileTimestamp', 'en', '{0}');
+INSERT INTO [Message] ([MessageID]) VALUES ('SetFileTimestamp');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('SetFileTimestamp', 'en', 'Modify={0}; {1}');
+INSERT INTO [Message] ([MessageID]) VALUES ('System');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('System', 'en', '{0}');
+INSERT INTO [Message] ([MessageID]) VALUES ('OperationNotPermitted');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('OperationNotPermitted', 'en', '{0}: Operation not permitted');
+INSERT INTO [Message] ([MessageID]) VALUES ('CannotRestartStream');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('CannotRestartStream', 'en', 'Cannot restart at {0}');
+INSERT INTO [Message] ([MessageID]) VALUES ('ReadyForDestinationName');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('ReadyForDestinationName', 'en', 'File exists, ready for destination name');
+INSERT INTO [Message] ([MessageID]) VALUES ('RenameSuccessful');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('RenameSuccessful', 'en', 'Rename successful');
+INSERT INTO [Message] ([MessageID]) VALUES ('UnknownAuthType');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('UnknownAuthType', 'en', 'Unknown authentication type');
+INSERT INTO [Message] ([MessageID]) VALUES ('AuthSuccessful');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('AuthSuccessful', 'en', 'AUTH {0} successful');
+INSERT INTO [Message] ([MessageID]) VALUES ('AuthRequired');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('AuthRequired', 'en', 'Security required: use AUTH TLS before logging in');
+INSERT INTO [Message] ([MessageID]) VALUES ('CommandSuccessful');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('CommandSuccessful', 'en', '{0} command successful');
+INSERT INTO [Message] ([MessageID]) VALUES ('PbszRequired');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('PbszRequired', 'en', 'PBSZ required before PROT');
+INSERT INTO [Message] ([MessageID]) VALUES ('RequestedProtLevelNotSupported');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('RequestedProtLevelNotSupported', 'en', 'Requested protection level not supported');
+INSERT INTO [Message] ([MessageID]) VALUES ('CommandProtectionLevelDenied');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('CommandProtectionLevelDenied', 'en', 'Command protection level denied');
+INSERT INTO [Message] ([MessageID]) VALUES ('AbortSuccessful');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('AbortSuccessful', 'en', 'ABOR command successful');
+INSERT INTO [Message] ([MessageID]) VALUES ('SyntaxErrorInParameters');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('SyntaxErrorInParameters', 'en', 'Syntax error in parameters or arguments');
+INSERT INTO [Message] ([MessageID]) VALUES ('AlreadyLoggedIn');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('AlreadyLoggedIn', 'en', 'Already logged in');
+INSERT INTO [Message] ([MessageID]) VALUES ('TLSRequired');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('TLSRequired', 'en', 'TLS required on the data connection');
+INSERT INTO [Message] ([MessageID]) VALUES ('SiteReturnValue');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('SiteReturnValue', 'en', '{0}');
+INSERT INTO [Message] ([MessageID]) VALUES ('SiteCommandError');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('SiteCommandError', 'en', 'SITE command failed: {0}');
+INSERT INTO [Message] ([MessageID]) VALUES ('DirectoryEmpty');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('DirectoryEmpty', 'en', 'Directory is empty');
+INSERT INTO [Message] ([MessageID]) VALUES ('CertificateUnavailable');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('CertificateUnavailable', 'en', 'No certificate available for TLS');
+INSERT INTO [Message] ([MessageID]) VALUES ('RestrictedMode');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('RestrictedMode', 'en', 'Server in Restricted Mode - local connections only');
+INSERT INTO [Message] ([MessageID]) VALUES ('IsADirectory');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('IsADirectory', 'en', '{0}: Is a directory');
+INSERT INTO [Message] ([MessageID]) VALUES ('IsAFile');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('IsAFile', 'en', '{0}: Is a file');
+INSERT INTO [Message] ([MessageID]) VALUES ('TooManyConnections');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('TooManyConnections', 'en', 'Too many connections, try again later');
+INSERT INTO [Message] ([MessageID]) VALUES ('NoAnonAllowed');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('NoAnonAllowed', 'en', 'Anonymous logins not allowed');
+INSERT INTO [Message] ([MessageID]) VALUES ('TooManyAnonConnections');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('TooManyAnonConnections', 'en', 'Too many anonymous connections, try again later');
+INSERT INTO [Message] ([MessageID]) VALUES ('ProtocolNotSupported');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('ProtocolNotSupported', 'en', 'Protocol not supported');
+INSERT INTO [Message] ([MessageID]) VALUES ('CccWithoutSSLClosure');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('CccWithoutSSLClosure', 'en', 'CCC command successful: {0}');
+INSERT INTO [Message] ([MessageID]) VALUES ('XCRC');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('XCRC', 'en', '{0}');
+INSERT INTO [Message] ([MessageID]) VALUES ('ModeEnabled');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('ModeEnabled', 'en', 'Mode {0} enabled');
+INSERT INTO [Message] ([MessageID]) VALUES ('ModeNotUnderstood');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('ModeNotUnderstood', 'en', 'Mode {0} not understood');
+INSERT INTO [Message] ([MessageID]) VALUES ('OptsSetOK');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('OptsSetOK', 'en', '{0} set to {1}');
+INSERT INTO [Message] ([MessageID]) VALUES ('OptsInvalid');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('OptsInvalid', 'en', 'Invalid option value {0}');
+INSERT INTO [Message] ([MessageID]) VALUES ('OptsNotAvailable');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('OptsNotAvailable', 'en', 'Option {0} not available');
+INSERT INTO [Message] ([MessageID]) VALUES ('OptsNotUnderstood');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('OptsNotUnderstood', 'en', 'Option not understood');
+INSERT INTO [Message] ([MessageID]) VALUES ('OptsUTF8On');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('OptsUTF8On', 'en', 'UTF8 encoding on');
+INSERT INTO [Message] ([MessageID]) VALUES ('OptsUTF8Off');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('OptsUTF8Off', 'en', 'UTF8 encoding off; using {0}');
+INSERT INTO [Message] ([MessageID]) VALUES ('AlloNotNecessary');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('AlloNotNecessary', 'en', 'ALLO command not necessary');
+INSERT INTO [Message] ([MessageID]) VALUES ('IPAddressDenied');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('IPAddressDenied', 'en', 'Connections from this IP address are not allowed');
+INSERT INTO [Message] ([MessageID]) VALUES ('ServerError');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('ServerError', 'en', 'Server error');
+INSERT INTO [Message] ([MessageID]) VALUES ('CannotCreateDirectory');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('CannotCreateDirectory', 'en', 'Cannot create directory {0}');
+INSERT INTO [Message] ([MessageID]) VALUES ('DirectoryExists');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('DirectoryExists', 'en', '{0}: Directory exists');
+INSERT INTO [Message] ([MessageID]) VALUES ('FileExists');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('FileExists', 'en', '{0}: File exists');
+INSERT INTO [Message] ([MessageID]) VALUES ('QuotaReached');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('QuotaReached', 'en', 'Storage quota of {0} bytes reached');
+INSERT INTO [Message] ([MessageID]) VALUES ('WelcomeNoProductVersion');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('WelcomeNoProductVersion', 'en', '{0}
+Server ready');
+INSERT INTO [Message] ([MessageID]) VALUES ('ArchiveOperationNotPermitted');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('ArchiveOperationNotPermitted', 'en', '{0}: Operation not permitted in an archive');
+INSERT INTO [Message] ([MessageID]) VALUES ('DeveloperMode');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('DeveloperMode', 'en', 'Server in Developer Mode - local connections only');
+INSERT INTO [Message] ([MessageID]) VALUES ('FilenameNotAllowed');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('FilenameNotAllowed', 'en', 'File name not allowed');
+INSERT INTO [Message] ([MessageID]) VALUES ('Status');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Status', 'en', '{0} status:{1}End of status');
+INSERT INTO [Message] ([MessageID]) VALUES ('GuestPasswordRequired');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('GuestPasswordRequired', 'en', 'Guest login ok, send your password');
