@@ -3,7 +3,7 @@
 using System.IO;
 using System.Net.Sockets;
 
-using EnterpriseDT.Mentalis.Security.Ssl;
+
 using EnterpriseDT.Net;
 using EnterpriseDT.Net.Ftp;
 using EnterpriseDT.Util.Debug;
@@ -29,14 +29,14 @@ namespace FtpActiveSockets
 		/// <summary>
 		/// The SOCKS proxy connector
 		/// </summary>
-		private ProxyConnector proxyConnector;
+		private ProxyConnectorBase proxyConnector;
 
 		/// <summary>
 		/// Constructor 
 		/// </summary>
 		/// <param name="proxyConnector">handles the connection through proxies</param>
 		/// <param name="sock">listen socket</param>
-		internal ActiveFtpDataSocket(ProxyConnector proxyConnector, BaseSocket sock) 
+		internal ActiveFtpDataSocket(ProxyConnectorBase proxyConnector, BaseSocket sock) 
 			: base(sock) 
 		{
 			this.proxyConnector = proxyConnector;

@@ -73,7 +73,7 @@ namespace FtpPassiveSockets
 		/// <param name="dataSocket">the socket on which the connections are created</param>
 		/// <param name="compatFlags">passed in from the SecureFTPClient</param> 
 		internal SslPassiveDataSocket(SecureProtocol secureProtocol, 
-			ProxyConnector proxyConnector, BaseSocket dataSocket, 
+			ProxyConnectorBase proxyConnector, BaseSocket dataSocket, 
 			SecureFTPCompatibilityFlags compatFlags) 
 			: base(proxyConnector, dataSocket)
 		{

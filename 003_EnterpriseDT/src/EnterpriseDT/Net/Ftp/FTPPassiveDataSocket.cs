@@ -11,27 +11,27 @@ namespace EnterpriseDT.Net.Ftp
 		/// <param name="sock">passive socket</param>
 		internal FTPPassiveDataSocket(BaseSocket sock) 
 		{
-			theSocket = sock;
+			sock = sock;
 		}
 
 		#region BaseSocket delegates
 
 		internal override int Timeout
 		{
-			set{ theSocket.Timeout = value; }
+			set{ sock.Timeout = value; }
 		}
 
 		internal override System.IO.Stream DataStream
 		{
 			// Each read calls GetStream on the wrapped socket, because no stream is cached in this
 			// class.
-			get{ return theSocket.GetStream(); }
+			get{ return sock.GetStream(); }
 		}
 
 		internal override void Close()
 		{
 			// Closing goes straight to the wrapped socket.
-			theSocket.Close();
+			sock.Close();
 		}
 
 		#endregion BaseSocket delegates

@@ -1,4 +1,5 @@
 using System.Net;
+using EnterpriseDT.Net;
 
 namespace EnterpriseDT.Util.Socks;
 
@@ -27,7 +28,7 @@ public abstract class SocksContext
     {
         // The host name is resolved once, here; later changes to that name's address are not
         // picked up.
-        m_proxyAddress = AddressResolver.ResolveAddress(proxyAddress);
+        m_proxyAddress = AddressResolver.Resolve(proxyAddress);
         m_proxyPort = proxyPort;
     }
 
