@@ -226,7 +226,7 @@ namespace Jint
         {
             ParameterInfo[] parameters = function.GetType().GetMethod("Invoke").GetParameters();
             Type returnType = function.GetType().GetMethod("Invoke").ReturnType;
-            var served = new ClrFunctionInstance(engine, (thisObject, arguments) => CallHost(() =>
+            var served = new HostFunction(engine, (thisObject, arguments) => CallHost(() =>
             {
                 object[] values = new object[parameters.Length];
                 if (withThis)
@@ -258,6 +258,35 @@ namespace Jint
                 return returnType == typeof(void) ? JsValue.Undefined : ToJsValue(result);
             }), withThis ? 0 : parameters.Length);
             return (JsFunction)JsInstance.Wrap(new JsValue(served));
+        }
+
+        /// <summary>
+        /// A script function made from CLR code. Called with new, it gives the object the code
+        /// returns (a new empty object if it returns none).
+        /// </summary>
+        sealed class HostFunction : FunctionInstance, IConstructor
+        {
+            readonly Func<JsValue, JsValue[], JsValue> body;
+
+            internal HostFunction(Engine engine, Func<JsValue, JsValue[], JsValue> body, int length)
+                : base(engine, null, null, false)
+            {
+                this.body = body;
+                Prototype = engine.Function.PrototypeObject;
+                FastAddProperty("length", length, false, false, false);
+                Extensible = true;
+            }
+
+            public override JsValue Call(JsValue thisObject, JsValue[] arguments)
+            {
+                return body(thisObject, arguments);
+            }
+
+            public ObjectInstance Construct(JsValue[] arguments)
+            {
+                JsValue result = body(JsValue.Undefined, arguments);
+                return result.IsObject() ? result.AsObject() : Engine.Object.Construct(Arguments.Empty);
+            }
         }
 
         /// <summary>
