@@ -1,0 +1,57 @@
+using System;
+using System.IO;
+using EnterpriseDT.Net.FtpServer.Config;
+using Xunit;
+
+namespace Tests
+{
+  /// <summary>
+  /// The configuration store (ClusterHost) on the shipped schema and starting configuration.
+  /// </summary>
+  public class ConfigStoreTests
+  {
+    private static string ShippedConfig()
+    {
+      return TestSupport.CreateConfig(File.ReadAllText(Path.Combine(TestSupport.RepoRoot, "config", "config.sql")));
+    }
+
+    [Fact]
+    public void ChangedAddedAndDeletedRowsAreWrittenBackAndReadAgain()
+    {
+      string path = ShippedConfig();
+      var store = new ClusterHost(path, null);
+      ConfigDataSet ds = store.Load();
+      ConfigDataSet.SiteRow site = ds.Site.FindBySiteID(new Guid("a3b2c1d0-0000-4000-8000-000000000011"));
+      site.WelcomeMessage = "Changed";
+      ds.Language.AddLanguageRow("de", "Deutsch");
+      ds.ListingFormat.FindByListingFormatID("FILENAME").Delete();
+      store.Save(true);
+      Assert.False(ds.HasChanges());
+
+      ConfigDataSet again = new ClusterHost(path, null).Load();
+      Assert.Equal("Changed", again.Site.FindBySiteID(site.SiteID).WelcomeMessage);
+      Assert.Equal("Deutsch", again.Language.FindByLanguageID("de").Name);
+      Assert.Null(again.ListingFormat.FindByListingFormatID("FILENAME"));
+      // The runtime row names the server this process runs as.
+      Assert.Equal(new Guid("a3b2c1d0-0000-4000-8000-000000000001"), again.ServerID);
+    }
+
+    [Fact]
+    public void AConfigurationThatBreaksTheDataSetsConstraintsIsRefused()
+    {
+      string path = TestSupport.CreateConfig(File.ReadAllText(Path.Combine(TestSupport.RepoRoot, "config", "config.sql")) +
+        "UPDATE [Site] SET [ListingFormatID] = 'NONE';");
+      var e = Assert.Throws<ConfigException>(() => new ClusterHost(path, null).Load());
+      Assert.Contains("NONE", e.Message);
+    }
+
+    [Fact]
+    public void AMissingConfigurationIsCreatedFromTheSchemaOnlyWhenOneIsGiven()
+    {
+      string path = Path.Combine(Path.GetTempPath(), "edt-tests-" + Guid.NewGuid().ToString("N") + ".db");
+      Assert.Throws<ConfigException>(() => new ClusterHost(path, null));
+      new ClusterHost(path, Path.Combine(TestSupport.RepoRoot, "config", "schema.sql"));
+      Assert.True(File.Exists(path));
+    }
+  }
+}
