@@ -52,6 +52,12 @@ INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [Permissions
 INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [Permissions], [Configuration], [Hidden], [System], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000101', 'a3b2c1d0-0000-4000-8000-000000000100', 'Home', 'a3b2c1d0-0000-4000-8000-000000000202', '755', 'ftproot', 0, 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 
+-- The built-in groups (SystemGuids.UsersGroup and AdminsGroup).
+INSERT INTO [Group] ([GroupID], [Name], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000301', 'Users', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [Group] ([GroupID], [Name], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000302', 'Admins', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+
 INSERT INTO [Language] ([LanguageID], [Name]) VALUES ('en', 'English');
 INSERT INTO [Message] ([MessageID]) VALUES ('ChangedDir');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('ChangedDir', 'en', 'Directory changed to {0}');
