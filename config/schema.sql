@@ -264,6 +264,8 @@ CREATE TABLE [Site] (
   [HTTPSEnabled] BOOLEAN NOT NULL DEFAULT 0,
   [HideProductVersion] BOOLEAN NOT NULL DEFAULT 0,
   [AllowRemoteAdmin] BOOLEAN NOT NULL DEFAULT 0,
+  [ActiveModeDisabled] BOOLEAN NOT NULL DEFAULT 0,
+  [RedirectPassiveIPSecureOnly] BOOLEAN NOT NULL DEFAULT 0,
   PRIMARY KEY ([SiteID])
 );
 

@@ -12,6 +12,11 @@ namespace AllocationCommands
 	/// </summary>
 	internal class AllocateCommand : FtpCommandBase
 	{
+		internal AllocateCommand(Site site)
+			: base(site)
+		{
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal override FtpReply Process(FtpSession session, string command, string arguments)
 		{

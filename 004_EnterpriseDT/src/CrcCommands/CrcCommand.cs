@@ -16,6 +16,12 @@ namespace CrcCommands
 	/// </summary>
 	internal class CrcCommand : FtpCommandBase
 	{
+		internal CrcCommand(Site site)
+			: base(site)
+		{
+			log = Logger.GetLogger("XCRCCommand");
+		}
+
 		/// <summary>
 		/// Logger
 		/// </summary>

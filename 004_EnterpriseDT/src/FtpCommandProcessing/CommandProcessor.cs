@@ -40,6 +40,10 @@ using CrcCommands;
 using App.Ftp.Mode;
 using App.Ftp.Opts;
 using App.Commands.Status;
+using App.Ftp.Noop;
+using TypeCommands;
+using UploadCommands;
+using SystemCommands;
 
 
 namespace FtpCommandProcessing
@@ -96,7 +100,7 @@ namespace FtpCommandProcessing
             AddCommands(QuitCommand.SupportedVerbs, new QuitCommand(site));
             AddCommands(TypeCommand.TypeVerbs, new TypeCommand(site));
             AddCommands(NoopCommand.Verbs, new NoopCommand(site));
-            AddCommands(AllocateCommand.Verbs, new AllocateCommand(site));
+            AddCommands(AllocateCommand.CommandNames, new AllocateCommand(site));
             AddCommands(PortCommand.SupportedVerbs, new PortCommand(site));
             AddCommands(PassiveCommand.Verbs, new PassiveCommand(site));
             AddCommands(RetrieveCommand.Aliases, new RetrieveCommand(site));
@@ -109,7 +113,7 @@ namespace FtpCommandProcessing
             // ProductPrefix while running.
             AddCommands(FeatCommand.FeatVerbs, new FeatCommand(site, this));
             AddCommands(SizeCommand.Aliases, new SizeCommand(site));
-            AddCommands(SiteCommand.Verbs, new SiteCommand(site));
+            AddCommands(SiteCommand.Aliases, new SiteCommand(site));
             AddCommands(MdtmCommand.Verbs, new MdtmCommand(site));
             AddCommands(MfmtCommand.Verbs, new MfmtCommand(site));
             AddCommands(SystemTypeCommand.SystVerbs, new SystemTypeCommand(site));
@@ -120,7 +124,7 @@ namespace FtpCommandProcessing
             AddCommands(ProtectionLevelCommand.SupportedVerbs, new ProtectionLevelCommand(site));
             AddCommands(ProtectionBufferSizeCommand.SupportedVerbs, new ProtectionBufferSizeCommand(site));
             AddCommands(CccCommand.CccVerbs, new CccCommand(site));
-            AddCommands(CrcCommand.Verbs, new CrcCommand(site));
+            AddCommands(CrcCommand.CommandNames, new CrcCommand(site));
             AddCommands(ModeCommand.Verbs, new ModeCommand(site));
             AddCommands(OptsCommand.Verbs, new OptsCommand(site));
             AddCommands(StatusCommand.Aliases, new StatusCommand(site, this));
@@ -161,7 +165,7 @@ namespace FtpCommandProcessing
 			// USER.
 			CommandState ftpState = CommandState.AwaitUser;
 			if ( !session.Site.FTPConfiguration.FTPEnabled && 
-                !(session.GetConnection() is ImplicitSslConnection)) 
+                !(session.FTPConnection is ImplicitSslConnection)) 
 			{
 				ftpState = CommandState.AwaitAuth;
 			}
@@ -169,14 +173,14 @@ namespace FtpCommandProcessing
             FtpReply response = null;
 			if (session.Site.FTPConfiguration.HideProductVersion) 
 			{
-                response = new FtpReply(session.Site.Server.NextResponseNumber(),
+                response = new FtpReply(session.Site.Server.GetMessageTranslator(),
                     ftpState, FTPResponseCode.C_220_ServiceReady,
                     MessageID.WelcomeNoProductVersion,
                     new object[] { session.Site.FTPConfiguration.WelcomeMessage });
 			} 
             else 
 			{
-                response = new FtpReply(session.Site.Server.NextResponseNumber(),
+                response = new FtpReply(session.Site.Server.GetMessageTranslator(),
                     ftpState, FTPResponseCode.C_220_ServiceReady,
                     MessageID.Welcome,
                     new object[] { session.Site.FTPConfiguration.WelcomeMessage, 
@@ -215,11 +219,10 @@ namespace FtpCommandProcessing
 			response.Append("     ").Append("Logged in user: ").
                 Append(currentState.UserName).Append("\r\n");
 
-            // Binary or ASCII is chosen from IsCommandBusy, not from a stored TYPE setting. No
-            // separator is added before "FORM", so it follows the type word directly.
+            // Binary or ASCII is the session's TYPE setting.
             response.Append("     ").Append("TYPE: ").
                 Append(currentState.IsCommandBusy() ? "Binary" : "ASCII").
-                Append("FORM: NONPRINT; STRUcture: FILE; transfer MODE: STREAM").
+                Append("; FORM: NONPRINT; STRUcture: FILE; transfer MODE: STREAM").
                 Append("\r\n");
 
             response.Append("     ").Append("Data connection: ").Append(
@@ -281,7 +284,7 @@ namespace FtpCommandProcessing
                 if (command.Trim().Length == 0)
                 {
                     return new FtpReply(
-                        ownSite.Server.NextResponseNumber(),
+                        ownSite.Server.GetMessageTranslator(),
                         session.GetState(), FTPResponseCode.C_502_CommandNotImplemented,
                         MessageID.NoCommand, new object[] { "" });
                 }
@@ -363,7 +366,7 @@ namespace FtpCommandProcessing
                             // The finally runs on every return path. It skips the data thread and
                             // commands that move data, so only control-channel commands mark a
                             // data connection as required.
-                            if (!session.FTPConnection.IsOnDataThread() &&
+                            if (!session.FTPConnection.IsClosed() &&
                                 session.IsLoggedIn() && !usersCopyOfCommand.TransferringData())
                             {
                                 session.DataConnectionRequired();
@@ -373,7 +376,7 @@ namespace FtpCommandProcessing
                     else
                     {
                         log.Debug("Command " + command + " not enabled");
-                        return new FtpReply(ownSite.Server.NextResponseNumber(),
+                        return new FtpReply(ownSite.Server.GetMessageTranslator(),
                             session.GetState(), FTPResponseCode.C_502_CommandNotImplemented,
                             MessageID.NotEnabled, new object[] { upperCase });
                     }
@@ -383,7 +386,7 @@ namespace FtpCommandProcessing
                 // The reply names the stripped verb, not the raw line.
                 log.Debug("Command " + command + " not implemented");
 
-                return new FtpReply(ownSite.Server.NextResponseNumber(),
+                return new FtpReply(ownSite.Server.GetMessageTranslator(),
                     session.GetState(), FTPResponseCode.C_502_CommandNotImplemented,
                     MessageID.NotImplemented, new object[] { upperCase });
             }

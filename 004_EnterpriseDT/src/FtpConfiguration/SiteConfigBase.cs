@@ -59,6 +59,23 @@ namespace FtpConfiguration
             get { return siteRow.IsMaxConnectionsPerUserNull() ? -1 : siteRow.MaxConnectionsPerUser; }
         }
 
+        /// <summary>
+        /// Whether a file may be given this name: not empty, and free of the characters the
+        /// platform refuses in file names.
+        /// </summary>
+        public bool IsFilenameAllowed(string name)
+        {
+            return !string.IsNullOrEmpty(name) && name.IndexOfAny(System.IO.Path.GetInvalidFileNameChars()) < 0;
+        }
+
+        /// <summary>
+        /// Whether greetings leave out the product's name and version.
+        /// </summary>
+        public bool HideProductVersion
+        {
+            get { return siteRow.HideProductVersion; }
+        }
+
         public string WelcomeMessage
         {
             get { return siteRow.IsWelcomeMessageNull() ? "" : siteRow.WelcomeMessage; }

@@ -16,7 +16,6 @@ namespace FtpConfiguration
 		private static Logger log = Logger.GetLogger( "FTPConfiguration" );
 
         private ListingFormat listingFormatType;
-        private bool hideProductVersion;
         private Queue<int> passivePortsQueue;
         private List<int> inUsePassivePorts;
         private int portRangeMax;
@@ -116,11 +115,14 @@ namespace FtpConfiguration
 			get { return ServerSettings.IsTimeoutPassiveWaitNull() ? -1 : ServerSettings.TimeoutPassiveWait; }
 		} 		
 
+        /// <summary>
+        /// Whether active data connections (PORT) are refused
+        /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal  bool HideProductVersion()
-		{
-			return hideProductVersion;
-		} 
+        internal bool IsActiveModeDisabled()
+        {
+            return ServerSettings.ActiveModeDisabled;
+        }
 
 		/// <summary>
 		/// Text encoding for commands/responses

@@ -21,6 +21,8 @@ namespace FtpSessions
     private System.Globalization.CultureInfo culture;
     private long transferOffset;
     private Directories2.VirtualFile securityMode;
+    private object commandLock = new object();
+    private System.DateTime lastTransferTime;
 
     internal FtpSession(EnterpriseDT.Net.FtpServer.Core.Site site, FtpServer.Connections.FtpConnection connection)
       : base(site, connection)
@@ -38,6 +40,7 @@ namespace FtpSessions
     internal override void Close3()
     {
       base.Close3();
+      ResetAuthenticationMechanism();
       ReleaseTransferResources();
       if (dataChannel != null)
       {
@@ -76,6 +79,92 @@ namespace FtpSessions
       {
         return (FtpServer.Connections.FtpConnection)BaseConnection;
       }
+    }
+
+    /// <summary>
+    /// The listener that accepted the session's connection.
+    /// </summary>
+    internal ListenerManagement.Listener GetListener()
+    {
+      return (ListenerManagement.Listener)FTPConnection.Server;
+    }
+
+    /// <summary>
+    /// Held while one command is processed, so the commands of a session never interleave.
+    /// </summary>
+    internal System.IDisposable AcquireLock()
+    {
+      return new CommandLock(commandLock);
+    }
+
+    private class CommandLock : System.IDisposable
+    {
+      private object lockObject;
+
+      internal CommandLock(object lockObject)
+      {
+        this.lockObject = lockObject;
+        System.Threading.Monitor.Enter(lockObject);
+      }
+
+      public void Dispose()
+      {
+        System.Threading.Monitor.Exit(lockObject);
+      }
+    }
+
+    /// <summary>
+    /// When the last data connection was opened.
+    /// </summary>
+    internal System.DateTime GetLastTransferTime()
+    {
+      return lastTransferTime;
+    }
+
+    internal void jRrKWIc65F(System.DateTime value)
+    {
+      lastTransferTime = value;
+    }
+
+    /// <summary>
+    /// Starts the idle timeout, which closes the session when no command follows within the
+    /// site's TimeoutIdle (milliseconds; zero or less turns it off).
+    /// </summary>
+    internal void DataConnectionRequired()
+    {
+      int timeoutIdle = ServerContext.FTPConfiguration.TimeoutIdle;
+      if (timeoutIdle > 0)
+      {
+        ServerContext.Server.GetTimedEventThread().Schedule(timeoutIdle, GetIdleTimeoutName(), new EnterpriseDT.Net.FtpServer.Utility.Runner(OnIdleTimeout));
+      }
+    }
+
+    /// <summary>
+    /// Stops the idle timeout while a command is processed.
+    /// </summary>
+    internal void ResetAuthenticationMechanism()
+    {
+      ServerContext.Server.GetTimedEventThread().Cancel(GetIdleTimeoutName());
+    }
+
+    private string GetIdleTimeoutName()
+    {
+      return "Idle-" + GetSessionId();
+    }
+
+    private void OnIdleTimeout()
+    {
+      EnterpriseDT.Util.Debug.Logger.SetTag(LogTag);
+      try
+      {
+        log.Warn("TimeoutIdle: {0}", null, new object[] { GetIdleTimeoutName() });
+        Close();
+      }
+      catch (System.Exception exception)
+      {
+        log.Error("OnIdleTimeout", exception);
+      }
+      EnterpriseDT.Util.Debug.Logger.ClearTag();
     }
 
     internal bool IsPassiveMode()

@@ -68,6 +68,14 @@ namespace ListenerManagement
             get { return string.Format("{0} on {1}:{2} ({3})", protocol, bindAddress, port, site.Name); }
         }
 
+        /// <summary>
+        /// Whether failed logins on this listener count towards the site's auto-ban.
+        /// </summary>
+        internal bool IsAutoBanEnabled()
+        {
+            return site.AutoBanner.IsEnabled();
+        }
+
         internal ProtocolStatus GetStatus()
         {
             return status;
@@ -116,6 +124,13 @@ namespace ListenerManagement
             try
             {
                 log.Debug("Accepted {0} connection from {1}", protocol, csocket.RemoteEndPoint);
+                if (site.AutoBanner.IsBanned(((IPEndPoint)csocket.RemoteEndPoint).Address))
+                {
+                    log.Warn("Refused {0} connection from banned address {1}", protocol, csocket.RemoteEndPoint);
+                    site.GetMonitor().Increment(MonitorCounter.AutoBanBlocks, protocol.ToMonitorProtocol());
+                    csocket.Close();
+                    return;
+                }
                 ConnectionBase connection = site.CreateConnection(this, csocket, useSsl, logTag);
                 AddConnection(connection);
                 connection.Initialize();

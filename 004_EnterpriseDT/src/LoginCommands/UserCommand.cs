@@ -15,6 +15,12 @@ namespace LoginCommands
 	/// </summary>
 	internal class UserCommand : FtpCommandBase
 	{
+		internal UserCommand(Site site)
+			: base(site, false, CommandState.AwaitUser, CommandState.PromptForSecureConnection, CommandState.AwaitPassword, CommandState.AwaitCommand)
+		{
+			log = Logger.GetLogger("USERCommand");
+		}
+
 		/// <summary>
 		/// Logger
 		/// </summary>
@@ -58,19 +64,19 @@ namespace LoginCommands
 		{
 			// A USER on a session that is already authenticated drops that login and restarts the
 			// login timer, so the new name has to authenticate again.
-			if (connection.Authenticated())
+			if (connection.IsLoggedIn())
 			{
-				connection.LoggedIn(false);
+				connection.SetLoggedIn(false);
 				connection.StartLoginTimeout();
 			}
 
 			// Increment login attempts
-			connection.LoginAttempts(connection.LoginAttempts() + 1);
+			connection.SetLoginAttempts(connection.GetLoginAttempts() + 1);
 
 			// Check to see if we are restricting connections to be local only
 			if (site.Server.LocalOnly() && ! site.AllowRemoteAdmin() &&
 				! EnterpriseDT.Net.FtpServer.Utility.LocalAddress.IsAddressLocal(
-					connection.GetControlConnection().ClientAddress().Address, connection.Site.Server.GetNetworkInfo().MachineIPAddresses)) 
+					connection.FTPConnection.ClientAddress().Address, connection.Site.Server.GetNetworkInfo().MachineIPAddresses)) 
 			{
 				ServerMode mode = site.Server.Mode();
 				
@@ -96,9 +102,9 @@ namespace LoginCommands
 			}
 
 			// Check to see if there are already too many connections
-			if (!connection.Authenticated()
+			if (!connection.IsLoggedIn()
 				&& site.Configuration.MaxConnections > 0 
-				&& site.ActiveConnections() > site.Configuration.MaxConnections)
+				&& site.CountActiveSessions() > site.Configuration.MaxConnections)
 			{
 				// The count is compared with ">" rather than ">=", so the site accepts one
 				// connection over the configured maximum before this fires. A maximum of zero
@@ -113,7 +119,7 @@ namespace LoginCommands
 
 			// Check to see if there are too many invalid login attempts
 			if (site.Configuration.MaxLoginAttempts > 0
-				&& connection.LoginAttempts() > site.Configuration.MaxLoginAttempts)
+				&& connection.GetLoginAttempts() > site.Configuration.MaxLoginAttempts)
 			{
 				// The attempt counter has already been incremented, so a limit of 3 refuses the
 				// fourth USER. A limit of zero turns the check off.
@@ -163,11 +169,11 @@ namespace LoginCommands
 				{
 					log.Info("User {0} expired on {1}", userName, user.ExpiryDate);
 				} 
-				else if (!user.FTPEnabled && ! connection.FTPConnection.SecureConnection()) 
+				else if (!user.FTPEnabled && ! connection.FTPConnection.IsSecured()) 
 				{
 					log.Info("FTP disabled for user {0}", userName);
 				} 
-				else if (!user.FTPSEnabled && connection.FTPConnection.SecureConnection()) 
+				else if (!user.FTPSEnabled && connection.FTPConnection.IsSecured()) 
 				{
 					log.Info("FTPS disabled for user {0}", userName);
 				} 
@@ -176,7 +182,7 @@ namespace LoginCommands
 					// Only an account that passes every check is attached. Anonymous accounts
 					// always go on to the password prompt.
 					connection.User = user;
-					connection.UserTypedName(userName);
+					connection.UserName = userName;
 				}
 			} 
 			else 
@@ -192,7 +198,7 @@ namespace LoginCommands
 					log.Warn("User {0} found but not available on site {1}", userName, connection.Site.Name);
 				} 
 				else if (site.Configuration.MaxConnectionsPerUser > 0  
-					&& site.TotalSiteConnectionsForUser(user.Key()) >= site.Configuration.MaxConnectionsPerUser) 
+					&& site.CountUserSessions(user.GetKey()) >= site.Configuration.MaxConnectionsPerUser) 
 				{
 					log.Warn("Too many connections for user {0} on site {1}", userName, connection.Site.Name);
 				} 
@@ -204,18 +210,18 @@ namespace LoginCommands
 				{
 					log.Warn("User {0} expired on {1}", userName, user.ExpiryDate);
 				} 
-				else if (!user.FTPEnabled && ! connection.FTPConnection.SecureConnection()) 
+				else if (!user.FTPEnabled && ! connection.FTPConnection.IsSecured()) 
 				{
 					log.Warn("FTP disabled for user {0}", userName);
 				} 
-				else if (!user.FTPSEnabled && connection.FTPConnection.SecureConnection()) 
+				else if (!user.FTPSEnabled && connection.FTPConnection.IsSecured()) 
 				{
 					log.Warn("FTPS disabled for user {0}", userName);
 				} 
 				else 
 				{
 					connection.User = user;
-					connection.UserTypedName(userName);
+					connection.UserName = userName;
 
 					// Only named accounts can skip the password step. On a failed lookup
 					// passwordRequired stays true, so connection.User is never read while it is
@@ -228,7 +234,7 @@ namespace LoginCommands
 			if (passwordRequired)
 			{
 				// .. ask for the password
-				MessageID message = anonymous ? MessageID.GuestPasswordRequired : MessageID.PasswordRequired;
+				MessageID message = anonymous ? MessageID.AnonPasswordRequired : MessageID.PasswordRequired;
 				return CreateResponse(
 					CommandState.AwaitPassword,
 					FTPResponseCode.C_331_UserNameOKNeedPassword, 
@@ -238,13 +244,13 @@ namespace LoginCommands
 
 			// No password required 
 			log.Info("User {0} logged in without password (Key={1})",
-				connection.User.UserName, connection.User.Key());
+				connection.User.UserName, connection.User.GetKey());
 			// Resetting the counter means later USER commands on this session count from zero
 			// again.
-			connection.LoggedIn(true);
-			connection.LoginAttempts(0);
+			connection.SetLoggedIn(true);
+			connection.SetLoginAttempts(0);
 
-			site.GetMonitor().IncrementCount(MonitorCounter.Logins, MonitorProtocol.FTP);
+			site.GetMonitor().Increment(MonitorCounter.Logins, MonitorProtocol.FTP);
 
 			return CreateResponse(
 				CommandState.AwaitCommand,

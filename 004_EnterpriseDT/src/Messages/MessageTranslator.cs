@@ -13,6 +13,8 @@ namespace Messages
         string Translate(CultureInfo culture, MessageID messageId, params object[] messageArgs);
 
         bool IsCultureSupported(CultureInfo culture);
+
+        string GetLanguageNameNativeAlias(CultureInfo culture);
     }
 
     /// <summary>
@@ -46,6 +48,16 @@ namespace Messages
         public bool IsCultureSupported(CultureInfo culture)
         {
             return config.Language.FindByLanguageID(culture.TwoLetterISOLanguageName) != null;
+        }
+
+        /// <summary>
+        /// The name of the culture's language as the configuration stores it, else the culture's
+        /// own name for it.
+        /// </summary>
+        public string GetLanguageNameNativeAlias(CultureInfo culture)
+        {
+            ConfigDataSet.LanguageRow row = config.Language.FindByLanguageID(culture.TwoLetterISOLanguageName);
+            return row != null && !row.IsNameNull() ? row.Name : culture.NativeName;
         }
     }
 }

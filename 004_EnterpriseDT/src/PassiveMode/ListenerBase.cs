@@ -57,7 +57,23 @@ namespace PassiveMode
             accepting = false;
         }
 
+        /// <summary>
+        /// Hands accepted sockets to OnConnected again after StopAccepting.
+        /// </summary>
+        protected void ResumeAccepting()
+        {
+            accepting = true;
+        }
+
         protected abstract ILogTag GetLogTag();
+
+        /// <summary>
+        /// The user whose connections this listener accepts; none for a site's listener.
+        /// </summary>
+        protected virtual Users2.FtpUser User
+        {
+            get { return null; }
+        }
 
         /// <summary>
         /// Called on a pool thread for each accepted socket.
@@ -97,16 +113,15 @@ namespace PassiveMode
             {
                 log.Warn("Accept failed: " + e.Message);
             }
-            if (accepting)
+            // The loop goes on until the socket is closed, so a listener that stopped accepting
+            // can resume.
+            try
             {
-                try
-                {
-                    socket.BeginAccept(new AsyncCallback(OnAccept), socket);
-                }
-                catch (ObjectDisposedException)
-                {
-                    accepting = false;
-                }
+                socket.BeginAccept(new AsyncCallback(OnAccept), socket);
+            }
+            catch (ObjectDisposedException)
+            {
+                accepting = false;
             }
             if (csocket == null)
                 return;

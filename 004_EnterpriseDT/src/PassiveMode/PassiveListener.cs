@@ -17,6 +17,19 @@ namespace PassiveMode
 	/// </summary>
 	internal class PassiveListener : ListenerBase
 	{
+		/// <summary>
+		/// A listener for the session's passive data connections, on the given local address.
+		/// </summary>
+		internal PassiveListener(FtpSession session, IPAddress bindAddress)
+		{
+			this.log = Logger.GetLogger("PassiveListener");
+			this.session = session;
+			this.bindAddress = bindAddress;
+			this.commandReady = new ManualResetEvent(false);
+			this.minPort = session.Site.FTPConfiguration.PASVPortMin;
+			this.maxPort = session.Site.FTPConfiguration.PASVPortMax;
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal IPEndPoint GetLocalEndPoint()
 		{
@@ -31,15 +44,15 @@ namespace PassiveMode
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal override void Listen()
 		{
-			using (UbwuEm7QTpxKp1DQGwX.ContextScopeFactory.lOFJWsPc0F().FOEJuhshYF())
+			using (ContextScopeFactory.GetInstance().CreateScope())
 			{
 				this.listenSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-				int num = this.session.Site.FTPConfiguration.CFW5BdEJME();
+				int num = this.session.Site.FTPConfiguration.PassivePortsInUse();
 				// Tries up to the configured number of ports; the first successful Bind ends the
 				// loop.
 				for (int i = 0; i < num; i++)
 				{
-					int num2 = this.session.Site.FTPConfiguration.ccmcGVxH7C();
+					int num2 = this.session.Site.FTPConfiguration.NextPassivePort();
 					try
 					{
 						this.listenSocket.Bind(new IPEndPoint(this.bindAddress, num2));
@@ -55,7 +68,7 @@ namespace PassiveMode
 							ex.Message
 						});
 						// Hands the failed port back to the configuration before the next attempt.
-						this.session.Site.FTPConfiguration.JJMc4HCIrX(num2);
+						this.session.Site.FTPConfiguration.ReleasePassivePort(num2);
 					}
 				}
 				// Every attempt failed; the message names a single port when the range holds only
@@ -70,10 +83,10 @@ namespace PassiveMode
 				}
 				else
 				{
-					this.listenSocket.Listen(this.fSxfcgMI7g);
+					this.listenSocket.Listen(this.backlog);
 					// Keeps the bound port so the close path and the warning log can name it.
 					this.Yfwf5ECSAO = ((IPEndPoint)this.listenSocket.LocalEndPoint).Port;
-					this.JoVfy5N9Y4(this.listenSocket);
+					this.StartAccepting(this.listenSocket);
 				}
 			}
 		}
@@ -126,13 +139,13 @@ namespace PassiveMode
 					this.session.CancelPassiveWaitTimeout();
 					if (this.log.DebugEnabled)
 					{
-						this.log.Debug("TimeoutPassiveWait: {0}", this.vlCfWtfyYd.FTPConfiguration.TimeoutPassiveWait);
+						this.log.Debug("TimeoutPassiveWait: {0}", this.session.Site.FTPConfiguration.TimeoutPassiveWait);
 					}
-					if (this.vlCfWtfyYd.FTPConfiguration.TimeoutPassiveWait > 0)
+					if (this.session.Site.FTPConfiguration.TimeoutPassiveWait > 0)
 					{
 						// Waits for the transfer command or a cancel. A timeout of zero or less
 						// waits with no limit.
-						if (!this.commandReady.WaitOne(this.vlCfWtfyYd.FTPConfiguration.TimeoutPassiveWait, false))
+						if (!this.commandReady.WaitOne(this.session.Site.FTPConfiguration.TimeoutPassiveWait, false))
 						{
 							throw new TimeoutException("Timed out waiting for RETR/STOR/LIST/APPE command");
 						}
@@ -191,6 +204,7 @@ namespace PassiveMode
 			this.commandReady.Reset();
 			this.cancelled = false;
 			this.pasvSent = true;
+			this.ResumeAccepting();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -203,11 +217,21 @@ namespace PassiveMode
 				{
 					this.listenSocket.Close();
 					this.listenSocket = null;
-					this.v7nfaysMVG = false;
+					this.StopAccepting();
 				}
 				// Returns the port even if the socket was already closed.
-				this.session.Site.FTPConfiguration.JJMc4HCIrX(this.Yfwf5ECSAO);
+				this.session.Site.FTPConfiguration.ReleasePassivePort(this.Yfwf5ECSAO);
 			}
+		}
+
+		/// <summary>
+		/// Listens again on the next passive port and expects the client's connection there.
+		/// </summary>
+		internal void Restart()
+		{
+			this.Close();
+			this.Listen();
+			this.ExpectConnection();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -249,5 +273,10 @@ namespace PassiveMode
 		private bool cancelled;
 
 		private bool pasvSent;
+
+		/// <summary>
+		/// The port the listener is bound to.
+		/// </summary>
+		private int Yfwf5ECSAO;
 	}
 }

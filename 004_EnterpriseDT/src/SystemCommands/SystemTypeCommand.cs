@@ -11,6 +11,11 @@ namespace SystemCommands
 	/// </summary>
 	internal class SystemTypeCommand : FtpCommandBase
 	{
+		internal SystemTypeCommand(Site site)
+			: base(site, false, CommandState.AwaitUser, CommandState.AwaitAuth, CommandState.PromptForSecureConnection, CommandState.AwaitPassword, CommandState.AwaitCommand, CommandState.AwaitPassiveTransfer, CommandState.AwaitActiveTransfer)
+		{
+		}
+
 		static internal readonly string SystVerb = "SYST";
 		static internal string[] SystVerbs = new string[]
 			{SystVerb};
@@ -26,7 +31,7 @@ namespace SystemCommands
 				CommandState.AwaitCommand,
 				FTPResponseCode.C_215_SystemType,
 				MessageID.System,
-				connection.Site.FTPConfiguration.GetSystemIdentifier().Code);
+				connection.Site.FTPConfiguration.GetListingFormat().Code);
 		}
 	}
 }

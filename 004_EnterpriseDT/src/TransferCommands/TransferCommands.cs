@@ -20,6 +20,20 @@ namespace TransferCommands
 {
 	internal abstract partial class TransferCommand : FtpCommandBase
 	{
+		internal TransferCommand(Site site) : base(site)
+		{
+		}
+
+		internal override bool TransferringData()
+		{
+			return this.transferring;
+		}
+
+		private void XWIbTWVenf9(bool value)
+		{
+			this.transferring = value;
+		}
+
 		/// <summary>
 		/// MemberwiseClone shares reference fields, so each clone gets its own buffer and its own
 		/// event. Without this, concurrent transfers would overwrite each other's data.
@@ -42,7 +56,7 @@ namespace TransferCommands
 			// result frees the session's transfer resources at once.
 			if (reply.GetCommandState() == CommandState.Transferring)
 			{
-				reply.Changed += new EventHandler(this.OnResponseSent);
+				reply.add_Changed(new EventHandler(this.OnResponseSent));
 				this.XWIbTWVenf9(true);
 			}
 			else
@@ -132,7 +146,7 @@ namespace TransferCommands
 				});
 				// The scheduled job is keyed by a name built from the session, so
 				// CancelStalledTimeout can find it.
-				this.site.Server.TgnywwRjsU().Schedule(timeoutStalled, this.GetStalledTimeoutName(), runner ?? (runner = new Runner(this.OnStalledTimeout)));
+				this.site.Server.GetTimedEventThread().Schedule(timeoutStalled, this.GetStalledTimeoutName(), runner ?? (runner = new Runner(this.OnStalledTimeout)));
 			}
 		}
 
@@ -143,13 +157,13 @@ namespace TransferCommands
 			{
 				this.session.Name
 			});
-			this.site.Server.TgnywwRjsU().Cancel(this.GetStalledTimeoutName());
+			this.site.Server.GetTimedEventThread().Cancel(this.GetStalledTimeoutName());
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private string GetStalledTimeoutName()
 		{
-			return "Stalled-" + this.session.E3cb5AiOItP();
+			return "Stalled-" + this.session.GetSessionId();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -168,7 +182,7 @@ namespace TransferCommands
 			});
 			try
 			{
-				this.session.JdlKJKCH68();
+				this.session.DataConnectionRequired();
 				this.session.SetState(CommandState.AwaitCommand);
 				if (this.dataStream != null)
 				{
@@ -185,7 +199,7 @@ namespace TransferCommands
 					{
 						this.transferStats = "";
 					}
-					if (this.session.Dgia0YUtIe())
+					if (this.session.IsPassiveMode())
 					{
 						// The cast assumes InitDataStream wrapped the stream while compression was
 						// on for the session.
@@ -205,11 +219,11 @@ namespace TransferCommands
 					// timeout is unset or longer than that.
 					if (this.site.Configuration.TimeoutStalled <= 0 || this.site.Configuration.TimeoutStalled > 5000)
 					{
-						this.secureSocket.vyFIyllU8ZN(5000, new AsyncCallback(this.OnSecureCloseComplete), this.secureSocket);
+						this.secureSocket.BeginClose(5000, new AsyncCallback(this.OnSecureCloseComplete), this.secureSocket);
 					}
 					else
 					{
-						this.secureSocket.cJoIyqcp7l8(new AsyncCallback(this.OnSecureCloseComplete), this.secureSocket);
+						this.secureSocket.BeginClose(new AsyncCallback(this.OnSecureCloseComplete), this.secureSocket);
 					}
 				}
 			}
@@ -226,7 +240,7 @@ namespace TransferCommands
 			{
 				Logger.SetTag(this.session.LogTag);
 				TransferCommand.log.Debug("Calling EndClose()");
-				this.secureSocket.YWnIygfa9T5(asyncResult);
+				this.secureSocket.EndClose(asyncResult);
 			}
 			catch (Exception ex)
 			{
@@ -252,21 +266,36 @@ namespace TransferCommands
 			if (protectionLevel == ProtectionLevel.Private)
 			{
 				TransferCommand.log.Debug("securing data connection");
-				SslContext sslContext = new SslContext(this.site.aGcG8PYNN7(), this.site.FTPConfiguration.XbewZFP6RE(), ConnectionEnd.Server);
-				sslContext.uB5IKMnxt0G(true);
-				sslContext.I4iIKW5N0gy(this.site.kWHGFDOtJr());
-				using (UbwuEm7QTpxKp1DQGwX.ContextScopeFactory.lOFJWsPc0F().FOEJuhshYF())
+				SslContext sslContext = new SslContext(this.site.GetServerFactory(), this.site.FTPConfiguration.GetFtpsCertificate(), ConnectionEnd.Server);
+				sslContext.SetAsServer(true);
+				sslContext.SetCertificates(this.site.GetCertificates());
+				using (ContextScopeFactory.GetInstance().CreateScope())
 				{
-					this.secureSocket.yAPIyhAoa3g = sslContext;
+					this.secureSocket.StartSsl(sslContext);
 				}
 				TransferCommand.log.Debug("secured data connection");
 			}
 			this.dataStream = new SocketStream(this.secureSocket, false);
 			// Compression sits above TLS, so data is compressed before it is encrypted.
-			if (this.session.Dgia0YUtIe())
+			if (this.session.IsPassiveMode())
 			{
 				TransferCommand.log.Debug("Using compression");
 				this.dataStream = this.CreateCompressedStream(this.dataStream);
+			}
+		}
+
+		/// <summary>
+		/// Sizes the data socket's receive buffer, ahead of an upload.
+		/// </summary>
+		protected void SetDataSocketReceiveBufferSize(Socket socket, int size)
+		{
+			try
+			{
+				socket.ReceiveBufferSize = size;
+			}
+			catch (SocketException ex)
+			{
+				TransferCommand.log.Warn("Failed to set receive buffer size: " + ex.Message);
 			}
 		}
 
@@ -274,8 +303,8 @@ namespace TransferCommands
 		protected void RecordBytesUploaded(int bytesUploaded)
 		{
 			this.bytesTransferred += (long)bytesUploaded;
-			this.site.InuGrhYBmD().clQJfTLPig(MonitorCounter.BytesUploaded, MonitorProtocol.FTP, bytesUploaded);
-			int num = this.session.User.yvi21tZiOo().ComputeDelay(bytesUploaded);
+			this.site.GetMonitor().Add(MonitorCounter.BytesUploaded, MonitorProtocol.FTP, bytesUploaded);
+			int num = this.session.User.GetUploadLimiter().ComputeDelay(bytesUploaded);
 			// Sleeps to keep within the user's upload limit; clearing transferring cuts the sleep
 			// short.
 			BandwidthLimiter.SleepWhile(num, ref this.transferring, false);
@@ -285,8 +314,8 @@ namespace TransferCommands
 		protected void RecordBytesDownloaded(int bytesDownloaded)
 		{
 			this.bytesTransferred += (long)bytesDownloaded;
-			this.site.InuGrhYBmD().clQJfTLPig(MonitorCounter.BytesDownloaded, MonitorProtocol.FTP, bytesDownloaded);
-			int num = this.session.User.Uo127HJNbw().ComputeDelay(bytesDownloaded);
+			this.site.GetMonitor().Add(MonitorCounter.BytesDownloaded, MonitorProtocol.FTP, bytesDownloaded);
+			int num = this.session.User.GetDownloadLimiter().ComputeDelay(bytesDownloaded);
 			BandwidthLimiter.SleepWhile(num, ref this.transferring, false);
 		}
 
@@ -298,7 +327,7 @@ namespace TransferCommands
 			this.transferring = false;
 			this.Close(new TransferCancelledException());
 			FtpReply reply = this.CreateResponse(CommandState.AwaitCommand, FTPResponseCode.C_426_ConnectionClosedTransferAborted, MessageID.TransferAborted, new object[0]);
-			this.session.FTPConnection.dST5jFduQT(reply);
+			this.session.FTPConnection.SendResponse(reply);
 			TransferCommand.log.Warn("Transfer cancelled");
 		}
 

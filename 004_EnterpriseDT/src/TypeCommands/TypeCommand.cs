@@ -12,6 +12,11 @@ namespace TypeCommands
 	/// </summary>
 	internal class TypeCommand : FtpCommandBase
 	{
+		internal TypeCommand(Site site)
+			: base(site)
+		{
+		}
+
 		static internal readonly string TypeVerb = "TYPE";
 		static internal string[] TypeVerbs = new string[]{TypeVerb};
 
@@ -32,13 +37,13 @@ namespace TypeCommands
 			if (arg.StartsWith(IMAGE_TYPE)) 
 			{
 				ok = true;
-				connection.SetBinaryTransfer(true);
+				connection.SetCommandBusy(true);
 				arg = IMAGE_TYPE;
 			} 
 			else if (arg.StartsWith(ASCII_TYPE)) 
 			{
 				ok = true;
-				connection.SetBinaryTransfer(false);
+				connection.SetCommandBusy(false);
 				arg = ASCII_TYPE;
 			}
 

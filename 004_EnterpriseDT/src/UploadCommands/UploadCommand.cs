@@ -70,8 +70,8 @@ namespace UploadCommands
 			{
 				bool unique = command.ToUpper() == StouVerb;
 
-				this.context = context;
-				this.context.SetTransferCommand(this);
+				this.session = context;
+				this.session.SetTransferCommand(this);
 
 				// get current file offset position
 				long offset = context.GetTransferOffset();
@@ -258,7 +258,7 @@ namespace UploadCommands
 				}
 
 				// return state
-				FtpReply response = SetRepresentationType();
+				FtpReply response = CreateSocket();
 				if (response != null)
 				{
 					return response;
@@ -274,7 +274,7 @@ namespace UploadCommands
 					if (unique) 
 						requested = workingFilenamePrefix + filename;
 
-					BeginOnceConnected();
+					StartStalledTimeout();
 
 					// report to client
 					return CreateResponse(
@@ -349,7 +349,7 @@ namespace UploadCommands
 				// already handed back by an earlier call.
 				if(outStream != null)
 				{
-					file.CloseNotify(context, outStream, transferredBytes, e);
+					file.CloseNotify(session, outStream, bytesTransferred, e);
 				}
 			}
 			catch (Exception ex)
@@ -371,10 +371,10 @@ namespace UploadCommands
 				// start reading data from data socket
 				SetDataSocketReceiveBufferSize(
 					dataSocket,
-					context.FTPConnection.GetSendBufferSize());
+					session.FTPConnection.GetSendBufferSize());
 
 				dataStream.BeginRead(
-					bytes, 0, bytes.Length,
+					buffer, 0, buffer.Length,
 					new AsyncCallback(this.OnRead),
 					null);
 			}
@@ -388,7 +388,7 @@ namespace UploadCommands
 					FTPResponseCode.C_425_CantOpenDataConnection,
 					MessageID.CantOpenData);
 
-				context.FTPConnection.OnResponseReady(response);
+				session.FTPConnection.SendResponse(response);
 			}
 		}
 		
@@ -402,10 +402,10 @@ namespace UploadCommands
 				// start reading data from data socket
 				SetDataSocketReceiveBufferSize(
 					dataSocket,
-					context.FTPConnection.GetSendBufferSize());
+					session.FTPConnection.GetSendBufferSize());
 
 				dataStream.BeginRead(
-					bytes, 0, bytes.Length,
+					buffer, 0, buffer.Length,
 					new AsyncCallback(this.OnRead),
 					null);
 			}
@@ -418,7 +418,7 @@ namespace UploadCommands
 					FTPResponseCode.C_425_CantOpenDataConnection,
 					MessageID.CantOpenData);
 
-				context.FTPConnection.OnResponseReady(response);
+				session.FTPConnection.SendResponse(response);
 
 				throw;
 			}
@@ -438,9 +438,9 @@ namespace UploadCommands
 		{
 			try
 			{
-				Logger.SetTag(context.LogTag);
+				Logger.SetTag(session.LogTag);
 
-				ThreadBoost();
+				CancelStalledTimeout();
 				
 				// Another thread has closed the file, so finish up
 				if (dataStream == null)
@@ -458,31 +458,31 @@ namespace UploadCommands
 					if (monitorProgress)
 					{
 						// if this is shared file, notify of increased pointer
-						context.MoveTransferPointer(bytesRead);
+						session.MoveTransferPointer(bytesRead);
 					}
 
-					UpdateProgress(bytesRead);
+					RecordBytesUploaded(bytesRead);
 
-					// The next read is issued only from OnWriteCompleted, so the shared bytes
+					// The next read is issued only from OnWriteCompleted, so the shared buffer
 					// buffer is never overwritten while a write is still pending.
 					outStream.BeginWrite(
-						bytes, 0, bytesRead,
+						buffer, 0, bytesRead,
 						new AsyncCallback(this.OnWriteCompleted),
 						bytesRead);
 
 				}
 				else
 				{
-					site.GetStatistics().IncrementCounter(MonitorCounter.FilesUploaded, MonitorProtocol.FTP);
+					site.GetMonitor().Increment(MonitorCounter.FilesUploaded, MonitorProtocol.FTP);
 
 					// The file is closed before the 226 reply is built, so the client is told of
 					// completion only after the data has been flushed.
-					localClose = true;
+					skipSslClose = true;
 					Close(null);
-					log.Info("Closed file {0} after writing {1} bytes", file.GetPath(), transferredBytes);
+					log.Info("Closed file {0} after writing {1} bytes", file.GetPath(), bytesTransferred);
 
 					// ensure response has been sent
-					if (!readyToClose.WaitOne(site.Configuration.TimeoutStalled, false))
+					if (!responseSent.WaitOne(site.Configuration.TimeoutStalled, false))
 					{
 						log.Debug("Timed out waiting for response to be sent");
 					}
@@ -491,9 +491,9 @@ namespace UploadCommands
 						CommandState.AwaitCommand,
 						FTPResponseCode.C_226_ClosingDataConnection,
 						MessageID.TransferComplete,
-						transferLength);
+						file.GetPath());
 
-					context.FTPConnection.OnResponseReady(response);
+					session.FTPConnection.SendResponse(response);
 				}
 			}
 			catch(QuotaException ex)
@@ -508,9 +508,9 @@ namespace UploadCommands
 						CommandState.AwaitCommand,
 						FTPResponseCode.C_552_ExceededStorageAllocation,
 						MessageID.QuotaReached,
-						context.QuotaStorage, ex.QuotaExcess);
+						session.QuotaStorage, ex.QuotaExcess);
 
-					context.FTPConnection.OnResponseReady(response);
+					session.FTPConnection.SendResponse(response);
 				}
 				catch (Exception x)
 				{
@@ -529,7 +529,7 @@ namespace UploadCommands
 						FTPResponseCode.C_426_ConnectionClosedTransferAborted,
 						MessageID.TransferAborted);
 
-					context.FTPConnection.OnResponseReady(response);
+					session.FTPConnection.SendResponse(response);
 				}
 				catch (Exception x)
 				{
@@ -547,7 +547,7 @@ namespace UploadCommands
 		{
 			try
 			{
-				Logger.SetTag(context.LogTag);
+				Logger.SetTag(session.LogTag);
 
 				// if we were closed already, don't EndWrite()
 				if (outStream == null)
@@ -558,15 +558,15 @@ namespace UploadCommands
 
 				outStream.EndWrite(ar);
 
-				// When keepTransferring is false no further read is issued and the transfer stays
+				// When transferring is false no further read is issued and the transfer stays
 				// idle; no reply is sent from here.
-				if (keepTransferring)
+				if (transferring)
 				{
 					// read more...
-					BeginOnceConnected();
+					StartStalledTimeout();
 
 					dataStream.BeginRead(
-						bytes, 0, bytes.Length,
+						buffer, 0, buffer.Length,
 						new AsyncCallback(this.OnRead),
 						null);
 				}
@@ -588,7 +588,7 @@ namespace UploadCommands
 						FTPResponseCode.C_426_ConnectionClosedTransferAborted,
 						MessageID.TransferAborted);
 
-					context.FTPConnection.OnResponseReady(response);
+					session.FTPConnection.SendResponse(response);
 				}
 				catch (Exception x)
 				{

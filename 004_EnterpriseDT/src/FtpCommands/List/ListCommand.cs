@@ -114,8 +114,8 @@ namespace FtpCommands.List
 			// together before the data connection is opened.
 			lock (state)
 			{
-				this.state = state;
-				this.state.SetTransferCommand(this);
+				this.session = state;
+				this.session.SetTransferCommand(this);
 				this.cmdName = commandName;
 				// Any verb other than NLST produces long-form lines; NLST always produces names
 				// only.
@@ -228,7 +228,7 @@ namespace FtpCommands.List
 					return opensocketresp;
 				}
 
-				LogData();
+				StartStalledTimeout();
 
 				string responseDataType = state.IsCommandBusy() ? "BINARY" : "ASCII";
 
@@ -246,8 +246,8 @@ namespace FtpCommands.List
 			{
 				// The data stream is wrapped using the control connection's current TLS stream, if
 				// there is one, before the first line is written.
-				CreateSSLStream(sct, state.FTPConnection.GetCurrentSSLStream());
-				EndMethodActivity();
+				InitDataStream(sct, session.FTPConnection.GetDataProtectionLevel());
+				CancelStalledTimeout();
 				SendListing();
 			}
 			catch (System.Exception ex)
@@ -255,7 +255,7 @@ namespace FtpCommands.List
 				// The 425 reply is queued before rethrowing, so the client still gets an answer
 				// when the caller handles the exception.
 				FtpReply resp = CreateResponse(CommandState.AwaitCommand, FTPResponseCode.C_425_CantOpenDataConnection, MessageID.CantOpenData);
-				state.FTPConnection.AddResponse(resp);
+				session.FTPConnection.SendResponse(resp);
 				throw;
 			}
 		}
@@ -269,8 +269,8 @@ namespace FtpCommands.List
 		{
 			try
 			{
-				CreateSSLStream(sct, state.FTPConnection.GetCurrentSSLStream());
-				EndMethodActivity();
+				InitDataStream(sct, session.FTPConnection.GetDataProtectionLevel());
+				CancelStalledTimeout();
 				SendListing();
 			}
 			catch (Exception e)
@@ -282,7 +282,7 @@ namespace FtpCommands.List
 					logger.Error("" + e.Message, e);
 					Close(e);
 					FtpReply resp = CreateResponse(CommandState.AwaitCommand, FTPResponseCode.C_425_CantOpenDataConnection, MessageID.CantOpenData);
-					state.FTPConnection.AddResponse(resp);
+					session.FTPConnection.SendResponse(resp);
 					return;
 				}
 				catch (Exception exc)
@@ -299,7 +299,7 @@ namespace FtpCommands.List
 		/// <returns>Output stream.</returns>
 		internal override Stream CreateCompressedStream(Stream outstm)
 		{
-			return new ZOutputStream(DirSocket, state.GetBufferSize());
+			return new ZOutputStream(dataStream, session.GetBufferSize());
 		}
 
 		/// <summary>
@@ -323,13 +323,13 @@ namespace FtpCommands.List
 				var item = vinfoList[listOffset++];
 				string getListedLine = GetFileLine(item);
 				byte[] byteData = encoding.GetBytes(getListedLine + "\r\n");
-				LogData();
+				StartStalledTimeout();
 
 				if (logger.DebugEnabled)
 				{
 					logger.Debug("Sending {0} listing lines", vinfoList.Count);
 				}
-				DirSocket.BeginWrite(byteData, 0, byteData.Length, new AsyncCallback(OnListingLineSent), null);
+				dataStream.BeginWrite(byteData, 0, byteData.Length, new AsyncCallback(OnListingLineSent), null);
 			}
 			else
 			{
@@ -338,12 +338,12 @@ namespace FtpCommands.List
 				// queued only after the wait, or after the stall timeout, so it is not sent ahead
 				// of the close.
 				Close(null);
-				if (!succToSend.WaitOne(site.Configuration.TimeoutStalled, false))
+				if (!responseSent.WaitOne(site.Configuration.TimeoutStalled, false))
 				{
 					logger.Warn("Timed out waiting for response to be sent");
 				}
-				FtpReply resp = CreateResponse(CommandState.AwaitCommand, FTPResponseCode.C_226_ClosingDataConnection, MessageID.TransferComplete, commandName);
-				state.FTPConnection.AddResponse(resp);
+				FtpReply resp = CreateResponse(CommandState.AwaitCommand, FTPResponseCode.C_226_ClosingDataConnection, MessageID.TransferComplete, cmdName);
+				session.FTPConnection.SendResponse(resp);
 			}
 		}
 
@@ -361,7 +361,7 @@ namespace FtpCommands.List
 			if (site.FTPConfiguration.GetListingFormat() == ListingFormat.WINDOWS)
 			{
 				sb = new StringBuilder();
-				sb.Append(item.LastWriteTime.ToString(FORMATSTRING_WINDOWS, state.GetCulture()));
+				sb.Append(item.LastWriteTime.ToString(FORMATSTRING_WINDOWS, session.GetCulture()));
 				string sizeOrDir = "";
 				string lengthVal = "";
 
@@ -391,7 +391,7 @@ namespace FtpCommands.List
 
 			DateTime lastwr = item.LastWriteTime;
 			string dateformat = lastwr.Year < currentyear ? FORMATSTRING_UNIX_MONTHS : FORMATSTRING_UNIX_TIMES;
-			string date = lastwr.ToString(dateformat, state.GetCulture());
+			string date = lastwr.ToString(dateformat, session.GetCulture());
 
 			string owner = site.UserManager.GetUserNameByID(item.OwnerID);
 			string group = site.UserManager.GetGroupNameByID(item.GroupID);
@@ -415,30 +415,30 @@ namespace FtpCommands.List
 		{
 			// The callback runs on a pool thread, so the session log tag is set here and cleared
 			// in finally.
-			Logger.SetTag(state.LogTag);
+			Logger.SetTag(session.LogTag);
 
 			try
 			{
-				EndMethodActivity();
+				CancelStalledTimeout();
 
 				// The stream can be closed by another path, such as an abort, before this callback
 				// runs.
-				if (DirSocket == null)
+				if (dataStream == null)
 				{
 					throw new System.IO.IOException("Stream closed - EndWrite failed");
 				}
-				DirSocket.EndWrite(ar);
+				dataStream.EndWrite(ar);
 
-				// The next line is sent only while streamSending remains set. When it is cleared,
+				// The next line is sent only while transferring remains set. When it is cleared,
 				// the listing stops early but still ends with the usual close and 226.
-				if ((listOffset < vinfoList.Count) && streamSending)
+				if ((listOffset < vinfoList.Count) && transferring)
 				{
 					VirtualFileInfo fileinfo = vinfoList[listOffset++];
 					string getListedLine = GetFileLine(fileinfo);
 					byte[] byteData = encoding.GetBytes(getListedLine + "\r\n");
-					LogData();
+					StartStalledTimeout();
 
-					DirSocket.BeginWrite(byteData, 0, byteData.Length, new AsyncCallback(OnListingLineSent), null);
+					dataStream.BeginWrite(byteData, 0, byteData.Length, new AsyncCallback(OnListingLineSent), null);
 				}
 				else
 				{
@@ -447,12 +447,12 @@ namespace FtpCommands.List
 						logger.Debug("Sent {0} listing line(s)", listOffset);
 					}
 					Close(null);
-					if (!succToSend.WaitOne(site.Configuration.TimeoutStalled, false))
+					if (!responseSent.WaitOne(site.Configuration.TimeoutStalled, false))
 					{
 						logger.Warn("Timed out waiting for response to be sent");
 					}
-					FtpReply resp = CreateResponse(CommandState.AwaitCommand, FTPResponseCode.C_226_ClosingDataConnection, MessageID.TransferComplete, commandName);
-					state.FTPConnection.AddResponse(resp);
+					FtpReply resp = CreateResponse(CommandState.AwaitCommand, FTPResponseCode.C_226_ClosingDataConnection, MessageID.TransferComplete, cmdName);
+					session.FTPConnection.SendResponse(resp);
 				}
 			}
 			catch (Exception exc)
@@ -464,7 +464,7 @@ namespace FtpCommands.List
 					logger.Error("" + exc.Message, exc);
 					Close(exc);
 					FtpReply resp = CreateResponse(CommandState.AwaitCommand, FTPResponseCode.C_426_ConnectionClosedTransferAborted, MessageID.TransferAborted);
-					state.FTPConnection.AddResponse(resp);
+					session.FTPConnection.SendResponse(resp);
 				}
 				catch (Exception e)
 				{

@@ -22,6 +22,10 @@ namespace FtpCommands.Shared
 		/// </summary>
 		private Logger logger = Logger.GetLogger("MDTMCommand");
 
+		internal FileTimeCommandBase(Site site) : base(site)
+		{
+		}
+
 		internal FtpReply SetModifiedTime(FtpSession state, string param, string param2, string modtime, string folder)
 		{
 			try

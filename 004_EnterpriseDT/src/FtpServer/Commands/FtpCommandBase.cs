@@ -48,6 +48,22 @@ namespace FtpServer.Commands
 			this.validStates = validStates;
 		}
 
+		/// <summary>
+		/// A logged-in command that may come before a data transfer's command.
+		/// </summary>
+		internal FtpCommandBase(Site site)
+			: this(site, true, CommandState.AwaitCommand, CommandState.AwaitPassiveTransfer, CommandState.AwaitActiveTransfer)
+		{
+		}
+
+		/// <summary>
+		/// Whether the command left a data transfer running, which holds off the idle timeout.
+		/// </summary>
+		internal virtual bool TransferringData()
+		{
+			return false;
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal virtual bool IsEnabled()
 		{
@@ -93,7 +109,7 @@ namespace FtpServer.Commands
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected Messages.IMessageTranslator GetServerContext()
 		{
-			return site.Server.y1Ay4Zq9Xk();
+			return site.Server.GetMessageTranslator();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -142,19 +158,19 @@ namespace FtpServer.Commands
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public FtpReplies.FtpReply CreateResponse(CommandState commandState, FTPResponseCode responseCode, MessageID messageID, params object[] messageArgs)
 		{
-			return new FtpReplies.FtpReply(site.Server.y1Ay4Zq9Xk(), commandState, responseCode, messageID, messageArgs);
+			return new FtpReplies.FtpReply(site.Server.GetMessageTranslator(), commandState, responseCode, messageID, messageArgs);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public FtpReplies.FtpReply CreateResponse(CommandState commandState, FTPResponseCode fTPResponseCode, bool disconnect, MessageID messageID, params object[] messageArgs)
 		{
-			return new FtpReplies.FtpReply(site.Server.y1Ay4Zq9Xk(), commandState, fTPResponseCode, disconnect, messageID, messageArgs);
+			return new FtpReplies.FtpReply(site.Server.GetMessageTranslator(), commandState, fTPResponseCode, disconnect, messageID, messageArgs);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public FtpReplies.FtpReply CreateSecureResponse(CommandState commandState, FTPResponseCode responseCode, bool disconnect, SecurityAction securityAction, MessageID messageID, params object[] messageArgs)
 		{
-			return new FtpReplies.FtpReply(site.Server.y1Ay4Zq9Xk(), commandState, responseCode, disconnect, securityAction, messageID, messageArgs);
+			return new FtpReplies.FtpReply(site.Server.GetMessageTranslator(), commandState, responseCode, disconnect, securityAction, messageID, messageArgs);
 		}
 	}
 }

@@ -144,6 +144,22 @@ namespace FtpServer.Connections
 		}
 
 		/// <summary>
+		/// The size of the buffers this connection reads with, which data connections follow.
+		/// </summary>
+		internal int GetSendBufferSize()
+		{
+			return receiveData.Length;
+		}
+
+		/// <summary>
+		/// Whether the session has ended (QUIT, or a reply that closes it).
+		/// </summary>
+		private bool TestQuit()
+		{
+			return session.GetState() == CommandState.Closed;
+		}
+
+		/// <summary>
 		/// Details the protocol used to communicate with the client. 
 		/// </summary>
 		/// <returns>
@@ -228,7 +244,7 @@ namespace FtpServer.Connections
 			session.RecordStartTime();
 
 			// send Okay command
-			FtpReply response = commandProcessorInternal.Begin();
+			FtpReply response = commandProcessorInternal.Welcome();
 			// The greeting goes out before the first receive is posted, so the client sees it
 			// before any of its commands are handled.
 			SendResponse(response);
@@ -266,7 +282,7 @@ namespace FtpServer.Connections
 			{
 				// The command processor is closed and the connection is deregistered before the
 				// session is closed, so no new command reaches a session being torn down.
-				commandProcessorInternal.Close();
+				commandProcessorInternal.ClearCommands();
 
 				// remove connection from list
 				Server.RemoveConnection(this);
@@ -603,7 +619,7 @@ namespace FtpServer.Connections
 					lock (sendLock) 
 					{
 						// execute the command
-						context = commandProcessorInternal.Execute(cmdLine);
+						context = commandProcessorInternal.Command(cmdLine);
 						// Execute and the reply both happen under sendLock, so replies to
 						// different commands are not interleaved.
 						log.Debug("Processed command " + msg);

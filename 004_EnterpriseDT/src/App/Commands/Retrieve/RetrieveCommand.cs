@@ -11,10 +11,10 @@ using Directories2;
 using FtpReplies;
 using FtpSessions;
 using TransferCommands;
-using Ftp = EnterpriseDT.Net.FtpServer.Ftp;
 
 namespace App.Commands.Retrieve
 {
+	using Ftp = EnterpriseDT.Net.FtpServer.Ftp;
 	/// <summary>
 	/// Sends a stored file to the client over the data connection. The file is read into a buffer
 	/// asynchronously and each chunk is written before the next read is started, so only one chunk
@@ -45,8 +45,8 @@ namespace App.Commands.Retrieve
 		{
 			lock (aSession)
 			{
-				mSession = aSession;
-				mSession.SetTransferCommand(this);
+				session = aSession;
+				session.SetTransferCommand(this);
 				// The restart offset applies to this transfer only. It is cleared right after it
 				// is read, so a later RETR starts from zero unless a new offset is set first.
 				long restartPos = aSession.GetTransferOffset();
@@ -111,12 +111,12 @@ namespace App.Commands.Retrieve
 
 				// The hook can end the command with its own reply, in which case the data transfer
 				// never starts.
-				FtpReply response = OnAfterTransferOpen();
+				FtpReply response = CreateSocket();
 				if (response != null)
 					return response;
 
 				// transfer starting, reset byte counter
-				OnAboutToTransfer();
+				StartStalledTimeout();
 
 				return CreateResponse(Ftp.CommandState.Transferring, 
 					Ftp.FTPResponseCode.C_150_FileStatusOK,
@@ -135,7 +135,7 @@ namespace App.Commands.Retrieve
 		{
 			// Close can be reached from more than one callback path. The flag keeps the stream and
 			// base resources from being closed twice.
-			if (mClosed)
+			if (closed)
 			{
 				log.Debug("Close() called (already closed)");
 				return;
@@ -156,7 +156,7 @@ namespace App.Commands.Retrieve
 
 			base.Close();
 
-			mClosed = true;
+			closed = true;
 		}		
 			
 		private void NotifyOfClose(Exception 	aXcption)
@@ -167,7 +167,7 @@ namespace App.Commands.Retrieve
 				// The file is told how many bytes were sent and which exception ended the
 				// transfer; a null exception means it finished normally. This only happens while
 				// the stream is still set, and clearing it afterwards stops a second notification.
-				if (mStream != null) mFile.NotifyOfStreamClosure(mSession, mStream, this.mTotalBytesTransferred, aXcption);
+				if (mStream != null) mFile.NotifyOfStreamClosure(session, mStream, this.bytesTransferred, aXcption);
 			}
 			catch (Exception e)
 			{
@@ -184,12 +184,12 @@ namespace App.Commands.Retrieve
 		{
 			try
 			{
-				initDataSocket(aSocket, mSession.FTPConnection.DataSecMgr());
+				InitDataStream(aSocket, session.FTPConnection.GetDataProtectionLevel());
 			
 				// start rec loop
-				WaitToRead();
+				CancelStalledTimeout();
 				
-				mStream.BeginRead(m_fileBuff, 0, m_fileBuff.Length, new AsyncCallback(OnReadCompleted), null);
+				mStream.BeginRead(buffer, 0, buffer.Length, new AsyncCallback(OnReadCompleted), null);
 			}
 			catch (Exception e)
 			{
@@ -202,7 +202,7 @@ namespace App.Commands.Retrieve
 				FtpReply response = CreateResponse(Ftp.CommandState.AwaitCommand, Ftp.FTPResponseCode.C_425_CantOpenDataConnection
 					, MessageID.CantOpenData, new Object[0]);
 				
-				mSession.FTPConnection.Output(response);
+				session.FTPConnection.SendResponse(response);
 			}
 		}
 		
@@ -215,12 +215,12 @@ namespace App.Commands.Retrieve
 		{
 			try
 			{
-				initDataSocket(aSocket, mSession.FTPConnection.DataSecMgr());
+				InitDataStream(aSocket, session.FTPConnection.GetDataProtectionLevel());
 			
 				// start rec loop
-				WaitToRead();
+				CancelStalledTimeout();
 				
-				mStream.BeginRead(m_fileBuff, 0, m_fileBuff.Length, new AsyncCallback(OnReadCompleted), null);
+				mStream.BeginRead(buffer, 0, buffer.Length, new AsyncCallback(OnReadCompleted), null);
 			}
 			catch (Exception)
 			{
@@ -228,7 +228,7 @@ namespace App.Commands.Retrieve
 				FtpReply response = CreateResponse(Ftp.CommandState.AwaitCommand, Ftp.FTPResponseCode.C_425_CantOpenDataConnection
 					, MessageID.CantOpenData, new Object[0]);
 				
-				mSession.FTPConnection.Output(response);
+				session.FTPConnection.SendResponse(response);
 				// Unlike StartTransfer, this path does not close anything itself. It rethrows so
 				// that the caller deals with cleanup after the client has been sent the 425 reply.
 				throw;
@@ -241,20 +241,20 @@ namespace App.Commands.Retrieve
 		{
 			// The argument passed in is not used. The compressing stream always wraps the current
 			// transfer stream and uses the session buffer size.
-			return new ZOutputStream(m_TransferStream, mSession.GetBufferSize());
+			return new ZOutputStream(dataStream, session.GetBufferSize());
 		}
 		
 		internal void OnWriteCompleted(IAsyncResult ar)
 		{
 			try
 			{
-				Logger.SetTag(mSession.LogTag);
+				Logger.SetTag(session.LogTag);
 
 				// we are reading from 1 stream and writing to another, 
 				// both in a state of unrest. This little lock prevents
 				// the close cleaning up when THIS data's waiting to be
 				// sent. Nice kludge.
-				WaitToRead();
+				CancelStalledTimeout();
 
 				// The write callback receives the byte count through its state object, because
 				// EndWrite does not return how many bytes were written.
@@ -263,16 +263,16 @@ namespace App.Commands.Retrieve
 				// The transfer stream may have been cleared by a concurrent close. Throwing here
 				// sends the request through the abort path instead of failing with a null
 				// reference.
-				if (m_TransferStream == null)
+				if (dataStream == null)
 					throw new IOException("Stream closed - EndWrite failed");
 
-				m_TransferStream.EndWrite(ar);
+				dataStream.EndWrite(ar);
 
-				AfterDataSent(bufBytes);
+				RecordBytesDownloaded(bufBytes);
 
 				// receive more bytes, if not told to stop
-				if (mSenderShouldContinue)
-					mStream.BeginRead(m_fileBuff, 0, m_fileBuff.Length, new AsyncCallback(OnReadCompleted), null);
+				if (transferring)
+					mStream.BeginRead(buffer, 0, buffer.Length, new AsyncCallback(OnReadCompleted), null);
 				else
 					log.Warn("Instructed to stop transferring");
 			}
@@ -287,7 +287,7 @@ namespace App.Commands.Retrieve
 					FtpReply response = CreateResponse(Ftp.CommandState.AwaitCommand, Ftp.FTPResponseCode.C_426_ConnectionClosedTransferAborted
 						, MessageID.TransferAborted, new Object[0]);
 				
-					mSession.FTPConnection.Output(response);
+					session.FTPConnection.SendResponse(response);
 				}
 				catch (Exception exception)
 				{
@@ -302,7 +302,7 @@ namespace App.Commands.Retrieve
 		{
 			try
 			{
-				Logger.SetTag(mSession.LogTag);
+				Logger.SetTag(session.LogTag);
 
 				// check got bytes
 				int bufBytes = mStream.EndRead(ar);
@@ -311,9 +311,9 @@ namespace App.Commands.Retrieve
 				if (bufBytes > 0)
 				{
 					// start writing
-					OnAboutToTransfer();
+					StartStalledTimeout();
 
-					m_TransferStream.BeginWrite(m_fileBuff, 0, bufBytes, new AsyncCallback(OnWriteCompleted), bufBytes);
+					dataStream.BeginWrite(buffer, 0, bufBytes, new AsyncCallback(OnWriteCompleted), bufBytes);
 				}
 				else
 				{
@@ -323,16 +323,16 @@ namespace App.Commands.Retrieve
 					// finished - close connection wait a bit for response to be sent then close
 					Close(null);
 
-					log.Info("Closed file {0} after reading {1} bytes", new Object[]{mFile.GetFullPathName(), mTotalBytesTransferred});
+					log.Info("Closed file {0} after reading {1} bytes", new Object[]{mFile.GetFullPathName(), bytesTransferred});
 
 					// if we get back to the main input loop the response will have arrived
-					if (!SenderHasFinished.WaitOne(site.Configuration.TimeoutStalled, false))
+					if (!responseSent.WaitOne(site.Configuration.TimeoutStalled, false))
 						log.Warn("Timed out waiting for response to be sent");
 
 					FtpReply response = CreateResponse(Ftp.CommandState.AwaitCommand, Ftp.FTPResponseCode.C_226_ClosingDataConnection
-						, MessageID.TransferComplete, new Object[]{mDisplayPath});
+						, MessageID.TransferComplete, new Object[]{mFile.GetFullPathName()});
 				
-					mSession.FTPConnection.Output(response);
+					session.FTPConnection.SendResponse(response);
 				}
 			}
 			catch (Exception e)
@@ -346,7 +346,7 @@ namespace App.Commands.Retrieve
 					FtpReply response = CreateResponse(Ftp.CommandState.AwaitCommand, Ftp.FTPResponseCode.C_426_ConnectionClosedTransferAborted
 						, MessageID.TransferAborted, new Object[0]);
 				
-					mSession.FTPConnection.Output(response);
+					session.FTPConnection.SendResponse(response);
 				}
 				catch (Exception exception)
 				{

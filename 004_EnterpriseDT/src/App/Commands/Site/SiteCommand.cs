@@ -9,11 +9,11 @@ using FtpReplies;
 using FtpServer.Commands;
 using FtpSessions;
 using SiteCommands2;
-using Ftp = EnterpriseDT.Net.FtpServer.Ftp;
 
 
 namespace App.Commands.Site
 {
+	using Ftp = EnterpriseDT.Net.FtpServer.Ftp;
 	/// <summary>
 	/// Passes the SITE arguments to the plugin command processor and returns that processor's
 	/// string result in a 200 reply.

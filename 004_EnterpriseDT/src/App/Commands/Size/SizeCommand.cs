@@ -7,10 +7,10 @@ using Directories2;
 using FtpReplies;
 using FtpServer.Commands;
 using FtpSessions;
-using Ftp = EnterpriseDT.Net.FtpServer.Ftp;
 
 namespace App.Commands.Size
 {
+	using Ftp = EnterpriseDT.Net.FtpServer.Ftp;
 	
 	/// <summary>
 	/// Answers SIZE with the file length as reported by the virtual file system. Error replies keep

@@ -5,10 +5,10 @@ using FtpCommandProcessing;
 using FtpReplies;
 using FtpServer.Commands;
 using FtpSessions;
-using Ftp = EnterpriseDT.Net.FtpServer.Ftp;
 
 namespace App.Commands.Status
 {
+	using Ftp = EnterpriseDT.Net.FtpServer.Ftp;
 	/// <summary>
 	/// Answers STAT with the processor name and a formatted status for the session.
 	/// </summary>
@@ -21,8 +21,7 @@ namespace App.Commands.Status
 		internal static String[] Aliases = { verb };	
 
 		/// <summary>
-		/// Nothing shown assigns this field. Process reads it directly, so it has to be set before
-		/// a STAT command arrives.
+		/// The processor whose name and session status STAT reports.
 		/// </summary>
 		private CommandProcessor m_processor;
 
@@ -31,10 +30,15 @@ namespace App.Commands.Status
 		{
 		}
 
+		internal StatusCommand(EnterpriseDT.Net.FtpServer.Core.Site aSite, CommandProcessor processor) : this(aSite)
+		{
+			m_processor = processor;
+		}
+
 		internal override FtpReply Process(FtpSession aSession, String commandString, String params_Renamed)
 		{
 			return CreateResponse(Ftp.CommandState.AwaitCommand, Ftp.FTPResponseCode.C_211_SystemStatus
-				, MessageID.Status, new Object[] {m_processor.GetName(), m_processor.GetFormattedStatus(aSession)});
+				, MessageID.Status, new Object[] {m_processor.ProductPrefix(), m_processor.STATStatus(aSession)});
 		}
 	}
 }

@@ -16,6 +16,11 @@ using EnterpriseDT.Net.FtpServer;
     // Documented in http://en.wikipedia.org/wiki/List_of_FTP_commands
     internal class MakeDirectoryCommand : FtpCommandBase
     {
+        internal MakeDirectoryCommand(Site site)
+            : base(site)
+        {
+        }
+
         private Logger log = Logger.GetLogger("MKDCommand");
 
         private static readonly string MkdVerb = "MKD";

@@ -15,6 +15,11 @@ using EnterpriseDT.Net.FtpServer.FileSystem;
     // Documented in http://en.wikipedia.org/wiki/List_of_FTP_commands
     internal class PasswordCommand : FtpCommandBase
     {
+        internal PasswordCommand(Site site)
+            : base(site, false, CommandState.AwaitPassword)
+        {
+        }
+
         private Logger log = Logger.GetLogger("PASSCommand");
 
         private static readonly string PassVerb = "PASS";
@@ -34,7 +39,7 @@ using EnterpriseDT.Net.FtpServer.FileSystem;
                 // If max anonymous connections exceeded and this is anonymous, fail the login
                 if (session.IsAnonymous)
                 {
-                    if (!site.FTPConfiguration.IsAnonymousEnabled())
+                    if (!site.FTPConfiguration.AnonymousEnabled())
                     {
                         log.Debug("Anonymous login failed because anonymous is disabled");
                         allowed = false;
@@ -45,8 +50,8 @@ using EnterpriseDT.Net.FtpServer.FileSystem;
                         // shared by all anonymous clients.
                         FtpUser user = site.UserManager.GetAnonymousUser(site);
                         // Check if too many anonymous logins are active
-                        if (site.FTPConfiguration.GetMaxAnonymousConnections() > 0 &&
-                            site.CountUserSessions(user.GetKey()) >= site.FTPConfiguration.GetMaxAnonymousConnections())
+                        if (site.FTPConfiguration.AnonymousMaxConnections() > 0 &&
+                            site.CountUserSessions(user.GetKey()) >= site.FTPConfiguration.AnonymousMaxConnections())
                         {
                             log.Debug("Anonymous login failed because max anonymous connections exceeded");
                             allowed = false;
@@ -61,16 +66,16 @@ using EnterpriseDT.Net.FtpServer.FileSystem;
                     String userDescription = session.User == null ? "no user" : "anonymous user";
                     log.Info("Login failed: {0} (Remote IP={1})",
                         userDescription,
-                        session.FTPConnection.GetRemoteEndPoint().Address);
+                        session.FTPConnection.ClientAddress().Address);
                     // Failed logins are counted before any ban decision so the counter includes
                     // logins that end in a ban.
                     site.GetMonitor().Increment(MonitorCounter.FailedLogins, MonitorProtocol.FTP);
                     // Automatically ban IP address
                     if (session.GetListener().IsAutoBanEnabled() &&
-                        site.AutoBanner.RegisterFailure(session.FTPConnection.GetRemoteEndPoint().Address))
+                        site.AutoBanner.RegisterFailure(session.FTPConnection.ClientAddress().Address))
                     {
                         site.GetMonitor().Increment(MonitorCounter.AutoBanBlocks, session.GetListener().Protocol.ToMonitorProtocol());
-                        log.Warn("IP address {0} banned - disconnecting", session.FTPConnection.GetRemoteEndPoint().Address.ToString());
+                        log.Warn("IP address {0} banned - disconnecting", session.FTPConnection.ClientAddress().Address.ToString());
                         return CreateResponse(CommandState.Closed, FTPResponseCode.C_421_ServiceNotAvailable, true,
                             MessageID.ServiceNotAvailable);
                     }
@@ -80,7 +85,7 @@ using EnterpriseDT.Net.FtpServer.FileSystem;
                         session.GetLoginAttempts() >= site.Configuration.MaxLoginAttempts)
                     {
                         log.Warn("Exceeded maximum permitted login attempts ({0}) from {1}",
-                            null, site.Configuration.MaxLoginAttempts, session.FTPConnection.GetRemoteEndPoint().Address);
+                            null, site.Configuration.MaxLoginAttempts, session.FTPConnection.ClientAddress().Address);
                         return CreateResponse(CommandState.Closed, FTPResponseCode.C_421_ServiceNotAvailable, true,
                             MessageID.ServiceNotAvailable);
                     }
@@ -93,7 +98,7 @@ using EnterpriseDT.Net.FtpServer.FileSystem;
                 if (session.Site.IPFilter.GetFilterAction(session.RemoteEndPoint.Address, session.User.UserID) ==
                     EnterpriseDT.Net.Ftp.FtpFilterAction.Deny)
                 {
-                    log.Warn("IP address {0} not allowed by filter: {1}", session.FTPConnection.GetRemoteEndPoint().Address.ToString(),
+                    log.Warn("IP address {0} not allowed by filter: {1}", session.FTPConnection.ClientAddress().Address.ToString(),
                         session.Site.IPFilter.Reason);
                     return CreateResponse(CommandState.Closed, FTPResponseCode.C_421_ServiceNotAvailable, true,
                         MessageID.ServiceNotAvailable);
@@ -107,7 +112,7 @@ using EnterpriseDT.Net.FtpServer.FileSystem;
                     log.Info("Anonymous user entered password '{0}'", session.Password);
                 }
                 // Reset autoban failed attempts
-                site.AutoBanner.Reset(session.FTPConnection.GetRemoteEndPoint().Address);
+                site.AutoBanner.Reset(session.FTPConnection.ClientAddress().Address);
 
                 // Validate home directory exists and user has rights to change to it
                 using (var impersonation = session.Impersonate())
@@ -134,8 +139,8 @@ using EnterpriseDT.Net.FtpServer.FileSystem;
                         String failureMessage = string.Format(failureFormat, session.User.UserName,
                             session.HomeDirectory, session.HomeDirectory != null ? session.HomeDirectory.GetRealPath(session) : null);
                         log.Info("Login failed: {0} (Remote IP={1})",
-                            failureMessage, session.FTPConnection.GetRemoteEndPoint().Address);
-                        site.Server.TriggerManager.FireLoginFailed(session, new ServerException("Login failed: {0} (Remote IP={1})", failureMessage, session.FTPConnection.GetRemoteEndPoint().Address));
+                            failureMessage, session.FTPConnection.ClientAddress().Address);
+                        site.Server.TriggerManager.FireLoginFailed(session, new ServerException("Login failed: {0} (Remote IP={1})", failureMessage, session.FTPConnection.ClientAddress().Address));
                         // A home directory failure fires the login-failed trigger but is not
                         // counted toward auto-ban or the failed-login counter.
                         return CreateResponse(CommandState.AwaitUser, FTPResponseCode.C_530_NotLoggedIn,
@@ -156,15 +161,15 @@ using EnterpriseDT.Net.FtpServer.FileSystem;
                 // A failed authentication and any other error take this path, which mirrors the
                 // no-user branch above plus a trigger event.
                 log.Info("Login failed: {0} (Remote IP={1})", e.Message,
-                    session.FTPConnection.GetRemoteEndPoint().Address);
+                    session.FTPConnection.ClientAddress().Address);
                 site.GetMonitor().Increment(MonitorCounter.FailedLogins, MonitorProtocol.FTP);
                 site.Server.TriggerManager.FireLoginFailed(session, e);
                 // Automatically ban IP address
                 if (session.GetListener().IsAutoBanEnabled() &&
-                    site.AutoBanner.RegisterFailure(session.FTPConnection.GetRemoteEndPoint().Address))
+                    site.AutoBanner.RegisterFailure(session.FTPConnection.ClientAddress().Address))
                 {
                     site.GetMonitor().Increment(MonitorCounter.AutoBanBlocks, session.GetListener().Protocol.ToMonitorProtocol());
-                    log.Warn("IP address {0} banned - disconnecting", session.FTPConnection.GetRemoteEndPoint().Address.ToString());
+                    log.Warn("IP address {0} banned - disconnecting", session.FTPConnection.ClientAddress().Address.ToString());
                     return CreateResponse(CommandState.Closed, FTPResponseCode.C_421_ServiceNotAvailable, true,
                         MessageID.ServiceNotAvailable);
                 }
@@ -172,7 +177,7 @@ using EnterpriseDT.Net.FtpServer.FileSystem;
                     session.GetLoginAttempts() >= site.Configuration.MaxLoginAttempts)
                 {
                     log.Warn("Exceeded maximum permitted login attempts ({0}) from {1}",
-                        null, site.Configuration.MaxLoginAttempts, session.FTPConnection.GetRemoteEndPoint().Address);
+                        null, site.Configuration.MaxLoginAttempts, session.FTPConnection.ClientAddress().Address);
                     return CreateResponse(CommandState.Closed, FTPResponseCode.C_421_ServiceNotAvailable, true,
                         MessageID.ServiceNotAvailable);
                 }

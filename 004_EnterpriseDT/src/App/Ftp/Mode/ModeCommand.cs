@@ -12,6 +12,11 @@ using EnterpriseDT.Util.Debug;
     // Documented in http://en.wikipedia.org/wiki/List_of_FTP_commands
     internal class ModeCommand : FtpCommandBase
     {
+        internal ModeCommand(Site site)
+            : base(site)
+        {
+        }
+
         internal static readonly string ModeVerb = "MODE";
         internal static string[] Verbs = { ModeVerb };
 

@@ -11,6 +11,11 @@ using EnterpriseDT.Util.Debug;
     // Documented in http://en.wikipedia.org/wiki/List_of_FTP_commands
     internal class NoopCommand : FtpCommandBase
     {
+        internal NoopCommand(Site site)
+            : base(site, false, CommandState.AwaitUser, CommandState.AwaitAuth, CommandState.PromptForSecureConnection, CommandState.AwaitPassword, CommandState.AwaitCommand, CommandState.AwaitPassiveTransfer, CommandState.AwaitActiveTransfer, CommandState.Rename)
+        {
+        }
+
         /// <summary>
         /// NOOP only proves the control connection is alive, so it changes no session state.
         /// </summary>

@@ -13,6 +13,11 @@ using EnterpriseDT.Util.Debug;
     // Documented in http://en.wikipedia.org/wiki/List_of_FTP_commands
     internal class OptsCommand : FtpCommandBase
     {
+        internal OptsCommand(Site site)
+            : base(site, false, CommandState.AwaitUser, CommandState.AwaitAuth, CommandState.PromptForSecureConnection, CommandState.AwaitPassword, CommandState.AwaitCommand, CommandState.AwaitPassiveTransfer, CommandState.AwaitActiveTransfer)
+        {
+        }
+
         private Logger log = Logger.GetLogger("OPTSCommand");
 
         internal static readonly string OptsVerb = "OPTS";
@@ -82,7 +87,7 @@ using EnterpriseDT.Util.Debug;
                             log.Error("Invalid LEVEL '{0}'", null, options[3]);
                             return CreateResponse(CommandState.AwaitCommand, FTPResponseCode.C_501_SyntaxErrorInParameters, MessageID.OptsInvalid, options[3]);
                         }
-                        session.SetCompressionLevel(level);
+                        session.SetBufferSize(level);
                         log.Debug("Setting compression level to '{0}'", level);
                         return CreateResponse(CommandState.AwaitCommand, FTPResponseCode.C_200_CommandOK, MessageID.OptsSetOK, LevelOption, level);
                     }

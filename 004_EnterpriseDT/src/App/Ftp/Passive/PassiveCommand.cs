@@ -19,6 +19,11 @@ namespace App.Ftp.Passive
     // Documented in http://en.wikipedia.org/wiki/List_of_FTP_commands
     internal class PassiveCommand : FtpCommandBase
     {
+        internal PassiveCommand(Site site)
+            : base(site)
+        {
+        }
+
         private Logger log
             = Logger.GetLogger("PASVCommand");
         
@@ -43,8 +48,9 @@ namespace App.Ftp.Passive
                 {
                     // The listener binds to the same local address the control connection arrived
                     // on.
-                    session.SetDataChannel(new PassiveListener(session, session.FTPConnection.GetLocalEndPoint().Address));
+                    session.SetDataChannel(new PassiveListener(session, session.FTPConnection.LocalSocketAddress.Address));
                     session.GetDataChannel().Listen();
+                    session.GetDataChannel().ExpectConnection();
                 }
                 // The wait timeout starts only after the listener is ready, so a client that never
                 // connects does not hold the port open.
@@ -71,15 +77,15 @@ namespace App.Ftp.Passive
         {
             // The default address given to the client is the one it already reached on the control
             // connection.
-            IPAddress address = session.FTPConnection.GetLocalEndPoint().Address;
-            int port = session.GetDataChannel().GetEndPoint().Port;
+            IPAddress address = session.FTPConnection.LocalSocketAddress.Address;
+            int port = session.GetDataChannel().GetLocalEndPoint().Port;
 
             // A blank or whitespace-only external address setting counts as unset.
-            if (site.FTPConfiguration.GetPassiveExternalIP() != null && site.FTPConfiguration.GetPassiveExternalIP().Trim() != "")
+            if (site.FTPConfiguration.PASVReplyIP() != null && site.FTPConfiguration.PASVReplyIP().Trim() != "")
             {
                 // With the secure-only option set, plain connections keep the local address even
                 // when an external one is configured.
-                if (!session.FTPConnection.IsSecure() && site.FTPConfiguration.RedirectPassiveIPSecureOnly)
+                if (!session.FTPConnection.IsSecured() && site.FTPConfiguration.RedirectPassiveIPSecureOnly)
                 {
                     log.Info("PASV external IP address set but not used as configured for FTPS only");
                 }
@@ -88,9 +94,9 @@ namespace App.Ftp.Passive
                     IPAddress externalAddress;
                     // An unparsable external address is logged and the local address is used
                     // instead.
-                    if (!IPAddress.TryParse(site.FTPConfiguration.GetPassiveExternalIP(), out externalAddress))
+                    if (!IPAddress.TryParse(site.FTPConfiguration.PASVReplyIP(), out externalAddress))
                     {
-                        log.Warn("PASV external IP address setting is invalid: " + site.FTPConfiguration.GetPassiveExternalIP());
+                        log.Warn("PASV external IP address setting is invalid: " + site.FTPConfiguration.PASVReplyIP());
                     }
                     else
                     {

@@ -13,6 +13,12 @@ namespace Ftp.Commands.Auth
     /// </summary>
    class AuthCommand : FtpCommandBase
     {
+        internal AuthCommand(Site site)
+            : base(site, false, CommandState.AwaitUser, CommandState.AwaitAuth)
+        {
+            logger = Logger.GetLogger("AUTHCommand");
+        }
+
         /// <exclude/>
         /// <summary>Associated FTP command name</summary>
         private static readonly string name = "AUTH";
@@ -29,7 +35,7 @@ namespace Ftp.Commands.Auth
         {
             // AUTH is refused with 500 when FTPS is off for the site or the connection is already
             // secure, so a second AUTH cannot renegotiate.
-            if (!site.FTPConfiguration.FTPSEnabled || session.FTPConnection.IsSecure())
+            if (!site.FTPConfiguration.FTPSEnabled || session.FTPConnection.IsSecured())
             {
                 return CreateResponse(session.GetState(), FTPResponseCode.C_500_SyntaxErrorCommandUnrecognized, MessageID.ProtocolNotSupported, new object[0]);
             }
@@ -88,15 +94,15 @@ namespace Ftp.Commands.Auth
             if (ar == ValidArg3)
             {
                 // set the protection level of the datachannel
-                session.FTPConnection.SetDataChannelProtectionLevel(ProtectionLevel.Private);
+                session.FTPConnection.SetDataProtectionLevel(ProtectionLevel.Private);
                 // Only "TLS-P" also sets the data channel to Private. "TLS", "TLS-C" and "SSL"
                 // leave the data channel protection level as it was.
-                logger.Debug("setting protection level to " + session.FTPConnection.GetDataChannelProtectionLevel());
+                logger.Debug("setting protection level to " + session.FTPConnection.GetDataProtectionLevel());
             }
             // On a listener that is not already SSL the session moves to
             // PromptForSecureConnection, so the handshake runs after this reply. Otherwise it
             // returns straight to AwaitCommand.
-            var nextState = !session.IsListenerSsl() ? CommandState.PromptForSecureConnection : CommandState.AwaitCommand;
+            var nextState = !session.FTPConnection.IsImplicitSsl() ? CommandState.PromptForSecureConnection : CommandState.AwaitCommand;
 
 
 

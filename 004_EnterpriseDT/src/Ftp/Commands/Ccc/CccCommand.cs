@@ -12,6 +12,12 @@ namespace Ftp.Commands.Ccc
     /// </summary>
     class CccCommand : FtpCommandBase
     {
+        internal CccCommand(Site site)
+            : base(site)
+        {
+            logger = Logger.GetLogger("CCCCommand");
+        }
+
         private Logger logger;
 
         /// <exclude/>
@@ -33,7 +39,7 @@ namespace Ftp.Commands.Ccc
             // CCC only makes sense on a control channel that is already protected. On a plain
             // connection there is nothing to drop, so it is answered 533 and the session stays in
             // AwaitCommand.
-            if (!session.FTPConnection.IsControlChannelSecure())
+            if (!session.FTPConnection.IsSecured())
             {
                 logger.Error("connection must be secured before sending CCC");
                 return CreateResponse(CommandState.AwaitCommand,

@@ -13,6 +13,12 @@ namespace Ftp.Commands.Cdup
 	/// </summary>
 	internal class CdupCommand : FtpCommandBase
 	{
+		internal CdupCommand(Site site)
+			: base(site)
+		{
+			logger = Logger.GetLogger("CDUPCommand");
+		}
+
 		private Logger logger;
 		private static readonly string name = "CDUP";
 		private static readonly string parentDirectory = "..";

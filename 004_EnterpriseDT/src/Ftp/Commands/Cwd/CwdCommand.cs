@@ -14,6 +14,12 @@ namespace Ftp.Commands.Cwd
     /// </summary>
     class CwdCommand : FtpCommandBase
     {
+        internal CwdCommand(Site site)
+            : base(site)
+        {
+            logger = Logger.GetLogger("CWDCommand");
+        }
+
         private Logger logger;
 
         /// <exclude/>

@@ -15,6 +15,12 @@ namespace Ftp.Commands.Dele
     /// </summary>
     class DeleCommand : FtpCommandBase
     {
+        internal DeleCommand(Site site)
+            : base(site)
+        {
+            logger = Logger.GetLogger("DELECommand");
+        }
+
         private Logger logger;
         /// <exclude/>
         /// <summary>Associated FTP command name</summary>

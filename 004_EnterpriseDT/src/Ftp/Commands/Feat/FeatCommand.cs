@@ -12,6 +12,13 @@ namespace Ftp.Commands.Feat
     /// </summary>
     class FeatCommand : FtpCommandBase
     {
+        internal FeatCommand(Site site, CommandProcessor commandProcessor)
+            : base(site, false, CommandState.AwaitUser, CommandState.AwaitAuth, CommandState.PromptForSecureConnection, CommandState.AwaitPassword,
+                CommandState.AwaitCommand, CommandState.AwaitPassiveTransfer, CommandState.AwaitActiveTransfer)
+        {
+            this.commandProcessor = commandProcessor;
+        }
+
         /// <exclude/>
         /// <summary>Associated FTP command name</summary>
         private static readonly string name = "FEAT";
@@ -37,7 +44,7 @@ namespace Ftp.Commands.Feat
             return CreateResponse(CommandState.AwaitCommand,
                 FTPResponseCode.C_211_SystemStatus,
                 MessageID.Features,
-                new object[]{ commandProcessor.GetFeatures()});
+                new object[]{ commandProcessor.SYSTStatus()});
         }
     } // FEAT class
 } // namespace

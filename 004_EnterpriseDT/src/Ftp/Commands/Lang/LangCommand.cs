@@ -12,6 +12,12 @@ namespace Ftp.Commands.Lang
 {
     class LangCommand : FtpCommandBase
     {
+        internal LangCommand(Site site)
+            : base(site, false, CommandState.AwaitUser, CommandState.AwaitAuth, CommandState.PromptForSecureConnection, CommandState.AwaitPassword, CommandState.AwaitCommand, CommandState.AwaitPassiveTransfer, CommandState.AwaitActiveTransfer)
+        {
+            logger = Logger.GetLogger("LANGCommand");
+        }
+
         private Logger logger;
 
         /// <exclude/>
@@ -41,7 +47,7 @@ namespace Ftp.Commands.Lang
                     // name for the newly chosen culture.
                     session.SetCulture(CultureInfo.GetCultureInfo(arg));
                     return CreateResponse(session.GetState(), FTPResponseCode.C_200_CommandOK,
-                                                                 MessageID.LangOK, new object[] { session.Site.Server.GetLanguageManager().GetLanguageNameNativeAlias(session.GetCulture()) });
+                                                                 MessageID.LangOK, new object[] { session.Site.Server.GetMessageTranslator().GetLanguageNameNativeAlias(session.GetCulture()) });
                 }
                 catch (NotSupportedException nse)
                 {

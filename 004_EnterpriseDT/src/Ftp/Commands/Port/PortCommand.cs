@@ -14,6 +14,11 @@ namespace Ftp.Commands.Port
         /// </summary>
         internal class PortCommand : FtpServer.Commands.FtpCommandBase
         {
+            internal PortCommand(Site site)
+                : base(site)
+            {
+            }
+
                 /// <summary>Logger.</summary>
                 private Logger log = 
                         Logger.GetLogger("PORTCommand");
@@ -48,7 +53,7 @@ namespace Ftp.Commands.Port
                         {
                                 log.Warn(
                                         "PORT called when disabled from "
-                                        + ftpSession.FTPConnection.GetRemoteEndPoint().Address.ToString());
+                                        + ftpSession.FTPConnection.ClientAddress().Address.ToString());
                                 return CreateResponse(
                                         EnterpriseDT.Net.FtpServer.Ftp.CommandState.AwaitCommand,
                                         EnterpriseDT.Net.FtpServer.Ftp.FTPResponseCode.C_421_ServiceNotAvailable,
@@ -91,7 +96,7 @@ namespace Ftp.Commands.Port
 
                                 // Prevent port bounce by requiring the data connection to go
                                 // to the same host as the control connection
-                                IPAddress clientAddress = ftpSession.FTPConnection.GetRemoteEndPoint().Address;
+                                IPAddress clientAddress = ftpSession.FTPConnection.ClientAddress().Address;
                                 // Checked before the port range so that a foreign host is rejected
                                 // whatever port it asks for.
                                 if(!IsSameAddress(endPoint.Address, clientAddress))
@@ -121,7 +126,7 @@ namespace Ftp.Commands.Port
                                 // The endpoint is stored only after the filter, address and port
                                 // checks have all passed, and the state moves to
                                 // AwaitActiveTransfer.
-                                ftpSession.SetActiveEndPoint(endPoint);
+                                ftpSession.SetRemoteEndPoint(endPoint);
                                 // return PORT OK message
                                 return CreateResponse(
                                         EnterpriseDT.Net.FtpServer.Ftp.CommandState.AwaitActiveTransfer,

@@ -9,6 +9,11 @@ namespace Ftp.Commands.PrintWorkingDirectory
 	/// </summary>
 	internal class PrintWorkingDirectoryCommand : FtpServer.Commands.FtpCommandBase
 	{
+		internal PrintWorkingDirectoryCommand(Site site)
+			: base(site)
+		{
+		}
+
 		/// <summary>PWD command.</summary>
 		internal static readonly string verb = "PWD";
 

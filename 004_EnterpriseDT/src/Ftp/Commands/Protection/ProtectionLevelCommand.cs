@@ -11,6 +11,11 @@ namespace Ftp.Commands.Protection
 	/// </summary>
 	internal class ProtectionLevelCommand : FtpServer.Commands.FtpCommandBase
 	{
+		internal ProtectionLevelCommand(Site site)
+			: base(site, false, CommandState.AwaitUser, CommandState.PromptForSecureConnection, CommandState.AwaitPassword, CommandState.AwaitCommand, CommandState.AwaitPassiveTransfer, CommandState.AwaitActiveTransfer)
+		{
+		}
+
 		/// <summary>Logger.</summary>
 		private Logger log = 
 			Logger.GetLogger("PROTCommand");
@@ -45,7 +50,7 @@ namespace Ftp.Commands.Protection
 		{
 			// PROT is refused on an unsecured connection, just like PBSZ, and the session state is
 			// left as it is.
-			if(!ftpSession.FTPConnection.IsSecure()) 
+			if(!ftpSession.FTPConnection.IsSecured()) 
 			{
 				log.Error(
 					"connection must be secured " +	"before sending PROT");
@@ -76,7 +81,7 @@ namespace Ftp.Commands.Protection
 			{
 				// The level is set on the connection itself; only Clear and Private ever reach
 				// this call.
-				ftpSession.FTPConnection.SetProtectionLevel(level);
+				ftpSession.FTPConnection.SetDataProtectionLevel(level);
 				log.Debug("setting protection level to " + level);
 				return CreateResponse(ftpSession.GetState(),
 					EnterpriseDT.Net.FtpServer.Ftp.FTPResponseCode.C_200_CommandOK,

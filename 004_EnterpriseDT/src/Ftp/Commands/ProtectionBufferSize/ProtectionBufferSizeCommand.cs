@@ -11,6 +11,11 @@ namespace Ftp.Commands.ProtectionBufferSize
 	/// </summary>
 	internal class ProtectionBufferSizeCommand : FtpServer.Commands.FtpCommandBase
 	{
+		internal ProtectionBufferSizeCommand(Site site)
+			: base(site, false, CommandState.AwaitUser, CommandState.PromptForSecureConnection, CommandState.AwaitPassword, CommandState.AwaitCommand, CommandState.AwaitPassiveTransfer, CommandState.AwaitActiveTransfer)
+		{
+		}
+
 		/// <summary>Logger.</summary>
 		private Logger log = 
 			Logger.GetLogger("PBSZCommand");
@@ -31,7 +36,7 @@ namespace Ftp.Commands.ProtectionBufferSize
 		internal override FtpReplies.FtpReply Process(FtpSessions.FtpSession ftpSession, string command, string argument)
 		{
 			// allow PBSZ as long as the connection is secured
-			if(!ftpSession.FTPConnection.IsSecure()) 
+			if(!ftpSession.FTPConnection.IsSecured()) 
 			{	
 				// PBSZ is only accepted after the control connection is secured; the session state
 				// is kept unchanged and a 503 tells the client to authenticate first.

@@ -11,6 +11,11 @@ namespace Ftp.Commands.Quit
 	/// </summary>
 	internal class QuitCommand : FtpServer.Commands.FtpCommandBase
 	{
+		internal QuitCommand(Site site)
+			: base(site, false, CommandState.AwaitUser, CommandState.AwaitAuth, CommandState.PromptForSecureConnection, CommandState.AwaitPassword, CommandState.AwaitCommand, CommandState.AwaitPassiveTransfer, CommandState.AwaitActiveTransfer, CommandState.AwaitAccount, CommandState.Rename, CommandState.Transferring)
+		{
+		}
+
 		/// <summary>Logger.</summary>
 		private static Logger log = 
 			Logger.GetLogger("QuitCommand");

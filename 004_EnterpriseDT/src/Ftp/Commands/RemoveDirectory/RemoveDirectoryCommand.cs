@@ -12,6 +12,11 @@ namespace Ftp.Commands.RemoveDirectory
 	/// </summary>
 	internal class RemoveDirectoryCommand : FtpServer.Commands.FtpCommandBase
 	{
+		internal RemoveDirectoryCommand(Site site)
+			: base(site)
+		{
+		}
+
 		/// <summary>Logger.</summary>
 		private Logger log = 
 			Logger.GetLogger("RMDCommand");

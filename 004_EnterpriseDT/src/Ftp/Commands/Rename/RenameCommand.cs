@@ -18,6 +18,11 @@ namespace Ftp.Commands.Rename
 	/// </summary>
 	internal class RenameCommand : FtpServer.Commands.FtpCommandBase
 	{       
+		internal RenameCommand(Site site)
+			: base(site, true, CommandState.Rename, CommandState.AwaitCommand, CommandState.AwaitPassiveTransfer, CommandState.AwaitActiveTransfer)
+		{
+		}
+
 		/// <summary>Logger.</summary>
 		private Logger log = 
 			Logger.GetLogger("RenameCommand");

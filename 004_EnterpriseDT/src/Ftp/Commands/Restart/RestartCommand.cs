@@ -10,6 +10,11 @@ namespace Ftp.Commands.Restart
 	/// </summary>
 	internal class RestartCommand : FtpServer.Commands.FtpCommandBase
 	{
+		internal RestartCommand(Site site)
+			: base(site)
+		{
+		}
+
 		/// <summary>Logger.</summary>
 		private Logger log = 
 			Logger.GetLogger("RESTCommand");

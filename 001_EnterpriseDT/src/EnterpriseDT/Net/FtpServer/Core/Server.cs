@@ -64,6 +64,8 @@ namespace EnterpriseDT.Net.FtpServer.Core
         private TimedEventThread            timeoutManager                  = new TimedEventThread( new LogTag( "Timeouts" ) );
         // Sites managed by this server
         private List<Site>                  sites                           = new List<Site>();
+        // The machine's addresses, for the local-only rule
+        private NetworkInfo                 networkInfo                     = new NetworkInfo();
 
         #region Constructors
 
@@ -414,6 +416,12 @@ namespace EnterpriseDT.Net.FtpServer.Core
         internal TimedEventThread GetTimedEventThread()
         {
             return timeoutManager;
+        }
+
+        // the machine's network addresses
+        internal NetworkInfo GetNetworkInfo()
+        {
+            return networkInfo;
         }
 
         // the configuration store

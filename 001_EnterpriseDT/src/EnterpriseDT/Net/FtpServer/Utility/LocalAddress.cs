@@ -46,6 +46,22 @@ namespace EnterpriseDT.Net.FtpServer.Utility
 		}
 
 		/// <summary>
+		/// Returns true if the IP address is one of the given addresses of this machine
+		/// </summary>
+		/// <param name="address">IP address to inspect</param>
+		/// <param name="machineAddresses">the machine's addresses</param>
+		/// <returns>whether address is local</returns>
+		public static bool IsAddressLocal(IPAddress address, IPAddress[] machineAddresses)
+		{
+			if (address.IsIPv4MappedToIPv6)
+				address = address.MapToIPv4();
+			foreach (IPAddress localAddr in machineAddresses)
+				if (localAddr.Equals(address))
+					return true ;
+			return false ;
+		}
+
+		/// <summary>
 		/// Gets a collection of IP addresses that represent the local host
 		/// </summary>
 		public static IPAddress[] GetLocalAddresses()

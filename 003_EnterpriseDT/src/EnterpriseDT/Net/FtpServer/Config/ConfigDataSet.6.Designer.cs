@@ -5933,6 +5933,8 @@ namespace EnterpriseDT.Net.FtpServer.Config {
             private global::System.Data.DataColumn columnHTTPSEnabled;
             private global::System.Data.DataColumn columnHideProductVersion;
             private global::System.Data.DataColumn columnAllowRemoteAdmin;
+            private global::System.Data.DataColumn columnActiveModeDisabled;
+            private global::System.Data.DataColumn columnRedirectPassiveIPSecureOnly;
             public global::System.Data.DataColumn MaxConnectionsPerUserColumn {
                 get {
                     return this.columnMaxConnectionsPerUser;
@@ -5968,6 +5970,16 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                     return this.columnAllowRemoteAdmin;
                 }
             }
+            public global::System.Data.DataColumn ActiveModeDisabledColumn {
+                get {
+                    return this.columnActiveModeDisabled;
+                }
+            }
+            public global::System.Data.DataColumn RedirectPassiveIPSecureOnlyColumn {
+                get {
+                    return this.columnRedirectPassiveIPSecureOnly;
+                }
+            }
             internal void InitVarsMain() {
                 this.columnMaxConnectionsPerUser = base.Columns["MaxConnectionsPerUser"];
                 this.columnPortHTTP = base.Columns["PortHTTP"];
@@ -5976,6 +5988,8 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 this.columnHTTPSEnabled = base.Columns["HTTPSEnabled"];
                 this.columnHideProductVersion = base.Columns["HideProductVersion"];
                 this.columnAllowRemoteAdmin = base.Columns["AllowRemoteAdmin"];
+                this.columnActiveModeDisabled = base.Columns["ActiveModeDisabled"];
+                this.columnRedirectPassiveIPSecureOnly = base.Columns["RedirectPassiveIPSecureOnly"];
             }
             private void InitClassMain() {
                 this.columnMaxConnectionsPerUser = new global::System.Data.DataColumn("MaxConnectionsPerUser", typeof(int), null, global::System.Data.MappingType.Element);
@@ -6000,6 +6014,14 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 this.columnHideProductVersion.DefaultValue = ((bool)(false));
                 this.columnAllowRemoteAdmin.AllowDBNull = false;
                 this.columnAllowRemoteAdmin.DefaultValue = ((bool)(false));
+                this.columnActiveModeDisabled = new global::System.Data.DataColumn("ActiveModeDisabled", typeof(bool), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnActiveModeDisabled);
+                this.columnActiveModeDisabled.AllowDBNull = false;
+                this.columnActiveModeDisabled.DefaultValue = ((bool)(false));
+                this.columnRedirectPassiveIPSecureOnly = new global::System.Data.DataColumn("RedirectPassiveIPSecureOnly", typeof(bool), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnRedirectPassiveIPSecureOnly);
+                this.columnRedirectPassiveIPSecureOnly.AllowDBNull = false;
+                this.columnRedirectPassiveIPSecureOnly.DefaultValue = ((bool)(false));
             }
         }
 
@@ -6093,6 +6115,32 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 }
                 set {
                     this[this.siteTable.AllowRemoteAdminColumn] = value;
+                }
+            }
+            public bool ActiveModeDisabled {
+                get {
+                    try {
+                        return ((bool)(this[this.siteTable.ActiveModeDisabledColumn]));
+                    }
+                    catch (global::System.InvalidCastException e) {
+                        throw new global::System.Data.StrongTypingException("The value for column \'ActiveModeDisabled\' in table \'Site\' is DBNull.", e);
+                    }
+                }
+                set {
+                    this[this.siteTable.ActiveModeDisabledColumn] = value;
+                }
+            }
+            public bool RedirectPassiveIPSecureOnly {
+                get {
+                    try {
+                        return ((bool)(this[this.siteTable.RedirectPassiveIPSecureOnlyColumn]));
+                    }
+                    catch (global::System.InvalidCastException e) {
+                        throw new global::System.Data.StrongTypingException("The value for column \'RedirectPassiveIPSecureOnly\' in table \'Site\' is DBNull.", e);
+                    }
+                }
+                set {
+                    this[this.siteTable.RedirectPassiveIPSecureOnlyColumn] = value;
                 }
             }
             public NodeRow DefaultHomeDirRow {

@@ -7,6 +7,7 @@ using Connections2;
 using EnterpriseDT.Net.FtpServer.Config;
 using EnterpriseDT.Util.Debug;
 using FtpConfiguration;
+using FtpServer.Connections;
 using ListenerManagement;
 
 namespace EnterpriseDT.Net.FtpServer.Core
@@ -23,6 +24,9 @@ namespace EnterpriseDT.Net.FtpServer.Core
         private ConfigDataSet.SiteRow siteRow;
         private Server server;
         private SiteConfigBase configuration;
+        private SiteSettings ftpConfiguration;
+        private SiteMonitor monitor = new SiteMonitor();
+        private AutoBanner autoBanner;
         private ListenerManager listeners = new ListenerManager();
 
         internal Site(ConfigDataSet.SiteRow siteRow, Server server)
@@ -30,6 +34,8 @@ namespace EnterpriseDT.Net.FtpServer.Core
             this.siteRow = siteRow;
             this.server = server;
             this.configuration = new SiteConfigBase(siteRow);
+            this.ftpConfiguration = new SiteSettings(siteRow);
+            this.autoBanner = new AutoBanner(siteRow);
         }
 
         internal Server Server
@@ -58,6 +64,27 @@ namespace EnterpriseDT.Net.FtpServer.Core
         internal SiteConfigBase Configuration
         {
             get { return configuration; }
+        }
+
+        /// <summary>
+        /// The site's FTP settings, with its pool of passive ports.
+        /// </summary>
+        internal SiteSettings FTPConfiguration
+        {
+            get { return ftpConfiguration; }
+        }
+
+        /// <summary>
+        /// The site's counters of logins and transfers.
+        /// </summary>
+        internal SiteMonitor GetMonitor()
+        {
+            return monitor;
+        }
+
+        internal AutoBanner AutoBanner
+        {
+            get { return autoBanner; }
         }
 
         /// <summary>
@@ -137,6 +164,24 @@ namespace EnterpriseDT.Net.FtpServer.Core
         }
 
         /// <summary>
+        /// The number of the site's sessions logged in as the user with the given key.
+        /// </summary>
+        internal int CountUserSessions(string userKey)
+        {
+            int count = 0;
+            foreach (Listener listener in listeners)
+            {
+                foreach (ConnectionBase connection in listener.GetConnections())
+                {
+                    if (connection.Session != null && connection.Session.IsLoggedIn() && connection.Session.User != null &&
+                        connection.Session.User.GetKey() == userKey)
+                        count++;
+                }
+            }
+            return count;
+        }
+
+        /// <summary>
         /// The reasons the site's listeners could not start, one per line, for the
         /// administrator; empty when all started.
         /// </summary>
@@ -158,6 +203,8 @@ namespace EnterpriseDT.Net.FtpServer.Core
         {
             switch (listener.Protocol)
             {
+                case ConnectionContext.FTPProtocolName:
+                    return new FtpConnection(this, listener, socket, true, logTag);
                 default:
                     throw new ServerException("No connection for protocol {0}", listener.Protocol);
             }

@@ -11,7 +11,11 @@ namespace EnterpriseDT.Net.FtpServer.Ftp
 			AwaitUser,
 			AwaitAuth,
 			/// <summary>
-			/// The explicit 3 leaves 2 unused, and later members count on from it, so Closed is 10.
+			/// After AUTH, until the TLS handshake is done.
+			/// </summary>
+			PromptForSecureConnection,
+			/// <summary>
+			/// Later members count on from the explicit 3, so Closed is 10.
 			/// </summary>
 			AwaitPassword = 3,
 			AwaitAccount,
