@@ -14,7 +14,6 @@ namespace EnterpriseDT.Net.FtpServer.Utility
 	using EnterpriseDT.Util.Debug;
 
 
-	using EnterpriseDT.Mentalis.Security.Cryptography;
 	using EnterpriseDT.Mentalis.Security.Certificates;
 	using EnterpriseDT.Mentalis.Security.Tools;
 	using EnterpriseDT.Mentalis;

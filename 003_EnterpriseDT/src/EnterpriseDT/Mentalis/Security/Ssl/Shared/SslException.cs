@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 using States;
+using Chains;
 
 namespace EnterpriseDT.Mentalis.Security.Ssl.Shared
 {
