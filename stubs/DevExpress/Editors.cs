@@ -163,7 +163,9 @@ namespace DevExpress.XtraEditors
     {
       Properties = properties;
       Text = properties.Caption;
-      properties.Changed += delegate { Text = Properties.Caption; AutoCheck = !Properties.ReadOnly; };
+      EventHandler changed = delegate { Text = Properties.Caption; AutoCheck = !Properties.ReadOnly; };
+      properties.Changed += changed;
+      Disposed += delegate { properties.Changed -= changed; };
     }
 
     public RepositoryItemCheckEdit Properties { get; }
@@ -220,6 +222,20 @@ namespace DevExpress.XtraEditors
       base.OnValueChanged(e);
       EditValueChanged?.Invoke(this, e);
     }
+
+    // Mono leaves the focus elsewhere when the arrows are clicked, so the value would never be
+    // validated into its binding.
+    public override void UpButton()
+    {
+      Focus();
+      base.UpButton();
+    }
+
+    public override void DownButton()
+    {
+      Focus();
+      base.DownButton();
+    }
   }
 
   /// <summary>
@@ -264,7 +280,9 @@ namespace DevExpress.XtraEditors
         }
       }
       Height = text.Multiline ? 60 : text.PreferredHeight;
-      properties.Changed += delegate { ShowText(); };
+      EventHandler changed = delegate { ShowText(); };
+      properties.Changed += changed;
+      Disposed += delegate { properties.Changed -= changed; };
     }
 
     public RepositoryItem Properties { get; }
@@ -458,8 +476,8 @@ namespace DevExpress.XtraEditors.Controls
       {
         switch (Kind)
         {
-          case ButtonPredefines.Combo: return "\u25BE";
-          case ButtonPredefines.Close: return "\u00D7";
+          case ButtonPredefines.Combo: return "v";
+          case ButtonPredefines.Close: return "x";
           case ButtonPredefines.Delete: return "X";
           case ButtonPredefines.Plus: return "+";
           default: return "...";

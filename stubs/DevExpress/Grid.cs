@@ -22,6 +22,7 @@ namespace DevExpress.XtraGrid
 {
   public class GridControl : DataGridView
   {
+    private readonly LinkLabel newItemLink = new LinkLabel();
     private BaseView mainView;
 
     public GridControl()
@@ -33,6 +34,43 @@ namespace DevExpress.XtraGrid
       MultiSelect = false;
       BackgroundColor = SystemColors.Window;
       ViewCollection.Added = view => view.GridControl = this;
+      newItemLink.Visible = false;
+      newItemLink.BackColor = SystemColors.Info;
+      newItemLink.LinkClicked += delegate { AddNewRow(); };
+      Controls.Add(newItemLink);
+    }
+
+    /// <summary>Shows or hides the link that adds a row, at the bottom (in place of DataGridView's new row).</summary>
+    internal void ShowNewItemLink(bool visible, string text)
+    {
+      newItemLink.Text = string.IsNullOrEmpty(text) ? "Click here to add a new row" : text;
+      newItemLink.Visible = visible;
+    }
+
+    protected override void OnLayout(LayoutEventArgs e)
+    {
+      base.OnLayout(e);
+      newItemLink.SetBounds(1, ClientSize.Height - 19, ClientSize.Width - 2, 18);
+    }
+
+    /// <summary>The rows of the data source, in the order shown.</summary>
+    internal CurrencyManager DataRows()
+    {
+      return (CurrencyManager)BindingContext[DataSource, DataMember];
+    }
+
+    /// <summary>Adds a row to the data source and starts editing it.</summary>
+    private void AddNewRow()
+    {
+      if (DataSource == null)
+        return;
+      CurrencyManager rows = DataRows();
+      rows.AddNew();
+      if (rows.Position >= 0 && rows.Position < RowCount && ColumnCount > 0)
+      {
+        CurrentCell = Rows[rows.Position].Cells[0];
+        Focus();
+      }
     }
 
     public BaseView MainView
@@ -42,7 +80,10 @@ namespace DevExpress.XtraGrid
       {
         mainView = value;
         if (value != null)
+        {
           value.GridControl = this;
+          value.Attach();
+        }
       }
     }
 
@@ -149,25 +190,12 @@ namespace DevExpress.XtraGrid.Views.Base
 {
   public class BaseView : Component, ISupportInitialize
   {
-    private GridControl grid;
-
     public string Name { get; set; }
     public string ViewCaption { get; set; }
+    public GridControl GridControl { get; set; }
 
-    public GridControl GridControl
-    {
-      get { return grid; }
-      set
-      {
-        if (grid == value)
-          return;
-        grid = value;
-        if (value != null)
-          Attach(value);
-      }
-    }
-
-    internal virtual void Attach(GridControl grid) { }
+    /// <summary>Called when the view becomes its grid's main view.</summary>
+    internal virtual void Attach() { }
 
     internal virtual void Apply() { }
 
@@ -271,11 +299,17 @@ namespace DevExpress.XtraGrid.Views.Grid
     public event CustomColumnDataEventHandler CustomUnboundColumnData;
     public event ValidateRowEventHandler ValidateRow;
 
-    internal override void Attach(GridControl grid)
+    private bool attached;
+
+    internal override void Attach()
     {
+      GridControl grid = GridControl;
+      if (attached)
+        return;
+      attached = true;
       grid.SelectionChanged += delegate { SelectionChanged?.Invoke(this, new SelectionChangedEventArgs()); };
       grid.CellFormatting += OnCellFormatting;
-      grid.CellParsing += OnCellParsing;
+      grid.CellEndEdit += OnCellEndEdit;
       grid.CellContentClick += OnCellContentClick;
       grid.RowValidating += OnRowValidating;
       grid.DataError += (sender, e) =>
@@ -302,8 +336,9 @@ namespace DevExpress.XtraGrid.Views.Grid
         : (OptionsView.ShowVertLines ? DataGridViewCellBorderStyle.SingleVertical : DataGridViewCellBorderStyle.None);
       grid.MultiSelect = OptionsSelection.MultiSelect;
       grid.ReadOnly = !OptionsBehavior.Editable;
-      grid.AllowUserToAddRows = OptionsBehavior.Editable
-        && (OptionsView.NewItemRowPosition != NewItemRowPosition.None || grid.UseEmbeddedNavigator && grid.EmbeddedNavigator.Buttons.Append.Visible);
+      grid.ShowNewItemLink(OptionsBehavior.Editable
+        && (OptionsView.NewItemRowPosition != NewItemRowPosition.None || grid.UseEmbeddedNavigator && grid.EmbeddedNavigator.Buttons.Append.Visible),
+        NewItemRowText);
       grid.AllowUserToDeleteRows = OptionsBehavior.Editable && grid.UseEmbeddedNavigator;
     }
 
@@ -371,27 +406,23 @@ namespace DevExpress.XtraGrid.Views.Grid
     {
       GridColumn column = ColumnAt(e.ColumnIndex);
       DataGridViewColumn shown = GridControl.Columns[e.ColumnIndex];
-      if (column == null || e.RowIndex < 0 || shown is EditorButtonColumn || shown is DataGridViewCheckBoxColumn || shown is DataGridViewComboBoxColumn)
+      if (column == null || e.RowIndex < 0 || shown is EditorButtonColumn || shown is DataGridViewCheckBoxColumn)
         return;
-      if (GridControl.Rows[e.RowIndex].IsNewRow)
-      {
-        e.Value = shown.DisplayIndex == 0 ? NewItemRowText : "";
-        e.FormattingApplied = true;
-        return;
-      }
       object value = column.UnboundType == UnboundColumnType.Bound ? e.Value : GetRowCellValue(e.RowIndex, column);
       e.Value = column.ColumnEdit != null ? column.ColumnEdit.GetDisplayText(value) : column.DisplayFormat.Format(value);
       e.FormattingApplied = true;
     }
 
-    private void OnCellParsing(object sender, DataGridViewCellParsingEventArgs e)
+    /// <summary>Gives an edited cell's value to the column's ParseEditValue handlers.</summary>
+    private void OnCellEndEdit(object sender, DataGridViewCellEventArgs e)
     {
       RepositoryItemTextEdit item = ColumnAt(e.ColumnIndex)?.ColumnEdit as RepositoryItemTextEdit;
-      if (item != null)
-      {
-        e.Value = item.Parse(e.Value);
-        e.ParsingApplied = !(e.Value is string) || e.DesiredType == typeof(string);
-      }
+      if (item == null || e.RowIndex < 0)
+        return;
+      DataGridViewCell cell = GridControl.Rows[e.RowIndex].Cells[e.ColumnIndex];
+      object parsed = item.Parse(cell.Value);
+      if (!Equals(parsed, cell.Value))
+        cell.Value = parsed;
     }
 
     private void OnCellContentClick(object sender, DataGridViewCellEventArgs e)
@@ -407,7 +438,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 
     private void OnRowValidating(object sender, DataGridViewCellCancelEventArgs e)
     {
-      if (ValidateRow == null || e.RowIndex >= GridControl.Rows.Count || GridControl.Rows[e.RowIndex].IsNewRow)
+      if (ValidateRow == null || e.RowIndex >= GridControl.Rows.Count)
         return;
       object row = GetRow(e.RowIndex);
       if (row == null)
@@ -447,15 +478,16 @@ namespace DevExpress.XtraGrid.Views.Grid
     public object GetFocusedRowCellValue(GridColumn column)
     {
       DataGridViewRow row = GridControl == null ? null : GridControl.CurrentRow;
-      return row == null || row.IsNewRow ? null : GetRowCellValue(row.Index, column);
+      return row == null ? null : GetRowCellValue(row.Index, column);
     }
 
-    /// <summary>The handles of the selected rows (the focused row when one row is selected).</summary>
+    /// <summary>The handles of the selected rows, or of the focused row when none is selected.</summary>
     public int[] GetSelectedRows()
     {
       if (GridControl == null)
         return new int[0];
-      return GridControl.SelectedRows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.Index).OrderBy(i => i).ToArray();
+      int[] rows = GridControl.SelectedRows.Cast<DataGridViewRow>().Select(r => r.Index).OrderBy(i => i).ToArray();
+      return rows.Length > 0 || GridControl.CurrentRow == null ? rows : new[] { GridControl.CurrentRow.Index };
     }
 
     public int SelectedRowsCount
@@ -467,7 +499,7 @@ namespace DevExpress.XtraGrid.Views.Grid
     public void DeleteSelectedRows()
     {
       foreach (int rowHandle in GetSelectedRows().Reverse())
-        GridControl.Rows.RemoveAt(rowHandle);
+        GridControl.DataRows().RemoveAt(rowHandle);
     }
   }
 }
