@@ -279,7 +279,8 @@ namespace DevExpress.XtraEditors
           Controls.Add(control);
         }
       }
-      Height = text.Multiline ? 60 : text.PreferredHeight;
+      // Mono draws no text on a button lower than 24 pixels.
+      Height = text.Multiline ? 60 : Math.Max(24, text.PreferredHeight);
       EventHandler changed = delegate { ShowText(); };
       properties.Changed += changed;
       Disposed += delegate { properties.Changed -= changed; };
