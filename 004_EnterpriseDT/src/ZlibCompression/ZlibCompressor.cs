@@ -7,7 +7,7 @@ namespace ZlibCompression
 	/// <summary>
 	/// Zlib compression and decompression of stream data.
 	/// </summary>
-	internal class ZlibCompressor : CompressionFilterBase
+	internal class ZlibCompressor : Ssh.Compression.ICompressor
 	{
         /// <summary>
         /// output is sized from this at construction, and both loops assume it holds BUF_SIZE
@@ -37,7 +37,7 @@ namespace ZlibCompression
 		/// </summary>
 		/// <param name="type"></param>
 		/// <param name="level"></param>
-		public void InitCompress(CompressionType type, int level)
+		public void Init(CompressionType type, int level)
 		{
 			this.type = type;
 
