@@ -267,10 +267,10 @@ namespace EnterpriseDT.Net.Ftp.Ssl
         /// <returns>A new <see cref="EnterpriseDT.Net.Ftp.Ssl.SSLFTPCertificate"/> instance.</returns>
         public static SSLFTPCertificate CreateFromPKCS12(byte[] pkcs12Buffer, string pkcs12Password)
         {
-            // The PKCS#12 data is parsed by the framework class, and only its native handle is
+            // The PKCS#12 data is parsed by the framework class, and the certificate it holds is
             // passed on to RemoteEndpoint.
             System.Security.Cryptography.X509Certificates.X509Certificate2 tmpCert = new System.Security.Cryptography.X509Certificates.X509Certificate2(pkcs12Buffer, pkcs12Password);
-            RemoteEndpoint cert = new RemoteEndpoint(tmpCert.Handle, true);
+            RemoteEndpoint cert = new RemoteEndpoint(tmpCert);
             return (new SSLFTPCertificate(cert, null, pkcs12Password, null, null));
         }
         #endregion
@@ -399,7 +399,7 @@ namespace EnterpriseDT.Net.Ftp.Ssl
             DateTime endTime,
             int keySize)
         {
-            System.Security.Cryptography.X509Certificates.X509Certificate2 cert = CertificateFactory.CreateCertificate(commonName,
+            System.Security.Cryptography.X509Certificates.X509Certificate2 cert = Certificates.CertificateFactory.CreateCertificate(commonName,
                 organizationName,
                 organizationUnitName,
                 street,
@@ -411,7 +411,7 @@ namespace EnterpriseDT.Net.Ftp.Ssl
                 keySize);
             // A generated certificate has no file references, so CertFile, KeyFile and both
             // passwords are null until a key file is associated.
-            return (new SSLFTPCertificate(new RemoteEndpoint(cert.Handle)));
+            return (new SSLFTPCertificate(new RemoteEndpoint(cert)));
         }
 
         /// <summary>
@@ -653,7 +653,7 @@ namespace EnterpriseDT.Net.Ftp.Ssl
             {
                 if (chain == null)
                 {
-                    RemoteEndpoint[] c = certificate.GetCertificateContext().GetCertificateChain();
+                    RemoteEndpoint[] c = certificate.GetCertificateChain().Certificates;
                     chain = new SSLFTPCertificate[c.Length];
                     for (int i = 0; i < c.Length; i++)
                         chain[i] = new SSLFTPCertificate(c[i]);

@@ -7,6 +7,7 @@ using System.Security.Cryptography.X509Certificates;
 using EnterpriseDT.Util.Debug;
 
 using EnterpriseDT.Mentalis.Security.Ssl;
+using EnterpriseDT.Mentalis.Security.Certificates;
 
 
 namespace EnterpriseDT.Net.Ftp.Ssl
@@ -882,7 +883,7 @@ namespace EnterpriseDT.Net.Ftp.Ssl
                 // The store is read again on every call, and a new array is built each time. An
                 // empty store gives an empty array.
                 CertificateStore cm = new CertificateStore("ROOT");
-                Endpoints.RemoteEndpoint[] x509Certs = cm.getTrustedCAList();
+                Endpoints.RemoteEndpoint[] x509Certs = cm.GetCertificates();
 
                 SSLFTPCertificate[] certs = new SSLFTPCertificate[x509Certs.Length];
 
