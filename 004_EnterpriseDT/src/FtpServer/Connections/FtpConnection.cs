@@ -190,7 +190,7 @@ namespace FtpServer.Connections
 		/// <returns>true if secured</returns>
 		internal bool IsSecured() 
 		{
-			return Socket.SecureProtocol == SecureProtocol.None ? false : true;
+			return Socket.Protocol == SecureProtocol.None ? false : true;
 		}
 
 		/// <summary>

@@ -153,6 +153,36 @@ namespace EnterpriseDT.Mentalis.Security.Ssl
 			set { resolveHostName = value; }
 		}
 
+		public void SetCipherSuites(SslAlgorithms value)
+		{
+			Algorithms = value;
+		}
+
+		public void SetCertificates(CertificateStore value)
+		{
+			Certificates = value;
+		}
+
+		public void SetAsServer(bool server)
+		{
+			ConnectionEnd = server ? ConnectionEnd.Server : ConnectionEnd.Client;
+		}
+
+		public SecurityFlags GetFlags()
+		{
+			return SecurityFlags;
+		}
+
+		public void SetFlags(SecurityFlags value)
+		{
+			SecurityFlags = value;
+		}
+
+		public void SetCredentialVerification(CredentialVerification value)
+		{
+			CredentialsVerification = value;
+		}
+
 		/// <summary>
 		/// The certificate a server presents: the selected one of Certificates, else Certificate.
 		/// </summary>
