@@ -14,6 +14,7 @@ namespace Connections2
         private ConnectionContext server;
         private bool notifyNewConnection;
         private ILogTag logTag;
+        private ConnectionProtocol protocol;
 
         internal ConnectionBase(Site site, ConnectionContext server, bool notifyNewConnection, ILogTag logTag)
         {
@@ -21,6 +22,15 @@ namespace Connections2
             this.server = server;
             this.notifyNewConnection = notifyNewConnection;
             this.logTag = logTag;
+            this.protocol = new ConnectionProtocol(this);
+        }
+
+        /// <summary>
+        /// The protocol the connection speaks and whether TLS secures it.
+        /// </summary>
+        internal ConnectionProtocol Protocol
+        {
+            get { return protocol; }
         }
 
         internal Site Site

@@ -7,7 +7,6 @@ using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.Config;
 using FtpServer.Connections;
 using FtpServer.Commands;
-using FtpServer.ImplicitSsl;
 using FtpSessions;
 using FtpReplies;
 using LoginCommands;
@@ -165,7 +164,7 @@ namespace FtpCommandProcessing
 			// USER.
 			CommandState ftpState = CommandState.AwaitUser;
 			if ( !session.Site.FTPConfiguration.FTPEnabled && 
-                !(session.FTPConnection is ImplicitSslConnection)) 
+                !session.FTPConnection.IsImplicitSsl()) 
 			{
 				ftpState = CommandState.AwaitAuth;
 			}

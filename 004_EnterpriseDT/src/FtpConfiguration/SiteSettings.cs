@@ -91,6 +91,17 @@ namespace FtpConfiguration
             get { return ServerSettings.IsSSLCipherSuitesNull() ? EnterpriseDT.Mentalis.Security.Ssl.SslAlgorithms.SECURE_CIPHERS : (EnterpriseDT.Mentalis.Security.Ssl.SslAlgorithms)ServerSettings.SSLCipherSuites; }
         }
 
+        /// <summary>
+        /// The site's certificate for FTPS, with its private key; null when the site has none.
+        /// </summary>
+        internal Endpoints.RemoteEndpoint GetFtpsCertificate()
+        {
+            if (ServerSettings.IsSSLCertificateNull())
+                return null;
+            return Endpoints.RemoteEndpoint.LoadX509FromPKCS12(ServerSettings.SSLCertificate,
+                ServerSettings.IsSSLCertificatePasswordNull() ? null : ServerSettings.SSLCertificatePassword, false);
+        }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal ListingFormat GetListingFormat()
         {

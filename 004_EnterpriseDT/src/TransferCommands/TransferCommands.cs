@@ -15,6 +15,7 @@ using FtpReplies;
 using FtpServer.Commands;
 using FtpSessions;
 using Sockets2;
+using SocketStreams;
 
 namespace TransferCommands
 {

@@ -96,7 +96,7 @@ using EnterpriseDT.Net.FtpServer.FileSystem;
 
                 // Checking filter in case IP filter rule has changed since USER was entered
                 if (session.Site.IPFilter.GetFilterAction(session.RemoteEndPoint.Address, session.User.UserID) ==
-                    EnterpriseDT.Net.Ftp.FtpFilterAction.Deny)
+                    EnterpriseDT.Net.FtpServer.IPFilterAction.Deny)
                 {
                     log.Warn("IP address {0} not allowed by filter: {1}", session.FTPConnection.ClientAddress().Address.ToString(),
                         session.Site.IPFilter.Reason);

@@ -73,7 +73,7 @@ namespace Ftp.Commands.Auth
             }
             // The certificate is checked before the 234 reply, because once that reply goes out
             // the client starts the handshake and needs a certificate.
-            if (session.Site.FTPConfiguration.GetCurrentCertificate() == null)
+            if (session.Site.FTPConfiguration.GetFtpsCertificate() == null)
             {
                 logger.Error("User attempted AUTH but no certificate available");
                 return CreateResponse(session.GetState(),
@@ -83,7 +83,7 @@ namespace Ftp.Commands.Auth
             }
 
             //CONFTP-6475 fix
-            if (session.Site.FTPConfiguration.GetCurrentCertificate().GetExpirationDate() < DateTime.Now)
+            if (session.Site.FTPConfiguration.GetFtpsCertificate().GetValidUntil() < DateTime.Now)
             {
                 // An expired certificate only triggers a reload for the site. This request still
                 // goes on and returns 234 without waiting for the reload.

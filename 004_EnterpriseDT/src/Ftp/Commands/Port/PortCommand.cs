@@ -81,7 +81,7 @@ namespace Ftp.Commands.Port
                                         if(site.IPFilter.GetFilterAction(
                                                 endPoint.Address, 
                                                 (ftpSession.User == null) ? null : (System.Guid?) ftpSession.User.UserID) ==
-                                                        IPSecurityAction.Deny)
+                                                        IPFilterAction.Deny)
                                         {
                                                 log.Error(
                                                         "PORT command access denied by IP filter {0}.  IP address was {1}",

@@ -27,6 +27,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
         private SiteSettings ftpConfiguration;
         private SiteMonitor monitor = new SiteMonitor();
         private AutoBanner autoBanner;
+        private SiteIPFilter ipFilter;
         private ListenerManager listeners = new ListenerManager();
 
         internal Site(ConfigDataSet.SiteRow siteRow, Server server)
@@ -36,6 +37,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
             this.configuration = new SiteConfigBase(siteRow);
             this.ftpConfiguration = new SiteSettings(siteRow);
             this.autoBanner = new AutoBanner(siteRow);
+            this.ipFilter = new SiteIPFilter(siteRow);
         }
 
         internal Server Server
@@ -85,6 +87,34 @@ namespace EnterpriseDT.Net.FtpServer.Core
         internal AutoBanner AutoBanner
         {
             get { return autoBanner; }
+        }
+
+        /// <summary>
+        /// The TLS versions the site's servers speak: every version the SSL library knows.
+        /// </summary>
+        internal EnterpriseDT.Mentalis.Security.Ssl.SecureProtocol GetServerFactory()
+        {
+            EnterpriseDT.Mentalis.Security.Ssl.SecureProtocol protocols = EnterpriseDT.Mentalis.Security.Ssl.SecureProtocol.None;
+            foreach (SslVersions.SslVersion version in SslVersions.SslVersion.All)
+                protocols |= (EnterpriseDT.Mentalis.Security.Ssl.SecureProtocol)version.ID;
+            return protocols;
+        }
+
+        /// <summary>
+        /// The site's certificates, from which a TLS connection picks one for its local address.
+        /// </summary>
+        internal EnterpriseDT.Mentalis.Security.Certificates.CertificateStore GetCertificates()
+        {
+            EnterpriseDT.Mentalis.Security.Certificates.CertificateStore store = new EnterpriseDT.Mentalis.Security.Certificates.CertificateStore();
+            Endpoints.RemoteEndpoint certificate = ftpConfiguration.GetFtpsCertificate();
+            if (certificate != null)
+                store.Add(certificate);
+            return store;
+        }
+
+        internal SiteIPFilter IPFilter
+        {
+            get { return ipFilter; }
         }
 
         /// <summary>
