@@ -1,3 +1,5 @@
+using BlockCiphers;
+
 namespace Cryptography
 {
 	/// <summary>
@@ -60,7 +62,7 @@ namespace Cryptography
 		/// <summary>
 		/// Encrypts the given bytes, 8 at a time
 		/// </summary>
-		public void EncryptBlocks(byte[] input, int inputOffset, int length, byte[] output, int outputOffset)
+		public void EncryptBlock(byte[] input, int inputOffset, int length, byte[] output, int outputOffset)
 		{
 			byte[] block = new byte[8];
 			// Data is processed in steps of 8 bytes. Each block goes through encrypt with key 1,
@@ -83,7 +85,7 @@ namespace Cryptography
 		/// <summary>
 		/// Decrypts the given bytes, 8 at a time
 		/// </summary>
-		public void DecryptBlocks(byte[] input, int inputOffset, int length, byte[] output, int outputOffset)
+		public void DecryptBlock(byte[] input, int inputOffset, int length, byte[] output, int outputOffset)
 		{
 			byte[] block = new byte[8];
 			for (int pos = 0; pos < length; pos += 8)

@@ -6,6 +6,8 @@ using EnterpriseDT.Net.Ssh.Tallelio.SSHC;
 using EnterpriseDT.Net.Ssh.Tallelio.SSHCV2;
 using EnterpriseDT.Util;
 using EnterpriseDT.Util.Debug;
+using SshKeyBlobs;
+using SshKeyFormats;
 using Transforms;
 
 namespace PublicKeyReaders
@@ -66,11 +68,11 @@ namespace PublicKeyReaders
 		{
 			SSH2DataReader reader = new SSH2DataReader(keyBlob);
 			string algorithmName = Encoding.ASCII.GetString(reader.ReadString());
-			PublicKeyAlgorithm algorithm = KeyAlgorithmNames.ToAlgorithm(algorithmName);
+			PublicKeyAlgorithm algorithm = AlgorithmValidator.ParsePublicKeyAlgorithm(algorithmName);
 			// Names are compared after mapping to an algorithm, so two different names for the
 			// same algorithm are accepted.
 			if (expectedAlgorithm != null &&
-				KeyAlgorithmNames.ToAlgorithm(algorithmName) != KeyAlgorithmNames.ToAlgorithm(expectedAlgorithm))
+				AlgorithmValidator.ParsePublicKeyAlgorithm(algorithmName) != AlgorithmValidator.ParsePublicKeyAlgorithm(expectedAlgorithm))
 			{
 				throw new SFTPException("Mismatching algorithms in known hosts file");
 			}
@@ -84,7 +86,7 @@ namespace PublicKeyReaders
 				BigInteger q = reader.ReadMPInt();
 				BigInteger g = reader.ReadMPInt();
 				BigInteger y = reader.ReadMPInt();
-				key = new DsaPublicKey(p, g, q, y);
+				key = new PublicKeys.DsaKey(p, g, q, y);
 			}
 			else if (algorithm == PublicKeyAlgorithm.RSA)
 			{
@@ -92,7 +94,7 @@ namespace PublicKeyReaders
 				// follow it.
 				BigInteger exponent = reader.ReadMPInt();
 				BigInteger modulus = reader.ReadMPInt();
-				key = new RsaPublicKey(exponent, modulus);
+				key = new RsaKeys.RsaKey(exponent, modulus);
 			}
 			return key;
 		}

@@ -2,22 +2,19 @@ using System;
 using EnterpriseDT.Util;
 using EnterpriseDT.Net.Ssh.Tallelio.SSHC;
 using EnterpriseDT.Net.Ssh.Tallelio.PKI;
-using vxnVnVaz4f9pudyeLKt;
-using PV7WSMaEC9A8pqpKNh7;
-using an;
 
-namespace Crypto.Dsa
+namespace PublicKeys
 {
 	/// <summary>
 	/// DSA PublicKey
 	/// </summary>
-	internal class DsaPublicKey: PublicKey, IDsaKeyData
+	internal class DsaKey: EnterpriseDT.Net.Ssh.Tallelio.PKI.PublicKey
 	{
 		internal BigInteger	Prime;
 		internal BigInteger Generator, SubPrime, PublicValue;
 		//p, g, q, y
 
-		internal DsaPublicKey(BigInteger p, BigInteger g, BigInteger q, BigInteger y){
+		internal DsaKey(BigInteger p, BigInteger g, BigInteger q, BigInteger y){
 			Prime = p;
 			Generator = g;
 			SubPrime = q;
@@ -28,8 +25,8 @@ namespace Crypto.Dsa
 		/// y must match.
 		/// </summary>
 		public override bool Equals(object obj){
-			if(!(obj is DsaPublicKey)) return false;
-			DsaPublicKey dss = (DsaPublicKey)obj;
+			if(!(obj is DsaKey)) return false;
+			DsaKey dss = (DsaKey)obj;
 			if(dss.GetPrime().Equals((object)Prime) && dss.GetGenerator().Equals((object)Generator) && dss.GetSubPrime().Equals((object)SubPrime) && dss.GetPublicValue().Equals((object)PublicValue))
 				return true;
 			else
@@ -62,7 +59,7 @@ namespace Crypto.Dsa
 		/// <summary>
 		/// The write order is p, q, g, y, not the p, g, q, y order the constructor takes.
 		/// </summary>
-		internal override void WriteKeyData(SshDataWriter dos) {
+		internal override void WriteKeyBody(SshDataWriter dos) {
 			dos.Write(Prime);
 			dos.Write(SubPrime);
 			dos.Write(Generator);
@@ -86,7 +83,7 @@ namespace Crypto.Dsa
 			BigInteger U2 = R * W % SubPrime;
 			// Reduced mod p first and then mod q, which is the order the DSA check needs.
 			BigInteger V = Generator.modPow(U1, Prime) * PublicValue.modPow(U2, Prime) % Prime % SubPrime;
-			if(V!=R) throw new VerificationException("DSA: failed to verify");
+			if(V!=R) throw new VerifyException("DSA: failed to verify");
 		}
 	}
 }
