@@ -1,7 +1,7 @@
 -- A starting configuration, run after schema.sql: one server, the admin site and a site with
 -- FTP, SFTP and HTTP on ports above 1024, an administrator and a test user, a folder mapped to
--- the local directory ftproot (relative to the server's working directory), and the reply
--- texts that MessageID values translate to.
+-- the local directory ftproot (relative to the server's working directory) with the test user's
+-- home folder ftproot/test, and the reply texts that MessageID values translate to.
 --   sqlite3 config.db < config/schema.sql && sqlite3 config.db < config/config.sql
 
 INSERT INTO [Version] ([Major], [Middle], [Minor], [Edition]) VALUES (1, 0, 0, 0);
@@ -44,19 +44,46 @@ INSERT INTO [ServerSite] ([ServerID], [SiteID], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000001', 'a3b2c1d0-0000-4000-8000-000000000011', '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 
 -- The virtual file-system: the root folder and the Home folder mapped to the local directory
--- ftproot, which holds the users' home folders.
-INSERT INTO [NodeType] ([NodeTypeID], [Name]) VALUES ('a3b2c1d0-0000-4000-8000-000000000201', 'Virtual folder');
-INSERT INTO [NodeType] ([NodeTypeID], [Name]) VALUES ('a3b2c1d0-0000-4000-8000-000000000202', 'Windows folder');
-INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [Permissions], [Configuration], [Hidden], [System], [CreatedTime], [ModifiedTime])
-  VALUES ('a3b2c1d0-0000-4000-8000-000000000100', NULL, '', 'a3b2c1d0-0000-4000-8000-000000000201', '755', NULL, 0, 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
-INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [Permissions], [Configuration], [Hidden], [System], [CreatedTime], [ModifiedTime])
-  VALUES ('a3b2c1d0-0000-4000-8000-000000000101', 'a3b2c1d0-0000-4000-8000-000000000100', 'Home', 'a3b2c1d0-0000-4000-8000-000000000202', '755', 'ftproot', 0, 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+-- ftproot, which holds the users' home folders. Each node type is served by the file-system
+-- adapter (plug-in) its row names. A folder's permissions (owner, group, others in octal) apply
+-- to what it holds and to the folders below it that have none of their own.
+INSERT INTO [PlugInType] ([PlugInTypeID], [Name]) VALUES ('FileSystem', 'File system');
+INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000501', 'FileSystem', 'Virtual folder', 'FtpServer.FileSystemHooks.RootDirectoryAdapter', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000502', 'FileSystem', 'Windows folder', 'EnterpriseDT.Net.FtpServer.FileSystem.Windows.FolderAdapter', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [NodeType] ([NodeTypeID], [PlugInID], [Name]) VALUES ('a3b2c1d0-0000-4000-8000-000000000201', 'a3b2c1d0-0000-4000-8000-000000000501', 'Virtual folder');
+INSERT INTO [NodeType] ([NodeTypeID], [PlugInID], [Name]) VALUES ('a3b2c1d0-0000-4000-8000-000000000202', 'a3b2c1d0-0000-4000-8000-000000000502', 'Windows folder');
+INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [OwnerID], [GroupID], [Permissions], [Configuration], [Hidden], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000100', NULL, '', 'a3b2c1d0-0000-4000-8000-000000000201', 'a3b2c1d0-0000-4000-8000-000000000601', 'a3b2c1d0-0000-4000-8000-000000000302', '755', NULL, 0, 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [OwnerID], [GroupID], [Permissions], [Configuration], [Hidden], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000101', 'a3b2c1d0-0000-4000-8000-000000000100', 'Home', 'a3b2c1d0-0000-4000-8000-000000000202', 'a3b2c1d0-0000-4000-8000-000000000601', 'a3b2c1d0-0000-4000-8000-000000000301', '755', 'ftproot', 0, 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 
 -- The built-in groups (SystemGuids.UsersGroup and AdminsGroup).
 INSERT INTO [Group] ([GroupID], [Name], [System], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000301', 'Users', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [Group] ([GroupID], [Name], [System], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000302', 'Admins', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+
+-- The users: admin (password admin, in Admins, home the root folder on both sites) and test
+-- (password test, in Users, home /Home/test, the local directory ftproot/test). A password
+-- hash is the upper-case hex MD5 of the user's ID followed by the password.
+INSERT INTO [User] ([UserID], [UserName], [FullName], [AuthenticationTypeID], [AuthorizationTypeID], [Enabled], [System], [PasswordHash], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000601', 'admin', 'Administrator', 'SERVER', 'SERVER', 1, 1, '7258F40FF25C90E759A06CC70C51A5AC', '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [User] ([UserID], [UserName], [FullName], [AuthenticationTypeID], [AuthorizationTypeID], [Enabled], [System], [PasswordHash], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000602', 'test', 'Test user', 'SERVER', 'SERVER', 1, 0, 'AA9C7F7C40EE8B173ABDF55902849097', '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [Membership] ([UserID], [GroupID], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000601', 'a3b2c1d0-0000-4000-8000-000000000302', '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [Membership] ([UserID], [GroupID], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000602', 'a3b2c1d0-0000-4000-8000-000000000301', '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [OwnerID], [GroupID], [Permissions], [Configuration], [Hidden], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000102', 'a3b2c1d0-0000-4000-8000-000000000101', 'test', 'a3b2c1d0-0000-4000-8000-000000000202', 'a3b2c1d0-0000-4000-8000-000000000602', 'a3b2c1d0-0000-4000-8000-000000000301', '700', 'ftproot/test', 0, 0, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [SiteUser] ([SiteID], [UserID], [NodeID], [Enabled], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000010', 'a3b2c1d0-0000-4000-8000-000000000601', 'a3b2c1d0-0000-4000-8000-000000000100', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [SiteUser] ([SiteID], [UserID], [NodeID], [Enabled], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000011', 'a3b2c1d0-0000-4000-8000-000000000601', 'a3b2c1d0-0000-4000-8000-000000000100', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [SiteUser] ([SiteID], [UserID], [NodeID], [Enabled], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000011', 'a3b2c1d0-0000-4000-8000-000000000602', 'a3b2c1d0-0000-4000-8000-000000000102', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 
 INSERT INTO [Language] ([LanguageID], [Name]) VALUES ('en', 'English');
 INSERT INTO [Message] ([MessageID]) VALUES ('ChangedDir');

@@ -101,6 +101,7 @@ CREATE TABLE [NodeType] (
   [PlugInID] GUID,
   [Name] TEXT,
   [Description] TEXT,
+  [CanHaveChildren] BOOLEAN NOT NULL DEFAULT 1,
   PRIMARY KEY ([NodeTypeID])
 );
 
@@ -264,6 +265,8 @@ CREATE TABLE [Site] (
   [HTTPSEnabled] BOOLEAN NOT NULL DEFAULT 0,
   [HideProductVersion] BOOLEAN NOT NULL DEFAULT 0,
   [AllowRemoteAdmin] BOOLEAN NOT NULL DEFAULT 0,
+  [ArchiveNavEnabled] BOOLEAN NOT NULL DEFAULT 0,
+  [ArchiveNavSuffix] TEXT,
   PRIMARY KEY ([SiteID])
 );
 

@@ -85,5 +85,21 @@ namespace FtpConfiguration
                 }
             }
         }
+
+        /// <summary>
+        /// Whether a zip file in a folder can be entered as a folder (archive navigation).
+        /// </summary>
+        public bool IsArchiveNavEnabled()
+        {
+            return siteRow.ArchiveNavEnabled;
+        }
+
+        /// <summary>
+        /// What follows ".zip" in a path that enters a zip file; empty when nothing does.
+        /// </summary>
+        public string ArchiveNavSuffix
+        {
+            get { return siteRow.IsArchiveNavSuffixNull() ? "" : siteRow.ArchiveNavSuffix; }
+        }
     }
 }

@@ -1,20 +1,29 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
+using System.Security.Principal;
 using System.Threading;
 using Connections2;
+using Directories2;
 using EnterpriseDT.Net.FtpServer.Core;
+using EnterpriseDT.Net.FtpServer.FileSystem;
 using EnterpriseDT.Net.FtpServer.Utility;
 using EnterpriseDT.Util.Debug;
 using Messages;
+using SessionContracts;
+using Transports;
+using Users2;
+using UserStores;
 
 namespace PlugInHosts
 {
     /// <summary>
     /// The state of one client's session on a site, whatever its protocol: its connection,
-    /// endpoints, log tag, login state and timeouts. The protocol sessions (FTP, SFTP, HTTP)
-    /// derive from it; plug-ins and scripts reach it as "session".
+    /// endpoints, log tag, login state and timeouts, its user, home and current folders in the
+    /// site's virtual file system, and the user's permissions and quota there. The protocol
+    /// sessions (FTP, SFTP, HTTP) derive from it; plug-ins and scripts reach it as "session".
     /// </summary>
-    internal abstract class IUserSession : IObjectProvider
+    internal abstract class IUserSession : IObjectProvider, ISessionContext
     {
         private static int nextSessionId;
 
@@ -32,6 +41,17 @@ namespace PlugInHosts
         private DateTime startTime = DateTime.Now;
         private bool closed;
 
+        private FtpUser user;
+        private string password;
+        private WindowsIdentity windowsIdentity;
+        private VirtualFile homeDirectory;
+        private VirtualFile currentDirectory;
+        private long quotaUsed = -1;
+        private Dictionary<string, object> tags = new Dictionary<string, object>();
+        private SessionToken sessionToken;
+        private object sessionLock = new object();
+        private Dictionary<string, IPlugIn> plugIns = new Dictionary<string, IPlugIn>();
+
         internal IUserSession(Site site, ConnectionBase connection)
             : this(site, connection.RemoteSocketAddress, connection.LocalSocketAddress, connection.LogTag)
         {
@@ -47,7 +67,7 @@ namespace PlugInHosts
             this.sessionId = Interlocked.Increment(ref nextSessionId);
         }
 
-        internal Site Site
+        public Site Site
         {
             get { return site; }
         }
@@ -68,12 +88,12 @@ namespace PlugInHosts
             get { return connection; }
         }
 
-        internal ILogTag LogTag
+        public ILogTag LogTag
         {
             get { return logTag; }
         }
 
-        internal int GetSessionId()
+        public int GetSessionId()
         {
             return sessionId;
         }
@@ -90,12 +110,12 @@ namespace PlugInHosts
             }
         }
 
-        internal IPEndPoint RemoteEndPoint
+        public IPEndPoint RemoteEndPoint
         {
             get { return remoteEndPoint; }
         }
 
-        internal IPEndPoint LocalEndPoint
+        public IPEndPoint LocalEndPoint
         {
             get { return localEndPoint; }
         }
@@ -103,22 +123,35 @@ namespace PlugInHosts
         /// <summary>
         /// The name the client gave, before or after it logged in.
         /// </summary>
-        internal string UserName
+        public string UserName
         {
             get { return userName; }
             set { userName = value; }
         }
 
-        internal bool IsLoggedIn()
+        internal virtual bool IsLoggedIn()
         {
             return loggedIn;
         }
 
-        internal void SetLoggedIn(bool value)
+        internal virtual void SetLoggedIn(bool value)
         {
             loggedIn = value;
             if (value)
+            {
                 CancelLoginTimeout();
+                log.Info("Logged in {0} as {1}", Name, UserName);
+            }
+        }
+
+        /// <summary>
+        /// Whether the session has logged in, for the protocol sessions that keep their own login
+        /// steps.
+        /// </summary>
+        protected bool Authenticated
+        {
+            get { return loggedIn; }
+            set { loggedIn = value; }
         }
 
         internal int GetLoginAttempts()
@@ -205,6 +238,9 @@ namespace PlugInHosts
                 return;
             closed = true;
             CancelLoginTimeout();
+            StopIdleTimer();
+            if (sessionToken != null)
+                sessionToken.Dispose();
             log.Debug("Session closed: {0}", Name);
         }
 
@@ -212,6 +248,454 @@ namespace PlugInHosts
         {
             get { return closed; }
         }
+
+        #region User and login
+
+        /// <summary>
+        /// The user the session logs in as, set when the client names it and before its password
+        /// is checked. Setting it forgets the folders and credentials of the previous user.
+        /// </summary>
+        public FtpUser User
+        {
+            get { return user; }
+            set
+            {
+                user = value;
+                homeDirectory = null;
+                currentDirectory = null;
+                windowsIdentity = null;
+                quotaUsed = -1;
+            }
+        }
+
+        public PermissionNameResolver UserManager
+        {
+            get { return site.Server.UserManager; }
+        }
+
+        /// <summary>
+        /// The password the client logged in with.
+        /// </summary>
+        public string Password
+        {
+            get { return password; }
+            set { password = value; }
+        }
+
+        /// <summary>
+        /// Whether the user is the site's anonymous user.
+        /// </summary>
+        public bool IsAnonymous
+        {
+            get { return user != null && !site.SiteRow.IsAnonymousUserIDNull() && user.UserID == site.SiteRow.AnonymousUserID; }
+        }
+
+        public bool IsWindowsUser
+        {
+            get { return user != null && user.IsWindowsUser(); }
+        }
+
+        /// <summary>
+        /// The domain of a user named as domain\name; null for other names.
+        /// </summary>
+        public string DomainName
+        {
+            get
+            {
+                int i = UserName != null ? UserName.IndexOf('\\') : -1;
+                return i >= 0 ? UserName.Substring(0, i) : null;
+            }
+        }
+
+        public string[] Groups
+        {
+            get { return user != null ? user.Groups : null; }
+        }
+
+        public string SiteName
+        {
+            get { return site.Name; }
+        }
+
+        public Guid SiteID
+        {
+            get { return site.SiteID; }
+        }
+
+        public Dictionary<string, object> Tags
+        {
+            get { return tags; }
+        }
+
+        public SessionToken SessionToken
+        {
+            get { return sessionToken; }
+            set { sessionToken = value; }
+        }
+
+        /// <summary>
+        /// Checks the user's password (any password is taken from the anonymous user) and keeps
+        /// it. Throws when there is no user or the password is wrong.
+        /// </summary>
+        internal void Authenticate(string password)
+        {
+            if (user == null)
+                throw new ServerException("Can't authenticate since no user has been set.");
+            if (!IsAnonymous)
+                windowsIdentity = user.Authenticate(password);
+            this.password = password;
+        }
+
+        /// <summary>
+        /// Runs what follows (in a using block) as the Windows user the session logged in as; null
+        /// (no change) for other users.
+        /// </summary>
+        internal IDisposable Impersonate()
+        {
+            return windowsIdentity != null ? windowsIdentity.Impersonate() : null;
+        }
+
+        public void LoadWindowsUserProfile()
+        {
+            if (windowsIdentity == null)
+                return;
+            using (Windows.Identity.WindowsProcessUser.GetInstance().Impersonate())
+            {
+                new Security.UserProfiles.UserProfileLoader(windowsIdentity).LoadProfile();
+            }
+        }
+
+        /// <summary>
+        /// Serializes the commands of the session (in a using block).
+        /// </summary>
+        internal IDisposable AcquireLock()
+        {
+            return new SessionLock(sessionLock);
+        }
+
+        private class SessionLock : IDisposable
+        {
+            private object lockObject;
+
+            internal SessionLock(object lockObject)
+            {
+                this.lockObject = lockObject;
+                Monitor.Enter(lockObject);
+            }
+
+            public void Dispose()
+            {
+                if (lockObject != null)
+                    Monitor.Exit(lockObject);
+                lockObject = null;
+            }
+        }
+
+        /// <summary>
+        /// Closes the session when the client sends nothing within the site's idle timeout. Started
+        /// when a command is done, stopped when the next one begins.
+        /// </summary>
+        internal void StartIdleTimer()
+        {
+            int timeoutIdle = site.Configuration.TimeoutIdle;
+            if (timeoutIdle > 0)
+                site.Server.GetTimedEventThread().Schedule(timeoutIdle, GetIdleTimeoutName(), new Runner(OnIdleTimeout));
+        }
+
+        internal void StopIdleTimer()
+        {
+            site.Server.GetTimedEventThread().Cancel(GetIdleTimeoutName());
+        }
+
+        private string GetIdleTimeoutName()
+        {
+            return "Idle-" + sessionId;
+        }
+
+        private void OnIdleTimeout()
+        {
+            Logger.SetTag(logTag);
+            try
+            {
+                log.Warn("Idle timeout: {0}", Name);
+                Close();
+            }
+            catch (Exception e)
+            {
+                log.Error("OnIdleTimeout", e);
+            }
+            finally
+            {
+                Logger.ClearTag();
+            }
+        }
+
+        #endregion
+
+        #region Plug-ins
+
+        /// <summary>
+        /// The plug-ins a session keeps for itself (such as the SITE command handlers), by name.
+        /// </summary>
+        internal IPlugIn GetPlugIn(string name)
+        {
+            IPlugIn plugIn;
+            return plugIns.TryGetValue(name, out plugIn) ? plugIn : null;
+        }
+
+        internal void AddPlugIn(string name, IPlugIn plugIn)
+        {
+            if (plugIns.ContainsKey(name))
+                throw new ServerException("Session already has a plug-in with the name {0} of type {1}", name, plugIn.GetType().FullName);
+            plugIns[name] = plugIn;
+        }
+
+        internal object GetPlugInLock()
+        {
+            return plugIns;
+        }
+
+        #endregion
+
+        #region Folders
+
+        /// <summary>
+        /// Whether the user's home folder is the root of the paths the user sees.
+        /// </summary>
+        public bool IsHomeRoot
+        {
+            get { return site.SiteRow.HomeDirIsRoot; }
+        }
+
+        public Guid HomeNodeID
+        {
+            get { return user != null ? user.GetHomeNodeID(site) : Guid.Empty; }
+        }
+
+        /// <summary>
+        /// The user's home folder on the site (the folder its SiteUser row names); null when it has
+        /// none.
+        /// </summary>
+        public VirtualFile HomeDirectory
+        {
+            get
+            {
+                if (homeDirectory == null && user != null)
+                {
+                    Guid nodeID = user.GetHomeNodeID(site);
+                    if (nodeID != Guid.Empty)
+                        homeDirectory = site.FileSystem.GetFile(this, nodeID, "");
+                }
+                return homeDirectory;
+            }
+        }
+
+        public string FullHomePath
+        {
+            get { return HomeDirectory != null ? HomeDirectory.FullPath : null; }
+        }
+
+        /// <summary>
+        /// The local folder of the user's home folder.
+        /// </summary>
+        public string ExtHomePath
+        {
+            get { return HomeDirectory != null ? HomeDirectory.GetRealPath(this) : null; }
+        }
+
+        /// <summary>
+        /// The local folder of the site's folder for home folders.
+        /// </summary>
+        public string DefaultHomePath
+        {
+            get
+            {
+                if (site.SiteRow.IsDefaultHomeDirIDNull())
+                    return null;
+                return site.FileSystem.GetFile(this, site.SiteRow.DefaultHomeDirID, "").GetRealPath(this);
+            }
+        }
+
+        public VirtualFileSystem GetTransport()
+        {
+            return site.FileSystem;
+        }
+
+        /// <summary>
+        /// The current folder: the home folder until the client changes it (the root for a session
+        /// without one).
+        /// </summary>
+        internal VirtualFile GetCurrentWorkingDirectory()
+        {
+            if (currentDirectory == null)
+                currentDirectory = HomeDirectory ?? site.FileSystem.GetFile(this, VirtualFile.Separator);
+            return currentDirectory;
+        }
+
+        /// <summary>
+        /// The current folder as the user sees it.
+        /// </summary>
+        public string GetWorkingDirectory()
+        {
+            return GetUserRootRelativePath(GetCurrentWorkingDirectory().FullPath);
+        }
+
+        /// <summary>
+        /// A virtual path as the user sees it: below the home folder, when the site makes it the
+        /// root.
+        /// </summary>
+        public string GetUserRootRelativePath(string path)
+        {
+            if (!IsHomeRoot || HomeDirectory == null)
+                return path;
+            string home = HomeDirectory.FullPath;
+            if (path == home)
+                return VirtualFile.Separator;
+            if (path.StartsWith(home.TrimEnd(VirtualFile.SeparatorChar) + VirtualFile.Separator))
+                return path.Substring(home.TrimEnd(VirtualFile.SeparatorChar).Length);
+            return path;
+        }
+
+        /// <summary>
+        /// The file or folder a client's path names: an absolute path starts at the root the user
+        /// sees (the home folder, when the site makes it the root), any other path at the current
+        /// folder; ".." above that root stays at the root.
+        /// </summary>
+        internal VirtualFile GetVirtualFile(string path)
+        {
+            VirtualFile current = GetCurrentWorkingDirectory();
+            if (path == null || path.Trim().Length == 0)
+                return current;
+            string userPath = path.StartsWith(VirtualFile.Separator) ? path : VirtualFile.Combine(GetUserRootRelativePath(current.FullPath), path);
+            userPath = VirtualFile.Fix(userPath);
+            if (!userPath.StartsWith(VirtualFile.Separator))
+                userPath = VirtualFile.Separator + userPath;
+            if (IsHomeRoot && HomeDirectory != null)
+                userPath = VirtualFile.Combine(HomeDirectory.FullPath, userPath.TrimStart(VirtualFile.SeparatorChar));
+            VirtualFile file = site.FileSystem.GetFile(this, userPath);
+            file.SetRequestedPath(path);
+            return file;
+        }
+
+        /// <summary>
+        /// Makes the folder a client's path names the current folder. Needs the change-folder
+        /// permission on it.
+        /// </summary>
+        internal void ChangeWorkingDirectory(string path)
+        {
+            VirtualFile directory = GetVirtualFile(path);
+            if (!GetFilePermissions(directory)[PermissionBits.DirChange])
+                throw new VirtualFilePermissionException(PermissionBits.DirChange, GetUserRootRelativePath(directory.FullPath));
+            if (!directory.DirectoryExists(this))
+                throw new VirtualDirectoryNotFoundException(GetUserRootRelativePath(directory.FullPath));
+            currentDirectory = directory;
+        }
+
+        /// <summary>
+        /// Creates the folder a client's path names.
+        /// </summary>
+        internal VirtualFile CreateDirectory(string path)
+        {
+            VirtualFile directory = GetVirtualFile(path);
+            directory.CreateDirectory(this);
+            log.Debug("Created directory {0}", directory.FullPath);
+            return directory;
+        }
+
+        /// <summary>
+        /// The local path that a virtual path maps to.
+        /// </summary>
+        public string GetAdapterFilePath(string vpath)
+        {
+            return site.FileSystem.GetFile(this, vpath).GetRealPath(this);
+        }
+
+        #endregion
+
+        #region Permissions and quota
+
+        /// <summary>
+        /// The user's permissions on a file or folder.
+        /// </summary>
+        public virtual EffectivePermissions GetFilePermissions(VirtualFile file)
+        {
+            return UserManager.GetEffectivePermissions(user, file, this, site);
+        }
+
+        /// <summary>
+        /// The user's permissions on the file or folder at an absolute virtual path.
+        /// </summary>
+        public EffectivePermissions GetFilePermissions(string path)
+        {
+            return GetFilePermissions(site.FileSystem.GetFile(this, path));
+        }
+
+        public virtual EffectivePermissions GetFilePermissions(Guid nodeId, string relPath)
+        {
+            return GetFilePermissions(site.FileSystem.GetFile(this, nodeId, relPath));
+        }
+
+        /// <summary>
+        /// Whether the user has a storage quota, which its home folder is held to.
+        /// </summary>
+        internal bool HasQuota()
+        {
+            return user != null && user.QuotaStorage > 0 && HomeDirectory != null;
+        }
+
+        /// <summary>
+        /// The user's storage quota in bytes.
+        /// </summary>
+        internal long QuotaStorage
+        {
+            get { return user != null ? user.QuotaStorage : 0; }
+        }
+
+        /// <summary>
+        /// Whether a file counts towards the quota: whether it is in the home folder.
+        /// </summary>
+        internal bool IsDataFolder(VirtualFile file)
+        {
+            string home = HomeDirectory.FullPath.TrimEnd(VirtualFile.SeparatorChar) + VirtualFile.Separator;
+            return file.FullPath.StartsWith(home);
+        }
+
+        /// <summary>
+        /// The bytes the files of the home folder take, counted the first time it is asked for and
+        /// kept up to date with ChangeQuota.
+        /// </summary>
+        internal long CurrentDiskUsage()
+        {
+            lock (sessionLock)
+            {
+                if (quotaUsed < 0)
+                    quotaUsed = GetFolderSize(HomeDirectory);
+                return quotaUsed;
+            }
+        }
+
+        internal void ChangeQuota(long delta)
+        {
+            lock (sessionLock)
+            {
+                quotaUsed = CurrentDiskUsage() + delta;
+            }
+        }
+
+        private long GetFolderSize(VirtualFile folder)
+        {
+            long size = 0;
+            foreach (VirtualFileInfo info in folder.GetFileInfos(this, null))
+            {
+                if (info.IsDirectory)
+                    size += GetFolderSize(folder.NewChild(this, info.Name));
+                else
+                    size += info.Length;
+            }
+            return size;
+        }
+
+        #endregion
 
         public virtual object GetObject(string name)
         {
@@ -225,8 +709,12 @@ namespace PlugInHosts
                     return site.Server;
                 case "connection":
                     return connection;
+                case "user":
+                    return user;
+                case "filesystem":
+                    return site.FileSystem;
             }
-            return null;
+            return site.Server.GetObject(name);
         }
     }
 }

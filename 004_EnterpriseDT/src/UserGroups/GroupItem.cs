@@ -1,6 +1,6 @@
 namespace UserGroups {
     using EnterpriseDT.Net.FtpServer.Config;
-    using EnterpriseDT.Net.FtpServer.Config.ConfigDataSet;
+    using GroupRow = EnterpriseDT.Net.FtpServer.Config.ConfigDataSet.GroupRow;
     using EnterpriseDT.Util.Debug;
     using Users2;
     using System;
@@ -33,6 +33,6 @@ namespace UserGroups {
         /// group.
         /// </summary>
         public bool Accept(FtpUser user) => 
-            user.WQHbfQnnDFK(this);
+            user.IsMemberOfGroup(this);
     }
 }

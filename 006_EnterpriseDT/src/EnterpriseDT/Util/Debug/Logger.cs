@@ -196,6 +196,7 @@ namespace EnterpriseDT.Util.Debug
       Write(level, message, null, args);
     }
 
+    public void All(string message, params object[] args) { Write(Level.ALL, message, null, args); }
     public void Debug(string message, params object[] args) { Write(Level.DEBUG, message, null, args); }
     public void Debug(string message, Exception t, params object[] args) { Write(Level.DEBUG, message, t, args); }
     public void Info(string message, params object[] args) { Write(Level.INFO, message, null, args); }

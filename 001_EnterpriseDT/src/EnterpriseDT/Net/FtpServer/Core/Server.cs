@@ -14,6 +14,7 @@ using System.Diagnostics;
 using ActivationKeys;
 using Messages;
 using Scheduling2;
+using UserStores;
 
 #endregion
 
@@ -64,6 +65,8 @@ namespace EnterpriseDT.Net.FtpServer.Core
         private TimedEventThread            timeoutManager                  = new TimedEventThread( new LogTag( "Timeouts" ) );
         // Sites managed by this server
         private List<Site>                  sites                           = new List<Site>();
+        // Finds the configuration's users and groups and works out their permissions
+        private PermissionNameResolver      userManager                     = null;
 
         #region Constructors
 
@@ -75,6 +78,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
         public Server( string configPath, string schemaPath = null )
         {
             configStore = new ClusterHost( configPath, schemaPath );
+            userManager = new PermissionNameResolver( this );
 
             // Subscribed for the whole application domain, so an unhandled exception on any thread
             // is logged here. The handler only logs and does not keep the process alive.
@@ -431,6 +435,12 @@ namespace EnterpriseDT.Net.FtpServer.Core
         internal ConfigDataSet GetConfigSet()
         {
             return config;
+        }
+
+        // the users and groups of the configuration
+        internal PermissionNameResolver UserManager
+        {
+            get { return userManager; }
         }
 
         // translates the messages of replies

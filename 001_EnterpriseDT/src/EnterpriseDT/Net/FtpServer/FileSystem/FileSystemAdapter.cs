@@ -1,15 +1,17 @@
 using System;
 using System.IO;
 
-using log4net;
-using EnterpriseDT.Net.FtpServer.DataConnection;
 using EnterpriseDT.Net.FtpServer.Core;
-using EnterpriseDT.Net.FtpServer.Config;
+using FileSizeWatching;
+using Directories2;
+using Transports;
 
 namespace EnterpriseDT.Net.FtpServer.FileSystem
 {
 	/// <summary>
-	/// Summary description for FileSystemAdapter.
+	/// Base of the file-system adapters, which serve the files of a node type's nodes. An adapter
+	/// that does not override a member serves a folder that holds no files of its own (a virtual
+	/// folder): it lists nothing and refuses to store, change or delete anything.
 	/// </summary>
 	public abstract class FileSystemAdapter: IPlugIn
 	{
@@ -36,7 +38,10 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
         /// <param name="node">The current node</param>
         /// <param name="path">The fully resolved entity path</param>
         /// <returns>Whether the entity exists as a file</returns>
-        public abstract bool FileExists( ISession session, FileSystemNode node, string path );
+        public virtual bool FileExists( ISession session, IFileSystemNode node, string path )
+        {
+            return false;
+        }
         
         /// <summary>
         /// Returns whether the given entity exists as a directory
@@ -45,7 +50,10 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
         /// <param name="node">The current node</param>
         /// <param name="path">The fully resolved entity path</param>
         /// <returns>Whether the entity exists as a directory</returns>
-        public abstract bool DirectoryExists( ISession session, FileSystemNode node, string path );
+        public virtual bool DirectoryExists( ISession session, IFileSystemNode node, string path )
+        {
+            return false;
+        }
 
         /// <summary>
         /// Returns a read stream for the given entity
@@ -54,7 +62,10 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
         /// <param name="node">The current node</param>
         /// <param name="path">The fully resolved entity path</param>
         /// <returns>The read stream</returns>
-        public abstract Stream GetReadStream( ISession session, FileSystemNode node, string path );
+        public virtual Stream GetReadStream( ISession session, IFileSystemNode node, string path )
+        {
+            throw new VirtualFileNotFoundException( path );
+        }
 
         /// <summary>
         /// Returns a write stream for the given entity
@@ -64,7 +75,10 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
         /// <param name="path">The fully resolved entity path</param>
         /// <param name="mode">The mode to open the file in</param>
         /// <returns>The writable stream</returns>
-        public abstract Stream GetWriteStream( ISession session, FileSystemNode node, string path, VirtualFileMode mode );
+        public virtual Stream GetWriteStream( ISession session, IFileSystemNode node, string path, VirtualFileMode mode )
+        {
+            throw NotSupported( session, node, path );
+        }
 
         /// <summary>
         /// Return file-infos for files and subdirectories within the given directory
@@ -74,7 +88,10 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
         /// <param name="path">The fully resolved path to the directory</param>
         /// <param name="pattern">The name pattern to match</param>
         /// <returns>An array of VirtualFileInfos</returns>
-        public abstract VirtualFileInfo[] GetFileInfos( ISession session, FileSystemNode node, string path, string pattern );
+        public virtual VirtualFileInfo[] GetFileInfos( ISession session, IFileSystemNode node, string path, string pattern )
+        {
+            return new VirtualFileInfo[0];
+        }
 
         /// <summary>
         /// Getter for file length
@@ -83,7 +100,18 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
         /// <param name="node">The current node</param>
         /// <param name="path">The fully resolved path to the file</param>
         /// <returns>The length in bytes</returns>
-        public abstract long GetFileLength( ISession session, FileSystemNode node, string path );
+        public virtual long GetFileLength( ISession session, IFileSystemNode node, string path )
+        {
+            throw new VirtualFileNotFoundException( path );
+        }
+
+        /// <summary>
+        /// Whether the length of the given entity can be told before it is read
+        /// </summary>
+        public virtual bool IsFileLengthKnown( ISession session, IFileSystemNode node, string path )
+        {
+            return FileExists( session, node, path );
+        }
 
         /// <summary>
         /// Getter for modified time
@@ -92,13 +120,19 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
         /// <param name="node">The current node</param>
         /// <param name="path">The fully resolved path to the entity</param>
         /// <returns>The modified time in local time</returns>
-        public abstract DateTime GetModifiedTime( ISession session, FileSystemNode node, string path );
+        public virtual DateTime GetModifiedTime( ISession session, IFileSystemNode node, string path )
+        {
+            return node.ModifiedTime;
+        }
 
         /// <summary>
         /// Setter for modified time
         /// </summary>
         /// <param name="dateTime">The time to set in local time</param>
-        public abstract void SetModifiedTime( ISession session, FileSystemNode node, string path, DateTime dateTime );
+        public virtual void SetModifiedTime( ISession session, IFileSystemNode node, string path, DateTime dateTime )
+        {
+            throw NotSupported( session, node, path );
+        }
 
         /// <summary>
         /// Create the given directory
@@ -106,7 +140,10 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
         /// <param name="session">The current session</param>
         /// <param name="node">The current node</param>
         /// <param name="path">The fully resolved, requested path</param>
-        public abstract void CreateDirectory( ISession session, FileSystemNode node, string path );
+        public virtual void CreateDirectory( ISession session, IFileSystemNode node, string path )
+        {
+            throw NotSupported( session, node, path );
+        }
 
         /// <summary>
         /// Delete the given file
@@ -114,7 +151,10 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
         /// <param name="session">The current session</param>
         /// <param name="node">The current node</param>
         /// <param name="path">The fully resolved, requested path</param>
-        public abstract void DeleteFile( ISession session, FileSystemNode node, string path );
+        public virtual void DeleteFile( ISession session, IFileSystemNode node, string path )
+        {
+            throw NotSupported( session, node, path );
+        }
 
         /// <summary>
         /// Delete the given directory
@@ -122,7 +162,10 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
         /// <param name="session">The current session</param>
         /// <param name="node">The current node</param>
         /// <param name="path">The fully resolved, requested path</param>
-        public abstract void DeleteDirectory( ISession session, FileSystemNode node, string path );
+        public virtual void DeleteDirectory( ISession session, IFileSystemNode node, string path )
+        {
+            throw NotSupported( session, node, path );
+        }
 
         /// <summary>
         /// Move the given file
@@ -133,11 +176,51 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
         /// <param name="toNode">The to node</param>
         /// <param name="fromPath">The fully resolved source path</param>
         /// <param name="toPath">The fully resolved destination path</param>
-        public abstract bool MoveFile( ISession session, FileSystemNode fromNode, string fromPath, FileSystemAdapter toAdapter, FileSystemNode toNode, string toPath );
+        public virtual bool MoveFile( ISession session, IFileSystemNode fromNode, string fromPath, FileSystemAdapter toAdapter, IFileSystemNode toNode, string toPath )
+        {
+            throw NotSupported( session, fromNode, fromPath );
+        }
+
+        /// <summary>
+        /// Copy the given file
+        /// </summary>
+        public virtual bool CopyFile( ISession session, IFileSystemNode fromNode, string fromPath, FileSystemAdapter toAdapter, IFileSystemNode toNode, string toPath )
+        {
+            throw NotSupported( session, fromNode, fromPath );
+        }
+
+        /// <summary>
+        /// The local path that the given entity maps to; null when it maps to none
+        /// </summary>
+        public virtual string GetAdapterFilePath( ISession session, IFileSystemNode node, string path )
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// A watcher of the size of the given folder, which storage quotas are kept with; null
+        /// when the adapter cannot watch sizes
+        /// </summary>
+        public virtual ISizeWatcher GetSizeWatcher( ISession session, IFileSystemNode node, string path )
+        {
+            return null;
+        }
+
+        private InvalidOperationException NotSupported( ISession session, IFileSystemNode node, string path )
+        {
+            return new InvalidOperationException( "Operation not supported in {0}", VirtualFile.Combine( node.GetPath( session ), path ) );
+        }
 
         #endregion    
 
         #region Construction
+
+        /// <summary>
+        /// Constructor of an adapter that leaves the permission checks to the server
+        /// </summary>
+        protected FileSystemAdapter() : this( false )
+        {
+        }
 
         /// <summary>
         /// Base constructor
@@ -202,27 +285,17 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
         #region IPlugIn members
 
         /// <summary>
-        /// Initialize - not implemented
-        /// </summary>
-        public virtual void Initialize() {}
-
-        /// <summary>
         /// Initialize
         /// </summary>
-        /// <param name="objectProvider">Provides the file-system</param>
-        /// <param name="plugInRow">The plug-in configuration</param>
-        public virtual void Initialize( IObjectProvider objectProvider, ConfigDataSet.PlugInRow plugInRow )
+        /// <param name="info">The plug-in configuration; its object provider provides the file-system</param>
+        public virtual void Initialize( IPlugInInfo info )
         {
-            // The direct cast throws if the provider returns another type. A null result is kept
-            // as is, and Server returns null for this name until Start has created its file
-            // system.
-            this.fileSystem = (VirtualFileSystem)objectProvider.GetObject( "filesystem" );        
+            // The direct cast throws if the provider returns another type.
+            this.fileSystem = (VirtualFileSystem)info.ObjectProvider.GetObject( "filesystem" );        
             
-            // Overrides must call this base method, or Identifier, Name and IsSystem keep their
-            // defaults.
-            this.identifier = plugInRow.PlugInID;
-            this.name       = plugInRow.Name;
-            this.isSystem   = plugInRow.System;
+            // Overrides must call this base method, or Identifier and Name keep their defaults.
+            this.identifier = info.PlugInIdentifier;
+            this.name       = info.PlugInName;
         }
 
         /// <summary>
@@ -235,7 +308,7 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
         /// </summary>
         /// <param name="nodeType"></param>
         /// <returns></returns>
-        public virtual FileSystemNode CreateNode( FileSystemNodeType nodeType ) 
+        public virtual IFileSystemNode CreateNode( FileSystemNodeType nodeType ) 
         {
             // nodeType is ignored and a plain node is always returned; adapters that need their
             // own node type override this.
@@ -246,19 +319,19 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
         /// Called to initialize the node
         /// </summary>
         /// <param name="node"></param>
-        public virtual void InitializeNode( FileSystemNode node ) 
+        public virtual void InitializeNode( IFileSystemNode node ) 
         {}
 
         /// <summary>
         /// Called on close of read stream
         /// </summary>
-        public virtual void OnReadStreamClosed( ISession session, FileSystemNode node, string path, Stream stream ) 
+        public virtual void OnReadStreamClosed( ISession session, IFileSystemNode node, string path, Stream stream ) 
         {}
 
         /// <summary>
         /// Called on close of write stream
         /// </summary>
-        public virtual void OnWriteStreamClosed( ISession session, FileSystemNode node, string path, Stream stream ) 
+        public virtual void OnWriteStreamClosed( ISession session, IFileSystemNode node, string path, Stream stream ) 
         {}
 
         #endregion

@@ -2870,6 +2870,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
             private global::System.Data.DataColumn columnPlugInID;
             private global::System.Data.DataColumn columnName;
             private global::System.Data.DataColumn columnDescription;
+            private global::System.Data.DataColumn columnCanHaveChildren;
             public event NodeTypeRowChangeEventHandler NodeTypeRowChanging;
             public event NodeTypeRowChangeEventHandler NodeTypeRowChanged;
             public event NodeTypeRowChangeEventHandler NodeTypeRowDeleting;
@@ -2918,6 +2919,11 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                     return this.columnDescription;
                 }
             }
+            public global::System.Data.DataColumn CanHaveChildrenColumn {
+                get {
+                    return this.columnCanHaveChildren;
+                }
+            }
             [global::System.ComponentModel.Browsable(false)]
             public int Count {
                 get {
@@ -2961,6 +2967,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 this.columnPlugInID = base.Columns["PlugInID"];
                 this.columnName = base.Columns["Name"];
                 this.columnDescription = base.Columns["Description"];
+                this.columnCanHaveChildren = base.Columns["CanHaveChildren"];
             }
             private void InitClass() {
                 this.columnNodeTypeID = new global::System.Data.DataColumn("NodeTypeID", typeof(System.Guid), null, global::System.Data.MappingType.Element);
@@ -2971,6 +2978,10 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 base.Columns.Add(this.columnName);
                 this.columnDescription = new global::System.Data.DataColumn("Description", typeof(string), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this.columnDescription);
+                this.columnCanHaveChildren = new global::System.Data.DataColumn("CanHaveChildren", typeof(bool), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnCanHaveChildren);
+                this.columnCanHaveChildren.AllowDBNull = false;
+                this.columnCanHaveChildren.DefaultValue = ((bool)(true));
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnNodeTypeID}, true));
                 this.columnNodeTypeID.AllowDBNull = false;
                 this.columnNodeTypeID.Unique = true;
@@ -3069,6 +3080,14 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 }
                 set {
                     this[this.nodeTypeTable.DescriptionColumn] = value;
+                }
+            }
+            public bool CanHaveChildren {
+                get {
+                    return ((bool)(this[this.nodeTypeTable.CanHaveChildrenColumn]));
+                }
+                set {
+                    this[this.nodeTypeTable.CanHaveChildrenColumn] = value;
                 }
             }
             public PlugInRow PlugInRow {
@@ -5933,6 +5952,8 @@ namespace EnterpriseDT.Net.FtpServer.Config {
             private global::System.Data.DataColumn columnHTTPSEnabled;
             private global::System.Data.DataColumn columnHideProductVersion;
             private global::System.Data.DataColumn columnAllowRemoteAdmin;
+            private global::System.Data.DataColumn columnArchiveNavEnabled;
+            private global::System.Data.DataColumn columnArchiveNavSuffix;
             public global::System.Data.DataColumn MaxConnectionsPerUserColumn {
                 get {
                     return this.columnMaxConnectionsPerUser;
@@ -5968,6 +5989,16 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                     return this.columnAllowRemoteAdmin;
                 }
             }
+            public global::System.Data.DataColumn ArchiveNavEnabledColumn {
+                get {
+                    return this.columnArchiveNavEnabled;
+                }
+            }
+            public global::System.Data.DataColumn ArchiveNavSuffixColumn {
+                get {
+                    return this.columnArchiveNavSuffix;
+                }
+            }
             internal void InitVarsMain() {
                 this.columnMaxConnectionsPerUser = base.Columns["MaxConnectionsPerUser"];
                 this.columnPortHTTP = base.Columns["PortHTTP"];
@@ -5976,6 +6007,8 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 this.columnHTTPSEnabled = base.Columns["HTTPSEnabled"];
                 this.columnHideProductVersion = base.Columns["HideProductVersion"];
                 this.columnAllowRemoteAdmin = base.Columns["AllowRemoteAdmin"];
+                this.columnArchiveNavEnabled = base.Columns["ArchiveNavEnabled"];
+                this.columnArchiveNavSuffix = base.Columns["ArchiveNavSuffix"];
             }
             private void InitClassMain() {
                 this.columnMaxConnectionsPerUser = new global::System.Data.DataColumn("MaxConnectionsPerUser", typeof(int), null, global::System.Data.MappingType.Element);
@@ -5992,6 +6025,10 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 base.Columns.Add(this.columnHideProductVersion);
                 this.columnAllowRemoteAdmin = new global::System.Data.DataColumn("AllowRemoteAdmin", typeof(bool), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this.columnAllowRemoteAdmin);
+                this.columnArchiveNavEnabled = new global::System.Data.DataColumn("ArchiveNavEnabled", typeof(bool), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnArchiveNavEnabled);
+                this.columnArchiveNavSuffix = new global::System.Data.DataColumn("ArchiveNavSuffix", typeof(string), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnArchiveNavSuffix);
                 this.columnHTTPEnabled.AllowDBNull = false;
                 this.columnHTTPEnabled.DefaultValue = ((bool)(false));
                 this.columnHTTPSEnabled.AllowDBNull = false;
@@ -6000,6 +6037,8 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 this.columnHideProductVersion.DefaultValue = ((bool)(false));
                 this.columnAllowRemoteAdmin.AllowDBNull = false;
                 this.columnAllowRemoteAdmin.DefaultValue = ((bool)(false));
+                this.columnArchiveNavEnabled.AllowDBNull = false;
+                this.columnArchiveNavEnabled.DefaultValue = ((bool)(false));
             }
         }
 
@@ -6094,6 +6133,30 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 set {
                     this[this.siteTable.AllowRemoteAdminColumn] = value;
                 }
+            }
+            public bool ArchiveNavEnabled {
+                get {
+                    return ((bool)(this[this.siteTable.ArchiveNavEnabledColumn]));
+                }
+                set {
+                    this[this.siteTable.ArchiveNavEnabledColumn] = value;
+                }
+            }
+            public string ArchiveNavSuffix {
+                get {
+                    try {
+                        return ((string)(this[this.siteTable.ArchiveNavSuffixColumn]));
+                    }
+                    catch (global::System.InvalidCastException e) {
+                        throw new global::System.Data.StrongTypingException("The value for column \'ArchiveNavSuffix\' in table \'Site\' is DBNull.", e);
+                    }
+                }
+                set {
+                    this[this.siteTable.ArchiveNavSuffixColumn] = value;
+                }
+            }
+            public bool IsArchiveNavSuffixNull() {
+                return this.IsNull(this.siteTable.ArchiveNavSuffixColumn);
             }
             public NodeRow DefaultHomeDirRow {
                 get {

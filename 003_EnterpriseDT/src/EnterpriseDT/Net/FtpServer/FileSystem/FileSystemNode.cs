@@ -3,13 +3,15 @@ using System.Collections.Generic;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.Config;
 using EnterpriseDT.Util.Debug;
+using Directories2;
+using Transports;
 
 namespace EnterpriseDT.Net.FtpServer.FileSystem
 {
 	/// <summary>
 	/// Defines a node in the virtual file system
 	/// </summary>
-	public class FileSystemNode
+	public class FileSystemNode : IFileSystemNode
 	{
 		private Logger log = Logger.GetLogger("FileSystemNode");
 
@@ -65,7 +67,8 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
 			// object is returned rather than looked up by ID.
 			if (!nodeRow.IsParentNodeIDNull() && (nodeRow.ParentNodeID != Guid.Empty))
 				return fileSystem.GetNode(session, nodeRow.ParentNodeID);
-			return fileSystem.RootNode;
+			// The root row of the configuration has no parent.
+			return this == fileSystem.RootNode ? null : fileSystem.RootNode;
 		}
 
 		/// <summary>
@@ -107,7 +110,7 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
 		public virtual FileSystemNode FindChild(ISession session, string name)
 		{
 			// Don't allow separator characters in name
-			if (name.IndexOf(VirtualPath.Separator) >= 0)
+			if (name.IndexOf(VirtualFile.GetSeparatorChar()) >= 0)
 				throw new ArgumentException("name cannot contain file-separators");
 
 			ConfigDataSet.NodeDataTable nodeTable = fileSystem.ConfigDataSet.Node;
@@ -260,7 +263,10 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
 		public virtual string GetPath(ISession session)
 		{
 			// The path is built recursively up to the root, which returns the separator alone.
-			return VirtualPath.Combine(GetParentNode(session).GetPath(session), Name);
+			FileSystemNode parent = GetParentNode(session);
+			if (parent == null)
+				return VirtualFile.GetSeparatorChar().ToString();
+			return VirtualFile.Combine(parent.GetPath(session), Name);
 		}
 
 		/// <summary>
@@ -325,6 +331,37 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
 			get { return nodeRow.RowState == System.Data.DataRowState.Deleted; }
 		}
 		
+		/// <summary>
+		/// Get whether the node is left out of listings
+		/// </summary>
+		public virtual bool IsHidden
+		{
+			get { return nodeRow.Hidden; }
+		}
+
+		/// <summary>
+		/// Get the file-system-adapter that serves this node
+		/// </summary>
+		public FileSystemAdapter GetAdapter(ISession session)
+		{
+			return NodeType.GetFileSystemAdapter(session);
+		}
+
+		IFileSystemNode IFileSystemNode.GetParentNode(ISession session)
+		{
+			return GetParentNode(session);
+		}
+
+		IFileSystemNode IFileSystemNode.FindChild(ISession session, string name)
+		{
+			return FindChild(session, name);
+		}
+
+		List<IFileSystemNode> IFileSystemNode.GetChildNodes(ISession session)
+		{
+			return GetChildNodes(session).ConvertAll<IFileSystemNode>(node => node);
+		}
+
 		public override string ToString()
 		{
 			return Name;

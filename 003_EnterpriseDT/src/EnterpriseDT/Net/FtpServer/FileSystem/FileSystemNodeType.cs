@@ -1,6 +1,7 @@
 using System;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.Config;
+using Transports;
 
 namespace EnterpriseDT.Net.FtpServer.FileSystem
 {

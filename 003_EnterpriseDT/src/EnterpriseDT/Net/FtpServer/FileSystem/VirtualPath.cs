@@ -8,16 +8,18 @@ using EnterpriseDT.Util.Debug;
 using EnterpriseDT.Net.FtpServer;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.Config;
-using EnterpriseDT.Net.FtpServer.Util;
+using EnterpriseDT.Net.FtpServer.FileSystem;
+using Transports;
+using InvalidOperationException = EnterpriseDT.Net.FtpServer.FileSystem.InvalidOperationException;
 
-namespace EnterpriseDT.Net.FtpServer.FileSystem
+namespace Directories2
 {
 	/// <summary>
-	/// A path in the virtual file system, split into elements and tied to the mounted node that
-	/// serves it. Elements before nodeIndex belong to the node's mount path and the rest are
+	/// A file or folder of the virtual file system: its path split into elements and tied to the
+	/// mounted node that serves it. Elements before nodeIndex belong to the node's mount path and the rest are
 	/// relative to that node.
 	/// </summary>
-	public class VirtualPath
+	public class VirtualFile
 	{
         Logger logger = Logger.GetLogger("VirtualPath");
 
@@ -29,11 +31,13 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
 
         object tag;
 
+        string requestedPath;
+
         /// <summary>
         /// The node passed in must be the deepest mounted node on the path. If the element at
         /// nodeIndex names a child mount, the wrong node was given and this throws.
         /// </summary>
-        internal VirtualPath(ISession session, VirtualFileSystem fileSystem,
+        internal VirtualFile(ISession session, VirtualFileSystem fileSystem,
             FileSystemNode node, List<string> pathElements, int nodeIndex)
 		{
 			this.fileSystem = fileSystem;
@@ -72,7 +76,7 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
         /// This overload keeps the caller's list without copying it, so the caller must not change
         /// that list afterwards.
         /// </summary>
-        private VirtualPath (VirtualFileSystem fileSystem, FileSystemNode node, List<string> pathElements, int nodeIndex)
+        private VirtualFile (VirtualFileSystem fileSystem, FileSystemNode node, List<string> pathElements, int nodeIndex)
         {
             this.fileSystem = fileSystem;
 
@@ -115,11 +119,29 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
             }
         }
 
+        public string GetFullPath()
+        {
+            return FullPath;
+        }
+
+        /**
+         * The path as the client gave it
+         */
+        public string GetRequestedPath()
+        {
+            return requestedPath;
+        }
+
+        public void SetRequestedPath(string path)
+        {
+            requestedPath = path;
+        }
+
 		public bool IsExecutable
 		{
 			get
 			{
-                return VirtualFileInfo.HasExecutableExtension(Name);
+                return VirtualFileInfo.IsFileExecutable(Name);
 			}
 		}
 
@@ -165,7 +187,7 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
         /**
 		 * @param name The name of the file, relative to this file or absolute, eg. "./test/name"
 		 */
-        public VirtualPath NewChild(ISession session, string name)
+        public VirtualFile NewChild(ISession session, string name)
         {
             if (name == null) throw new ArgumentNullException("name");
             if (session == null) throw new ArgumentNullException("session");
@@ -201,13 +223,13 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
                 nodeIndexL++;
             }
 
-            return new VirtualPath(fileSystem, nodeL, pathElements, nodeIndexL);
+            return new VirtualFile(fileSystem, nodeL, pathElements, nodeIndexL);
         }
 
         /**
          * Gets the immediate parent of this file
          */
-        public VirtualPath GetParent(ISession session)
+        public VirtualFile GetParent(ISession session)
         {
             return GetRelativeVirtualPath(session, "..");
         }
@@ -216,7 +238,7 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
          * Gets a VirtualPath referring to a file relative to this file
          * @param relativePath The path of the object relative to the current, e.g. "postivefolder/file.txt" or "./file.txt" 
          */
-        public VirtualPath GetRelativeVirtualPath(ISession session, string relativePath)
+        public VirtualFile GetRelativeVirtualPath(ISession session, string relativePath)
         {
             // This goes through the file system rather than stepping through elements, so ".." can
             // climb above the current node and land in another mount.
@@ -236,7 +258,7 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
          * Gets a VirtualPath referring to another file from this node
          * @param absolutePath The absolute path of the object relative to the VFS root, e.g. "/globalfolder/file.txt" or "./file.txt" 
          */
-        public VirtualPath GetAbsoluteVirtualPath(ISession session, string absolutePath)
+        public VirtualFile GetAbsoluteVirtualPath(ISession session, string absolutePath)
         {
             return fileSystem.GetFile(session, absolutePath);
         }
@@ -249,6 +271,19 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
         public bool DirectoryExists(ISession session)
         {
             return Node.NodeType.GetFileSystemAdapter(session).DirectoryExists(session, Node, RelativePath);
+        }
+
+        /**
+         * The local path that this file maps to; null when its adapter maps it to none
+         */
+        public string GetRealPath(ISession session)
+        {
+            return Node.NodeType.GetFileSystemAdapter(session).GetAdapterFilePath(session, Node, RelativePath);
+        }
+
+        public bool Exists(ISession session)
+        {
+            return FileExists(session) || DirectoryExists(session);
         }
 
         void ThrowIfNotExists(ISession session)
@@ -303,21 +338,19 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
                     session.GetUserRootRelativePath(FullPath));
             }
 
-            Stream innerStream = Node.NodeType.GetFileSystemAdapter(session).GetReadStream(session, Node, RelativePath);
-            // The wrapper lets the adapter be told when the client closes the stream, through
-            // OnReadStreamClosed.
-            NotifyingStream stream = new NotifyingStream(session, innerStream);
-
-            stream.Closed += new EventHandler(ReadVirtualFileStreamClosed);
-            
-            return stream;
+            // The caller tells the adapter when it has closed the stream, through
+            // NotifyReadStreamClosed.
+            return Node.NodeType.GetFileSystemAdapter(session).GetReadStream(session, Node, RelativePath);
 		}
 
 
-        void ReadVirtualFileStreamClosed(object sender, EventArgs e)
+        /**
+         * Tells the adapter that a stream from GetReadStream was closed after the given number of
+         * bytes, and the exception that ended the transfer, if any
+         */
+        public void NotifyReadStreamClosed(ISession session, Stream stream, long bytesTransferred, Exception exception)
         {
-            NotifyingStream vfs = (NotifyingStream)sender;
-            Node.NodeType.GetFileSystemAdapter(vfs.GetSession()).OnReadStreamClosed(vfs.GetSession(), Node, RelativePath, vfs);
+            Node.NodeType.GetFileSystemAdapter(session).OnReadStreamClosed(session, Node, RelativePath, stream);
         }
 
 
@@ -333,18 +366,16 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
                     session.GetUserRootRelativePath(FullPath));
             }
 
-            Stream innerStream = Node.NodeType.GetFileSystemAdapter(session).GetWriteStream(session, Node, RelativePath, mode);
-            NotifyingStream stream = new NotifyingStream(session, innerStream);
-
-            stream.Closed += new EventHandler(WriteVirtualFileStreamClosed);
-
-            return stream;
+            return Node.NodeType.GetFileSystemAdapter(session).GetWriteStream(session, Node, RelativePath, mode);
         }
 
-        void WriteVirtualFileStreamClosed(object sender, EventArgs e)
+        /**
+         * Tells the adapter that a stream from GetWriteStream was closed after the given number of
+         * bytes, and the exception that ended the transfer, if any
+         */
+        public void NotifyWriteStreamClosed(ISession session, Stream stream, long bytesTransferred, Exception exception)
         {
-            NotifyingStream vfs = (NotifyingStream)sender;
-            Node.NodeType.GetFileSystemAdapter(vfs.GetSession()).OnWriteStreamClosed(vfs.GetSession(), Node, RelativePath, vfs);
+            Node.NodeType.GetFileSystemAdapter(session).OnWriteStreamClosed(session, Node, RelativePath, stream);
         }
 
 
@@ -544,7 +575,7 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
             // delete sub files and directories
             foreach (VirtualFileInfo info in nodeHandler.GetFileInfos(session, Node, RelativePath, null))
             {
-                VirtualPath childPath = NewChild(session, info.Name);
+                VirtualFile childPath = NewChild(session, info.Name);
                 if (info.IsDirectory)
                 {
                     childPath.DeleteDirectory(session, true);
@@ -565,7 +596,7 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
          * 
          * @param toFile The destination for this virtual file
          */
-        public void MoveTo(ISession session, VirtualPath toFile)
+        public void MoveTo(ISession session, VirtualFile toFile)
         {
             bool isFile = FileExists(session);
             bool isDirectory = DirectoryExists(session);
@@ -643,7 +674,7 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
 
             // Rename the file in the node hierarchy, but get a reference to the FromFile in the new VFS context (essential because
             // the hierarchy may have changed after we change our node)
-            VirtualPath fromFile = fileSystem.GetFile(session, node, RelativePath);
+            VirtualFile fromFile = fileSystem.GetFile(session, node, RelativePath);
 
             fromFile.Node.NodeType.GetFileSystemAdapter(session).MoveFile(session, fromFile.Node, fromFile.RelativePath, toFile.Node.NodeType.GetFileSystemAdapter(session), toFile.Node, toFile.RelativePath);
         }
@@ -658,6 +689,11 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
             {
                 return Separator[0];
             }
+        }
+
+        public static char GetSeparatorChar()
+        {
+            return SeparatorChar;
         }
 
         /**
@@ -786,12 +822,12 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
             return path;
         }
 
-        public static string operator + (VirtualPath path1, VirtualPath path2)
+        public static string operator + (VirtualFile path1, VirtualFile path2)
         {
             return Combine(path1.FullPath, path2.FullPath);
         }
 
-        public static string operator + (VirtualPath path1, string path2)
+        public static string operator + (VirtualFile path1, string path2)
         {
             return Combine(path1.FullPath, path2);
         }

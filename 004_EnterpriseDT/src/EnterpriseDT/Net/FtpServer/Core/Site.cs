@@ -8,6 +8,8 @@ using EnterpriseDT.Net.FtpServer.Config;
 using EnterpriseDT.Util.Debug;
 using FtpConfiguration;
 using ListenerManagement;
+using Transports;
+using UserStores;
 
 namespace EnterpriseDT.Net.FtpServer.Core
 {
@@ -24,12 +26,14 @@ namespace EnterpriseDT.Net.FtpServer.Core
         private Server server;
         private SiteConfigBase configuration;
         private ListenerManager listeners = new ListenerManager();
+        private VirtualFileSystem fileSystem;
 
         internal Site(ConfigDataSet.SiteRow siteRow, Server server)
         {
             this.siteRow = siteRow;
             this.server = server;
             this.configuration = new SiteConfigBase(siteRow);
+            this.fileSystem = new VirtualFileSystem(server.Config, this);
         }
 
         internal Server Server
@@ -77,6 +81,19 @@ namespace EnterpriseDT.Net.FtpServer.Core
             return siteRow.AllowRemoteAdmin;
         }
 
+        /// <summary>
+        /// The site's virtual file system.
+        /// </summary>
+        internal VirtualFileSystem FileSystem
+        {
+            get { return fileSystem; }
+        }
+
+        internal PermissionNameResolver UserManager
+        {
+            get { return server.UserManager; }
+        }
+
         internal ListenerManager GetListeners()
         {
             return listeners;
@@ -119,6 +136,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
         internal void Stop()
         {
             listeners.StopListeners();
+            fileSystem.Dispose();
             log.Info("Site {0} stopped", Name);
         }
 

@@ -6,6 +6,15 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
         public class QuotaException : VirtualFileSystemException
         {
                 /// <summary>
+                /// A quota exceeded by the given number of bytes.
+                /// </summary>
+                public QuotaException(string message, long quotaExcess)
+                        : base(message)
+                {
+                        m_quotaExcess = quotaExcess;
+                }
+
+                /// <summary>
                 /// Get the number of bytes by which the quota was exceeded.
                 /// </summary>
                 public long QuotaExcess

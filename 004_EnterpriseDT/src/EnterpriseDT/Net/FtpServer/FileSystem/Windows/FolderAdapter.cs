@@ -106,7 +106,7 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem.Windows
 									{
 										// Creation happens inside the impersonation scope of the
 										// current context, so it runs under that identity.
-										using (ContextScopeFactory.GetCurrent().Impersonate())
+										using (global::Windows.Identity.WindowsProcessUser.GetInstance().Impersonate())
 										{
 											CreateDirectory(path);
 											//ensure that the specific account has access to the directory

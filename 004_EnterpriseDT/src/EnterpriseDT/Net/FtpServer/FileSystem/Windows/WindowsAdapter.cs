@@ -20,7 +20,7 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem.Windows {
 		private static Logger log =
 			Logger.GetLogger("WindowsAdapter");
 
-		protected EnterpriseDT.Net.FtpServer.Core.Site site;
+		private protected EnterpriseDT.Net.FtpServer.Core.Site site;
 
 		/// <summary>
 		/// Static, so one watcher per Windows path is shared by every adapter instance and every
@@ -87,7 +87,7 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem.Windows {
 					// from passing. With root C:\ftp\a, the path C:\ftp\ab\x starts with
 					// "C:\ftp\a" but not with "C:\ftp\a\".
 					nodeRoot = PathUtil.EnsureTrailingSeparator(
-						PathUtil.WindowsSeparatorChar, nodeRoot);
+						System.IO.Path.DirectorySeparatorChar, nodeRoot);
 					if (!ret.StartsWith(nodeRoot)) {
 						// Callers turn this ArgumentException into InvalidVirtualPathException.
 						throw new System.ArgumentException("Illegal path", virtualPath);

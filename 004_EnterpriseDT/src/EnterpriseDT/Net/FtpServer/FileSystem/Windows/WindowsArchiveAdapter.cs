@@ -6,7 +6,7 @@ using System.Runtime.CompilerServices;
 using System.Collections.Generic;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Util;
-using EnterpriseDT.Net.FtpServer.Configuration;
+using EnterpriseDT.Util.License;
 
 
 namespace EnterpriseDT.Net.FtpServer.FileSystem.Windows
@@ -30,7 +30,7 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem.Windows
             // every path goes to the plain folder handling in the base class, even one containing
             // the archive token.
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return (site.Server.GetLicense().ConfigEdition >= Edition.Standard) && site.Configuration.IsArchiveNavEnabled(); }
+            get { return (site.Server.Config.ConfigEdition >= Edition.Standard) && site.Configuration.IsArchiveNavEnabled(); }
         }
 
         //the bookmark suffix
@@ -310,7 +310,7 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem.Windows
 
                 ZipFile e = new ZipFile(c);
                 ZipEntry f = e[d];
-                CrcCalculatorStream g = f.OpenReader(false);
+                CrcCalculatorStream g = f.OpenReader();
                 // Closing the returned stream also closes the entry stream it wraps.
                 g.LeaveOpen = false;
                 return g;

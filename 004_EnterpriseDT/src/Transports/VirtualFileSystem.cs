@@ -1,0 +1,198 @@
+using System;
+using System.Collections.Generic;
+using EnterpriseDT.Net.FtpServer.Config;
+using EnterpriseDT.Net.FtpServer.Core;
+using EnterpriseDT.Net.FtpServer.FileSystem;
+using EnterpriseDT.Util.Debug;
+using Directories2;
+
+namespace Transports
+{
+    /// <summary>
+    /// The virtual file system of a site: the tree of the configuration's Node rows, whose root is
+    /// the row without a parent, each node served by the file-system adapter of its node type.
+    /// Paths are resolved to the deepest node on them and a path relative to that node.
+    /// Object provider for the adapters: "site", "server" and "filesystem".
+    /// </summary>
+    public class VirtualFileSystem : IObjectProvider, IDisposable
+    {
+        private static Logger log = Logger.GetLogger("VirtualFileSystem");
+
+        private ConfigDataSet config;
+        private Site site;
+        private Dictionary<Guid, FileSystemNode> nodes = new Dictionary<Guid, FileSystemNode>();
+        private Dictionary<Guid, FileSystemNodeType> nodeTypes = new Dictionary<Guid, FileSystemNodeType>();
+        private Dictionary<Guid, FileSystemAdapter> adapters = new Dictionary<Guid, FileSystemAdapter>();
+
+        /// <summary>
+        /// The file system of the configuration; site is the site whose sessions use it (null for
+        /// a file system that is only browsed, as the manager does).
+        /// </summary>
+        internal VirtualFileSystem(ConfigDataSet config, Site site)
+        {
+            this.config = config;
+            this.site = site;
+        }
+
+        public ConfigDataSet ConfigDataSet
+        {
+            get { return config; }
+        }
+
+        /// <summary>
+        /// The root of the tree: the Node row that has no parent.
+        /// </summary>
+        public FileSystemNode RootNode
+        {
+            get
+            {
+                ConfigDataSet.NodeRow[] rows = (ConfigDataSet.NodeRow[])config.Node.Select("ParentNodeID IS NULL");
+                if (rows.Length == 0)
+                    throw new ConfigException("The file system has no root folder");
+                return GetNode(rows[0]);
+            }
+        }
+
+        /// <summary>
+        /// The node of the given ID; null when the configuration has no such node.
+        /// </summary>
+        public FileSystemNode GetNode(ISession session, Guid nodeID)
+        {
+            ConfigDataSet.NodeRow row = config.Node.FindByNodeID(nodeID);
+            return row != null ? GetNode(row) : null;
+        }
+
+        private FileSystemNode GetNode(ConfigDataSet.NodeRow row)
+        {
+            lock (nodes)
+            {
+                FileSystemNode node;
+                if (!nodes.TryGetValue(row.NodeID, out node) || node.GetNodeRow() != row)
+                {
+                    node = new FileSystemNode();
+                    node.SetFileSystem(this);
+                    node.SetNodeRow(row);
+                    nodes[row.NodeID] = node;
+                }
+                return node;
+            }
+        }
+
+        public FileSystemNodeType GetNodeType(Guid nodeTypeID)
+        {
+            lock (nodeTypes)
+            {
+                FileSystemNodeType nodeType;
+                if (!nodeTypes.TryGetValue(nodeTypeID, out nodeType))
+                {
+                    ConfigDataSet.NodeTypeRow row = config.NodeType.FindByNodeTypeID(nodeTypeID);
+                    if (row == null)
+                        throw new ConfigException("Unknown node type {0}", nodeTypeID);
+                    nodeType = new FileSystemNodeType(this, row);
+                    nodeTypes[nodeTypeID] = nodeType;
+                }
+                return nodeType;
+            }
+        }
+
+        /// <summary>
+        /// The adapter of a node type, made from the type's plug-in row the first time it is asked
+        /// for and kept for the life of the file system.
+        /// </summary>
+        public FileSystemAdapter GetAdapter(ISession session, FileSystemNodeType nodeType)
+        {
+            lock (adapters)
+            {
+                FileSystemAdapter adapter;
+                if (!adapters.TryGetValue(nodeType.Identifier, out adapter))
+                {
+                    ConfigDataSet.NodeTypeRow row = config.NodeType.FindByNodeTypeID(nodeType.Identifier);
+                    if (row == null || row.PlugInRow == null)
+                        throw new ConfigException("Node type {0} has no file-system adapter", nodeType.Name);
+                    log.Debug("Creating adapter {0} for node type {1}", row.PlugInRow.ClassName, nodeType.Name);
+                    adapter = (FileSystemAdapter)PlugInInfo.Create(this, row.PlugInRow);
+                    adapters[nodeType.Identifier] = adapter;
+                }
+                return adapter;
+            }
+        }
+
+        /// <summary>
+        /// The file or folder at an absolute virtual path; ".." above the root stays at the root.
+        /// </summary>
+        public VirtualFile GetFile(ISession session, string absolutePath)
+        {
+            List<string> elements = VirtualFile.ExplodePath(VirtualFile.Combine(VirtualFile.Separator, absolutePath));
+            if (elements.Count == 0 || elements[0] != "")
+                elements.Insert(0, "");
+
+            // Walk down through the child nodes for as long as the elements name them
+            FileSystemNode node = RootNode;
+            int nodeIndex = 1;
+            while (nodeIndex < elements.Count)
+            {
+                FileSystemNode child = node.FindChild(session, elements[nodeIndex]);
+                if (child == null)
+                    break;
+                node = child;
+                nodeIndex++;
+            }
+            return new VirtualFile(session, this, node, elements, nodeIndex);
+        }
+
+        /// <summary>
+        /// The file or folder at a path relative to a node.
+        /// </summary>
+        public VirtualFile GetFile(ISession session, IFileSystemNode node, string relativePath)
+        {
+            return GetFile(session, VirtualFile.Combine(node.GetPath(session), relativePath));
+        }
+
+        /// <summary>
+        /// The file or folder at a path relative to the node of the given ID.
+        /// </summary>
+        public VirtualFile GetFile(ISession session, Guid nodeID, string relativePath)
+        {
+            FileSystemNode node = GetNode(session, nodeID);
+            if (node == null)
+                throw new VirtualDirectoryNotFoundException(nodeID.ToString());
+            return GetFile(session, node, relativePath);
+        }
+
+        public object GetObject(string name)
+        {
+            switch (name.ToLower())
+            {
+                case "filesystem":
+                    return this;
+                case "site":
+                    return site;
+                case "server":
+                    return site != null ? site.Server : null;
+            }
+            return site != null ? site.Server.GetObject(name) : null;
+        }
+
+        /// <summary>
+        /// Disposes the adapters made so far.
+        /// </summary>
+        public void Dispose()
+        {
+            lock (adapters)
+            {
+                foreach (FileSystemAdapter adapter in adapters.Values)
+                {
+                    try
+                    {
+                        adapter.Dispose();
+                    }
+                    catch (Exception e)
+                    {
+                        log.Error("Error disposing file-system adapter", e);
+                    }
+                }
+                adapters.Clear();
+            }
+        }
+    }
+}

@@ -1,0 +1,159 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using Directories2;
+using EnterpriseDT.Net.FtpServer.Core;
+using EnterpriseDT.Net.FtpServer.FileSystem;
+using EnterpriseDT.Util.Debug;
+using FtpSessions2;
+using Xunit;
+
+namespace Tests
+{
+  /// <summary>
+  /// The sessions, virtual file system and user manager of a server started (without listeners)
+  /// from the shipped configuration, its Home folder mapped to a temporary folder.
+  /// </summary>
+  public class VfsTests : IDisposable
+  {
+    private readonly string root;
+    private readonly Server server;
+    private readonly Site site;
+
+    public VfsTests()
+    {
+      root = Path.Combine(Path.GetTempPath(), "edt-vfs-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(Path.Combine(root, "test"));
+      Directory.CreateDirectory(Path.Combine(root, "other"));
+      File.WriteAllText(Path.Combine(root, "readme.txt"), "shared");
+      File.WriteAllText(Path.Combine(root, "other", "secret.txt"), "secret");
+      string sql = File.ReadAllText(Path.Combine(TestSupport.RepoRoot, "config", "config.sql")) +
+        string.Format("UPDATE [Node] SET Configuration='{0}' WHERE Name='Home';", root) +
+        string.Format("UPDATE [Node] SET Configuration='{0}' WHERE Name='test';", Path.Combine(root, "test")) +
+        // a second user whose home folder only its owner may enter
+        "INSERT INTO [User] ([UserID], [UserName], [AuthenticationTypeID], [Enabled], [PasswordHash]) " +
+        "VALUES ('a3b2c1d0-0000-4000-8000-000000000603', 'other', 'SERVER', 1, '');" +
+        "INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [OwnerID], [GroupID], [Permissions], [Configuration], [CreatedTime], [ModifiedTime]) " +
+        string.Format("VALUES ('a3b2c1d0-0000-4000-8000-000000000103', 'a3b2c1d0-0000-4000-8000-000000000101', 'other', " +
+          "'a3b2c1d0-0000-4000-8000-000000000202', 'a3b2c1d0-0000-4000-8000-000000000603', 'a3b2c1d0-0000-4000-8000-000000000301', '700', '{0}', '2026-01-01', '2026-01-01');",
+          Path.Combine(root, "other"));
+      server = new Server(TestSupport.CreateConfig(sql));
+      server.Start(false);
+      site = server.GetSites().First(s => s.Name == "Default Site");
+    }
+
+    public void Dispose()
+    {
+      server.Stop();
+      Directory.Delete(root, true);
+    }
+
+    private ServerSession Session()
+    {
+      var endPoint = new IPEndPoint(IPAddress.Loopback, 2121);
+      return new ServerSession(site, endPoint, endPoint, new LogTag("test"));
+    }
+
+    private ServerSession LogIn(string userName, string password)
+    {
+      ServerSession session = Session();
+      session.User = site.UserManager.GetUser(site, session, userName);
+      session.Authenticate(password);
+      return session;
+    }
+
+    [Fact]
+    public void UsersLogInWithTheirOwnPasswordOnly()
+    {
+      ServerSession session = Session();
+      session.User = site.UserManager.GetUser(site, session, "test");
+      Assert.Throws<ServerException>(() => session.Authenticate("wrong"));
+      session.Authenticate("test");
+      Assert.Equal("test", session.Password);
+
+      Assert.Null(site.UserManager.GetUser(site, session, "nobody"));
+      Assert.Throws<ServerException>(() => Session().Authenticate("test"));
+    }
+
+    [Fact]
+    public void UsersAreRefusedWhereTheyAreDisabledOrExpiredOrNotAssigned()
+    {
+      ServerSession session = Session();
+      var test = site.UserManager.GetUser(site, session, "test");
+      Assert.True(test.Enabled && test.IsAvailableToSite(site) && !site.UserManager.IsExpired(test));
+
+      // other has no SiteUser row; admin's row on the admin site is disabled here
+      Assert.False(site.UserManager.GetUser(site, session, "other").IsAvailableToSite(site));
+      Site adminSite = server.GetSites().First(s => s.IsSystemSite);
+      server.Config.SiteUser.FindBySiteIDUserID(adminSite.SiteID, site.UserManager.GetUser(site, session, "admin").UserID).Enabled = false;
+      Assert.False(site.UserManager.GetUser(site, session, "admin").IsAvailableToSite(adminSite));
+
+      test.UserRow.Enabled = false;
+      test.UserRow.ExpiryDate = DateTime.Now.AddDays(-1);
+      Assert.False(test.Enabled);
+      Assert.True(site.UserManager.IsExpired(test));
+    }
+
+    [Fact]
+    public void PathsResolveFromTheHomeFolderAndStayBelowTheRoot()
+    {
+      ServerSession session = LogIn("test", "test");
+      Assert.Equal("/Home/test", session.GetWorkingDirectory());
+      Assert.Equal(Path.Combine(root, "test"), session.ExtHomePath);
+
+      Directory.CreateDirectory(Path.Combine(root, "test", "sub"));
+      session.ChangeWorkingDirectory("sub");
+      Assert.Equal("/Home/test/sub", session.GetWorkingDirectory());
+      Assert.Equal("/Home/test/sub/a.txt", session.GetVirtualFile("a.txt").FullPath);
+      Assert.Equal("/Home", session.GetVirtualFile("../..").FullPath);
+      Assert.Equal("/", session.GetVirtualFile("/../../..").FullPath);
+      Assert.Equal("/Home/readme.txt", session.GetVirtualFile("/Home/./test/../readme.txt").FullPath);
+      Assert.Throws<VirtualDirectoryNotFoundException>(() => session.ChangeWorkingDirectory("missing"));
+      Assert.Equal("/Home/test/sub", session.GetWorkingDirectory());
+
+      // With the home folder as the root the user sees, paths cannot climb out of it
+      site.SiteRow.HomeDirIsRoot = true;
+      Assert.Equal("/sub", session.GetWorkingDirectory());
+      Assert.Equal("/Home/test", session.GetVirtualFile("/../..").FullPath);
+      Assert.Equal("/Home/test/x", session.GetVirtualFile("/x").FullPath);
+    }
+
+    [Fact]
+    public void FolderPermissionsAllowAndRefuseListingWritingAndDeleting()
+    {
+      ServerSession session = LogIn("test", "test");
+
+      // the own home folder (700, owner test): files are written, listed, moved and deleted
+      VirtualFile file = session.GetVirtualFile("new.txt");
+      using (Stream stream = file.GetWriteStream(session, VirtualFileMode.Create))
+        stream.Write(new byte[] { 1, 2, 3 }, 0, 3);
+      Assert.Equal(3, file.Length(session));
+      Assert.Contains(session.GetCurrentWorkingDirectory().GetFileInfos(session, null), info => info.Name == "new.txt");
+      file.MoveTo(session, session.GetVirtualFile("renamed.txt"));
+      Assert.True(File.Exists(Path.Combine(root, "test", "renamed.txt")));
+      session.GetVirtualFile("renamed.txt").DeleteFile(session);
+      Assert.False(File.Exists(Path.Combine(root, "test", "renamed.txt")));
+
+      // /Home (755, group Users): listed and read, but nothing written or deleted
+      VirtualFile home = session.GetVirtualFile("/Home");
+      Assert.Contains(home.GetFileInfos(session, null), info => info.Name == "readme.txt");
+      using (var reader = new StreamReader(session.GetVirtualFile("/Home/readme.txt").GetReadStream(session)))
+        Assert.Equal("shared", reader.ReadToEnd());
+      Assert.Throws<VirtualFilePermissionException>(() => session.GetVirtualFile("/Home/up.txt").GetWriteStream(session, VirtualFileMode.Create));
+      Assert.Throws<VirtualFilePermissionException>(() => session.GetVirtualFile("/Home/readme.txt").DeleteFile(session));
+      Assert.Throws<VirtualFilePermissionException>(() => session.CreateDirectory("/Home/dir"));
+      Assert.False(File.Exists(Path.Combine(root, "up.txt")));
+
+      // another user's home folder (700): not entered, listed or read
+      Assert.Throws<VirtualFilePermissionException>(() => session.ChangeWorkingDirectory("/Home/other"));
+      Assert.Throws<VirtualFilePermissionException>(() => session.GetVirtualFile("/Home/other").GetFileInfos(session, null));
+      Assert.Throws<VirtualFilePermissionException>(() => session.GetVirtualFile("/Home/other/secret.txt").GetReadStream(session));
+
+      // the administrator owns the root and Home, and may write there
+      ServerSession admin = LogIn("admin", "admin");
+      Assert.Equal("/", admin.GetWorkingDirectory());
+      Assert.True(admin.GetFilePermissions(admin.GetVirtualFile("/Home"))[PermissionBits.FileWrite]);
+    }
+  }
+}
