@@ -101,6 +101,7 @@ CREATE TABLE [NodeType] (
   [PlugInID] GUID,
   [Name] TEXT,
   [Description] TEXT,
+  [CanHaveChildren] BOOLEAN NOT NULL DEFAULT 1,
   PRIMARY KEY ([NodeTypeID])
 );
 
@@ -266,6 +267,8 @@ CREATE TABLE [Site] (
   [AllowRemoteAdmin] BOOLEAN NOT NULL DEFAULT 0,
   [ActiveModeDisabled] BOOLEAN NOT NULL DEFAULT 0,
   [RedirectPassiveIPSecureOnly] BOOLEAN NOT NULL DEFAULT 0,
+  [ArchiveNavEnabled] BOOLEAN NOT NULL DEFAULT 0,
+  [ArchiveNavSuffix] TEXT,
   PRIMARY KEY ([SiteID])
 );
 

@@ -14,6 +14,7 @@ using System.Diagnostics;
 using ActivationKeys;
 using Messages;
 using Scheduling2;
+using UserStores;
 
 #endregion
 
@@ -66,6 +67,8 @@ namespace EnterpriseDT.Net.FtpServer.Core
         private List<Site>                  sites                           = new List<Site>();
         // The machine's addresses, for the local-only rule
         private NetworkInfo                 networkInfo                     = new NetworkInfo();
+        // Finds the configuration's users and groups and works out their permissions
+        private PermissionNameResolver      userManager                     = null;
 
         #region Constructors
 
@@ -77,6 +80,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
         public Server( string configPath, string schemaPath = null )
         {
             configStore = new ClusterHost( configPath, schemaPath );
+            userManager = new PermissionNameResolver( this );
 
             // Subscribed for the whole application domain, so an unhandled exception on any thread
             // is logged here. The handler only logs and does not keep the process alive.
@@ -439,6 +443,12 @@ namespace EnterpriseDT.Net.FtpServer.Core
         internal ConfigDataSet GetConfigSet()
         {
             return config;
+        }
+
+        // the users and groups of the configuration
+        internal PermissionNameResolver UserManager
+        {
+            get { return userManager; }
         }
 
         // translates the messages of replies

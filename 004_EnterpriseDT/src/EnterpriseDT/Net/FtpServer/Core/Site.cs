@@ -9,6 +9,8 @@ using EnterpriseDT.Util.Debug;
 using FtpConfiguration;
 using FtpServer.Connections;
 using ListenerManagement;
+using Transports;
+using UserStores;
 
 namespace EnterpriseDT.Net.FtpServer.Core
 {
@@ -29,6 +31,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
         private AutoBanner autoBanner;
         private SiteIPFilter ipFilter;
         private ListenerManager listeners = new ListenerManager();
+        private VirtualFileSystem fileSystem;
 
         internal Site(ConfigDataSet.SiteRow siteRow, Server server)
         {
@@ -38,6 +41,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
             this.ftpConfiguration = new SiteSettings(siteRow);
             this.autoBanner = new AutoBanner(siteRow);
             this.ipFilter = new SiteIPFilter(siteRow);
+            this.fileSystem = new VirtualFileSystem(server.Config, this);
         }
 
         internal Server Server
@@ -134,6 +138,19 @@ namespace EnterpriseDT.Net.FtpServer.Core
             return siteRow.AllowRemoteAdmin;
         }
 
+        /// <summary>
+        /// The site's virtual file system.
+        /// </summary>
+        internal VirtualFileSystem FileSystem
+        {
+            get { return fileSystem; }
+        }
+
+        internal PermissionNameResolver UserManager
+        {
+            get { return server.UserManager; }
+        }
+
         internal ListenerManager GetListeners()
         {
             return listeners;
@@ -176,6 +193,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
         internal void Stop()
         {
             listeners.StopListeners();
+            fileSystem.Dispose();
             log.Info("Site {0} stopped", Name);
         }
 
