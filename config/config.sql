@@ -161,12 +161,11 @@ INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('NotIm
 INSERT INTO [Message] ([MessageID]) VALUES ('LangOK');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('LangOK', 'en', 'Language set to {0}');
 INSERT INTO [Message] ([MessageID]) VALUES ('Welcome');
-INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Welcome', 'en', '{0}
-{1} {2} server ready');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Welcome', 'en', '{0}' || char(13) || char(10) || '{1} {2} server ready');
 INSERT INTO [Message] ([MessageID]) VALUES ('Goodbye');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Goodbye', 'en', 'Goodbye');
 INSERT INTO [Message] ([MessageID]) VALUES ('EnteringPassiveMode');
-INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('EnteringPassiveMode', 'en', 'Entering Passive Mode ({0})');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('EnteringPassiveMode', 'en', 'Entering Passive Mode {0}');
 INSERT INTO [Message] ([MessageID]) VALUES ('ServiceNotAvailable');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('ServiceNotAvailable', 'en', 'Service not available, closing control connection');
 INSERT INTO [Message] ([MessageID]) VALUES ('RestartMarkerInvalid');
@@ -270,8 +269,7 @@ INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('FileE
 INSERT INTO [Message] ([MessageID]) VALUES ('QuotaReached');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('QuotaReached', 'en', 'Storage quota of {0} bytes reached');
 INSERT INTO [Message] ([MessageID]) VALUES ('WelcomeNoProductVersion');
-INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('WelcomeNoProductVersion', 'en', '{0}
-Server ready');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('WelcomeNoProductVersion', 'en', '{0}' || char(13) || char(10) || 'Server ready');
 INSERT INTO [Message] ([MessageID]) VALUES ('ArchiveOperationNotPermitted');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('ArchiveOperationNotPermitted', 'en', '{0}: Operation not permitted in an archive');
 INSERT INTO [Message] ([MessageID]) VALUES ('DeveloperMode');
@@ -279,6 +277,6 @@ INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Devel
 INSERT INTO [Message] ([MessageID]) VALUES ('FilenameNotAllowed');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('FilenameNotAllowed', 'en', 'File name not allowed');
 INSERT INTO [Message] ([MessageID]) VALUES ('Status');
-INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Status', 'en', '{0} status:{1}End of status');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Status', 'en', '{0}status:{1}End of status');
 INSERT INTO [Message] ([MessageID]) VALUES ('GuestPasswordRequired');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('GuestPasswordRequired', 'en', 'Guest login ok, send your password');

@@ -53,6 +53,7 @@ CREATE TABLE [PlugIn] (
   [Name] TEXT,
   [ClassName] TEXT,
   [Configuration] TEXT,
+  [EditorClassName] TEXT,
   [System] BOOLEAN NOT NULL DEFAULT 0,
   [CreatedTime] DATETIME,
   [ModifiedTime] DATETIME,

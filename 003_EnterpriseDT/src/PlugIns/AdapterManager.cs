@@ -11,7 +11,7 @@ namespace PlugIns
     /// Indexes configured plug-in rows by name, resolves their classes by type name, and creates
     /// and initializes instances.
     /// </summary>
-    class AdapterManager
+    class PlugInManager
     {
         /// <summary>
         /// Asks primary first, then secondary, and never returns null. Primary may be null.
@@ -62,11 +62,16 @@ namespace PlugIns
 
         }
 
+        /// <summary>
+        /// The plug-in type (PlugInTypeID) of triggers; custom (SITE) commands are type 1.
+        /// </summary>
+        internal const int TriggerType = 2;
+
         private IObjectProvider objectProvider;
         private Logger log = Logger.GetLogger("PlugInManager");
         private Dictionary<string, ConfigDataSet.PlugInRow> plugIns = new Dictionary<string, ConfigDataSet.PlugInRow>();
 
-        internal AdapterManager(IObjectProvider objectProvider, ConfigDataSet config)
+        internal PlugInManager(IObjectProvider objectProvider, ConfigDataSet config)
         {
             foreach (ConfigDataSet.PlugInRow row in config.PlugIn)
             {
@@ -88,7 +93,7 @@ namespace PlugIns
             // so plug-in references to it bind here.
             if (args.Name.Contains("CompleteFTPManager"))
             {
-                return typeof(AdapterManager).Assembly;
+                return typeof(PlugInManager).Assembly;
             }
 
             // Null lets the load fail normally or lets other handlers answer.
@@ -143,7 +148,7 @@ namespace PlugIns
             try
             {
                 // Uses the provider passed in, not the one given to the constructor.
-                plugInObj.Initialize(objectProvider, row);
+                plugInObj.Initialize(new PlugInInfo(objectProvider, row));
             }
             catch (Exception e)
             {
@@ -167,8 +172,8 @@ namespace PlugIns
             List<string> list = new List<string>();
             foreach (ConfigDataSet.PlugInRow row in plugIns.Values)
             {
-                // Each row needs a parent PlugInTypeRow.
-                if (row.PlugInTypeRow.PlugInTypeID == plugInType)
+                // Rows are matched by the number their PlugInTypeID holds.
+                if (row.PlugInTypeID == plugInType.ToString())
                 {
                     list.Add(row.Name);
                 }

@@ -15,7 +15,7 @@ namespace ClusterServices
 		private IObjectProvider objectProvider;
 
 		// map: trigger (instance) name -> trigger object
-		private Dictionary<string, PluginContracts.IPluginHandler> triggers = new Dictionary<string, PluginContracts.IPluginHandler>();
+		private Dictionary<string, ITrigger> triggers = new Dictionary<string, ITrigger>();
 
 		public TriggerManager2(PlugIns.PlugInManager pTriggerFactory, IObjectProvider pObjectProvider)
 		{
@@ -32,14 +32,14 @@ namespace ClusterServices
 		{
 			lock (triggers)
 			{
-				foreach (string triggerName in triggerFactory.QvPnLsgEQm(PlugIns.arSQn95ub3FA68QLs7L.BdN6ZYUBt2))
+				foreach (string triggerName in triggerFactory.GetPlugInNamesOfType(PlugIns.PlugInManager.TriggerType))
 				{
 					// A trigger that fails to load is logged and left out of the map; the
 					// remaining triggers still load.
 					try
 					{
-						var trigger = triggerFactory.I7in4QWGnw(objectProvider, triggerName, false);
-						triggers[triggerName] = (PluginContracts.IPluginHandler)trigger;
+						var trigger = triggerFactory.CreatePlugIn(objectProvider, triggerName, false);
+						triggers[triggerName] = (ITrigger)trigger;
 						logger.Debug("Created trigger {0}", triggerName);
 					}
 					catch (Exception ex)
@@ -58,12 +58,12 @@ namespace ClusterServices
 		{
 			logger.Log(Level.ALL, "OnTriggerEvent({0})", @event.EventType);
 
-			Dictionary<string, PluginContracts.IPluginHandler> dict = null;
+			Dictionary<string, ITrigger> dict = null;
 			// Only the copy is made under the lock, so a slow or blocking trigger never holds up
 			// loading, reloading or other events.
 			lock (triggers)
 			{
-				dict = new Dictionary<string, PluginContracts.IPluginHandler>(triggers);
+				dict = new Dictionary<string, ITrigger>(triggers);
 			}
 			foreach (var trigger in dict.Values)
 			{

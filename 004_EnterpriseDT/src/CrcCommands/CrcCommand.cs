@@ -60,7 +60,7 @@ namespace CrcCommands
 				VirtualFile file = connection.GetVirtualFile(trimmedName);
 
 				// Open file stream for reading
-				bs = new System.IO.BufferedStream(file.GetInputStream(connection));
+				bs = new System.IO.BufferedStream(file.GetReadStream(connection));
 
 				// Calculate the CRC for the file
 				CRC32 crcCalc = new CRC32();

@@ -337,7 +337,7 @@ namespace FtpCommandProcessing
                             {
                                 // Runs before the login check on every command from a logged-in
                                 // session.
-                                session.ResetAuthenticationMechanism();
+                                session.StopIdleTimer();
                             }
 
                             FtpReply response = usersCopyOfCommand.RequireLogin(session.IsLoggedIn(), upperCase);
@@ -368,7 +368,7 @@ namespace FtpCommandProcessing
                             if (!session.FTPConnection.IsClosed() &&
                                 session.IsLoggedIn() && !usersCopyOfCommand.TransferringData())
                             {
-                                session.DataConnectionRequired();
+                                session.StartIdleTimer();
                             }
                         }
                     }

@@ -21,7 +21,6 @@ namespace FtpSessions
     private System.Globalization.CultureInfo culture;
     private long transferOffset;
     private Directories2.VirtualFile securityMode;
-    private object commandLock = new object();
     private System.DateTime lastTransferTime;
 
     internal FtpSession(EnterpriseDT.Net.FtpServer.Core.Site site, FtpServer.Connections.FtpConnection connection)
@@ -40,7 +39,6 @@ namespace FtpSessions
     internal override void Close3()
     {
       base.Close3();
-      ResetAuthenticationMechanism();
       ReleaseTransferResources();
       if (dataChannel != null)
       {
@@ -90,30 +88,6 @@ namespace FtpSessions
     }
 
     /// <summary>
-    /// Held while one command is processed, so the commands of a session never interleave.
-    /// </summary>
-    internal System.IDisposable AcquireLock()
-    {
-      return new CommandLock(commandLock);
-    }
-
-    private class CommandLock : System.IDisposable
-    {
-      private object lockObject;
-
-      internal CommandLock(object lockObject)
-      {
-        this.lockObject = lockObject;
-        System.Threading.Monitor.Enter(lockObject);
-      }
-
-      public void Dispose()
-      {
-        System.Threading.Monitor.Exit(lockObject);
-      }
-    }
-
-    /// <summary>
     /// When the last data connection was opened.
     /// </summary>
     internal System.DateTime GetLastTransferTime()
@@ -127,44 +101,17 @@ namespace FtpSessions
     }
 
     /// <summary>
-    /// Starts the idle timeout, which closes the session when no command follows within the
-    /// site's TimeoutIdle (milliseconds; zero or less turns it off).
+    /// Counts bytes written to (or, negative, freed from) a file of the home folder against the
+    /// user's quota; throws QuotaException, counting nothing, when they would exceed it.
     /// </summary>
-    internal void DataConnectionRequired()
+    internal void MoveTransferPointer(long delta)
     {
-      int timeoutIdle = ServerContext.FTPConfiguration.TimeoutIdle;
-      if (timeoutIdle > 0)
+      long excess = CurrentDiskUsage() + delta - QuotaStorage;
+      if (delta > 0 && excess > 0)
       {
-        ServerContext.Server.GetTimedEventThread().Schedule(timeoutIdle, GetIdleTimeoutName(), new EnterpriseDT.Net.FtpServer.Utility.Runner(OnIdleTimeout));
+        throw new EnterpriseDT.Net.FtpServer.FileSystem.QuotaException("Quota of " + QuotaStorage + " bytes exceeded", excess);
       }
-    }
-
-    /// <summary>
-    /// Stops the idle timeout while a command is processed.
-    /// </summary>
-    internal void ResetAuthenticationMechanism()
-    {
-      ServerContext.Server.GetTimedEventThread().Cancel(GetIdleTimeoutName());
-    }
-
-    private string GetIdleTimeoutName()
-    {
-      return "Idle-" + GetSessionId();
-    }
-
-    private void OnIdleTimeout()
-    {
-      EnterpriseDT.Util.Debug.Logger.SetTag(LogTag);
-      try
-      {
-        log.Warn("TimeoutIdle: {0}", null, new object[] { GetIdleTimeoutName() });
-        Close();
-      }
-      catch (System.Exception exception)
-      {
-        log.Error("OnIdleTimeout", exception);
-      }
-      EnterpriseDT.Util.Debug.Logger.ClearTag();
+      ChangeQuota(delta);
     }
 
     internal bool IsPassiveMode()

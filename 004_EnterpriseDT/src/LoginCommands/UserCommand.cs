@@ -154,7 +154,7 @@ namespace LoginCommands
 			{
 				anonymous = true;
 				// Anonymous or guest login required?
-				FtpUser user = site.UserManager.AnonymousUser(site);
+				FtpUser user = site.UserManager.GetAnonymousUser(site);
 				// Each failed check below only logs. The client still gets a 331 password prompt,
 				// so the reply does not reveal whether the account exists or is usable.
 				if (user == null)
@@ -165,7 +165,7 @@ namespace LoginCommands
 				{
 					log.Info("User {0} disabled", userName);
 				} 
-				else if (connection.UserManager.Expired(user)) 
+				else if (connection.UserManager.IsExpired(user)) 
 				{
 					log.Info("User {0} expired on {1}", userName, user.ExpiryDate);
 				} 
@@ -206,7 +206,7 @@ namespace LoginCommands
 				{
 					log.Warn("User {0} disabled", userName);
 				} 
-				else if (connection.UserManager.Expired(user)) 
+				else if (connection.UserManager.IsExpired(user)) 
 				{
 					log.Warn("User {0} expired on {1}", userName, user.ExpiryDate);
 				} 

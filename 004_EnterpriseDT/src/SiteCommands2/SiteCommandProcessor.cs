@@ -75,7 +75,7 @@ namespace SiteCommands2
 
 		object InvokeCall(IUserSession context, SiteCommandCall inv)
 		{
-			if (!this.plugInManager.IsPlugInDefined(inv.GetCommandName()))
+			if (!this.plugInManager.HasPlugIn(inv.GetCommandName()))
 				throw new ServerException ("No such plug-in, {0}", inv.GetCommandName());
 
 			IPlugIn plugIn;
@@ -84,11 +84,11 @@ namespace SiteCommands2
 				if (plugIn == null)
 				{
 					plugIn = this.plugInManager.CreatePlugIn(context, inv.GetCommandName(), false);
-					((IPlugInProvider)context).AddPlugIn(inv.GetCommandName(), plugIn);
+					context.AddPlugIn(inv.GetCommandName(), plugIn);
 				}
 			}
 			if (context.User != null)
-				if (!this.plugInManager.GetPlugInConfig(inv.GetCommandName()).UserHasPermission(context.User.UserID))
+				if (!this.plugInManager.GetPlugInRow(inv.GetCommandName()).UserHasPermission(context.User.UserID))
 					throw new PlugInPermissionException("User {0} does not have permission for plug-in {1}", context.User.UserName, inv.GetCommandName());
 
 			try {
@@ -125,11 +125,11 @@ namespace SiteCommands2
 			try {
 				List<SiteCommandInfo> commandsList = new List<SiteCommandInfo>();
 
-				Guid userId = new Guid(context.User.GetIDString());
+				Guid userId = context.User.UserID;
 
-				foreach (string plugInName in this.plugInManager.GetPlugInNames(1))
+				foreach (string plugInName in this.plugInManager.GetPlugInNamesOfType(1))
 				{
-					if (this.plugInManager.GetPlugInConfig(plugInName).UserHasPermission(userId))
+					if (this.plugInManager.GetPlugInRow(plugInName).UserHasPermission(userId))
 					{
 						Type plugInType = this.plugInManager.GetPlugInType(plugInName, false);
 
@@ -255,7 +255,7 @@ namespace SiteCommands2
 			else 
 			{
 				// Loop plugins
-				foreach (string plugInName in this.plugInManager.GetPlugInNames(1))
+				foreach (string plugInName in this.plugInManager.GetPlugInNamesOfType(1))
 				{
 					SiteCommandCall invocation = TryResolveCall(context, plugInName, commandName, args);
 					if (invocation != null)
@@ -322,7 +322,7 @@ namespace SiteCommands2
 					if (instance == null)
 					{
 						instance = this.plugInManager.CreatePlugIn(context, plugInName, false);
-						((IPlugInProvider)context).AddPlugIn(plugInName, instance);
+						context.AddPlugIn(plugInName, instance);
 					}
 					return ((IDynamicCommands)instance).GetCustomCommandInfos();
 				}

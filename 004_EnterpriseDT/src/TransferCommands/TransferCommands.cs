@@ -183,7 +183,7 @@ namespace TransferCommands
 			});
 			try
 			{
-				this.session.DataConnectionRequired();
+				this.session.StartIdleTimer();
 				this.session.SetState(CommandState.AwaitCommand);
 				if (this.dataStream != null)
 				{
@@ -285,27 +285,12 @@ namespace TransferCommands
 			}
 		}
 
-		/// <summary>
-		/// Sizes the data socket's receive buffer, ahead of an upload.
-		/// </summary>
-		protected void SetDataSocketReceiveBufferSize(Socket socket, int size)
-		{
-			try
-			{
-				socket.ReceiveBufferSize = size;
-			}
-			catch (SocketException ex)
-			{
-				TransferCommand.log.Warn("Failed to set receive buffer size: " + ex.Message);
-			}
-		}
-
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected void RecordBytesUploaded(int bytesUploaded)
 		{
 			this.bytesTransferred += (long)bytesUploaded;
 			this.site.GetMonitor().Add(MonitorCounter.BytesUploaded, MonitorProtocol.FTP, bytesUploaded);
-			int num = this.session.User.GetUploadLimiter().ComputeDelay(bytesUploaded);
+			int num = this.session.User.HasUploadLimit() ? this.session.User.GetUploadLimiter().ComputeDelay(bytesUploaded) : 0;
 			// Sleeps to keep within the user's upload limit; clearing transferring cuts the sleep
 			// short.
 			BandwidthLimiter.SleepWhile(num, ref this.transferring, false);
@@ -316,7 +301,7 @@ namespace TransferCommands
 		{
 			this.bytesTransferred += (long)bytesDownloaded;
 			this.site.GetMonitor().Add(MonitorCounter.BytesDownloaded, MonitorProtocol.FTP, bytesDownloaded);
-			int num = this.session.User.GetDownloadLimiter().ComputeDelay(bytesDownloaded);
+			int num = this.session.User.HasDownloadLimit() ? this.session.User.GetDownloadLimiter().ComputeDelay(bytesDownloaded) : 0;
 			BandwidthLimiter.SleepWhile(num, ref this.transferring, false);
 		}
 

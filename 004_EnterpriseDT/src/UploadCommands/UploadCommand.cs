@@ -97,7 +97,7 @@ namespace UploadCommands
 					// Resolving the file can throw VirtualNotFoundException,
 					// InvalidVirtualPathException or VirtualFilePermissionException; each is
 					// turned into its own reply below.
-					file = context.RetrieveFile(filename);
+					file = context.GetVirtualFile(filename);
 
 					appending = command.ToUpper() == AppeVerb;
 					VirtualFileMode mode = VirtualFileMode.Create;
@@ -120,7 +120,7 @@ namespace UploadCommands
 						// if file doesn't exist, its an error
 						if(!file.Exists(context))
 						{
-							log.Error("cannot restart on non-existent file (" + file.GetPath() + ")");
+							log.Error("cannot restart on non-existent file (" + file.GetFullPath() + ")");
 							return CreateResponse(
 								CommandState.AwaitCommand,
 								FTPResponseCode.C_501_SyntaxErrorInParameters,
@@ -144,7 +144,7 @@ namespace UploadCommands
 
 					// The && short-circuits, so AddMonitoredFile is only called when AddMonitor
 					// succeeds; monitorProgress is true only when both succeed.
-					monitorProgress = context.AddMonitor() && context.AddMonitoredFile(file);
+					monitorProgress = context.HasQuota() && context.IsDataFolder(file);
 
 					// Read before Open, because Create mode may truncate the file and its length
 					// would then be lost. For example, an existing 1000-byte file gives autoOffset
@@ -153,8 +153,8 @@ namespace UploadCommands
 
 					{
 						// create output stream
-						outStream = file.Open(context, mode);
-						log.Info("Opened file {0} for writing", file.GetPath());
+						outStream = file.GetWriteStream(context, mode);
+						log.Info("Opened file {0} for writing", file.GetFullPath());
 					}
 				
 					// Moves the shared pointer back by the existing length. A restart then adds
@@ -174,7 +174,7 @@ namespace UploadCommands
 						// Reported as a failure, not as a fall-back to writing from zero.
 						if(!outStream.CanSeek)
 						{
-							log.Debug("stream doesn't support RESTART " + file.GetPath());
+							log.Debug("stream doesn't support RESTART " + file.GetFullPath());
 							return CreateResponse(
 								CommandState.AwaitCommand,
 								FTPResponseCode.C_550_TLSRequired,
@@ -349,7 +349,7 @@ namespace UploadCommands
 				// already handed back by an earlier call.
 				if(outStream != null)
 				{
-					file.CloseNotify(session, outStream, bytesTransferred, e);
+					file.NotifyWriteStreamClosed(session, outStream, bytesTransferred, e);
 				}
 			}
 			catch (Exception ex)
@@ -369,9 +369,9 @@ namespace UploadCommands
 			try
 			{
 				// start reading data from data socket
-				SetDataSocketReceiveBufferSize(
+				InitDataStream(
 					dataSocket,
-					session.FTPConnection.GetSendBufferSize());
+					session.FTPConnection.GetDataProtectionLevel());
 
 				dataStream.BeginRead(
 					buffer, 0, buffer.Length,
@@ -400,9 +400,9 @@ namespace UploadCommands
 			try
 			{
 				// start reading data from data socket
-				SetDataSocketReceiveBufferSize(
+				InitDataStream(
 					dataSocket,
-					session.FTPConnection.GetSendBufferSize());
+					session.FTPConnection.GetDataProtectionLevel());
 
 				dataStream.BeginRead(
 					buffer, 0, buffer.Length,
@@ -479,7 +479,7 @@ namespace UploadCommands
 					// completion only after the data has been flushed.
 					skipSslClose = true;
 					Close(null);
-					log.Info("Closed file {0} after writing {1} bytes", file.GetPath(), bytesTransferred);
+					log.Info("Closed file {0} after writing {1} bytes", file.GetFullPath(), bytesTransferred);
 
 					// ensure response has been sent
 					if (!responseSent.WaitOne(site.Configuration.TimeoutStalled, false))
@@ -491,7 +491,7 @@ namespace UploadCommands
 						CommandState.AwaitCommand,
 						FTPResponseCode.C_226_ClosingDataConnection,
 						MessageID.TransferComplete,
-						file.GetPath());
+						file.GetFullPath());
 
 					session.FTPConnection.SendResponse(response);
 				}

@@ -158,7 +158,7 @@ namespace FtpCommands.List
 						if (testFolder == commandLine)
 						{
 							// no slashes in the wildcard, look into working dir
-							this.vinfo = state.GetWorkingDir();
+							this.vinfo = state.GetCurrentWorkingDirectory();
 						}
 						else
 						{
@@ -166,7 +166,7 @@ namespace FtpCommands.List
 							this.vinfo = state.GetVirtualFile(testFolder);
 						}
 
-						vinfoList = this.vinfo.ListFiles(state, testFilename);
+						vinfoList = this.vinfo.GetFileInfos(state, testFilename);
 					}
 					else
 					{
@@ -174,21 +174,21 @@ namespace FtpCommands.List
 						// directory lists its contents. If the path is neither, the command ends
 						// without opening a data connection.
 						this.vinfo = state.GetVirtualFile(commandLine);
-						if (this.vinfo.IsFile(state))
+						if (this.vinfo.FileExists(state))
 						{
 							vinfoList = new List<VirtualFileInfo>();
 							VirtualFileInfo fileInfo = this.vinfo.GetFileInfo(state);
 							// The entry is filled from the file itself so that the name, size and
 							// time match what a directory listing would show for it.
 							fileInfo.Name = this.vinfo.Name;
-							fileInfo.Length = this.vinfo.GetFileLength(state);
+							fileInfo.Length = this.vinfo.Length(state);
 							fileInfo.LastWriteTime = this.vinfo.GetModifiedTime(state);
 							fileInfo.IsDirectory = false;
 							vinfoList.Add(fileInfo);
 						}
-						else if (this.vinfo.IsDirectory(state))
+						else if (this.vinfo.DirectoryExists(state))
 						{
-							vinfoList = this.vinfo.ListFiles(state, baseDir);
+							vinfoList = this.vinfo.GetFileInfos(state, baseDir);
 						}
 						else
 						{

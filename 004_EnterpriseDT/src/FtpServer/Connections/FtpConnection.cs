@@ -144,14 +144,6 @@ namespace FtpServer.Connections
 		}
 
 		/// <summary>
-		/// The size of the buffers this connection reads with, which data connections follow.
-		/// </summary>
-		internal int GetSendBufferSize()
-		{
-			return receiveData.Length;
-		}
-
-		/// <summary>
 		/// Whether the session has ended (QUIT, or a reply that closes it).
 		/// </summary>
 		private bool TestQuit()

@@ -54,16 +54,16 @@ namespace App.Commands.Retrieve
 
 				try
 				{
-					mFile = aSession.ResolveFile(params_Renamed);
+					mFile = aSession.GetVirtualFile(params_Renamed);
 					// An offset past the end of the file is only logged and the command goes on.
 					// Seeking there gives an immediate end of file, so zero bytes are sent.
-					if (restartPos > mFile.GetLength(aSession))
+					if (restartPos > mFile.Length(aSession))
 						log.Error("restart position is beyond file length (" +
-									restartPos + ">" + mFile.GetLength(aSession) + ")");
+									restartPos + ">" + mFile.Length(aSession) + ")");
 
 					// open stream
-					mStream = mFile.getInputStream(aSession);
-					log.Info("Opened file {0} for reading", new Object[]{mFile.GetFullPathName()});
+					mStream = mFile.GetReadStream(aSession);
+					log.Info("Opened file {0} for reading", new Object[]{mFile.GetFullPath()});
 
 					// seek if restarting
 					if (restartPos > 0)
@@ -72,7 +72,7 @@ namespace App.Commands.Retrieve
 						// refused rather than the whole file being sent from the start.
 						if (!mStream.CanSeek)
 						{
-							log.Debug("stream doesn't support RESTART " + mFile.GetFullPathName());
+							log.Debug("stream doesn't support RESTART " + mFile.GetFullPath());
 							return CreateResponse(Ftp.CommandState.AwaitCommand, Ftp.FTPResponseCode.C_550_TLSRequired
 								, MessageID.OperationNotPermitted,
 								new Object[]{params_Renamed});
@@ -167,7 +167,7 @@ namespace App.Commands.Retrieve
 				// The file is told how many bytes were sent and which exception ended the
 				// transfer; a null exception means it finished normally. This only happens while
 				// the stream is still set, and clearing it afterwards stops a second notification.
-				if (mStream != null) mFile.NotifyOfStreamClosure(session, mStream, this.bytesTransferred, aXcption);
+				if (mStream != null) mFile.NotifyReadStreamClosed(session, mStream, this.bytesTransferred, aXcption);
 			}
 			catch (Exception e)
 			{
@@ -323,14 +323,14 @@ namespace App.Commands.Retrieve
 					// finished - close connection wait a bit for response to be sent then close
 					Close(null);
 
-					log.Info("Closed file {0} after reading {1} bytes", new Object[]{mFile.GetFullPathName(), bytesTransferred});
+					log.Info("Closed file {0} after reading {1} bytes", new Object[]{mFile.GetFullPath(), bytesTransferred});
 
 					// if we get back to the main input loop the response will have arrived
 					if (!responseSent.WaitOne(site.Configuration.TimeoutStalled, false))
 						log.Warn("Timed out waiting for response to be sent");
 
 					FtpReply response = CreateResponse(Ftp.CommandState.AwaitCommand, Ftp.FTPResponseCode.C_226_ClosingDataConnection
-						, MessageID.TransferComplete, new Object[]{mFile.GetFullPathName()});
+						, MessageID.TransferComplete, new Object[]{mFile.GetFullPath()});
 				
 					session.FTPConnection.SendResponse(response);
 				}

@@ -1,10 +1,8 @@
 using System;
 using EnterpriseDT.Util.Debug;
 using EnterpriseDT.Net.FtpServer.Core;
-using EnterpriseDT.Net.FtpServer.Configuration;
 using EnterpriseDT.Net.FtpServer.Ftp;
 using EnterpriseDT.Net.FtpServer;
-using EnterpriseDT.Net.FtpServer.Plugin;
 using FtpReplies;
 using FtpServer.Commands;
 using FtpSessions;
@@ -33,7 +31,7 @@ namespace App.Commands.Site
 		{
 			log = Logger.GetLogger("SiteCommand");
 
-            m_pluginContext = new SiteCommandProcessor(new FtpServerPluginHelper(site.User));
+            m_pluginContext = new SiteCommandProcessor(site.Server.PlugInManager);
 		}
 
 		internal override FtpReply Process(FtpSession aSession, String commandString, String params_Renamed)

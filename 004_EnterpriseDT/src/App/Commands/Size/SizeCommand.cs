@@ -37,12 +37,12 @@ namespace App.Commands.Size
 		{		
 			try
 			{				
-                VirtualFile aFile = aSession.ResolveFile(aParams);
+                VirtualFile aFile = aSession.GetVirtualFile(aParams);
                 
                 return CreateResponse(aSession.GetState()
                     , Ftp.FTPResponseCode.C_213_FileStatus
                     , MessageID.FileSize
-                    , new Object[] { aFile.GetLength(aSession) });
+                    , new Object[] { aFile.Length(aSession) });
 			}
 			catch (InvalidVirtualPathException e)
 			{

@@ -35,7 +35,7 @@ using EnterpriseDT.Net.FtpServer;
             {
                 // Resolving first lets a bad path raise InvalidVirtualPathException before any
                 // check touches the file system.
-                VirtualFile target = session.ResolvePath(argument);
+                VirtualFile target = session.GetVirtualFile(argument);
                 // An existing directory is refused rather than reported as created, so MKD is not
                 // idempotent.
                 if (target.DirectoryExists(session))

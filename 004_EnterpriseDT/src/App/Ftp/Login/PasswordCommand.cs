@@ -4,7 +4,6 @@ namespace App.Ftp.Login
 {
 using FtpServer.Commands;
 using EnterpriseDT.Net.FtpServer.Core;
-using EnterpriseDT.Net.FtpServer.Configuration;
 using EnterpriseDT.Util.Debug;
 using FtpReplies;
 using FtpSessions;
@@ -140,7 +139,7 @@ using EnterpriseDT.Net.FtpServer.FileSystem;
                             session.HomeDirectory, session.HomeDirectory != null ? session.HomeDirectory.GetRealPath(session) : null);
                         log.Info("Login failed: {0} (Remote IP={1})",
                             failureMessage, session.FTPConnection.ClientAddress().Address);
-                        site.Server.TriggerManager.FireLoginFailed(session, new ServerException("Login failed: {0} (Remote IP={1})", failureMessage, session.FTPConnection.ClientAddress().Address));
+                        site.Server.TriggerManager.RaiseLogInWithException(session, new ServerException("Login failed: {0} (Remote IP={1})", failureMessage, session.FTPConnection.ClientAddress().Address));
                         // A home directory failure fires the login-failed trigger but is not
                         // counted toward auto-ban or the failed-login counter.
                         return CreateResponse(CommandState.AwaitUser, FTPResponseCode.C_530_NotLoggedIn,
@@ -163,7 +162,7 @@ using EnterpriseDT.Net.FtpServer.FileSystem;
                 log.Info("Login failed: {0} (Remote IP={1})", e.Message,
                     session.FTPConnection.ClientAddress().Address);
                 site.GetMonitor().Increment(MonitorCounter.FailedLogins, MonitorProtocol.FTP);
-                site.Server.TriggerManager.FireLoginFailed(session, e);
+                site.Server.TriggerManager.RaiseLogInWithException(session, e);
                 // Automatically ban IP address
                 if (session.GetListener().IsAutoBanEnabled() &&
                     site.AutoBanner.RegisterFailure(session.FTPConnection.ClientAddress().Address))

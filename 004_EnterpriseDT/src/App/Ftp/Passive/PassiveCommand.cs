@@ -1,6 +1,5 @@
 using System;
 using EnterpriseDT.Net.FtpServer.Core;
-using EnterpriseDT.Net.FtpServer.Configuration;
 using EnterpriseDT.Util.Debug;
 using System.Net;
 using System.Text;

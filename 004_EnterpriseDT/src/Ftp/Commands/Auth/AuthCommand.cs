@@ -85,9 +85,9 @@ namespace Ftp.Commands.Auth
             //CONFTP-6475 fix
             if (session.Site.FTPConfiguration.GetFtpsCertificate().GetValidUntil() < DateTime.Now)
             {
-                // An expired certificate only triggers a reload for the site. This request still
-                // goes on and returns 234 without waiting for the reload.
-                session.Site.Server.TriggerManager.CertReload(session.Site.Name);
+                // An expired certificate is reported to the triggers. This request still
+                // goes on and returns 234.
+                session.Site.Server.TriggerManager.RaiseCertificateExpired("FTPS certificate of site " + session.Site.Name + " has expired");
             }
 
             //valid AUTH command received, continue by setting protection level if required

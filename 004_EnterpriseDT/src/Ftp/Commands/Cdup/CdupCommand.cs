@@ -31,7 +31,7 @@ namespace Ftp.Commands.Cdup
 		    try
 			{
 				// if not already in the home dir
-				if(session.GetCurrentWorkingDirectory().GetFullName() != session.HomeDirectory.GetFullName())
+				if(session.GetCurrentWorkingDirectory().GetFullPath() != session.HomeDirectory.GetFullPath())
 				{
 					// The change is relative to the current directory; ".." moves one level up.
 					session.ChangeWorkingDirectory(parentDirectory);
@@ -39,7 +39,7 @@ namespace Ftp.Commands.Cdup
 				return CreateResponse(CommandState.AwaitCommand,
 					FTPResponseCode.C_250_RequestedFileActionOK,
 					MessageID.ChangedDir,
-					new object[]{session.GetCurrentWorkingDirectoryPath()});
+					new object[]{session.GetWorkingDirectory()});
 			}
 			catch(Exception e)
 			{

@@ -49,7 +49,7 @@ namespace Ftp.Commands.Cwd
                 return CreateResponse(session.GetState(),
                     FTPResponseCode.C_250_RequestedFileActionOK,
                     MessageID.ChangedDir,
-                    new object[] { session.GetCurrentWorkingDirectoryPath() });
+                    new object[] { session.GetWorkingDirectory() });
             }
             catch (InvalidVirtualPathException ipe)
             {

@@ -41,9 +41,9 @@ namespace Ftp.Commands.Dele
             {
                 // The path is resolved against the current working directory. A bad or missing
                 // path throws into the catches below.
-                VirtualFile file = session.GetVirtualFileInCurrentDirectory(arg);
+                VirtualFile file = session.GetVirtualFile(arg);
                 // Requested path is a directory;
-                if (file.IsDirectory(session))
+                if (file.DirectoryExists(session))
                 {
                     // Directories are refused here with 550 IsADirectory, so DELE only ever
                     // removes files.
@@ -57,9 +57,9 @@ namespace Ftp.Commands.Dele
                 bool isLog = session.HasQuota() && session.IsDataFolder(file);
                 // The size must be read before Delete, because after deletion the file has no
                 // length to read. Example: a 4096-byte file reduces the quota by 4096.
-                long size = isLog ? file.GetLength(session) : 0;
+                long size = isLog ? file.Length(session) : 0;
                 // delete the file.
-                file.Delete(session);
+                file.DeleteFile(session);
                 if (isLog)
                 {
                     // The quota changes only after Delete returns. If the delete throws, the quota
@@ -67,7 +67,7 @@ namespace Ftp.Commands.Dele
                     session.ChangeQuota(-size);
                 }
                 // log the file's deleting
-                logger.Info("File {0} deleted", file.GetFullName());
+                logger.Info("File {0} deleted", file.GetFullPath());
 
                 return CreateResponse(CommandState.AwaitCommand,
                     FTPResponseCode.C_250_RequestedFileActionOK,

@@ -2,7 +2,6 @@ using EnterpriseDT.Net.Ftp;
 using EnterpriseDT.Net.FtpServer;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.Ftp;
-using EnterpriseDT.Net.FtpServer.Log;
 using EnterpriseDT.Util.Debug;
 namespace Ftp.Commands.Quit
 {

@@ -44,7 +44,7 @@ namespace Ftp.Commands.RemoveDirectory
 				// get directory and check it exists
 				Directories2.VirtualFile directory = ftpSession.GetVirtualFile(argument);
 				// check if file, not allowed
-				if (directory.IsFile(ftpSession)) 
+				if (directory.FileExists(ftpSession)) 
 				{
 					// Only directories may be removed; when the path names a file, the handler
 					// answers 550 IsAFile before attempting any delete.
@@ -54,7 +54,7 @@ namespace Ftp.Commands.RemoveDirectory
 						EnterpriseDT.Net.FtpServer.Core.MessageID.IsAFile, argument);
 				}
 				// delete the directory
-				directory.Delete(ftpSession);
+				directory.DeleteDirectory(ftpSession);
 				// Logged only after Delete returns, so a failed delete falls into one of the catch
 				// blocks and is never logged as done.
 				log.Info("Directory {0} deleted", directory.GetFullPath());

@@ -60,8 +60,8 @@ namespace Ftp.Commands.Rename
 					Directories2.VirtualFile file = ftpSession.GetVirtualFile(argument);
 
 					// Ensure user has permissions for this file/directory
-					if (!file.IsFile(ftpSession) && 
-						!file.IsDirectory(ftpSession)) 
+					if (!file.FileExists(ftpSession) && 
+						!file.DirectoryExists(ftpSession)) 
 					{
 						return CreateResponse(
 							EnterpriseDT.Net.FtpServer.Ftp.CommandState.AwaitCommand,
@@ -84,8 +84,8 @@ namespace Ftp.Commands.Rename
 					ftpSession.GetState() == EnterpriseDT.Net.FtpServer.Ftp.CommandState.Rename) {
 					// The source is checked again here, because it may have been removed between
 					// RNFR and RNTO.
-					if (!ftpSession.GetSecurityMode().IsFile(ftpSession) && 
-						!ftpSession.GetSecurityMode().IsDirectory(ftpSession)) {
+					if (!ftpSession.GetSecurityMode().FileExists(ftpSession) && 
+						!ftpSession.GetSecurityMode().DirectoryExists(ftpSession)) {
 						return CreateResponse(
 							EnterpriseDT.Net.FtpServer.Ftp.CommandState.AwaitCommand,
 							EnterpriseDT.Net.FtpServer.Ftp.FTPResponseCode.C_550_TLSRequired,

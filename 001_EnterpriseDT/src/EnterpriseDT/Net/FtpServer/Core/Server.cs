@@ -65,6 +65,10 @@ namespace EnterpriseDT.Net.FtpServer.Core
         private TimedEventThread            timeoutManager                  = new TimedEventThread( new LogTag( "Timeouts" ) );
         // Sites managed by this server
         private List<Site>                  sites                           = new List<Site>();
+        // Makes the configured plug-ins (custom commands, triggers)
+        private PlugIns.PlugInManager       plugInManager                   = null;
+        // Tells the configured triggers of the server's events
+        private ClusterServices.TriggerManager2 triggerManager              = null;
         // The machine's addresses, for the local-only rule
         private NetworkInfo                 networkInfo                     = new NetworkInfo();
         // Finds the configuration's users and groups and works out their permissions
@@ -131,6 +135,8 @@ namespace EnterpriseDT.Net.FtpServer.Core
                 configDataSet = configStore.Load();
                 config = configDataSet;
                 messageTranslator = new MessageTranslator( configDataSet );
+                plugInManager = new PlugIns.PlugInManager( this, configDataSet );
+                triggerManager = new ClusterServices.TriggerManager2( plugInManager, this );
                 // Cleared first so the admin messages afterwards come only from this start: the
                 // edition error and each site's display key.
                 configDataSet.ClearServerMessages();
@@ -449,6 +455,18 @@ namespace EnterpriseDT.Net.FtpServer.Core
         internal PermissionNameResolver UserManager
         {
             get { return userManager; }
+        }
+
+        // the configured plug-ins
+        internal PlugIns.PlugInManager PlugInManager
+        {
+            get { return plugInManager; }
+        }
+
+        // the configured triggers
+        internal ClusterServices.TriggerManager2 TriggerManager
+        {
+            get { return triggerManager; }
         }
 
         // translates the messages of replies

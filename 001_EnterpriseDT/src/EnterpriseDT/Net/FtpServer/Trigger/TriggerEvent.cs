@@ -5,6 +5,15 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
     using EnterpriseDT.Net.FtpServer.Core;
 
     /// <summary>
+    /// The events triggers are told of: those of the nested Type, and the server's own.
+    /// </summary>
+    public enum TriggerEventType
+    {
+        StartServer, StopServer, StartSite, StopSite, LogIn, LogOut, ChangeDirectory, UploadFile, DownloadFile,
+        MoveFile, DeleteFile, CreateFolder, DeleteFolder, MoveFolder, ClusterSyncFailed, AutoBan, CertificateExpired, Timer
+    }
+
+    /// <summary>
     /// Issued by the server to all <see cref="ITriggerReceiver"/> on the site when something
     /// interesting happens, e.g. a user logs in or a file is downloaded
     /// </summary>
@@ -44,13 +53,13 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
             MoveFolder
         }
 
-        private Type m_type;
+        private TriggerEventType m_type;
         private string m_oldPath;
         private string m_path;
         private ISession m_session;
 
         internal TriggerEvent(
-            Type type, 
+            TriggerEventType type, 
             ISession session,
             string path) 
         {
@@ -66,7 +75,7 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
         /// old path is added.
         /// </summary>
         internal TriggerEvent(
-            Type type, 
+            TriggerEventType type, 
             ISession session,
             string path,
             string oldPath)
@@ -78,7 +87,55 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
         /// <summary>
         /// Gets the type of event
         /// </summary>
-        public Type EventType 
+        /// <summary>
+        /// An event of the server or a site, with no session; the text names the site or the
+        /// error.
+        /// </summary>
+        internal TriggerEvent(TriggerEventType type, string text = null)
+            : this(type, null, text)
+        {
+        }
+
+        /// <summary>
+        /// An event of a session on a path, with the bytes moved and the failure, if any.
+        /// </summary>
+        internal TriggerEvent(TriggerEventType type, ISession session, string path, long bytes, Exception exception)
+            : this(type, session, path)
+        {
+            this.bytes = bytes;
+            this.exception = exception;
+        }
+
+        /// <summary>
+        /// A move (or a folder event) from path to toPath.
+        /// </summary>
+        internal TriggerEvent(TriggerEventType type, ISession session, string path, string toPath, long bytes, Exception exception)
+            : this(type, session, toPath ?? path, toPath != null ? path : null)
+        {
+            this.bytes = bytes;
+            this.exception = exception;
+        }
+
+        private long bytes;
+        private Exception exception;
+
+        /// <summary>
+        /// The bytes transferred, for uploads and downloads
+        /// </summary>
+        public long Bytes
+        {
+            get { return bytes; }
+        }
+
+        /// <summary>
+        /// Why the action failed, or null when it succeeded
+        /// </summary>
+        public Exception Exception
+        {
+            get { return exception; }
+        }
+
+        public TriggerEventType EventType 
         {
             // Events are immutable once built. Receivers can read the type, session and paths but
             // cannot change them.

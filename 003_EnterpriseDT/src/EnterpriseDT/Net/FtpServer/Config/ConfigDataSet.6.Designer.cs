@@ -1399,6 +1399,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
             private global::System.Data.DataColumn columnName;
             private global::System.Data.DataColumn columnClassName;
             private global::System.Data.DataColumn columnConfiguration;
+            private global::System.Data.DataColumn columnEditorClassName;
             private global::System.Data.DataColumn columnSystem;
             private global::System.Data.DataColumn columnCreatedTime;
             private global::System.Data.DataColumn columnModifiedTime;
@@ -1453,6 +1454,11 @@ namespace EnterpriseDT.Net.FtpServer.Config {
             public global::System.Data.DataColumn ConfigurationColumn {
                 get {
                     return this.columnConfiguration;
+                }
+            }
+            public global::System.Data.DataColumn EditorClassNameColumn {
+                get {
+                    return this.columnEditorClassName;
                 }
             }
             public global::System.Data.DataColumn SystemColumn {
@@ -1514,6 +1520,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 this.columnName = base.Columns["Name"];
                 this.columnClassName = base.Columns["ClassName"];
                 this.columnConfiguration = base.Columns["Configuration"];
+                this.columnEditorClassName = base.Columns["EditorClassName"];
                 this.columnSystem = base.Columns["System"];
                 this.columnCreatedTime = base.Columns["CreatedTime"];
                 this.columnModifiedTime = base.Columns["ModifiedTime"];
@@ -1529,6 +1536,8 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 base.Columns.Add(this.columnClassName);
                 this.columnConfiguration = new global::System.Data.DataColumn("Configuration", typeof(string), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this.columnConfiguration);
+                this.columnEditorClassName = new global::System.Data.DataColumn("EditorClassName", typeof(string), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnEditorClassName);
                 this.columnSystem = new global::System.Data.DataColumn("System", typeof(bool), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this.columnSystem);
                 this.columnCreatedTime = new global::System.Data.DataColumn("CreatedTime", typeof(System.DateTime), null, global::System.Data.MappingType.Element);
@@ -1635,6 +1644,19 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 }
                 set {
                     this[this.plugInTable.ClassNameColumn] = value;
+                }
+            }
+            public string EditorClassName {
+                get {
+                    try {
+                        return ((string)(this[this.plugInTable.EditorClassNameColumn]));
+                    }
+                    catch (global::System.InvalidCastException e) {
+                        throw new global::System.Data.StrongTypingException("The value for column \'EditorClassName\' in table \'PlugIn\' is DBNull.", e);
+                    }
+                }
+                set {
+                    this[this.plugInTable.EditorClassNameColumn] = value;
                 }
             }
             public string Configuration {

@@ -27,6 +27,26 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 this.t = t;
             }
         }
+
+        public partial class PlugInRow {
+            /// <summary>
+            /// Whether the user may use the plug-in: the user, or a group the user belongs to, has
+            /// a permission row for it.
+            /// </summary>
+            public bool UserHasPermission(Guid userId) {
+                ConfigDataSet ds = (ConfigDataSet)this.Table.DataSet;
+                if (ds.UserPlugInPermission.FindByUserIDPlugInID(userId, this.PlugInID) != null)
+                    return true;
+                UserRow user = ds.User.FindByUserID(userId);
+                if (user == null)
+                    return false;
+                foreach (MembershipRow membership in user.GetMembershipRows()) {
+                    if (ds.GroupPlugInPermission.FindByGroupIDPlugInID(membership.GroupID, this.PlugInID) != null)
+                        return true;
+                }
+                return false;
+            }
+        }
     }
 
     /// <summary>

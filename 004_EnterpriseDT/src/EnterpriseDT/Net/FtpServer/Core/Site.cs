@@ -122,6 +122,14 @@ namespace EnterpriseDT.Net.FtpServer.Core
         }
 
         /// <summary>
+        /// Whether the site's row has been deleted from the configuration.
+        /// </summary>
+        internal bool IsDeleted
+        {
+            get { return siteRow.RowState == System.Data.DataRowState.Deleted || siteRow.RowState == System.Data.DataRowState.Detached; }
+        }
+
+        /// <summary>
         /// A system site (such as the admin site) runs even in restricted mode.
         /// </summary>
         internal bool IsSystemSite

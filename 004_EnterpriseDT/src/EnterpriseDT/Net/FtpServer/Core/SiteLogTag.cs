@@ -8,7 +8,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
 		/// Must not be null, since every read of Name dereferences it.
 		/// </summary>
 		private Site site;
-		public SiteLogTag(Site site) : base("Site")
+		internal SiteLogTag(Site site) : base("Site")
 		{
 			this.site = site;
 		}

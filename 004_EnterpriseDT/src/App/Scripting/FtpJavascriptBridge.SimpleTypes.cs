@@ -1,0 +1,44 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace App.Scripting
+{
+    internal partial class FtpJavascriptBridge
+    {
+        /// <summary>
+        /// A value as plain data for JSON: strings, numbers, booleans and dates stay as they
+        /// are, a Guid becomes its text, a dictionary an object and a collection an array of
+        /// converted values; any other object becomes an object of its public properties.
+        /// </summary>
+        internal static object ToSimpleType(object value)
+        {
+            if (value == null || value is string || value is DateTime || value.GetType().IsPrimitive || value is decimal)
+                return value;
+            if (value is Guid || value.GetType().IsEnum)
+                return value.ToString();
+            if (value is IDictionary)
+            {
+                Dictionary<string, object> map = new Dictionary<string, object>();
+                foreach (DictionaryEntry entry in (IDictionary)value)
+                    map[entry.Key.ToString()] = ToSimpleType(entry.Value);
+                return map;
+            }
+            if (value is IEnumerable)
+            {
+                List<object> list = new List<object>();
+                foreach (object item in (IEnumerable)value)
+                    list.Add(ToSimpleType(item));
+                return list;
+            }
+            Dictionary<string, object> properties = new Dictionary<string, object>();
+            foreach (PropertyInfo property in value.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (property.CanRead && property.GetIndexParameters().Length == 0)
+                    properties[property.Name] = ToSimpleType(property.GetValue(value, null));
+            }
+            return properties;
+        }
+    }
+}
