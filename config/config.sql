@@ -27,7 +27,7 @@ INSERT INTO [Site] ([SiteID], [Name], [Enabled], [System], [PortFTP], [PortFTPSI
   0, 0, 0, 0, 1, 0, 0, 0,
   'Administration', 3, 60000, 600000, 60000, 60000, 0, 0,
   'en', 'UNIX', 'a3b2c1d0-0000-4000-8000-000000000101', 0, 0,
-  10, 60, 600, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+  10, 60000, 600000, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [Site] ([SiteID], [Name], [Enabled], [System], [PortFTP], [PortFTPSImplicit], [PortSFTP], [PortHTTP], [PortHTTPS],
   [FTPEnabled], [FTPSEnabled], [FTPSImplicitEnabled], [FTPSVerifyClient], [SFTPEnabled], [SCPEnabled], [HTTPEnabled], [HTTPSEnabled],
   [WelcomeMessage], [MaxLoginAttempts], [TimeoutLogin], [TimeoutIdle], [TimeoutStalled], [TimeoutPassiveWait], [PASVPortMin], [PASVPortMax],
@@ -37,7 +37,7 @@ INSERT INTO [Site] ([SiteID], [Name], [Enabled], [System], [PortFTP], [PortFTPSI
   1, 1, 0, 0, 1, 1, 1, 0,
   'Welcome', 3, 60000, 600000, 60000, 60000, 50000, 50100,
   'en', 'UNIX', 'a3b2c1d0-0000-4000-8000-000000000101', 0, 0,
-  10, 60, 600, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+  10, 60000, 600000, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [ServerSite] ([ServerID], [SiteID], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000001', 'a3b2c1d0-0000-4000-8000-000000000010', '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [ServerSite] ([ServerID], [SiteID], [CreatedTime], [ModifiedTime])
@@ -52,6 +52,11 @@ INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System],
   VALUES ('a3b2c1d0-0000-4000-8000-000000000501', 'FileSystem', 'Virtual folder', 'FtpServer.FileSystemHooks.RootDirectoryAdapter', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000502', 'FileSystem', 'Windows folder', 'EnterpriseDT.Net.FtpServer.FileSystem.Windows.FolderAdapter', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+-- The custom (SITE) commands: plug-ins of type 1, open to the users of the groups that hold a
+-- permission for them (CPWD and XCRC for Users and Admins).
+INSERT INTO [PlugInType] ([PlugInTypeID], [Name]) VALUES ('1', 'Custom commands');
+INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000503', '1', 'UserCommands', 'EnterpriseDT.Net.FtpServer.Core.UserCustomCommands', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [NodeType] ([NodeTypeID], [PlugInID], [Name]) VALUES ('a3b2c1d0-0000-4000-8000-000000000201', 'a3b2c1d0-0000-4000-8000-000000000501', 'Virtual folder');
 INSERT INTO [NodeType] ([NodeTypeID], [PlugInID], [Name]) VALUES ('a3b2c1d0-0000-4000-8000-000000000202', 'a3b2c1d0-0000-4000-8000-000000000502', 'Windows folder');
 INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [OwnerID], [GroupID], [Permissions], [Configuration], [Hidden], [System], [CreatedTime], [ModifiedTime])
@@ -64,6 +69,9 @@ INSERT INTO [Group] ([GroupID], [Name], [System], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000301', 'Users', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [Group] ([GroupID], [Name], [System], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000302', 'Admins', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+
+INSERT INTO [GroupPlugInPermission] ([GroupID], [PlugInID]) VALUES ('a3b2c1d0-0000-4000-8000-000000000301', 'a3b2c1d0-0000-4000-8000-000000000503');
+INSERT INTO [GroupPlugInPermission] ([GroupID], [PlugInID]) VALUES ('a3b2c1d0-0000-4000-8000-000000000302', 'a3b2c1d0-0000-4000-8000-000000000503');
 
 -- The users: admin (password admin, in Admins, home the root folder on both sites) and test
 -- (password test, in Users, home /Home/test, the local directory ftproot/test). A password

@@ -274,12 +274,22 @@ namespace PlugInHosts
         }
 
         /// <summary>
-        /// The password the client logged in with.
+        /// The password the client logged in with. Set on a logged-in session, it becomes the
+        /// user's password, saved to the configuration.
         /// </summary>
         public string Password
         {
             get { return password; }
-            set { password = value; }
+            set
+            {
+                if (loggedIn && user != null)
+                {
+                    EnterpriseDT.Net.FtpServer.Config.ConfigDataSet.UserRow userRow = site.Server.Config.User.FindByUserID(user.UserID);
+                    userRow.PasswordHash = EnterpriseDT.Net.FtpServer.Auth.SaltedMd5PasswordCreator.CreateHash(user.UserID.ToString(), value);
+                    site.Server.ConfigStore.CommitAsync(true);
+                }
+                password = value;
+            }
         }
 
         /// <summary>

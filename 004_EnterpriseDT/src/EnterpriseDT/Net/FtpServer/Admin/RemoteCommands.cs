@@ -37,7 +37,7 @@ namespace EnterpriseDT.Net.FtpServer.Admin
 
 		//----------------------------------------------------------------------
 		internal ConfigDataSet GetConfigDataSet() {
-			return Server.GetConfiguration();
+			return Server.Config;
 		}
 
 		//----------------------------------------------------------------------

@@ -41,7 +41,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
 		{
 			// The server-wide setting is checked before the account type, so a disabled server
 			// rejects every user the same way.
-			if (!server.Configuration.AllowChangePassword)
+			if (!server.Config.AllowChangePassword)
 			{
 				log.Warn("Changing passwords not permitted - cannot password of user {0}",
 					null, Session.UserName);
@@ -74,12 +74,12 @@ namespace EnterpriseDT.Net.FtpServer.Core
 			// used as given.
 			if (PathUtil.IsRelative(filePath))
 			{
-				filePath = VirtualFile.AddressPath(Session.FullHomePath, filePath);
+				filePath = VirtualFile.Combine(Session.FullHomePath, filePath);
 			}
-			VirtualFile fsEntry = ((ISessionContext)Session).GetTransport().GetEntry(
+			VirtualFile fsEntry = ((ISessionContext)Session).GetTransport().GetFile(
 				Session, filePath);
 			// The using block closes the stream even when the CRC calculation throws.
-			using (System.IO.Stream fileStream = fsEntry.GetInputStream(Session))
+			using (System.IO.Stream fileStream = fsEntry.GetReadStream(Session))
 			{
 				return new CRC32().CalculateCRC(fileStream);
 			}
@@ -99,11 +99,11 @@ namespace EnterpriseDT.Net.FtpServer.Core
 		{
 			if (PathUtil.IsRelative(filePath))
 			{
-				filePath = VirtualFile.AddressPath(Session.FullHomePath, filePath);
+				filePath = VirtualFile.Combine(Session.FullHomePath, filePath);
 			}
-			VirtualFile fsEntry = ((ISessionContext)Session).GetTransport().GetEntry(
+			VirtualFile fsEntry = ((ISessionContext)Session).GetTransport().GetFile(
 				Session, filePath);
-			using (System.IO.Stream fileStream = fsEntry.GetInputStream(Session))
+			using (System.IO.Stream fileStream = fsEntry.GetReadStream(Session))
 			{
 				// Offset and length are passed on unchanged, so only that range of the file is
 				// checksummed.
