@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -104,7 +105,15 @@ namespace Tests
     /// </summary>
     public string ReadReply()
     {
-      string line = reader.ReadLine();
+      string line;
+      try
+      {
+        line = reader.ReadLine();
+      }
+      catch (IOException)
+      {
+        return null;
+      }
       if (line == null)
         return null;
       string reply = line;
@@ -224,11 +233,235 @@ namespace Tests
       this.server = server;
     }
 
-    private FtpTestClient LoggedIn()
+    private FtpTestClient LoggedIn(string user = FtpTestClient.User, string password = FtpTestClient.Password)
     {
       FtpTestClient client = server.Connect();
-      Assert.Equal(230, client.Login());
+      Assert.Equal(230, client.Login(user, password));
       return client;
+    }
+
+    private static byte[] Inflate(byte[] data)
+    {
+      using (var output = new MemoryStream())
+      {
+        using (var zlib = new Ionic.Zlib.ZlibStream(new MemoryStream(data), Ionic.Zlib.CompressionMode.Decompress))
+          zlib.CopyTo(output);
+        return output.ToArray();
+      }
+    }
+
+    [Fact]
+    public void NavigationAndListingShowTheUsersFolders()
+    {
+      File.WriteAllText(Path.Combine(server.UserDir, "list.txt"), "12345");
+      using (FtpTestClient ftp = LoggedIn())
+      {
+        Assert.Equal("257 \"/Home/test\" is current directory", ftp.Send("PWD"));
+        Assert.Equal(257, FtpTestClient.Code(ftp.Send("MKD nav")));
+        Assert.Equal("250 Directory changed to /Home/test/nav", ftp.Send("CWD nav"));
+        Assert.Equal("250 Directory changed to /Home/test", ftp.Send("CDUP"));
+        string reply;
+        string list = Encoding.UTF8.GetString(ftp.Retrieve("LIST", out reply));
+        Assert.Equal(226, FtpTestClient.Code(reply));
+        Assert.Matches(@"(?m)^-\S{9} 1 +test +Users +5 \w{3} \d\d [\d:]{4,5} list\.txt\r$", list);
+        Assert.Matches(@"(?m)^d\S{9} 1 .* nav\r$", list);
+        string names = Encoding.UTF8.GetString(ftp.Retrieve("NLST", out reply));
+        Assert.Contains("list.txt\r\n", names);
+        Assert.DoesNotContain("Users", names);
+      }
+    }
+
+    [Fact]
+    public void DownloadIsByteIdenticalPassiveActiveFromRestartAndCompressed()
+    {
+      byte[] content = new byte[100000];
+      new Random(1).NextBytes(content);
+      using (FtpTestClient ftp = LoggedIn())
+      {
+        Assert.Equal(200, FtpTestClient.Code(ftp.Send("TYPE I")));
+        Assert.Equal(226, FtpTestClient.Code(ftp.Store("STOR down.bin", content)));
+        string reply;
+        Assert.Equal(content, ftp.Retrieve("RETR down.bin", out reply));
+        Assert.Equal(226, FtpTestClient.Code(reply));
+        Assert.Equal(content, ftp.Retrieve("RETR down.bin", out reply, true));
+        Assert.Equal(350, FtpTestClient.Code(ftp.Send("REST 99990")));
+        Assert.Equal(content.Skip(99990).ToArray(), ftp.Retrieve("RETR down.bin", out reply));
+        Assert.Equal(200, FtpTestClient.Code(ftp.Send("MODE Z")));
+        byte[] compressed = ftp.Retrieve("RETR down.bin", out reply);
+        Assert.Equal(226, FtpTestClient.Code(reply));
+        Assert.Equal(content, Inflate(compressed));
+      }
+    }
+
+    [Fact]
+    public void UploadStoresAppendsAndMakesUniqueNamesWithinThePermissions()
+    {
+      using (FtpTestClient ftp = LoggedIn())
+      {
+        Assert.Equal(226, FtpTestClient.Code(ftp.Store("STOR up.txt", Encoding.ASCII.GetBytes("one\n"), true)));
+        Assert.Equal(226, FtpTestClient.Code(ftp.Store("APPE up.txt", Encoding.ASCII.GetBytes("two\n"))));
+        Assert.Equal("one\ntwo\n", File.ReadAllText(Path.Combine(server.UserDir, "up.txt")));
+        string reply;
+        ftp.Transfer("STOU", Encoding.ASCII.GetBytes("unique"), out reply);
+        Assert.Equal(226, FtpTestClient.Code(reply));
+        string[] unique = Directory.GetFiles(server.UserDir, "file*");
+        Assert.Single(unique);
+        Assert.Equal("unique", File.ReadAllText(unique[0]));
+        // the parent folder /Home (owner admin, 755) gives the test user no write permission
+        Assert.Equal("550 STOR: Operation not permitted", ftp.Store("STOR /Home/denied.txt", new byte[1]));
+        Assert.False(File.Exists(Path.Combine(server.Root, "denied.txt")));
+      }
+    }
+
+    [Fact]
+    public void FileManagementCommandsChangeTheFiles()
+    {
+      File.WriteAllText(Path.Combine(server.UserDir, "m.txt"), "hello");
+      using (FtpTestClient ftp = LoggedIn())
+      {
+        Assert.Equal(257, FtpTestClient.Code(ftp.Send("MKD mdir")));
+        Assert.Equal(350, FtpTestClient.Code(ftp.Send("RNFR m.txt")));
+        Assert.Equal(250, FtpTestClient.Code(ftp.Send("RNTO mdir/n.txt")));
+        Assert.True(File.Exists(Path.Combine(server.UserDir, "mdir", "n.txt")));
+        Assert.Equal("213 5", ftp.Send("SIZE mdir/n.txt"));
+        Assert.Equal("213 Modify=20200102030405; mdir/n.txt", ftp.Send("MFMT 20200102030405 mdir/n.txt"));
+        Assert.Equal("213 20200102030405", ftp.Send("MDTM mdir/n.txt"));
+        Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc), File.GetLastWriteTimeUtc(Path.Combine(server.UserDir, "mdir", "n.txt")));
+        Assert.Equal("250 3610A686", ftp.Send("XCRC mdir/n.txt"));
+        Assert.Equal(202, FtpTestClient.Code(ftp.Send("ALLO 1000")));
+        Assert.Equal(550, FtpTestClient.Code(ftp.Send("DELE mdir")));
+        Assert.Equal(250, FtpTestClient.Code(ftp.Send("DELE mdir/n.txt")));
+        Assert.Equal(250, FtpTestClient.Code(ftp.Send("RMD mdir")));
+        Assert.False(Directory.Exists(Path.Combine(server.UserDir, "mdir")));
+      }
+    }
+
+    [Fact]
+    public void SessionCommandsAnswer()
+    {
+      using (FtpTestClient ftp = server.Connect())
+      {
+        Assert.StartsWith("220-", ftp.Greeting);
+        Assert.Contains("\n220 CompleteFTP", ftp.Greeting);
+        Assert.Equal("211-Features:\n MDTM\n MFMT\n UTF8\n211 End", ftp.Send("FEAT"));
+        Assert.Equal("215 UNIX Type: L8", ftp.Send("SYST"));
+        Assert.Equal(200, FtpTestClient.Code(ftp.Send("OPTS UTF8 ON")));
+        Assert.Equal(501, FtpTestClient.Code(ftp.Send("OPTS MODE Z LEVEL 10")));
+        Assert.Equal("200 Language set to English", ftp.Send("LANG en-US"));
+        Assert.Equal(501, FtpTestClient.Code(ftp.Send("LANG english")));
+        Assert.Equal(200, FtpTestClient.Code(ftp.Send("NOOP")));
+        Assert.Equal(230, ftp.Login());
+        Assert.Equal(200, FtpTestClient.Code(ftp.Send("TYPE I")));
+        string status = ftp.Send("STAT");
+        Assert.StartsWith("211-CompleteFTP status:", status);
+        Assert.Contains("Logged in user: test", status);
+        Assert.Contains("TYPE: Binary;", status);
+        Assert.Equal("221 Goodbye", ftp.Send("QUIT"));
+        Assert.Null(ftp.ReadReply());
+      }
+    }
+
+    [Fact]
+    public void SiteRunsTheUsersCustomCommands()
+    {
+      File.WriteAllText(Path.Combine(server.UserDir, "crc.txt"), "hello");
+      using (FtpTestClient ftp = LoggedIn())
+      {
+        Assert.Equal("200 " + 0x3610A686L, ftp.Send("SITE XCRC crc.txt"));
+        Assert.Equal(501, FtpTestClient.Code(ftp.Send("SITE NOSUCHCOMMAND")));
+        Assert.Equal("200 CPWD successful", ftp.Send("SITE CPWD other"));
+      }
+      using (FtpTestClient ftp = server.Connect())
+        Assert.Equal(530, ftp.Login());
+      using (FtpTestClient ftp = LoggedIn(FtpTestClient.User, "other"))
+        Assert.Equal("200 CPWD successful", ftp.Send("SITE CPWD " + FtpTestClient.Password));
+    }
+
+    [Fact]
+    public void CommandsOutOfPlaceOrWithBadArgumentsAreRefused()
+    {
+      using (FtpTestClient ftp = server.Connect())
+      {
+        Assert.Equal(530, FtpTestClient.Code(ftp.Send("PWD")));
+        Assert.Equal(500, FtpTestClient.Code(ftp.Send("PASS test")));
+        Assert.Equal(230, ftp.Login());
+        Assert.Equal("502 Command NOSUCH not implemented", ftp.Send("NOSUCH"));
+        Assert.Equal(500, FtpTestClient.Code(ftp.Send("RNTO x")));
+        Assert.Equal(501, FtpTestClient.Code(ftp.Send("REST -1")));
+        Assert.Equal(501, FtpTestClient.Code(ftp.Send("TYPE X")));
+        Assert.Equal(550, FtpTestClient.Code(ftp.Send("CWD nosuchdir")));
+        Assert.Equal(550, FtpTestClient.Code(ftp.Send("SIZE nosuchfile")));
+        Assert.Equal(501, FtpTestClient.Code(ftp.Send("PORT 1,2,3")));
+        Assert.Equal(504, FtpTestClient.Code(ftp.Send("PORT 10,0,0,1,4,1")));
+        Assert.Equal(504, FtpTestClient.Code(ftp.Send("PORT 127,0,0,1,3,255")));
+        string reply;
+        Assert.Null(ftp.Retrieve("RETR nosuchfile", out reply));
+        Assert.Equal(550, FtpTestClient.Code(reply));
+      }
+    }
+
+    [Fact]
+    public void TypeAsciiLeavesLineEndingsAsStored()
+    {
+      byte[] content = Encoding.ASCII.GetBytes("unix\nwindows\r\nmac\r");
+      File.WriteAllBytes(Path.Combine(server.UserDir, "lines.txt"), content);
+      using (FtpTestClient ftp = LoggedIn())
+      {
+        Assert.Equal("200 Type set to A", ftp.Send("TYPE A"));
+        string reply;
+        Assert.Equal(content, ftp.Retrieve("RETR lines.txt", out reply));
+        Assert.Equal(226, FtpTestClient.Code(ftp.Store("STOR lines2.txt", content)));
+        Assert.Equal(content, File.ReadAllBytes(Path.Combine(server.UserDir, "lines2.txt")));
+      }
+    }
+  }
+
+  /// <summary>
+  /// A server whose site lists folders in the Windows format and bans an address after two
+  /// failed logins.
+  /// </summary>
+  public class FtpWindowsSiteFixture : FtpServerFixture
+  {
+    public FtpWindowsSiteFixture()
+      : base("UPDATE [Site] SET ListingFormatID='WINDOWS', AutoBanTriggerCount=2;")
+    {
+    }
+  }
+
+  /// <summary>
+  /// Job S1 (login, failed logins, auto-ban) and the Windows listing format.
+  /// </summary>
+  public class FtpLoginTests : IClassFixture<FtpWindowsSiteFixture>
+  {
+    private FtpWindowsSiteFixture server;
+
+    public FtpLoginTests(FtpWindowsSiteFixture server)
+    {
+      this.server = server;
+    }
+
+    [Fact]
+    public void LoginRefusesAWrongPasswordAndBansAfterRepeatedFailures()
+    {
+      File.WriteAllText(Path.Combine(server.UserDir, "w.txt"), "12345");
+      using (FtpTestClient ftp = server.Connect())
+      {
+        Assert.Equal("331 Password required for test", ftp.Send("USER test"));
+        Assert.Equal("530 Login incorrect", ftp.Send("PASS wrong"));
+        Assert.Equal(230, ftp.Login());
+        // the site's listing format
+        string reply;
+        string list = Encoding.UTF8.GetString(ftp.Retrieve("LIST", out reply));
+        Assert.Matches(@"(?m)^\d\d-\d\d-\d\d  \d\d:\d\d[AP]M {20}5 w\.txt\r$", list);
+      }
+      using (FtpTestClient ftp = server.Connect())
+      {
+        Assert.Equal(530, ftp.Login("test", "wrong"));
+        Assert.Equal(421, ftp.Login("test", "wrong"));
+        Assert.Null(ftp.ReadReply());
+      }
+      using (FtpTestClient ftp = server.Connect())
+        Assert.Null(ftp.Greeting);
     }
   }
 }
