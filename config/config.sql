@@ -3,6 +3,8 @@
 -- the local directory ftproot (relative to the server's working directory), and the reply
 -- texts that MessageID values translate to.
 --   sqlite3 config.db < config/schema.sql && sqlite3 config.db < config/config.sql
+-- The setup wizard also runs it, splitting it at semicolons: a semicolon inside a text is
+-- written char(59).
 
 INSERT INTO [Version] ([Major], [Middle], [Minor], [Edition]) VALUES (1, 0, 0, 0);
 INSERT INTO [Global] ([GlobalID], [StorePasswords], [ApplyPasswordPolicy], [AllowChangePassword]) VALUES (1, 0, 0, 1);
@@ -112,7 +114,7 @@ INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Pleas
 INSERT INTO [Message] ([MessageID]) VALUES ('CommandOK');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('CommandOK', 'en', '{0} command successful');
 INSERT INTO [Message] ([MessageID]) VALUES ('TransferAborted');
-INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('TransferAborted', 'en', 'Connection closed; transfer aborted');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('TransferAborted', 'en', 'Connection closed' || char(59) || ' transfer aborted');
 INSERT INTO [Message] ([MessageID]) VALUES ('TransferComplete');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('TransferComplete', 'en', 'Transfer complete');
 INSERT INTO [Message] ([MessageID]) VALUES ('TypeNotUnderstood');
@@ -153,7 +155,7 @@ INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Featu
 INSERT INTO [Message] ([MessageID]) VALUES ('FileTimestamp');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('FileTimestamp', 'en', '{0}');
 INSERT INTO [Message] ([MessageID]) VALUES ('SetFileTimestamp');
-INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('SetFileTimestamp', 'en', 'Modify={0}; {1}');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('SetFileTimestamp', 'en', 'Modify={0}' || char(59) || ' {1}');
 INSERT INTO [Message] ([MessageID]) VALUES ('System');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('System', 'en', '{0}');
 INSERT INTO [Message] ([MessageID]) VALUES ('OperationNotPermitted');
@@ -227,7 +229,7 @@ INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('OptsN
 INSERT INTO [Message] ([MessageID]) VALUES ('OptsUTF8On');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('OptsUTF8On', 'en', 'UTF8 encoding on');
 INSERT INTO [Message] ([MessageID]) VALUES ('OptsUTF8Off');
-INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('OptsUTF8Off', 'en', 'UTF8 encoding off; using {0}');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('OptsUTF8Off', 'en', 'UTF8 encoding off' || char(59) || ' using {0}');
 INSERT INTO [Message] ([MessageID]) VALUES ('AlloNotNecessary');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('AlloNotNecessary', 'en', 'ALLO command not necessary');
 INSERT INTO [Message] ([MessageID]) VALUES ('IPAddressDenied');

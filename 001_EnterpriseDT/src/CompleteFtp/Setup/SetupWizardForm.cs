@@ -14,6 +14,9 @@ using System.Data.SqlServerCe;
 using System.Web.Security;
 using System.Net;
 using EnterpriseDT.Util.License;
+using System.Security.AccessControl;
+using MessageBoxes;
+using Security.FileAccess;
 
 namespace CompleteFtp.Setup
 {
@@ -159,16 +162,16 @@ namespace CompleteFtp.Setup
             try
             {
                 log.Debug("Existing permissions for " + userRootPath);
-                PermissionUtilities.FolderSecurity.LogPermissions(userRootPath, log);
+                FileAccessHelper.LogAccessRules(userRootPath, log);
 
                 // disable inheritance and remove inherited permissions
-                PermissionUtilities.FolderSecurity.DisableInheritance(userRootPath, true);
-                PermissionUtilities.FolderSecurity.GrantAccess(userRootPath,
+                FileAccessHelper.SetInheritanceProtection(userRootPath, true);
+                FileAccessHelper.GrantAccess(userRootPath,
                     new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid,
-                    null));
+                    null), FileSystemRights.Modify, AccessControlType.Allow, true);
 
                 log.Debug("New permissions for " + userRootPath);
-                PermissionUtilities.FolderSecurity.LogPermissions(userRootPath, log);
+                FileAccessHelper.LogAccessRules(userRootPath, log);
             }
             catch (Exception e)
             {
@@ -804,7 +807,7 @@ namespace CompleteFtp.Setup
                 while (dr.Read())
                 {
                     var siteID = (Guid)dr[0];
-                    var cert = CertificateFactory.CreateSelfSigned(
+                    var cert = Certificates.CertificateFactory.CreateCertificate(
                         "localhost", "Company", "Department", "Street", "Locality",
                         "State", "AU", DateTime.Now.AddDays(-2),
                         DateTime.Now.AddYears(5), 1024);

@@ -1,0 +1,101 @@
+// Stand-in for System.Data.SqlServerCe's SqlCeCommand (SQL Server Compact, not served): each run
+// hands the text and the parameters on to a Mono.Data.Sqlite command on the same connection.
+using System.Data;
+using System.Data.Common;
+using Mono.Data.Sqlite;
+
+namespace System.Data.SqlServerCe
+{
+  public class SqlCeCommand : DbCommand
+  {
+    private SqlCeConnection connection;
+    private readonly SqlCeParameterCollection parameters = new SqlCeParameterCollection();
+
+    internal SqlCeCommand(SqlCeConnection connection)
+    {
+      this.connection = connection;
+      CommandType = CommandType.Text;
+      UpdatedRowSource = UpdateRowSource.None;
+    }
+
+    public override string CommandText { get; set; }
+
+    public override int CommandTimeout { get; set; }
+
+    public override CommandType CommandType { get; set; }
+
+    public override bool DesignTimeVisible { get; set; }
+
+    public override UpdateRowSource UpdatedRowSource { get; set; }
+
+    protected override DbConnection DbConnection
+    {
+      get { return connection; }
+      set { connection = (SqlCeConnection)value; }
+    }
+
+    protected override DbParameterCollection DbParameterCollection
+    {
+      get { return parameters; }
+    }
+
+    protected override DbTransaction DbTransaction { get; set; }
+
+    public override void Cancel()
+    {
+    }
+
+    public override void Prepare()
+    {
+    }
+
+    protected override DbParameter CreateDbParameter()
+    {
+      return new SqlCeParameter();
+    }
+
+    /// <summary>
+    /// The SQLite command for this command's text and parameters.
+    /// </summary>
+    private SqliteCommand CreateSqliteCommand()
+    {
+      SqliteCommand command = connection.Connection.CreateCommand();
+      command.CommandText = CommandText;
+      foreach (DbParameter p in parameters)
+      {
+        var sqlite = new SqliteParameter(p.ParameterName, p.DbType);
+        sqlite.Value = p.Value;
+        command.Parameters.Add(sqlite);
+      }
+      return command;
+    }
+
+    public override int ExecuteNonQuery()
+    {
+      using (SqliteCommand command = CreateSqliteCommand())
+        return command.ExecuteNonQuery();
+    }
+
+    public new SqlCeDataReader ExecuteReader()
+    {
+      return ExecuteReader(CommandBehavior.Default);
+    }
+
+    public new SqlCeDataReader ExecuteReader(CommandBehavior behavior)
+    {
+      SqliteCommand command = CreateSqliteCommand();
+      return new SqlCeDataReader(command, command.ExecuteReader(behavior));
+    }
+
+    protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
+    {
+      return ExecuteReader(behavior);
+    }
+
+    public override object ExecuteScalar()
+    {
+      using (SqlCeDataReader reader = ExecuteReader())
+        return reader.Read() ? reader.GetValue(0) : null;
+    }
+  }
+}
