@@ -120,6 +120,34 @@ namespace Tests
     }
 
     [Fact]
+    public void WritesInTheHomeFolderStopAtTheStorageQuota()
+    {
+      File.WriteAllBytes(Path.Combine(root, "test", "old.bin"), new byte[6]);
+      ServerSession session = LogIn("test", "test");
+      session.User.UserRow.QuotaStorage = 10;
+      Assert.Equal(6, session.CurrentDiskUsage());
+
+      using (Stream stream = session.GetVirtualFile("a.bin").Open(session, VirtualFileMode.Create))
+      {
+        stream.Write(new byte[4], 0, 4);
+        var e = Assert.Throws<QuotaException>(() => stream.Write(new byte[3], 0, 3));
+        Assert.Equal(3, e.QuotaExcess);
+      }
+      Assert.Equal(4, new FileInfo(Path.Combine(root, "test", "a.bin")).Length);
+
+      // a replaced file stops counting, and so does a deleted one
+      using (Stream stream = session.GetVirtualFile("old.bin").Open(session, VirtualFileMode.Create))
+        stream.Write(new byte[5], 0, 5);
+      Assert.Equal(9, session.CurrentDiskUsage());
+      session.ChangeQuota(-session.GetVirtualFile("a.bin").Length(session));
+      session.GetVirtualFile("a.bin").DeleteFile(session);
+      Assert.Equal(5, session.CurrentDiskUsage());
+
+      // outside the home folder the quota does not apply
+      Assert.False(session.IsDataFolder(session.GetVirtualFile("/Home/readme.txt")));
+    }
+
+    [Fact]
     public void FolderPermissionsAllowAndRefuseListingWritingAndDeleting()
     {
       ServerSession session = LogIn("test", "test");

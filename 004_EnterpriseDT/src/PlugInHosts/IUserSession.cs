@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Security.Principal;
 using System.Threading;
@@ -679,6 +680,100 @@ namespace PlugInHosts
             lock (sessionLock)
             {
                 quotaUsed = CurrentDiskUsage() + delta;
+            }
+        }
+
+        /// <summary>
+        /// Counts bytes about to be stored against the quota; throws a QuotaException, and counts
+        /// nothing, when they do not fit.
+        /// </summary>
+        internal void ReserveQuota(long bytes)
+        {
+            lock (sessionLock)
+            {
+                long excess = CurrentDiskUsage() + bytes - QuotaStorage;
+                if (excess > 0)
+                    throw new QuotaException(string.Format("Storage quota of {0} bytes reached", QuotaStorage), excess);
+                quotaUsed += bytes;
+            }
+        }
+
+        /// <summary>
+        /// A stream that counts what is written through it against the quota.
+        /// </summary>
+        internal Stream LimitToQuota(Stream stream)
+        {
+            return new QuotaStream(this, stream);
+        }
+
+        private class QuotaStream : Stream
+        {
+            private IUserSession session;
+            private Stream stream;
+
+            internal QuotaStream(IUserSession session, Stream stream)
+            {
+                this.session = session;
+                this.stream = stream;
+            }
+
+            public override void Write(byte[] buffer, int offset, int count)
+            {
+                session.ReserveQuota(count);
+                stream.Write(buffer, offset, count);
+            }
+
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                return stream.Read(buffer, offset, count);
+            }
+
+            public override void Flush()
+            {
+                stream.Flush();
+            }
+
+            public override long Seek(long offset, SeekOrigin origin)
+            {
+                return stream.Seek(offset, origin);
+            }
+
+            public override void SetLength(long value)
+            {
+                stream.SetLength(value);
+            }
+
+            public override bool CanRead
+            {
+                get { return stream.CanRead; }
+            }
+
+            public override bool CanSeek
+            {
+                get { return stream.CanSeek; }
+            }
+
+            public override bool CanWrite
+            {
+                get { return stream.CanWrite; }
+            }
+
+            public override long Length
+            {
+                get { return stream.Length; }
+            }
+
+            public override long Position
+            {
+                get { return stream.Position; }
+                set { stream.Position = value; }
+            }
+
+            protected override void Dispose(bool disposing)
+            {
+                if (disposing)
+                    stream.Dispose();
+                base.Dispose(disposing);
             }
         }
 

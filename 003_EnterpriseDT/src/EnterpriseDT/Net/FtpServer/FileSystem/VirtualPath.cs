@@ -370,6 +370,23 @@ namespace Directories2
         }
 
         /**
+         * Gets a stream that writes this file and holds the user to the storage quota, when the
+         * user has one and the file is in its home folder; an existing file that is replaced
+         * stops counting
+         */
+        public Stream Open(ISession session, VirtualFileMode mode)
+        {
+            PlugInHosts.IUserSession userSession = session as PlugInHosts.IUserSession;
+            bool quota = userSession != null && userSession.HasQuota() && userSession.IsDataFolder(this);
+            long replaced = quota && mode == VirtualFileMode.Create && FileExists(session) ? Length(session) : 0;
+            Stream stream = GetWriteStream(session, mode);
+            if (!quota)
+                return stream;
+            userSession.ChangeQuota(-replaced);
+            return userSession.LimitToQuota(stream);
+        }
+
+        /**
          * Tells the adapter that a stream from GetWriteStream was closed after the given number of
          * bytes, and the exception that ended the transfer, if any
          */
