@@ -93,6 +93,7 @@ namespace Tests
     [Theory]
     [InlineData(KeyExchangeMethod.DiffieHellmanGroup14Sha1, CipherAlgorithm.AES128, MACAlgorithm.HMACSHA1, CompressionAlgorithm.Zlib, PublicKeyAlgorithm.RSA)]
     [InlineData(KeyExchangeMethod.DiffieHellmanGroup1Sha1, CipherAlgorithm.TripleDES, MACAlgorithm.HMACMD5, CompressionAlgorithm.None, PublicKeyAlgorithm.DSA)]
+    [InlineData(KeyExchangeMethod.DiffieHellmanGroupExchangeSha1, CipherAlgorithm.AES256, MACAlgorithm.HMACSHA1, CompressionAlgorithm.None, PublicKeyAlgorithm.RSA)]
     public void BothSidesAgreeOnKeysAndTheHostKeySignatureVerifies(KeyExchangeMethod kex, CipherAlgorithm cipher, MACAlgorithm mac,
       CompressionAlgorithm compression, PublicKeyAlgorithm hostKeyAlgorithm)
     {

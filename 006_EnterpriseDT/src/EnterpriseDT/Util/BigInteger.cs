@@ -145,6 +145,15 @@ namespace EnterpriseDT.Util
       }
     }
 
+    /// <summary>
+    /// Whether the value is probably prime (Miller-Rabin with <paramref name="confidence"/>
+    /// rounds).
+    /// </summary>
+    public bool isProbablePrime(int confidence, Random rand)
+    {
+      return IsProbablePrime(value, confidence, rand);
+    }
+
     private static bool IsProbablePrime(Big n, int rounds, Random rand)
     {
       if (n < 4)
