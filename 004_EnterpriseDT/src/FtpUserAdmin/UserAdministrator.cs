@@ -29,7 +29,7 @@ namespace FtpUserAdmin
         {
             this.server = server;
             this.sessionContext = sessionContext;
-            this.config = server.Wbpyg1sn1i();
+            this.config = server.Config;
         }
 
         /// <summary>
@@ -113,7 +113,7 @@ namespace FtpUserAdmin
                 // The user ID is passed with the plain password, so it must be set when the row is
                 // created, before this line runs. The same password gives a different hash for a
                 // different user.
-                user.PasswordHash = oCFZPFWVwcTWHRVdYYq.EWqh8sWEmRAwwfUpicS.rqO3zhiq5s(user.UserID.ToString(), password);
+                user.PasswordHash = EnterpriseDT.Net.FtpServer.Auth.SaltedMd5PasswordCreator.CreateHash(user.UserID.ToString(), password);
             }
             if (sshPublicKey != null)
             {
@@ -130,10 +130,10 @@ namespace FtpUserAdmin
                 byte[] keyBytes = key.ToByteArrayOpenSSH("");
                 // A key of any algorithm other than DSA or RSA is accepted but not stored.
                 if (key.Algorithm == PublicKeyAlgorithm.DSA) {
-                    user.SSHPublicKeyDSA = keyBytes;
+                    user.SSHPublicKeyDSA = System.Text.Encoding.ASCII.GetString(keyBytes);
                 }
                 else if (key.Algorithm == PublicKeyAlgorithm.RSA) {
-                    user.SSHPublicKeyRSA = keyBytes;
+                    user.SSHPublicKeyRSA = System.Text.Encoding.ASCII.GetString(keyBytes);
                 }
             }
             catch (Exception ex) {
@@ -161,7 +161,7 @@ namespace FtpUserAdmin
                         user.PasswordHash = password;
                     }
                     else {
-                        user.PasswordHash = oCFZPFWVwcTWHRVdYYq.EWqh8sWEmRAwwfUpicS.rqO3zhiq5s(user.UserID.ToString(), password);
+                        user.PasswordHash = EnterpriseDT.Net.FtpServer.Auth.SaltedMd5PasswordCreator.CreateHash(user.UserID.ToString(), password);
                     }
                 }
                 if (sshPublicKey != null)
@@ -298,7 +298,7 @@ namespace FtpUserAdmin
                 ConfigDataSet.UserRow user = users[0];
                 // Owner, group and permissions are cleared on owned folders before the delete so
                 // that no node still refers to the removed user.
-                foreach (ConfigDataSet.NodeRow node in user.OwnedNodeRows) {
+                foreach (ConfigDataSet.NodeRow node in user.GetNodeRows()) {
                     node.SetOwnerIDNull();
                     node.SetGroupIDNull();
                     node.SetPermissionsNull();
@@ -320,13 +320,13 @@ namespace FtpUserAdmin
             user.AuthenticationTypeID = windowsUser ?
                 PlatformKind.WINDOWS.ID : PlatformKind.SERVER.ID;
             user.AuthorizationTypeID = windowsUser ?
-                lwLlj4rge3gqgSI3j7.mSPAEj8XetpRUDFunp.WINDOWS.ID : lwLlj4rge3gqgSI3j7.mSPAEj8XetpRUDFunp.SERVER.ID;
+                lwLlj4rge3gqgSI3j7.AuthorizationType.WINDOWS.ID : lwLlj4rge3gqgSI3j7.AuthorizationType.SERVER.ID;
             ds.User.AddUserRow(user);
             // Enable the user on each non-system site
             foreach (ConfigDataSet.SiteRow siteRow in ds.Site) {
                 // Every site gets a SiteUser row, but it is enabled only on non-system sites.
                 // SetHomeFolder later assigns home nodes only to enabled rows.
-                ds.SiteUser.AddSiteUserRow(siteRow, user, System.DateTime.Now, System.DateTime.Now, (ConfigDataSet.NodeRow)null, !siteRow.System, (ConfigDataSet.ChangeSetRow)null);
+                ds.SiteUser.AddSiteUserRow(siteRow, user, System.DateTime.Now, System.DateTime.Now, (ConfigDataSet.NodeRow)null).Enabled = !siteRow.System;
             }
             // Link the user to the 'server users' group
             ConfigDataSet.GroupRow serverUsersGroup = ds.Group.FindByGroupID(SystemGuids.UsersGroup);
@@ -443,9 +443,9 @@ namespace FtpUserAdmin
             try {
                 // The directory is checked before the node is added, so a missing root folder
                 // leaves no orphan row in the configuration.
-                rmhHMbW3UgS3Y20uE9m.DirectoryChecker.VeJTh6E5rk(path);
+                EnterpriseDT.Net.FtpServer.FileSystem.Windows.DirectoryChecker.CreateDirectory(path);
             }
-            catch (EnterpriseDT.Net.FtpServer.Utility.DirectoryExistsException) {
+            catch (EnterpriseDT.Net.FtpServer.Admin.DirectoryExistsException) {
                 // An existing directory is fine.
             }
             catch (DirectoryNotFoundException) {
