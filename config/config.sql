@@ -45,10 +45,12 @@ INSERT INTO [ServerSite] ([ServerID], [SiteID], [CreatedTime], [ModifiedTime])
 INSERT INTO [ServerSite] ([ServerID], [SiteID], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000001', 'a3b2c1d0-0000-4000-8000-000000000011', '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 
--- The virtual file-system: the root folder and the Home folder mapped to the local directory
--- ftproot, which holds the users' home folders. Each node type is served by the file-system
--- adapter (plug-in) its row names. A folder's permissions (owner, group, others in octal) apply
--- to what it holds and to the folders below it that have none of their own.
+-- The virtual file-system: below its root (which has no row: the rows without a parent are its
+-- folders, and only the administrator and the Admins group may use it) the Home folder mapped
+-- to the local directory ftproot, which holds the users' home folders. Each node type is served
+-- by the file-system adapter (plug-in) its row names; the root is served by the virtual folder's.
+-- A folder's permissions (owner, group, others in octal) apply to what it holds and to the
+-- folders below it that have none of their own.
 INSERT INTO [PlugInType] ([PlugInTypeID], [Name]) VALUES ('FileSystem', 'File system');
 INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000501', 'FileSystem', 'Virtual folder', 'FtpServer.FileSystemHooks.RootDirectoryAdapter', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
@@ -57,9 +59,7 @@ INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System],
 INSERT INTO [NodeType] ([NodeTypeID], [PlugInID], [Name]) VALUES ('a3b2c1d0-0000-4000-8000-000000000201', 'a3b2c1d0-0000-4000-8000-000000000501', 'Virtual folder');
 INSERT INTO [NodeType] ([NodeTypeID], [PlugInID], [Name]) VALUES ('a3b2c1d0-0000-4000-8000-000000000202', 'a3b2c1d0-0000-4000-8000-000000000502', 'Windows folder');
 INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [OwnerID], [GroupID], [Permissions], [Configuration], [Hidden], [System], [CreatedTime], [ModifiedTime])
-  VALUES ('a3b2c1d0-0000-4000-8000-000000000100', NULL, '', 'a3b2c1d0-0000-4000-8000-000000000201', 'a3b2c1d0-0000-4000-8000-000000000601', 'a3b2c1d0-0000-4000-8000-000000000302', '755', NULL, 0, 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
-INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [OwnerID], [GroupID], [Permissions], [Configuration], [Hidden], [System], [CreatedTime], [ModifiedTime])
-  VALUES ('a3b2c1d0-0000-4000-8000-000000000101', 'a3b2c1d0-0000-4000-8000-000000000100', 'Home', 'a3b2c1d0-0000-4000-8000-000000000202', 'a3b2c1d0-0000-4000-8000-000000000601', 'a3b2c1d0-0000-4000-8000-000000000301', '755', 'ftproot', 0, 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000101', NULL, 'Home', 'a3b2c1d0-0000-4000-8000-000000000202', 'a3b2c1d0-0000-4000-8000-000000000601', 'a3b2c1d0-0000-4000-8000-000000000301', '755', 'ftproot', 0, 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 
 -- The built-in groups (SystemGuids.UsersGroup and AdminsGroup).
 INSERT INTO [Group] ([GroupID], [Name], [System], [CreatedTime], [ModifiedTime])
@@ -67,7 +67,7 @@ INSERT INTO [Group] ([GroupID], [Name], [System], [CreatedTime], [ModifiedTime])
 INSERT INTO [Group] ([GroupID], [Name], [System], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000302', 'Admins', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 
--- The users: admin (password admin, in Admins, home the root folder on both sites) and test
+-- The users: admin (password admin, in Admins, home /Home on both sites) and test
 -- (password test, in Users, home /Home/test, the local directory ftproot/test). A password
 -- hash is the upper-case hex MD5 of the user's ID followed by the password.
 INSERT INTO [User] ([UserID], [UserName], [FullName], [AuthenticationTypeID], [AuthorizationTypeID], [Enabled], [System], [PasswordHash], [CreatedTime], [ModifiedTime])
@@ -81,9 +81,9 @@ INSERT INTO [Membership] ([UserID], [GroupID], [CreatedTime], [ModifiedTime])
 INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [OwnerID], [GroupID], [Permissions], [Configuration], [Hidden], [System], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000102', 'a3b2c1d0-0000-4000-8000-000000000101', 'test', 'a3b2c1d0-0000-4000-8000-000000000202', 'a3b2c1d0-0000-4000-8000-000000000602', 'a3b2c1d0-0000-4000-8000-000000000301', '700', 'ftproot/test', 0, 0, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [SiteUser] ([SiteID], [UserID], [NodeID], [Enabled], [CreatedTime], [ModifiedTime])
-  VALUES ('a3b2c1d0-0000-4000-8000-000000000010', 'a3b2c1d0-0000-4000-8000-000000000601', 'a3b2c1d0-0000-4000-8000-000000000100', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000010', 'a3b2c1d0-0000-4000-8000-000000000601', 'a3b2c1d0-0000-4000-8000-000000000101', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [SiteUser] ([SiteID], [UserID], [NodeID], [Enabled], [CreatedTime], [ModifiedTime])
-  VALUES ('a3b2c1d0-0000-4000-8000-000000000011', 'a3b2c1d0-0000-4000-8000-000000000601', 'a3b2c1d0-0000-4000-8000-000000000100', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000011', 'a3b2c1d0-0000-4000-8000-000000000601', 'a3b2c1d0-0000-4000-8000-000000000101', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [SiteUser] ([SiteID], [UserID], [NodeID], [Enabled], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000011', 'a3b2c1d0-0000-4000-8000-000000000602', 'a3b2c1d0-0000-4000-8000-000000000102', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 

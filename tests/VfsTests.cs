@@ -6,6 +6,7 @@ using Directories2;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.FileSystem;
 using EnterpriseDT.Util.Debug;
+using FtpServer.FolderAdmin;
 using FtpSessions2;
 using Xunit;
 
@@ -148,6 +149,28 @@ namespace Tests
     }
 
     [Fact]
+    public void FoldersAddedByTheAdministratorServeTheirLocalFolderWithTheirPermissions()
+    {
+      var folders = new FolderAdministrator(server, LogIn("admin", "admin"));
+      string pub = Path.Combine(root, "pub");
+      folders.AddFolder(FolderType.WindowsFolder, "Pub", pub, "admin", "Users", true);
+      Assert.True(Directory.Exists(pub));
+
+      // new folders are 770: the Users group may write; chmod takes others' rights away
+      ServerSession session = LogIn("test", "test");
+      using (Stream stream = session.GetVirtualFile("/Pub/up.txt").GetWriteStream(session, VirtualFileMode.Create))
+        stream.WriteByte(1);
+      Assert.True(File.Exists(Path.Combine(pub, "up.txt")));
+      folders.SetFolderPermissions("/Pub", "u=rwx,g=r");
+      Assert.Throws<VirtualFilePermissionException>(() => session.GetVirtualFile("/Pub/up.txt").DeleteFile(session));
+
+      var e = Assert.Throws<EnterpriseDT.Net.FtpServer.Config.ConfigException>(() => folders.DeleteFolder("/Home/test"));
+      Assert.Contains("user home", e.Message);
+      folders.DeleteFolder("/Pub");
+      Assert.False(session.GetVirtualFile("/Pub").IsVirtualFolder());
+    }
+
+    [Fact]
     public void FolderPermissionsAllowAndRefuseListingWritingAndDeleting()
     {
       ServerSession session = LogIn("test", "test");
@@ -178,9 +201,13 @@ namespace Tests
       Assert.Throws<VirtualFilePermissionException>(() => session.GetVirtualFile("/Home/other").GetFileInfos(session, null));
       Assert.Throws<VirtualFilePermissionException>(() => session.GetVirtualFile("/Home/other/secret.txt").GetReadStream(session));
 
-      // the administrator owns the root and Home, and may write there
+      // the root is the administrator's: others neither enter nor list it
+      Assert.Throws<VirtualFilePermissionException>(() => session.ChangeWorkingDirectory("/"));
+      Assert.Throws<VirtualFilePermissionException>(() => session.GetVirtualFile("/").GetFileInfos(session, null));
       ServerSession admin = LogIn("admin", "admin");
-      Assert.Equal("/", admin.GetWorkingDirectory());
+      Assert.Equal("/Home", admin.GetWorkingDirectory());
+      admin.ChangeWorkingDirectory("/");
+      Assert.Contains(admin.GetVirtualFile("/").GetFileInfos(admin, null), info => info.Name == "Home" && info.IsDirectory);
       Assert.True(admin.GetFilePermissions(admin.GetVirtualFile("/Home"))[PermissionBits.FileWrite]);
     }
   }

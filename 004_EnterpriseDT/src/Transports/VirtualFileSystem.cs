@@ -9,8 +9,9 @@ using Directories2;
 namespace Transports
 {
     /// <summary>
-    /// The virtual file system of a site: the tree of the configuration's Node rows, whose root is
-    /// the row without a parent, each node served by the file-system adapter of its node type.
+    /// The virtual file system of a site: the tree of the configuration's Node rows below a fixed
+    /// root (the rows without a parent are its children), each node served by the file-system
+    /// adapter of its node type.
     /// Paths are resolved to the deepest node on them and a path relative to that node.
     /// Object provider for the adapters: "site", "server" and "filesystem".
     /// </summary>
@@ -20,6 +21,8 @@ namespace Transports
 
         private ConfigDataSet config;
         private Site site;
+        private RootFileSystemNode rootNode;
+        private RootFileSystemNodeType rootNodeType;
         private Dictionary<Guid, FileSystemNode> nodes = new Dictionary<Guid, FileSystemNode>();
         private Dictionary<Guid, FileSystemNodeType> nodeTypes = new Dictionary<Guid, FileSystemNodeType>();
         private Dictionary<Guid, FileSystemAdapter> adapters = new Dictionary<Guid, FileSystemAdapter>();
@@ -32,6 +35,8 @@ namespace Transports
         {
             this.config = config;
             this.site = site;
+            this.rootNode = new RootFileSystemNode(this);
+            this.rootNodeType = new RootFileSystemNodeType(this);
         }
 
         public ConfigDataSet ConfigDataSet
@@ -40,24 +45,26 @@ namespace Transports
         }
 
         /// <summary>
-        /// The root of the tree: the Node row that has no parent.
+        /// The root of the tree, which has no row of its own.
         /// </summary>
         public FileSystemNode RootNode
         {
-            get
-            {
-                ConfigDataSet.NodeRow[] rows = (ConfigDataSet.NodeRow[])config.Node.Select("ParentNodeID IS NULL");
-                if (rows.Length == 0)
-                    throw new ConfigException("The file system has no root folder");
-                return GetNode(rows[0]);
-            }
+            get { return rootNode; }
+        }
+
+        public FileSystemNodeType RootNodeType
+        {
+            get { return rootNodeType; }
         }
 
         /// <summary>
-        /// The node of the given ID; null when the configuration has no such node.
+        /// The node of the given ID (the root's is Guid.Empty); null when the configuration has no
+        /// such node.
         /// </summary>
         public FileSystemNode GetNode(ISession session, Guid nodeID)
         {
+            if (nodeID == RootFileSystemNode.DefaultRootNodeID)
+                return rootNode;
             ConfigDataSet.NodeRow row = config.Node.FindByNodeID(nodeID);
             return row != null ? GetNode(row) : null;
         }

@@ -22,8 +22,8 @@ namespace FtpServer.FolderAdmin
 		{
 			this.server = server;
 			this.sessionContext = sessionContext;
-			this.configData = server.Wbpyg1sn1i();
-			this.fileSystem = server.dcGyydqhZc();
+			this.configData = server.Config;
+			this.fileSystem = server.GetVirtualFileSystem();
 		}
 		
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -52,7 +52,7 @@ namespace FtpServer.FolderAdmin
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal void AddVirtualFolder(string path, string owner, string group)
 		{
-			Directories2.VirtualFile folder = this.fileSystem.ICdhDmim7Y(this.sessionContext, path);
+			Directories2.VirtualFile folder = this.fileSystem.GetFile(this.sessionContext, path);
 			System.Nullable<System.Guid> parentId = this.GetParentNodeId(folder);
 			this.CreateNodeRow(SystemGuids.VirtualFolder, parentId, folder.Name, null, owner, group);
 		}
@@ -60,7 +60,7 @@ namespace FtpServer.FolderAdmin
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal void AddWindowsFolder(string path, string windowsPath, string owner, string group, bool createDirectory)
 		{
-			Directories2.VirtualFile folder = this.fileSystem.ICdhDmim7Y(this.sessionContext, path);
+			Directories2.VirtualFile folder = this.fileSystem.GetFile(this.sessionContext, path);
 			System.Nullable<System.Guid> parentId = this.GetParentNodeId(folder);
 			this.CreateNodeRow(SystemGuids.WindowsFolder, parentId, folder.Name, windowsPath, owner, group);
 			if (createDirectory)
@@ -96,7 +96,7 @@ namespace FtpServer.FolderAdmin
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal void AddNetworkMacroFolder(string path, string configuration, string owner, string group)
 		{
-			Directories2.VirtualFile folder = this.fileSystem.ICdhDmim7Y(this.sessionContext, path);
+			Directories2.VirtualFile folder = this.fileSystem.GetFile(this.sessionContext, path);
 			System.Nullable<System.Guid> parentId = this.GetParentNodeId(folder);
 			this.CreateNodeRow(SystemGuids.NetworkMacroFolder, parentId, folder.Name, configuration, owner, group);
 		}
@@ -104,15 +104,15 @@ namespace FtpServer.FolderAdmin
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal void SetFolderConfiguration(string path, string configuration)
 		{
-			Directories2.VirtualFile folder = this.fileSystem.ICdhDmim7Y(this.sessionContext, path);
-			if (!folder.W77q53rll6())
+			Directories2.VirtualFile folder = this.fileSystem.GetFile(this.sessionContext, path);
+			if (!folder.IsVirtualFolder())
 			{
 				throw new ConfigException("Folder '{0}' is not a virtual folder", new object[]
 				{
 					folder
 				});
 			}
-			IFileSystemNode node = folder.ViVtSR1eQ7(this.sessionContext);
+			IFileSystemNode node = folder.Node;
 			ConfigDataSet.NodeRow nodeRow = this.FindNodeRow(node.Identifier);
 			if (nodeRow == null)
 			{
@@ -127,15 +127,15 @@ namespace FtpServer.FolderAdmin
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal void SetFolderOwner(string path, string owner)
 		{
-			Directories2.VirtualFile folder = this.fileSystem.ICdhDmim7Y(this.sessionContext, path);
-			if (!folder.W77q53rll6())
+			Directories2.VirtualFile folder = this.fileSystem.GetFile(this.sessionContext, path);
+			if (!folder.IsVirtualFolder())
 			{
 				throw new ConfigException("Folder '{0}' is not a virtual folder", new object[]
 				{
 					folder
 				});
 			}
-			IFileSystemNode node = folder.ViVtSR1eQ7(this.sessionContext);
+			IFileSystemNode node = folder.Node;
 			ConfigDataSet.NodeRow nodeRow = this.FindNodeRow(node.Identifier);
 			if (nodeRow == null)
 			{
@@ -148,7 +148,7 @@ namespace FtpServer.FolderAdmin
 			// A null owner is rejected rather than clearing the owner.
 			if (owner != null)
 			{
-				UserAccount user = this.server.UserManager.Hbt2NZGpGy(owner);
+				Users2.FtpUser user = this.server.UserManager.GetUser(this.sessionContext.Site, null, owner);
 				if (user == null)
 				{
 					throw new ConfigException("Unknown user '{0}'", new object[]
@@ -168,15 +168,15 @@ namespace FtpServer.FolderAdmin
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal void SetFolderGroup(string path, string groupName)
 		{
-			Directories2.VirtualFile folder = this.fileSystem.ICdhDmim7Y(this.sessionContext, path);
-			if (!folder.W77q53rll6())
+			Directories2.VirtualFile folder = this.fileSystem.GetFile(this.sessionContext, path);
+			if (!folder.IsVirtualFolder())
 			{
 				throw new ConfigException("Folder '{0}' is not a virtual folder", new object[]
 				{
 					folder
 				});
 			}
-			IFileSystemNode node = folder.ViVtSR1eQ7(this.sessionContext);
+			IFileSystemNode node = folder.Node;
 			ConfigDataSet.NodeRow nodeRow = this.FindNodeRow(node.Identifier);
 			if (nodeRow == null)
 			{
@@ -188,7 +188,7 @@ namespace FtpServer.FolderAdmin
 			System.Nullable<System.Guid> groupId = default(System.Nullable<System.Guid>);
 			if (groupName != null)
 			{
-				GroupItem group = this.server.UserManager.AaZeOyferW(groupName);
+				GroupItem group = this.server.UserManager.GetGroupByName(groupName);
 				if (group == null)
 				{
 					throw new ConfigException("Unknown group '{0}'", new object[]
@@ -204,15 +204,15 @@ namespace FtpServer.FolderAdmin
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal void SetFolderPermissions(string path, string permissionSpec)
 		{
-			Directories2.VirtualFile folder = this.fileSystem.ICdhDmim7Y(this.sessionContext, path);
-			if (!folder.W77q53rll6())
+			Directories2.VirtualFile folder = this.fileSystem.GetFile(this.sessionContext, path);
+			if (!folder.IsVirtualFolder())
 			{
 				throw new ConfigException("Folder '{0}' is not a virtual folder", new object[]
 				{
 					folder
 				});
 			}
-			IFileSystemNode node = folder.ViVtSR1eQ7(this.sessionContext);
+			IFileSystemNode node = folder.Node;
 			ConfigDataSet.NodeRow nodeRow = this.FindNodeRow(node.Identifier);
 			if (nodeRow == null)
 			{
@@ -298,15 +298,15 @@ namespace FtpServer.FolderAdmin
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal void ChangePermission(string path, string permissionSpec)
 		{
-			Directories2.VirtualFile folder = this.fileSystem.ICdhDmim7Y(this.sessionContext, path);
-			if (!folder.W77q53rll6())
+			Directories2.VirtualFile folder = this.fileSystem.GetFile(this.sessionContext, path);
+			if (!folder.IsVirtualFolder())
 			{
 				throw new ConfigException("Folder '{0}' is not a virtual folder", new object[]
 				{
 					folder
 				});
 			}
-			IFileSystemNode node = folder.ViVtSR1eQ7(this.sessionContext);
+			IFileSystemNode node = folder.Node;
 			ConfigDataSet.NodeRow nodeRow = this.FindNodeRow(node.Identifier);
 			if (nodeRow == null)
 			{
@@ -337,7 +337,7 @@ namespace FtpServer.FolderAdmin
 			{
 				permissionBits = appliedPermissions.GroupPermissionBits;
 			}
-			PermissionBits permissionBitsFromString = Permissions.GetPermissionBitsFromString(permissionSpec.Substring(2));
+			PermissionBits permissionBitsFromString = this.ParsePermissionBits(permissionSpec.Substring(2));
 			char action = permissionSpec[1];
 			switch (action)
 			{
@@ -428,15 +428,15 @@ namespace FtpServer.FolderAdmin
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal void DeleteFolder(string path)
 		{
-			Directories2.VirtualFile folder = this.fileSystem.ICdhDmim7Y(this.sessionContext, path);
-			if (!folder.W77q53rll6())
+			Directories2.VirtualFile folder = this.fileSystem.GetFile(this.sessionContext, path);
+			if (!folder.IsVirtualFolder())
 			{
 				throw new ConfigException("Folder '{0}' is not a virtual folder", new object[]
 				{
 					folder
 				});
 			}
-			IFileSystemNode node = folder.ViVtSR1eQ7(this.sessionContext);
+			IFileSystemNode node = folder.Node;
 			ConfigDataSet.NodeRow nodeRow = this.FindNodeRow(node.Identifier);
 			if (nodeRow == null)
 			{
@@ -476,17 +476,17 @@ namespace FtpServer.FolderAdmin
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private System.Nullable<System.Guid> GetParentNodeId(Directories2.VirtualFile folder)
 		{
-			Directories2.VirtualFile parent = folder.adItzo9BKj(this.sessionContext);
+			Directories2.VirtualFile parent = folder.GetParent(this.sessionContext);
 			// The parent must pass W77q53rll6, otherwise no row is created.
-			if (!parent.W77q53rll6())
+			if (!parent.IsVirtualFolder())
 			{
 				throw new ConfigException("Parent folder '{0}' does not exist", new object[]
 				{
 					parent
 				});
 			}
-			System.Guid identifier = parent.ViVtSR1eQ7(this.sessionContext).Identifier;
-			if (identifier.Equals(this.server.dcGyydqhZc().QjZhgWN0IV().Identifier))
+			System.Guid identifier = parent.Node.Identifier;
+			if (identifier.Equals(this.server.GetVirtualFileSystem().RootNode.Identifier))
 			{
 				return default(System.Nullable<System.Guid>);
 			}
@@ -499,7 +499,7 @@ namespace FtpServer.FolderAdmin
 			System.Nullable<System.Guid> ownerId = default(System.Nullable<System.Guid>);
 			if (owner != null)
 			{
-				UserAccount user = this.server.UserManager.Hbt2NZGpGy(owner);
+				Users2.FtpUser user = this.server.UserManager.GetUser(this.sessionContext.Site, null, owner);
 				if (user == null)
 				{
 					throw new ConfigException("Unknown user '{0}'", new object[]
@@ -512,7 +512,7 @@ namespace FtpServer.FolderAdmin
 			System.Nullable<System.Guid> groupId = default(System.Nullable<System.Guid>);
 			if (groupName != null)
 			{
-				GroupItem group = this.server.UserManager.AaZeOyferW(groupName);
+				GroupItem group = this.server.UserManager.GetGroupByName(groupName);
 				if (group == null)
 				{
 					throw new ConfigException("Unknown group '{0}'", new object[]

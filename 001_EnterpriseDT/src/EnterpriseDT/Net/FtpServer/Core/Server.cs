@@ -14,6 +14,7 @@ using System.Diagnostics;
 using ActivationKeys;
 using Messages;
 using Scheduling2;
+using Transports;
 using UserStores;
 
 #endregion
@@ -67,6 +68,8 @@ namespace EnterpriseDT.Net.FtpServer.Core
         private List<Site>                  sites                           = new List<Site>();
         // Finds the configuration's users and groups and works out their permissions
         private PermissionNameResolver      userManager                     = null;
+        // The virtual file system of the configuration, as administration sees it
+        private VirtualFileSystem           fileSystem                      = null;
 
         #region Constructors
 
@@ -437,6 +440,17 @@ namespace EnterpriseDT.Net.FtpServer.Core
             return config;
         }
 
+        // the virtual file system of the configuration, for administration (each site has its own
+        // for its sessions)
+        internal VirtualFileSystem GetVirtualFileSystem()
+        {
+            if ( fileSystem == null )
+            {
+                fileSystem = new VirtualFileSystem( config, null );
+            }
+            return fileSystem;
+        }
+
         // the users and groups of the configuration
         internal PermissionNameResolver UserManager
         {
@@ -518,6 +532,8 @@ namespace EnterpriseDT.Net.FtpServer.Core
             {
                 case "server":
                     return this;
+                case "filesystem":
+                    return config != null ? GetVirtualFileSystem() : null;
             }
 
             return null;

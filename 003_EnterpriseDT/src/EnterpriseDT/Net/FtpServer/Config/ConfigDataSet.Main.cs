@@ -36,6 +36,36 @@ namespace EnterpriseDT.Net.FtpServer.Config {
         }
     }
 
+    public partial class ConfigDataSet {
+        public partial class NodeRow {
+            /// <summary>
+            /// The site users whose home folder this folder is, or with recursive set, this folder
+            /// or one below it.
+            /// </summary>
+            public SiteUserRow[] GetRelatedSiteUserRows(bool recursive) {
+                List<SiteUserRow> rows = new List<SiteUserRow>(GetSiteUserRows());
+                if (recursive) {
+                    foreach (NodeRow child in GetChildNodeRows())
+                        rows.AddRange(child.GetRelatedSiteUserRows(true));
+                }
+                return rows.ToArray();
+            }
+
+            /// <summary>
+            /// The sites whose folder for home folders this folder is, or with recursive set, this
+            /// folder or one below it.
+            /// </summary>
+            public SiteRow[] GetRelatedSiteRows(bool recursive) {
+                List<SiteRow> rows = new List<SiteRow>(GetSiteRows());
+                if (recursive) {
+                    foreach (NodeRow child in GetChildNodeRows())
+                        rows.AddRange(child.GetRelatedSiteRows(true));
+                }
+                return rows.ToArray();
+            }
+        }
+    }
+
     /// <summary>
     /// Encrypts stored passwords with a key derived from the administrator's password.
     /// </summary>

@@ -67,8 +67,7 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
 			// object is returned rather than looked up by ID.
 			if (!nodeRow.IsParentNodeIDNull() && (nodeRow.ParentNodeID != Guid.Empty))
 				return fileSystem.GetNode(session, nodeRow.ParentNodeID);
-			// The root row of the configuration has no parent.
-			return this == fileSystem.RootNode ? null : fileSystem.RootNode;
+			return fileSystem.RootNode;
 		}
 
 		/// <summary>
@@ -263,10 +262,7 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
 		public virtual string GetPath(ISession session)
 		{
 			// The path is built recursively up to the root, which returns the separator alone.
-			FileSystemNode parent = GetParentNode(session);
-			if (parent == null)
-				return VirtualFile.GetSeparatorChar().ToString();
-			return VirtualFile.Combine(parent.GetPath(session), Name);
+			return VirtualFile.Combine(GetParentNode(session).GetPath(session), Name);
 		}
 
 		/// <summary>

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.Config;
+using Directories2;
+using Transports;
 
 namespace EnterpriseDT.Net.FtpServer.FileSystem
 {
@@ -13,13 +15,14 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
 	{
 		private Util.Debug.Logger log = Util.Debug.Logger.GetLogger("RootFileSystemNode");
 		NodePermissions permissions;
+		DateTime loadedTime = DateTime.Now;
 
 		public RootFileSystemNode(VirtualFileSystem fileSystem)
 		{
 			this.fileSystem = fileSystem;
 			// The root's permissions are fixed as full rights for the admin owner and group, and
 			// none for others.
-			this.permissions = new NodePermissions("0770", SystemUsers.SystemAdminUser, SystemGroups.SystemAdminGroup);
+			this.permissions = new NodePermissions("0770", SystemGuids.AdminUser, SystemGuids.AdminsGroup);
 		}
 
 
@@ -58,7 +61,7 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
 		public override string Name
 		{
 			// The root is always named by the separator, whatever its setter is given.
-			get { return VirtualPath.Separator; }
+			get { return VirtualFile.Separator; }
 			set { base.Name = value; }
 		}
 
@@ -74,6 +77,26 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
 		}
 
 		public override bool IsDeleted
+		{
+			get { return false; }
+		}
+
+		/// <summary>
+		/// The root has no row that records times; it reports the time the file system was loaded.
+		/// </summary>
+		public override DateTime CreationTime
+		{
+			get { return loadedTime; }
+			set { throw new Core.ServerException("Cannot set times of root."); }
+		}
+
+		public override DateTime ModifiedTime
+		{
+			get { return loadedTime; }
+			set { throw new Core.ServerException("Cannot set times of root."); }
+		}
+
+		public override bool IsHidden
 		{
 			get { return false; }
 		}

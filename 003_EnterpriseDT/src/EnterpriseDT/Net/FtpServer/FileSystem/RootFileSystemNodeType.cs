@@ -1,6 +1,7 @@
 using System;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.Config;
+using Transports;
 
 namespace EnterpriseDT.Net.FtpServer.FileSystem
 {
@@ -38,7 +39,7 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
 		{
 			// The root adapter is looked up through its own node-type ID rather than through this
 			// object.
-			return FileSystem.GetAdapter(session, FileSystem.GetNodeType(RootFileSystemAdapter.NodeTypeID));
+			return FileSystem.GetAdapter(session, FileSystem.GetNodeType(SystemGuids.VirtualFolder));
 		}
 	}
 }

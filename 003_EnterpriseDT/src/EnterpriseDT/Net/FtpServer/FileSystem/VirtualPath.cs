@@ -281,6 +281,15 @@ namespace Directories2
             return Node.NodeType.GetFileSystemAdapter(session).GetAdapterFilePath(session, Node, RelativePath);
         }
 
+        /**
+         * Whether the path names a folder of the virtual file system itself (a node), rather than
+         * a file or folder inside one
+         */
+        public bool IsVirtualFolder()
+        {
+            return RelativePath == string.Empty;
+        }
+
         public bool Exists(ISession session)
         {
             return FileExists(session) || DirectoryExists(session);

@@ -4,11 +4,12 @@ namespace EnterpriseDT.Net.FtpServer.Core
 {
     /// <summary>
     /// The IDs of the configuration's built-in rows (config/config.sql holds them): groups, the
-    /// admin site, folder node types, web apps and plug-ins.
+    /// administrator, the admin site, folder node types, web apps and plug-ins.
     /// </summary>
     internal static class SystemGuids
     {
         internal static readonly Guid AdminSite = new Guid("a3b2c1d0-0000-4000-8000-000000000010");
+        internal static readonly Guid AdminUser = new Guid("a3b2c1d0-0000-4000-8000-000000000601");
         internal static readonly Guid VirtualFolder = new Guid("a3b2c1d0-0000-4000-8000-000000000201");
         internal static readonly Guid WindowsFolder = new Guid("a3b2c1d0-0000-4000-8000-000000000202");
         internal static readonly Guid ShareFolder = new Guid("a3b2c1d0-0000-4000-8000-000000000203");
