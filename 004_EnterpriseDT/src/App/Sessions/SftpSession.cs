@@ -47,14 +47,9 @@ namespace App.Sessions
             {
                 // The base class keeps the connection as ConnectionBase; the cast relies on the
                 // constructor having been given an SftpConnection.
-                return (SftpConnection)this.connection;
+                return (SftpConnection)BaseConnection;
             }
         }
-
-        /// <summary>
-        /// Gets or sets the name of the user.
-        /// </summary>
-        internal string UserName { get; set; }
 
         #region Protocol State properties
 

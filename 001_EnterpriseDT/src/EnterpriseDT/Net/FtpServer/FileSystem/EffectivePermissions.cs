@@ -36,6 +36,14 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
             get { return (bits & bit) != 0; }
         }
 
+        /// <summary>
+        /// The permissions either holds
+        /// </summary>
+        public static EffectivePermissions operator |( EffectivePermissions a, EffectivePermissions b )
+        {
+            return new EffectivePermissions( a.bits | b.bits );
+        }
+
         #endregion
     }
 }
