@@ -18,6 +18,13 @@ namespace EnterpriseDT.Net.FtpServer.Config {
         /// <summary>
         /// A table with the tables it depends on (ParentTo) and those that depend on it (ChildTo).
         /// </summary>
+        /// <summary>
+        /// The sites other than the system (administration) sites.
+        /// </summary>
+        internal SiteRow[] NonSystemSites {
+            get { return (SiteRow[])this.Site.Select("System = false"); }
+        }
+
         private class TableDependencyNode {
             internal DataTable t;
             internal List<TableDependencyNode> ParentTo = new List<TableDependencyNode>();
@@ -25,6 +32,36 @@ namespace EnterpriseDT.Net.FtpServer.Config {
 
             internal TableDependencyNode(DataTable t) {
                 this.t = t;
+            }
+        }
+    }
+
+    public partial class ConfigDataSet {
+        public partial class NodeRow {
+            /// <summary>
+            /// The site users whose home folder this folder is, or with recursive set, this folder
+            /// or one below it.
+            /// </summary>
+            public SiteUserRow[] GetRelatedSiteUserRows(bool recursive) {
+                List<SiteUserRow> rows = new List<SiteUserRow>(GetSiteUserRows());
+                if (recursive) {
+                    foreach (NodeRow child in GetChildNodeRows())
+                        rows.AddRange(child.GetRelatedSiteUserRows(true));
+                }
+                return rows.ToArray();
+            }
+
+            /// <summary>
+            /// The sites whose folder for home folders this folder is, or with recursive set, this
+            /// folder or one below it.
+            /// </summary>
+            public SiteRow[] GetRelatedSiteRows(bool recursive) {
+                List<SiteRow> rows = new List<SiteRow>(GetSiteRows());
+                if (recursive) {
+                    foreach (NodeRow child in GetChildNodeRows())
+                        rows.AddRange(child.GetRelatedSiteRows(true));
+                }
+                return rows.ToArray();
             }
         }
     }
