@@ -366,7 +366,7 @@ internal partial class KeyExchange
 			CheckRange(f, prime);
 			sharedSecret = f.modPow(secret, prime);
 			exchangeHash = ComputeExchangeHash(hostKeyBlob, clientValue, f);
-			PublicKey hostKey = new PublicKeyReaders.PublicKeyReader().ParseSshPublicKey(hostKeyBlob, null);
+			PublicKey hostKey = new PublicKeyFactory().ParseSshPublicKey(hostKeyBlob, null);
 			if (hostKey == null || hostKey.Algorithm != hostKeyAlgorithm)
 				throw new SSHException("Host key of unexpected algorithm");
 			VerifyHostSignature(hostKey, signature);

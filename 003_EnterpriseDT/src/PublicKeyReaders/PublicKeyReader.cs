@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using EnterpriseDT.Net.Ftp.Ssh;
@@ -10,12 +11,12 @@ using SshKeyBlobs;
 using SshKeyFormats;
 using Transforms;
 
-namespace PublicKeyReaders
+namespace EnterpriseDT.Net.Ftp.Ssh
 {
 	/// <summary>
 	/// Reads public keys held in SSH or X.509 format
 	/// </summary>
-	internal class PublicKeyReader
+	internal class PublicKeyFactory
 	{
 		private static Logger log = Logger.GetLogger("PublicKeyFactory");
 
@@ -26,10 +27,38 @@ namespace PublicKeyReaders
 		/// Converts SSH or X.509 input into an SSH key blob first, so both formats are parsed by
 		/// one path with no algorithm check.
 		/// </summary>
-		internal PublicKey ParsePublicKey(byte[] data)
+		internal PublicKey GeneratePublicKey(byte[] data)
 		{
 			byte[] keyBlob = DetectFormat(data);
 			return ParseSshPublicKey(keyBlob, null);
+		}
+
+		/// <summary>
+		/// Reads the keys of a text that holds several, each on its own line ("ssh-rsa AAAA...
+		/// comment") or as a block between the SSH2 BEGIN and END marker lines.
+		/// </summary>
+		internal PublicKey[] ParsePublicKeys(string text)
+		{
+			List<PublicKey> keys = new List<PublicKey>();
+			StringBuilder block = null;
+			foreach (string rawLine in text.Split('\n'))
+			{
+				string line = rawLine.Trim();
+				if (block != null)
+				{
+					block.Append(line).Append('\n');
+					if (line.StartsWith("---- END"))
+					{
+						keys.Add(GeneratePublicKey(Encoding.ASCII.GetBytes(block.ToString())));
+						block = null;
+					}
+				}
+				else if (line.StartsWith("---- BEGIN"))
+					block = new StringBuilder(line).Append('\n');
+				else if (line.Length > 0)
+					keys.Add(GeneratePublicKey(Encoding.ASCII.GetBytes(line)));
+			}
+			return keys.ToArray();
 		}
 
 		/// <summary>
@@ -49,7 +78,7 @@ namespace PublicKeyReaders
 				{
 					contents.Write(buffer, 0, count);
 				}
-				return ParsePublicKey(contents.ToArray());
+				return GeneratePublicKey(contents.ToArray());
 			}
 			finally
 			{
