@@ -281,6 +281,15 @@ namespace Directories2
             return Node.NodeType.GetFileSystemAdapter(session).GetAdapterFilePath(session, Node, RelativePath);
         }
 
+        /**
+         * Whether the path names a folder of the virtual file system itself (a node), rather than
+         * a file or folder inside one
+         */
+        public bool IsVirtualFolder()
+        {
+            return RelativePath == string.Empty;
+        }
+
         public bool Exists(ISession session)
         {
             return FileExists(session) || DirectoryExists(session);
@@ -367,6 +376,23 @@ namespace Directories2
             }
 
             return Node.NodeType.GetFileSystemAdapter(session).GetWriteStream(session, Node, RelativePath, mode);
+        }
+
+        /**
+         * Gets a stream that writes this file and holds the user to the storage quota, when the
+         * user has one and the file is in its home folder; an existing file that is replaced
+         * stops counting
+         */
+        public Stream Open(ISession session, VirtualFileMode mode)
+        {
+            PlugInHosts.IUserSession userSession = session as PlugInHosts.IUserSession;
+            bool quota = userSession != null && userSession.HasQuota() && userSession.IsDataFolder(this);
+            long replaced = quota && mode == VirtualFileMode.Create && FileExists(session) ? Length(session) : 0;
+            Stream stream = GetWriteStream(session, mode);
+            if (!quota)
+                return stream;
+            userSession.ChangeQuota(-replaced);
+            return userSession.LimitToQuota(stream);
         }
 
         /**
