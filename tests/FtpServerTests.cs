@@ -378,6 +378,25 @@ namespace Tests
     }
 
     [Fact]
+    public void SiteAdminCommandsAddAUserWhoCanThenLogIn()
+    {
+      using (FtpTestClient ftp = LoggedIn())
+        Assert.Equal("550 SITE: Operation not permitted", ftp.Send("SITE useradd -r pw carol"));
+      using (FtpTestClient ftp = LoggedIn("admin", "admin"))
+        Assert.Equal("200 New user bob created successfully", ftp.Send("SITE useradd -r secret bob"));
+      using (FtpTestClient ftp = LoggedIn("bob", "secret"))
+      {
+        Assert.Equal("257 \"/Home/bob\" is current directory", ftp.Send("PWD"));
+        Assert.Equal(226, FtpTestClient.Code(ftp.Store("STOR b.txt", new byte[] { 1 })));
+      }
+      Assert.True(File.Exists(Path.Combine(server.Root, "bob", "b.txt")));
+      using (FtpTestClient ftp = LoggedIn("admin", "admin"))
+        Assert.Equal("200 User bob deleted successfully", ftp.Send("SITE userdel bob"));
+      using (FtpTestClient ftp = server.Connect())
+        Assert.Equal(530, ftp.Login("bob", "secret"));
+    }
+
+    [Fact]
     public void CommandsOutOfPlaceOrWithBadArgumentsAreRefused()
     {
       using (FtpTestClient ftp = server.Connect())

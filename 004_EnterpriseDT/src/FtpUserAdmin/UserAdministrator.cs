@@ -126,7 +126,7 @@ namespace FtpUserAdmin
             try {
                 // The key text is read as ASCII and decoded into a key. Any failure here or below
                 // is logged and rethrown as a ConfigException without the details.
-                PublicKey key = publicKeyFactory.ParseSshPublicKey(xNITR9cyT2YT0pGJDVS.KeyBlobDecoder.LEZ1DZY6c6A(System.Text.Encoding.ASCII.GetBytes(sshPublicKey)), null);
+                PublicKey key = publicKeyFactory.ParseSshPublicKey(publicKeyFactory.DetectFormat(System.Text.Encoding.ASCII.GetBytes(sshPublicKey)), null);
                 byte[] keyBytes = key.ToByteArrayOpenSSH("");
                 // A key of any algorithm other than DSA or RSA is accepted but not stored.
                 if (key.Algorithm == PublicKeyAlgorithm.DSA) {

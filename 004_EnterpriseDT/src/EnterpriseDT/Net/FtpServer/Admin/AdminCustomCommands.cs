@@ -888,7 +888,7 @@ namespace EnterpriseDT.Net.FtpServer.Admin
 				// Attempt to change permissions
 				try
 				{
-					helper.ChangePermissionsExtended(virtualPath, permissions);
+					helper.ChangePermission(virtualPath, permissions);
 				}
 				catch(Exception e)
 				{
