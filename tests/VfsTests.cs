@@ -59,6 +59,7 @@ namespace Tests
     private ServerSession LogIn(string userName, string password)
     {
       ServerSession session = Session();
+      session.UserName = userName;
       session.User = site.UserManager.GetUser(site, session, userName);
       session.Authenticate(password);
       return session;
@@ -118,6 +119,18 @@ namespace Tests
       Assert.Equal("/sub", session.GetWorkingDirectory());
       Assert.Equal("/Home/test", session.GetVirtualFile("/../..").FullPath);
       Assert.Equal("/Home/test/x", session.GetVirtualFile("/x").FullPath);
+    }
+
+    [Fact]
+    public void AFolderPathWithTheUserNameAndAutoCreateMakesEachUsersFolder()
+    {
+      server.Config.Node.FindByNodeID(new Guid("a3b2c1d0-0000-4000-8000-000000000102")).Configuration =
+        Path.Combine(root, "users", "%UserName%-%SiteID%") + "?%AutoCreate%";
+      ServerSession session = LogIn("test", "test");
+      string local = Path.Combine(root, "users", "test-" + site.SiteID);
+      Assert.Equal(local, session.HomeDirectory.GetRealPath(session));
+      Assert.True(Directory.Exists(local));
+      Assert.True(session.HomeDirectory.DirectoryExists(session));
     }
 
     [Fact]

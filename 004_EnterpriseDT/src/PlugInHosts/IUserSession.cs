@@ -507,23 +507,31 @@ namespace PlugInHosts
         }
 
         /// <summary>
-        /// The local folder of the user's home folder.
+        /// The local folder configured for the user's home folder, with the user's name filled in
+        /// (the folder adapters fill in these paths, so they are not asked for them).
         /// </summary>
         public string ExtHomePath
         {
-            get { return HomeDirectory != null ? HomeDirectory.GetRealPath(this) : null; }
+            get
+            {
+                string path = HomeDirectory != null ? HomeDirectory.Node.Configuration : null;
+                if (path == null)
+                    return null;
+                int options = path.IndexOf('?');
+                return (options >= 0 ? path.Substring(0, options) : path).Replace("%UserName%", UserName);
+            }
         }
 
         /// <summary>
-        /// The local folder of the site's folder for home folders.
+        /// The local folder configured for the site's folder of home folders.
         /// </summary>
         public string DefaultHomePath
         {
             get
             {
-                if (site.SiteRow.IsDefaultHomeDirIDNull())
+                if (site.SiteRow.IsDefaultHomeDirIDNull() || site.SiteRow.DefaultHomeDirRow == null)
                     return null;
-                return site.FileSystem.GetFile(this, site.SiteRow.DefaultHomeDirID, "").GetRealPath(this);
+                return site.SiteRow.DefaultHomeDirRow.IsConfigurationNull() ? null : site.SiteRow.DefaultHomeDirRow.Configuration;
             }
         }
 

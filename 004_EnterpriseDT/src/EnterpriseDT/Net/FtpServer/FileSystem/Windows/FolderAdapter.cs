@@ -106,7 +106,7 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem.Windows
 									{
 										// Creation happens inside the impersonation scope of the
 										// current context, so it runs under that identity.
-										using (global::Windows.Identity.WindowsProcessUser.GetInstance().Impersonate())
+										using (ContextScopeFactory.GetInstance().CreateScope())
 										{
 											CreateDirectory(path);
 											//ensure that the specific account has access to the directory
