@@ -45,7 +45,7 @@ namespace FtpClient
 		/// <summary> Gets a detailed list of files in a remote directory</summary>
 		/// <param name="path">Path of directory</param>
 		/// <returns>Array of remote file details</returns>
-		internal override FTPFile[] ListDirectoryDetails(string path)
+		internal override FTPFile[] ListRemoteFiles(string path)
 		{
 			log.Debug("ClientDirDetails(" + path + ")");
 			// The path is passed on unchanged, so a relative path resolves against the server's
@@ -56,7 +56,7 @@ namespace FtpClient
 		// *******************************************************************
 		/// <summary> Gets a list of files in the current directory</summary>
 		/// <returns>Array of remote file names</returns>
-		internal override string[] ListDirectory()
+		internal override string[] GetDirectoryNames()
 		{
 			log.Debug("ClientDir()");
 			// Lists only the current directory, so callers must ChangeDirectory first.
@@ -84,7 +84,7 @@ namespace FtpClient
 		// *******************************************************************
 		/// <summary> Changes to the parent directory</summary>
 		/// <exception>  Exception if connection fails. </exception>
-		internal override void  ChangeToParentDirectory()
+		internal override void  ChangeWorkingDirectoryUp()
 		{
 			log.Debug("ChangeWorkingDirectoryUp()");
 			ftpClient.CdUp();
@@ -95,7 +95,7 @@ namespace FtpClient
 		/// <param name="directory">The directory to change to.
 		/// </param>
 		/// <exception>  Exception if connection fails. </exception>
-		internal override void  ChangeDirectory(string directory)
+		internal override void  ChangeWorkingDirectory(string directory)
 		{
 			log.Debug("ChangeWorkingDirectory(" + directory + ")");
 			ftpClient.ChDir(directory);
@@ -121,7 +121,7 @@ namespace FtpClient
 		internal override void  DeleteDirectory(string directoryName)
 		{
 			log.Debug("DeleteDirectory(" + directoryName + ")");
-			ftpClient.Delete(directoryName);
+			ftpClient.RmDir(directoryName);
 		}
 
 

@@ -84,8 +84,8 @@ namespace FtpSynchronization
 		public FTPSyncResults EndSynchronize(IAsyncResult ar)
 		{
 			// ensure it's the correct task executing end transfer
-            connection.Dispatcher(ar, MethodIdentifier.Synchronize);
-			return (FTPSyncResults) ((FTPTask)ar).ReturnValue;
+            connection.CheckAsyncResult(ar, MethodIdentifier.Synchronize);
+			return (FTPSyncResults) ((FTPTask)ar).GetResult();
 		}
 
 		[MethodIdentifierAttribute(MethodIdentifier.Synchronize, typeof(FTPSyncRules), typeof(string), typeof(string))]
@@ -177,8 +177,8 @@ namespace FtpSynchronization
                 // Any listing or setup error cancels running transfers before the task completes
                 // with the error.
                 Cancel();
-                connection.GetTaskDispatcher().SetError(task, e);
-                connection.GetTaskDispatcher().Complete(task, connection);
+                connection.TaskProcessor.FailTask(task, e);
+                connection.TaskProcessor.CompleteTask(task, connection);
 			}
 		}
 
@@ -216,15 +216,15 @@ namespace FtpSynchronization
 				}
 				else
 				{
-                    connection.OnSynchronized(task.localDirectory, task.serverDirectory, true, task.GetException(), task.results);
-                    connection.GetTaskDispatcher().Complete(task, connection);
+                    connection.OnSynchronized(task.localDirectory, task.serverDirectory, true, task.Exception, task.results);
+                    connection.TaskProcessor.CompleteTask(task, connection);
                 }
 			}
 			catch (Exception e)
 			{
                 Cancel();
-                connection.GetTaskDispatcher().SetError(task, e);
-                connection.GetTaskDispatcher().Complete(task, connection);
+                connection.TaskProcessor.FailTask(task, e);
+                connection.TaskProcessor.CompleteTask(task, connection);
 			}
         }
 
@@ -242,10 +242,10 @@ namespace FtpSynchronization
             if (task.results.FailureCount > 0)
             {
                 string message = String.Format("{0} out of {1} transfers failed", task.results.FailureCount, task.results.TotalCount);
-                task.SetException(new FTPSyncException(message, task.results));
+                task.Exception = new FTPSyncException(message, task.results);
             }
-            connection.OnSynchronized(task.localDirectory, task.serverDirectory, cancelled, task.GetException(), task.results);
-            connection.GetTaskDispatcher().Complete(task, connection);
+            connection.OnSynchronized(task.localDirectory, task.serverDirectory, cancelled, task.Exception, task.results);
+            connection.TaskProcessor.CompleteTask(task, connection);
         }
 
         /// <summary>
@@ -289,9 +289,9 @@ namespace FtpSynchronization
         {
             Hashtable localFilesMap = new Hashtable();
             ArrayList missingLocalDirs = new ArrayList(); // of strings
-            // The local prefix must end in a backslash so the relative keys don't start with a
+            // The local prefix must end in the directory separator so the relative keys don't start with a
             // separator and match the server keys, which have no leading slash.
-            if (!localDir.EndsWith("\\")) localDir += "\\";
+            if (!localDir.EndsWith(Path.DirectorySeparatorChar.ToString())) localDir += Path.DirectorySeparatorChar;
             ProcessFilesForPair(localDir, localFiles, localFilesMap, missingLocalDirs);
 
             Hashtable serverFilesMap = new Hashtable();
@@ -366,7 +366,7 @@ namespace FtpSynchronization
                             string localPath = null;
                             try
                             {
-                                localPath = GetLocalPath(task.localDirectory, pair.RelativePath.Replace("/", "\\"));
+                                localPath = GetLocalPath(task.localDirectory, pair.RelativePath.Replace('/', Path.DirectorySeparatorChar));
                                 CreateLocalDirIfNecessary(Path.GetDirectoryName(localPath));
                             }
                             catch (Exception e)
@@ -918,7 +918,7 @@ namespace FtpSynchronization
 			// server-only.
 			if (Directory.Exists(localDirectory))
 			{
-                localFiles = connection.GetLocalFileSystem().LocalDirDetails(localDirectory, recurse);
+                localFiles = connection.RecursiveOperations.LocalDirDetails(localDirectory, recurse);
             }
 			// The local listing leaves out folders when not recursing, in the same way
 			// FilterDotDirs does for the server side, so both sides pair only plain files.
@@ -1123,7 +1123,7 @@ namespace FtpSynchronization
 			private System.Exception exception;
 
 			public SyncTask(object instance, ExFTPConnection connection, AsyncCallback callback, object state, MethodIdentifier methodIdentifier, params object[] arguments) 
-				: base(instance, connection.GetClient(), false, null, callback, state, methodIdentifier, arguments)
+				: base(instance, connection.NextTaskID(), false, null, callback, state, methodIdentifier, arguments)
 			{
 				conn = connection;
 			}
@@ -1131,17 +1131,12 @@ namespace FtpSynchronization
 			/// <summary>
 			/// Returns the overall synchronization results
 			/// </summary>
-			internal override object ReturnValue
+			internal override object GetResult()
 			{
-				get
-				{
-					// ReturnValue blocks until the run completes and rethrows its stored error, so
-					// EndSynchronize and Synchronize are blocking calls.
-					WaitForCompletion(); // Throws an exception if there is one.
-					return results; 
-				}
-				// The setter does nothing; the value always comes from results.
-				set { }
+				// GetResult blocks until the run completes and rethrows its stored error, so
+				// EndSynchronize and Synchronize are blocking calls.
+				WaitForCompletion(); // Throws an exception if there is one.
+				return results; 
 			}
 		}
 	}

@@ -8,7 +8,7 @@ using EnterpriseDT.Util;
 using EnterpriseDT.Util.Debug;
 using ConnectionManagement;
 using PoolLeasing;
-using TaskExecution;
+using FtpTaskRunning;
 
 namespace FtpTaskProcessing
 {
@@ -155,7 +155,7 @@ namespace FtpTaskProcessing
 			}
 			if (c != null){
 				log.Debug("Invoking task on connection {0}: {1}", c.LocalEndPoint, task);
-				ThreadPool.QueueUserWorkItem(new WaitCallback(RunTask), new TaskWorkItem(task, c));
+				ThreadPool.QueueUserWorkItem(new WaitCallback(RunTask), new TaskExecutionState(task, c));
 			}
 			return task;
 		}
@@ -172,7 +172,7 @@ namespace FtpTaskProcessing
 		{
 			try
 			{
-				TaskWorkItem tc = (TaskWorkItem)a;
+				TaskExecutionState tc = (TaskExecutionState)a;
 				ExFTPConnection c = tc.Connection;
 				Logger.SetTag(c.LogTag);
 				FTPTask task = tc.Task;
@@ -210,10 +210,10 @@ namespace FtpTaskProcessing
 							{
 								// Connect tasks skip state setup because the connection is not yet
 								// established.
-								task.RequiredState.Apply(c);
+								task.GetContext().Apply(c);
 							}
 							log.Debug("Running task on connection {0}: {1}", c.LocalEndPoint, task);
-							task.Result = task.Method.Invoke(c, task.Arguments);
+							task.SetResult(task.Method.Invoke(c, task.Arguments));
 							log.Log(Level.ALL, "Task completed on connection {0}: {1}", c.LocalEndPoint, task);
 						}
 						catch (Exception t)
@@ -309,12 +309,12 @@ namespace FtpTaskProcessing
 		internal void CompleteTask(FTPTask task, ExFTPConnection connection)
 		{
 			// Complete runs before callback and completed event, so both observe the final state.
-			task.Complete(connection);
-			if (task.Callback != null)
+			task.SignalCompletion(connection);
+			if (task.GetCallback() != null)
 			{
 				try
 				{
-					mainConnection.InvokeDelegate(true, true, task.Callback, new object[] { task });
+					mainConnection.InvokeDelegate(true, true, task.GetCallback(), new object[] { task });
 					log.Log(Level.ALL, "Callback complete: {0}", task);
 				}
 				catch (Exception ex){

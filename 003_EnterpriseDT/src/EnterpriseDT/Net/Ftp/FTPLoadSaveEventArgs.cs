@@ -57,7 +57,9 @@ namespace EnterpriseDT.Net.Ftp
 			/// <summary>
 			/// The save operation was performed.
 			/// </summary>
-			Save = 1 
+			Save = 1,
+
+			Clear = 2
 		}
 		
 		/// <summary>

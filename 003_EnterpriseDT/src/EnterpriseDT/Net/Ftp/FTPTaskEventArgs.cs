@@ -37,7 +37,7 @@ namespace EnterpriseDT.Net.Ftp
 			get
 			{
 				// Null unless the task has failed.
-				return task.GetException();
+				return task.Exception;
 			}
 		}
 		

@@ -11,5 +11,12 @@ namespace EnterpriseDT.Net.Ftp
 		{
 		
 		}
+
+		/// <summary>
+		/// A cancellation after the given number of bytes had been moved.
+		/// </summary>
+		public FTPTransferCancelledException(string message, long bytesTransferred) : base(message)
+		{
+		}
 	}
 }

@@ -209,7 +209,7 @@ namespace App.Proxy.Socks
             // determine which is chosen
             byte methodCode = response[1];
             // A method the client never offered cannot be run, so the connection is dropped.
-            if (!ctx.AuthMethods.Contains(methodCode))
+            if (!ctx.AuthMethods.ContainsCode(methodCode))
             {
                 socket.Close();
                 throw new SocksException("Error: Invalid authentication method " + 

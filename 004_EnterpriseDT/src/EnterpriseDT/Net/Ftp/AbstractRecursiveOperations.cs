@@ -3,7 +3,6 @@ using Logger = EnterpriseDT.Util.Debug.Logger;
 using System.IO;
 using System.Collections;
 using System.Runtime.CompilerServices;
-using Config = EnterpriseDT.Util.Debug.Config;
 using PathUtil = EnterpriseDT.Util.PathUtil;
 
 namespace EnterpriseDT.Net.Ftp

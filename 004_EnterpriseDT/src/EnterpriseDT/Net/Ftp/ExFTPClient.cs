@@ -3,10 +3,9 @@ using System.IO;
 using EnterpriseDT.Util;
 using EnterpriseDT.Util.Debug;
 using EnterpriseDT.Util.Socks;
-using EnterpriseDT.Net.Ftp.Async;
 using EnterpriseDT.Net.Zlib;
-using EnterpriseDT.Net.DataConnections;
 using EnterpriseDT.Net.Proxy;
+using FtpClient;
 
 namespace EnterpriseDT.Net.Ftp
 {
@@ -80,7 +79,7 @@ namespace EnterpriseDT.Net.Ftp
 		/// <summary>
 		/// Performs multiple and recursive transfer operations
 		/// </summary>
-		private BatchTransferEngine m_converter;
+		private MultipleFileHandler m_converter;
 
 		/// <summary>
 		/// Whether connect mode extensions are forced on the control connection
@@ -101,7 +100,7 @@ namespace EnterpriseDT.Net.Ftp
 		{
 			// The batch engine is given this client. Sleep settings and recursive operations all
 			// go through it.
-			m_converter = new BatchTransferEngine(this);
+			m_converter = new MultipleFileHandler(this);
 		}
 
 		/// <summary>
@@ -119,27 +118,27 @@ namespace EnterpriseDT.Net.Ftp
 				throw new FTPException("RemoteHost not set.");
 			}
 			// A negative port means none was chosen, and the standard FTP control port is used.
-			if( RemotePort < 0)
+			if( ControlPort < 0)
 			{
-				RemotePort = 21;
+				ControlPort = 21;
 			}
 			if (m_logger.DebugEnabled) 
 			{
-				m_logger.Debug("Connecting to " + RemoteHost + ":" + RemotePort);
+				m_logger.Debug("Connecting to " + RemoteHost + ":" + ControlPort);
 			}
 
 			// The SOCKS context and proxy settings are read here, once per connection. That is why
 			// their setters require the client to be disconnected.
 			FtpControlConnection s = new FtpControlConnection(this.socks, this.m_proxySettings,
-				RemoteHost, RemotePort,
-				m_byterServer, this.ControlEncoding, logTag);
+				RemoteHost, ControlPort,
+				timeout, this.ControlEncoding, logTag);
 
 			// The flag is copied before the connection is installed and initialised. That way it
 			// already applies to InitConnection.
 			s.ForceConnectModeExtensions = m_forceConnectModeEx;
-			Socket = s;
+			control = s;
 
-			InitConnection();
+			InitializeNewFTPConnection();
 		}
 
 		/// <summary>
@@ -167,12 +166,12 @@ namespace EnterpriseDT.Net.Ftp
 		{
 			// A live connection is required before XCRC is sent.
 			CheckConnection(true);
-			FTPReply r = Socket.SendCommand("XCRC " + path);
+			FTPReply r = control.SendCommand("XCRC " + path);
 			// Only a 250 reply is accepted. Any other code throws before parsing, which is what
 			// happens when the server lacks XCRC.
-			ResourceStatus = Socket.ValidateReply(r,"250");
+			lastValidReply = control.ValidateReply(r,"250");
 			// eg 250 db0007bf (.CRC shows at end)
-			string crc = ResourceStatus.ReplyText.TrimEnd(new char[]{'.'});
+			string crc = lastValidReply.ReplyText.TrimEnd(new char[]{'.'});
 			// The reply text is read as hexadecimal, so "db0007bf" gives 3674212287. Any text
 			// other than hex digits and surrounding spaces raises a FormatException, and more than
 			// eight significant digits raises an OverflowException.
@@ -187,8 +186,8 @@ namespace EnterpriseDT.Net.Ftp
 		{	
 			// A live connection is required before MODE Z is sent.
 			CheckConnection(true);
-			FTPReply r = Socket.SendCommand("MODE Z");
-			ResourceStatus = Socket.ValidateReply(r,"200");
+			FTPReply r = control.SendCommand("MODE Z");
+			lastValidReply = control.ValidateReply(r,"200");
 			// The flag is set only after the server answers 200. A rejected MODE Z throws first,
 			// so transfers stay uncompressed.
 			m_enableModeZExtension = true;
@@ -203,7 +202,7 @@ namespace EnterpriseDT.Net.Ftp
 			Stream outputStream;
 			try
 			{
-				outputStream = DataConnectionFactory.GetDataStream();
+				outputStream = data.DataStream;
 
 				// Compression is applied on top of whatever stream the data connection factory
 				// returns. It uses level 8 and only while MODE Z is on.
@@ -231,7 +230,7 @@ namespace EnterpriseDT.Net.Ftp
 			Stream inStream;
 			try
 			{
-				inStream = DataConnectionFactory.GetDataStream();
+				inStream = data.DataStream;
 
 				// Incoming data is inflated only when MODE Z was accepted. Otherwise the server's
 				// plain data would fail to decompress.
@@ -340,9 +339,9 @@ namespace EnterpriseDT.Net.Ftp
 				m_forceConnectModeEx = value;
 				// Before Connect there is no connection, so the value is only stored and applied
 				// when Connect builds one.
-				if (Socket != null)
+				if (control != null)
 				{
-					((FtpControlConnection)Socket).ForceConnectModeExtensions = value;
+					control.ForceConnectModeExtensions = value;
 				}
 			}
 		}

@@ -22,7 +22,8 @@ using System.Collections.Generic;
 using ConnectionManagement;
 using FtpTaskProcessing;
 using PoolLeasing;
-using Events3;
+using App.Ftp.Events;
+using FtpSynchronization;
 
 namespace EnterpriseDT.Net.Ftp
 {
@@ -89,7 +90,7 @@ namespace EnterpriseDT.Net.Ftp
         /// </summary>
         protected bool loadingProperties;
 
-        private SyncCoordinator synchronizer;
+        private FtpSynchronizer synchronizer;
         private FTPSyncRules defaultSyncRules = new FTPSyncRules();
 
         /// <summary>
@@ -272,6 +273,13 @@ namespace EnterpriseDT.Net.Ftp
 		#endregion
 
 		#region Construction
+        /// <summary>
+        /// Creates a connection with no server set, working through an ExFTPClient.
+        /// </summary>
+        public ExFTPConnection() : this(new ExFTPClient())
+        {
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ExFTPConnection(System.ComponentModel.IContainer container)
 			: this()
@@ -298,10 +306,10 @@ namespace EnterpriseDT.Net.Ftp
             this.poolSettings.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(poolSettings_PropertyChanged);
             this.taskProcessor = new FtpTaskProcessor(this, pool);
             this.rops = new ConnRecursiveOperations(this);
-            synchronizer = new SyncCoordinator(this, logTag);
+            synchronizer = new FtpSynchronizer(this);
 
             // watch for proxy changes
-            ExActiveClient.ProxySettings.AddPropertyChangedEventHandler(new System.ComponentModel.PropertyChangedEventHandler(OnProxySettingsChanged));
+            ExActiveClient.ProxySettings.PropertyChangedHandler += new System.ComponentModel.PropertyChangedEventHandler(OnProxySettingsChanged);
             // HTTP progress goes to the same handler as the FTP client's progress, so
             // BytesTransferred listeners see transfers over both protocols.
             httpClient.BytesTransferred += new BytesTransferredHandler(ftpClient_BytesTransferred);
@@ -912,7 +920,7 @@ namespace EnterpriseDT.Net.Ftp
                 ExActiveClient.ProxySettings = value;
                 // value must not be null, because a change handler is attached to it. Changes
                 // inside the settings are then raised as "ProxySettings.<name>".
-                value.AddPropertyChangedEventHandler(new System.ComponentModel.PropertyChangedEventHandler( OnProxySettingsChanged));
+                value.PropertyChangedHandler += new System.ComponentModel.PropertyChangedEventHandler( OnProxySettingsChanged);
                 if (changed) OnPropertyChanged("ProxySettings");
             }
         }
@@ -1488,7 +1496,7 @@ namespace EnterpriseDT.Net.Ftp
         {
             // Cancelling also stops a running synchronization and removes pooled channels, so
             // pooled transfers end together with the main one.
-            synchronizer.Stop();
+            synchronizer.Cancel();
             base.CancelTransfer ();
             pool.RemoveChannels();
         }

@@ -100,6 +100,14 @@ namespace EnterpriseDT.Net.Ftp
 		}
 	
 		/// <summary>
+		/// Construct an instance of the FTPConnection component.
+		/// </summary>
+		public SecureFTPConnection() : this(new SSLFTPClient())
+		{
+			components = new System.ComponentModel.Container();
+		}
+
+		/// <summary>
 		/// Creates a new instance of an FTP connection
 		/// </summary>
 		/// <param name="container">The container in which to place the component</param>
@@ -498,7 +506,7 @@ namespace EnterpriseDT.Net.Ftp
 				httpClient.ProxySettings = value;
 
 				if (value != null)
-					value.PropertyChanged += 
+					value.PropertyChangedHandler += 
 						new PropertyChangedEventHandler(OnProxySettingsChanged);
 
 				if (changed)
@@ -2361,7 +2369,7 @@ namespace EnterpriseDT.Net.Ftp
 					new SSLFTPSecureEventArgs(IsControlChannelSecure));
 		}
 		
-		internal override Events3.EventAggregator NewEventAggregator()
+		internal override App.Ftp.Events.EventAggregator NewEventAggregator()
 		{
 			return new EventAggregation.EventAggregatorSecurity(this);
 		}

@@ -152,7 +152,7 @@ namespace EnterpriseDT.Net.Ftp.Http
         /// <summary>
         /// Object used to recursively list directories
         /// </summary>
-        private BatchTransferEngine recursiveLister;
+        private FtpClient.MultipleFileHandler recursiveLister;
 
         private bool detectTransferMode = true;
 
@@ -180,7 +180,7 @@ namespace EnterpriseDT.Net.Ftp.Http
         public HttpClient() 
         {
             // create the delegate object used to recursively list directories
-            recursiveLister = new BatchTransferEngine(this);
+            recursiveLister = new FtpClient.MultipleFileHandler(this);
         }
         #endregion Constructors
 

@@ -1,0 +1,371 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using EnterpriseDT.Net.Ftp;
+using Xunit;
+
+namespace Tests
+{
+  /// <summary>
+  /// Debian's vsftpd on 127.0.0.1, started on a free port with its own configuration and an
+  /// anonymous account whose writable folder is /pub; stopped on dispose.
+  /// </summary>
+  internal sealed class Vsftpd : IDisposable
+  {
+    private readonly Process process;
+    public readonly int Port;
+    public readonly string Dir;
+    public readonly string Pub;
+
+    public Vsftpd(string extraConfig = "")
+    {
+      Dir = Path.Combine(Path.GetTempPath(), "edt-vsftpd-" + Guid.NewGuid().ToString("N"));
+      Pub = Path.Combine(Dir, "root", "pub");
+      Directory.CreateDirectory(Pub);
+      Chown(Pub, "ftp");
+      Port = FreePort();
+      string config = Path.Combine(Dir, "vsftpd.conf");
+      File.WriteAllText(config, string.Join("\n", new[] {
+        "listen=YES", "listen_address=127.0.0.1", "listen_port=" + Port, "background=NO",
+        "anonymous_enable=YES", "local_enable=NO", "anon_root=" + Path.Combine(Dir, "root"),
+        "no_anon_password=YES", "write_enable=YES", "anon_upload_enable=YES",
+        "anon_mkdir_write_enable=YES", "anon_other_write_enable=YES", "anon_umask=022",
+        "seccomp_sandbox=NO", "isolate=NO", "isolate_network=NO", "xferlog_enable=NO",
+        "secure_chroot_dir=/var/run/vsftpd/empty", extraConfig, "" }));
+      process = Process.Start(new ProcessStartInfo("vsftpd", config) { UseShellExecute = false });
+      WaitForPort(Port);
+    }
+
+    public static int FreePort()
+    {
+      var listener = new TcpListener(IPAddress.Loopback, 0);
+      listener.Start();
+      int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+      listener.Stop();
+      return port;
+    }
+
+    private static void WaitForPort(int port)
+    {
+      for (int i = 0; i < 100; i++)
+      {
+        try
+        {
+          using (var client = new TcpClient("127.0.0.1", port))
+            return;
+        }
+        catch (SocketException)
+        {
+          Thread.Sleep(100);
+        }
+      }
+      throw new InvalidOperationException("vsftpd did not start on port " + port);
+    }
+
+    /// <summary>Puts a file into /pub as the anonymous user's own.</summary>
+    public void WriteFile(string name, byte[] content)
+    {
+      string path = Path.Combine(Pub, name);
+      File.WriteAllBytes(path, content);
+      Chown(path, "ftp");
+    }
+
+    private static void Chown(string path, string user)
+    {
+      using (Process p = Process.Start(new ProcessStartInfo("chown", user + " \"" + path + "\"") { UseShellExecute = false }))
+        p.WaitForExit();
+    }
+
+    /// <summary>A connection to this server as the anonymous user, not yet connected.</summary>
+    public SecureFTPConnection Connection()
+    {
+      var c = new SecureFTPConnection();
+      c.ServerAddress = "127.0.0.1";
+      c.ServerPort = Port;
+      c.UserName = "anonymous";
+      c.Password = "guest@example.com";
+      c.KeepAliveIdle = false;
+      c.Timeout = 20000;
+      return c;
+    }
+
+    public void Dispose()
+    {
+      try
+      {
+        if (!process.HasExited)
+          process.Kill();
+        process.WaitForExit();
+      }
+      finally
+      {
+        Directory.Delete(Dir, true);
+      }
+    }
+  }
+
+  public class FtpClientTests : IDisposable
+  {
+    private readonly Vsftpd server = new Vsftpd();
+    private readonly string local = Path.Combine(Path.GetTempPath(), "edt-client-" + Guid.NewGuid().ToString("N"));
+
+    public FtpClientTests()
+    {
+      Directory.CreateDirectory(local);
+    }
+
+    public void Dispose()
+    {
+      server.Dispose();
+      Directory.Delete(local, true);
+    }
+
+    private static byte[] RandomBytes(int count, int seed)
+    {
+      var bytes = new byte[count];
+      new Random(seed).NextBytes(bytes);
+      return bytes;
+    }
+
+    private string LocalFile(string name, byte[] content)
+    {
+      string path = Path.Combine(local, name);
+      Directory.CreateDirectory(Path.GetDirectoryName(path));
+      File.WriteAllBytes(path, content);
+      return path;
+    }
+
+    [Fact]
+    public void ConnectsLogsInKeepsAliveAndCloses()
+    {
+      using (SecureFTPConnection c = server.Connection())
+      {
+        var noop = new ManualResetEvent(false);
+        c.CommandSent += (s, e) => { if (e.Message == "NOOP") noop.Set(); };
+        c.KeepAlivePeriodSecs = 1;
+        c.KeepAliveIdle = true;
+        c.Connect();
+        Assert.True(c.IsConnected);
+        Assert.Equal("/", c.ServerDirectory);
+        Assert.Contains("vsFTPd", c.WelcomeMessage[0]);
+        Assert.True(noop.WaitOne(15000), "no keep-alive NOOP was sent");
+        c.Close();
+        Assert.False(c.IsConnected);
+      }
+    }
+
+    [Fact]
+    public void FileOperationsRunAsTasksWithTaskEvents()
+    {
+      using (SecureFTPConnection c = server.Connection())
+      {
+        var queued = new List<MethodIdentifier>();
+        var completed = new List<MethodIdentifier>();
+        c.TaskQueued += (s, e) => { lock (queued) queued.Add(e.MethodIdentifier); };
+        c.TaskCompleted += (s, e) => { lock (completed) completed.Add(e.MethodIdentifier); };
+        c.EndConnect(c.BeginConnect(null, null));
+        Assert.True(c.EndChangeWorkingDirectory(c.BeginChangeWorkingDirectory("pub", null, null)));
+        Assert.Equal("/pub", c.ServerDirectory);
+
+        byte[] content = RandomBytes(200000, 1);
+        c.EndUploadFile(c.BeginUploadFile(LocalFile("up.bin", content), "a.bin", null, null));
+        Assert.Equal(content.Length, c.EndGetSize(c.BeginGetSize("a.bin", null, null)));
+        DateTime modified = c.EndGetLastWriteTime(c.BeginGetLastWriteTime("a.bin", null, null));
+        Assert.True(Math.Abs((modified - File.GetLastWriteTime(Path.Combine(server.Pub, "a.bin"))).TotalSeconds) < 2);
+        FTPFile[] files = c.EndGetFileInfos(c.BeginGetFileInfos(null, null));
+        Assert.Contains(files, f => f.Name == "a.bin" && f.Size == content.Length && !f.Dir && f.Path == "/pub/a.bin");
+
+        string down = Path.Combine(local, "down.bin");
+        c.EndDownloadFile(c.BeginDownloadFile(down, "a.bin", null, null));
+        Assert.Equal(content, File.ReadAllBytes(down));
+
+        Assert.True(c.EndRenameFile(c.BeginRenameFile("a.bin", "b.bin", null, null)));
+        Assert.True(File.Exists(Path.Combine(server.Pub, "b.bin")));
+        c.EndCreateDirectory(c.BeginCreateDirectory("d", null, null));
+        Assert.True(c.EndDirectoryExists(c.BeginDirectoryExists("d", null, null)));
+        c.EndDeleteDirectory(c.BeginDeleteDirectory("d", null, null));
+        Assert.False(Directory.Exists(Path.Combine(server.Pub, "d")));
+        Assert.True(c.EndDeleteFile(c.BeginDeleteFile("b.bin", null, null)));
+        Assert.Empty(c.EndGetFiles(c.BeginGetFiles(null, null)));
+
+        var done = new ManualResetEvent(false);
+        Exception callbackError = null;
+        c.BeginGetSize("nothing.bin", ar =>
+        {
+          try { c.EndGetSize(ar); } catch (Exception ex) { callbackError = ex; }
+          done.Set();
+        }, null);
+        Assert.True(done.WaitOne(20000));
+        Assert.IsType<FTPException>(callbackError);
+        Assert.Equal(550, ((FTPException)callbackError).ReplyCode);
+        c.Close();
+        lock (completed)
+        {
+          Assert.Equal(queued.Count, completed.Count);
+          Assert.Contains(MethodIdentifier.UploadFile, completed);
+          Assert.Contains(MethodIdentifier.RenameFile, completed);
+        }
+      }
+    }
+
+    [Fact]
+    public void DirectoriesTransferWithWildcardsResumeAndCancel()
+    {
+      LocalFile("tree/a.dat", RandomBytes(1000, 2));
+      LocalFile("tree/b.log", RandomBytes(10, 3));
+      LocalFile("tree/sub/c.dat", RandomBytes(5000, 4));
+      using (SecureFTPConnection c = server.Connection())
+      {
+        c.Connect();
+        c.ChangeWorkingDirectory("pub");
+        c.UploadMultiple(Path.Combine(local, "tree"), "up", "*.dat", true);
+        Assert.True(File.Exists(Path.Combine(server.Pub, "up", "a.dat")));
+        Assert.True(File.Exists(Path.Combine(server.Pub, "up", "sub", "c.dat")));
+        Assert.False(File.Exists(Path.Combine(server.Pub, "up", "b.log")));
+
+        string down = Path.Combine(local, "down");
+        Directory.CreateDirectory(down);
+        c.DownloadDirectory(down, "up");
+        Assert.Equal(File.ReadAllBytes(Path.Combine(local, "tree", "sub", "c.dat")), File.ReadAllBytes(Path.Combine(down, "sub", "c.dat")));
+
+        c.ChangeWorkingDirectory("up");
+        c.DeleteMultipleFiles("*.dat");
+        Assert.False(File.Exists(Path.Combine(server.Pub, "up", "a.dat")));
+        Assert.True(File.Exists(Path.Combine(server.Pub, "up", "sub", "c.dat")));
+        c.ChangeWorkingDirectory("/pub");
+
+        byte[] big = RandomBytes(3000000, 5);
+        server.WriteFile("big.bin", big);
+        string part = LocalFile("part.bin", new byte[0]);
+        File.WriteAllBytes(part, new List<byte>(big).GetRange(0, 1000000).ToArray());
+        c.DownloadFile(part, "big.bin", WriteMode.Resume);
+        Assert.Equal(big, File.ReadAllBytes(part));
+
+        c.TransferNotifyInterval = 65536;
+        BytesTransferredHandler cancel = (s, e) => c.CancelTransfer();
+        c.BytesTransferred += cancel;
+        Assert.Throws<FTPTransferCancelledException>(() => c.DownloadByteArray("big.bin"));
+        c.BytesTransferred -= cancel;
+        Assert.Equal(big.Length, c.GetSize("big.bin"));
+
+        c.DeleteDirectoryTree("up");
+        Assert.False(Directory.Exists(Path.Combine(server.Pub, "up")));
+        c.Close();
+      }
+    }
+
+    [Fact]
+    public void SynchronizesALocalFolderBothWays()
+    {
+      string folder = Path.Combine(local, "sync");
+      LocalFile("sync/s.txt", RandomBytes(100, 6));
+      LocalFile("sync/sub/t.bin", RandomBytes(3000, 7));
+      using (SecureFTPConnection c = server.Connection())
+      {
+        c.Connect();
+        var rules = new FTPSyncRules { Direction = TransferDirection.UPLOAD };
+        FTPSyncResults results = c.Synchronize(folder, "/pub/remote", rules);
+        Assert.Equal(2, results.SuccessCount);
+        Assert.Equal(File.ReadAllBytes(Path.Combine(folder, "sub", "t.bin")), File.ReadAllBytes(Path.Combine(server.Pub, "remote", "sub", "t.bin")));
+        Assert.Equal(0, c.Synchronize(folder, "/pub/remote", rules).TotalCount);
+
+        string copy = Path.Combine(local, "copy");
+        Directory.CreateDirectory(copy);
+        results = c.Synchronize(copy, "/pub/remote", new FTPSyncRules { Direction = TransferDirection.DOWNLOAD });
+        Assert.Equal(0, results.FailureCount);
+        Assert.Equal(File.ReadAllBytes(Path.Combine(folder, "s.txt")), File.ReadAllBytes(Path.Combine(copy, "s.txt")));
+        Assert.Equal(File.ReadAllBytes(Path.Combine(folder, "sub", "t.bin")), File.ReadAllBytes(Path.Combine(copy, "sub", "t.bin")));
+        c.Close();
+      }
+    }
+
+    [Fact]
+    public void TransfersBetweenTwoServersByFxp()
+    {
+      using (var other = new Vsftpd())
+      using (SecureFTPConnection source = server.Connection())
+      using (SecureFTPConnection target = other.Connection())
+      {
+        byte[] content = RandomBytes(100000, 8);
+        server.WriteFile("f.bin", content);
+        source.Connect();
+        target.Connect();
+        source.TransferFileFXP(target, "/pub/f.bin", "/pub/g.bin");
+        Assert.Equal(content, File.ReadAllBytes(Path.Combine(other.Pub, "g.bin")));
+        source.Close();
+        target.Close();
+      }
+    }
+
+    [Fact]
+    public void SettingsAreSavedAsXmlAndLoadedBack()
+    {
+      string file = Path.Combine(local, "connection.xml");
+      using (SecureFTPConnection c = server.Connection())
+      {
+        c.ConnectMode = FTPConnectMode.ACTIVE;
+        c.TransferType = FTPTransferType.ASCII;
+        c.ConcurrentTransferSettings.MaxConnections = 5;
+        c.Save(file);
+      }
+      Assert.Contains("<ServerPort>" + server.Port + "</ServerPort>", File.ReadAllText(file));
+      using (var loaded = new SecureFTPConnection())
+      {
+        loaded.Load(file);
+        Assert.Equal("127.0.0.1", loaded.ServerAddress);
+        Assert.Equal(server.Port, loaded.ServerPort);
+        Assert.Equal("anonymous", loaded.UserName);
+        Assert.Equal(FTPConnectMode.ACTIVE, loaded.ConnectMode);
+        Assert.Equal(FTPTransferType.ASCII, loaded.TransferType);
+        Assert.Equal(5, loaded.ConcurrentTransferSettings.MaxConnections);
+        Assert.False(loaded.KeepAliveIdle);
+        loaded.TransferType = FTPTransferType.BINARY;
+        loaded.Connect();
+        Assert.Equal("/", loaded.ServerDirectory);
+        loaded.Close();
+      }
+    }
+
+    [Fact]
+    public void WatcherReportsANewFile()
+    {
+      using (SecureFTPConnection c = server.Connection())
+      using (var watcher = new FTPFileSystemWatcher())
+      {
+        var created = new List<string>();
+        watcher.DelayPeriodSecs = 0;
+        watcher.DirectoryPollingEnabled = false;
+        watcher.Connection = c;
+        watcher.Created += (s, e) => created.Add(e.File.Name);
+        c.Connect();
+        c.ChangeWorkingDirectory("pub");
+        c.GetFileInfos();
+        server.WriteFile("new.txt", new byte[] { 1 });
+        c.GetFileInfos();
+        Assert.Equal(new[] { "new.txt" }, created.ToArray());
+        c.Close();
+      }
+    }
+
+    [Fact]
+    public void InvokesFtpCommands()
+    {
+      using (SecureFTPConnection c = server.Connection())
+      {
+        c.Connect();
+        Assert.Equal("UNIX Type: L8", c.GetSystemType());
+        Assert.Contains("EPSV", c.GetFeatures());
+        FTPReply reply = c.InvokeFTPCommand("STAT", "211");
+        Assert.Equal("211", reply.ReplyCode);
+        Assert.Contains(reply.ReplyData, line => line.Contains("Connected to 127.0.0.1"));
+        FTPException refused = Assert.Throws<FTPException>(() => c.InvokeSiteCommand("CHMOD", "644", "x"));
+        Assert.Equal(550, refused.ReplyCode);
+        c.Close();
+      }
+    }
+  }
+}
