@@ -21,13 +21,30 @@ namespace Tests
     public readonly string Dir;
     public readonly string Pub;
 
-    public Vsftpd(string extraConfig = "")
+    /// <summary>Self-signed certificate of FTPS servers (PEM).</summary>
+    public string Certificate { get { return Path.Combine(Dir, "cert.pem"); } }
+
+    /// <summary>
+    /// A server; with tls "explicit" or "implicit" it is an FTPS server (AUTH TLS, or TLS from
+    /// the start) with a self-signed certificate for localhost.
+    /// </summary>
+    public Vsftpd(string extraConfig = "", string tls = null)
     {
       Dir = Path.Combine(Path.GetTempPath(), "edt-vsftpd-" + Guid.NewGuid().ToString("N"));
       Pub = Path.Combine(Dir, "root", "pub");
       Directory.CreateDirectory(Pub);
       Chown(Pub, "ftp");
       Port = FreePort();
+      if (tls != null)
+      {
+        string key = Path.Combine(Dir, "key.pem");
+        Run("openssl", "req -x509 -newkey rsa:2048 -nodes -days 2 -subj /CN=localhost -keyout " + key + " -out " + Certificate);
+        // Mono's TLS does not resume sessions, so the data connections cannot reuse the
+        // control connection's session.
+        extraConfig += "\nssl_enable=YES\nallow_anon_ssl=YES\nforce_anon_logins_ssl=YES\nforce_anon_data_ssl=YES" +
+          "\nrequire_ssl_reuse=NO\nrsa_cert_file=" + Certificate + "\nrsa_private_key_file=" + key +
+          (tls == "implicit" ? "\nimplicit_ssl=YES" : "");
+      }
       string config = Path.Combine(Dir, "vsftpd.conf");
       File.WriteAllText(config, string.Join("\n", new[] {
         "listen=YES", "listen_address=127.0.0.1", "listen_port=" + Port, "background=NO",
@@ -76,8 +93,17 @@ namespace Tests
 
     private static void Chown(string path, string user)
     {
-      using (Process p = Process.Start(new ProcessStartInfo("chown", user + " \"" + path + "\"") { UseShellExecute = false }))
+      Run("chown", user + " \"" + path + "\"");
+    }
+
+    private static void Run(string program, string arguments)
+    {
+      var info = new ProcessStartInfo(program, arguments) { UseShellExecute = false, RedirectStandardError = true };
+      using (Process p = Process.Start(info))
+      {
+        p.StandardError.ReadToEnd();
         p.WaitForExit();
+      }
     }
 
     /// <summary>A connection to this server as the anonymous user, not yet connected.</summary>
@@ -155,6 +181,52 @@ namespace Tests
         Assert.True(noop.WaitOne(15000), "no keep-alive NOOP was sent");
         c.Close();
         Assert.False(c.IsConnected);
+      }
+    }
+
+    [Fact]
+    public void SecuresExplicitAndImplicitFtpsAndValidatesTheServer()
+    {
+      foreach (string mode in new[] { "explicit", "implicit" })
+      {
+        using (var secure = new Vsftpd("", mode))
+        {
+          FileTransferProtocol protocol = mode == "explicit" ? FileTransferProtocol.FTPSExplicit : FileTransferProtocol.FTPSImplicit;
+          using (SecureFTPConnection c = secure.Connection())
+          {
+            c.Protocol = protocol;
+            c.ServerPort = secure.Port;
+            c.ServerValidation = SecureFTPServerValidationType.AutomaticNoNameCheck;
+            c.ServerValidationCertificate = EnterpriseDT.Net.Ftp.Ssl.SSLFTPCertificate.CreateFromFile(secure.Certificate);
+            c.Connect();
+            Assert.Equal("localhost", c.ServerCertificate.Name);
+            byte[] content = RandomBytes(70000, 9);
+            c.UploadByteArray(content, "/pub/s.bin");
+            Assert.Equal(content, File.ReadAllBytes(Path.Combine(secure.Pub, "s.bin")));
+            Assert.Equal(content, c.DownloadByteArray("/pub/s.bin"));
+            c.Close();
+          }
+          using (SecureFTPConnection c = secure.Connection())
+          {
+            c.Protocol = protocol;
+            c.ServerPort = secure.Port;
+            c.ServerValidation = SecureFTPServerValidationType.Automatic;
+            Assert.ThrowsAny<Exception>(() => c.Connect());
+            Assert.False(c.IsConnected);
+          }
+          using (SecureFTPConnection c = secure.Connection())
+          {
+            var statuses = new List<EnterpriseDT.Net.Ftp.Ssl.SSLFTPValidationStatus>();
+            c.Protocol = protocol;
+            c.ServerPort = secure.Port;
+            c.ServerValidation = SecureFTPServerValidationType.Callback;
+            c.ValidatingServer += (s, e) => { statuses.Add(e.SSLValidationStatus); e.IsValid = e.SSLServerCertificate.Name == "localhost"; };
+            c.Connect();
+            Assert.Contains(EnterpriseDT.Net.Ftp.Ssl.SSLFTPValidationStatus.UntrustedRoot, statuses);
+            Assert.NotEmpty(c.GetFileInfos("/"));
+            c.Close();
+          }
+        }
       }
     }
 

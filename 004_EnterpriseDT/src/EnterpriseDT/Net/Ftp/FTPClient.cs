@@ -39,6 +39,11 @@ namespace EnterpriseDT.Net.Ftp
 		protected internal ILogTag logTag = new LogTag("FTPClient");
 		/// <summary>Throttles transfers (null for no limit).</summary>
 		protected internal BandwidthThrottler throttler;
+		/// <summary>
+		/// Held by the connection that drives this client during each operation, so a keep-alive
+		/// test does not cut into it.
+		/// </summary>
+		internal readonly object syncRoot = new object();
 
 		#endregion
 
@@ -492,11 +497,17 @@ namespace EnterpriseDT.Net.Ftp
 			}
 		}
 
-		/// <summary>Sends NOOP; returns false (without throwing) if the server does not answer.</summary>
+		/// <summary>
+		/// Sends NOOP; returns false (without throwing) if the server does not answer. While
+		/// another thread runs an operation on the client the connection is in use, and true is
+		/// returned without a test.
+		/// </summary>
 		public bool TestConnection()
 		{
 			if (!IsConnected)
 				return false;
+			if (!System.Threading.Monitor.TryEnter(syncRoot))
+				return true;
 			try
 			{
 				lastValidReply = control.ValidateReply(control.SendCommand("NOOP"), "200", "250");
@@ -506,6 +517,10 @@ namespace EnterpriseDT.Net.Ftp
 			{
 				log.Warn("Connection test failed: " + ex.Message);
 				return false;
+			}
+			finally
+			{
+				System.Threading.Monitor.Exit(syncRoot);
 			}
 		}
 

@@ -31,8 +31,8 @@ namespace EnterpriseDT.Net.Ftp
 		protected string localDir;
 		/// <summary>The server's working directory, as last reported.</summary>
 		protected string remoteDir;
-		/// <summary>Held by every operation on the client.</summary>
-		protected internal object clientLock = new object();
+		/// <summary>Held by every operation on the client (the FTP client's own lock).</summary>
+		protected internal object clientLock;
 		/// <summary>True during a transfer.</summary>
 		protected bool isTransferringData;
 		/// <summary>Whether events are raised.</summary>
@@ -146,6 +146,7 @@ namespace EnterpriseDT.Net.Ftp
 		{
 			this.ftpClient = ftpClient;
 			this.activeClient = ftpClient;
+			this.clientLock = ftpClient.syncRoot;
 			lock (typeof(FTPConnection))
 			{
 				connectionCount++;

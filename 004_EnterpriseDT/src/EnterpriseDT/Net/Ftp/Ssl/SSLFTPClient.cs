@@ -264,7 +264,7 @@ namespace EnterpriseDT.Net.Ftp.Ssl
         /// <exception cref="System.IO.IOException">Thrown when the connection cannot be established.</exception>
         public override void Connect()
         {
-            checkSSLState(false);
+            CheckConnection(false);
 
             if (remoteHost == null)
                 throw new SSLFTPException("RemoteHost not set.", new object[0]);
@@ -326,7 +326,7 @@ namespace EnterpriseDT.Net.Ftp.Ssl
         /// <exception cref="FTPException">FTP server reply was unexpected.</exception>
         public void Auth()
         {
-            checkSSLState(true);
+            CheckConnection(true);
 
             if (!_implicitMode)
                 throw new SSLFTPException("This version of Auth() can be used with implicit FTPS only.", new object[0]);
@@ -375,7 +375,7 @@ namespace EnterpriseDT.Net.Ftp.Ssl
             if (_implicitMode)
                 throw new SSLFTPException("This version of Auth() can be used with explicit FTPS only.", new object[0]);
 
-            checkSSLState(true);
+            CheckConnection(true);
 
             setSSLProtocol(_secureType, minSsl, maxSsl);
 
@@ -490,7 +490,7 @@ namespace EnterpriseDT.Net.Ftp.Ssl
         /// <exception cref="FTPException">FTP server reply was unexpected.</exception>
         public void ClearControlChannel()
         {
-            checkSSLState(true);
+            CheckConnection(true);
 
             // This is checked before the implicit-mode test, so an unsecured connection always
             // gets the AUTH message.
@@ -520,7 +520,7 @@ namespace EnterpriseDT.Net.Ftp.Ssl
         /// <exception cref="FTPException">FTP server reply was unexpected.</exception>
         public void Prot(SSLFTPDataProtectionType protectionType)
         {
-            checkSSLState(true);
+            CheckConnection(true);
 
             if (!SecureControlConnection.IsSecure)
                 throw new FTPException("Must issue \"AUTH\" command or use implicit SSL before issuing \"PBSZ\" command.");
@@ -546,7 +546,7 @@ namespace EnterpriseDT.Net.Ftp.Ssl
         /// <exception cref="FTPException">FTP server reply was unexpected.</exception>
         public void Pbsz(int bufferSize)
         {
-            checkSSLState(true);
+            CheckConnection(true);
 
             if (!SecureControlConnection.IsSecure)
                 throw new FTPException("Must issue \"AUTH\" command or use implicit SSL before issuing \"PBSZ\" command.");
@@ -568,7 +568,7 @@ namespace EnterpriseDT.Net.Ftp.Ssl
         {
             set
             {
-                checkSSLState(false);
+                CheckConnection(false);
                 _forceConnectModeExtensions = value;
             }
             get
@@ -590,7 +590,7 @@ namespace EnterpriseDT.Net.Ftp.Ssl
 
             set
             {
-                checkSSLState(false);
+                CheckConnection(false);
                 // The wrapper and the context are updated together. Null clears both, so no client
                 // certificate is sent.
                 _clientCert = value;
@@ -609,7 +609,7 @@ namespace EnterpriseDT.Net.Ftp.Ssl
         {
             set
             {
-                checkSSLState(false);
+                CheckConnection(false);
                 _serverValidationCertificate = value;
                 // Null clears the expected server certificate in the context.
                 _secureType.VerifyTrustedCertificate =
@@ -629,7 +629,7 @@ namespace EnterpriseDT.Net.Ftp.Ssl
         {
             get
             {
-                checkSSLState(true);
+                CheckConnection(true);
 
                 // A certificate exists only after AUTH or an implicit handshake, so asking earlier
                 // throws.
@@ -662,7 +662,7 @@ namespace EnterpriseDT.Net.Ftp.Ssl
         {
             set
             {
-                checkSSLState(false);
+                CheckConnection(false);
                 _implicitMode = value;
             }
             get
@@ -678,7 +678,7 @@ namespace EnterpriseDT.Net.Ftp.Ssl
         {
             set
             {
-                checkSSLState(false);
+                CheckConnection(false);
                 _useSessionResumption = value;
 
                 if (value)
@@ -706,7 +706,7 @@ namespace EnterpriseDT.Net.Ftp.Ssl
         {
             set
             {
-                checkSSLState(false);
+                CheckConnection(false);
                 _useClientHelloExtension = value;
                 
                 if (value)
