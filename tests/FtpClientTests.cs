@@ -53,7 +53,7 @@ namespace Tests
         "anon_mkdir_write_enable=YES", "anon_other_write_enable=YES", "anon_umask=022",
         "seccomp_sandbox=NO", "isolate=NO", "isolate_network=NO", "xferlog_enable=NO",
         "secure_chroot_dir=/var/run/vsftpd/empty", extraConfig, "" }));
-      process = Process.Start(new ProcessStartInfo("vsftpd", config) { UseShellExecute = false });
+      process = Process.Start(new ProcessStartInfo(File.Exists("/usr/sbin/vsftpd") ? "/usr/sbin/vsftpd" : "vsftpd", config) { UseShellExecute = false });
       WaitForPort(Port);
     }
 
