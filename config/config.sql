@@ -1,8 +1,10 @@
 -- A starting configuration, run after schema.sql: one server, the admin site and a site with
 -- FTP, SFTP and HTTP on ports above 1024, an administrator and a test user, a folder mapped to
--- the local directory ftproot (relative to the server's working directory), and the reply
--- texts that MessageID values translate to.
+-- the local directory ftproot (relative to the server's working directory) with the test user's
+-- home folder ftproot/test, and the reply texts that MessageID values translate to.
 --   sqlite3 config.db < config/schema.sql && sqlite3 config.db < config/config.sql
+-- The setup wizard also runs it, splitting it at semicolons: a semicolon inside a text is
+-- written char(59).
 
 INSERT INTO [Version] ([Major], [Middle], [Minor], [Edition]) VALUES (1, 0, 0, 0);
 INSERT INTO [Global] ([GlobalID], [StorePasswords], [ApplyPasswordPolicy], [AllowChangePassword]) VALUES (1, 0, 0, 1);
@@ -27,7 +29,7 @@ INSERT INTO [Site] ([SiteID], [Name], [Enabled], [System], [PortFTP], [PortFTPSI
   0, 0, 0, 0, 1, 0, 0, 0,
   'Administration', 3, 60000, 600000, 60000, 60000, 0, 0,
   'en', 'UNIX', 'a3b2c1d0-0000-4000-8000-000000000101', 0, 0,
-  10, 60, 600, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+  10, 60000, 600000, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [Site] ([SiteID], [Name], [Enabled], [System], [PortFTP], [PortFTPSImplicit], [PortSFTP], [PortHTTP], [PortHTTPS],
   [FTPEnabled], [FTPSEnabled], [FTPSImplicitEnabled], [FTPSVerifyClient], [SFTPEnabled], [SCPEnabled], [HTTPEnabled], [HTTPSEnabled],
   [WelcomeMessage], [MaxLoginAttempts], [TimeoutLogin], [TimeoutIdle], [TimeoutStalled], [TimeoutPassiveWait], [PASVPortMin], [PASVPortMax],
@@ -37,26 +39,61 @@ INSERT INTO [Site] ([SiteID], [Name], [Enabled], [System], [PortFTP], [PortFTPSI
   1, 1, 0, 0, 1, 1, 1, 0,
   'Welcome', 3, 60000, 600000, 60000, 60000, 50000, 50100,
   'en', 'UNIX', 'a3b2c1d0-0000-4000-8000-000000000101', 0, 0,
-  10, 60, 600, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+  10, 60000, 600000, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [ServerSite] ([ServerID], [SiteID], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000001', 'a3b2c1d0-0000-4000-8000-000000000010', '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [ServerSite] ([ServerID], [SiteID], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000001', 'a3b2c1d0-0000-4000-8000-000000000011', '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 
--- The virtual file-system: the root folder and the Home folder mapped to the local directory
--- ftproot, which holds the users' home folders.
-INSERT INTO [NodeType] ([NodeTypeID], [Name]) VALUES ('a3b2c1d0-0000-4000-8000-000000000201', 'Virtual folder');
-INSERT INTO [NodeType] ([NodeTypeID], [Name]) VALUES ('a3b2c1d0-0000-4000-8000-000000000202', 'Windows folder');
-INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [Permissions], [Configuration], [Hidden], [System], [CreatedTime], [ModifiedTime])
-  VALUES ('a3b2c1d0-0000-4000-8000-000000000100', NULL, '', 'a3b2c1d0-0000-4000-8000-000000000201', '755', NULL, 0, 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
-INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [Permissions], [Configuration], [Hidden], [System], [CreatedTime], [ModifiedTime])
-  VALUES ('a3b2c1d0-0000-4000-8000-000000000101', 'a3b2c1d0-0000-4000-8000-000000000100', 'Home', 'a3b2c1d0-0000-4000-8000-000000000202', '755', 'ftproot', 0, 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+-- The virtual file-system: below its root (which has no row: the rows without a parent are its
+-- folders, and only the administrator and the Admins group may use it) the Home folder mapped
+-- to the local directory ftproot, which holds the users' home folders. Each node type is served
+-- by the file-system adapter (plug-in) its row names; the root is served by the virtual folder's.
+-- A folder's permissions (owner, group, others in octal) apply to what it holds and to the
+-- folders below it that have none of their own.
+INSERT INTO [PlugInType] ([PlugInTypeID], [Name]) VALUES ('FileSystem', 'File system');
+INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000501', 'FileSystem', 'Virtual folder', 'FtpServer.FileSystemHooks.RootDirectoryAdapter', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000502', 'FileSystem', 'Windows folder', 'EnterpriseDT.Net.FtpServer.FileSystem.Windows.FolderAdapter', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+-- The custom (SITE) commands: plug-ins of type 1, open to the users of the groups that hold a
+-- permission for them (CPWD and XCRC for Users and Admins).
+INSERT INTO [PlugInType] ([PlugInTypeID], [Name]) VALUES ('1', 'Custom commands');
+INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000503', '1', 'UserCommands', 'EnterpriseDT.Net.FtpServer.Core.UserCustomCommands', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [NodeType] ([NodeTypeID], [PlugInID], [Name]) VALUES ('a3b2c1d0-0000-4000-8000-000000000201', 'a3b2c1d0-0000-4000-8000-000000000501', 'Virtual folder');
+INSERT INTO [NodeType] ([NodeTypeID], [PlugInID], [Name]) VALUES ('a3b2c1d0-0000-4000-8000-000000000202', 'a3b2c1d0-0000-4000-8000-000000000502', 'Windows folder');
+INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [OwnerID], [GroupID], [Permissions], [Configuration], [Hidden], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000101', NULL, 'Home', 'a3b2c1d0-0000-4000-8000-000000000202', 'a3b2c1d0-0000-4000-8000-000000000601', 'a3b2c1d0-0000-4000-8000-000000000301', '755', 'ftproot', 0, 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 
 -- The built-in groups (SystemGuids.UsersGroup and AdminsGroup).
 INSERT INTO [Group] ([GroupID], [Name], [System], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000301', 'Users', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [Group] ([GroupID], [Name], [System], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000302', 'Admins', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+
+INSERT INTO [GroupPlugInPermission] ([GroupID], [PlugInID]) VALUES ('a3b2c1d0-0000-4000-8000-000000000301', 'a3b2c1d0-0000-4000-8000-000000000503');
+INSERT INTO [GroupPlugInPermission] ([GroupID], [PlugInID]) VALUES ('a3b2c1d0-0000-4000-8000-000000000302', 'a3b2c1d0-0000-4000-8000-000000000503');
+
+-- The users: admin (password admin, in Admins, home /Home on both sites) and test
+-- (password test, in Users, home /Home/test, the local directory ftproot/test). A password
+-- hash is the upper-case hex MD5 of the user's ID followed by the password.
+INSERT INTO [User] ([UserID], [UserName], [FullName], [AuthenticationTypeID], [AuthorizationTypeID], [Enabled], [System], [PasswordHash], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000601', 'admin', 'Administrator', 'SERVER', 'SERVER', 1, 1, '7258F40FF25C90E759A06CC70C51A5AC', '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [User] ([UserID], [UserName], [FullName], [AuthenticationTypeID], [AuthorizationTypeID], [Enabled], [System], [PasswordHash], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000602', 'test', 'Test user', 'SERVER', 'SERVER', 1, 0, 'AA9C7F7C40EE8B173ABDF55902849097', '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [Membership] ([UserID], [GroupID], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000601', 'a3b2c1d0-0000-4000-8000-000000000302', '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [Membership] ([UserID], [GroupID], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000602', 'a3b2c1d0-0000-4000-8000-000000000301', '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [OwnerID], [GroupID], [Permissions], [Configuration], [Hidden], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000102', 'a3b2c1d0-0000-4000-8000-000000000101', 'test', 'a3b2c1d0-0000-4000-8000-000000000202', 'a3b2c1d0-0000-4000-8000-000000000602', 'a3b2c1d0-0000-4000-8000-000000000301', '700', 'ftproot/test', 0, 0, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [SiteUser] ([SiteID], [UserID], [NodeID], [Enabled], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000010', 'a3b2c1d0-0000-4000-8000-000000000601', 'a3b2c1d0-0000-4000-8000-000000000101', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [SiteUser] ([SiteID], [UserID], [NodeID], [Enabled], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000011', 'a3b2c1d0-0000-4000-8000-000000000601', 'a3b2c1d0-0000-4000-8000-000000000101', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [SiteUser] ([SiteID], [UserID], [NodeID], [Enabled], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000011', 'a3b2c1d0-0000-4000-8000-000000000602', 'a3b2c1d0-0000-4000-8000-000000000102', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 
 INSERT INTO [Language] ([LanguageID], [Name]) VALUES ('en', 'English');
 INSERT INTO [Message] ([MessageID]) VALUES ('ChangedDir');
@@ -112,7 +149,7 @@ INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Pleas
 INSERT INTO [Message] ([MessageID]) VALUES ('CommandOK');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('CommandOK', 'en', '{0} command successful');
 INSERT INTO [Message] ([MessageID]) VALUES ('TransferAborted');
-INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('TransferAborted', 'en', 'Connection closed; transfer aborted');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('TransferAborted', 'en', 'Connection closed' || char(59) || ' transfer aborted');
 INSERT INTO [Message] ([MessageID]) VALUES ('TransferComplete');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('TransferComplete', 'en', 'Transfer complete');
 INSERT INTO [Message] ([MessageID]) VALUES ('TypeNotUnderstood');
@@ -134,12 +171,11 @@ INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('NotIm
 INSERT INTO [Message] ([MessageID]) VALUES ('LangOK');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('LangOK', 'en', 'Language set to {0}');
 INSERT INTO [Message] ([MessageID]) VALUES ('Welcome');
-INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Welcome', 'en', '{0}
-{1} {2} server ready');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Welcome', 'en', '{0}' || char(13) || char(10) || '{1} {2} server ready');
 INSERT INTO [Message] ([MessageID]) VALUES ('Goodbye');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Goodbye', 'en', 'Goodbye');
 INSERT INTO [Message] ([MessageID]) VALUES ('EnteringPassiveMode');
-INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('EnteringPassiveMode', 'en', 'Entering Passive Mode ({0})');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('EnteringPassiveMode', 'en', 'Entering Passive Mode {0}');
 INSERT INTO [Message] ([MessageID]) VALUES ('ServiceNotAvailable');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('ServiceNotAvailable', 'en', 'Service not available, closing control connection');
 INSERT INTO [Message] ([MessageID]) VALUES ('RestartMarkerInvalid');
@@ -153,7 +189,7 @@ INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Featu
 INSERT INTO [Message] ([MessageID]) VALUES ('FileTimestamp');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('FileTimestamp', 'en', '{0}');
 INSERT INTO [Message] ([MessageID]) VALUES ('SetFileTimestamp');
-INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('SetFileTimestamp', 'en', 'Modify={0}; {1}');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('SetFileTimestamp', 'en', 'Modify={0}' || char(59) || ' {1}');
 INSERT INTO [Message] ([MessageID]) VALUES ('System');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('System', 'en', '{0}');
 INSERT INTO [Message] ([MessageID]) VALUES ('OperationNotPermitted');
@@ -227,7 +263,7 @@ INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('OptsN
 INSERT INTO [Message] ([MessageID]) VALUES ('OptsUTF8On');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('OptsUTF8On', 'en', 'UTF8 encoding on');
 INSERT INTO [Message] ([MessageID]) VALUES ('OptsUTF8Off');
-INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('OptsUTF8Off', 'en', 'UTF8 encoding off; using {0}');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('OptsUTF8Off', 'en', 'UTF8 encoding off' || char(59) || ' using {0}');
 INSERT INTO [Message] ([MessageID]) VALUES ('AlloNotNecessary');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('AlloNotNecessary', 'en', 'ALLO command not necessary');
 INSERT INTO [Message] ([MessageID]) VALUES ('IPAddressDenied');
@@ -243,8 +279,7 @@ INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('FileE
 INSERT INTO [Message] ([MessageID]) VALUES ('QuotaReached');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('QuotaReached', 'en', 'Storage quota of {0} bytes reached');
 INSERT INTO [Message] ([MessageID]) VALUES ('WelcomeNoProductVersion');
-INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('WelcomeNoProductVersion', 'en', '{0}
-Server ready');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('WelcomeNoProductVersion', 'en', '{0}' || char(13) || char(10) || 'Server ready');
 INSERT INTO [Message] ([MessageID]) VALUES ('ArchiveOperationNotPermitted');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('ArchiveOperationNotPermitted', 'en', '{0}: Operation not permitted in an archive');
 INSERT INTO [Message] ([MessageID]) VALUES ('DeveloperMode');
@@ -252,6 +287,6 @@ INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Devel
 INSERT INTO [Message] ([MessageID]) VALUES ('FilenameNotAllowed');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('FilenameNotAllowed', 'en', 'File name not allowed');
 INSERT INTO [Message] ([MessageID]) VALUES ('Status');
-INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Status', 'en', '{0} status:{1}End of status');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Status', 'en', '{0}status:{1}End of status');
 INSERT INTO [Message] ([MessageID]) VALUES ('GuestPasswordRequired');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('GuestPasswordRequired', 'en', 'Guest login ok, send your password');

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using EnterpriseDT.Net.Ftp.Ssh;
@@ -6,14 +7,16 @@ using EnterpriseDT.Net.Ssh.Tallelio.SSHC;
 using EnterpriseDT.Net.Ssh.Tallelio.SSHCV2;
 using EnterpriseDT.Util;
 using EnterpriseDT.Util.Debug;
+using SshKeyBlobs;
+using SshKeyFormats;
 using Transforms;
 
-namespace PublicKeyReaders
+namespace EnterpriseDT.Net.Ftp.Ssh
 {
 	/// <summary>
 	/// Reads public keys held in SSH or X.509 format
 	/// </summary>
-	internal class PublicKeyReader
+	internal class PublicKeyFactory
 	{
 		private static Logger log = Logger.GetLogger("PublicKeyFactory");
 
@@ -24,10 +27,38 @@ namespace PublicKeyReaders
 		/// Converts SSH or X.509 input into an SSH key blob first, so both formats are parsed by
 		/// one path with no algorithm check.
 		/// </summary>
-		internal PublicKey ParsePublicKey(byte[] data)
+		internal PublicKey GeneratePublicKey(byte[] data)
 		{
 			byte[] keyBlob = DetectFormat(data);
 			return ParseSshPublicKey(keyBlob, null);
+		}
+
+		/// <summary>
+		/// Reads the keys of a text that holds several, each on its own line ("ssh-rsa AAAA...
+		/// comment") or as a block between the SSH2 BEGIN and END marker lines.
+		/// </summary>
+		internal PublicKey[] ParsePublicKeys(string text)
+		{
+			List<PublicKey> keys = new List<PublicKey>();
+			StringBuilder block = null;
+			foreach (string rawLine in text.Split('\n'))
+			{
+				string line = rawLine.Trim();
+				if (block != null)
+				{
+					block.Append(line).Append('\n');
+					if (line.StartsWith("---- END"))
+					{
+						keys.Add(GeneratePublicKey(Encoding.ASCII.GetBytes(block.ToString())));
+						block = null;
+					}
+				}
+				else if (line.StartsWith("---- BEGIN"))
+					block = new StringBuilder(line).Append('\n');
+				else if (line.Length > 0)
+					keys.Add(GeneratePublicKey(Encoding.ASCII.GetBytes(line)));
+			}
+			return keys.ToArray();
 		}
 
 		/// <summary>
@@ -47,7 +78,7 @@ namespace PublicKeyReaders
 				{
 					contents.Write(buffer, 0, count);
 				}
-				return ParsePublicKey(contents.ToArray());
+				return GeneratePublicKey(contents.ToArray());
 			}
 			finally
 			{
@@ -66,11 +97,11 @@ namespace PublicKeyReaders
 		{
 			SSH2DataReader reader = new SSH2DataReader(keyBlob);
 			string algorithmName = Encoding.ASCII.GetString(reader.ReadString());
-			PublicKeyAlgorithm algorithm = KeyAlgorithmNames.ToAlgorithm(algorithmName);
+			PublicKeyAlgorithm algorithm = AlgorithmValidator.ParsePublicKeyAlgorithm(algorithmName);
 			// Names are compared after mapping to an algorithm, so two different names for the
 			// same algorithm are accepted.
 			if (expectedAlgorithm != null &&
-				KeyAlgorithmNames.ToAlgorithm(algorithmName) != KeyAlgorithmNames.ToAlgorithm(expectedAlgorithm))
+				AlgorithmValidator.ParsePublicKeyAlgorithm(algorithmName) != AlgorithmValidator.ParsePublicKeyAlgorithm(expectedAlgorithm))
 			{
 				throw new SFTPException("Mismatching algorithms in known hosts file");
 			}
@@ -84,7 +115,7 @@ namespace PublicKeyReaders
 				BigInteger q = reader.ReadMPInt();
 				BigInteger g = reader.ReadMPInt();
 				BigInteger y = reader.ReadMPInt();
-				key = new DsaPublicKey(p, g, q, y);
+				key = new PublicKeys.DsaKey(p, g, q, y);
 			}
 			else if (algorithm == PublicKeyAlgorithm.RSA)
 			{
@@ -92,7 +123,7 @@ namespace PublicKeyReaders
 				// follow it.
 				BigInteger exponent = reader.ReadMPInt();
 				BigInteger modulus = reader.ReadMPInt();
-				key = new RsaPublicKey(exponent, modulus);
+				key = new RsaKeys.RsaKey(exponent, modulus);
 			}
 			return key;
 		}

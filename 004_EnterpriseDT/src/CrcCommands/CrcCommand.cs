@@ -16,6 +16,12 @@ namespace CrcCommands
 	/// </summary>
 	internal class CrcCommand : FtpCommandBase
 	{
+		internal CrcCommand(Site site)
+			: base(site)
+		{
+			log = Logger.GetLogger("XCRCCommand");
+		}
+
 		/// <summary>
 		/// Logger
 		/// </summary>
@@ -54,7 +60,7 @@ namespace CrcCommands
 				VirtualFile file = connection.GetVirtualFile(trimmedName);
 
 				// Open file stream for reading
-				bs = new System.IO.BufferedStream(file.GetInputStream(connection));
+				bs = new System.IO.BufferedStream(file.GetReadStream(connection));
 
 				// Calculate the CRC for the file
 				CRC32 crcCalc = new CRC32();

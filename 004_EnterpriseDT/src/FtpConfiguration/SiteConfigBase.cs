@@ -59,6 +59,23 @@ namespace FtpConfiguration
             get { return siteRow.IsMaxConnectionsPerUserNull() ? -1 : siteRow.MaxConnectionsPerUser; }
         }
 
+        /// <summary>
+        /// Whether a file may be given this name: not empty, and free of the characters the
+        /// platform refuses in file names.
+        /// </summary>
+        public bool IsFilenameAllowed(string name)
+        {
+            return !string.IsNullOrEmpty(name) && name.IndexOfAny(System.IO.Path.GetInvalidFileNameChars()) < 0;
+        }
+
+        /// <summary>
+        /// Whether greetings leave out the product's name and version.
+        /// </summary>
+        public bool HideProductVersion
+        {
+            get { return siteRow.HideProductVersion; }
+        }
+
         public string WelcomeMessage
         {
             get { return siteRow.IsWelcomeMessageNull() ? "" : siteRow.WelcomeMessage; }
@@ -84,6 +101,22 @@ namespace FtpConfiguration
                     return CultureInfo.InvariantCulture;
                 }
             }
+        }
+
+        /// <summary>
+        /// Whether a zip file in a folder can be entered as a folder (archive navigation).
+        /// </summary>
+        public bool IsArchiveNavEnabled()
+        {
+            return siteRow.ArchiveNavEnabled;
+        }
+
+        /// <summary>
+        /// What follows ".zip" in a path that enters a zip file; empty when nothing does.
+        /// </summary>
+        public string ArchiveNavSuffix
+        {
+            get { return siteRow.IsArchiveNavSuffixNull() ? "" : siteRow.ArchiveNavSuffix; }
         }
     }
 }

@@ -1,19 +1,17 @@
 using System;
 using EnterpriseDT.Util.Debug;
 using EnterpriseDT.Net.FtpServer.Core;
-using EnterpriseDT.Net.FtpServer.Configuration;
 using EnterpriseDT.Net.FtpServer.Ftp;
 using EnterpriseDT.Net.FtpServer;
-using EnterpriseDT.Net.FtpServer.Plugin;
 using FtpReplies;
 using FtpServer.Commands;
 using FtpSessions;
 using SiteCommands2;
-using Ftp = EnterpriseDT.Net.FtpServer.Ftp;
 
 
 namespace App.Commands.Site
 {
+	using Ftp = EnterpriseDT.Net.FtpServer.Ftp;
 	/// <summary>
 	/// Passes the SITE arguments to the plugin command processor and returns that processor's
 	/// string result in a 200 reply.
@@ -33,7 +31,7 @@ namespace App.Commands.Site
 		{
 			log = Logger.GetLogger("SiteCommand");
 
-            m_pluginContext = new SiteCommandProcessor(new FtpServerPluginHelper(site.User));
+            m_pluginContext = new SiteCommandProcessor(site.Server.PlugInManager);
 		}
 
 		internal override FtpReply Process(FtpSession aSession, String commandString, String params_Renamed)

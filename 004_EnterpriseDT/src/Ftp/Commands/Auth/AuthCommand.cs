@@ -13,6 +13,12 @@ namespace Ftp.Commands.Auth
     /// </summary>
    class AuthCommand : FtpCommandBase
     {
+        internal AuthCommand(Site site)
+            : base(site, false, CommandState.AwaitUser, CommandState.AwaitAuth)
+        {
+            logger = Logger.GetLogger("AUTHCommand");
+        }
+
         /// <exclude/>
         /// <summary>Associated FTP command name</summary>
         private static readonly string name = "AUTH";
@@ -29,7 +35,7 @@ namespace Ftp.Commands.Auth
         {
             // AUTH is refused with 500 when FTPS is off for the site or the connection is already
             // secure, so a second AUTH cannot renegotiate.
-            if (!site.FTPConfiguration.FTPSEnabled || session.FTPConnection.IsSecure())
+            if (!site.FTPConfiguration.FTPSEnabled || session.FTPConnection.IsSecured())
             {
                 return CreateResponse(session.GetState(), FTPResponseCode.C_500_SyntaxErrorCommandUnrecognized, MessageID.ProtocolNotSupported, new object[0]);
             }
@@ -67,7 +73,7 @@ namespace Ftp.Commands.Auth
             }
             // The certificate is checked before the 234 reply, because once that reply goes out
             // the client starts the handshake and needs a certificate.
-            if (session.Site.FTPConfiguration.GetCurrentCertificate() == null)
+            if (session.Site.FTPConfiguration.GetFtpsCertificate() == null)
             {
                 logger.Error("User attempted AUTH but no certificate available");
                 return CreateResponse(session.GetState(),
@@ -77,26 +83,26 @@ namespace Ftp.Commands.Auth
             }
 
             //CONFTP-6475 fix
-            if (session.Site.FTPConfiguration.GetCurrentCertificate().GetExpirationDate() < DateTime.Now)
+            if (session.Site.FTPConfiguration.GetFtpsCertificate().GetValidUntil() < DateTime.Now)
             {
-                // An expired certificate only triggers a reload for the site. This request still
-                // goes on and returns 234 without waiting for the reload.
-                session.Site.Server.TriggerManager.CertReload(session.Site.Name);
+                // An expired certificate is reported to the triggers. This request still
+                // goes on and returns 234.
+                session.Site.Server.TriggerManager.RaiseCertificateExpired("FTPS certificate of site " + session.Site.Name + " has expired");
             }
 
             //valid AUTH command received, continue by setting protection level if required
             if (ar == ValidArg3)
             {
                 // set the protection level of the datachannel
-                session.FTPConnection.SetDataChannelProtectionLevel(ProtectionLevel.Private);
+                session.FTPConnection.SetDataProtectionLevel(ProtectionLevel.Private);
                 // Only "TLS-P" also sets the data channel to Private. "TLS", "TLS-C" and "SSL"
                 // leave the data channel protection level as it was.
-                logger.Debug("setting protection level to " + session.FTPConnection.GetDataChannelProtectionLevel());
+                logger.Debug("setting protection level to " + session.FTPConnection.GetDataProtectionLevel());
             }
             // On a listener that is not already SSL the session moves to
             // PromptForSecureConnection, so the handshake runs after this reply. Otherwise it
             // returns straight to AwaitCommand.
-            var nextState = !session.IsListenerSsl() ? CommandState.PromptForSecureConnection : CommandState.AwaitCommand;
+            var nextState = !session.FTPConnection.IsImplicitSsl() ? CommandState.PromptForSecureConnection : CommandState.AwaitCommand;
 
 
 

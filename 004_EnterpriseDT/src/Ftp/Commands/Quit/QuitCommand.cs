@@ -2,7 +2,6 @@ using EnterpriseDT.Net.Ftp;
 using EnterpriseDT.Net.FtpServer;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.Ftp;
-using EnterpriseDT.Net.FtpServer.Log;
 using EnterpriseDT.Util.Debug;
 namespace Ftp.Commands.Quit
 {
@@ -11,6 +10,11 @@ namespace Ftp.Commands.Quit
 	/// </summary>
 	internal class QuitCommand : FtpServer.Commands.FtpCommandBase
 	{
+		internal QuitCommand(Site site)
+			: base(site, false, CommandState.AwaitUser, CommandState.AwaitAuth, CommandState.PromptForSecureConnection, CommandState.AwaitPassword, CommandState.AwaitCommand, CommandState.AwaitPassiveTransfer, CommandState.AwaitActiveTransfer, CommandState.AwaitAccount, CommandState.Rename, CommandState.Transferring)
+		{
+		}
+
 		/// <summary>Logger.</summary>
 		private static Logger log = 
 			Logger.GetLogger("QuitCommand");

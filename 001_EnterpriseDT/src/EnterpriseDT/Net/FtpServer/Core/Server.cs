@@ -14,6 +14,8 @@ using System.Diagnostics;
 using ActivationKeys;
 using Messages;
 using Scheduling2;
+using Transports;
+using UserStores;
 
 #endregion
 
@@ -64,6 +66,16 @@ namespace EnterpriseDT.Net.FtpServer.Core
         private TimedEventThread            timeoutManager                  = new TimedEventThread( new LogTag( "Timeouts" ) );
         // Sites managed by this server
         private List<Site>                  sites                           = new List<Site>();
+        // Makes the configured plug-ins (custom commands, triggers)
+        private PlugIns.PlugInManager       plugInManager                   = null;
+        // Tells the configured triggers of the server's events
+        private ClusterServices.TriggerManager2 triggerManager              = null;
+        // The machine's addresses, for the local-only rule
+        private NetworkInfo                 networkInfo                     = new NetworkInfo();
+        // Finds the configuration's users and groups and works out their permissions
+        private PermissionNameResolver      userManager                     = null;
+        // The virtual file system of the configuration, as administration sees it
+        private VirtualFileSystem           fileSystem                      = null;
 
         #region Constructors
 
@@ -75,6 +87,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
         public Server( string configPath, string schemaPath = null )
         {
             configStore = new ClusterHost( configPath, schemaPath );
+            userManager = new PermissionNameResolver( this );
 
             // Subscribed for the whole application domain, so an unhandled exception on any thread
             // is logged here. The handler only logs and does not keep the process alive.
@@ -125,6 +138,8 @@ namespace EnterpriseDT.Net.FtpServer.Core
                 configDataSet = configStore.Load();
                 config = configDataSet;
                 messageTranslator = new MessageTranslator( configDataSet );
+                plugInManager = new PlugIns.PlugInManager( this, configDataSet );
+                triggerManager = new ClusterServices.TriggerManager2( plugInManager, this );
                 // Cleared first so the admin messages afterwards come only from this start: the
                 // edition error and each site's display key.
                 configDataSet.ClearServerMessages();
@@ -416,6 +431,12 @@ namespace EnterpriseDT.Net.FtpServer.Core
             return timeoutManager;
         }
 
+        // the machine's network addresses
+        internal NetworkInfo GetNetworkInfo()
+        {
+            return networkInfo;
+        }
+
         // the configuration store
         internal ClusterHost ConfigStore
         {
@@ -431,6 +452,35 @@ namespace EnterpriseDT.Net.FtpServer.Core
         internal ConfigDataSet GetConfigSet()
         {
             return config;
+        }
+
+        // the virtual file system of the configuration, for administration (each site has its own
+        // for its sessions)
+        internal VirtualFileSystem GetVirtualFileSystem()
+        {
+            if ( fileSystem == null )
+            {
+                fileSystem = new VirtualFileSystem( config, null );
+            }
+            return fileSystem;
+        }
+
+        // the users and groups of the configuration
+        internal PermissionNameResolver UserManager
+        {
+            get { return userManager; }
+        }
+
+        // the configured plug-ins
+        internal PlugIns.PlugInManager PlugInManager
+        {
+            get { return plugInManager; }
+        }
+
+        // the configured triggers
+        internal ClusterServices.TriggerManager2 TriggerManager
+        {
+            get { return triggerManager; }
         }
 
         // translates the messages of replies
@@ -508,6 +558,8 @@ namespace EnterpriseDT.Net.FtpServer.Core
             {
                 case "server":
                     return this;
+                case "filesystem":
+                    return config != null ? GetVirtualFileSystem() : null;
             }
 
             return null;

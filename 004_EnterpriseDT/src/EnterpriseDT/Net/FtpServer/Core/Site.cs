@@ -7,7 +7,10 @@ using Connections2;
 using EnterpriseDT.Net.FtpServer.Config;
 using EnterpriseDT.Util.Debug;
 using FtpConfiguration;
+using FtpServer.Connections;
 using ListenerManagement;
+using Transports;
+using UserStores;
 
 namespace EnterpriseDT.Net.FtpServer.Core
 {
@@ -23,13 +26,22 @@ namespace EnterpriseDT.Net.FtpServer.Core
         private ConfigDataSet.SiteRow siteRow;
         private Server server;
         private SiteConfigBase configuration;
+        private SiteSettings ftpConfiguration;
+        private SiteMonitor monitor = new SiteMonitor();
+        private AutoBanner autoBanner;
+        private SiteIPFilter ipFilter;
         private ListenerManager listeners = new ListenerManager();
+        private VirtualFileSystem fileSystem;
 
         internal Site(ConfigDataSet.SiteRow siteRow, Server server)
         {
             this.siteRow = siteRow;
             this.server = server;
             this.configuration = new SiteConfigBase(siteRow);
+            this.ftpConfiguration = new SiteSettings(siteRow);
+            this.autoBanner = new AutoBanner(siteRow);
+            this.ipFilter = new SiteIPFilter(siteRow);
+            this.fileSystem = new VirtualFileSystem(server.Config, this);
         }
 
         internal Server Server
@@ -61,6 +73,63 @@ namespace EnterpriseDT.Net.FtpServer.Core
         }
 
         /// <summary>
+        /// The site's FTP settings, with its pool of passive ports.
+        /// </summary>
+        internal SiteSettings FTPConfiguration
+        {
+            get { return ftpConfiguration; }
+        }
+
+        /// <summary>
+        /// The site's counters of logins and transfers.
+        /// </summary>
+        internal SiteMonitor GetMonitor()
+        {
+            return monitor;
+        }
+
+        internal AutoBanner AutoBanner
+        {
+            get { return autoBanner; }
+        }
+
+        /// <summary>
+        /// The TLS versions the site's servers speak: every version the SSL library knows.
+        /// </summary>
+        internal EnterpriseDT.Mentalis.Security.Ssl.SecureProtocol GetServerFactory()
+        {
+            EnterpriseDT.Mentalis.Security.Ssl.SecureProtocol protocols = EnterpriseDT.Mentalis.Security.Ssl.SecureProtocol.None;
+            foreach (SslVersions.SslVersion version in SslVersions.SslVersion.All)
+                protocols |= (EnterpriseDT.Mentalis.Security.Ssl.SecureProtocol)version.ID;
+            return protocols;
+        }
+
+        /// <summary>
+        /// The site's certificates, from which a TLS connection picks one for its local address.
+        /// </summary>
+        internal EnterpriseDT.Mentalis.Security.Certificates.CertificateStore GetCertificates()
+        {
+            EnterpriseDT.Mentalis.Security.Certificates.CertificateStore store = new EnterpriseDT.Mentalis.Security.Certificates.CertificateStore();
+            Endpoints.RemoteEndpoint certificate = ftpConfiguration.GetFtpsCertificate();
+            if (certificate != null)
+                store.Add(certificate);
+            return store;
+        }
+
+        internal SiteIPFilter IPFilter
+        {
+            get { return ipFilter; }
+        }
+
+        /// <summary>
+        /// Whether the site's row has been deleted from the configuration.
+        /// </summary>
+        internal bool IsDeleted
+        {
+            get { return siteRow.RowState == System.Data.DataRowState.Deleted || siteRow.RowState == System.Data.DataRowState.Detached; }
+        }
+
+        /// <summary>
         /// A system site (such as the admin site) runs even in restricted mode.
         /// </summary>
         internal bool IsSystemSite
@@ -75,6 +144,19 @@ namespace EnterpriseDT.Net.FtpServer.Core
         internal bool AllowRemoteAdmin()
         {
             return siteRow.AllowRemoteAdmin;
+        }
+
+        /// <summary>
+        /// The site's virtual file system.
+        /// </summary>
+        internal VirtualFileSystem FileSystem
+        {
+            get { return fileSystem; }
+        }
+
+        internal PermissionNameResolver UserManager
+        {
+            get { return server.UserManager; }
         }
 
         internal ListenerManager GetListeners()
@@ -119,6 +201,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
         internal void Stop()
         {
             listeners.StopListeners();
+            fileSystem.Dispose();
             log.Info("Site {0} stopped", Name);
         }
 
@@ -134,6 +217,24 @@ namespace EnterpriseDT.Net.FtpServer.Core
         internal int CountActiveSessions()
         {
             return listeners.GetConnectionCount();
+        }
+
+        /// <summary>
+        /// The number of the site's sessions logged in as the user with the given key.
+        /// </summary>
+        internal int CountUserSessions(string userKey)
+        {
+            int count = 0;
+            foreach (Listener listener in listeners)
+            {
+                foreach (ConnectionBase connection in listener.GetConnections())
+                {
+                    if (connection.Session != null && connection.Session.IsLoggedIn() && connection.Session.User != null &&
+                        connection.Session.User.GetKey() == userKey)
+                        count++;
+                }
+            }
+            return count;
         }
 
         /// <summary>
@@ -158,6 +259,8 @@ namespace EnterpriseDT.Net.FtpServer.Core
         {
             switch (listener.Protocol)
             {
+                case ConnectionContext.FTPProtocolName:
+                    return new FtpConnection(this, listener, socket, true, logTag);
                 default:
                     throw new ServerException("No connection for protocol {0}", listener.Protocol);
             }
