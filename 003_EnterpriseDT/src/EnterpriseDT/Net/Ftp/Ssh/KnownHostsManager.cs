@@ -7,7 +7,6 @@ using System.Drawing.Design;
 using EnterpriseDT.Net.Ssh.Tallelio.PKI;
 using EnterpriseDT.Util.Debug;
 using SshAlgorithmNames;
-using PublicKeyReaders;
 
 namespace EnterpriseDT.Net.Ftp.Ssh
 {
@@ -16,7 +15,7 @@ namespace EnterpriseDT.Net.Ftp.Ssh
 	/// </summary>
 	public class KnownHostsManager 
 	{
-		private PublicKeyReader publicKeyReader = new PublicKeyReader();
+		private PublicKeyFactory publicKeyReader = new PublicKeyFactory();
 		private static char[] hostSeperator = new char[] {','};
 		private static Logger log = Logger.GetLogger("KnownHostsManager");
 		private string knownHostsFile;
@@ -95,13 +94,13 @@ namespace EnterpriseDT.Net.Ftp.Ssh
 								{
 									// Write out the host, the key type and the encoded key
 									// Create a buffer containing the key type + the key
-									PacketWriter u = new PacketWriter();
+									EnterpriseDT.Net.Ssh.Tallelio.SSHC.SshDataWriter u = new EnterpriseDT.Net.Ssh.Tallelio.SSHC.SshDataWriter();
 									// The blob is the type name followed by the OpenSSH key form,
 									// Base64-encoded as the third field of the line. This is the
 									// field processLine decodes back.
 									u.WriteString(type);
-									key.WriteOpenSSH(u);
-									string sOut = System.Text.Encoding.ASCII.GetString(Base64Codec.Encode(u.GetBytes()));
+									key.WriteKeyBody(u);
+									string sOut = System.Text.Encoding.ASCII.GetString(Base64Codec.Encode(u.ToByteArray()));
 
 									writer.Write(host); // Host
 									writer.Write(" ");
@@ -214,7 +213,7 @@ namespace EnterpriseDT.Net.Ftp.Ssh
 		/// <param name="line">The line holding the hosts, the key type and the encoded key.</param>
 		private void processLine(string line)
 		{
-			string[] args = FieldSplitter.Split(line);
+			string[] args = App.Text.WhitespaceSplitter.SplitWords(line);
 			// A line needs exactly host list, type and encoded key. A fourth field, such as a
 			// trailing comment, makes the whole load fail.
 			if (args.Length != 3) 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using EnterpriseDT.Net.Proxy;
+using EnterpriseDT.Net.Ssh;
 using EnterpriseDT.Util.Debug;
 using EnterpriseDT.Util.Socks;
 
