@@ -436,25 +436,76 @@ namespace Tests
   }
 
   /// <summary>
-  /// A server whose site lists folders in the Windows format and bans an address after two
-  /// failed logins.
+  /// A server whose site lists folders in the Windows format and holds the test user to a
+  /// quota of 100 bytes.
   /// </summary>
   public class FtpWindowsSiteFixture : FtpServerFixture
   {
     public FtpWindowsSiteFixture()
-      : base("UPDATE [Site] SET ListingFormatID='WINDOWS', AutoBanTriggerCount=2;")
+      : base("UPDATE [Site] SET ListingFormatID='WINDOWS'; UPDATE [User] SET QuotaStorage=100 WHERE UserName='test';")
     {
     }
   }
 
   /// <summary>
-  /// Job S1 (login, failed logins, auto-ban) and the Windows listing format.
+  /// The site's listing format and the user's quota (jobs S2 and S4).
   /// </summary>
-  public class FtpLoginTests : IClassFixture<FtpWindowsSiteFixture>
+  public class FtpSiteSettingsTests : IClassFixture<FtpWindowsSiteFixture>
   {
     private FtpWindowsSiteFixture server;
 
-    public FtpLoginTests(FtpWindowsSiteFixture server)
+    public FtpSiteSettingsTests(FtpWindowsSiteFixture server)
+    {
+      this.server = server;
+    }
+
+    [Fact]
+    public void ListingFollowsTheSitesWindowsFormat()
+    {
+      File.WriteAllText(Path.Combine(server.UserDir, "w.txt"), "12345");
+      Directory.CreateDirectory(Path.Combine(server.UserDir, "wdir"));
+      using (FtpTestClient ftp = server.Connect())
+      {
+        Assert.Equal(230, ftp.Login());
+        string reply;
+        string list = Encoding.UTF8.GetString(ftp.Retrieve("LIST", out reply));
+        Assert.Matches(@"(?m)^\d\d-\d\d-\d\d  \d\d:\d\d[AP]M {20}5 w\.txt\r$", list);
+        Assert.Matches(@"(?m)^\d\d-\d\d-\d\d  \d\d:\d\d[AP]M {7}<DIR> {9} wdir\r$", list);
+      }
+    }
+
+    [Fact]
+    public void UploadBeyondTheQuotaIsRefused()
+    {
+      using (FtpTestClient ftp = server.Connect())
+      {
+        Assert.Equal(230, ftp.Login());
+        Assert.Equal(226, FtpTestClient.Code(ftp.Store("STOR q1.bin", new byte[60])));
+        Assert.Equal("552 Storage quota of 100 bytes reached", ftp.Store("STOR q2.bin", new byte[60]));
+        Assert.Equal(0, new FileInfo(Path.Combine(server.UserDir, "q2.bin")).Length);
+      }
+    }
+  }
+
+  /// <summary>
+  /// A server that bans an address after two failed logins.
+  /// </summary>
+  public class FtpAutoBanFixture : FtpServerFixture
+  {
+    public FtpAutoBanFixture()
+      : base("UPDATE [Site] SET AutoBanTriggerCount=2;")
+    {
+    }
+  }
+
+  /// <summary>
+  /// Job S1: login, failed logins and auto-ban.
+  /// </summary>
+  public class FtpLoginTests : IClassFixture<FtpAutoBanFixture>
+  {
+    private FtpAutoBanFixture server;
+
+    public FtpLoginTests(FtpAutoBanFixture server)
     {
       this.server = server;
     }
@@ -462,16 +513,11 @@ namespace Tests
     [Fact]
     public void LoginRefusesAWrongPasswordAndBansAfterRepeatedFailures()
     {
-      File.WriteAllText(Path.Combine(server.UserDir, "w.txt"), "12345");
       using (FtpTestClient ftp = server.Connect())
       {
         Assert.Equal("331 Password required for test", ftp.Send("USER test"));
         Assert.Equal("530 Login incorrect", ftp.Send("PASS wrong"));
         Assert.Equal(230, ftp.Login());
-        // the site's listing format
-        string reply;
-        string list = Encoding.UTF8.GetString(ftp.Retrieve("LIST", out reply));
-        Assert.Matches(@"(?m)^\d\d-\d\d-\d\d  \d\d:\d\d[AP]M {20}5 w\.txt\r$", list);
       }
       using (FtpTestClient ftp = server.Connect())
       {
