@@ -225,3 +225,57 @@ namespace Tests
     }
   }
 }
+
+namespace Tests
+{
+  /// <summary>
+  /// The console server from the shipped configuration with more users, all but one refused at
+  /// login, each for another reason.
+  /// </summary>
+  public class FtpUserRulesFixture : FtpServerFixture
+  {
+    public FtpUserRulesFixture()
+      : base(
+        "INSERT INTO [User] ([UserID], [UserName], [AuthenticationTypeID], [Enabled], [ExpiryDate], [PasswordHash]) VALUES " +
+        "('a3b2c1d0-0000-4000-8000-000000000611', 'disabled', 'SERVER', 0, NULL, '5DFCEF7B4F5CAE9EB9315CB3BDAF68C3')," +
+        "('a3b2c1d0-0000-4000-8000-000000000612', 'expired', 'SERVER', 1, '2020-01-01 00:00:00', '6BA084490C1C797AF9F8DD98CFBC7743')," +
+        "('a3b2c1d0-0000-4000-8000-000000000613', 'elsewhere', 'SERVER', 1, NULL, '0E58B7D5BF2BD34A76963EB831FDC4EA')," +
+        "('a3b2c1d0-0000-4000-8000-000000000614', 'valid', 'SERVER', 1, NULL, '773E5DE77B95F4EE4637521EB2B03821');" +
+        "INSERT INTO [SiteUser] ([SiteID], [UserID], [NodeID], [Enabled]) VALUES " +
+        "('a3b2c1d0-0000-4000-8000-000000000011', 'a3b2c1d0-0000-4000-8000-000000000611', 'a3b2c1d0-0000-4000-8000-000000000101', 1)," +
+        "('a3b2c1d0-0000-4000-8000-000000000011', 'a3b2c1d0-0000-4000-8000-000000000612', 'a3b2c1d0-0000-4000-8000-000000000101', 1)," +
+        "('a3b2c1d0-0000-4000-8000-000000000011', 'a3b2c1d0-0000-4000-8000-000000000613', 'a3b2c1d0-0000-4000-8000-000000000101', 0)," +
+        "('a3b2c1d0-0000-4000-8000-000000000011', 'a3b2c1d0-0000-4000-8000-000000000614', 'a3b2c1d0-0000-4000-8000-000000000101', 1);")
+    {
+    }
+  }
+
+  /// <summary>
+  /// Job S1: logins are checked against the site's users.
+  /// </summary>
+  public class FtpUserRulesTests : IClassFixture<FtpUserRulesFixture>
+  {
+    private FtpUserRulesFixture server;
+
+    public FtpUserRulesTests(FtpUserRulesFixture server)
+    {
+      this.server = server;
+    }
+
+    [Fact]
+    public void OnlyEnabledUnexpiredUsersOfTheSiteLogIn()
+    {
+      // every added user's password is "pass", hashed with the user's own ID
+      foreach (string user in new[] { "disabled", "expired", "elsewhere", "nobody" })
+        using (FtpTestClient ftp = server.Connect())
+          Assert.Equal(530, ftp.Login(user, "pass"));
+      using (FtpTestClient ftp = server.Connect())
+        Assert.Equal(230, ftp.Login("valid", "pass"));
+      using (FtpTestClient ftp = server.Connect())
+      {
+        Assert.Equal(230, ftp.Login("admin", "admin"));
+        Assert.Equal("257 \"/Home\" is current directory", ftp.Send("PWD"));
+      }
+    }
+  }
+}
