@@ -20,26 +20,118 @@ INSERT INTO [AuthorizationType] ([AuthorizationTypeID], [Name], [IsDefault], [Cr
 INSERT INTO [AuthorizationType] ([AuthorizationTypeID], [Name], [IsDefault], [CreatedTime], [ModifiedTime]) VALUES ('WINDOWS', 'Windows', 0, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 
 -- Sites: the admin site (SFTP, for the manager) and the file-transfer site.
+-- Each site has its SSH host keys (RSA and DSA), made by the code's key generation (RsaKeyGenerator,
+-- DsaKeyGenerator) and kept as PEM encrypted with SecretProvider's passphrase.
 INSERT INTO [Site] ([SiteID], [Name], [Enabled], [System], [PortFTP], [PortFTPSImplicit], [PortSFTP], [PortHTTP], [PortHTTPS],
   [FTPEnabled], [FTPSEnabled], [FTPSImplicitEnabled], [FTPSVerifyClient], [SFTPEnabled], [SCPEnabled], [HTTPEnabled], [HTTPSEnabled],
   [WelcomeMessage], [MaxLoginAttempts], [TimeoutLogin], [TimeoutIdle], [TimeoutStalled], [TimeoutPassiveWait], [PASVPortMin], [PASVPortMax],
   [DefaultCulture], [ListingFormatID], [DefaultHomeDirID], [DefaultWindowsUserEnabled], [HomeDirIsRoot],
-  [AutoBanTriggerCount], [AutoBanTriggerPeriod], [AutoBanDuration], [CreatedTime], [ModifiedTime])
+  [AutoBanTriggerCount], [AutoBanTriggerPeriod], [AutoBanDuration], [CreatedTime], [ModifiedTime], [SSHKeyPairRSA], [SSHKeyPairDSA])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000010', 'Admin', 1, 1, 0, 0, 14983, 0, 0,
   0, 0, 0, 0, 1, 0, 0, 0,
   'Administration', 3, 60000, 600000, 60000, 60000, 0, 0,
   'en', 'UNIX', 'a3b2c1d0-0000-4000-8000-000000000101', 0, 0,
-  10, 60000, 600000, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+  10, 60000, 600000, '2026-01-01 00:00:00', '2026-01-01 00:00:00',
+  CAST('-----BEGIN RSA PRIVATE KEY-----
+Proc-Type: 4,ENCRYPTED
+DEK-Info: DES-EDE3-CBC,8657A83991ABDF05
+
+nbJhJeA7PZRrzcFFv84hV9AdJX4a/oApUttdgyd7K0d+UV9xnacJSK4xWeGfl63w
+FbJgBs+XcxmCEjJdblWGwI0DyHm9wS7n0B9b3vbYF0flNb7DylKI3id3kj2yPERQ
+aTgOH4y5t2fNTf5FB7sHh4rMT2JDMw0/VhjqRdgePwjQCiONq1pR/TWMX52dUVYU
+xA9TW9UJBgh039OllryldM8W9/xHMB0aR0a7GziMzTYCwESy1lEsQfxd3hLrhTEv
+qtuZ9gkhjWKYtgNgYOO+yhHjvPUYCgRJW+XtuP/I8k9Q3/Nm3bZFxhfzGb5jYtdy
+ZJ1sdbv7M7xE8hVfHfcsBQQY/hjACJmAtr5tMNkQ3yErWq33rn4cOq2cJvfFtCVw
+P4zGbkzQBK5m2FhFXs3yIiy87+QLGzTdefybhVGfAepGFwFVPPrdDx/1hbmbXd6a
+Dbfyn6jiOL+JpXS21nxgF+vSwVZVvj/SVDyP7lSut165lGpdm//mOZFIUe853XLd
+Z/vb472lysqqoV0E9+tfGIwSGaZRK4tK7+Vj/URISUT3dRBAup6oqMIwB2nhHhgU
+tz84C7UpgvznbC3yb3/mRmfCZ7wcJ2eyQl6ZYwhKNTh+zRA0q+CT5PUbQlHounJy
+FsV4POsi6hk6NCEMfMp4T7HFWpWJVVQ8yXp4NhmlF6i/b1YPBJZKgVLyWM2coDNe
+ZA1eFJgxD44AiANCUhB3zHnZt+UWEnWCEV/2OiI5JLUCvzKVLWcYjHOaIVFDbp1e
+RZ+XoyadDZyZqCl3UIoczS+yadkfeD0RuG7jM62ewkJgxZqUFoxOVv/mEnBUsP5M
+XQ4oJJ/9ifJ/ypfVyvxAjq0Ma6Sgqn3rVAiTtlP7K4kqZ46suCNMbC0TiDdscXoo
+vLeUpjBA29qWfnhRF9E4hXsQaW3zUmstxOnbRB6U9bmrvwhqcEdGOlcdogSVnqd/
+pwy+MYMgIQdg8H1nrohb0OCCA5vGB7F+3uiXGZksQrOkol+K3dob6NUpK1PpFoKE
+cJUcvJKbGg4LlX8+144el7LTmj2OJfemTW+lW7pKPmUILqBelsg0wE/LbTKTgbdQ
+7unEecBbKICjxwv5Ri4KSRrUUq+0MEBHXv9+kVYFJa3E35c5ny+8znCfdEsxyfbC
+SDQloqsFgahVzNXcn39tpeeS/DYPyWvzLxLEcexslE3UNuagQ/6dUy7F7yp50RxT
+bqjQRKYHtIv194wsM2/W/YP5olNZW89kCH6ZV6tGnkQCtIkCtiFnV+PGaiux+8wG
+TaSm35q/zXGbXVCf/fBDGhVH6oDcot6vWL/VYGXEsz4feqpU/XMjj6TdEq66y2L8
+zqmCc/UbJ925ZfmDNeb1kTNJvTPUYXYCx3xyHtZu0WRRVJ7cQn/b8ckjddcK/dA7
+b6B+zWgpSke6r28lEyThprEJOXHJNkxh/AFADtaH1GAymRknW/yUmCr2MEy+qUec
+puc10xBFXPEUo/Mw1AYtbx+lzejtcYdQ9LBo5iYt+mURm3B5CVTwzJQSHOWQyg+8
+/q0fGByops2ncszvzyOIniumNQgV71aAMmRGS+maA0EgFTIALM4Irg==
+-----END RSA PRIVATE KEY-----' AS BLOB),
+  CAST('-----BEGIN DSA PRIVATE KEY-----
+Proc-Type: 4,ENCRYPTED
+DEK-Info: DES-EDE3-CBC,70EF37734752FB8D
+
+vPvAp3mzOmwdaUYl196YYgrsyrlmXqL8QTl76KqgLmEQerbPtdegBs5MxZMKMPXP
+nVWY5+8NKmuUtV3iyP5kly2Sre18yYmCmMNw7sUlfdIymvF7Yo1ncLjVoNhJcee4
+j9+8+oFODlDMosUg+WAy7yFCMWkh5yIJC9jaiQ+iu7O6JLJz/UhTZJVFf0E6Q5Jt
+PziwXpPd4JNSzlBrP1G5xQtSfVvCIFJSRfxINfB6axO2UXApHTTuPW+KgkKd3NgP
+RHT1SKHYU2M0QN9Yy1HGxOrHyhktFZH1ovd/X2p1/YrsI9lsZBl4Mw0dlztxcb4L
+nQkEVTioqHJfTnCv/bKBv1xbJKRYXQ6if6wZX2Z6oG9nR9jKonrpvo587EnGoLsR
+B9cJO+W+A0sJ+xR9A+cE8RTogZhn8MJuzR/75wdn6+PZHiR1hbEMNqu/27zCJLJv
+cCTODPiFeRX6gyvuN+cgzEfwvu4jTiJJn0s4QD/6LloDo/0bVWHb82CDDRHrD+/g
+EXuwebCvzXsgRPyjb6xS/5t3YBbZyBgpDhp3sc5sktd7cSM1MEjW1vDsL6QJ5jGQ
+CR2pv7ooWfTX2u1ok+ARbQ==
+-----END DSA PRIVATE KEY-----' AS BLOB));
 INSERT INTO [Site] ([SiteID], [Name], [Enabled], [System], [PortFTP], [PortFTPSImplicit], [PortSFTP], [PortHTTP], [PortHTTPS],
   [FTPEnabled], [FTPSEnabled], [FTPSImplicitEnabled], [FTPSVerifyClient], [SFTPEnabled], [SCPEnabled], [HTTPEnabled], [HTTPSEnabled],
   [WelcomeMessage], [MaxLoginAttempts], [TimeoutLogin], [TimeoutIdle], [TimeoutStalled], [TimeoutPassiveWait], [PASVPortMin], [PASVPortMax],
   [DefaultCulture], [ListingFormatID], [DefaultHomeDirID], [DefaultWindowsUserEnabled], [HomeDirIsRoot],
-  [AutoBanTriggerCount], [AutoBanTriggerPeriod], [AutoBanDuration], [CreatedTime], [ModifiedTime])
+  [AutoBanTriggerCount], [AutoBanTriggerPeriod], [AutoBanDuration], [CreatedTime], [ModifiedTime], [SSHKeyPairRSA], [SSHKeyPairDSA])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000011', 'Default Site', 1, 0, 2121, 9990, 2222, 8080, 8443,
   1, 1, 0, 0, 1, 1, 1, 0,
   'Welcome', 3, 60000, 600000, 60000, 60000, 50000, 50100,
   'en', 'UNIX', 'a3b2c1d0-0000-4000-8000-000000000101', 0, 0,
-  10, 60000, 600000, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+  10, 60000, 600000, '2026-01-01 00:00:00', '2026-01-01 00:00:00',
+  CAST('-----BEGIN RSA PRIVATE KEY-----
+Proc-Type: 4,ENCRYPTED
+DEK-Info: DES-EDE3-CBC,AFC9D3FAE4B801E8
+
+1gF9izucVdrRhcLydOI0N0d5M6hJmSzBq33qDQwddRDmir/BG1b/B9KJHf3hgXKw
+6ibYXjmMdrpp5yqyIEFwXqKWqfleZsGGSIlwbxSsxmEgcgFgGqq21R+WLWuKp3CD
+3ldx0Iq2VRw1y8nWXS0/teF/t6pz6Slrb/Ldi6VWg/WfbOskOJb97bdhO2ouTmhC
+UTjhyjV4OvOtmWyN7X+5MlAEdrm4mFKIiWexQdeE9WJ0vpx8h3r+S7Bp24BmLEX2
+4jNeYJkyFZOdjR5olPqDwEEYOOT1l43Xz8tt8E3cDmR0SExyZ0JgpuTBJDzduFjp
+Ntwtt32F0RVkNy+KnIkKeb7gpZkrkzdIQRqYdHkSyW6Gapn3EaykqkobUuwhb7g8
+lhVmqaigmr/6c5W3NIMmBrIAzyVzteWCzFBy2fcKr0snMVO2UnCnjCIZu87xYRCJ
+gv6Hj5+e9e5MfDNusmcw+PJ/AG5Ldf+4HdBFxZ9H7xHHm930XpQ0tfibLF+y1Yx3
+moT6w6IjrPc7hl8/b+S8EaP71mRW80XBNk39bo+WwCx+xKmVG+iGBTYkyG5G/ZTu
+gVlkMmGmcYQU/wzSn++iJAH3+xrTpnuURMfbWohbULq18tzJpWUpVSWENb+wzQjx
+xX7JsL2I2cMpoPkPoDdFVTnOFh4Fs5++5mdBZtJXv16Rle2H8el8VUTidUTvKN/7
+q3dzyOQZLYuTE0y9ZNTtvkFJ31Z7UuFTA2q/LcXMmFXoRe0qx1+x1bz1OMZIowCH
+XkA43ATtrVlBwxA/7x9a2klkygU7aIqlktM8WWyqXHKgfcWroh8QaDxSBaa6RzGz
+BsAis2h4TB2PCHKUD+8OcsfDm1OVIW4Udkq8PB9VT0F1QZOUFl8lRXY6sLXeQp8P
+wRwoOdAqPnYY0CjQYW10jfPe5jb6C63Dgf/BTsqlKPWlgn+RN+mPZkjbhO2v4kXa
+l/3emzohj9hZJKSptk6LUfD+n9mWW4BqVE2HQjW/+lx+GSMmNbuKBhLMO7zz/pK9
+3l/DzA3g0IpzJtvDuK3/DMKVtQV4/D0rZDzsMrQkPCZG734UKtVNinL2A9IlkIXJ
+sYm1s0iCY6NojSw+04tMKiwgkJAEQH62aCZnxpwjOqR0761iFm23LbKJMZopKBD/
+UF8X/NKRxiy7Tcm19O2m57+/a4fHGl0f3+P9sf9DNDDmqP2GHuzImVZ21RZv07Oo
+567ZOMmosIknDceQOWGaTn5jXokhUy79+h6mBjjPZ1nkwaitpU4POzqfLK44WaUM
+3UhkzcgWFhZJc3YGAL+HkBcENbyI6muxzogGFh+Ouzb7J+78WJbkJDCvBa1skHlZ
+XtE3NhYwnaltBq1PdISoSdCfaVmn5tZRUW4qFdsZJWjhugcsHOSTQA/U7J1D8YQh
+Hp5rVW1mCQC/15ABUPSo8cu/66L98X/CuGB8bvvieKmekPZk9zcTuVZNHJO3nWbM
+D8zPdryQLg9iy+7Dpz9oHx2f7UJEDZh8xvNlIDu7wqeKoKv/sA7F0B5AHQKnOpDI
+nS56cPttmDGI0xrrnXBeMH0EQgG5B3+mRvK2LVZUdRfO9PSkgpmqvipwW4/vGago
+-----END RSA PRIVATE KEY-----' AS BLOB),
+  CAST('-----BEGIN DSA PRIVATE KEY-----
+Proc-Type: 4,ENCRYPTED
+DEK-Info: DES-EDE3-CBC,7C9349366CC57930
+
+Y/nz8pJUNhJvqZBeYEdiqwivVCMJcu7O1s+vvH8SP1wKFBLnwTCrFUGEuU7Q+nMM
+Ej9v/57P74qDCV4MB7WKaHV0GOZ0Iu5/6V78BQF/y4aNUbqnTDNJn6RB8UpuwO5g
+JytLnhGsLnjTh+8MEIcxObUJap9B5jSyI6ja4WRFswdFdcdTsPt2uiY0MVeA9Fxy
+OoLyimhmxx+Qe6+44cq6vidHu5gAmXxobM1oLZ5HJMfWRomWORs/kwYL/279rKWu
+lV6C7DYxZxUMxmjhl8RMGQSBcNSavL/wBoZleffDE4sJcAVcvt8eYHnUMYn4wHUf
+pGVQb++Cr3/nNR6a73548g3Mgbb2iNDBXN9zfHrNJJLsoKNK2qVry+eCzxXXBHih
+kWpfihDgPGo1rwXkvpWPsCmS+PA8WIGftz15zp48UJpQGCV1DaI/+iBptX+ZPOzi
+z8EXDIaEjRc+mmVozIpF6mtUWydHBAWrsWZ3Zjbs2frpp1zi5l7Hdadb8Z6GZlZt
+4KZMzm7iAtsYJ4CocxjiPHB24b1tsRA89yU4dd0DVEusLKP+6y+5EqoSKgJb1ScR
+6H5m7PhP/Cd7wP6q2YBOxQ==
+-----END DSA PRIVATE KEY-----' AS BLOB));
 INSERT INTO [ServerSite] ([ServerID], [SiteID], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000001', 'a3b2c1d0-0000-4000-8000-000000000010', '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [ServerSite] ([ServerID], [SiteID], [CreatedTime], [ModifiedTime])

@@ -270,6 +270,8 @@ CREATE TABLE [Site] (
   [RedirectPassiveIPSecureOnly] BOOLEAN NOT NULL DEFAULT 0,
   [ArchiveNavEnabled] BOOLEAN NOT NULL DEFAULT 0,
   [ArchiveNavSuffix] TEXT,
+  [SSHTerminalEnabled] BOOLEAN NOT NULL DEFAULT 1,
+  [SSHForwardingEnabled] BOOLEAN NOT NULL DEFAULT 1,
   PRIMARY KEY ([SiteID])
 );
 

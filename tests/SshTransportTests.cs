@@ -34,7 +34,7 @@ namespace Tests
       public bool IsServer { get { return Server; } }
       public ClientInfo Versions { get { return Info; } }
       public KeyPair GetHostKey(PublicKeyAlgorithm algorithm) { return HostKey.Algorithm == algorithm ? HostKey : null; }
-      public bool AcceptHostKey(PublicKey key) { SeenHostKey = key; return true; }
+      public bool AcceptHostKey(ConnectionInfos.ConnectionInfo2 info) { SeenHostKey = info.GetPublicKey(); return true; }
 
       public void Send(byte[] payload)
       {
@@ -111,7 +111,7 @@ namespace Tests
         parameters.SetMACAlgorithms(new[] { mac });
         parameters.SetCompressionAlgorithms(new[] { compression });
         side.Transport = new SshTransport(side);
-        side.Kex = new KeyExchange(side, parameters, null);
+        side.Kex = new KeyExchange(side, parameters, side.AcceptHostKey);
       }
       server.Kex.Start();
       client.Kex.Start();

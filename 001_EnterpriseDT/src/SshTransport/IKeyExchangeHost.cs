@@ -30,9 +30,4 @@ internal interface IKeyExchangeHost
 	/// The server's key pair of an algorithm (server side).
 	/// </summary>
 	KeyPair GetHostKey(PublicKeyAlgorithm algorithm);
-
-	/// <summary>
-	/// Whether the client accepts the server's host key (client side).
-	/// </summary>
-	bool AcceptHostKey(PublicKey hostKey);
 }

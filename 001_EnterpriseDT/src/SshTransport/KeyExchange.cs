@@ -370,7 +370,7 @@ internal partial class KeyExchange
 			if (hostKey == null || hostKey.Algorithm != hostKeyAlgorithm)
 				throw new SSHException("Host key of unexpected algorithm");
 			VerifyHostSignature(hostKey, signature);
-			if (!host.AcceptHostKey(hostKey))
+			if (hostKeyFilter != null && !hostKeyFilter(new ConnectionInfos.ConnectionInfo2(hostKey, host.Versions.ServerVersion)))
 				throw new SSHException("Host key was not accepted");
 			if (sessionId == null)
 				sessionId = exchangeHash;

@@ -1,5 +1,4 @@
 using System;
-using Org.Mentalis.Security.Cryptography;
 using EnterpriseDT.Net.Ssh;
 using EnterpriseDT.Net.Ssh.Tallelio.SSHC;
 using EnterpriseDT.Util.Debug;

@@ -27,7 +27,7 @@ namespace CommandHelp {
             StringBuilder text = new StringBuilder();
             List<string> names = new List<string>();
             foreach (ShellCommand command in Commands.Values) {
-                foreach (String alias in command.Aliases()) {
+                foreach (String alias in command.Aliases) {
                     if (!names.Contains(alias)) {
                         names.Add(alias);
                     }
@@ -54,13 +54,13 @@ namespace CommandHelp {
                 text.Append("\t");
                 string description = "";
                 if (Commands.ContainsKey(commandName)) {
-                    description = Commands[commandName].Description();
+                    description = Commands[commandName].Description;
                 } else if (siteCommandsByName.ContainsKey(commandName)) {
                     description = siteCommandsByName[commandName].GetHelpText();
                 }
 
                 text.Append(description);
-                text.Append(Terminal.GetNewLine());
+                text.Append(GetNewLine());
             }
 
             return text.ToString();
@@ -86,16 +86,16 @@ namespace CommandHelp {
             StringBuilder help = new StringBuilder();
             if (Commands.ContainsKey(command)) {
                 ShellCommand shellCommand = Commands[command];
-                help.Append(shellCommand.Usage());
-                help.Append(Terminal.GetNewLine());
+                help.Append(shellCommand.Usage);
+                help.Append(GetNewLine());
             } else {
                 string siteHelp = GetSiteCommandHelp(command);
                 if (siteHelp != null) {
                     help.Append(siteHelp);
-                    help.Append(Terminal.GetNewLine());
+                    help.Append(GetNewLine());
                 } else {
                     help.Append("Unknown command '" + command + "'");
-                    help.Append(Terminal.GetNewLine());
+                    help.Append(GetNewLine());
                 }
             }
 

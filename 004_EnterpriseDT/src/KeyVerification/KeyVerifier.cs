@@ -58,7 +58,7 @@ namespace KeyVerification
 			// checking against all keys starts here
 			foreach(RsaKey key in PK){
 				try{
-					key.pmZ1ZXymV3G(pubkeydata, (new SHA1CryptoServiceProvider()).ComputeHash(serviceName));
+					key.Verify(pubkeydata, (new SHA1CryptoServiceProvider()).ComputeHash(serviceName));
 					ok = true;
 				}
 				catch(Exception e){
@@ -75,7 +75,7 @@ namespace KeyVerification
 		internal static void VerifyRsaKey(RsaKey PK, byte[] serviceName, byte[] pubkeydata)
 		{
 			pubkeydata = KeyVerifier.ReduceBytes(pubkeydata, PublicKeyAlgorithm.RSA, 128);
-			PK.pmZ1ZXymV3G(pubkeydata, new SHA1CryptoServiceProvider().ComputeHash(serviceName));
+			PK.Verify(pubkeydata, new SHA1CryptoServiceProvider().ComputeHash(serviceName));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -85,7 +85,7 @@ namespace KeyVerification
 				SSH2DataReader reader = new SSH2DataReader(pubkeydata);
 				string s = System.Text.Encoding.ASCII.GetString(reader.ReadString());
                 // Rejects a signature produced by the other algorithm before any key is tried.
-                if (AlgorithmValidator.N651ptNvbpU(s) != alg) throw new VerifyException("Algorithm mismatch (expected " + alg + ")");
+                if (AlgorithmValidator.ParsePublicKeyAlgorithm(s) != alg) throw new VerifyException("Algorithm mismatch (expected " + alg + ")");
 				return reader.ReadString();
 			}
 			return pubkeydata;

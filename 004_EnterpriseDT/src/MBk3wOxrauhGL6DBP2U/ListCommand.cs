@@ -15,19 +15,19 @@ namespace MBk3wOxrauhGL6DBP2U
 		private static readonly string DateFormat = "yyyy'-'MM'-'dd' 'HH':'mm";
 		private static string[] aliases =new string[] {"ls", "dir"};
 		
-		internal override string[] Aliases()
+		internal override string[] Aliases
 		{
-			return aliases;
+			get { return aliases; }
 		}
 
-		internal override string Description()
+		internal override string Description
 		{
-			return "list directory";
+			get { return "list directory"; }
 		}
 
-		internal override string Usage()
+		internal override string Usage
 		{
-			return "ls [directory]\n\nList the contents of the current directory or the supplied directory";
+			get { return "ls [directory]\n\nList the contents of the current directory or the supplied directory"; }
 		}
 
 		/// <summary>
@@ -40,16 +40,16 @@ namespace MBk3wOxrauhGL6DBP2U
 			string path = "";
 			try
 			{
-				Directories2.VirtualFile virtualDirectory = session.hrFKz9WsAd();
+				Directories2.VirtualFile virtualDirectory = session.GetCurrentWorkingDirectory();
                 System.Text.StringBuilder fileInfo = null;
 
 				// An empty path is passed on as it is when there are no arguments.
 				path = GetArguments(commandLine);
 
-				virtualDirectory = session.p0EKQtk7hB(path);
+				virtualDirectory = session.GetVirtualFile(path);
 
 				// info about the current directory
-				VirtualFileInfo vfile = virtualDirectory.auWqjqexKH(session);
+				VirtualFileInfo vfile = virtualDirectory.GetFileInfo(session);
                 fileInfo = new System.Text.StringBuilder(
 					FormatListing(vfile, session ));
                 fileInfo.Append(shell.GetNewLine());
@@ -58,8 +58,8 @@ namespace MBk3wOxrauhGL6DBP2U
 				// info about the parent directory
 				try
 				{
-					Directories2.VirtualFile parentDirectory = virtualDirectory.adItzo9BKj(session);
-					vfile = parentDirectory.auWqjqexKH(session);
+					Directories2.VirtualFile parentDirectory = virtualDirectory.GetParent(session);
+					vfile = parentDirectory.GetFileInfo(session);
 					// The name is replaced on the info returned for the parent so the row prints
 					// as "..".
 					vfile.Name = "..";
@@ -73,14 +73,14 @@ namespace MBk3wOxrauhGL6DBP2U
 				catch(Exception e)
 				{
 					log.Debug("Failed to read parent listing of {0}: {1}",
-						virtualDirectory.jZwq2yQLVV(),
+						virtualDirectory.GetFullPath(),
 						e.Message );
 				}
 
 				// all the files and directories
 				System.Collections.Generic.
 					List<EnterpriseDT.Net.FtpServer.FileSystem.VirtualFileInfo> listing =
-					virtualDirectory.iW4qpwnIIe(session, null );
+					virtualDirectory.GetFileInfos(session, null );
 
 				foreach(VirtualFileInfo listFile in listing )
 				{
@@ -123,9 +123,9 @@ namespace MBk3wOxrauhGL6DBP2U
 			long length = file.IsDirectory ? 0 : file.Length;
 			DateTime date = file.LastWriteTime.ToLocalTime();
 			string dateStr = date.ToString(DateFormat,
-				session.Culture());
-			string owner = session.Site.UserManager.tPD26BSKxb( file.OwnerID );
-			string group = session.Site.UserManager.ars2SNjfJR( file.GroupID );
+				session.Culture);
+			string owner = session.Site.UserManager.GetUserNameByID( file.OwnerID );
+			string group = session.Site.UserManager.GetGroupNameByID( file.GroupID );
 			// Field widths equal the names' own lengths, so owner and group are never padded and
 			// columns are not aligned across rows.
 			string format = "{0} 1 {1," + owner.Length + "} {2," + group.Length +

@@ -11,19 +11,19 @@ namespace MoveCommands
 		private Logger log;
 		private static string[] aliases = new string[]{"mv"};
 
-		internal override string[] Aliases()
+		internal override string[] Aliases
 		{
-			return aliases;
+			get { return aliases; }
 		}
 
-		internal override string Description()
+		internal override string Description
 		{
-			return "move files";
+			get { return "move files"; }
 		}
 
-		internal override string Usage()
+		internal override string Usage
 		{
-			return "mv source target\n\nMove a file or directory. Use quotes around all names if they include spaces";
+			get { return "mv source target\n\nMove a file or directory. Use quotes around all names if they include spaces"; }
 		}
 
 		/// <summary>
@@ -89,10 +89,10 @@ namespace MoveCommands
 				if(result == 0)
 				try
 				{
-					Directories2.VirtualFile vDir = session.p0EKQtk7hB(source);
+					Directories2.VirtualFile vDir = session.GetVirtualFile(source);
 
-					if(!vDir.qRdqb8YBKP(session) &&
-						!vDir.Bg6qBb91qT(session))
+					if(!vDir.FileExists(session) &&
+						!vDir.DirectoryExists(session))
 					{
 						result = 1;					
 						string error = string.Format("mv: cannot stat '{0}': No such file or directory",
@@ -105,27 +105,27 @@ namespace MoveCommands
 					}
 					else
 					{
-						Directories2.VirtualFile vtargetDir = session.p0EKQtk7hB(target);
+						Directories2.VirtualFile vtargetDir = session.GetVirtualFile(target);
 
 						// If the target is an existing directory, the source moves into it and
 						// keeps its own name.
-						if(vtargetDir.Bg6qBb91qT(session))
-							vtargetDir = vtargetDir.wTwtNgPMtc(session, vDir.Name);
+						if(vtargetDir.DirectoryExists(session))
+							vtargetDir = vtargetDir.NewChild(session, vDir.Name);
 
 						// Quota is adjusted before the move: the size is taken off the source side
 						// and then added to the target side. A failed move after this point leaves
 						// the change in place.
-						if(session.uEK4bBSTi2() &&
-							session.k3YKFPgmfF(vDir))
-							session.GfPKwWHq4N(
-								-vDir.lDPqhmofvB( session ) );
+						if(session.HasQuota() &&
+							session.IsDataFolder(vDir))
+							session.ChangeQuota(
+								-vDir.Length( session ) );
 
-						if(session.uEK4bBSTi2() &&
-							session.k3YKFPgmfF(vtargetDir) )
-							session.GfPKwWHq4N(
-								vDir.lDPqhmofvB( session ) );
+						if(session.HasQuota() &&
+							session.IsDataFolder(vtargetDir) )
+							session.ChangeQuota(
+								vDir.Length( session ) );
 
-						vDir.j8kq884cRb(session, vtargetDir);
+						vDir.MoveTo(session, vtargetDir);
 						result = 0;
 						string res = string.Format("mv: moved '{0}' to {1}",
 							source, target );

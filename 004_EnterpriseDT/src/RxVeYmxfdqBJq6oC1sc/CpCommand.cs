@@ -99,7 +99,7 @@ namespace RxVeYmxfdqBJq6oC1sc
 
 				try
 				{
-					VirtualFile srcRes = context.EnhanceFilename( source );
+					VirtualFile srcRes = context.GetVirtualFile( source );
 					if (!srcRes.FileExists(context) && !srcRes.DirectoryExists(context))
 					{
 						returnCode = 1;
@@ -111,15 +111,15 @@ namespace RxVeYmxfdqBJq6oC1sc
 					}
 					else 
 					{
-						VirtualFile destRes = context.EnhanceFilename( target );
+						VirtualFile destRes = context.GetVirtualFile( target );
 						if ( destRes.DirectoryExists(context) )
 						{
-							destRes = destRes.GetChildDefinition(context, srcRes.Name);
+							destRes = destRes.NewChild(context, srcRes.Name);
 						}
 
-                        if (context.IsQuotaEnabled() && context.IsQuotaExceededForPath(destRes))
+                        if (context.HasQuota() && context.IsDataFolder(destRes))
                         {
-                            context.UpdateQuota(srcRes.GetFileLength(context));
+                            context.ChangeQuota(srcRes.Length(context));
                         }
 
                         srcRes.CopyTo( context, destRes );

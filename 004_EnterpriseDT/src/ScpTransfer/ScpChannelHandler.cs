@@ -108,8 +108,8 @@ namespace ScpTransfer {
 		/// <summary>
 		/// Get the name of this protocol handler ("SCP")
 		/// </summary>
-		public string Name {
-			get { return "SCP"; }
+		public string Name() {
+			return "SCP";
 		}
 
 		private string[] _arguments;
@@ -181,19 +181,19 @@ namespace ScpTransfer {
 					_name = _name.Substring( 1 );
 			}
 
-			Directories2.VirtualFile dest = cc.ResolveFile(_name);
+			Directories2.VirtualFile dest = cc.GetVirtualFile(_name);
 			if (_download)	{
 				if (_recursive) {
 					// When the recursive target is a plain file, the request falls back to a
 					// single-file transfer.
-					if (dest.IsFile(cc)) {
+					if (dest.FileExists(cc)) {
 						if (_log.DebugEnabled)
 							_log.Debug("File exists - setting to non-recursive");
 
 						_recursive = false;
 					} else  {
 						// recursive requested, but target is not a directory
-						if( !dest.IsDirectory( cc ) )
+						if( !dest.DirectoryExists( cc ) )
 						{
 							String errmsg = "No such directory " + _name;
 							_log.Error( errmsg );
@@ -205,13 +205,13 @@ namespace ScpTransfer {
 				}
 
 				// Change the member context to the requested directory
-				Directories2.VirtualFile target = dest.GetParentDirectory(cc);
-				if (target.IsDirectory(cc)) {
-					cc.SetCurrentDirectory(target.GetFullPath(), true);
+				Directories2.VirtualFile target = dest.GetParent(cc);
+				if (target.DirectoryExists(cc)) {
+					cc.ChangeWorkingDirectory(cc.GetUserRootRelativePath(target.GetFullPath()));
 					if (_log.DebugEnabled)
 						_log.Debug("Change directory to '" + target.GetFullPath() + "'");
 
-					_destDir = new FtpFileNode(new VirtualFileInfo(dest.Name), null);
+					_destDir = new FtpFileNode(new VirtualFileInfo() { Name = dest.Name }, null);
 
 					if (_recursive) {
 						_sourceStatus = SourceStatus.WaitForStartDirnameOK;
@@ -238,10 +238,10 @@ namespace ScpTransfer {
 
 			} else  {
 				// Dest is either an existing directory, or names the single file to receive
-				bool isDirectory = dest.IsDirectory(cc);
+				bool isDirectory = dest.DirectoryExists(cc);
 				if (_toClientMode || isDirectory) {
 					if (isDirectory) {
-						cc.ChangeDirectory(_name);
+						cc.ChangeWorkingDirectory(_name);
 						_log.Debug("Change directory to '" + _name + "'");
 
 						// Send OK to initiate dir upload
@@ -252,9 +252,9 @@ namespace ScpTransfer {
 						SendError( errmsg );
 					} 
 				} else {
-					Directories2.VirtualFile target = dest.GetParentDirectory(cc);
-					if (target.IsDirectory(cc)) {
-						cc.SetCurrentDirectory(target.GetFullPath(), true);
+					Directories2.VirtualFile target = dest.GetParent(cc);
+					if (target.DirectoryExists(cc)) {
+						cc.ChangeWorkingDirectory(cc.GetUserRootRelativePath(target.GetFullPath()));
 						if (_log.DebugEnabled)
 							_log.Debug("Change directory to '" + target.GetFullPath() + "'");
 						_singleFileTarget = dest.Name;
@@ -276,7 +276,7 @@ namespace ScpTransfer {
 			bool check = false;
 			try {
 				// Collect the files in the current directory matching the requested pattern
-				List<VirtualFileInfo> arr = cc.GetCurrentDirectory().ListFiles(cc, null);
+				List<VirtualFileInfo> arr = cc.GetCurrentWorkingDirectory().GetFileInfos(cc, null);
 				List<FtpFileNode> al = new List<FtpFileNode>();
 				FileNameMatcher lk = new FileNameMatcher();
 				foreach (VirtualFileInfo a in arr) {
@@ -347,16 +347,16 @@ namespace ScpTransfer {
 		}
 
 		private void writeFile(String file) {
-			Directories2.VirtualFile local = cc.ResolveFile(file);
-			if (local.IsFile(cc)) {
+			Directories2.VirtualFile local = cc.GetVirtualFile(file);
+			if (local.FileExists(cc)) {
 				_log.Debug("Sending file '" + local.Name + "'");
 
 				StringBuilder command = new StringBuilder();
 				if (_preserveTime) {
-					command.Append(getTime(local.GetLastModified(cc)))
+					command.Append(getTime(local.GetModifiedTime(cc)))
 						.Append("\n");
 				}
-				command.Append("C0644 ").Append(local.GetLength(cc)) 
+				command.Append("C0644 ").Append(local.Length(cc)) 
 					.Append(" ").Append(local.Name).Append("\n");
 				_scpCallback.Write(Encoding.ASCII.GetBytes(command.ToString()));
 
@@ -370,13 +370,13 @@ namespace ScpTransfer {
 		}
 
 		private void writeDir() {
-			Directories2.VirtualFile local = cc.ResolveFile(_destDir.GetFile().Name);
-			if (local.IsDirectory(cc)) {
+			Directories2.VirtualFile local = cc.GetVirtualFile(_destDir.GetFile().Name);
+			if (local.DirectoryExists(cc)) {
 				_log.Debug("Sending dir '" + local.Name + "'");
 
 				StringBuilder command = new StringBuilder();
 				if (_preserveTime) {
-					command.Append(getTime(local.GetLastModified(cc))).Append("\n");
+					command.Append(getTime(local.GetModifiedTime(cc))).Append("\n");
 				}
 				command.Append("D0644 0 ").Append(local.Name).Append("\n");
 				_scpCallback.Write(Encoding.ASCII.GetBytes(command.ToString()));
@@ -498,7 +498,7 @@ namespace ScpTransfer {
 					// Or else finish the directory
 				} else {
 					// Change local dir back
-					cc.ChangeDirectory( ".." );
+					cc.ChangeWorkingDirectory( ".." );
 					
 					// Change currently processed node back to parent
 					_destDir = _destDir.GetParent();
@@ -548,14 +548,14 @@ namespace ScpTransfer {
 		// when we receive an OK from the client after sending a directory
 		private void sendNextDirMember() {
 			try {
-				Directories2.VirtualFile local = cc.ResolveFile(_destDir.GetFile().Name);
-				List<VirtualFileInfo> arr = local.ListFiles(cc, null);
+				Directories2.VirtualFile local = cc.GetVirtualFile(_destDir.GetFile().Name);
+				List<VirtualFileInfo> arr = local.GetFileInfos(cc, null);
 
 				_destDir.SetChildren(nodeVector(_destDir, arr));
 				if (_destDir.GetChildren().Count > 0) {
 
 					// Change local dir, so that the members are resolved relative to it
-					cc.ChangeDirectory(_destDir.GetFile().Name);
+					cc.ChangeWorkingDirectory(_destDir.GetFile().Name);
 
 					// Read next item
 					_destDir = _destDir.GetChildren()[0];
@@ -599,11 +599,11 @@ namespace ScpTransfer {
 		/// </summary>
 		private void transferFile(String file)	{
 			_sourceStatus = SourceStatus.SendingData;
-			_uploadFile = cc.ResolveFile(file);
+			_uploadFile = cc.GetVirtualFile(file);
 
 
 			try {
-				_stream = _uploadFile.OpenRead(cc);
+				_stream = _uploadFile.GetReadStream(cc);
 				_log.Log(Level.INFO,"Opened file {0} for reading",new object[]{_uploadFile.GetFullPath()} );
 				_reading = true;
 				_bytesTransferred = 0;
@@ -716,13 +716,13 @@ namespace ScpTransfer {
 						_subDirectoryDepth --;
 						
 						try {
-							Directories2.VirtualFile current = cc.GetCurrentDirectory();
+							Directories2.VirtualFile current = cc.GetCurrentWorkingDirectory();
 						
 							if( _preserveTime )
 							{
 								if (_directoryTimestamps.ContainsKey(current.GetFullPath())) {
 									DateTime modified = _directoryTimestamps[current.GetFullPath()];
-									current.SetLastModified(cc, modified);
+									current.SetModifiedTime(cc, modified);
 									if (_log.DebugEnabled)
 										_log.Debug("Set modified time on {0} to {1}", new object[]{current.GetFullPath(),modified.ToString()});
 								} else {
@@ -730,7 +730,7 @@ namespace ScpTransfer {
 								}
 							}
 
-							cc.ChangeDirectory("..");
+							cc.ChangeWorkingDirectory("..");
 						} catch (Exception e) {
 							String errmsg = "Command failed '" + data + "'";
 							_log.Error(errmsg,e);
@@ -805,19 +805,19 @@ namespace ScpTransfer {
 							_bytesRemaining = _receiving;
 							_bytesTransferred = 0;
 
-							_uploadFile = cc.ResolveFile(_fileName);
-							_adjustQuota = cc.IsQuotaEnabled() && cc.IsQuotaApplied(_uploadFile);
+							_uploadFile = cc.GetVirtualFile(_fileName);
+							_adjustQuota = cc.HasQuota() && cc.IsDataFolder(_uploadFile);
 							// When overwriting, the previous size is taken back from the quota
 							// before Create truncates the file, so the usage ends up as the new
 							// length. For example, replacing 500 bytes with 300 bytes gives -500
 							// and then +300.
-							long currentLength = (_adjustQuota && _uploadFile.IsFile(cc)) ? _uploadFile.GetLength(cc) :
+							long currentLength = (_adjustQuota && _uploadFile.FileExists(cc)) ? _uploadFile.Length(cc) :
 								0L;
-							_stream = _uploadFile.OpenWrite(cc, VirtualFileMode.Create);
+							_stream = _uploadFile.GetWriteStream(cc, VirtualFileMode.Create);
 							_reading = false;
 
 							if( _adjustQuota )
-								cc.AdjustQuotaUsage( -currentLength );
+								cc.ChangeQuota( -currentLength );
 
 							_log.Log(Level.INFO,"Opened file {0} for writing",new object[]{_fileName});
 
@@ -828,7 +828,7 @@ namespace ScpTransfer {
 									_log.Log(Level.DEBUG, "Empty - closed file {0} for writing",new object[]{_fileName});
 
 								if (_preserveTime) {
-									_uploadFile.SetLastModified(cc, _modifiedTime);
+									_uploadFile.SetModifiedTime(cc, _modifiedTime);
 									_log.Debug("Set modified time on {0} to {1}",new object[]{_fileName,_modifiedTime.ToString()});
 								}
 							}
@@ -851,7 +851,7 @@ namespace ScpTransfer {
 					} else {
 
 						try {
-							Directories2.VirtualFile dir = cc.ResolveFile(_fileName);
+							Directories2.VirtualFile dir = cc.GetVirtualFile(_fileName);
 							if (_preserveTime) {
 								// The time is stored by full path and applied when the matching E
 								// arrives. Creating files inside the directory would change its
@@ -859,16 +859,16 @@ namespace ScpTransfer {
 								_directoryTimestamps[dir.GetFullPath()]=_modifiedTime;
 							}
 
-							if( !dir.IsDirectory( cc ) )
+							if( !dir.DirectoryExists( cc ) )
 							{
 								dir.CreateDirectory(cc);
 								if (_preserveTime) {
-									dir.SetLastModified(cc, _modifiedTime);
+									dir.SetModifiedTime(cc, _modifiedTime);
 									_log.Debug("Set modified time on {0} to {1}", new object[]{ _fileName, _modifiedTime.ToString() } );
 								}
 							} // else DIR already exists
 
-							cc.ChangeDirectory(_fileName);
+							cc.ChangeWorkingDirectory(_fileName);
 
 						} catch (Exception e) {
 							String errmsg = "Failed to change/create directory '" + _fileName + "'";
@@ -936,7 +936,7 @@ namespace ScpTransfer {
 				// Quota usage grows by each chunk as it is written. The old length of the file was
 				// already subtracted when the file was opened.
 				if( _adjustQuota )
-					cc.AdjustQuotaUsage( copyLength );
+					cc.ChangeQuota( copyLength );
 
 				_bytesTransferred += copyLength;
 
@@ -949,7 +949,7 @@ namespace ScpTransfer {
 					closeStream(null);
 
 					if (_preserveTime) {
-						_uploadFile.SetLastModified(cc, _modifiedTime);
+						_uploadFile.SetModifiedTime(cc, _modifiedTime);
 						if (_log.DebugEnabled)
 							_log.Debug("Set modified time on {0} to {1}", new object[]{_fileName,_modifiedTime.ToString()});
 					}
@@ -987,9 +987,9 @@ namespace ScpTransfer {
 				// Hook to allow file system to record data
 				if (_stream != null && _uploadFile != null) {
 					if (_reading) {
-						_uploadFile.NotifyReadClosed(cc, _stream, _bytesTransferred, exception );
+						_uploadFile.NotifyReadStreamClosed(cc, _stream, _bytesTransferred, exception );
 					} else {
-						_uploadFile.NotifyWriteClosed(cc, _stream, _bytesTransferred, exception );
+						_uploadFile.NotifyWriteStreamClosed(cc, _stream, _bytesTransferred, exception );
 					}
 					_log.Info("Closed file {0} after {1} {2} bytes" ,new object[]{_uploadFile.GetFullPath(),(_reading ? "reading" : "writing"),_bytesTransferred} );
 				}

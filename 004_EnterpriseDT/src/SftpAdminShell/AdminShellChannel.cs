@@ -66,14 +66,14 @@ namespace SftpAdminShell
 		// the same line run only after the handler reports closed.
 		if (scpHandler != null)
 		{
-			if (!scpHandler.IsClosed())
+			if (!scpHandler.IsClosed)
 			{
 				scpHandler.Write(buffer, offset, count);
 			}
 			// Checked again after the write because that write may itself close the handler; the
 			// handler is cleared before the remaining commands run so a later copy in that list
 			// can install a new one.
-			if (scpHandler.IsClosed())
+			if (scpHandler.IsClosed)
 			{
 				string[] remaining = scpHandler.GetArguments();
 				scpHandler = null;
@@ -200,7 +200,7 @@ namespace SftpAdminShell
 				string path = "";
 				try
 				{
-					VirtualFile directory = session.GetCurrentDirectory();
+					VirtualFile directory = session.GetCurrentWorkingDirectory();
 					StringBuilder stringBuilder = null;
 					// Only the last word is taken as a path, and only when it does not start with
 					// '-'; an empty last word (trailing space) would throw here and be reported as
@@ -208,9 +208,9 @@ namespace SftpAdminShell
 					if (parts.Length > 1 && parts[parts.Length - 1][0] != '-')
 					{
 						path = parts[parts.Length - 1].Replace("\"", "").Trim();
-						directory = session.ResolvePath(path);
+						directory = session.GetVirtualFile(path);
 					}
-					IEnumerable<VirtualFileInfo> files = directory.ListFiles(session, null);
+					IEnumerable<VirtualFileInfo> files = directory.GetFileInfos(session, null);
 					foreach (VirtualFileInfo item in files)
 					{
 						stringBuilder = new StringBuilder(FormatListing(item));
@@ -235,7 +235,7 @@ namespace SftpAdminShell
 					}
 					catch (Exception ex)
 					{
-						log.Debug("Failed to read parent listing of {0}: {1}", directory.GetPath(), ex.Message);
+						log.Debug("Failed to read parent listing of {0}: {1}", directory.GetFullPath(), ex.Message);
 					}
 				}
 				catch (Exception ex2)
@@ -272,7 +272,7 @@ namespace SftpAdminShell
 					string target = parts[3].Trim();
 					try
 					{
-						VirtualFile sourceFile = session.ResolvePath(source);
+						VirtualFile sourceFile = session.GetVirtualFile(source);
 						if (!sourceFile.FileExists(session) && !sourceFile.DirectoryExists(session))
 						{
 							exitStatus = 1;
@@ -284,17 +284,17 @@ namespace SftpAdminShell
 						}
 						else
 						{
-							VirtualFile targetFile = session.ResolvePath(target);
+							VirtualFile targetFile = session.GetVirtualFile(target);
 							// Quota is moved from the source area to the target area before the
 							// move, and each side is adjusted only if it counts toward quota. If
 							// the move then throws, these adjustments are not undone.
-							if (session.HasQuota() && session.IsQuotaApplicable(sourceFile))
+							if (session.HasQuota() && session.IsDataFolder(sourceFile))
 							{
-								session.AdjustUsedQuota(-sourceFile.GetSize(session));
+								session.ChangeQuota(-sourceFile.Length(session));
 							}
-							if (session.HasQuota() && session.IsQuotaApplicable(targetFile))
+							if (session.HasQuota() && session.IsDataFolder(targetFile))
 							{
-								session.AdjustUsedQuota(sourceFile.GetSize(session));
+								session.ChangeQuota(sourceFile.Length(session));
 							}
 							sourceFile.MoveTo(session, targetFile);
 							exitStatus = 0;
@@ -323,18 +323,18 @@ namespace SftpAdminShell
 					string path = command.Substring(quoteIndex).Replace("\"", "").Trim();
 					try
 					{
-						VirtualFile file = session.ResolvePath(path);
+						VirtualFile file = session.GetVirtualFile(path);
 						if (file.FileExists(session))
 						{
 							// Size is read before deleting, since the file can no longer be
 							// measured afterwards; quota is reduced only after the delete
 							// succeeds.
-							bool quotaApplies = session.HasQuota() && session.IsQuotaApplicable(file);
-							long size = quotaApplies ? file.GetSize(session) : 0L;
+							bool quotaApplies = session.HasQuota() && session.IsDataFolder(file);
+							long size = quotaApplies ? file.Length(session) : 0L;
 							file.DeleteFile(session);
 							if (quotaApplies)
 							{
-								session.AdjustUsedQuota(-size);
+								session.ChangeQuota(-size);
 							}
 							exitStatus = 0;
 							terminal.SendText(terminal.GetNewLine());
@@ -405,7 +405,7 @@ namespace SftpAdminShell
 					// Skips "cd" plus one separator character; bare "cd" makes Substring throw and
 					// is reported as a failed change.
 					path = command.Substring(3).Replace("\"", "").Trim();
-					session.ChangeDirectory(path);
+					session.ChangeWorkingDirectory(path);
 					exitStatus = 0;
 				}
 				catch (Exception ex6)
@@ -432,7 +432,7 @@ namespace SftpAdminShell
 				{
 					// The custom format prints digit groups, e.g. 1234567 becomes "1,234,567", and
 					// prints 0 as "0".
-					stringBuilder.AppendFormat("Used: {0:#,###,###,###,###,##0} bytes", session.GetUsedQuota());
+					stringBuilder.AppendFormat("Used: {0:#,###,###,###,###,##0} bytes", session.CurrentDiskUsage());
 					stringBuilder.Append(terminal.GetNewLine());
 					stringBuilder.AppendFormat("Available: {0:#,###,###,###,###,##0} bytes", session.QuotaStorage);
 				}
@@ -470,9 +470,9 @@ namespace SftpAdminShell
 		string permissions = file.IsDirectory ? "d" : "-";
 		permissions += file.Permissions.GetUnixPermissionString(file.IsDirectory);
 		long size = file.IsDirectory ? 0L : file.Length;
-		string modified = file.LastWriteTime.ToLocalTime().ToString(DateFormat, session.Culture());
-		string owner = session.Site.UserManager.GetUserName(file.OwnerID);
-		string group = session.Site.UserManager.GetGroupName(file.GroupID);
+		string modified = file.LastWriteTime.ToLocalTime().ToString(DateFormat, session.Culture);
+		string owner = session.Site.UserManager.GetUserNameByID(file.OwnerID);
+		string group = session.Site.UserManager.GetGroupNameByID(file.GroupID);
 		// Owner and group are padded to their own lengths, so no padding is added; the size is
 		// right-aligned in 10 columns and a fixed "+1000" follows the date.
 		string format = "{0} 1 {1," + owner.Length + "} {2," + group.Length + "} {3,10:0} {4} +1000 {5}";

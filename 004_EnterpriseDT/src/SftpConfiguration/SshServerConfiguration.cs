@@ -92,14 +92,14 @@ namespace SftpConfiguration
 				if (ServerSettings.IsSSHKeyExchangeNull()) 
 				{
 					// no setting exists, so default to all
-					return KeyExchangeConverter.GenerateChoices(
+					return Ssh.KeyExchange.KeyExchangeMapper.ToMethodArray(
                         SSHKeyExchangeMethod.All);
 				}
 				else 
 				{
 					// The stored value is cast to the flags enum without any check;
 					// GenerateChoices turns the flags into the list of choices offered.
-					return KeyExchangeConverter.GenerateChoices(
+					return Ssh.KeyExchange.KeyExchangeMapper.ToMethodArray(
                         (SSHKeyExchangeMethod)ServerSettings.SSHKeyExchange);
 				}
 			}
@@ -111,7 +111,7 @@ namespace SftpConfiguration
     
 				// there is no default value for kex - any algorithm will
 				// do, so we use them all
-				return KeyExchangeConverter.GenerateChoices(
+				return Ssh.KeyExchange.KeyExchangeMapper.ToMethodArray(
                     SSHKeyExchangeMethod.All);
 			}
 		}
@@ -126,12 +126,12 @@ namespace SftpConfiguration
 				if (ServerSettings.IsSSHCompressionNull()) 
 				{
 					// no setting exists, so default to all
-					return CompressionConverter.GenerateChoices(
+					return App.Ssh.Compression.CompressionAlgorithmMapper.ConvertCompressionAlgorithms(
                         SSHCompressionAlgorithm.All);
 				}
 				else 
 				{
-					return CompressionConverter.GenerateChoices(
+					return App.Ssh.Compression.CompressionAlgorithmMapper.ConvertCompressionAlgorithms(
                         (SSHCompressionAlgorithm)ServerSettings.SSHCompression);
 				}
 			}
@@ -140,7 +140,7 @@ namespace SftpConfiguration
 				log.Warn("Failed to read SSHCompression", e);
 
 				// we Generate defaults
-				return CompressionConverter.GenerateChoices(
+				return App.Ssh.Compression.CompressionAlgorithmMapper.ConvertCompressionAlgorithms(
                     SSHCompressionAlgorithm.All);
 			}
 		}
@@ -155,12 +155,12 @@ namespace SftpConfiguration
 				if (ServerSettings.IsSSHCipherNull()) 
 				{
 					// no setting exists, so default to all
-					return CipherConverter.GenerateChoices(
+					return CipherMapping.CipherConverter.ToTallelioCiphers(
                         SSHCipherAlgorithm.All);
 				}
 				else 
 				{
-					return CipherConverter.GenerateChoices(
+					return CipherMapping.CipherConverter.ToTallelioCiphers(
                         (SSHCipherAlgorithm)ServerSettings.SSHCipher);
 				}
 			}
@@ -169,7 +169,7 @@ namespace SftpConfiguration
 				log.Warn("Failed to read SSHCipher", e);
 
 				// we Generate defaults
-				return CipherConverter.GenerateChoices(
+				return CipherMapping.CipherConverter.ToTallelioCiphers(
                     SSHCipherAlgorithm.All);
 			}
 		}
@@ -184,12 +184,12 @@ namespace SftpConfiguration
 				if (ServerSettings.IsSSHKeyAlgorithmNull()) 
 				{
 					// no setting exists, so default to all
-					return PublicKeyAlgorithmConverter.GenerateChoices(
+					return SshKeyMapping.HostKeyAlgorithmConverter.ToTallelioAlgorithms(
                         SSHPublicKeyAlgorithm.ALL);
 				}
 				else 
 				{
-					return PublicKeyAlgorithmConverter.GenerateChoices(
+					return SshKeyMapping.HostKeyAlgorithmConverter.ToTallelioAlgorithms(
                         (SSHPublicKeyAlgorithm)ServerSettings.SSHKeyAlgorithm);
 				}
 			}
@@ -198,7 +198,7 @@ namespace SftpConfiguration
 				log.Warn("Failed to read SSHKeyAlgorithm", e);
 
 				// we Generate defaults
-				return PublicKeyAlgorithmConverter.GenerateChoices(
+				return SshKeyMapping.HostKeyAlgorithmConverter.ToTallelioAlgorithms(
                     SSHPublicKeyAlgorithm.ALL);
 			}				
 		}

@@ -3,6 +3,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using EnterpriseDT.Net.Ftp.Ssh;
 using EnterpriseDT.Net.Ssh.Tallelio.SSHC;
+using Ssh.Packets;
 
 namespace SftpMessages
 {
@@ -40,7 +41,7 @@ namespace SftpMessages
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal override byte[] BuildPayload()
+        internal override byte[] ToByteArray2()
         {
             byte[] array = this.attributes.ToBytes();
             SshPacketBuilder builder = new SshPacketBuilder();
@@ -50,7 +51,7 @@ namespace SftpMessages
             // 105 is the SSH_FXP_ATTRS type, matching the value passed to the base constructor.
             builder.WriteByte(105);
             builder.WriteInt32(this.GetRequestId());
-            builder.WriteBytes(array);
+            builder.Write(array);
             return builder.ToByteArray();
         }
 

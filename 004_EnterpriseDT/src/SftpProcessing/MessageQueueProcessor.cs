@@ -216,7 +216,7 @@ namespace SftpProcessing
 						}
 						DataPacket m = new DataPacket(a.GetRequestId(), array);
 						this.server.SendMessage(m);
-						this.server.Session.Site.GetStatistics().AddToCounter(MonitorCounter.BytesDownloaded, MonitorProtocol.SSH, (long)array.Length);
+						this.server.Session.Site.GetMonitor().Add(MonitorCounter.BytesDownloaded, MonitorProtocol.SSH, (long)array.Length);
 						b.SetBytesTransferred(b.GetBytesTransferred() + (long)array.Length);
 					}
 					else
@@ -287,7 +287,7 @@ namespace SftpProcessing
 				}
 				b.GetStream().Write(a.GetData(), 0, a.GetData().Length);
 				b.SetBytesTransferred(b.GetBytesTransferred() + (long)a.GetData().Length);
-				this.server.Session.Site.GetStatistics().AddToCounter(MonitorCounter.BytesUploaded, MonitorProtocol.SSH, (long)a.GetData().Length);
+				this.server.Session.Site.GetMonitor().Add(MonitorCounter.BytesUploaded, MonitorProtocol.SSH, (long)a.GetData().Length);
 				if (MessageQueueProcessor.log.DebugEnabled)
 				{
 					MessageQueueProcessor.log.Log(Level.DEBUG, "Wrote {0} bytes to {1} at offset {2}", new object[]
@@ -336,9 +336,9 @@ namespace SftpProcessing
 				{
 					a.Message.GetRequestId()
 				});
-				lock (this.server.GetOpenPaths())
+				lock (this.server.GetPathHandles())
 				{
-					if (this.server.GetOpenPaths().ContainsKey(a.FileDetails.Path.GetFullPath()))
+					if (this.server.GetPathHandles().ContainsKey(a.FileDetails.Path.GetFullPath()))
 					{
 						this.deferredMessages.Enqueue(a.Message);
 					}
@@ -365,15 +365,15 @@ namespace SftpProcessing
 			try
 			{
 				MessageQueueProcessor.log.Log(Level.DEBUG, "Closing file handle " + fileDetails.GetHandleId(), new object[0]);
-				lock (this.server.GetOpenPaths())
+				lock (this.server.GetPathHandles())
 				{
 					fileDetails.Close();
 					this.server.GetFileHandles().Remove(fileDetails.GetHandleId());
-					this.server.GetOpenPaths().Remove(fileDetails.Path.GetFullPath());
+					this.server.GetPathHandles().Remove(fileDetails.Path.GetFullPath());
 					this.FlushDeferredMessages(fileDetails);
 				}
 				MessageQueueProcessor.log.Log(Level.DEBUG, "Removed file handle " + fileDetails.GetHandleId(), new object[0]);
-				this.server.Session.Site.GetStatistics().IncrementCounter((!fileDetails.Read) ? MonitorCounter.FilesUploaded : MonitorCounter.FilesDownloaded, MonitorProtocol.SSH);
+				this.server.Session.Site.GetMonitor().Increment((!fileDetails.Read) ? MonitorCounter.FilesUploaded : MonitorCounter.FilesDownloaded, MonitorProtocol.SSH);
 				this.server.SendStatus(message.GetRequestId(), 0, "Handle closed");
 			}
 			catch (Exception exception)
@@ -401,7 +401,7 @@ namespace SftpProcessing
 					a.GetRequestId()
 				});
 				QOQPMJHZdgAJJIhLWcY.SetStatRequest setStatRequest = (QOQPMJHZdgAJJIhLWcY.SetStatRequest)a;
-				this.server.SetFileAttributes(setStatRequest.GetRequestId(), setStatRequest.GetAttributes(), b, false);
+				this.server.SetAttributes(setStatRequest.GetRequestId(), setStatRequest.GetAttributes(), b, false);
 				return;
 			}
 			if (a is hroKtFHvvL36pjBevBW.FSetStatRequest)
@@ -411,7 +411,7 @@ namespace SftpProcessing
 					a.GetRequestId()
 				});
 				hroKtFHvvL36pjBevBW.FSetStatRequest fSetStatRequest = (hroKtFHvvL36pjBevBW.FSetStatRequest)a;
-				this.server.SetFileAttributes(fSetStatRequest.GetRequestId(), fSetStatRequest.GetAttributes(), b, false);
+				this.server.SetAttributes(fSetStatRequest.GetRequestId(), fSetStatRequest.GetAttributes(), b, false);
 				return;
 			}
 			MessageQueueProcessor.log.Warn("Message not processed: " + a.Name);

@@ -10,10 +10,12 @@ using EnterpriseDT.Net.Ssh.Tallelio.SSHCV2;
 using Nk = EnterpriseDT.Net.FtpServer.Core;
 using LocalAddress = EnterpriseDT.Net.FtpServer.Utility.LocalAddress;
 using EnterpriseDT.Net.FtpServer.SFtp;
+using Ssh.Packets;
+using SshAuthentication2;
 
 namespace SftpServer
 {
-	internal class SftpConnection : Connections2.ConnectionBase,
+	internal partial class SftpConnection : Connections2.ConnectionBase,
 	Core.Listeners.ISessionListener, Core.Callbacks.IConnectionCallbacks
 	{
 		/// <summary>
@@ -68,7 +70,7 @@ namespace SftpServer
 		/// <summary>
 		/// outgoing cipher
 		/// </summary>
-		CipherSpec cipher;
+		BlockCiphers.BlockTransformBase cipher;
 		/// <summary>
 		/// Compression
 		/// </summary>
@@ -96,7 +98,7 @@ namespace SftpServer
 		/// <summary>
 		/// outgoing MAC
 		/// </summary>
-		MacAlgorithm mac;
+		Crypto.HashAlgorithmBase mac;
 		/// <summary>
 		/// Configuration
 		/// </summary>
@@ -114,7 +116,7 @@ namespace SftpServer
 		)]
 		internal SftpConnection(
 			Nk.Site site,
-			ConnectionContext context,
+			Nk.ConnectionContext context,
 			Socket clientSocket,
 			bool flag,
 			LevelDb.ILogTag logTag
@@ -131,8 +133,8 @@ namespace SftpServer
 			closed = true;
 
 			channels = new Dictionary<int, SshServerChannels.SshServerChannel>();
-			pb7fgxi0Yw = (IPEndPoint)clientSocket.LocalEndPoint;
-			cYdfdkuOSX = (IPEndPoint)clientSocket.RemoteEndPoint;
+			LocalSocketAddress = (IPEndPoint)clientSocket.LocalEndPoint;
+			RemoteSocketAddress = (IPEndPoint)clientSocket.RemoteEndPoint;
 
 			configuration = site.SFTPConfiguration;
 			ApplyAlgorithms(configuration,algorithms);
@@ -157,11 +159,11 @@ namespace SftpServer
 		)]
 		private void ApplyAlgorithms(SftpConfiguration.SshServerConfiguration config, ChannelParameters parameters)
 		{
-			parameters.e8K1UnEQWhM(config.GetKeyExchangeMethods());
-			parameters.BJh1Udv05Wh(config.Q7nIAMytiD1());
-			parameters.wjK1UlA8GG7(config.GetPublicKeyAlgorithms());
-			parameters.YZM1U8ScivQ(config.GetCipherAlgorithms());
-			parameters.Ymk1UJv6mAS(config.GetMacAlgorithms());
+			parameters.SetKeyExchangeMethods(config.GetKeyExchangeMethods());
+			parameters.SetCompressionAlgorithms(config.GetCompressionAlgorithms());
+			parameters.SetHostKeyAlgorithms(config.GetPublicKeyAlgorithms());
+			parameters.SetCipherAlgorithms(config.GetCipherAlgorithms());
+			parameters.SetMACAlgorithms(config.GetMacAlgorithms());
 		}// ApplyAlgorithms
 
 		/// <summary>
@@ -255,7 +257,7 @@ namespace SftpServer
 		)]
 		internal override void Initialize()
 		{
-			sftpSession = new App.Sessions.SftpSession(B3wft3aaYb,this);
+			sftpSession = new App.Sessions.SftpSession(site,this);
 			Session = sftpSession;
 		}
 
@@ -268,16 +270,16 @@ namespace SftpServer
 		internal override void Open()
 		{
 			sftpSession.StartLoginTimeout();
-			sftpSession.JdlKJKCH68();
+			sftpSession.StartIdleTimer();
 
 			sftpSession.State(EnterpriseDT.Net.FtpServer.SFtp.ProtocolState.NegotiatingProtocol);
 
 			// send the server version
 			try
 			{
-				clientInfo.Abm1ONxmStI = B3wft3aaYb.SFTPConfiguration.GetServerIdentification();
-				log.Debug("Sending server version="+clientInfo.Abm1ONxmStI);
-				byte[] versionBytes = System.Text.Encoding.ASCII.GetBytes(clientInfo.Abm1ONxmStI+"\r\n");
+				clientInfo.ServerVersion = site.SFTPConfiguration.GetServerIdentification();
+				log.Debug("Sending server version="+clientInfo.ServerVersion);
+				byte[] versionBytes = System.Text.Encoding.ASCII.GetBytes(clientInfo.ServerVersion+"\r\n");
 
 				socket.Send(versionBytes);
 			}
@@ -359,7 +361,7 @@ namespace SftpServer
 				channels.Clear();
 				// Called after the channels are cleared and before the session is notified and the
 				// socket closed.
-				MBofB1tkcE().ybCf6O0vRt(this);
+				Server.RemoveConnection(this);
 
 				if(sftpSession!=null)
 				{
@@ -367,7 +369,7 @@ namespace SftpServer
 					// holds it.
 					lock(sftpSession)
 					{
-						sftpSession.pHIbRDGGf7w();
+						sftpSession.Close3();
 					}// lock
 				}
 
@@ -389,7 +391,7 @@ namespace SftpServer
 			{
 				// Runs even if the steps above threw, and any exception from it is dropped so
 				// Close() always completes.
-				MBofB1tkcE().MWKfAx19mO(this);
+				Server.RemovalComplete(this);
 			}
 				catch(System.Exception) {}
 
@@ -438,25 +440,25 @@ namespace SftpServer
 				log.Debug("Client version = '"+clientVersion+"'");
 				log.Debug(
 					"Server version = '"+
-					B3wft3aaYb.Server.Wbpyg1sn1i().VersionString
+					site.Server.Config.VersionString
 				+"'");
 
-				ClientVersions.B571pHnGcIn(clientVersion);
+				ClientVersions.Validate(clientVersion);
 
 				sftpSession.State(EnterpriseDT.Net.FtpServer.SFtp.ProtocolState.PerformingKeyExchange);
-				sftpSession.miVISFrilJq(clientVersion);
+				sftpSession.ClientVersion = clientVersion;
 
 				// set client version string
-				clientInfo.lit1OzVniGT = clientVersion;
+				clientInfo.ClientVersion = clientVersion;
 
 				// Key exchange starts only after the state has moved to PerformingKeyExchange, so
 				// any reply packets are routed to the transport and not treated as version text.
-				keyExchange.Bb0IVQBPNiP();
+				keyExchange.Start();
 
 				// in case the client sent extra bytes
 				if(data.Length>lineEnd)
 				{
-					transport.k53bTMNZC14(data,lineEnd,data.Length-lineEnd);
+					transport.ProcessData(data,lineEnd,data.Length-lineEnd);
 				}
 			}
 		}
@@ -471,7 +473,7 @@ namespace SftpServer
 		{
 			// The log tag is set for this callback thread and cleared in the finally block, so log
 			// lines carry this connection's tag.
-			LevelDb.Logger.SetTag(RCjfjTbYBS());
+			LevelDb.Logger.SetTag(LogTag);
 
 			try
 			{
@@ -493,12 +495,12 @@ namespace SftpServer
 					}// if
 					else
 					{
-						transport.k53bTMNZC14(receiveBuffer,0,count);
+						transport.ProcessData(receiveBuffer,0,count);
 					}// else
 
 					if(sftpSession!=null && sftpSession.User!=null)
 					{
-						ApplyBandwidthLimit(sftpSession.User.yvi21tZiOo(),count);
+						ApplyBandwidthLimit(sftpSession.User.GetUploadLimiter(),count);
 					}
 
 					// The next receive is queued only after this chunk has been handled and
@@ -581,7 +583,7 @@ namespace SftpServer
 			{
 				if(sftpSession!=null && sftpSession.User!=null)
 				{
-					ApplyBandwidthLimit(sftpSession.User.Uo127HJNbw(),data.Length);
+					ApplyBandwidthLimit(sftpSession.User.GetDownloadLimiter(),data.Length);
 				}
 
 				if(log.IsEnabledFor(LevelDb.Level.DEBUG))
@@ -661,15 +663,15 @@ namespace SftpServer
 				}// if
 
 				// Padding uses a block size of 8 until a cipher has been negotiated.
-				SshPacket packet = transport.a431HGWor96(payload,
+				SshPacket packet = transport.BuildPacket(payload,
 				cipher==null?8:cipher.BlockSize,
-				algorithms.mI11kHDoEcY());
+				algorithms.RandomPadding);
 
 				if(mac!=null)
 				{
 					// The MAC covers the current sequence number, so the MAC must be computed
 					// before the counter is advanced below.
-					packet.nAu1HpL56G9(mac,sequenceNumber);
+					packet.ComputeMac(mac,sequenceNumber);
 				}
 
 				if(log.DebugEnabled)
@@ -690,7 +692,7 @@ namespace SftpServer
 
 				// The sequence has already been advanced, so the next packet gets the next number
 				// even if this send fails.
-				byte[] data = packet.SDZ1HDfRSfr(cipher);
+				byte[] data = packet.Encrypt(cipher);
 
 				if(log.IsEnabledFor(LevelDb.Level.ALL))
 				{
@@ -699,13 +701,13 @@ namespace SftpServer
 						"Seq={0},Len={1},MAC={2}",
 						packet.Sequence,
 						packet.Length,
-						packet.VHV1H3ob4W9()!=null?HexConverter.ITX1hxdR3KH(packet.VHV1H3ob4W9()):""
+						packet.GetMac()!=null?HexConverter.ToHex(packet.GetMac()):""
 					);
 
 					log.Log(
 						LevelDb.Level.ALL,
 						"Raw data:\n{0}",
-						HexConverter.ITX1hxdR3KH(data)
+						HexConverter.ToHex(data)
 					);
 				}
 
@@ -722,7 +724,7 @@ namespace SftpServer
 		)]
 		internal void DisableTransportEncryption()
 		{
-			transport.e0P1HfnHcMf(
+			transport.SetEncryptionEnabled(
 			false
 			);
 		}// DisableTransportEncryption
@@ -735,7 +737,7 @@ namespace SftpServer
 		)]
 		internal void EnableTransportEncryption()
 		{
-			transport.e0P1HfnHcMf(
+			transport.SetEncryptionEnabled(
 			true
 			);
 		}// EnableTransportEncryption
@@ -746,7 +748,7 @@ namespace SftpServer
 		[System.Runtime.CompilerServices.MethodImpl(
 			System.Runtime.CompilerServices.MethodImplOptions.NoInlining
 		)]
-		internal void SetKeyMaterial(byte[] newSessionId, CipherSpec outgoingCipher, CipherSpec incomingCipher, MacAlgorithm outgoingMac, MacAlgorithm incomingMac, Ssh.Compression.ICompressor outgoingCompressor, Ssh.Compression.ICompressor incomingCompressor)
+		internal void SetKeyMaterial(byte[] newSessionId, BlockCiphers.BlockTransformBase outgoingCipher, BlockCiphers.BlockTransformBase incomingCipher, Crypto.HashAlgorithmBase outgoingMac, Crypto.HashAlgorithmBase incomingMac, Ssh.Compression.ICompressor outgoingCompressor, Ssh.Compression.ICompressor incomingCompressor)
 		{
 			// Outgoing cipher, MAC and compressor take effect on the next SendEncrypted call. The
 			// incoming ones are handed to the transport for the packets it reads next.
@@ -755,11 +757,11 @@ namespace SftpServer
 			mac = outgoingMac;
 			compressor = outgoingCompressor;
 
-			transport.IDS1HyXaNtv(
+			transport.SetIncomingKeys(
 			incomingCipher,
-			algorithms.euP1kD5p28L()?incomingMac:null
+			algorithms.CheckMACs?incomingMac:null
 			);
-			transport.syo1HKNNBRx(incomingCompressor);
+			transport.SetDecompressor(incomingCompressor);
 
 		}// SetKeyMaterial
 
@@ -773,7 +775,7 @@ namespace SftpServer
 		{
 			try
 			{
-				LevelDb.Logger.SetTag(RCjfjTbYBS());
+				LevelDb.Logger.SetTag(LogTag);
 				// AsyncState carries the length passed to BeginSend, so a partial send can be
 				// detected.
 				int expected = (int)iar.AsyncState;
@@ -832,9 +834,9 @@ namespace SftpServer
 			{
 				// The check here and the matching one in the finally block bracket the handling of
 				// each packet.
-				if(sftpSession.n6ZbRATNjXi())
+				if(sftpSession.IsLoggedIn())
 				{
-					sftpSession.te5Kf37idF();
+					sftpSession.StopIdleTimer();
 				}
 
 				// Disconnect, ignore, debug and unimplemented messages are handled in any state.
@@ -848,8 +850,8 @@ namespace SftpServer
 				if(sftpSession.State()==EnterpriseDT.Net.FtpServer.SFtp.ProtocolState.
 					PerformingKeyExchange)
 				{
-					keyExchange.L4TIAUf3X7T(packet);
-					if(keyExchange.oOKIVfWy322()==KeyExchangeResult.Status.FINISHED)
+					keyExchange.ProcessPacket(packet);
+					if(keyExchange.GetStatus()==KeyExchangeResult.Status.FINISHED)
 					{
 						// ProtocolState.Authenticated
 						if(sftpSession.PreviousState()==EnterpriseDT.Net.FtpServer.SFtp.ProtocolState.Authenticated)
@@ -870,7 +872,7 @@ namespace SftpServer
 					{
 						// Any failure during authentication ends the connection with a disconnect
 						// message rather than leaving it half-authenticated.
-						authContext.ulW1PhajeLL(packet,sftpSession);
+						authContext.ProcessPacket(packet,sftpSession);
 					}
 						catch(Exception exception)
 					{
@@ -915,9 +917,9 @@ namespace SftpServer
 				// The packet is always disposed, including on early return and on exception.
 				packet.Dispose();
 
-				if(sftpSession.n6ZbRATNjXi())
+				if(sftpSession.IsLoggedIn())
 				{
-					sftpSession.JdlKJKCH68();
+					sftpSession.StartIdleTimer();
 				}
 			}
 		}// OnSession
@@ -931,7 +933,7 @@ namespace SftpServer
 		private bool PreProcessPacket(SshPacket packet)
 		{
 			SSH2DataReader reader
-				= new SSH2DataReader(packet.Gr41HTYm6aI());
+				= new SSH2DataReader(packet.GetData());
 
 			PacketType packetType = reader.ReadPacketType();
 
@@ -940,7 +942,7 @@ namespace SftpServer
 				log.Debug(
 					"PreProcessPacket pt="+
 					packetType+",len="+
-					packet.Gr41HTYm6aI().Length
+					packet.GetData().Length
 				);
 			}
 
@@ -986,7 +988,7 @@ namespace SftpServer
 				{
 					// start key re-exchange
 					log.Info("Starting key re-exchange (initiated by client");
-					keyExchange.qPfIVvckuD0();
+					keyExchange.Reset();
 					sftpSession.State(EnterpriseDT.Net.FtpServer.SFtp.ProtocolState.
 					PerformingKeyExchange);
 					// do NOT return as the packet needs to be fed to the 
@@ -1028,7 +1030,7 @@ namespace SftpServer
 		private void HandleConnectedPacket(SshPacket packet)
 		{
 			SSH2DataReader reader = new
-				SSH2DataReader(packet.Gr41HTYm6aI());
+				SSH2DataReader(packet.GetData());
 
 			PacketType packetType = reader.ReadPacketType();
 			// SSH_MSG_SERVICE_REQUEST
@@ -1052,7 +1054,7 @@ namespace SftpServer
 		private void HandleAuthenticatedPacket(SshPacket packet)
 		{
 			SSH2DataReader ssh2DataReader = new
-				SSH2DataReader(packet.Gr41HTYm6aI());
+				SSH2DataReader(packet.GetData());
 
 			PacketType packetType = ssh2DataReader.ReadPacketType();
 			// SSH_MSG_SERVICE_REQUEST
@@ -1168,13 +1170,13 @@ namespace SftpServer
 				
 				// The channel is registered before the confirmation is sent, so packets that
 				// arrive in reply already find it.
-				channels.Add(sessionChannel.jNxIuAfxkPh(),sessionChannel);
+				channels.Add(sessionChannel.LocalId,sessionChannel);
 
 				SendChannelOpenConfirmation(
-					sessionChannel.Eo8Iu9cRaIp(),
-					sessionChannel.jNxIuAfxkPh(),
-					sessionChannel.Sw8IuSkDS4w(),
-					sessionChannel.BMkIWP8D5vP()
+					sessionChannel.RemoteId,
+					sessionChannel.LocalId,
+					sessionChannel.LocalWindowSize,
+					sessionChannel.LocalMaxPacketSize
 				);
 			}// if
 			// channel request: direct-tcpip (local forwarding)
@@ -1183,8 +1185,8 @@ namespace SftpServer
 				// The checks run in order: edition, site, then user. The target fields are read
 				// only after all three pass, and each failure sends OPEN_FAILURE to the client's
 				// channel id.
-				if((int)sftpSession.Site.Server.Wbpyg1sn1i().ConfigEdition
-					< ((int)Nk.EditionType.Standard))
+				if((int)sftpSession.Site.Server.Config.ConfigEdition
+					< ((int)EnterpriseDT.Util.License.Edition.Standard))
 				{
 					log.Warn("Failed to open forwarding channel (not available for this edition)");
 					SendChannelOpenFailure(
@@ -1229,13 +1231,13 @@ namespace SftpServer
 					SshServerChannels.SshServerChannel(this,channelCounter++,remoteId,algorithms,remoteWindowSize,maxPacketSize);
 				
 				// The channel is registered and confirmed before the forwarder is attached.
-				channels.Add(forwardChannel.jNxIuAfxkPh(),forwardChannel);
+				channels.Add(forwardChannel.LocalId,forwardChannel);
 
 				SendChannelOpenConfirmation(
-					forwardChannel.Eo8Iu9cRaIp(),
-					forwardChannel.jNxIuAfxkPh(),
-					forwardChannel.Sw8IuSkDS4w(),
-					forwardChannel.BMkIWP8D5vP()
+					forwardChannel.RemoteId,
+					forwardChannel.LocalId,
+					forwardChannel.LocalWindowSize,
+					forwardChannel.LocalMaxPacketSize
 				);
 				
 				TcpForwarding.TcpForwardReceiver forwarder = new TcpForwarding.TcpForwardReceiver(
@@ -1244,7 +1246,7 @@ namespace SftpServer
 					target,
 					(int)port,
 					30000,
-					RCjfjTbYBS()
+					LogTag
 					);
 				
 				// start the forwarder
@@ -1297,15 +1299,14 @@ namespace SftpServer
 			// The limits are checked before the service name: local-only mode, then site
 			// connection count, then login attempts. A refused client therefore gets the limit
 			// message even for an unknown service.
-			if(B3wft3aaYb.Server.iqHyQoQ9sc()
-				&& !B3wft3aaYb.qTPGq0NxYi()
+			if(site.Server.LocalOnly()
+				&& !site.AllowRemoteAdmin()
 				&& !LocalAddress.IsAddressLocal(
-				nyifmHd9b1().Address,
-				B3wft3aaYb.Server.Wbpyg1sn1i().MachineIPAddresses
+				ClientAddress().Address
 			))
 			{
 				// Developer and Restricted modes differ only in the message sent and logged.
-				Nk.ServerMode mode = B3wft3aaYb.Server.Dkly8Yiqy6();
+				Nk.ServerMode mode = site.Server.Mode();
 				Nk.MessageID msgID = Nk.MessageID.RestrictedMode;
 				
 				if(mode==Nk.ServerMode.DeveloperMode)
@@ -1323,47 +1324,47 @@ namespace SftpServer
 				Disconnect(
 					DisconnectReason.
 						SSH_DISCONNECT_SERVICE_NOT_AVAILABLE,
-					EvafhjeJlX().ySjJTt9pmD(
-						sftpSession.Culture(),
+					site.Server.GetMessageTranslator().Translate(
+						sftpSession.Culture,
 						msgID,
 						null
 					)
 				);
 			}// if
 				// too many connections
-			else if(B3wft3aaYb.Configuration.MaxConnections>0 &&
-				B3wft3aaYb.rK7Gat65DP() > B3wft3aaYb.Configuration.MaxConnections)
+			else if(site.Configuration.MaxConnections>0 &&
+				site.CountActiveSessions() > site.Configuration.MaxConnections)
 			{
 				log.Warn(
 					"Maximum site connections exceeded - {0} allowed",
 					null,
-					B3wft3aaYb.Configuration.MaxConnections
+					site.Configuration.MaxConnections
 				);
 
 				Disconnect(
 					DisconnectReason.
 					SSH_DISCONNECT_SERVICE_NOT_AVAILABLE,
-					EvafhjeJlX().ySjJTt9pmD(
-						sftpSession.Culture(),
+					site.Server.GetMessageTranslator().Translate(
+						sftpSession.Culture,
 						Nk.MessageID.TooManyConnections,
 						null
 					)
 				);
 			}// else if
 				// too many login attempts
-			else if(B3wft3aaYb.Configuration.MaxLoginAttempts>0 &&
-				sftpSession.ROxK5KWYTQ() > B3wft3aaYb.Configuration.MaxLoginAttempts)
+			else if(site.Configuration.MaxLoginAttempts>0 &&
+				sftpSession.GetLoginAttempts() > site.Configuration.MaxLoginAttempts)
 			{
 				log.Warn(
 					"Exceeded maximum permitted login attempts ({0}) from {1}",
 					null,
-					B3wft3aaYb.Configuration.MaxLoginAttempts, nyifmHd9b1().Address
+					site.Configuration.MaxLoginAttempts, ClientAddress().Address
 				);
 				Disconnect(
 					DisconnectReason.
 					SSH_DISCONNECT_SERVICE_NOT_AVAILABLE,
-					EvafhjeJlX().ySjJTt9pmD(
-						sftpSession.Culture(),
+					site.Server.GetMessageTranslator().Translate(
+						sftpSession.Culture,
 						Nk.MessageID.ServiceNotAvailable,
 						null
 					)
@@ -1377,9 +1378,9 @@ namespace SftpServer
 
 				// SERVICE_ACCEPT goes out before the state changes to Authenticating, and the
 				// banner follows it.
-				packet.LLl1m534802(PacketType.SSH_MSG_SERVICE_ACCEPT);
-				packet.uMn1mXyxgOW(service);
-				SendEncrypted(packet.jS61myWu88L());
+				packet.WritePacketType(PacketType.SSH_MSG_SERVICE_ACCEPT);
+				packet.WriteString(service);
+				SendEncrypted(packet.ToByteArray());
 
 				log.Debug("Sent SSH_MSG_SERVICE_ACCEPT '"+service+"'");
 
@@ -1413,16 +1414,16 @@ namespace SftpServer
 			SshPacketBuilder packet = new
 				SshPacketBuilder();
 
-			packet.LLl1m534802(
+			packet.WritePacketType(
 				PacketType.SSH_MSG_CHANNEL_OPEN_CONFIRMATION
 			);
 
-			packet.qIn1mL2qgUn(remoteId);
-			packet.qIn1mL2qgUn(localId);
-			packet.qBT1m2Jq4wZ(windowSize);
-			packet.qIn1mL2qgUn(maxPacketSize);
+			packet.WriteInt32(remoteId);
+			packet.WriteInt32(localId);
+			packet.WriteUInt32(windowSize);
+			packet.WriteInt32(maxPacketSize);
 
-			SendEncrypted(packet.jS61myWu88L());
+			SendEncrypted(packet.ToByteArray());
 			log.Debug(
 				"Sent SSH_MSG_CHANNEL_OPEN_CONFIRMATION"+
 				" (remote="+remoteId+",local="+localId+")"
@@ -1439,12 +1440,12 @@ namespace SftpServer
 		{
 			SshPacketBuilder packet = new SshPacketBuilder();
 
-			packet.LLl1m534802(
+			packet.WritePacketType(
 				PacketType.SSH_MSG_UNIMPLEMENTED
 			);
-			packet.qIn1mL2qgUn(seqNo);
+			packet.WriteInt32(seqNo);
 
-			SendEncrypted(packet.jS61myWu88L());
+			SendEncrypted(packet.ToByteArray());
 			log.Debug("Sent SSH_MSG_UNIMPLEMENTED (seqNo="+seqNo+")");
 		}// SendUnimplemented
 
@@ -1459,11 +1460,11 @@ namespace SftpServer
 			SshPacketBuilder packet = new
 				SshPacketBuilder();
 
-			packet.LLl1m534802(
+			packet.WritePacketType(
 				PacketType.SSH_MSG_CHANNEL_FAILURE
 			);
-			packet.qIn1mL2qgUn(channel);
-			SendEncrypted(packet.jS61myWu88L());
+			packet.WriteInt32(channel);
+			SendEncrypted(packet.ToByteArray());
 			log.Debug("Sent SSH_MSG_CHANNEL_FAILURE (id="+channel+")");
 		}
 
@@ -1479,16 +1480,16 @@ namespace SftpServer
 			SshPacketBuilder packet = new
 				SshPacketBuilder();
 
-			packet.LLl1m534802(
+			packet.WritePacketType(
 				PacketType.SSH_MSG_CHANNEL_OPEN_FAILURE
 			);
-			packet.qIn1mL2qgUn(channel);
-			packet.qIn1mL2qgUn((int)reasonCode);
-			packet.uMn1mXyxgOW(descr);
+			packet.WriteInt32(channel);
+			packet.WriteInt32((int)reasonCode);
+			packet.WriteString(descr);
 			// An empty language tag follows the description, as the message format requires.
-			packet.uMn1mXyxgOW("");
+			packet.WriteString("");
 
-			SendEncrypted(packet.jS61myWu88L());
+			SendEncrypted(packet.ToByteArray());
 			log.Debug("Sent SSH_MSG_CHANNEL_OPEN_FAILURE (id="+channel+")");
 		}// SendChannelOpenFailure
 
@@ -1503,8 +1504,8 @@ namespace SftpServer
 			SshPacketBuilder packet = new SshPacketBuilder();
 			// Written as a raw message number; the log line below names it as
 			// SSH_MSG_REQUEST_FAILURE.
-			packet.ObR1mGJnlXY(82);
-			SendEncrypted(packet.jS61myWu88L());
+			packet.WriteByte(82);
+			SendEncrypted(packet.ToByteArray());
 			log.Debug("Sent SSH_MSG_REQUEST_FAILURE in response to SSH_MSG_GLOBAL_REQUEST");
 		}// SendRequestFailure
 
@@ -1518,14 +1519,14 @@ namespace SftpServer
 		{
 			SshPacketBuilder packet = new SshPacketBuilder();
 
-			packet.LLl1m534802(
+			packet.WritePacketType(
 				PacketType.SSH_MSG_USERAUTH_BANNER
 			);
-			packet.uMn1mXyxgOW(message);
+			packet.WriteString(message);
 			// An empty language tag follows the banner text.
-			packet.uMn1mXyxgOW("");
+			packet.WriteString("");
 
-			SendEncrypted(packet.jS61myWu88L());
+			SendEncrypted(packet.ToByteArray());
 			log.Debug("Sent SSH_MSG_USERAUTH_BANNER");
 		}// SendUserAuthBanner
 
@@ -1607,15 +1608,15 @@ namespace SftpServer
 			SshPacketBuilder packet
 				= new SshPacketBuilder();
 
-			packet.LLl1m534802(PacketType.SSH_MSG_DISCONNECT);
-			packet.qIn1mL2qgUn((int)reason);
-			packet.uMn1mXyxgOW(desc);
+			packet.WritePacketType(PacketType.SSH_MSG_DISCONNECT);
+			packet.WriteInt32((int)reason);
+			packet.WriteString(desc);
 			// An empty language tag follows the description.
-			packet.uMn1mXyxgOW("");
+			packet.WriteString("");
 
 			// The disconnect packet is queued before Close() closes the socket; setting the state
 			// first would not stop the send.
-			SendEncrypted(packet.jS61myWu88L());
+			SendEncrypted(packet.ToByteArray());
 			log.Debug("SSH_MSG_DISCONNECT sent - closing");
 
 			// quit the connection

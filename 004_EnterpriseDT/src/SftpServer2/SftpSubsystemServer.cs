@@ -1,35 +1,17 @@
 using App.Sessions;
 using AttributeCaching;
-using CH5yYXruwEfIopC7hHt;
-using Dio7PIrJI2Te5Kna5m9;
 using Directories2;
 using DirectoryListings;
-using dmQAyFHUxSFUaBuQNqv;
-using dVw0OPHXWUtwStS12Vg;
-using EIj5FuHL1o5QdffvIlp;
 using EnterpriseDT.Net.Ftp.Ssh;
 using EnterpriseDT.Net.FtpServer.FileSystem;
 using EnterpriseDT.Util.Debug;
-using EP0ZSJHBHpskUCbkZgo;
-using FiQNoZHCJ2bohwcYiN9;
-using gNvUBFHxx8n5HwMIasp;
-using gV5SBwHuFdcIeKAlLiC;
-using gwm6TLHMsbmnYdekWch;
 using hroKtFHvvL36pjBevBW;
-using irIM6qHKJqLpXmGcqjh;
-using IVx78NH1Lk6c0yBMQZH;
-using ixTeBxxD5cUI52pCMtE;
-using kPFrFKH51NM5UYoKkpC;
-using lZTIfrHcy6NRhuqwKOP;
-using nKgql7HfSp3CJiOu4VI;
-using nX4iOdrBPEiXDqli382;
-using ooU9yUHSKbKFvkkvkg7;
 using PlugIns;
 using QOQPMJHZdgAJJIhLWcY;
-using s72UnTHAcil3rXIs0UA;
 using s7Ka9ZHnINHv4p1wZ2G;
 using Sftp.Attributes;
 using SftpFileHandles;
+using SftpMessages;
 using SftpProcessing;
 using SftpQueuing;
 using SftpServerMessages;
@@ -41,11 +23,8 @@ using System.IO;
 using System.Text;
 using System.Threading;
 using Transport.Channels;
-using Uk9CqhH4fI5xS9yUYvF;
 using uOr9ArHJmfjZYPJG8VD;
-using vobuxpHmT9JPmyc120q;
 using vOElKLxwXhTQg03TQku;
-using zQbPNkHYCbfrAFFgQcb;
 
 namespace SftpServer2
 {
@@ -161,7 +140,7 @@ namespace SftpServer2
         {
             if (log.IsEnabledFor(Level.DEBUG))
             {
-                log.Log(Level.DEBUG, "Received message ({0},id={1})", message.Name, message.EXcI6cfS07F());
+                log.Log(Level.DEBUG, "Received message ({0},id={1})", message.Name, message.GetRequestId());
             }
             // Messages arriving after the channel closed throw instead of getting a status reply.
             if (IsClosed())
@@ -170,7 +149,7 @@ namespace SftpServer2
                 log.Warn(error);
                 throw new SFTPException(error);
             }
-            switch (message.zFKI6uSKdcu())
+            switch (message.GetMessageType())
             {
                 case 5:
                 {
@@ -275,7 +254,7 @@ namespace SftpServer2
         {
             string error = "Unknown or unsupported message: " + message.ToString();
             log.Warn(error);
-            SendStatus(message.EXcI6cfS07F(), 8, error);
+            SendStatus(message.GetRequestId(), 8, error);
         }
 
         internal void HandleInit(InitRequest request)
@@ -294,15 +273,15 @@ namespace SftpServer2
             NameResponse response = null;
             try
             {
-                VirtualFile file = session.p0EKQtk7hB(request.Path);
-                string realPath = session.GetUserRootRelativePath(file.jZwq2yQLVV());
-                response = new NameResponse(request.EXcI6cfS07F(), realPath, Encoding.UTF8);
-                log.Debug("Sending {0} (requestid={1},realpath={2})", response.Name, request.EXcI6cfS07F(), realPath);
+                VirtualFile file = session.GetVirtualFile(request.Path);
+                string realPath = session.GetUserRootRelativePath(file.GetFullPath());
+                response = new NameResponse(request.GetRequestId(), realPath, Encoding.UTF8);
+                log.Debug("Sending {0} (requestid={1},realpath={2})", response.Name, request.GetRequestId(), realPath);
             }
             catch (Exception ex)
             {
                 log.Error("Failed to resolve path " + request.Path + ": " + ex.Message);
-                SendStatus(request.EXcI6cfS07F(), 20, "Invalid path " + request.Path);
+                SendStatus(request.GetRequestId(), 20, "Invalid path " + request.Path);
             }
             if (response != null)
             {
@@ -316,16 +295,16 @@ namespace SftpServer2
             VirtualFile file = null;
             try
             {
-                file = session.p0EKQtk7hB(request.Path);
+                file = session.GetVirtualFile(request.Path);
             }
             catch (Exception ex)
             {
                 log.Error("Failed to resolve path " + request.Path + ": " + ex.Message);
-                SendStatus(request.EXcI6cfS07F(), 20, "Invalid path " + request.Path);
+                SendStatus(request.GetRequestId(), 20, "Invalid path " + request.Path);
             }
             if (file != null)
             {
-                SendAttributes(request.EXcI6cfS07F(), file);
+                SendAttributes(request.GetRequestId(), file);
             }
         }
 
@@ -335,44 +314,44 @@ namespace SftpServer2
             VirtualFile file = null;
             try
             {
-                file = session.p0EKQtk7hB(request.Path);
+                file = session.GetVirtualFile(request.Path);
             }
             catch (Exception ex)
             {
                 log.Error("Failed to resolve path " + request.Path + ": " + ex.Message);
-                SendStatus(request.EXcI6cfS07F(), 20, "Invalid path " + request.Path);
+                SendStatus(request.GetRequestId(), 20, "Invalid path " + request.Path);
             }
             if (file != null)
             {
-                SendAttributes(request.EXcI6cfS07F(), file);
+                SendAttributes(request.GetRequestId(), file);
             }
         }
 
         internal void HandleFStat(FStatRequest request)
         {
             log.Debug("OnFStat()");
-            string handle = Encoding.ASCII.GetString(request.BLw1IpwF4fX());
+            string handle = Encoding.ASCII.GetString(request.GetHandle());
             if (fileHandles.ContainsKey(handle))
             {
                 OpenFileHandle fileHandle = fileHandles[handle];
                 VirtualFile filePath = fileHandle.Path;
-                SendAttributes(request.EXcI6cfS07F(), filePath);
+                SendAttributes(request.GetRequestId(), filePath);
                 return;
             }
             if (dirHandles.ContainsKey(handle))
             {
                 DirectoryListing listing = dirHandles[handle];
                 VirtualFile dirPath = listing.Path;
-                SendAttributes(request.EXcI6cfS07F(), dirPath);
+                SendAttributes(request.GetRequestId(), dirPath);
                 return;
             }
             log.Warn("Unknown handle");
-            SendStatus(request.EXcI6cfS07F(), 9, "Invalid handle");
+            SendStatus(request.GetRequestId(), 9, "Invalid handle");
         }
 
         internal void HandleExtended(ExtendedRequest request)
         {
-            log.Debug("OnExtended(" + request.QRU1P65vmUj() + ")");
+            log.Debug("OnExtended(" + request.GetExtensionName() + ")");
             // Only an exact ExecCommandRequest type runs a site command; any other extended
             // request, subclasses included, gets code 8.
             if (request.GetType().Equals(typeof(ExecCommandRequest)))
@@ -381,20 +360,20 @@ namespace SftpServer2
                 string result = null;
                 try
                 {
-                    result = siteCommandProcessor.ExecuteCommand(command.FGp1PzbXYiV(), session);
+                    result = siteCommandProcessor.ExecuteCommand(command.GetCommand(), session);
                 }
                 catch (Exception ex)
                 {
-                    log.Error("Failed to execute command " + command.FGp1PzbXYiV() + ": " + ex.Message);
-                    SendStatus(request.EXcI6cfS07F(), 4, "Failed to execute command " + command.FGp1PzbXYiV() + ": " + ex.Message);
+                    log.Error("Failed to execute command " + command.GetCommand() + ": " + ex.Message);
+                    SendStatus(request.GetRequestId(), 4, "Failed to execute command " + command.GetCommand() + ": " + ex.Message);
                     return;
                 }
-                ExtendedReply reply = new ExtendedReply(request.EXcI6cfS07F(), result);
-                log.Debug("Sending " + reply.Name + " (requestid= " + request.EXcI6cfS07F() + ")");
+                ExtendedReply reply = new ExtendedReply(request.GetRequestId(), result);
+                log.Debug("Sending " + reply.Name + " (requestid= " + request.GetRequestId() + ")");
                 SendMessage(reply);
                 return;
             }
-            SendStatus(request.EXcI6cfS07F(), 8, "Unknown request " + request.QRU1P65vmUj());
+            SendStatus(request.GetRequestId(), 8, "Unknown request " + request.GetExtensionName());
         }
 
         void SendAttributes(int requestId, VirtualFile file)
@@ -402,7 +381,7 @@ namespace SftpServer2
             // Attributes are cached per path across all sessions, since the cache is static;
             // handlers that change a file must invalidate its entry or later stats see stale
             // values.
-            SftpFileAttributes attributes = attributeCache.Lookup(file.jZwq2yQLVV());
+            SftpFileAttributes attributes = attributeCache.Lookup(file.GetFullPath());
             if (attributes == null)
             {
                 bool isDirectory = false;
@@ -411,16 +390,16 @@ namespace SftpServer2
                 {
                     // The file check runs only when the path is not a directory, so a path is
                     // never counted as both.
-                    isDirectory = file.Bg6qBb91qT(session);
+                    isDirectory = file.DirectoryExists(session);
                     if (isDirectory == false)
                     {
-                        isFile = file.qRdqb8YBKP(session);
+                        isFile = file.FileExists(session);
                     }
                 }
                 catch (Exception ex)
                 {
-                    log.Error("Failed to determine path " + file.jZwq2yQLVV() + ": " + ex.Message);
-                    SendStatus(requestId, 2, file.jZwq2yQLVV() + " not found");
+                    log.Error("Failed to determine path " + file.GetFullPath() + ": " + ex.Message);
+                    SendStatus(requestId, 2, file.GetFullPath() + " not found");
                     return;
                 }
                 if (isFile == true || isDirectory == true)
@@ -428,7 +407,7 @@ namespace SftpServer2
                     attributes = new SftpFileAttributes();
                     attributes.SetDirectory(isDirectory);
                     attributes.SetFile(isDirectory == false);
-                    if (file.INVqXFJMoe() == true || isDirectory == true)
+                    if (file.IsExecutable == true || isDirectory == true)
                     {
                         attributes.SetPermissionString(VirtualFileInfo.EXE_DEFAULT_PERMS);
                     }
@@ -441,7 +420,7 @@ namespace SftpServer2
                         // The modify time is stored as whole seconds since the Unix epoch in an
                         // int; a failure to read it leaves the time unset rather than failing the
                         // stat.
-                        DateTime modified = file.WLMq0JX0GD(session).ToUniversalTime();
+                        DateTime modified = file.GetModifiedTime(session).ToUniversalTime();
                         TimeSpan elapsed = modified.Subtract(SftpFileAttributes.UnixEpoch);
                         attributes.SetModifyTime((int) elapsed.TotalSeconds);
                     }
@@ -453,19 +432,19 @@ namespace SftpServer2
                     {
                         // Directories always report size zero; a file whose length cannot be read
                         // keeps the default size.
-                        attributes.Size = (isDirectory == true ? 0L : file.lDPqhmofvB(session));
+                        attributes.Size = (isDirectory == true ? 0L : file.Length(session));
                     }
                     catch (VirtualFileSystemException ex)
                     {
                         log.Debug("Failed to get file length: " + ex.Message);
                     }
-                    attributeCache.Store(file.jZwq2yQLVV(), attributes);
+                    attributeCache.Store(file.GetFullPath(), attributes);
                 }
             }
             if (attributes != null)
             {
                 AttributesResponse response = new AttributesResponse(requestId, attributes);
-                log.Debug("Sending " + response.Name + " (requestid= " + requestId + ",file=" + file.jZwq2yQLVV() + ")");
+                log.Debug("Sending " + response.Name + " (requestid= " + requestId + ",file=" + file.GetFullPath() + ")");
                 if (log.IsEnabledFor(Level.ALL))
                 {
                     log.Log(Level.ALL, "Attributes: {0}", attributes.ToString());
@@ -474,7 +453,7 @@ namespace SftpServer2
                 return;
             }
             // A path that is neither file nor directory is not cached and answers code 2.
-            SendStatus(requestId, 2, file.jZwq2yQLVV() + " not found");
+            SendStatus(requestId, 2, file.GetFullPath() + " not found");
         }
 
         internal void HandleOpenDir(OpenDirRequest request)
@@ -485,41 +464,41 @@ namespace SftpServer2
             bool isFile = false;
             try
             {
-                dir = session.p0EKQtk7hB(request.Path);
-                isDirectory = dir.Bg6qBb91qT(session);
+                dir = session.GetVirtualFile(request.Path);
+                isDirectory = dir.DirectoryExists(session);
                 // Both checks run here, unlike the other handlers, because a path that is a file
                 // must be reported as not a directory with code 19.
-                isFile = dir.qRdqb8YBKP(session);
+                isFile = dir.FileExists(session);
                 if (isDirectory == false && isFile == false)
                 {
                     log.Error("Failed to open " + request.Path);
-                    SendStatus(request.EXcI6cfS07F(), 3, "permission denied");
+                    SendStatus(request.GetRequestId(), 3, "permission denied");
                     return;
                 }
             }
             catch (Exception ex)
             {
                 log.Error("Failed to resolve path " + request.Path + ": " + ex.Message);
-                SendStatus(request.EXcI6cfS07F(), 20, "Invalid path " + request.Path);
+                SendStatus(request.GetRequestId(), 20, "Invalid path " + request.Path);
                 return;
             }
             if (isDirectory)
             {
                 // Directory handles are just the path's hash, so opening the same directory twice
                 // gives the same handle and the second listing replaces the first.
-                int hash = Math.Abs(dir.jZwq2yQLVV().GetHashCode());
+                int hash = Math.Abs(dir.GetFullPath().GetHashCode());
                 string handle = hash.ToString();
                 byte[] handleBytes = Encoding.ASCII.GetBytes(handle);
                 dirHandles[handle] = new DirectoryListing(dir);
-                log.Debug("Handle " + handle + " created for " + dir.jZwq2yQLVV());
-                HandleResponse response = new HandleResponse(request.EXcI6cfS07F(), handleBytes);
-                log.Debug("Sending " + response.Name + " (requestid= " + request.EXcI6cfS07F() + ")");
+                log.Debug("Handle " + handle + " created for " + dir.GetFullPath());
+                HandleResponse response = new HandleResponse(request.GetRequestId(), handleBytes);
+                log.Debug("Sending " + response.Name + " (requestid= " + request.GetRequestId() + ")");
                 SendMessage(response);
                 return;
             }
             int code = (isFile == true ? 19 : 2);
             string message = (isFile == true ? request.Path + " not a directory" : request.Path + " not found");
-            SendStatus(request.EXcI6cfS07F(), code, message);
+            SendStatus(request.GetRequestId(), code, message);
         }
 
         internal void HandleOpenFile(OpenFileRequest request)
@@ -530,23 +509,23 @@ namespace SftpServer2
             bool exists = false;
             try
             {
-                file = session.p0EKQtk7hB(request.Path);
-                exists = file.qRdqb8YBKP(session);
-                log.Debug("file '{0}' {1}", file.jZwq2yQLVV(), (exists == true ? "exists"
+                file = session.GetVirtualFile(request.Path);
+                exists = file.FileExists(session);
+                log.Debug("file '{0}' {1}", file.GetFullPath(), (exists == true ? "exists"
                                                                 : "does not exist"));
             }
             catch (Exception ex)
             {
                 log.Error("Failed to resolve path " + request.Path + ": " + ex.Message);
-                SendStatus(request.EXcI6cfS07F(), 20, "Invalid path: " + request.Path);
+                SendStatus(request.GetRequestId(), 20, "Invalid path: " + request.Path);
                 return;
             }
             // The name check uses the resolved file's Name, so it runs after path resolution and
             // before any handle exists.
-            if (session.Site.Configuration.nBYrrFlOiF(file.Name) == false)
+            if (session.Site.Configuration.IsFilenameAllowed(file.Name) == false)
             {
                 log.Error("Filename '" + file.Name + "' not allowed");
-                SendStatus(request.EXcI6cfS07F(), 20, "Filename not allowed: " + file.Name);
+                SendStatus(request.GetRequestId(), 20, "Filename not allowed: " + file.Name);
                 return;
             }
             long length = 0;
@@ -554,27 +533,27 @@ namespace SftpServer2
             {
                 // Flag 32 is tested before any other flag, so an exclusive create of an existing
                 // file fails even when append or truncate is also asked for.
-                if ((request.xTQ1IRbRUJ3() & 32) == 32)
+                if ((request.GetFlags() & 32) == 32)
                 {
-                    SendStatus(request.EXcI6cfS07F(), 11, "file exists");
+                    SendStatus(request.GetRequestId(), 11, "file exists");
                     return;
                 }
                 try
                 {
-                    length = file.lDPqhmofvB(session);
+                    length = file.Length(session);
                 }
                 catch (VirtualFileNotFoundException)
                 {
                 }
                 // Append wins over truncate when the client sends both flags; with neither flag
                 // the mode stays OpenOrCreate.
-                if ((request.xTQ1IRbRUJ3() & 4) == 4)
+                if ((request.GetFlags() & 4) == 4)
                 {
                     mode = VirtualFileMode.Append;
                 }
                 else
                 {
-                    if ((request.xTQ1IRbRUJ3() & 16) == 16)
+                    if ((request.GetFlags() & 16) == 16)
                     {
                         mode = VirtualFileMode.Create;
                         length = 0;
@@ -585,16 +564,16 @@ namespace SftpServer2
             {
                 // A missing file is opened only when flag 8 is set; otherwise the request ends
                 // with code 2.
-                if ((request.xTQ1IRbRUJ3() & 8) != 8)
+                if ((request.GetFlags() & 8) != 8)
                 {
-                    SendStatus(request.EXcI6cfS07F(), 2, "file does not exist");
+                    SendStatus(request.GetRequestId(), 2, "file does not exist");
                     return;
                 }
             }
             // A random value is added to the path hash so that two opens of the same file get
             // different handles; the sum may overflow and wrap, and Math.Abs throws
             // OverflowException if it lands on int.MinValue.
-            int hash = Math.Abs(file.jZwq2yQLVV().GetHashCode() + random.Next());
+            int hash = Math.Abs(file.GetFullPath().GetHashCode() + random.Next());
             string handle = hash.ToString();
             OpenFileHandle fileHandle = new OpenFileHandle(this, handle, file, length);
             Dictionary<string, string> lockObject;
@@ -603,31 +582,31 @@ namespace SftpServer2
             {
                 // pathHandles keeps only the newest handle per path, so a second open of the same
                 // file replaces the first entry while both file handles stay in fileHandles.
-                pathHandles[file.jZwq2yQLVV()] = handle;
+                pathHandles[file.GetFullPath()] = handle;
                 fileHandles[handle] = fileHandle;
             }
             finally
             {
                 Monitor.Exit(lockObject);
             }
-            log.Debug("Handle " + handle + " created for " + file.jZwq2yQLVV());
+            log.Debug("Handle " + handle + " created for " + file.GetFullPath());
             bool opened = false;
             try
             {
                 Stream stream = null;
                 bool read = true;
-                bool hasQuota = session.uEK4bBSTi2() && session.k3YKFPgmfF(file);
+                bool hasQuota = session.HasQuota() && session.IsDataFolder(file);
                 // With flag 2 the stream is opened for writing and Read is false; with neither 2
                 // nor 1 the stream stays null and the handle still counts as opened.
-                if ((request.xTQ1IRbRUJ3() & 2) == 2)
+                if ((request.GetFlags() & 2) == 2)
                 {
                     read = false;
                     // The length was read before the stream was opened, so with the truncate flag
                     // it is the size to give back to the quota once Create has emptied the file.
                     long previousLength = (hasQuota == true && exists == true ? fileHandle.Length
                                            : 0L);
-                    stream = file.u7nqZ3ot4J(session, mode);
-                    log.Info("Opened " + file.jZwq2yQLVV() + " for writing");
+                    stream = file.GetWriteStream(session, mode);
+                    log.Info("Opened " + file.GetFullPath() + " for writing");
                     if (hasQuota == true)
                     {
                         if (exists == true)
@@ -637,7 +616,7 @@ namespace SftpServer2
                                 // Only a truncating open of an existing quota file is charged
                                 // here, as a negative amount; appends and new files add no quota
                                 // change at open time.
-                                session.GfPKwWHq4N(-previousLength);
+                                session.ChangeQuota(-previousLength);
                             }
                         }
                     }
@@ -647,10 +626,10 @@ namespace SftpServer2
                 }
                 else
                 {
-                    if ((request.xTQ1IRbRUJ3() & 1) == 1)
+                    if ((request.GetFlags() & 1) == 1)
                     {
-                        stream = file.v0kqE8lX6u(session);
-                        log.Info("Opened " + file.jZwq2yQLVV() + " for reading");
+                        stream = file.GetReadStream(session);
+                        log.Info("Opened " + file.GetFullPath() + " for reading");
                     }
                 }
                 fileHandle.Read = read;
@@ -660,20 +639,20 @@ namespace SftpServer2
             }
             catch (VirtualFilePermissionException ex)
             {
-                log.Error("Failed to open " + file.jZwq2yQLVV(), ex);
-                SendStatus(request.EXcI6cfS07F(), 3, "permission denied");
+                log.Error("Failed to open " + file.GetFullPath(), ex);
+                SendStatus(request.GetRequestId(), 3, "permission denied");
                 return;
             }
             catch (InvalidVirtualPathException ex)
             {
-                log.Error("Failed to open " + file.jZwq2yQLVV(), ex);
-                SendStatus(request.EXcI6cfS07F(), 2, "invalid path");
+                log.Error("Failed to open " + file.GetFullPath(), ex);
+                SendStatus(request.GetRequestId(), 2, "invalid path");
                 return;
             }
             catch (Exception ex)
             {
-                log.Error("Failed to open " + file.jZwq2yQLVV(), ex);
-                SendStatus(request.EXcI6cfS07F(), 4, "failed to open file");
+                log.Error("Failed to open " + file.GetFullPath(), ex);
+                SendStatus(request.GetRequestId(), 4, "failed to open file");
                 return;
             }
             finally
@@ -686,7 +665,7 @@ namespace SftpServer2
                     Monitor.Enter(removeLock = pathHandles);
                     try
                     {
-                        pathHandles.Remove(file.jZwq2yQLVV());
+                        pathHandles.Remove(file.GetFullPath());
                         fileHandles.Remove(handle);
                     }
                     finally
@@ -695,23 +674,23 @@ namespace SftpServer2
                     }
                 }
             }
-            HandleResponse response = new HandleResponse(request.EXcI6cfS07F(), Encoding.ASCII.GetBytes(handle));
-            log.Debug("Sending " + response.Name + " (requestid= " + request.EXcI6cfS07F() + ")");
+            HandleResponse response = new HandleResponse(request.GetRequestId(), Encoding.ASCII.GetBytes(handle));
+            log.Debug("Sending " + response.Name + " (requestid= " + request.GetRequestId() + ")");
             SendMessage(response);
         }
 
         internal void SendMessage(SFTPMessage message)
         {
-            channel.Write(message.gkpbXd7WCYq());
+            channel.Write(message.ToByteArray2());
         }
 
         internal void HandleReadFile(ReadRequest request)
         {
             if (log.IsEnabledFor(Level.DEBUG))
             {
-                log.Log(Level.DEBUG, "OnReadFile() - offset={0}, length={1}", request.LjM1IAe47Yy(), request.Length);
+                log.Log(Level.DEBUG, "OnReadFile() - offset={0}, length={1}", request.GetOffset(), request.Length);
             }
-            string handle = Encoding.ASCII.GetString(request.rn81IasHNqt());
+            string handle = Encoding.ASCII.GetString(request.GetHandle());
             if (fileHandles.ContainsKey(handle))
             {
                 OpenFileHandle fileHandle = fileHandles[handle];
@@ -720,7 +699,7 @@ namespace SftpServer2
                 // through that handle.
                 if (fileHandle.Length == 0)
                 {
-                    SendStatus(request.EXcI6cfS07F(), 1, "");
+                    SendStatus(request.GetRequestId(), 1, "");
                     return;
                 }
                 queueProcessor.Enqueue(new QueuedRequest(request, fileHandle));
@@ -729,7 +708,7 @@ namespace SftpServer2
             log.Warn("Unknown handle");
             try
             {
-                SendStatus(request.EXcI6cfS07F(), 9, "Invalid handle");
+                SendStatus(request.GetRequestId(), 9, "Invalid handle");
             }
             catch (Exception ex)
             {
@@ -743,7 +722,7 @@ namespace SftpServer2
             {
                 log.Log(Level.DEBUG, "OnWriteFile()");
             }
-            string handle = Encoding.ASCII.GetString(request.jDK11S4uvMO());
+            string handle = Encoding.ASCII.GetString(request.GetHandle());
             if (fileHandles.ContainsKey(handle))
             {
                 OpenFileHandle fileHandle = fileHandles[handle];
@@ -751,7 +730,7 @@ namespace SftpServer2
                 return;
             }
             log.Warn("Unknown handle");
-            SendStatus(request.EXcI6cfS07F(), 9, "Invalid handle");
+            SendStatus(request.GetRequestId(), 9, "Invalid handle");
         }
 
         internal void HandleSetStat(SetStatRequest request)
@@ -760,20 +739,20 @@ namespace SftpServer2
             VirtualFile file = null;
             try
             {
-                file = session.p0EKQtk7hB(request.Path);
+                file = session.GetVirtualFile(request.Path);
             }
             catch (Exception ex)
             {
                 log.Error("Failed to resolve path " + request.Path + ": " + ex.Message);
-                SendStatus(request.EXcI6cfS07F(), 20, "Invalid path " + request.Path);
+                SendStatus(request.GetRequestId(), 20, "Invalid path " + request.Path);
                 return;
             }
-            if (file.Bg6qBb91qT(session))
+            if (file.DirectoryExists(session))
             {
-                ApplyAttributes(request.EXcI6cfS07F(), request.CWb110IG6yK(), file);
+                ApplyAttributes(request.GetRequestId(), request.GetAttributes(), file);
                 return;
             }
-            if (file.qRdqb8YBKP(session))
+            if (file.FileExists(session))
             {
                 // Holding the pathHandles lock makes the open-handle check and the queue-or-apply
                 // choice one step, so a close or open in between cannot change which path is
@@ -781,19 +760,19 @@ namespace SftpServer2
                 Monitor.Enter(pathHandles);
                 try
                 {
-                    if (pathHandles.ContainsKey(file.jZwq2yQLVV()))
+                    if (pathHandles.ContainsKey(file.GetFullPath()))
                     {
-                        string handle = pathHandles[file.jZwq2yQLVV()];
+                        string handle = pathHandles[file.GetFullPath()];
                         // This assumes every path in pathHandles still has its handle in
                         // fileHandles; if that entry is gone the indexer throws
                         // KeyNotFoundException.
                         OpenFileHandle fileHandle = fileHandles[handle];
                         queueProcessor.Enqueue(new QueuedRequest(request, fileHandle));
-                        log.Log(Level.DEBUG, "Queued FXP_SETSTAT for file  " + file.jZwq2yQLVV());
+                        log.Log(Level.DEBUG, "Queued FXP_SETSTAT for file  " + file.GetFullPath());
                     }
                     else
                     {
-                        ApplyAttributes(request.EXcI6cfS07F(), request.CWb110IG6yK(), file);
+                        ApplyAttributes(request.GetRequestId(), request.GetAttributes(), file);
                     }
                 }
                 finally
@@ -805,14 +784,14 @@ namespace SftpServer2
             {
                 string error = "unknown path: " + request.Path;
                 log.Warn(error);
-                SendStatus(request.EXcI6cfS07F(), 2, error);
+                SendStatus(request.GetRequestId(), 2, error);
             }
         }
 
         internal void HandleFSetStat(FSetStatRequest request)
         {
             log.Log(Level.DEBUG, "OnFSetStat()");
-            string handle = Encoding.ASCII.GetString(request.Dmw1Ikxptoq());
+            string handle = Encoding.ASCII.GetString(request.GetHandle());
             if (fileHandles.ContainsKey(handle))
             {
                 OpenFileHandle fileHandle = fileHandles[handle];
@@ -821,14 +800,14 @@ namespace SftpServer2
                 {
                     // When the path still has a handle, the attributes are set through the queue
                     // so they follow any writes already queued on that handle.
-                    if (pathHandles.ContainsKey(fileHandle.Path.jZwq2yQLVV()))
+                    if (pathHandles.ContainsKey(fileHandle.Path.GetFullPath()))
                     {
                         queueProcessor.Enqueue(new QueuedRequest(request, fileHandle));
-                        log.Log(Level.DEBUG, "Queued FXP_FSETSTAT for file  " + fileHandle.Path.jZwq2yQLVV());
+                        log.Log(Level.DEBUG, "Queued FXP_FSETSTAT for file  " + fileHandle.Path.GetFullPath());
                     }
                     else
                     {
-                        ApplyAttributes(request.EXcI6cfS07F(), request.rTP1ImPTPNS(), fileHandle.Path);
+                        ApplyAttributes(request.GetRequestId(), request.GetAttributes(), fileHandle.Path);
                     }
                 }
                 finally
@@ -840,11 +819,11 @@ namespace SftpServer2
             if (dirHandles.ContainsKey(handle))
             {
                 DirectoryListing listing = dirHandles[handle];
-                ApplyAttributes(request.EXcI6cfS07F(), request.rTP1ImPTPNS(), listing.Path);
+                ApplyAttributes(request.GetRequestId(), request.GetAttributes(), listing.Path);
                 return;
             }
             log.Warn("Unknown handle: " + handle);
-            SendStatus(request.EXcI6cfS07F(), 9, "Invalid handle");
+            SendStatus(request.GetRequestId(), 9, "Invalid handle");
         }
 
         internal void ApplyAttributes(int requestId, SftpFileAttributes attributes, VirtualFile file)
@@ -861,10 +840,10 @@ namespace SftpServer2
                     // The client sends the time as UTC; it is changed to local time before being
                     // passed to the file system.
                     DateTime modified = attributes.GetModifyDate().ToLocalTime();
-                    file.eEtqYFqsfh(session, modified);
+                    file.SetModifiedTime(session, modified);
                     if (log.DebugEnabled)
                     {
-                        string message = "Set modified time of " + file.jZwq2yQLVV() + " to " + modified.ToString() + " (local time)";
+                        string message = "Set modified time of " + file.GetFullPath() + " to " + modified.ToString() + " (local time)";
                         log.Log(Level.DEBUG, message);
                     }
                 }
@@ -874,7 +853,7 @@ namespace SftpServer2
                 }
                 // The cache entry is cleared even when only permissions were sent and nothing was
                 // changed.
-                attributeCache.Invalidate(file.jZwq2yQLVV());
+                attributeCache.Invalidate(file.GetFullPath());
                 if (sendStatus)
                 {
                     SendStatus(requestId, 0, "");
@@ -882,7 +861,7 @@ namespace SftpServer2
             }
             catch (Exception ex)
             {
-                string error = "failed to set attributes: " + file.jZwq2yQLVV();
+                string error = "failed to set attributes: " + file.GetFullPath();
                 log.Error(error, ex);
                 if (sendStatus)
                 {
@@ -896,7 +875,7 @@ namespace SftpServer2
             try
             {
                 log.Log(Level.DEBUG, "OnReadDir()");
-                string handle = Encoding.ASCII.GetString(request.Ygv1IsUM7dw());
+                string handle = Encoding.ASCII.GetString(request.GetHandle());
                 if (dirHandles.ContainsKey(handle))
                 {
                     DirectoryListing listing = dirHandles[handle];
@@ -904,7 +883,7 @@ namespace SftpServer2
                     // reply; e.g. 45 entries answer 20, 20, 5 and then code 1 for end of list.
                     if (listing.GetFiles() == null)
                     {
-                        listing.SetFiles(listing.Path.iW4qpwnIIe(session, null));
+                        listing.SetFiles(listing.Path.GetFileInfos(session, null));
                     }
                     // The remaining count is what the listing holds minus what was already sent,
                     // so it is zero or less once every entry has gone out.
@@ -912,7 +891,7 @@ namespace SftpServer2
                     if (count > 0)
                     {
                         int start = listing.GetCount();
-                        log.Debug("Listing directory {0}", listing.Path.jZwq2yQLVV());
+                        log.Debug("Listing directory {0}", listing.Path.GetFullPath());
                         List<NameEntry> entries = new List<NameEntry>();
                         for (int index = start; index < start + count; index++)
                         {
@@ -924,21 +903,21 @@ namespace SftpServer2
                             entries.Add(entry);
                             listing.IncrementCount();
                         }
-                        NameResponse response = new NameResponse(request.EXcI6cfS07F(), entries.ToArray(), Encoding.UTF8);
+                        NameResponse response = new NameResponse(request.GetRequestId(), entries.ToArray(), Encoding.UTF8);
                         SendMessage(response);
                     }
                     else
                     {
-                        SendStatus(request.EXcI6cfS07F(), 1, "");
+                        SendStatus(request.GetRequestId(), 1, "");
                     }
                     return;
                 }
                 log.Warn("Unknown handle");
-                SendStatus(request.EXcI6cfS07F(), 9, "Invalid handle");
+                SendStatus(request.GetRequestId(), 9, "Invalid handle");
             }
             catch (VirtualFilePermissionException ex)
             {
-                SendStatus(request.EXcI6cfS07F(), 3, ex.Message);
+                SendStatus(request.GetRequestId(), 3, ex.Message);
             }
         }
 
@@ -948,7 +927,7 @@ namespace SftpServer2
             string message = "Handle closed";
             try
             {
-                string handle = Encoding.ASCII.GetString(request.dEP1P50dEag());
+                string handle = Encoding.ASCII.GetString(request.GetHandle());
                 if (dirHandles.ContainsKey(handle))
                 {
                     dirHandles.Remove(handle);
@@ -961,7 +940,7 @@ namespace SftpServer2
                     // status reply for it is sent from the queue, not here.
                     queueProcessor.Enqueue(new QueuedRequest(request, fileHandle));
                     log.Log(Level.DEBUG, "Queued FXP_CLOSE for file handle " + handle);
-                    attributeCache.Invalidate(fileHandle.Path.jZwq2yQLVV());
+                    attributeCache.Invalidate(fileHandle.Path.GetFullPath());
                     return;
                 }
                 else
@@ -977,28 +956,28 @@ namespace SftpServer2
             }
             // Unknown or unparsable handles still get code 0, with only the message saying the
             // handle is unknown.
-            SendStatus(request.EXcI6cfS07F(), 0, message);
+            SendStatus(request.GetRequestId(), 0, message);
         }
 
         internal void HandleRemove(RemoveRequest request)
         {
-            log.Log(Level.DEBUG, "OnFileRemove(" + request.LWs11b7yDbC() + ")");
+            log.Log(Level.DEBUG, "OnFileRemove(" + request.Path + ")");
             VirtualFile file = null;
             bool isFile = false;
             bool isDirectory = false;
             try
             {
-                file = session.p0EKQtk7hB(request.LWs11b7yDbC());
-                isDirectory = file.Bg6qBb91qT(session);
+                file = session.GetVirtualFile(request.Path);
+                isDirectory = file.DirectoryExists(session);
                 if (isDirectory == false)
                 {
-                    isFile = file.qRdqb8YBKP(session);
+                    isFile = file.FileExists(session);
                 }
             }
             catch (Exception ex)
             {
-                log.Error("Failed to resolve path " + request.LWs11b7yDbC() + ": " + ex.Message);
-                SendStatus(request.EXcI6cfS07F(), 20, "Invalid path " + request.LWs11b7yDbC());
+                log.Error("Failed to resolve path " + request.Path + ": " + ex.Message);
+                SendStatus(request.GetRequestId(), 20, "Invalid path " + request.Path);
                 return;
             }
             if (isFile)
@@ -1007,59 +986,59 @@ namespace SftpServer2
                 {
                     // The length is taken before the delete, because afterwards it can no longer
                     // be read to credit the quota.
-                    bool hasQuota = session.uEK4bBSTi2() && session.k3YKFPgmfF(file);
-                    long length = (hasQuota == true ? file.lDPqhmofvB(session) : 0L);
-                    file.bWlqnPnpER(session);
-                    attributeCache.Invalidate(file.jZwq2yQLVV());
+                    bool hasQuota = session.HasQuota() && session.IsDataFolder(file);
+                    long length = (hasQuota == true ? file.Length(session) : 0L);
+                    file.DeleteFile(session);
+                    attributeCache.Invalidate(file.GetFullPath());
                     if (hasQuota)
                     {
                         // The quota is credited only after the delete and the cache invalidation
                         // have gone through; if the delete throws, the quota stays as it was.
-                        session.GfPKwWHq4N(-length);
+                        session.ChangeQuota(-length);
                     }
                 }
                 catch (Exception ex)
                 {
-                    string error = "Failed to delete file " + request.LWs11b7yDbC() + ": " + ex.Message;
+                    string error = "Failed to delete file " + request.Path + ": " + ex.Message;
                     log.Error(error);
-                    SendStatus(request.EXcI6cfS07F(), 3, error);
+                    SendStatus(request.GetRequestId(), 3, error);
                     return;
                 }
-                log.Log(Level.INFO, "Deleted file " + request.LWs11b7yDbC());
-                SendStatus(request.EXcI6cfS07F(), 0, "file deleted");
+                log.Log(Level.INFO, "Deleted file " + request.Path);
+                SendStatus(request.GetRequestId(), 0, "file deleted");
                 return;
             }
             if (isDirectory)
             {
-                string error = "Cannot delete " + request.LWs11b7yDbC() + " as it is a directory";
+                string error = "Cannot delete " + request.Path + " as it is a directory";
                 log.Error(error);
-                SendStatus(request.EXcI6cfS07F(), 24, error);
+                SendStatus(request.GetRequestId(), 24, error);
                 return;
             }
-            string notFound = "Cannot delete " + request.LWs11b7yDbC() + " - not found";
+            string notFound = "Cannot delete " + request.Path + " - not found";
             log.Error(notFound);
-            SendStatus(request.EXcI6cfS07F(), 2, notFound);
+            SendStatus(request.GetRequestId(), 2, notFound);
         }
 
         internal void HandleRename(RenameRequest request)
         {
-            log.Log(Level.DEBUG, "OnRename(" + request.v5M11kBY1of() + "=>" + request.Do011mMZ0pu() + ")");
+            log.Log(Level.DEBUG, "OnRename(" + request.GetOldPath() + "=>" + request.GetNewPath() + ")");
             VirtualFile source = null;
             bool sourceIsFile = false;
             bool sourceIsDirectory = false;
             try
             {
-                source = session.p0EKQtk7hB(request.v5M11kBY1of());
-                sourceIsDirectory = source.Bg6qBb91qT(session);
+                source = session.GetVirtualFile(request.GetOldPath());
+                sourceIsDirectory = source.DirectoryExists(session);
                 if (sourceIsDirectory == false)
                 {
-                    sourceIsFile = source.qRdqb8YBKP(session);
+                    sourceIsFile = source.FileExists(session);
                 }
             }
             catch (Exception ex)
             {
-                log.Error("Failed to resolve path " + request.v5M11kBY1of() + ": " + ex.Message);
-                SendStatus(request.EXcI6cfS07F(), 20, "Invalid path " + request.v5M11kBY1of());
+                log.Error("Failed to resolve path " + request.GetOldPath() + ": " + ex.Message);
+                SendStatus(request.GetRequestId(), 20, "Invalid path " + request.GetOldPath());
                 return;
             }
             VirtualFile target = null;
@@ -1067,57 +1046,57 @@ namespace SftpServer2
             bool targetIsDirectory = false;
             try
             {
-                target = session.p0EKQtk7hB(request.Do011mMZ0pu());
-                targetIsDirectory = target.Bg6qBb91qT(session);
+                target = session.GetVirtualFile(request.GetNewPath());
+                targetIsDirectory = target.DirectoryExists(session);
                 if (targetIsDirectory == false)
                 {
-                    targetIsFile = target.qRdqb8YBKP(session);
+                    targetIsFile = target.FileExists(session);
                 }
             }
             catch (Exception ex)
             {
-                log.Error("Failed to resolve path " + request.Do011mMZ0pu() + ": " + ex.Message);
-                SendStatus(request.EXcI6cfS07F(), 20, "Invalid path: " + request.Do011mMZ0pu());
+                log.Error("Failed to resolve path " + request.GetNewPath() + ": " + ex.Message);
+                SendStatus(request.GetRequestId(), 20, "Invalid path: " + request.GetNewPath());
                 return;
             }
             // The target name is checked before its existence, so a disallowed name is refused
             // with code 20 even when the target already exists.
-            if (session.Site.Configuration.nBYrrFlOiF(target.Name) == false)
+            if (session.Site.Configuration.IsFilenameAllowed(target.Name) == false)
             {
                 log.Error("Filename '" + target.Name + "' not allowed");
-                SendStatus(request.EXcI6cfS07F(), 20, "Filename not allowed: " + target.Name);
+                SendStatus(request.GetRequestId(), 20, "Filename not allowed: " + target.Name);
                 return;
             }
             // Rename never overwrites: any existing target, file or directory, fails with code 11.
             if (targetIsFile || targetIsDirectory)
             {
-                string error = "Cannot rename: " + request.Do011mMZ0pu() + " exists";
+                string error = "Cannot rename: " + request.GetNewPath() + " exists";
                 log.Error(error);
-                SendStatus(request.EXcI6cfS07F(), 11, error);
+                SendStatus(request.GetRequestId(), 11, error);
                 return;
             }
             if (sourceIsFile == false && sourceIsDirectory == false)
             {
-                string error = "Cannot rename: " + request.v5M11kBY1of() + " does not exist";
+                string error = "Cannot rename: " + request.GetOldPath() + " does not exist";
                 log.Error(error);
-                SendStatus(request.EXcI6cfS07F(), 2, error);
+                SendStatus(request.GetRequestId(), 2, error);
                 return;
             }
             try
             {
-                source.j8kq884cRb(session, target);
+                source.MoveTo(session, target);
                 // Only the source path is taken out of the cache.
-                attributeCache.Invalidate(source.jZwq2yQLVV());
+                attributeCache.Invalidate(source.GetFullPath());
             }
             catch (Exception ex)
             {
-                string error = "Failed to move file " + request.v5M11kBY1of() + " => " + request.Do011mMZ0pu() + ": " + ex.Message;
+                string error = "Failed to move file " + request.GetOldPath() + " => " + request.GetNewPath() + ": " + ex.Message;
                 log.Error(error);
-                SendStatus(request.EXcI6cfS07F(), 3, error);
+                SendStatus(request.GetRequestId(), 3, error);
                 return;
             }
-            log.Log(Level.INFO, "Moved " + request.v5M11kBY1of() + " => " + request.Do011mMZ0pu());
-            SendStatus(request.EXcI6cfS07F(), 0, "file/directory moved");
+            log.Log(Level.INFO, "Moved " + request.GetOldPath() + " => " + request.GetNewPath());
+            SendStatus(request.GetRequestId(), 0, "file/directory moved");
         }
 
         internal void HandleMkDir(MakeDirRequest request)
@@ -1128,39 +1107,39 @@ namespace SftpServer2
             bool isDirectory = false;
             try
             {
-                dir = session.p0EKQtk7hB(request.Path);
-                isDirectory = dir.Bg6qBb91qT(session);
+                dir = session.GetVirtualFile(request.Path);
+                isDirectory = dir.DirectoryExists(session);
                 if (isDirectory == false)
                 {
-                    isFile = dir.qRdqb8YBKP(session);
+                    isFile = dir.FileExists(session);
                 }
             }
             catch (Exception ex)
             {
                 log.Error("Failed to resolve path " + request.Path + ": " + ex.Message);
-                SendStatus(request.EXcI6cfS07F(), 20, "Invalid path " + request.Path);
+                SendStatus(request.GetRequestId(), 20, "Invalid path " + request.Path);
                 return;
             }
             if (isFile || isDirectory)
             {
                 string error = "Cannot create directory: " + request.Path + " exists";
                 log.Error(error);
-                SendStatus(request.EXcI6cfS07F(), 11, error);
+                SendStatus(request.GetRequestId(), 11, error);
                 return;
             }
             try
             {
-                dir.GIiq3sxGYN(session);
+                dir.CreateDirectory(session);
             }
             catch (Exception ex)
             {
                 string error = "Failed to create directory " + request.Path + ": " + ex.Message;
                 log.Error(error);
-                SendStatus(request.EXcI6cfS07F(), 3, error);
+                SendStatus(request.GetRequestId(), 3, error);
                 return;
             }
             log.Log(Level.INFO, "Created directory " + request.Path);
-            SendStatus(request.EXcI6cfS07F(), 0, "directory created");
+            SendStatus(request.GetRequestId(), 0, "directory created");
         }
 
         internal void HandleRmDir(RemoveDirRequest request)
@@ -1171,17 +1150,17 @@ namespace SftpServer2
             bool isDirectory = false;
             try
             {
-                dir = session.p0EKQtk7hB(request.Path);
-                isDirectory = dir.Bg6qBb91qT(session);
+                dir = session.GetVirtualFile(request.Path);
+                isDirectory = dir.DirectoryExists(session);
                 if (isDirectory == false)
                 {
-                    isFile = dir.qRdqb8YBKP(session);
+                    isFile = dir.FileExists(session);
                 }
             }
             catch (Exception ex)
             {
                 log.Error("Failed to resolve path " + request.Path + ": " + ex.Message);
-                SendStatus(request.EXcI6cfS07F(), 20, "Invalid path " + request.Path);
+                SendStatus(request.GetRequestId(), 20, "Invalid path " + request.Path);
                 return;
             }
             string error = null;
@@ -1189,26 +1168,26 @@ namespace SftpServer2
             {
                 error = "Cannot remove directory: " + request.Path + " is not a directory";
                 log.Error(error);
-                SendStatus(request.EXcI6cfS07F(), 19, error);
+                SendStatus(request.GetRequestId(), 19, error);
                 return;
             }
             if (isDirectory == false)
             {
                 error = "Cannot remove directory: " + request.Path + " does not exist";
                 log.Error(error);
-                SendStatus(request.EXcI6cfS07F(), 2, error);
+                SendStatus(request.GetRequestId(), 2, error);
                 return;
             }
             try
             {
-                dir.LVnqQqxxrn(session);
-                attributeCache.Invalidate(dir.jZwq2yQLVV());
+                dir.DeleteDirectory(session);
+                attributeCache.Invalidate(dir.GetFullPath());
             }
             catch (VirtualZipFileException ex)
             {
                 error = "Failed to remove directory " + request.Path + ": " + ex.Message;
                 log.Error(error);
-                SendStatus(request.EXcI6cfS07F(), 3, error);
+                SendStatus(request.GetRequestId(), 3, error);
                 return;
             }
             catch (Exception ex)
@@ -1218,12 +1197,12 @@ namespace SftpServer2
                     // On a generic failure the directory is listed again to tell a non-empty
                     // directory (code 18) from other errors; if that listing also fails, the
                     // generic code 3 is sent.
-                    List<VirtualFileInfo> contents = dir.iW4qpwnIIe(session, null);
+                    List<VirtualFileInfo> contents = dir.GetFileInfos(session, null);
                     if (contents.Count > 0)
                     {
                         error = "Failed to remove non-empty directory " + request.Path + ": " + ex.Message;
                         log.Error(error);
-                        SendStatus(request.EXcI6cfS07F(), 18, error);
+                        SendStatus(request.GetRequestId(), 18, error);
                         return;
                     }
                 }
@@ -1232,19 +1211,19 @@ namespace SftpServer2
                 }
                 error = "Failed to remove directory " + request.Path + ": " + ex.Message;
                 log.Error(error);
-                SendStatus(request.EXcI6cfS07F(), 3, error);
+                SendStatus(request.GetRequestId(), 3, error);
                 return;
             }
             log.Log(Level.INFO, "Removed directory " + request.Path);
-            SendStatus(request.EXcI6cfS07F(), 0, "directory removed");
+            SendStatus(request.GetRequestId(), 0, "directory removed");
         }
 
         public void Write(byte[] data, int offset, int length)
         {
-            channelWindow.m9qI6shaP4B(data, offset, length);
+            channelWindow.OnData(data, offset, length);
         }
 
-        public void D0ybTpaFVOW(int type, byte[] data)
+        public void OnExtendedData(int type, byte[] data)
         {
             log.Log(Level.DEBUG, "OnExtendedData(type=" + type + ")");
         }
@@ -1287,7 +1266,7 @@ namespace SftpServer2
                         enumerator = fileHandles.GetEnumerator();
                         while (enumerator.MoveNext())
                         {
-                            enumerator.Current.Value.vXQINsok4BV();
+                            enumerator.Current.Value.Close();
                         }
                         fileHandles.Clear();
                     }
@@ -1335,7 +1314,7 @@ namespace SftpServer2
             }
             // The status bytes are encoded for the version the client sent in its init request; it
             // stays zero if no init arrives.
-            channel.Write(status.K2f11qgVE2L(clientVersion));
+            channel.Write(status.ToByteArray(clientVersion));
         }
 
         NameEntry CreateNameEntry(VirtualFileInfo info)
@@ -1353,7 +1332,7 @@ namespace SftpServer2
             }
             attributes.Size = info.Length;
             attributes.User = session.User.UserName;
-            attributes.Group = session.CgeK9wYVXi();
+            attributes.Group = string.Join(",", session.Groups);
             TimeSpan elapsed;
             NameEntry entry;
             DateTime lastWrite = info.LastWriteTime;

@@ -3,24 +3,9 @@ using EnterpriseDT.Util.Debug;
 using EnterpriseDT.Net.Ftp.Ssh;
 using s7Ka9ZHnINHv4p1wZ2G;
 using vOElKLxwXhTQg03TQku;
-using dVw0OPHXWUtwStS12Vg;
-using EIj5FuHL1o5QdffvIlp;
-using IVx78NH1Lk6c0yBMQZH;
-using dmQAyFHUxSFUaBuQNqv;
-using Uk9CqhH4fI5xS9yUYvF;
 using uOr9ArHJmfjZYPJG8VD;
-using vobuxpHmT9JPmyc120q;
-using irIM6qHKJqLpXmGcqjh;
-using s72UnTHAcil3rXIs0UA;
-using kPFrFKH51NM5UYoKkpC;
-using ooU9yUHSKbKFvkkvkg7;
-using gV5SBwHuFdcIeKAlLiC;
-using gwm6TLHMsbmnYdekWch;
 using QOQPMJHZdgAJJIhLWcY;
 using hroKtFHvvL36pjBevBW;
-using gNvUBFHxx8n5HwMIasp;
-using lZTIfrHcy6NRhuqwKOP;
-using zkBhBcxPpZHtqTueIbL;
 
 namespace SftpServerMessages
 {

@@ -10,9 +10,8 @@ namespace SshAuthentication {
     using EnterpriseDT.Util.Debug;
     using EnterpriseDT.Net.FtpServer.FileSystem;
 
-    using J9B3JCH3V93s03QmxXK;
-    using pilQVScWAmq28eWG0Zo;
-    using F23ZiUcogiyghRufEee;
+    using Ssh.Packets;
+    using SshAuthentication2;
 
     internal class AuthenticationMethods {
         private static Logger log;
@@ -118,7 +117,7 @@ namespace SshAuthentication {
 
                 PlugInHosts.IUserSession session = context.Connection.Session;
 
-                session.Login(password);
+                session.Authenticate(password);
                 if (!session.User.SFTPEnabled && !session.User.SCPEnabled && !session.User.SSHForwardingEnabled && !session.User.SSHTerminalEnabled) {
                     log.Warn("Login failed: User {0} has no SSH services enabled", null, session.User.UserName);
                     return AuthenticationMethods.AuthenticateResult.Failure;
@@ -136,17 +135,17 @@ namespace SshAuthentication {
                     }
 
                     if (!session.HomeDirectory.Exists(session)) {
-                         log.Warn("Login failed: User {0}'s home directory does not exist: {1}", null, session.User.UserName, session.HomeDirectory.GetPath());
+                         log.Warn("Login failed: User {0}'s home directory does not exist: {1}", null, session.User.UserName, session.HomeDirectory.GetFullPath());
                         return AuthenticationMethods.AuthenticateResult.Failure;
                     }
 
                     if (!session.GetFilePermissions(session.HomeDirectory)[PermissionBits.DirChange]) {
-                        log.Warn("Login failed: User {0} does not have permission to change into home directory: {1}", null, session.User.UserName, session.HomeDirectory.GetPath());
+                        log.Warn("Login failed: User {0} does not have permission to change into home directory: {1}", null, session.User.UserName, session.HomeDirectory.GetFullPath());
                         return AuthenticationMethods.AuthenticateResult.Failure;
                     }
 
                     if (changePassword) {
-                        if (!session.Site.Server.GetSecuritySettings().AllowChangePassword) {
+                        if (!session.Site.Server.Config.AllowChangePassword) {
                             log.Warn("Changing passwords not permitted - cannot change password of user {0}", null, session.User.UserName);
                             return AuthenticationMethods.AuthenticateResult.Failure;
                         }
@@ -156,7 +155,7 @@ namespace SshAuthentication {
                             return AuthenticationMethods.AuthenticateResult.Failure;
                         }
 
-                        if (context.IsPublicKeyRequired() && !context.IsPublicKeyAccepted()) {
+                        if (context.GetNeedPublicKey() && !context.GetAccepted()) {
                             log.Warn("Cannot change password of user {0}: not fully authenticated", null, session.User.UserName);
                             return AuthenticationMethods.AuthenticateResult.PasswordNotChanged;
                         }
@@ -171,10 +170,10 @@ namespace SshAuthentication {
                     }
                 }
 
-                context.SetPasswordAccepted(true);
+                context.SetCompleted(true);
 
-                if (context.IsPublicKeyRequired()) {
-                    if (context.IsPublicKeyAccepted()) {
+                if (context.GetNeedPublicKey()) {
+                    if (context.GetAccepted()) {
                         log.Debug("password auth succeeded (and publickey)");
                         return AuthenticateResult.Success;
                     } else {
@@ -227,16 +226,16 @@ namespace SshAuthentication {
                 try {
                     byte[] signature = reader.ReadString();
                     byte[] msg = BuildSignedData(context.Connection.GetSessionId(),
-                            context.Connection.Session.GetUserName(), algorithmName, keyBlob);
-                    bool result = context.Connection.Session.VerifySignature(algorithm, msg, signature);
+                            context.Connection.Session.UserName, algorithmName, keyBlob);
+                    bool result = context.Connection.SFTPSession.VerifySignature(algorithm, msg, signature);
                     if (result) {
-                        context.SetPublicKeyAccepted(true);
+                        context.SetAccepted(true);
                     }
-                    if (context.IsPasswordRequired()) {
+                    if (context.GetNeedPassword()) {
                         log.Debug("Force publickey and password: password succeeded="
-                            + context.IsPasswordAccepted() + ",result=" + result);
+                            + context.GetCompleted() + ",result=" + result);
                             
-                        if (context.IsPasswordAccepted()) {
+                        if (context.GetCompleted()) {
                             return result ? AuthenticationMethods.AuthenticateResult.Success : AuthenticationMethods.AuthenticateResult.Partial;
                         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Text;
+using Ssh.Packets;
 
 namespace SshAuthentication2
 {
@@ -151,7 +152,7 @@ namespace SshAuthentication2
                 PlugInHosts.IUserSession userSession = this.connection.Session;
                 // An unsupported method raises the session's failed count here as well as through
                 // SendAuthFailure.
-                userSession.SetFailedLoginCount(userSession.GetFailedLoginCount() + 1);
+                userSession.SetLoginAttempts(userSession.GetLoginAttempts() + 1);
                 return;
             }
             // An unknown or rejected user never reaches the method. The result stays Failure, so
@@ -187,7 +188,7 @@ namespace SshAuthentication2
                     break;
                 default:
                     PlugInHosts.IUserSession attemptSession = this.connection.Session;
-                    attemptSession.SetFailedLoginCount(attemptSession.GetFailedLoginCount() + 1);
+                    attemptSession.SetLoginAttempts(attemptSession.GetLoginAttempts() + 1);
                     this.authMethods.RemoveMethod(methodName);
                     log.Debug("Removed authentication method '" + methodName + "'");
                     break;
@@ -202,7 +203,7 @@ namespace SshAuthentication2
                         App.Sessions.SftpSession sftpSession = (App.Sessions.SftpSession)this.connection.Session;
                         sftpSession.State(EnterpriseDT.Net.FtpServer.SFtp.ProtocolState.Authenticated);
                         this.connection.Session.SetLoggedIn(true);
-                        this.connection.Session.RaiseLoggedIn();
+                        this.connection.Site.Server.TriggerManager.RaiseLogIn(this.connection.Session);
                         log.Debug("User " + userName + " successfully authenticated");
                         return;
                     }
@@ -226,7 +227,7 @@ namespace SshAuthentication2
                     return;
                 case SshAuthentication.AuthenticationMethods.AuthenticateResult.Failure:
                     {
-                        string text = "User " + userName + " failed to authenticate (Remote IP=" + this.connection.GetRemoteEndPoint().Address.ToString() + ")";
+                        string text = "User " + userName + " failed to authenticate (Remote IP=" + this.connection.ClientAddress().Address.ToString() + ")";
                         this.SendAuthFailure(false, text, true);
                         log.Info(text);
                         return;
@@ -246,7 +247,7 @@ namespace SshAuthentication2
         {
             // Checks run in a fixed order, and the first one that fails returns null after a
             // warning. The session's user name is set only when all of them pass.
-            Users2.FtpUser user = this.connection.Site.UserManager.FindUser(this.connection.Site, this.connection.Session, userName);
+            Users2.FtpUser user = this.connection.Site.UserManager.GetUser(this.connection.Site, this.connection.Session, userName);
             if (user == null)
             {
                 log.Warn("User {0} not found", new object[]
@@ -255,7 +256,7 @@ namespace SshAuthentication2
                 });
                 return null;
             }
-            if (!user.IsAvailableOnSite(this.connection.Site))
+            if (!user.IsAvailableToSite(this.connection.Site))
             {
                 log.Warn("User {0} found but not available on site {1}", new object[]
                 {
@@ -266,7 +267,7 @@ namespace SshAuthentication2
             }
             // A limit of zero or less means no limit. With a limit of 2 and two connections
             // already counted for the user, this attempt is refused.
-            if (this.connection.Site.Configuration.MaxConnectionsPerUser > 0 && this.connection.Site.CountUserConnections(user.GetUserName()) >= this.connection.Site.Configuration.MaxConnectionsPerUser)
+            if (this.connection.Site.Configuration.MaxConnectionsPerUser > 0 && this.connection.Site.CountUserSessions(user.GetKey()) >= this.connection.Site.Configuration.MaxConnectionsPerUser)
             {
                 log.Warn("Too many connections for user {0} on site {1}", new object[]
                 {
@@ -294,16 +295,16 @@ namespace SshAuthentication2
             }
             // The filter is asked with both the remote address and the user's ID, so rules can
             // differ per user.
-            if (this.connection.Site.IPFilter.GetFilterAction(this.connection.GetRemoteEndPoint().Address, new Guid?(user.UserID)) == EnterpriseDT.Net.FtpServer.IPFilterAction.Deny)
+            if (this.connection.Site.IPFilter.GetFilterAction(this.connection.ClientAddress().Address, new Guid?(user.UserID)) == EnterpriseDT.Net.FtpServer.IPFilterAction.Deny)
             {
                 log.Warn("IP address {0} not allowed by filter: {1}", new object[]
                 {
-                    this.connection.GetRemoteEndPoint().Address.ToString(),
+                    this.connection.ClientAddress().Address.ToString(),
                     session.Site.IPFilter.Reason
                 });
                 return null;
             }
-            session.SetUserName(userName);
+            session.UserName = userName;
             return user;
         }
 
@@ -327,16 +328,16 @@ namespace SshAuthentication2
             // auto-banner.
             if (countFailure)
             {
-                this.connection.Site.Server.TriggerManager.FireLoginFailed(this.connection.Session, new EnterpriseDT.Net.FtpServer.Core.ServerException(message, new object[0]));
+                this.connection.Site.Server.TriggerManager.RaiseLogInWithException(this.connection.Session, new EnterpriseDT.Net.FtpServer.Core.ServerException(message, new object[0]));
                 this.connection.Site.GetMonitor().Increment(EnterpriseDT.Net.FtpServer.Core.MonitorCounter.FailedLogins, EnterpriseDT.Net.FtpServer.Core.MonitorProtocol.SSH);
                 // When RecordFailure reports a ban, the connection is dropped and no failure
                 // message is sent.
-                if (this.connection.IsAutoBanEnabled() && this.connection.Site.AutoBanner.RecordFailure(this.connection.GetRemoteEndPoint().Address))
+                if (this.connection.Site.AutoBanner.IsEnabled() && this.connection.Site.AutoBanner.RegisterFailure(this.connection.ClientAddress().Address))
                 {
                     this.Connection.Site.GetMonitor().Increment(EnterpriseDT.Net.FtpServer.Core.MonitorCounter.AutoBanBlocks, this.Connection.Protocol.GetMonitorProtocol());
                     log.Warn("IP address {0} banned - disconnecting", new object[]
                     {
-                        this.connection.GetRemoteEndPoint().Address.ToString()
+                        this.connection.ClientAddress().Address.ToString()
                     });
                     this.connection.Disconnect(EnterpriseDT.Net.Ssh.Tallelio.SSHCV2.DisconnectReason.SSH_DISCONNECT_HOST_NOT_ALLOWED_TO_CONNECT, "Too many auth failures");
                     return;
@@ -385,7 +386,7 @@ namespace SshAuthentication2
         {
             this.connection.Site.GetMonitor().Increment(EnterpriseDT.Net.FtpServer.Core.MonitorCounter.Logins, EnterpriseDT.Net.FtpServer.Core.MonitorProtocol.SSH);
             // A success is reported to the auto-banner for this address as well as to the monitor.
-            this.connection.Site.AutoBanner.RecordSuccess(this.connection.GetRemoteEndPoint().Address);
+            this.connection.Site.AutoBanner.Reset(this.connection.ClientAddress().Address);
             SshPacketBuilder builder = new SshPacketBuilder();
             builder.WritePacketType(EnterpriseDT.Net.Ssh.Tallelio.SSHCV2.PacketType.SSH_MSG_USERAUTH_SUCCESS);
             this.connection.SendEncrypted(builder.ToByteArray());

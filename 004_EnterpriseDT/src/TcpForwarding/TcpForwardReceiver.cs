@@ -47,7 +47,7 @@ namespace TcpForwarding
             try {
 	            socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 	            socket.NoDelay = true;
-	            IPAddress address = AddressResolver.cFY1hOrf9J8(host);
+	            IPAddress address = EnterpriseDT.Net.AddressResolver.Resolve(host);
 	            // Connection completes asynchronously; on failure here the channel is closed with
 	            // status 1 before the constructor returns.
 	            socket.BeginConnect(new IPEndPoint(address, port), new AsyncCallback(OnConnect), null);
@@ -56,7 +56,7 @@ namespace TcpForwarding
 	            exitStatus = 1;
 	            CloseWithError();
             }
-            log.Debug("Set up TCP/IP forward to {0}:{1} on channel {2}", host, port, channel.jNxIuAfxkPh());
+            log.Debug("Set up TCP/IP forward to {0}:{1} on channel {2}", host, port, channel.LocalId);
         }
 
         internal void OnConnect(IAsyncResult result)
@@ -148,9 +148,9 @@ namespace TcpForwarding
 		    }
 		}
 
-        public string Name
+        public string Name()
         {
-            get { return "SSH"; }
+            return "SSH";
         }
 
         public void Write(byte[] data, int offset, int count)

@@ -279,7 +279,7 @@ namespace Terminal
 		public void SendByte(byte value)
 		{
 			byte[] bytes = TranslateOutputByte(value);
-			channel.fvKIuiEhND3(bytes, 0, bytes.Length);
+			channel.Write(bytes, 0, bytes.Length);
 		}
 
 		public void SendRawByte(int value)
@@ -300,7 +300,7 @@ namespace Terminal
 					stream.Write(translated, 0, translated.Length);
 				}
 				byte[] output = stream.ToArray();
-				channel.fvKIuiEhND3(output, 0, output.Length);
+				channel.Write(output, 0, output.Length);
 			}
 		}
 	
@@ -316,7 +316,7 @@ namespace Terminal
 					stream.Write(translated, 0, translated.Length);
 				}
 				byte[] output = stream.ToArray();
-				channel.fvKIuiEhND3(output, 0, output.Length);
+				channel.Write(output, 0, output.Length);
 			}
 		}
 

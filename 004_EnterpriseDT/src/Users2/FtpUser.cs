@@ -24,6 +24,8 @@ namespace Users2
         private Guid userID;
         private BandwidthLimiter uploadLimiter;
         private BandwidthLimiter downloadLimiter;
+        // what a connection throttles by when the user has no limit: it never waits
+        private static readonly BandwidthLimiter Unlimited = new BandwidthLimiter(0);
 
         internal FtpUser(ConfigDataSet.UserRow userRow)
         {
@@ -103,6 +105,36 @@ namespace Users2
             get { return userRow.SSHTerminalEnabled; }
         }
 
+        public bool SSHForwardingEnabled
+        {
+            get { return userRow.SSHForwardingEnabled; }
+        }
+
+        /// <summary>
+        /// How the user may log in over SSH; all ways when the row names none.
+        /// </summary>
+        public EnterpriseDT.Net.Ssh.SSHAuthenticationType GetAuthenticationTypes()
+        {
+            return userRow.IsSSHAuthTypesNull() ? EnterpriseDT.Net.Ssh.SSHAuthenticationType.All : (EnterpriseDT.Net.Ssh.SSHAuthenticationType)userRow.SSHAuthTypes;
+        }
+
+        /// <summary>
+        /// Whether the user must choose a new password at the next login (set by an authenticator
+        /// that says so).
+        /// </summary>
+        public bool MustChangePassword { get; set; }
+
+        /// <summary>
+        /// The user's SSH public keys of an algorithm ("ssh-rsa AAAA..." lines in its row).
+        /// </summary>
+        public EnterpriseDT.Net.Ssh.Tallelio.PKI.PublicKey[] GetPublicKeys(EnterpriseDT.Net.Ssh.Tallelio.SSHC.PublicKeyAlgorithm algorithm)
+        {
+            bool rsa = algorithm == EnterpriseDT.Net.Ssh.Tallelio.SSHC.PublicKeyAlgorithm.RSA;
+            if (rsa ? userRow.IsSSHPublicKeyRSANull() : userRow.IsSSHPublicKeyDSANull())
+                return new EnterpriseDT.Net.Ssh.Tallelio.PKI.PublicKey[0];
+            return new EnterpriseDT.Net.Ftp.Ssh.PublicKeyFactory().ParsePublicKeys(rsa ? userRow.SSHPublicKeyRSA : userRow.SSHPublicKeyDSA);
+        }
+
         public string PasswordHash
         {
             get { return userRow.IsPasswordHashNull() ? null : userRow.PasswordHash; }
@@ -168,7 +200,7 @@ namespace Users2
 
         public BandwidthLimiter GetUploadLimiter()
         {
-            return uploadLimiter;
+            return uploadLimiter ?? Unlimited;
         }
 
         public bool HasDownloadLimit()
@@ -178,7 +210,7 @@ namespace Users2
 
         public BandwidthLimiter GetDownloadLimiter()
         {
-            return downloadLimiter;
+            return downloadLimiter ?? Unlimited;
         }
 
         /// <summary>

@@ -5,10 +5,8 @@ using EnterpriseDT.Util.Debug;
 using EnterpriseDT.Net.FtpServer;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.Utility;
-using EnterpriseDT.Net.FtpServer.IO;
 using EnterpriseDT.Net.FtpServer.SFtp;
 using EnterpriseDT.Net.Ftp.Ssh;
-using EnterpriseDT.Net.Ftp.Ssh.Algorithm;
 
 namespace App.Sessions
 {
@@ -60,32 +58,27 @@ namespace App.Sessions
         /// Gets the state that was current before the last change.
         /// </summary>
         /// <value></value>
-        internal ProtocolState PreviousState
+        internal ProtocolState PreviousState()
         {
-            get
-            {
                 return previousState;
-            }
         }
 
         /// <summary>
         /// Gets or sets the current state.
         /// </summary>
         /// <value></value>
-        internal ProtocolState State
+        internal ProtocolState State()
         {
-            get
-            {
                 // The getter takes the same lock as the setter, so a reader never sees state
                 // mid-change.
                 lock (this)
                 {
                     return state;
                 }
-            }
+        }
 
-            set
-            {
+        internal void State(ProtocolState value)
+        {
                 lock (this)
                 {
                     // previousState is written under the lock along with state, so the pair always
@@ -94,8 +87,12 @@ namespace App.Sessions
                     log.Debug("setting state to " + value);
                     state = value;
                 }
-            }
         }
+
+        /// <summary>
+        /// The identification string the client sent.
+        /// </summary>
+        internal string ClientVersion { get; set; }
 
         /// <summary>
         /// Gets or sets whether the user has been authenticated.
@@ -129,7 +126,7 @@ namespace App.Sessions
             set
             {
                 // An unsupported culture throws and leaves the current one unchanged.
-                if (!writeOptions.CultureExists(value))
+                if (!GetMessageTranslator().IsCultureSupported(value))
                 {
                     throw new System.NotSupportedException(
                         "Culture, " + value.Name + ", is not supported.");
@@ -139,6 +136,39 @@ namespace App.Sessions
         }
 
         #endregion
+
+        /// <summary>
+        /// Whether the signature over the data was made by one of the user's public keys of the
+        /// algorithm.
+        /// </summary>
+        internal bool VerifySignature(EnterpriseDT.Net.Ssh.Tallelio.SSHC.PublicKeyAlgorithm algorithm, byte[] data, byte[] signature)
+        {
+            EnterpriseDT.Net.Ssh.Tallelio.PKI.PublicKey[] keys = User.GetPublicKeys(algorithm);
+            if (algorithm == EnterpriseDT.Net.Ssh.Tallelio.SSHC.PublicKeyAlgorithm.RSA)
+                KeyVerification.KeyVerifier.VerifyRsaKeys(Array.ConvertAll(keys, key => (RsaKeys.RsaKey)key), data, signature);
+            else
+                KeyVerification.KeyVerifier.VerifyDsaKeys(Array.ConvertAll(keys, key => (PublicKeys.DsaKey)key), data, signature);
+            return true;
+        }
+
+        /// <summary>
+        /// The name of the machine, for the shell's prompt.
+        /// </summary>
+        internal string GetHostName()
+        {
+            return System.Net.Dns.GetHostName();
+        }
+
+        /// <summary>
+        /// Creates the folder a client's path names, and first its missing parents when asked to.
+        /// </summary>
+        internal VirtualFile CreateDirectory(string path, bool createParents)
+        {
+            VirtualFile parent = GetVirtualFile(path).GetParent(this);
+            if (createParents && parent != null && !parent.DirectoryExists(this))
+                CreateDirectory(GetUserRootRelativePath(parent.FullPath), true);
+            return CreateDirectory(path);
+        }
 
         internal override void StartLoginTimeout()
         {
@@ -150,7 +180,7 @@ namespace App.Sessions
                 // The callback fires after the delay without checking IsAuthenticated here, so
                 // whatever schedules or cancels it must keep authenticated sessions from being
                 // closed.
-                ServerContext.Server.Idler.Schedule(time, SessionName, new Runner(this.onTimeoutLogin));
+                ServerContext.Server.GetTimedEventThread().Schedule(time, GetLoginTimeoutName(), new Runner(this.onTimeoutLogin));
             }
         }
 
@@ -162,7 +192,7 @@ namespace App.Sessions
 
             try
             {
-                log.Warn("TimeoutLogin: {0}", null, SessionName);
+                log.Warn("TimeoutLogin: {0}", null, Name);
                 this.Close();
             }
             catch (Exception e)

@@ -9,16 +9,16 @@ namespace App.Shell
 	internal abstract class ShellCommand
 	{
 		internal abstract int Execute(string commandLine, App.Terminal.UnixShell shell, App.Sessions.SftpSession session);
-		internal abstract string[] Aliases();
+		internal abstract string[] Aliases { get; }
 		
-		internal virtual string Description()
+		internal virtual string Description
 		{
-			return "";
+			get { return ""; }
 		}
 
-		internal virtual string Usage()
+		internal virtual string Usage
 		{
-			return "";
+			get { return ""; }
 		}
 
 		internal virtual bool IsHidden()

@@ -123,14 +123,14 @@ namespace App.Terminal
         {
             this.DefaultCommand = new RaxQ3FxB3dsRokN49Um.CommandRegistry();
             this.RegisterCommand( new RaxQ3FxB3dsRokN49Um.CommandRegistry() );
-            this.RegisterCommand( new MBk3wOxrauhGL6DBP2U.BuiltinCommand1() );
+            this.RegisterCommand( new MBk3wOxrauhGL6DBP2U.ListCommand() );
             this.RegisterCommand( new MoveCommands.MoveCommand() );
             this.RegisterCommand( new App.Commands.Remove.RemoveCommand() );
             this.RegisterCommand( new App.Commands.MakeDirectory.MakeDirectoryCommand() );
             this.RegisterCommand( new App.Commands.ChangeDirectory.ChangeDirectoryCommand() );
             this.RegisterCommand( new App.Commands.PrintWorkingDirectory.PrintWorkingDirectoryCommand() );
             this.RegisterCommand( new App.Commands.Quota.QuotaCommand() );
-            this.RegisterCommand( new RxVeYmxfdqBJq6oC1sc.BuiltinCommand8() );
+            this.RegisterCommand( new RxVeYmxfdqBJq6oC1sc.CpCommand() );
             this.RegisterCommand( new App.Commands.Quit.QuitCommand() );
             this.RegisterCommand( new Mpy12Ux5EOU73xep36K.BuiltinCommand10() );
             this.RegisterCommand( new App.Commands.ChangePassword.ChangePasswordCommand() );
@@ -141,7 +141,7 @@ namespace App.Terminal
         {
             // Each alias maps to the same command object; Dictionary.Add throws on a duplicate
             // alias, so two commands cannot share one.
-            foreach (String alias in command.Aliases())
+            foreach (String alias in command.Aliases)
             {
                 this.Commands.Add(alias, command);
             }
@@ -156,7 +156,7 @@ namespace App.Terminal
             // to list each name once.
             foreach (App.Shell.ShellCommand command in this.Commands.Values)
             {
-                foreach (String alias in command.Aliases())
+                foreach (String alias in command.Aliases)
                 {
                     if (!names.Contains(alias))
                     {
@@ -171,7 +171,7 @@ namespace App.Terminal
                 App.Shell.ShellCommand command = this.Commands[name];
                 text.Append(name);
                 text.Append("\t");
-                text.Append(command.Description());
+                text.Append(command.Description);
                 text.Append(terminal.GetNewLine());
             }
             return text.ToString();
@@ -183,7 +183,7 @@ namespace App.Terminal
             if (Commands.ContainsKey(name))
             {
                 App.Shell.ShellCommand command = this.Commands[name];
-                text.Append(command.Usage());
+                text.Append(command.Usage);
                 text.Append(terminal.GetNewLine());
             }
             else
@@ -210,7 +210,7 @@ namespace App.Terminal
                 {
                     StringBuilder text = new StringBuilder(Context.UserName).Append(
                         "@").Append(Context.GetHostName()).Append(":").Append(
-                            Context.GetCurrentDirectory()).Append(
+                            Context.GetWorkingDirectory()).Append(
                                 "> ");
                     return text.ToString();
                 }
@@ -231,6 +231,15 @@ namespace App.Terminal
         internal void WriteOutput(String text)
         {
             terminal.SendText(text);
+        }
+
+        /// <summary>
+        /// Erases the screen and moves the cursor to its top left corner.
+        /// </summary>
+        internal void ClearScreen()
+        {
+            terminal.ResetCursorPosition();
+            terminal.SendEraseScreen();
         }
 
         public void Write(byte[] data, int offset, int count)
@@ -512,7 +521,7 @@ namespace App.Terminal
                 if ((index = commandLine.IndexOf(CwdToken)) > 0)
                 {
 
-                    String cwd = Context.GetFileSystem().GetCurrentPath(Context);
+                    String cwd = Context.GetWorkingDirectory();
                     Logger.Debug("Substituting '{0}' for %CWD%", cwd);
                     commandLine = commandLine.Replace(CwdToken, cwd);
 
@@ -643,12 +652,12 @@ namespace App.Terminal
         {
             // Moves back to the start of the line, erases, rewrites the line, then steps back to
             // the cursor. Example: line length 8 with cursor 5 steps back 3.
-            terminal.MoveCursorBack(this.previousCursorPosition);
+            terminal.MoveCursorRight(this.previousCursorPosition);
             terminal.SendEraseScreen();
             terminal.SendText(this.line.ToString());
             if (this.cursorPosition < this.line.Length)
             {
-                terminal.MoveCursorBack(this.line.Length - this.cursorPosition);
+                terminal.MoveCursorRight(this.line.Length - this.cursorPosition);
             }
         }
 
@@ -668,7 +677,7 @@ namespace App.Terminal
             if (this.cursorPosition > 0)
             {
                 this.cursorPosition--;
-                this.terminal.MoveCursorBack(1);
+                this.terminal.MoveCursorRight(1);
                 return true;
             }
             return false;

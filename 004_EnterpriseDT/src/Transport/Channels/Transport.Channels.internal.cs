@@ -7,7 +7,7 @@ namespace Transport.Channels
     /// </summary>
     internal interface IDataChannel
     {
-        void Send(int type, byte[] data);
+        void OnExtendedData(int type, byte[] data);
         void Flush();
         /// <summary>
         /// SpecialName marks this as accessor-like metadata while it stays a method.

@@ -44,7 +44,7 @@ namespace App.Commands.ChangeDirectory
 			try
 			{
 				curDir = GetArguments(commandText);
-				context.ChangeDirectory(curDir);
+				context.ChangeWorkingDirectory(curDir);
 				returnCode = 0;
 			}
 			catch (Exception ex)

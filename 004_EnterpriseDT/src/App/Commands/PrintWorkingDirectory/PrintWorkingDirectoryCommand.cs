@@ -22,7 +22,7 @@ namespace App.Commands.PrintWorkingDirectory
 
         internal override int Execute(string commandText, UnixShell commandChannel, SftpSession context)
 		{
-			StringBuilder fullOutput = new StringBuilder(context.CurrentDirectory());
+			StringBuilder fullOutput = new StringBuilder(context.GetWorkingDirectory());
 			int returnCode = 0;
 
 			fullOutput.Append( commandChannel.GetNewLine() );

@@ -23,7 +23,7 @@ namespace App.Commands.Quota
         internal override int Execute(string commandText, UnixShell commandChannel, SftpSession context)
 		{
 			StringBuilder fullOutput = new StringBuilder();
-			if (context.IsQuotaEnabled())
+			if (context.HasQuota())
 			{
 				fullOutput.AppendFormat("Used: {0:#,###,###,###,###,##0} bytes", context.CurrentDiskUsage());
 				fullOutput.Append( commandChannel.GetNewLine() );

@@ -37,20 +37,20 @@ namespace App.Commands.Remove
 			{
 				try 
 				{
-					VirtualFile resource = context.EnhanceFilename(targetDir);
+					VirtualFile resource = context.GetVirtualFile(targetDir);
 					
 					// Check if the target is an existing file
 					if (resource.FileExists(context))
 					{
-                        bool charge = context.IsQuotaEnabled() && context.IsQuotaExceededForPath(resource);
-                        long existingSpace = charge ? resource.GetFileLength(context) : 0;
+                        bool charge = context.HasQuota() && context.IsDataFolder(resource);
+                        long existingSpace = charge ? resource.Length(context) : 0;
 						
                         // Delete existing file
-                        resource.Delete( context );
+                        resource.DeleteFile( context );
 						
                         if (charge)
                         {
-                            context.UpdateQuota(-existingSpace);
+                            context.ChangeQuota(-existingSpace);
                         }
 
 						returnCode = 0;

@@ -6045,6 +6045,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 this.columnRedirectPassiveIPSecureOnly = base.Columns["RedirectPassiveIPSecureOnly"];
                 this.columnArchiveNavEnabled = base.Columns["ArchiveNavEnabled"];
                 this.columnArchiveNavSuffix = base.Columns["ArchiveNavSuffix"];
+                InitVarsSsh();
             }
             private void InitClassMain() {
                 this.columnMaxConnectionsPerUser = new global::System.Data.DataColumn("MaxConnectionsPerUser", typeof(int), null, global::System.Data.MappingType.Element);
@@ -6083,6 +6084,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 this.columnRedirectPassiveIPSecureOnly.DefaultValue = ((bool)(false));
                 this.columnArchiveNavEnabled.AllowDBNull = false;
                 this.columnArchiveNavEnabled.DefaultValue = ((bool)(false));
+                InitClassSsh();
             }
         }
 

@@ -706,6 +706,27 @@ namespace Directories2
         }
 
 
+        /// <summary>
+        /// Copies this file to another path (into it when it is a folder). Needs read permission
+        /// here and write permission there.
+        /// </summary>
+        public void CopyTo(ISession session, VirtualFile toFile)
+        {
+            if (!FileExists(session))
+            {
+                throw new VirtualFileNotFoundException(FullPath);
+            }
+            if (!session.GetFilePermissions(FullPath)[PermissionBits.FileRead])
+            {
+                throw new VirtualFilePermissionException(PermissionBits.FileRead, session.GetUserRootRelativePath(FullPath));
+            }
+            if (!session.GetFilePermissions(toFile.FullPath)[PermissionBits.FileWrite])
+            {
+                throw new VirtualFilePermissionException(PermissionBits.FileWrite, session.GetUserRootRelativePath(toFile.FullPath));
+            }
+            node.NodeType.GetFileSystemAdapter(session).CopyFile(session, node, RelativePath, toFile.Node.NodeType.GetFileSystemAdapter(session), toFile.Node, toFile.RelativePath);
+        }
+
         /**
          * Returns the separator char for paths
          */

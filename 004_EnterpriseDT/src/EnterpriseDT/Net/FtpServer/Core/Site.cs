@@ -8,6 +8,8 @@ using EnterpriseDT.Net.FtpServer.Config;
 using EnterpriseDT.Util.Debug;
 using FtpConfiguration;
 using FtpServer.Connections;
+using SftpConfiguration;
+using SftpServer;
 using ListenerManagement;
 using Transports;
 using UserStores;
@@ -27,6 +29,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
         private Server server;
         private SiteConfigBase configuration;
         private SiteSettings ftpConfiguration;
+        private SshServerConfiguration sftpConfiguration;
         private SiteMonitor monitor = new SiteMonitor();
         private AutoBanner autoBanner;
         private SiteIPFilter ipFilter;
@@ -39,6 +42,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
             this.server = server;
             this.configuration = new SiteConfigBase(siteRow);
             this.ftpConfiguration = new SiteSettings(siteRow);
+            this.sftpConfiguration = new SshServerConfiguration(siteRow);
             this.autoBanner = new AutoBanner(siteRow);
             this.ipFilter = new SiteIPFilter(siteRow);
             this.fileSystem = new VirtualFileSystem(server.Config, this);
@@ -83,6 +87,14 @@ namespace EnterpriseDT.Net.FtpServer.Core
         /// <summary>
         /// The site's counters of logins and transfers.
         /// </summary>
+        /// <summary>
+        /// The site's SSH settings (SFTP, SCP, shell and forwarding).
+        /// </summary>
+        internal SshServerConfiguration SFTPConfiguration
+        {
+            get { return sftpConfiguration; }
+        }
+
         internal SiteMonitor GetMonitor()
         {
             return monitor;
@@ -173,6 +185,8 @@ namespace EnterpriseDT.Net.FtpServer.Core
             ConfigDataSet.ServerSiteRow serverSiteRow = server.Config.ServerSite.FindByServerIDSiteID(server.Config.ServerID, SiteID);
             IPAddress[] ftpAddresses = ParseAddresses(serverSiteRow != null && !serverSiteRow.IsFTPInterfacesNull() ? serverSiteRow.GetFTPInterfaces() : null);
             AddListeners(siteRow.FTPEnabled || siteRow.FTPSEnabled, ConnectionContext.FTPProtocolName, ftpAddresses, siteRow.PortFTP);
+            IPAddress[] sftpAddresses = ParseAddresses(serverSiteRow != null ? serverSiteRow.GetSFTPInterfaces() : null);
+            AddListeners(siteRow.SFTPEnabled || siteRow.SCPEnabled, ConnectionContext.SFTPProtocolName, sftpAddresses, siteRow.PortSFTP);
             listeners.StartListeners();
             int listening = 0;
             foreach (Listener listener in listeners)
@@ -261,6 +275,8 @@ namespace EnterpriseDT.Net.FtpServer.Core
             {
                 case ConnectionContext.FTPProtocolName:
                     return new FtpConnection(this, listener, socket, true, logTag);
+                case ConnectionContext.SFTPProtocolName:
+                    return new SftpConnection(this, listener, socket, true, logTag);
                 default:
                     throw new ServerException("No connection for protocol {0}", listener.Protocol);
             }
