@@ -156,6 +156,15 @@ INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System],
   VALUES ('a3b2c1d0-0000-4000-8000-000000000503', '1', 'UserCommands', 'EnterpriseDT.Net.FtpServer.Core.UserCustomCommands', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000504', '1', 'AdminCommands', 'EnterpriseDT.Net.FtpServer.Admin.AdminCustomCommands', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+-- The triggers: plug-ins of type 2, told of logins, transfers, folder changes and the starts and
+-- stops of the server and its sites. Each one's Configuration is the XML of a TriggerDataSet: the
+-- e-mail trigger's SMTP server and notifications, the audit trigger's settings (auditing is off
+-- until its AuditConfig row enables it).
+INSERT INTO [PlugInType] ([PlugInTypeID], [Name]) VALUES ('2', 'Triggers');
+INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000505', '2', 'EmailTrigger', 'EnterpriseDT.Net.FtpServer.Trigger.EmailTrigger', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000506', '2', 'AuditTrigger', 'EnterpriseDT.Net.FtpServer.Trigger.AuditTrigger', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [NodeType] ([NodeTypeID], [PlugInID], [Name]) VALUES ('a3b2c1d0-0000-4000-8000-000000000201', 'a3b2c1d0-0000-4000-8000-000000000501', 'Virtual folder');
 INSERT INTO [NodeType] ([NodeTypeID], [PlugInID], [Name]) VALUES ('a3b2c1d0-0000-4000-8000-000000000202', 'a3b2c1d0-0000-4000-8000-000000000502', 'Windows folder');
 INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [OwnerID], [GroupID], [Permissions], [Configuration], [Hidden], [System], [CreatedTime], [ModifiedTime])

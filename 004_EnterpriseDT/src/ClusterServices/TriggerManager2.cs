@@ -15,7 +15,7 @@ namespace ClusterServices
 		private IObjectProvider objectProvider;
 
 		// map: trigger (instance) name -> trigger object
-		private Dictionary<string, ITrigger> triggers = new Dictionary<string, ITrigger>();
+		private Dictionary<string, PluginContracts.IPluginHandler> triggers = new Dictionary<string, PluginContracts.IPluginHandler>();
 
 		public TriggerManager2(PlugIns.PlugInManager pTriggerFactory, IObjectProvider pObjectProvider)
 		{
@@ -39,7 +39,7 @@ namespace ClusterServices
 					try
 					{
 						var trigger = triggerFactory.CreatePlugIn(objectProvider, triggerName, false);
-						triggers[triggerName] = (ITrigger)trigger;
+						triggers[triggerName] = (PluginContracts.IPluginHandler)trigger;
 						logger.Debug("Created trigger {0}", triggerName);
 					}
 					catch (Exception ex)
@@ -58,12 +58,12 @@ namespace ClusterServices
 		{
 			logger.Log(Level.ALL, "OnTriggerEvent({0})", @event.EventType);
 
-			Dictionary<string, ITrigger> dict = null;
+			Dictionary<string, PluginContracts.IPluginHandler> dict = null;
 			// Only the copy is made under the lock, so a slow or blocking trigger never holds up
 			// loading, reloading or other events.
 			lock (triggers)
 			{
-				dict = new Dictionary<string, ITrigger>(triggers);
+				dict = new Dictionary<string, PluginContracts.IPluginHandler>(triggers);
 			}
 			foreach (var trigger in dict.Values)
 			{
@@ -143,7 +143,7 @@ namespace ClusterServices
 
 		internal void RaiseAutoBan(string user, IPAddress ip)
 		{
-			OnTriggerEvent(new TriggerEvent(TriggerEventType.AutoBan, user));
+			OnTriggerEvent(new TriggerEvent(TriggerEventType.AutoBan, user, ip));
 		}
 
 		/// <summary>

@@ -28,6 +28,14 @@ namespace Connections2
             this.secure = secure;
         }
 
+        /// <summary>
+        /// The protocol's name (FTP, SFTP, HTTP ...).
+        /// </summary>
+        internal string Name
+        {
+            get { return connection.GetProtocolName(); }
+        }
+
         internal bool IsSecure()
         {
             return secure;

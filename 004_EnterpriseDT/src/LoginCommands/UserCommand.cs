@@ -248,6 +248,7 @@ namespace LoginCommands
 			// Resetting the counter means later USER commands on this session count from zero
 			// again.
 			connection.SetLoggedIn(true);
+			site.Server.TriggerManager.RaiseLogIn(connection);
 			connection.SetLoginAttempts(0);
 
 			site.GetMonitor().Increment(MonitorCounter.Logins, MonitorProtocol.FTP);

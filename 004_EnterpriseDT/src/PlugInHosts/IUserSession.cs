@@ -238,6 +238,18 @@ namespace PlugInHosts
             if (closed)
                 return;
             closed = true;
+            if (loggedIn)
+            {
+                loggedIn = false;
+                try
+                {
+                    site.Server.TriggerManager.RaiseLogOut(this);
+                }
+                catch (Exception e)
+                {
+                    log.Warn("Could not tell the triggers of the logout of {0}", e, Name);
+                }
+            }
             CancelLoginTimeout();
             StopIdleTimer();
             if (sessionToken != null)
@@ -249,6 +261,43 @@ namespace PlugInHosts
         {
             get { return closed; }
         }
+
+        public ConnectionBase GetAuthenticator()
+        {
+            return connection;
+        }
+
+        /// <summary>
+        /// Whether the session is on the administration (system) site.
+        /// </summary>
+        internal bool IsSystemSession()
+        {
+            return site.IsSystemSite;
+        }
+
+        /// <summary>
+        /// Whether the server itself runs the session (for a trigger or an extension), not a client.
+        /// </summary>
+        internal bool IsServerThread()
+        {
+            return serverThread;
+        }
+
+        internal void SetServerThread(bool value)
+        {
+            serverThread = value;
+        }
+
+        /// <summary>
+        /// Lets the session do anything in the file system, whatever the permissions.
+        /// </summary>
+        internal void SetDisableSecurity(bool value)
+        {
+            disableSecurity = value;
+        }
+
+        private bool serverThread;
+        private bool disableSecurity;
 
         #region User and login
 
@@ -638,6 +687,8 @@ namespace PlugInHosts
         /// </summary>
         public virtual EffectivePermissions GetFilePermissions(VirtualFile file)
         {
+            if (disableSecurity)
+                return new EffectivePermissions(PermissionBits.All);
             return UserManager.GetEffectivePermissions(user, file, this, site);
         }
 

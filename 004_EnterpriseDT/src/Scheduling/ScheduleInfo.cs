@@ -1,9 +1,6 @@
 using System;
 using System.Windows.Forms;
 using EnterpriseDT.Util.Debug;
-using EnterpriseDT.Net.FtpServer.AddOns;
-using EnterpriseDT.Net.FtpServer.Util;
-using Nustache.Core;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.Trigger;
 

@@ -35,5 +35,10 @@ namespace SessionContracts
         /// The current folder as the user sees it.
         /// </summary>
         string GetWorkingDirectory();
+
+        /// <summary>
+        /// The connection the session logged in through; null for a session of the server itself.
+        /// </summary>
+        Connections2.ConnectionBase GetAuthenticator();
     }
 }

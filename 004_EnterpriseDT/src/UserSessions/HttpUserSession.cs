@@ -58,7 +58,7 @@ namespace UserSessions {
                 // Trigger the on logon event for the handlers.
                 if (!VirtualFileSystem.IsDeleted)
                 {
-                    Site.Server.TriggerManager.TriggerLogin(this);
+                    Site.Server.TriggerManager.RaiseLogIn(this);
                 }
             }
             else if (base.Authenticated == true && value == false)
@@ -72,7 +72,7 @@ namespace UserSessions {
                 // Trigger the on logoff event for the handlers.
                 if (!User.IsDeleted && !VirtualFileSystem.IsDeleted)
                 {
-                    Site.Server.TriggerManager.TriggerLogout(this);
+                    Site.Server.TriggerManager.RaiseLogOut(this);
                 }    
             }
         }

@@ -57,6 +57,11 @@ namespace Users2
             get { return userRow.IsFullNameNull() ? null : userRow.FullName; }
         }
 
+        public string Email
+        {
+            get { return userRow.IsEmailNull() ? null : userRow.Email; }
+        }
+
         public bool Enabled
         {
             get { return userRow.Enabled; }

@@ -110,7 +110,7 @@ namespace Http.Connections
                 sp.CipherSuites = site.HTTPConfiguration.SSLCipherSuites;
                 sp.CheckCertificateRevocation = true;
                 if (site.FTPConfiguration.Certificate.ValidToDate < DateTime.Now)
-                    site.Server.TriggerManager.TriggerSslExpired(site.Name);
+                    site.Server.TriggerManager.RaiseCertificateExpired("HTTPS certificate of site " + site.Name + " has expired");
             }
             else
             {
@@ -398,7 +398,7 @@ namespace Http.Connections
                     }
                     catch (Exception e)
                     {
-                        Site.Server.TriggerManager.TriggerLoginEmailFailed(Session, e);
+                        Site.Server.TriggerManager.RaiseLogInWithException(Session, e);
                         logger.Warn("Authentication failed for user {0}", e, loginString);
                     }
                 }

@@ -149,6 +149,7 @@ using EnterpriseDT.Net.FtpServer.FileSystem;
                 // Logged in is set only after every check passes, and the attempt count goes back
                 // to 0.
                 session.SetLoggedIn(true);
+                site.Server.TriggerManager.RaiseLogIn(session);
                 session.SetLoginAttempts(0);
                 site.GetMonitor().Increment(MonitorCounter.Logins, MonitorProtocol.FTP);
                 log.Debug("User {0} logged in (Key={1})", session.User.UserName, session.User.GetKey());

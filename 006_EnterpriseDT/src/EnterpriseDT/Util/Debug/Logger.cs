@@ -207,6 +207,12 @@ namespace EnterpriseDT.Util.Debug
     public void Error(string message, Exception t, params object[] args) { Write(Level.ERROR, message, t, args); }
     public void Error(Exception t) { Write(Level.ERROR, t.Message, t, null); }
     public void Fatal(string message, params object[] args) { Write(Level.FATAL, message, null, args); }
+
+    /// <summary>
+    /// An audit record: written to log4net whatever the current level (the audit trigger
+    /// decides whether to audit).
+    /// </summary>
+    public void Audit(string message, params object[] args) { log.Info(Format(message, args)); }
     public void Fatal(string message, Exception t, params object[] args) { Write(Level.FATAL, message, t, args); }
 
     private void Write(Level level, string message, Exception t, object[] args)

@@ -76,6 +76,8 @@ namespace EnterpriseDT.Net.FtpServer.Core
         private PermissionNameResolver      userManager                     = null;
         // The virtual file system of the configuration, as administration sees it
         private VirtualFileSystem           fileSystem                      = null;
+        // Sends the e-mail of the e-mail triggers
+        private EmailNotification.EmailNotifier emailProcessor              = new EmailNotification.EmailNotifier( new LogTag( "Email" ) );
 
         #region Constructors
 
@@ -170,7 +172,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
                 {
                     // A log level that cannot be mapped is only logged, and startup continues at
                     // the level already in force.
-                    Logger.CurrentLevel = Level.GetLevel( serverRow.LogLevel );
+                    Logger.CurrentLevel = Level.GetLevel( LogLevelHelper.GetLogLevel( serverRow.LogLevel ) );
                     log.Info( "Logging level = " + Logger.CurrentLevel );
                 }
                 catch ( Exception e )
@@ -298,6 +300,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
                 // Started last; if any step above throws, the timeout manager is never started.
                 timeoutManager.Start();
                 log.Info( "Server running: {0} - {1}", serverRow.Name, ListJoiner.JoinItems( sites, ", " ) );
+                triggerManager.RaiseStartServer();
             }
             catch (Exception e)
             {
@@ -350,6 +353,11 @@ namespace EnterpriseDT.Net.FtpServer.Core
             }
 
             // generate all server-stop events
+            if ( triggerManager != null )
+            {
+                triggerManager.RaiseStopServer();
+                triggerManager.DisposeTriggers();
+            }
             stopRequestEvent.Set();
 
             // The event is set before this line, so Join may already have returned.
@@ -481,6 +489,25 @@ namespace EnterpriseDT.Net.FtpServer.Core
         internal ClusterServices.TriggerManager2 TriggerManager
         {
             get { return triggerManager; }
+        }
+
+        // the name of this server (its Server row)
+        internal string Name
+        {
+            get { return config.MachineServerRow.Name; }
+        }
+
+        // sends the e-mail that triggers queue
+        internal EmailNotification.EmailNotifier EmailProcessor
+        {
+            get { return emailProcessor; }
+        }
+
+        // a new file in the temporary folder, named by the pattern with a unique text for {0}
+        internal FileStream CreateTempFile( string pattern )
+        {
+            string path = Path.Combine( Path.GetTempPath(), string.Format( pattern, Guid.NewGuid().ToString( "N" ) ) );
+            return new FileStream( path, FileMode.CreateNew, FileAccess.ReadWrite );
         }
 
         // translates the messages of replies

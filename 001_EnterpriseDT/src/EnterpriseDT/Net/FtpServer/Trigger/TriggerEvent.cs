@@ -94,6 +94,16 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
         internal TriggerEvent(TriggerEventType type, string text = null)
             : this(type, null, text)
         {
+            this.siteName = type == TriggerEventType.StartSite || type == TriggerEventType.StopSite ? text : null;
+        }
+
+        /// <summary>
+        /// An event of the server with the address it concerns (an automatic ban).
+        /// </summary>
+        internal TriggerEvent(TriggerEventType type, string text, System.Net.IPAddress address)
+            : this(type, text)
+        {
+            this.address = address;
         }
 
         /// <summary>
@@ -118,13 +128,39 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
 
         private long bytes;
         private Exception exception;
+        private string siteName;
+        private System.Net.IPAddress address;
 
         /// <summary>
         /// The bytes transferred, for uploads and downloads
         /// </summary>
-        public long Bytes
+        public long BytesTransferred
         {
             get { return bytes; }
+        }
+
+        /// <summary>
+        /// Whether the action succeeded (no exception ended it)
+        /// </summary>
+        public bool Succeeded
+        {
+            get { return exception == null; }
+        }
+
+        /// <summary>
+        /// The name of the site of the event: the session's, or the site started or stopped
+        /// </summary>
+        public string SiteName
+        {
+            get { return m_session != null ? m_session.SiteName : siteName; }
+        }
+
+        /// <summary>
+        /// The client's address: the session's, or the address an event without session names
+        /// </summary>
+        public System.Net.IPAddress IPAddress
+        {
+            get { return m_session != null && m_session.RemoteEndPoint != null ? m_session.RemoteEndPoint.Address : address; }
         }
 
         /// <summary>

@@ -360,6 +360,7 @@ namespace Directories2
         public void NotifyReadStreamClosed(ISession session, Stream stream, long bytesTransferred, Exception exception)
         {
             Node.NodeType.GetFileSystemAdapter(session).OnReadStreamClosed(session, Node, RelativePath, stream);
+            Raise(session, triggers => triggers.RaiseDownloadFile(session, FullPath, bytesTransferred, exception));
         }
 
 
@@ -402,6 +403,19 @@ namespace Directories2
         public void NotifyWriteStreamClosed(ISession session, Stream stream, long bytesTransferred, Exception exception)
         {
             Node.NodeType.GetFileSystemAdapter(session).OnWriteStreamClosed(session, Node, RelativePath, stream);
+            Raise(session, triggers => triggers.RaiseUploadFile(session, FullPath, bytesTransferred, exception));
+        }
+
+        /**
+         * Tells the site's triggers of an action on this file, when the session is a site's
+         */
+        private static void Raise(ISession session, Action<ClusterServices.TriggerManager2> raise)
+        {
+            SessionContracts.ISessionContext context = session as SessionContracts.ISessionContext;
+            if (context != null && context.Site != null && context.Site.Server.TriggerManager != null)
+            {
+                raise(context.Site.Server.TriggerManager);
+            }
         }
 
 
@@ -539,6 +553,7 @@ namespace Directories2
             }
 
             Node.NodeType.GetFileSystemAdapter(session).CreateDirectory(session, Node, RelativePath);
+            Raise(session, triggers => triggers.RaiseCreateFolder(session, FullPath, null));
         }
 
         /**
@@ -555,6 +570,7 @@ namespace Directories2
             }
 
             Node.NodeType.GetFileSystemAdapter(session).DeleteFile(session, Node, RelativePath);
+            Raise(session, triggers => triggers.RaiseDeleteFile(session, FullPath, null));
         }
 
         /**
@@ -569,6 +585,7 @@ namespace Directories2
             }
 
             Node.NodeType.GetFileSystemAdapter(session).DeleteDirectory(session, Node, RelativePath);
+            Raise(session, triggers => triggers.RaiseDeleteFolder(session, FullPath, null));
         }
 
         /**
@@ -614,6 +631,7 @@ namespace Directories2
 
             // delete self
             Node.NodeType.GetFileSystemAdapter(session).DeleteDirectory(session, Node, RelativePath);
+            Raise(session, triggers => triggers.RaiseDeleteFolder(session, FullPath, null));
         }
 
         /**
@@ -703,6 +721,10 @@ namespace Directories2
             VirtualFile fromFile = fileSystem.GetFile(session, node, RelativePath);
 
             fromFile.Node.NodeType.GetFileSystemAdapter(session).MoveFile(session, fromFile.Node, fromFile.RelativePath, toFile.Node.NodeType.GetFileSystemAdapter(session), toFile.Node, toFile.RelativePath);
+            if (isFile)
+                Raise(session, triggers => triggers.RaiseMoveFile(session, FullPath, toFile.FullPath, null));
+            else
+                Raise(session, triggers => triggers.RaiseMoveFolder(session, FullPath, toFile.FullPath, null));
         }
 
 

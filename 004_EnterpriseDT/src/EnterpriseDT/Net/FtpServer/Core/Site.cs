@@ -197,6 +197,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
             if (listening == 0)
                 throw new ServerException("Site {0} failed to start any listeners", Name);
             log.Info("Site {0} started", Name);
+            server.TriggerManager.RaiseStartSite(Name);
         }
 
         private void AddListeners(bool enabled, string protocol, IPAddress[] addresses, int port)
@@ -217,6 +218,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
             listeners.StopListeners();
             fileSystem.Dispose();
             log.Info("Site {0} stopped", Name);
+            server.TriggerManager.RaiseStopSite(Name);
         }
 
         /// <summary>

@@ -62,7 +62,7 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
             {
                 pattern = pattern.Substring("cron".Length + 1).Trim();
  
-                Options options = new Options();
+                var options = new EnterpriseDT.Net.FtpServer.Utility.Crontab.Descriptor.Options();
                 // use a 24 hour clock
                 options.Use24HourTimeFormat = true;
 

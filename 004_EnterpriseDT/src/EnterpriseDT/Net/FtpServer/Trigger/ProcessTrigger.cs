@@ -947,7 +947,7 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
 			// If requested, use the default site
 			if (runOnSiteID != null)
 			{
-				Site siteFound = m_server.Sites.Find(s => s.SiteID == runOnSiteID);
+				Site siteFound = m_server.GetSites().Find(s => s.SiteID == runOnSiteID);
 				// If siteFound is null then the site configured to run process doesn't exist.
 				if (siteFound != null) return siteFound;
 				m_log.Warn("Could not find site selected for trigger {0} - using current site or default", ruleName);
@@ -960,7 +960,7 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
 			}
 
 			// Otherwise the first site that isn't a system site
-			return m_server.Sites.Find(site => !site.IsSystemSite());
+			return m_server.GetSites().Find(site => !site.IsSystemSite);
 		}
 
 

@@ -21,6 +21,15 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
 		}
 		
 		/// <summary>
+		/// The tag of the log lines the trigger writes from its own threads
+		/// </summary>
+		protected EnterpriseDT.Util.Debug.ILogTag GetLogTag(){
+			return logTag ?? (logTag = new EnterpriseDT.Util.Debug.LogTag(GetType().Name));
+		}
+
+		private EnterpriseDT.Util.Debug.LogTag logTag;
+
+		/// <summary>
 		/// Initialize plugin
 		/// </summary>
 		/// <param name="info">Plugin Context</param>
@@ -77,12 +86,12 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
 				// property again as "???", whether or not it was already set.
 				try{
 					Directories2.VirtualFile elementInfo= 
-					  session.Site.Server.GetVirtualFileSystem().ElementInformation(session, targetVirtualPath);
+					  session.Site.Server.GetVirtualFileSystem().GetFile(session, targetVirtualPath);
 					  
 					// The owner comes from the OwnerID of the permissions applied to this session.
 					// A null user makes the next line throw into the catch.
-					UserAccount ownerUser= 
-						session.Site.Server.UserManager.GetUserByName(elementInfo.Permission(session).GetAppliedPermissions(session).OwnerID); 
+					Users2.FtpUser ownerUser= 
+						session.Site.Server.UserManager.GetUserByID(elementInfo.Node.GetAppliedPermissions(session).OwnerID); 
 					
 					scriptableReplacements.AddValue
           		      (cleanEventName("%OwnerEmail%"), 
@@ -110,16 +119,16 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
 					  (  GetWindowsFilePath(targetVirtualPath,session)  ));
 					scriptableReplacements.AddValue(cleanEventName("%FileName%"), 
 					  replacements.ToJsValue
-					  (  Directories2.VirtualFile.ExtractName(targetVirtualPath) ));
+					  (  Directories2.VirtualFile.GetFileName(targetVirtualPath) ));
 					scriptableReplacements.AddValue(cleanEventName("%FilePath%"), 
 					  replacements.ToJsValue(targetVirtualPath));
 					scriptableReplacements.AddValue(cleanEventName("%FolderPath%"), 
 					  replacements.ToJsValue
-					  (  Directories2.VirtualFile.ExtractFolder(targetVirtualPath) ));					
+					  (  Directories2.VirtualFile.GetFolderPath(targetVirtualPath) ));					
 					// Holds the same value as folderPath, just as virtualPath repeats filePath.
 					scriptableReplacements.AddValue(cleanEventName("%VirtualFolder%"), 
 					replacements.ToJsValue
-					  (  Directories2.VirtualFile.ExtractFolder(targetVirtualPath) ));
+					  (  Directories2.VirtualFile.GetFolderPath(targetVirtualPath) ));
 					scriptableReplacements.AddValue(cleanEventName("%VirtualPath%"), 
 					  replacements.ToJsValue(targetVirtualPath));
 					scriptableReplacements.AddValue(cleanEventName("%TransferStatus%"), 
@@ -288,10 +297,10 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
 						if(targetVirtualPath!=null && targetVirtualPath.Trim()!=""){
 							try{
 								Directories2.VirtualFile elementInfo= 
-								  session.Site.Server.GetVirtualFileSystem().ElementInformation(session, targetVirtualPath);
+								  session.Site.Server.GetVirtualFileSystem().GetFile(session, targetVirtualPath);
 								  
-								UserAccount ownerUser= 
-									session.Site.Server.UserManager.GetUserByName(elementInfo.Permission(session).GetAppliedPermissions(session).OwnerID); 
+								Users2.FtpUser ownerUser= 
+									session.Site.Server.UserManager.GetUserByID(elementInfo.Node.GetAppliedPermissions(session).OwnerID); 
 								  
 								result.Replace("%OwnerEmail%", 
 								  (ownerUser.Email!=null?ownerUser.Email:"") );
@@ -302,12 +311,12 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
 								  
 								result.Replace("%WindowsFolder%", GetFolderPath(targetVirtualPath,session) );
 								result.Replace("%WindowsPath%", GetWindowsFilePath(targetVirtualPath,session) );
-								result.Replace("%FileName%", Directories2.VirtualFile.ExtractName(targetVirtualPath));
+								result.Replace("%FileName%", Directories2.VirtualFile.GetFileName(targetVirtualPath));
 								result.Replace("%FilePath%", targetVirtualPath);
 								result.Replace("%FolderPath%", 
-								  Directories2.VirtualFile.ExtractFolder(targetVirtualPath));
+								  Directories2.VirtualFile.GetFolderPath(targetVirtualPath));
 								result.Replace("%VirtualFolder%", 
-								  Directories2.VirtualFile.ExtractFolder(targetVirtualPath));
+								  Directories2.VirtualFile.GetFolderPath(targetVirtualPath));
 								result.Replace("%VirtualPath%", targetVirtualPath);
 								
 								
