@@ -424,18 +424,28 @@ namespace Tests
     }
 
     [Fact]
-    public void InvokesFtpCommands()
+    public void InvokesFtpAndSiteCommandsOnTheProjectServer()
     {
-      using (SecureFTPConnection c = server.Connection())
+      using (var projectServer = new FtpServerFixture())
+      using (var c = new SecureFTPConnection())
       {
+        c.ServerAddress = "127.0.0.1";
+        c.ServerPort = projectServer.Port;
+        c.UserName = FtpTestClient.User;
+        c.Password = FtpTestClient.Password;
+        c.KeepAliveIdle = false;
         c.Connect();
+        byte[] content = RandomBytes(5000, 10);
+        c.UploadByteArray(content, "crc.bin");
+        FTPReply reply = c.EndInvokeSiteCommand(c.BeginInvokeSiteCommand("XCRC", new[] { "crc.bin" }, null, null));
+        Assert.Equal("200", reply.ReplyCode);
+        Assert.Equal(new EnterpriseDT.Util.CRC32().CalculateCRC(new MemoryStream(content)).ToString(), reply.ReplyText);
+        FTPException refused = Assert.Throws<FTPException>(() => c.InvokeSiteCommand("NOSUCHCOMMAND"));
+        Assert.Equal(501, refused.ReplyCode);
+        reply = c.InvokeFTPCommand("STAT", "211");
+        Assert.Contains(reply.ReplyData, line => line.Contains("Logged in user: test"));
         Assert.Equal("UNIX Type: L8", c.GetSystemType());
-        Assert.Contains("EPSV", c.GetFeatures());
-        FTPReply reply = c.InvokeFTPCommand("STAT", "211");
-        Assert.Equal("211", reply.ReplyCode);
-        Assert.Contains(reply.ReplyData, line => line.Contains("Connected to 127.0.0.1"));
-        FTPException refused = Assert.Throws<FTPException>(() => c.InvokeSiteCommand("CHMOD", "644", "x"));
-        Assert.Equal(550, refused.ReplyCode);
+        Assert.Contains("MDTM", c.GetFeatures());
         c.Close();
       }
     }
