@@ -96,6 +96,8 @@ class FtpClientExample
                 i += 3;
                 break;
             case "watch":
+                // With a form open, events run on this (GUI) thread, where the watcher's timer ticks.
+                new System.Windows.Forms.Form { ShowInTaskbar = false }.Show();
                 var watcher = new FTPFileSystemWatcher();
                 watcher.PollingPeriodSecs = 1;
                 watcher.Connection = ftp;

@@ -73,6 +73,7 @@ namespace EnterpriseDT.Net.Ftp
 		private long resumeMarker;
 		private volatile bool cancelTransfer;
 		private DateTime lastWakeup;
+		private int pendingWakeups;
 		private TransferCompleteStrings transferCompleteStrings = new TransferCompleteStrings();
 
 		#region Events
@@ -550,6 +551,10 @@ namespace EnterpriseDT.Net.Ftp
 		{
 			CheckConnection(true);
 			FTPReply reply = control.ReadReply();
+			for (; pendingWakeups > 0 && reply.ReplyCode == "200"; pendingWakeups--)
+				reply = control.ReadReply();
+			for (; pendingWakeups > 0; pendingWakeups--)
+				control.ReadReply();
 			string code = reply.ReplyCode;
 			if ((code == "426" || code == "450") && transferCompleteStrings.Matches(reply.ReplyText))
 			{
@@ -1273,15 +1278,11 @@ namespace EnterpriseDT.Net.Ftp
 				throttler.ThrottleTransfer(lastBytesTransferred);
 			if (serverWakeupInterval > 0 && (DateTime.Now - lastWakeup).TotalSeconds >= serverWakeupInterval)
 			{
+				// The reply is read with the transfer's own (ValidateTransfer), since servers
+				// answer commands only between transfers.
 				lastWakeup = DateTime.Now;
-				try
-				{
-					control.ValidateReply(control.SendCommand("NOOP"), "200");
-				}
-				catch (Exception ex)
-				{
-					log.Warn("NOOP during transfer failed: " + ex.Message);
-				}
+				control.WriteCommand("NOOP");
+				pendingWakeups++;
 			}
 		}
 
@@ -1290,6 +1291,7 @@ namespace EnterpriseDT.Net.Ftp
 		{
 			CloseDataSocket();
 			lastWakeup = DateTime.Now;
+			pendingWakeups = 0;
 			data = control.CreateDataSocket(connectMode);
 			data.Timeout = timeout;
 		}
