@@ -3,6 +3,42 @@ using System.Net;
 
 namespace EnterpriseDT.Net.FtpServer.Http
 {
+	/// <summary>
+	/// An error that is answered with its HTTP status.
+	/// </summary>
+	public class HttpException : Exception
+	{
+		private readonly HttpStatusCode httpStatusCode;
+
+		public HttpException(HttpStatusCode httpStatusCode, string message)
+			: base(message)
+		{
+			this.httpStatusCode = httpStatusCode;
+		}
+
+		public HttpException(HttpStatusCode httpStatusCode, string message, Exception inner)
+			: base(message, inner)
+		{
+			this.httpStatusCode = httpStatusCode;
+		}
+
+		public HttpStatusCode HttpStatusCode
+		{
+			get { return httpStatusCode; }
+		}
+	}
+
+	/// <summary>
+	/// A web app could not handle the request it was given.
+	/// </summary>
+	public class WebAppException : Exception
+	{
+		public WebAppException(string message)
+			: base(message)
+		{
+		}
+	}
+
 	#region 4XX - Client Errors Exceptions
 
 	/// <summary>

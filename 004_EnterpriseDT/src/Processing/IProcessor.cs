@@ -1,0 +1,10 @@
+namespace Processing
+{
+    /// <summary>
+    /// Looks at a request before the web apps do; true when it has answered it.
+    /// </summary>
+    internal interface IProcessor
+    {
+        bool Process(Requests.ConnectionState2 request, Responses2.HttpResponse response, HttpSessions.HttpSession context, UserSessions.HttpUserSession fs);
+    }
+}
