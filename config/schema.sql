@@ -294,3 +294,44 @@ CREATE TABLE [IPFilterRule] (
   PRIMARY KEY ([IPFilterRuleID])
 );
 
+
+-- HTTP: the site's HTTP settings, the web apps (each implemented by a plug-in, optionally
+-- serving the files of a folder node), the paths each site serves them on (the lowest
+-- Precedence is tried first), the site's MIME types and the headers added to each response.
+ALTER TABLE [Site] ADD COLUMN [TimeoutHTTP] INTEGER;
+ALTER TABLE [Site] ADD COLUMN [AnonymousHTTPEnabled] BOOLEAN NOT NULL DEFAULT 0;
+ALTER TABLE [Site] ADD COLUMN [HTTPBasicAuth] BOOLEAN NOT NULL DEFAULT 1;
+ALTER TABLE [Site] ADD COLUMN [JSSEnabled] BOOLEAN NOT NULL DEFAULT 0;
+ALTER TABLE [Site] ADD COLUMN [HTMLListingTemplate] TEXT;
+ALTER TABLE [Site] ADD COLUMN [HTMLErrorTemplate] TEXT;
+
+CREATE TABLE [WebApp] (
+  [WebAppID] GUID NOT NULL,
+  [Name] TEXT NOT NULL,
+  [PlugInID] GUID NOT NULL,
+  [NodeID] GUID,
+  PRIMARY KEY ([WebAppID])
+);
+
+CREATE TABLE [SiteWebApp] (
+  [SiteID] GUID NOT NULL,
+  [WebAppID] GUID NOT NULL,
+  [Path] TEXT NOT NULL,
+  [Enabled] BOOLEAN NOT NULL,
+  [Precedence] INTEGER NOT NULL,
+  PRIMARY KEY ([SiteID], [WebAppID])
+);
+
+CREATE TABLE [MimeType] (
+  [SiteID] GUID NOT NULL,
+  [Extension] TEXT NOT NULL,
+  [MimeType] TEXT NOT NULL,
+  PRIMARY KEY ([SiteID], [Extension])
+);
+
+CREATE TABLE [HttpHeader] (
+  [SiteID] GUID NOT NULL,
+  [FieldName] TEXT NOT NULL,
+  [FieldValue] TEXT NOT NULL,
+  PRIMARY KEY ([SiteID], [FieldName])
+);

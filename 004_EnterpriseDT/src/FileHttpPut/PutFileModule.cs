@@ -49,7 +49,7 @@ namespace FileHttpPut
 
                         try
                             {
-                                string path = GetVirtualPath(request.GetUri());
+                                string path = GetLocalPath(request.GetUri());
                                 log.Info("Putting file {0}",
                                                 path);
                                 // Every file-system call below runs under the session's
@@ -92,7 +92,7 @@ namespace FileHttpPut
                                             {
                                                 // Site-configured headers are applied to every
                                                 // successful upload.
-                                                response.SetHeaders(context.UserSession.Site.HTTPConfiguration.GetResponseHeaders());
+                                                response.SetHeaders(context.UserSession.Site.HTTPConfiguration.GetHttpHeaders());
                                                 inputStream = new BufferedStream(request.GetInputStream());
                                                 // One buffer is reused for the whole body, so memory
                                                 // use stays at BufferSize however large the upload

@@ -124,6 +124,14 @@ namespace HttpSessions
             return this.valueObjs.Count;
         }
 
+        /// <summary>
+        /// Whether a signed-in user is kept in the session.
+        /// </summary>
+        public bool IsAuthenticated
+        {
+            get { return valueObjs.ContainsKey("__authtag") && valueObjs["__authtag"] != null; }
+        }
+
         public bool GetIsModified()
         {
             return this.isModified;

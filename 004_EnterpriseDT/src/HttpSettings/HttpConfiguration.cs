@@ -17,7 +17,7 @@ namespace HttpSettings
 	/// HTTP and HTTPS settings for one site, read from the site's configuration row; most members
 	/// read straight through to ServerSettings.
 	/// </summary>
-	class HttpConfiguration: SiteConfigBase
+	class HttpConfiguration: FtpConfiguration.SiteConfigBase
 	{
 		Logger log;
 		
@@ -120,7 +120,7 @@ namespace HttpSettings
 		{
 			// When the product version is hidden the header still goes out, but with a fixed value
 			// instead of name and version.
-			if (this.HideProductVersion) 
+			if (this.ServerSettings.HideProductVersion) 
 				return "Unknown";
 			else 
 				return string.Format("{0}/{1}", Server.ServerName, Server.ServerVersion);

@@ -202,7 +202,7 @@ namespace ServerCore
 			newSession.SetIsActive(anonymousLogin);
 
 			// create the session information
-			SetSessionState(UserSession.Site.GetSessionManager().CreateSession());
+			SetSessionState(UserSession.Site.HttpSessionManager.CreateSession());
 			// The session state takes its secure flag from the connection that carried this login
 			// request.
 			GetSessionState().SetSecure(((HttpConnection) Connection).IsSecure());
@@ -211,7 +211,7 @@ namespace ServerCore
 			GetSessionState().SetTemporary(rememberMe);
 
 			// save the login-tag
-			GetSessionState().SetObject("__authtag", newSession);
+			GetSessionState()["__authtag"] = newSession;
 
 			// user-session is ready
 			UserSession = newSession;

@@ -28,7 +28,7 @@ namespace App.Logout
                 sw.WriteLine("<title>Logged out successfully</title>");
                 sw.WriteLine("</head><body>");
                 sw.WriteLine("Logged out successfully!<br>");
-                string strWebAppURL = fs.Site.HTTPConfiguration.GetWebAppUrl(EnterpriseDT.Net.FtpServer.Core.SystemGuids.LoginWebApp);
+                string strWebAppURL = fs.Site.HTTPConfiguration.GetWebAppPath(EnterpriseDT.Net.FtpServer.Core.SystemGuids.LoginWebApp);
                 sw.WriteLine("<a href='" + strWebAppURL + "'>Log in again</a>");
                 sw.WriteLine("</body></html>");
                 // The writer buffers, so without this flush the page text may never reach the

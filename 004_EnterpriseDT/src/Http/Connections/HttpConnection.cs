@@ -6,7 +6,6 @@ using System.Net.Sockets;
 using EnterpriseDT.Mentalis.Security.Ssl;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.Http;
-using EnterpriseDT.Net.FtpServer.Http.Authentication;
 using EnterpriseDT.Net.FtpServer.Utility;
 using EnterpriseDT.Util;
 using EnterpriseDT.Util.Debug;
@@ -16,26 +15,24 @@ using Authenticators;
 using BandwidthControl;
 using BasicAuthentication;
 using BindingTemplates;
-using ConnectionContexts;
+using JsonRpcForms;
 using Connections2;
-using CookieSessions;
+using App.Filters2;
 using FileHttpPut;
 using FileServer.Handlers;
-using FormDecoding;
+using UrlEncodedForms;
 using Http.Handlers;
 using HttpSessions;
 using Processing;
 using RequestPipelines;
 using Requests;
 using Responses2;
-using ResponseFilters;
+using MultipartForms;
 using ServerContexts;
 using ServerCore;
-using SessionFilters;
-using SessionTracking;
+using App.Logout;
 using Sockets2;
 using SocketStreams;
-using SslContexts;
 using StateEvents;
 using Transports;
 using UserSessions;
@@ -120,8 +117,8 @@ namespace Http.Connections
             this.Transport = new SecureSocket(sock, sp,
                 (ILogTag)this.LogTag);
 
-            this.LocalEndPoint = (IPEndPoint)this.Transport.LocalEndPoint;
-            this.RemoteEndPoint = (IPEndPoint)this.Transport.RemoteEndPoint;
+            this.LocalSocketAddress = (IPEndPoint)this.Transport.LocalEndPoint;
+            this.RemoteSocketAddress = (IPEndPoint)this.Transport.RemoteEndPoint;
 
             this.Transport.OnBytesReceived += new SocketTransferEventDelegate(
                 OnBytesReceived);
@@ -140,7 +137,7 @@ namespace Http.Connections
         /// <summary>
         /// Gets the protocol prefix of the connection.
         /// </summary>
-        public override string GetScheme()
+        public override string GetProtocolName()
         {
             if (IsSecure())
                 return "HTTPS";
@@ -153,7 +150,7 @@ namespace Http.Connections
             return Transport.Protocol != SecureProtocol.None;
         }
 
-        internal override bool GetIsClosed()
+        internal override bool IsClosed()
         {
             return disconnected;
         }
@@ -239,9 +236,8 @@ namespace Http.Connections
             return httpCtx;
         }
 
-        internal override void RefreshSession()
+        internal void RefreshSession()
         {
-            base.RefreshSession();
             try
             {
                 Session = GetNewFTPConnection(Site, Transport);
@@ -263,7 +259,7 @@ namespace Http.Connections
                 return;
             this.disconnected = true;
 
-            this.ConnectionManager.RemoveConnection(this);
+            this.Server.RemoveConnection(this);
 
             try
             {
@@ -297,7 +293,7 @@ namespace Http.Connections
         /// <returns>A new session that represents the connection from
         /// which a user accesses the Web Interface.</returns>
         private HttpUserSession GetNewFTPConnection(EnterpriseDT.Net.FtpServer.Core.Site site,
-            ITransport transport)
+            SecureSocket transport)
         {
             HttpUserSession connection = new HttpUserSession(site, this);
             connection.User = site.UserManager.LoadAnonymousUser(site);
@@ -517,7 +513,7 @@ namespace Http.Connections
 
             StreamWriter responseStream = new StreamWriter(stream);
             responseStream.Write(errorRenderer.Render(null,
-                Session.Site.HTTPConfiguration.ErrorPageTemplate));
+                Session.Site.HTTPConfiguration.GetHtmlErrorTemplate()));
             responseStream.Flush();
         }
 
@@ -547,7 +543,7 @@ namespace Http.Connections
                 try
                 {
                     callbackContext.UserSession = (HttpUserSession)Session;
-                    callbackContext.WebApp = Site.HTTPConfiguration.GetWebApp(
+                    callbackContext.WebApp = Site.HTTPConfiguration.GetWebAppExtension(
                         callbackContext, request.Url.AbsolutePath);
 
                     if (TryAuthenticate(request, response, callbackContext))
@@ -555,7 +551,7 @@ namespace Http.Connections
                         if ((object)callbackContext.UserSession != (object)Session)
                         {
                             callbackContext.UserSession = (HttpUserSession)Session;
-                            callbackContext.WebApp = Site.HTTPConfiguration.GetWebApp(
+                            callbackContext.WebApp = Site.HTTPConfiguration.GetWebAppExtension(
                                 callbackContext, request.Url.AbsolutePath);
                         }
 
@@ -624,7 +620,7 @@ namespace Http.Connections
                 }
 
                 if (!response.HeadersSent)
-                    response.AddHeaders(Site.HTTPConfiguration.ResponseHeaders);
+                    response.AddHeaders(Site.HTTPConfiguration.GetHttpHeaders());
 
                 logger.Debug("Request {0} processed", path);
             }
@@ -632,7 +628,7 @@ namespace Http.Connections
 
         internal void RegisterSession(WebAppContext context)
         {
-            Site.HttpSessionManager.Save(context.GetSessionState());
+            Site.HttpSessionManager.SaveSession(context.GetSessionState());
         }
 
         protected virtual void OnContextClosed(HttpServerContext context, SocketError error)
@@ -649,7 +645,7 @@ namespace Http.Connections
             if (authenticators.Count > 0)
             {
                 if (callbackContext.GetSessionState() != null &&
-                    callbackContext.GetSessionState().GetData("__authtag") != null)
+                    callbackContext.GetSessionState()["__authtag"] != null)
                     return true;
 
                 bool isAuthenticating = false;
@@ -693,8 +689,7 @@ namespace Http.Connections
                         if (authResponse != null)
                         {
                             // authentication is successfull
-                            callbackContext.GetSessionState().AddData(
-                                "__authtag", authResponse);
+                            callbackContext.GetSessionState()["__authtag"] = authResponse;
 
                             Session = (HttpUserSession)authResponse;
                             if (!Session.IsAnonymous)
@@ -744,10 +739,10 @@ namespace Http.Connections
         protected virtual void RequireAuthentication(IAuthenticator authenticator, ConnectionState2 request,
                                               HttpResponse response)
         {
-            if (!Site.HTTPConfiguration.BasicAuthenticationEnabled)
+            if (!Site.HTTPConfiguration.IsHttpBasicAuthEnabled())
             {
                 logger.Debug("Redirecting to login");
-                response.Redirect(Site.HTTPConfiguration.LoginUrl + "/?redirect="
+                response.Redirect(Site.HTTPConfiguration.GetLoginPath() + "/?redirect="
                     + System.Web.HttpUtility.UrlEncode(request.Url.PathAndQuery));
                 return;
             }
@@ -776,7 +771,7 @@ namespace Http.Connections
             HttpServerContext context = (HttpServerContext)sender;
             ConnectionState2 request = e.GetState();
 
-            if (Site.Server.IsRestrictedMode && !Site.IgnoresServerMode &&
+            if (Site.Server.IsRestrictedMode && !Site.IsSystemSite &&
                 !LocalAddress.IsAddressLocal(request.RemoteEndPoint.Address,
                     Site.Server.NetworkInfo.MachineIPAddresses))
             {
@@ -840,11 +835,11 @@ namespace Http.Connections
                             if (sessionId.Length > 40)
                             {
                                 logger.Warn("Session cookie is invalid");
-                                Site.HttpSessionManager.Remove(sessionId);
+                                Site.HttpSessionManager.AbandonSession(sessionId);
                             }
                             else
                             {
-                                session = Site.HttpSessionManager.Find(sessionId);
+                                session = Site.HttpSessionManager.FindSession(sessionId);
                                 if (session == null)
                                     logger.Debug("HTTP session not found");
                             }
@@ -855,7 +850,7 @@ namespace Http.Connections
                             }
                             else
                             {
-                                userSession = (HttpUserSession)session.GetData("__authtag");
+                                userSession = (HttpUserSession)session["__authtag"];
                                 if (userSession != null)
                                 {
                                     if (userSession.User != null)
@@ -890,7 +885,7 @@ namespace Http.Connections
 
                         if (session == null)
                         {
-                            session = Site.HttpSessionManager.Create();
+                            session = Site.HttpSessionManager.CreateSession();
                             logger.Debug("Created session");
                             session.SetSecure(IsSecure());
                         }
@@ -900,7 +895,7 @@ namespace Http.Connections
                             if (processor.Process(request, response, session,
                                     (HttpUserSession)Session))
                             {
-                                response.AddHeaders(Site.HTTPConfiguration.ResponseHeaders);
+                                response.AddHeaders(Site.HTTPConfiguration.GetHttpHeaders());
                                 return;
                             }
                         }
@@ -942,7 +937,7 @@ namespace Http.Connections
         {
             string userName = user.UserName;
             if (user.UserID == Site.Configuration.AnonymousUserID &&
-                !Site.HTTPConfiguration.AnonymousEnabled)
+                !Site.HTTPConfiguration.IsAnonymousHttpEnabled())
             {
                 logger.Warn("Anonymous access not enabled");
             }

@@ -104,7 +104,7 @@ namespace App.Web.FileHandling
             {
                 // Maps the request URI to a path in the virtual file system under this web-app's
                 // base path.
-                string virtPath = GetVirtualPath(request.GetUri());
+                string virtPath = GetLocalPath(request.GetUri());
 
                 // Everything that touches the file system runs under the user's identity, so the
                 // file system applies that user's permissions.
@@ -143,7 +143,7 @@ namespace App.Web.FileHandling
 
                     // The web-app runs only if nothing has handled the response yet; it may set
                     // DownloadFile, a stream, a redirect or a different session.
-                    if (!context.GetWebAppResponse().IsHandled())
+                    if (!context.GetWebAppResponse().HasContent())
                     {
                         context.WebApp.Process(req, context.GetWebAppResponse());
                     }
@@ -195,7 +195,7 @@ namespace App.Web.FileHandling
                         return true;
                     }
 
-                    fileStr = context.GetWebAppResponse().GetStream();
+                    fileStr = context.GetWebAppResponse().GetBodyStream();
 
                     SessionContracts.ISessionContext session = context.UserSession;
 
@@ -205,8 +205,8 @@ namespace App.Web.FileHandling
                     // close callback are used instead of the file's.
                     if (fileStr != null)
                     {
-                        lastModified = context.GetWebAppResponse().GetLastModified();
-                        responseLength = context.GetWebAppResponse().GetContentLength();
+                        lastModified = context.GetWebAppResponse().GetLastWriteTime();
+                        responseLength = context.GetWebAppResponse().GetLength();
                         response.SetContentType(context.GetWebAppResponse().ContentType);
                         bi = context.GetWebAppResponse().StreamCloseCallback;
                     }
@@ -216,10 +216,10 @@ namespace App.Web.FileHandling
 
                         // The web-app may supply another session so that the file is resolved with
                         // that session's rights.
-                        if (context.GetWebAppResponse().GetSession() != null)
-                            session = context.GetWebAppResponse().GetSession();
+                        if (context.GetWebAppResponse().GetResponseHandler() != null)
+                            session = context.GetWebAppResponse().GetResponseHandler();
 
-                        responseLength = context.GetWebAppResponse().GetContentLength();
+                        responseLength = context.GetWebAppResponse().GetLength();
 
                         if (context.GetWebAppResponse().ContentType != null)
                             response.SetContentType(context.GetWebAppResponse().ContentType);
@@ -358,7 +358,7 @@ namespace App.Web.FileHandling
 
                     // The length is sent as computed above, including -1 when it is unknown.
                     response.SetContentLength(responseLength);
-                    response.AddHeaders(context.UserSession.Site.HTTPConfiguration.GetCustomHeaders());
+                    response.AddHeaders(context.UserSession.Site.HTTPConfiguration.GetHttpHeaders());
 
                     if (response.GetStatusCode() != HttpStatusCode.NotModified)
                     {
@@ -472,10 +472,10 @@ namespace App.Web.FileHandling
 
             // When the file manager is enabled and this user may use it, the user is redirected to
             // it instead of getting a listing.
-            if (session.Site.HTTPConfiguration.IsFileManagerEnabled() && session.Site.HTTPConfiguration.IsFileManagerAllowed(session.User))
+            if (session.Site.HTTPConfiguration.IsFileManagerEnabled() && session.Site.HTTPConfiguration.CanUserAccessFileManager(session.User))
             {
                 log.Debug("Redirecting to FileManager");
-                response.Redirect(session.Site.HTTPConfiguration.GetFileManagerUrl());
+                response.Redirect(session.Site.HTTPConfiguration.ExtensionFolderPath);
                 return;
             }
 
@@ -490,7 +490,7 @@ namespace App.Web.FileHandling
             response.SetContentLength(bytes.Length);
             response.SetContentType("text/html");
 
-            response.AddHeaders(session.Site.HTTPConfiguration.GetCustomHeaders());
+            response.AddHeaders(session.Site.HTTPConfiguration.GetHttpHeaders());
             response.Write(bytes, 0, bytes.Length);
             // Listing bytes are added to BytesDownloaded, but FilesDownloaded is not incremented.
             session.Site.GetMonitor().Add(MonitorCounter.BytesDownloaded, MonitorProtocol.HTTP, bytes.Length);
@@ -534,7 +534,7 @@ namespace App.Web.FileHandling
             // rendered as 5.
             templ.SetValue("%TimeZoneOffset%", TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Hours);
 
-            return templ.RenderCollection(vFiles, session.Site.HTTPConfiguration.GetListingFormat());
+            return templ.RenderCollection(vFiles, session.Site.HTTPConfiguration.GetHtmlListingTemplate());
         }
 
         /// <summary>

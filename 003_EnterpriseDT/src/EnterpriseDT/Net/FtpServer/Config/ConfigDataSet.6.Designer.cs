@@ -6000,6 +6000,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 this.columnHideProductVersion.DefaultValue = ((bool)(false));
                 this.columnAllowRemoteAdmin.AllowDBNull = false;
                 this.columnAllowRemoteAdmin.DefaultValue = ((bool)(false));
+                this.InitClassHttp();
             }
         }
 
@@ -6309,6 +6310,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
             this.Relations.Add(this.relationNode_Node);
             this.relationSite_DefaultHomeDir = new global::System.Data.DataRelation("Site_DefaultHomeDir", new global::System.Data.DataColumn[] {this.tableNode.NodeIDColumn}, new global::System.Data.DataColumn[] {this.tableSite.DefaultHomeDirIDColumn}, false);
             this.Relations.Add(this.relationSite_DefaultHomeDir);
+            this.InitClassHttp();
         }
         internal void InitVarsMain(bool initTable) {
             this.tableChangeSet = ((ChangeSetDataTable)(base.Tables["ChangeSet"]));
@@ -6319,6 +6321,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
             this.relationChangeSet_Membership = this.Relations["ChangeSet_Membership"];
             this.relationNode_Node = this.Relations["Node_Node"];
             this.relationSite_DefaultHomeDir = this.Relations["Site_DefaultHomeDir"];
+            this.InitVarsHttp();
         }
         private ChangeSetDataTable tableChangeSet;
         [global::System.ComponentModel.Browsable(false)]

@@ -7,6 +7,9 @@ using Connections2;
 using EnterpriseDT.Net.FtpServer.Config;
 using EnterpriseDT.Util.Debug;
 using FtpConfiguration;
+using Http.Connections;
+using HttpSettings;
+using SessionStorage;
 using ListenerManagement;
 
 namespace EnterpriseDT.Net.FtpServer.Core
@@ -24,12 +27,15 @@ namespace EnterpriseDT.Net.FtpServer.Core
         private Server server;
         private SiteConfigBase configuration;
         private ListenerManager listeners = new ListenerManager();
+        private HttpConfiguration httpConfiguration;
+        private MemorySessionStore httpSessionManager;
 
         internal Site(ConfigDataSet.SiteRow siteRow, Server server)
         {
             this.siteRow = siteRow;
             this.server = server;
             this.configuration = new SiteConfigBase(siteRow);
+            this.httpConfiguration = new HttpConfiguration(siteRow);
         }
 
         internal Server Server
@@ -77,6 +83,39 @@ namespace EnterpriseDT.Net.FtpServer.Core
             return siteRow.AllowRemoteAdmin;
         }
 
+        /// <summary>
+        /// The site's HTTP and HTTPS settings.
+        /// </summary>
+        internal HttpConfiguration HTTPConfiguration
+        {
+            get { return httpConfiguration; }
+        }
+
+        /// <summary>
+        /// The HTTP sessions of the site's browsers, kept by their cookie while the site runs.
+        /// </summary>
+        internal MemorySessionStore HttpSessionManager
+        {
+            get { return httpSessionManager; }
+        }
+
+        /// <summary>
+        /// The number of open HTTP connections.
+        /// </summary>
+        internal int HttpConnectionCount
+        {
+            get
+            {
+                int count = 0;
+                foreach (Listener listener in listeners)
+                {
+                    if (listener.Protocol == ConnectionContext.HTTPProtocolName)
+                        count += listener.GetConnectionCount();
+                }
+                return count;
+            }
+        }
+
         internal ListenerManager GetListeners()
         {
             return listeners;
@@ -91,6 +130,9 @@ namespace EnterpriseDT.Net.FtpServer.Core
             ConfigDataSet.ServerSiteRow serverSiteRow = server.Config.ServerSite.FindByServerIDSiteID(server.Config.ServerID, SiteID);
             IPAddress[] ftpAddresses = ParseAddresses(serverSiteRow != null && !serverSiteRow.IsFTPInterfacesNull() ? serverSiteRow.GetFTPInterfaces() : null);
             AddListeners(siteRow.FTPEnabled || siteRow.FTPSEnabled, ConnectionContext.FTPProtocolName, ftpAddresses, siteRow.PortFTP);
+            AddListeners(siteRow.HTTPEnabled, ConnectionContext.HTTPProtocolName, null, siteRow.PortHTTP);
+            if (siteRow.HTTPEnabled && httpSessionManager == null)
+                httpSessionManager = new MemorySessionStore(this);
             listeners.StartListeners();
             int listening = 0;
             foreach (Listener listener in listeners)
@@ -119,6 +161,11 @@ namespace EnterpriseDT.Net.FtpServer.Core
         internal void Stop()
         {
             listeners.StopListeners();
+            if (httpSessionManager != null)
+            {
+                httpSessionManager.StopExpiryTimer();
+                httpSessionManager = null;
+            }
             log.Info("Site {0} stopped", Name);
         }
 
@@ -158,6 +205,8 @@ namespace EnterpriseDT.Net.FtpServer.Core
         {
             switch (listener.Protocol)
             {
+                case ConnectionContext.HTTPProtocolName:
+                    return new HttpConnection(this, listener, socket, true, logTag);
                 default:
                     throw new ServerException("No connection for protocol {0}", listener.Protocol);
             }

@@ -16,4 +16,9 @@ namespace EnterpriseDT.Net.FtpServer.Http {
             }
         }
     }
+
+    /// <summary>
+    /// Called when the values of an HTTP session are cleared.
+    /// </summary>
+    public delegate void HttpSessionClearedHandler(object sender, HttpSessionClearedArgs e);
 }

@@ -286,7 +286,7 @@ namespace EnterpriseDT.Net.FtpServer.Http
         {
             get
             {
-                return site.HTTPConfiguration.EnableBasicHTTPAuthentication;
+                return site.HTTPConfiguration.IsHttpBasicAuthEnabled();
             }
         }
 
@@ -296,7 +296,7 @@ namespace EnterpriseDT.Net.FtpServer.Http
             {
                 // The checks run in order. Each failing check logs a warning and returns false, so
                 // the first reason found is the one reported.
-                if (!site.HTTPConfiguration.AllowAnonymousAccess)
+                if (!site.HTTPConfiguration.IsAnonymousHttpEnabled())
                     return false;
 
                 // is the anonymous user allowed to use http
