@@ -601,15 +601,15 @@ namespace ElFinderVirtualFs
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private DirectoryDto CreateDirectoryInfo(Directories2.VirtualFile directory, EnterpriseDT.Net.FtpServer.Extensions.ElFinder.VirtualRoot root, DateTime? lastWriteTimeUtc)
+		private ElFinderDto.ElFinderDirectoryInfo CreateDirectoryInfo(Directories2.VirtualFile directory, EnterpriseDT.Net.FtpServer.Extensions.ElFinder.VirtualRoot root, DateTime? lastWriteTimeUtc)
 		{
 			var parentPath = directory.GetParent(session);
 			var path = parentPath.GetFullPath().Substring(root.GetRootPath().Length);
 
-			var di = new DirectoryDto();
+			var di = new ElFinderDto.ElFinderDirectoryInfo();
 
 			di.Mime = "directory";
-			di.HasDirectories = HasChildren(directory);
+			di.DirectoryCount = HasChildren(directory);
 
 			di.Hash = root.VolumeId + HashCodec.Encode(directory.GetFullPath().Substring(root.GetRootPath().Length));
 			di.Locked = root.IsReadOnly ? (byte)1 : (byte)0;

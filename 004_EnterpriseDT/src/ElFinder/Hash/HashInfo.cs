@@ -1,8 +1,5 @@
 using System.Linq;
-using EnterpriseDT.Net.FtpServer.Extensions.ElFinder.StateResolvers;
-using EnterpriseDT.Net.FtpServer.Extensions.ElFinder.Commands;
 using EnterpriseDT.Net.FtpServer.Extensions.ElFinder.DTO;
-using EnterpriseDT.Net.FtpServer.Extensions.ElFinder.Drivers;
 
 namespace ElFinder.Hash
 {

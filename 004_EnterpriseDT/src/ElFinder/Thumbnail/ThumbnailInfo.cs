@@ -1,7 +1,4 @@
-using EnterpriseDT.Net.FtpServer.Extensions.ElFinder.StateResolvers;
-using EnterpriseDT.Net.FtpServer.Extensions.ElFinder.Commands;
 using EnterpriseDT.Net.FtpServer.Extensions.ElFinder.DTO;
-using EnterpriseDT.Net.FtpServer.Extensions.ElFinder.Drivers;
 using ElFinder.Hash;
 
 namespace ElFinder.Thumbnail

@@ -1,5 +1,4 @@
 using EnterpriseDT.Net.FtpServer.Core;
-using EnterpriseDT.Net.FtpServer.Extensions.ElFinder.Plugin;
 
 namespace EnterpriseDT.Net.FtpServer.Extensions.ElFinder
 {
