@@ -11,6 +11,8 @@ using Http.Connections;
 using HttpSettings;
 using SessionStorage;
 using ListenerManagement;
+using Transports;
+using UserStores;
 
 namespace EnterpriseDT.Net.FtpServer.Core
 {
@@ -29,6 +31,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
         private ListenerManager listeners = new ListenerManager();
         private HttpConfiguration httpConfiguration;
         private MemorySessionStore httpSessionManager;
+        private VirtualFileSystem fileSystem;
 
         internal Site(ConfigDataSet.SiteRow siteRow, Server server)
         {
@@ -36,6 +39,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
             this.server = server;
             this.configuration = new SiteConfigBase(siteRow);
             this.httpConfiguration = new HttpConfiguration(siteRow);
+            this.fileSystem = new VirtualFileSystem(server.Config, this);
         }
 
         internal Server Server
@@ -116,6 +120,19 @@ namespace EnterpriseDT.Net.FtpServer.Core
             }
         }
 
+        /// <summary>
+        /// The site's virtual file system.
+        /// </summary>
+        internal VirtualFileSystem FileSystem
+        {
+            get { return fileSystem; }
+        }
+
+        internal PermissionNameResolver UserManager
+        {
+            get { return server.UserManager; }
+        }
+
         internal ListenerManager GetListeners()
         {
             return listeners;
@@ -166,6 +183,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
                 httpSessionManager.StopExpiryTimer();
                 httpSessionManager = null;
             }
+            fileSystem.Dispose();
             log.Info("Site {0} stopped", Name);
         }
 
