@@ -301,12 +301,14 @@ CREATE TABLE [IPFilterRule] (
 -- HTTP: the site's HTTP settings, the web apps (each implemented by a plug-in, optionally
 -- serving the files of a folder node), the paths each site serves them on (the lowest
 -- Precedence is tried first), the site's MIME types and the headers added to each response.
+ALTER TABLE [PlugIn] ADD COLUMN [ConfigurationPath] TEXT;
 ALTER TABLE [Site] ADD COLUMN [TimeoutHTTP] INTEGER;
 ALTER TABLE [Site] ADD COLUMN [AnonymousHTTPEnabled] BOOLEAN NOT NULL DEFAULT 0;
 ALTER TABLE [Site] ADD COLUMN [HTTPBasicAuth] BOOLEAN NOT NULL DEFAULT 1;
 ALTER TABLE [Site] ADD COLUMN [JSSEnabled] BOOLEAN NOT NULL DEFAULT 0;
 ALTER TABLE [Site] ADD COLUMN [HTMLListingTemplate] TEXT;
 ALTER TABLE [Site] ADD COLUMN [HTMLErrorTemplate] TEXT;
+ALTER TABLE [Site] ADD COLUMN [ResolveHostName] BOOLEAN NOT NULL DEFAULT 0;
 
 CREATE TABLE [WebApp] (
   [WebAppID] GUID NOT NULL,

@@ -59,13 +59,12 @@ namespace FileHttpPut
                                     {
                                         Stream fileStream = null;
                                         Directories2.VirtualFile file =
-                                            context.UserSession.GetFile(
-                                                path,
-                                                false
+                                            context.UserSession.GetVirtualFile(
+                                                path
                                             );
                                         // Directories are rejected before any status is set or any
                                         // stream is opened, so nothing is created for them.
-                                        if (file.IsDirectory(context.UserSession))
+                                        if (file.DirectoryExists(context.UserSession))
                                             {
                                                 throw new
                                                     EnterpriseDT.Net.FtpServer.Http.BadRequestException(
@@ -84,7 +83,7 @@ namespace FileHttpPut
                                                 response.SetStatus(HttpStatusCode.Created);
                                             }
 
-                                        fileStream = file.OpenStream(
+                                        fileStream = file.GetWriteStream(
                                             context.UserSession,
                                             EnterpriseDT.Net.FtpServer.FileSystem.VirtualFileMode.OpenOrCreate);
                                         BufferedStream inputStream = null;

@@ -101,5 +101,13 @@ namespace FtpConfiguration
         {
             get { return siteRow.IsArchiveNavSuffixNull() ? "" : siteRow.ArchiveNavSuffix; }
         }
+
+        /// <summary>
+        /// The ID of the site's anonymous user; Guid.Empty when the site has none.
+        /// </summary>
+        public Guid AnonymousUserID
+        {
+            get { return siteRow.IsAnonymousUserIDNull() ? Guid.Empty : siteRow.AnonymousUserID; }
+        }
     }
 }

@@ -173,7 +173,7 @@ namespace HttpSessions
             if (userSession != null)
             {
                 userSession.SetLoggedIn(false);
-                userSession.Close(true);
+                userSession.Close3();
                 this.Remove("__authtag");
             }
             // Unset cookie

@@ -114,13 +114,21 @@ namespace HttpSettings
 		}
 
 		/// <summary>
+		/// True if the product's name and version are kept from clients.
+		/// </summary>
+		public bool HideProductVersion
+		{
+			get { return this.ServerSettings.HideProductVersion; }
+		}
+
+		/// <summary>
 		/// Gets the value of the Server header.
 		/// </summary>
 		public string GetServerHeader()
 		{
 			// When the product version is hidden the header still goes out, but with a fixed value
 			// instead of name and version.
-			if (this.ServerSettings.HideProductVersion) 
+			if (this.HideProductVersion) 
 				return "Unknown";
 			else 
 				return string.Format("{0}/{1}", Server.ServerName, Server.ServerVersion);
@@ -344,14 +352,14 @@ Index of %FolderPath%</title>
 			ConfigDataSet.PlugInRow plugInRow = webAppRow.WebAppRow.PlugInRow;
 			string extensionClassName = plugInRow.Name;
 			// NOTE: make sure that no two threads are accessing the session's plug-ins at the same time:
-			lock (transferContext.UserSession.GetSyncRoot())
+			lock (transferContext.UserSession.GetPlugInLock())
 			{
 				// Extensions are cached per session by plug-in name, so a later request to the
 				// same web-app reuses this instance.
 				IPlugIn mappedExtension = transferContext.UserSession.GetPlugIn (extensionClassName);
 				if (mappedExtension == null)
 				{
-					mappedExtension = transferContext.UserSession.Site.Server.PlugInManager.GetPlugIn (transferContext, extensionClassName, false);
+					mappedExtension = transferContext.UserSession.Site.Server.PlugInManager.CreatePlugIn (transferContext, extensionClassName, false);
 					// The plug-in is added to the session before the type check, so a wrong type
 					// still stays cached; a later request then fails on the cast below.
 					transferContext.UserSession.AddPlugIn (extensionClassName, mappedExtension);
@@ -359,7 +367,7 @@ Index of %FolderPath%</title>
 						throw new InvalidCastException ("Class defined for extension " + extensionClassName + 
 							" does not extend " + typeof (WebAppExtension).Name);
 					// Set site-extension:
-					((WebAppExtension)mappedExtension).SetWebApp (webAppRow);
+					((WebAppExtension)mappedExtension).SetSiteWebAppRow (webAppRow);
 				}
 				return (WebAppExtension)mappedExtension;
 			}

@@ -98,14 +98,14 @@ namespace MultipartForms
 			var form = new HttpForm();  
 			
             // Pass form object to WebAppRequest to all access from web-app callbacks.
-			req.zELz3AQufV(form);  
+			req.SetForm(form);  
 
             // Use current session
             HttpUserSession ftpSession = (HttpUserSession)(object)site.UserSession;
             if (site.GetSessionState() != null)
             {
                 // Use compatible session if one exists
-                ftpSession = (HttpUserSession)site.GetSessionState().m37I1YTW33y("__authtag");
+                ftpSession = (HttpUserSession)site.GetSessionState()["__authtag"];
             }
             if (ftpSession == null)
             {
@@ -117,9 +117,13 @@ namespace MultipartForms
 
             var fileSystemPath = site.WebApp.GetFileSystemPath(webAppReq.Uri.AbsolutePath);
 
-            VirtualFile obj = site.UserSession.GetTransport().ICdhDmim7Y(site.UserSession, fileSystemPath);
+            VirtualFile obj = site.UserSession.GetTransport().GetFile(site.UserSession, fileSystemPath);
+#if SCRIPTING
             bool useWebApp = FtpJavascriptBridge.IsJavascriptAccessAllowed(
-				site.UserSession, obj, site.HttpRequest.xi7IPxFXNIX().AbsolutePath);
+				site.UserSession, obj, site.HttpRequest.GetUri().AbsolutePath);
+#else
+            bool useWebApp = false;
+#endif
             try
             {
                 MultipartReader.MultipartPart element;
@@ -175,7 +179,7 @@ namespace MultipartForms
                         element.ssCI76ix1t6, element.ENuI7SEEau8, 
                         element.NicI79IH0Oj);
 
-                    using (ftpSession.gP6KrgAFjT())
+                    using (ftpSession.Impersonate())
                     {
                         webAppReq = new WebAppRequest(req);
                         webAppReq.State = state;
@@ -184,6 +188,7 @@ namespace MultipartForms
 
                         uploadPath = site.WebApp.GetUploadPath(webAppReq, arg);
 
+#if SCRIPTING
                         if (useWebApp)
                         {
                             var result = GetScriptUploadPath(
@@ -194,6 +199,7 @@ namespace MultipartForms
                                 uploadPath = result;
                             }
                         }
+#endif
 
                         if (uploadPath == null)
                         {
@@ -204,23 +210,23 @@ namespace MultipartForms
 
                         // Get the destination filename
                         // Throws exception if file cannot be created
-                        var f = ftpSession.Bw9b5mDcUjx(uploadPath, false);
+                        var f = ftpSession.GetVirtualFile(uploadPath);
 
-                        if (! f.adItzo9BKj(ftpSession).Bg6qBb91qT(ftpSession))
+                        if (! f.GetParent(ftpSession).DirectoryExists(ftpSession))
                         {
                             var msg = "Directory does not exist: " + uploadPath;
                             log.Error(msg);
                             throw new EnterpriseDT.Net.FtpServer.FileSystem.InvalidVirtualPathException(msg);
                         }
 
-                        var append = ftpSession.uEK4bBSTi2()
-                                     && ftpSession.k3YKFPgmfF(f);
-                        long initialSize = append && (f.qRdqb8YBKP(ftpSession))
-                                               ? f.lDPqhmofvB(ftpSession)
+                        var append = ftpSession.HasQuota()
+                                     && ftpSession.IsDataFolder(f);
+                        long initialSize = append && (f.FileExists(ftpSession))
+                                               ? f.Length(ftpSession)
                                                : 0;
 
                         var fsStream = new System.IO.BufferedStream(
-							f.u7nqZ3ot4J(ftpSession, EnterpriseDT.Net.FtpServer.FileSystem.VirtualFileMode.Create));
+							f.GetWriteStream(ftpSession, EnterpriseDT.Net.FtpServer.FileSystem.VirtualFileMode.Create));
 
                         log.Debug("Writing file: {0}", element.ENuI7SEEau8);
                         Exception ex = null;
@@ -229,7 +235,7 @@ namespace MultipartForms
                             transferred = 0;
                             if (append)
                             {
-                                ftpSession.GfPKwWHq4N(-initialSize);
+                                ftpSession.ChangeQuota(-initialSize);
                             }
 
                             done = TransferPart(stream, fsStream, reader, ftpSession, ref transferred, append);
@@ -262,7 +268,7 @@ namespace MultipartForms
                         {
                             if (fsStream != null)
                             {
-								f.v45qCh9nSM(ftpSession, fsStream, transferred, ex);
+								f.NotifyWriteStreamClosed(ftpSession, fsStream, transferred, ex);
                             }
                         }
                         catch (Exception e)
@@ -276,15 +282,17 @@ namespace MultipartForms
                         }
 
                         site.WebApp.SetUploadResponse(webAppReq, site.GetWebAppResponse());
+#if SCRIPTING
                         if (useWebApp)
                         {
                             SetScriptUploadResponse(site.JavascriptProcessor, webAppReq, site.GetWebAppResponse(), arg, obj);
                         }
+#endif
                     }
 
                     log.Debug("Uploaded form data as file " 
                         + uploadPath);
-                    ftpSession.Site.InuGrhYBmD().JxfJJPj5n0(
+                    ftpSession.Site.GetMonitor().Increment(
                         MonitorCounter.FilesUploaded, MonitorProtocol.HTTP);
                 }
             }
@@ -293,17 +301,22 @@ namespace MultipartForms
                 log.Error("Multi-part upload failed: "+e.Message);
                 if (! site.WebApp.OnUploadError(webAppReq, site.GetWebAppResponse(), e))
                 {
+#if SCRIPTING
                     if (! useWebApp || ! HandleScriptError(e, site.JavascriptProcessor, 
                                                      webAppReq, site.GetWebAppResponse(), obj))
                     {
                         throw;
                     }
+#else
+                    throw;
+#endif
                 }
             }
             
             return form;
         }
 
+#if SCRIPTING
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string GetScriptUploadPath(FtpJavascriptBridge scripting, EnterpriseDT.Net.FtpServer.Http.WebAppRequest request, EnterpriseDT.Net.FtpServer.Http.WebAppResponse response, EnterpriseDT.Net.FtpServer.Http.WebAppFileArgument fileArg, VirtualFile file)
         {
@@ -353,6 +366,7 @@ namespace MultipartForms
             }
             return false;
         }
+#endif
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static bool TransferPart(Stream sourceStream, Stream transferStream, MultipartReader reader, 
@@ -373,14 +387,14 @@ namespace MultipartForms
 
                 if (append)
                 {
-                    session.GfPKwWHq4N(readCount);
+                    session.ChangeQuota(readCount);
                 }
 
                 var nextSeek = decoder.ProcessChunk(buffer, 0, readCount, transferStream);
                 byteCount += readCount;
                 if (nextSeek < readCount)
                 {
-                    sourceStream.Read(buffer, nextSeek, nextSeek - readCount);
+                    sourceStream.Seek(nextSeek - readCount, SeekOrigin.Current);
                     break;
                 }
             } while (!decoder.IsFinalPart());

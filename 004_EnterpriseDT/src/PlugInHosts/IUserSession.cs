@@ -38,6 +38,8 @@ namespace PlugInHosts
         private bool loggedIn;
         private int loginAttempts;
         private string userName;
+        private DateTime lastActivity = DateTime.Now;
+        private DateTime lastFileTransfer = DateTime.Now;
         private DateTime startTime = DateTime.Now;
         private bool closed;
 
@@ -113,11 +115,13 @@ namespace PlugInHosts
         public IPEndPoint RemoteEndPoint
         {
             get { return remoteEndPoint; }
+            internal set { remoteEndPoint = value; }
         }
 
         public IPEndPoint LocalEndPoint
         {
             get { return localEndPoint; }
+            internal set { localEndPoint = value; }
         }
 
         /// <summary>
@@ -152,6 +156,27 @@ namespace PlugInHosts
         {
             get { return loggedIn; }
             set { loggedIn = value; }
+        }
+
+        /// <summary>
+        /// When the client last did something.
+        /// </summary>
+        internal DateTime GetLastActivity()
+        {
+            return lastActivity;
+        }
+
+        internal void SetLastActivity(DateTime value)
+        {
+            lastActivity = value;
+        }
+
+        /// <summary>
+        /// When the session last transferred a file.
+        /// </summary>
+        internal void SetLastFileTransfer(DateTime value)
+        {
+            lastFileTransfer = value;
         }
 
         internal int GetLoginAttempts()

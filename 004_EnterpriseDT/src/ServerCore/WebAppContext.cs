@@ -118,6 +118,7 @@ namespace ServerCore
 			_msgResponse = msgResponse;
 		}
 
+#if SCRIPTING
 		internal FtpJavascriptBridge JavascriptProcessor
 		{
 			get
@@ -131,6 +132,7 @@ namespace ServerCore
 				return _processor;
 			}
 		}
+#endif
 
 		/// <summary>
 		/// Returns an arbitrary object from this context
@@ -187,10 +189,10 @@ namespace ServerCore
 			VirtualFile file = UserSession.GetTransport().GetFile(UserSession, path);
 
 			// get the owner-id of the file-system
-			Guid ownerid = file.GetFileSystem(UserSession).GetAppliedPermissions(UserSession).OwnerID;
+			Guid ownerid = file.Node.GetAppliedPermissions(UserSession).OwnerID;
 
 			// get the user-manager corresponding to the owner-id
-			Yn3Xf07KbubRWEMZu2M.UserAccount mgr = UserSession.UserManager.GetManagerForOwnerID(ownerid);
+			Users2.FtpUser mgr = UserSession.UserManager.GetUserByID(ownerid);
 
 			// try login and retrieve/create the user session on successful login-attempt
 			HttpUserSession newSession = ((HttpConnection) Connection).LoginWithContext(username, password, mgr);

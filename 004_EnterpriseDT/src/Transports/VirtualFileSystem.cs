@@ -159,6 +159,22 @@ namespace Transports
             return GetFile(session, node, relativePath);
         }
 
+        /// <summary>
+        /// The renderer of HTML folder listings: the part between %EntryBegin% and %EntryEnd% is
+        /// repeated for each VirtualFileInfo, whose name, time and length the fields FileName,
+        /// FileModified and FileLength give.
+        /// </summary>
+        internal BindingTemplates.TemplateRenderer GetListingTemplate()
+        {
+            BindingTemplates.TemplateRenderer template = new BindingTemplates.TemplateRenderer();
+            template.BeginMarker = "%EntryBegin%";
+            template.EndMarker = "%EntryEnd%";
+            template.SetFieldMapping("FileName", "Name");
+            template.SetFieldMapping("FileModified", "LastWriteTime");
+            template.SetFieldMapping("FileLength", "Length");
+            return template;
+        }
+
         public object GetObject(string name)
         {
             switch (name.ToLower())

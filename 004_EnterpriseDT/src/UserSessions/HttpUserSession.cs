@@ -3,13 +3,12 @@ using System.Linq;
 using System.Globalization;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.Http;
-using EnterpriseDT.Net.FtpServer.Accounts;
 using System.Net.Sockets;
 using EnterpriseDT.Util.Debug;
 using PlugInHosts;
 using Directories2;
 using Http.Connections;
-using Yn3Xf07KbubRWEMZu2M;
+using Users2;
 
 namespace UserSessions {
     class HttpUserSession : IUserSession
@@ -18,7 +17,7 @@ namespace UserSessions {
         private CultureInfo m_culture;
         private int failedAttempts;
         private bool isActive;
-        private UserAccount permissionOverride;
+        private FtpUser permissionOverride;
 
         /// <summary>
         /// Constructor that allows specifying a Site
@@ -44,10 +43,10 @@ namespace UserSessions {
             {
                 // No login line is logged once the user or the virtual file system is deleted, but
                 // the session is still marked authenticated.
-                if (!User.IsDeleted && !VirtualFileSystem.IsDeleted)
+                if (!User.IsDeleted && !Site.IsDeleted)
                 {
                     log.Log(Level.INFO, "{0} logged into {1} with protocol {2} on {3} from {4}",
-                    User.UserName, VirtualFileSystem.Name, Requester.Protocol, Requester.GetFullpath(), Requester.GetRemoteIPAddress());
+                    User.UserName, Site.Name, BaseConnection.GetProtocolName(), LocalEndPoint, RemoteEndPoint.Address);
                 }
                 base.Authenticated = true;
                 // The activity and file-transfer clocks restart at login, so idle limits count
@@ -56,23 +55,23 @@ namespace UserSessions {
                 SetLastFileTransfer(DateTime.Now);
 
                 // Trigger the on logon event for the handlers.
-                if (!VirtualFileSystem.IsDeleted)
+                if (!Site.IsDeleted)
                 {
-                    Site.Server.TriggerManager.TriggerLogin(this);
+                    Site.Server.TriggerManager.RaiseLogIn(this);
                 }
             }
             else if (base.Authenticated == true && value == false)
             {
-                if (!User.IsDeleted && !VirtualFileSystem.IsDeleted)
+                if (!User.IsDeleted && !Site.IsDeleted)
                 {
                     log.Log(Level.INFO, "{0} logged out of {1} with protocol {2} on {3} from {4}",
-                    User.UserName, VirtualFileSystem.Name, Requester.Protocol, Requester.GetFullpath(), Requester.GetRemoteIPAddress());
+                    User.UserName, Site.Name, BaseConnection.GetProtocolName(), LocalEndPoint, RemoteEndPoint.Address);
                 }
                 base.Authenticated = false;
                 // Trigger the on logoff event for the handlers.
-                if (!User.IsDeleted && !VirtualFileSystem.IsDeleted)
+                if (!User.IsDeleted && !Site.IsDeleted)
                 {
-                    Site.Server.TriggerManager.TriggerLogout(this);
+                    Site.Server.TriggerManager.RaiseLogOut(this);
                 }    
             }
         }
@@ -96,7 +95,7 @@ namespace UserSessions {
         {
             // An unsupported culture throws and leaves the current culture unchanged; a null value
             // would fail when building the message.
-            if (!GetConfiguration().IsCultureSupported(value))
+            if (!GetMessageTranslator().IsCultureSupported(value))
             {
                 throw new NotSupportedException("Culture, " + value.Name + ", is not supported.");
             }
@@ -113,12 +112,12 @@ namespace UserSessions {
             this.isActive = value;
         }
 
-        internal UserAccount GetPermissionOverride()
+        internal FtpUser GetPermissionOverride()
         {
             return this.permissionOverride;
         }
 
-        internal void SetPermissionOverride(UserAccount value)
+        internal void SetPermissionOverride(FtpUser value)
         {
             this.permissionOverride = value;
         }
@@ -127,7 +126,7 @@ namespace UserSessions {
             if (this.permissionOverride == null) return base.GetFilePermissions(rootdir, filename);
             // With an override set, the file is resolved and passed to the overload below, so both
             // users' rights get combined.
-            return GetFilePermissions(this.Site.GetUsers().GetFile(this, rootdir, filename));
+            return GetFilePermissions(this.Site.FileSystem.GetFile(this, rootdir, filename));
         }
 
         public override EnterpriseDT.Net.FtpServer.FileSystem.EffectivePermissions GetFilePermissions(VirtualFile file) {

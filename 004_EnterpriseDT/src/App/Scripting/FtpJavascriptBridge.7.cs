@@ -150,6 +150,5 @@ namespace App.Scripting
             }
         }
 
-        public delegate object MethodInvoker(string method, object[] arguments);
     }
 }

@@ -9,7 +9,6 @@ using EnterpriseDT.Net.FtpServer.Http;
 using EnterpriseDT.Net.FtpServer.Utility;
 using EnterpriseDT.Util;
 using EnterpriseDT.Util.Debug;
-using Accounts;
 using App.Web.FileHandling;
 using Authenticators;
 using BandwidthControl;
@@ -102,12 +101,12 @@ namespace Http.Connections
 
             if (secure)
             {
-                sp = new SslContext(site.SSLProtocol,
-                    site.FTPConfiguration.Certificate, ConnectionEnd.Server);
-                sp.CipherSuites = site.HTTPConfiguration.SSLCipherSuites;
+                sp = new SslContext(site.GetServerFactory(),
+                    site.FTPConfiguration.GetFtpsCertificate(), ConnectionEnd.Server);
+                sp.SetCipherSuites(site.HTTPConfiguration.SSLCipherSuites);
                 sp.CheckCertificateRevocation = true;
-                if (site.FTPConfiguration.Certificate.ValidToDate < DateTime.Now)
-                    site.Server.TriggerManager.TriggerSslExpired(site.Name);
+                if (site.FTPConfiguration.GetFtpsCertificate().GetValidUntil() < DateTime.Now)
+                    site.Server.TriggerManager.RaiseCertificateExpired(site.Name);
             }
             else
             {
@@ -131,7 +130,7 @@ namespace Http.Connections
             processorChain.Add(new SessionTrackingHandler());
 
             errorRenderer = new TemplateRenderer();
-            errorRenderer.SectionsEnabled(false);
+            errorRenderer.SectionsEnabled = false;
         }
 
         /// <summary>
@@ -296,8 +295,8 @@ namespace Http.Connections
             SecureSocket transport)
         {
             HttpUserSession connection = new HttpUserSession(site, this);
-            connection.User = site.UserManager.LoadAnonymousUser(site);
-            connection.SetUserName("anonymous");
+            connection.User = site.UserManager.GetAnonymousUser(site);
+            connection.UserName = "anonymous";
 
             try
             {
@@ -369,11 +368,11 @@ namespace Http.Connections
         }
 
         internal HttpUserSession LoginWithContext(string loginString,
-            string password, UserAccount account)
+            string password, FtpUser account)
         {
             HttpUserSession authContext = null;
             FtpUser user =
-                Site.UserManager.LoadUser(Site, Session, loginString);
+                Site.UserManager.GetUser(Site, Session, loginString);
             if (user == null)
             {
                 logger.Warn("User {0} not found", loginString);
@@ -385,16 +384,16 @@ namespace Http.Connections
                     try
                     {
                         Session.User = user;
-                        Session.SetUserName(loginString);
+                        Session.UserName = loginString;
                         ((HttpUserSession)Session).SetPermissionOverride(account);
-                        Session.SetPassword(password);
+                        Session.Authenticate(password);
                         Session.SetLoggedIn(true);
 
                         authContext = (HttpUserSession)Session;
                     }
                     catch (Exception e)
                     {
-                        Site.Server.TriggerManager.TriggerLoginEmailFailed(Session, e);
+                        Site.Server.TriggerManager.RaiseLogInWithException(Session, e);
                         logger.Warn("Authentication failed for user {0}", e, loginString);
                     }
                 }
@@ -406,23 +405,23 @@ namespace Http.Connections
 
             if (authContext != null)
             {
-                this.Site.MonitorHandler.Increment(
+                this.Site.GetMonitor().Increment(
                     MonitorCounter.Logins, MonitorProtocol.HTTP);
             }
             else
             {
-                this.Site.MonitorHandler.Increment(
+                this.Site.GetMonitor().Increment(
                     MonitorCounter.FailedLogins, MonitorProtocol.HTTP);
 
-                if (IsAutoBanEnabled() &&
-                    this.Site.AutoBanner.BanIfNecessary(
-                        this.RemoteEndPoint.Address))
+                if (this.Site.AutoBanner.IsEnabled() &&
+                    this.Site.AutoBanner.RegisterFailure(
+                        this.RemoteSocketAddress.Address))
                 {
-                    this.Site.MonitorHandler.Increment(
+                    this.Site.GetMonitor().Increment(
                         MonitorCounter.AutoBanBlocks, MonitorProtocol.HTTP);
                     logger.Warn(
                         "IP address {0} banned - disconnecting",
-                        RemoteEndPoint.Address.ToString());
+                        RemoteSocketAddress.Address.ToString());
                     Close();
                     return null;
                 }
@@ -582,7 +581,7 @@ namespace Http.Connections
                             if (handler.Process(request, response, callbackContext))
                             {
                                 fileFound = true;
-                                if (!handler.ContinueProcessing)
+                                if (!handler.IsFallback())
                                     break;
                             }
                         }
@@ -773,9 +772,9 @@ namespace Http.Connections
 
             if (Site.Server.IsRestrictedMode && !Site.IsSystemSite &&
                 !LocalAddress.IsAddressLocal(request.RemoteEndPoint.Address,
-                    Site.Server.NetworkInfo.MachineIPAddresses))
+                    Site.Server.GetNetworkInfo().MachineIPAddresses))
             {
-                ServerMode mode = Site.Server.Mode;
+                ServerMode mode = Site.Server.Mode();
                 string message = "Server in Restricted Mode - local connections only";
                 if (mode == ServerMode.DeveloperMode)
                     message = "Server in Developer Mode - local connections only";
@@ -787,11 +786,11 @@ namespace Http.Connections
                 return;
             }
 
-            if (Site.Configuration.MaxConnectionsHTTP > 0 &&
-                Site.HttpConnectionCount > Site.Configuration.MaxConnectionsHTTP)
+            if (Site.Configuration.MaxConnections > 0 &&
+                Site.HttpConnectionCount > Site.Configuration.MaxConnections)
             {
                 logger.Warn("Maximum site connections (HTTP) exceeded - {0} allowed",
-                    (Exception)null, Site.Configuration.MaxConnectionsHTTP);
+                    (Exception)null, Site.Configuration.MaxConnections);
                 context.SendErrorResponse(request.ResponseStream,
                     HttpStatusCode.ServiceUnavailable,
                     HttpStatusCode.ServiceUnavailable.ToString(), "Too many connections", "text/plain");
@@ -926,7 +925,7 @@ namespace Http.Connections
                     if (Session == null || !Session.IsAnonymous)
                     {
                         newSession = GetNewFTPConnection(Site, Transport);
-                        newSession.SetUserName(Session.UserName);
+                        newSession.UserName = Session.UserName;
                         Session = newSession;
                     }
                 }
@@ -941,7 +940,7 @@ namespace Http.Connections
             {
                 logger.Warn("Anonymous access not enabled");
             }
-            else if (!user.IsAvailableOnSite(Site))
+            else if (!user.IsAvailableToSite(Site))
             {
                 logger.Warn("User {0} found but not available on site {1}",
                     userName, Site.Name);
@@ -953,7 +952,7 @@ namespace Http.Connections
                     Session.RemoteEndPoint.Address.ToString(), Session.Site.IPFilter.Reason);
             }
             else if (Site.Configuration.MaxConnectionsPerUser > 0 &&
-                     Site.CountUserConnections(user.ConnectionKey) >= Site.Configuration.MaxConnectionsPerUser)
+                     Site.CountUserSessions(user.GetKey()) >= Site.Configuration.MaxConnectionsPerUser)
             {
                 logger.Warn("Too many connections for user {0} on site {1}",
                     userName, Site.Name);
@@ -984,24 +983,24 @@ namespace Http.Connections
         private void OnBytesReceived(object sender, int bytesReceived)
         {
             if (Session == null || Session.User == null ||
-                !Session.User.IsUploadThrottlingEnabled)
+                !Session.User.HasUploadLimit())
             {
                 return;
             }
 
-            int delay = Session.User.UploadThrottlingProfile.ComputeDelay(bytesReceived);
+            int delay = Session.User.GetUploadLimiter().ComputeDelay(bytesReceived);
             BandwidthLimiter.SleepWhile(delay, ref errorThrottlingRequest, true);
         }
 
         private void OnBytesSent(object sender, int bytesSent)
         {
             if (Session == null || Session.User == null ||
-                !Session.User.IsDownloadThrottlingEnabled)
+                !Session.User.HasDownloadLimit())
             {
                 return;
             }
 
-            int delay = Session.User.DownloadThrottlingProfile.ComputeDelay(bytesSent);
+            int delay = Session.User.GetDownloadLimiter().ComputeDelay(bytesSent);
             BandwidthLimiter.SleepWhile(delay, ref errorThrottlingRequest, true);
         }
     }

@@ -158,19 +158,20 @@ namespace App.Web.FileHandling
                         {
                             // The directory is resolved inside the loop, once for each candidate
                             // name.
-                            var file = context.UserSession.GetTransport().GetDirectory(context.UserSession, context.GetWebAppResponse().DownloadFile);
-                            var indexFile = file.GetChild(context.UserSession, index);
+                            var file = context.UserSession.GetTransport().GetFile(context.UserSession, context.GetWebAppResponse().DownloadFile);
+                            var indexFile = file.NewChild(context.UserSession, index);
 
                             if (indexFile.Exists(context.UserSession))
                             {
-                                context.GetWebAppResponse().DownloadFile = indexFile.GetPath();
+                                context.GetWebAppResponse().DownloadFile = indexFile.GetFullPath();
                                 context.GetWebAppResponse().ContentType = Constants.MIME_TYPES["html"];
-                                log.Debug("Using index file " + indexFile.GetPath());
+                                log.Debug("Using index file " + indexFile.GetFullPath());
                                 break;
                             }
                         }
                     }
 
+#if SCRIPTING
                     // Forced downloads skip script execution so that the file's source is sent
                     // rather than its output.
                     if (!context.GetWebAppResponse().ForceDownload)
@@ -185,6 +186,7 @@ namespace App.Web.FileHandling
                             context.JavascriptProcessor.ExecuteScript(req, context.GetWebAppResponse(), srcFile);
                         }
                     }
+#endif
 
                     // A redirect set by the web-app or a script takes precedence over every other
                     // kind of response.
@@ -258,24 +260,24 @@ namespace App.Web.FileHandling
                     }
                     else
                     {
-                        bt.fileToDownload = session.ResolveDirectory(virtPath, false);
+                        bt.fileToDownload = session.GetTransport().GetFile(session, virtPath);
 
                         if (forceDownload)
                         {
-                            string delimiters = bt.fileToDownload.GetDelimiters(session);
+                            string delimiters = Directories2.VirtualFile.Separator;
 
                             // The leaf name is cut at one separator character, so a file system
                             // with a multi-character delimiter cannot be used for attachments.
                             if (delimiters.Length != 1)
                                 throw new NotSupportedException("Delimiters must be a single character");
 
-                            string leafName = name ?? PathUtil.GetFileName(delimiters[0], bt.fileToDownload.GetAbsolutePath(session));
+                            string leafName = name ?? PathUtil.GetFileName(delimiters[0], bt.fileToDownload.GetFullPath());
                             response.SetAttachment(leafName, session.Site.HTTPConfiguration.GetMimeType(PathUtil.GetExtension(virtPath)));
                         }
 
                         bool virtReportsExists = false;
 
-                        if (bt.fileToDownload.IsDirectory(session))
+                        if (bt.fileToDownload.DirectoryExists(session))
                         {
                             // A directory URL without a trailing slash is redirected so that
                             // relative links in the listing or index page resolve inside the
@@ -320,19 +322,19 @@ namespace App.Web.FileHandling
                         }
                         else
                         {
-                            lastModified = bt.fileToDownload.GetLastWriteTime(session);
+                            lastModified = bt.fileToDownload.GetModifiedTime(session);
 
                             // A length given by the web-app is kept; otherwise the file's length
                             // is used, or -1 when the file system reports none.
                             if (responseLength < 0)
-                                responseLength = bt.fileToDownload.HasLength(session) ? bt.fileToDownload.GetLength(session) : -1;
+                                responseLength = bt.fileToDownload.Length(session);
 
                             // The close callback defaults to notifying the file of the download's
                             // end with the byte count actually sent.
                             if (bi == null)
                                 bi = bt.OnStreamClosed;
 
-                            fileStr = bt.fileToDownload.OpenRead(session);
+                            fileStr = bt.fileToDownload.GetReadStream(session);
                         }
                     }
 
@@ -480,7 +482,7 @@ namespace App.Web.FileHandling
             }
 
             // Serve listing
-            log.Debug("Listing " + dir.GetPath());
+            log.Debug("Listing " + dir.GetFullPath());
 
             string str = GenerateListing(session, request.GetUri().AbsolutePath, dir);
 
@@ -504,7 +506,7 @@ namespace App.Web.FileHandling
         {
             var templ = session.GetTransport().GetListingTemplate();
 
-            var vFiles = dir.ListFiles(session, null);
+            var vFiles = dir.GetFileInfos(session, null);
 
             // Folder names get "/" before sorting, so the trailing slash is part of the name being
             // compared.
@@ -945,7 +947,7 @@ namespace App.Web.FileHandling
             [MethodImpl(MethodImplOptions.NoInlining)]
             public void OnStreamClosed(ISession sess, Stream stream, Exception ex)
             {
-                fileToDownload.OnDownloadClosed(sess, stream, owner.bytesTransferred, ex);
+                fileToDownload.NotifyReadStreamClosed(sess, stream, owner.bytesTransferred, ex);
             }
         }
 

@@ -80,6 +80,35 @@ namespace EnterpriseDT.Util.Json
 	/// <summary>
 	/// Represents the json array.
 	/// </summary>
+	/// <summary>
+	/// JSON-RPC error to be returned: {"id": 0, "error": {"code": ..., "message": ..., "data": ...}}.
+	/// </summary>
+	public class JsonRpcError : JsonRpcResponse
+	{
+		/// <summary>
+		/// The code of an error that an exception of the server caused.
+		/// </summary>
+		public const int ServerErrorCode = -32000;
+
+		public JsonRpcError(int code, string message, JsonObject data) : base(0)
+		{
+			JsonObject error = new JsonObject();
+			error["code"] = code;
+			error["message"] = message;
+			if (data != null)
+				error["data"] = data;
+			response["error"] = error;
+		}
+
+		public JsonRpcError(int code, string message) : this(code, message, null)
+		{
+		}
+
+		public JsonRpcError(Exception e) : this(ServerErrorCode, e.Message, null)
+		{
+		}
+	}
+
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	[GeneratedCode("simple-json", "1.0.0")]
 	public class JsonArray : List<object>

@@ -46,6 +46,7 @@ namespace EnterpriseDT.Net.FtpServer.Config
             base.Tables.Add(tableMimeType);
             tableHttpHeader = new HttpHeaderDataTable();
             base.Tables.Add(tableHttpHeader);
+            tablePlugIn.Columns.Add("ConfigurationPath", typeof(string));
             Relations.Add(new DataRelation("PlugIn_WebApp", tablePlugIn.PlugInIDColumn, tableWebApp.Columns["PlugInID"], false));
             Relations.Add(new DataRelation("WebApp_SiteWebApp", tableWebApp.Columns["WebAppID"], tableSiteWebApp.Columns["WebAppID"], false));
             Relations.Add(new DataRelation("Site_SiteWebApp", tableSite.SiteIDColumn, tableSiteWebApp.Columns["SiteID"], false));
@@ -329,6 +330,8 @@ namespace EnterpriseDT.Net.FtpServer.Config
                 Columns.Add("JSSEnabled", typeof(bool)).DefaultValue = false;
                 Columns.Add("HTMLListingTemplate", typeof(string));
                 Columns.Add("HTMLErrorTemplate", typeof(string));
+                Columns.Add("ResolveHostName", typeof(bool)).DefaultValue = false;
+                Columns["ResolveHostName"].AllowDBNull = false;
                 Columns["AnonymousHTTPEnabled"].AllowDBNull = false;
                 Columns["HTTPBasicAuth"].AllowDBNull = false;
                 Columns["JSSEnabled"].AllowDBNull = false;
@@ -390,6 +393,15 @@ namespace EnterpriseDT.Net.FtpServer.Config
                 return IsNull("HTMLErrorTemplate");
             }
 
+            /// <summary>
+            /// Whether the host name of each client's address is looked up for the log.
+            /// </summary>
+            public bool ResolveHostName
+            {
+                get { return (bool)this["ResolveHostName"]; }
+                set { this["ResolveHostName"] = value; }
+            }
+
             public SiteWebAppRow[] GetSiteWebAppRows()
             {
                 return GetChildRows(Table.ChildRelations["Site_SiteWebApp"]).CastTo<SiteWebAppRow>();
@@ -421,6 +433,20 @@ namespace EnterpriseDT.Net.FtpServer.Config
 
         public partial class PlugInRow
         {
+            /// <summary>
+            /// The folder of the plug-in's own files (scripts, web content).
+            /// </summary>
+            public string ConfigurationPath
+            {
+                get { return (string)this["ConfigurationPath"]; }
+                set { this["ConfigurationPath"] = value; }
+            }
+
+            public bool IsConfigurationPathNull()
+            {
+                return IsNull("ConfigurationPath");
+            }
+
             /// <summary>
             /// Whether the user, or a group the user belongs to, may use the plug-in.
             /// </summary>

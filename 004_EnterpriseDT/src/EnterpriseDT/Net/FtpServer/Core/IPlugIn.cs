@@ -26,5 +26,10 @@ namespace EnterpriseDT.Net.FtpServer.Core
         string PlugInName { get; }
 
         string PlugInConfiguration { get; }
+
+        /// <summary>
+        /// The folder of the plug-in's own files, or null.
+        /// </summary>
+        string PlugInConfigurationPath { get; }
     }
 }

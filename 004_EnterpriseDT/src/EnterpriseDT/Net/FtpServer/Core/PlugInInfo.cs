@@ -37,6 +37,11 @@ namespace EnterpriseDT.Net.FtpServer.Core
             get { return plugInRow.IsConfigurationNull() ? null : plugInRow.Configuration; }
         }
 
+        public string PlugInConfigurationPath
+        {
+            get { return plugInRow.IsConfigurationPathNull() ? null : plugInRow.ConfigurationPath; }
+        }
+
         /// <summary>
         /// Makes and initializes the plug-in that the row's class name names.
         /// </summary>

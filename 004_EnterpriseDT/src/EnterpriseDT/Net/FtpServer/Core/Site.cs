@@ -133,6 +133,22 @@ namespace EnterpriseDT.Net.FtpServer.Core
             get { return server.UserManager; }
         }
 
+        /// <summary>
+        /// Whether the host names of clients are looked up and logged.
+        /// </summary>
+        internal bool ResolveHostName
+        {
+            get { return siteRow.ResolveHostName; }
+        }
+
+        /// <summary>
+        /// Whether the site's row has been deleted from the configuration.
+        /// </summary>
+        internal bool IsDeleted
+        {
+            get { return siteRow.RowState == System.Data.DataRowState.Deleted || siteRow.RowState == System.Data.DataRowState.Detached; }
+        }
+
         internal ListenerManager GetListeners()
         {
             return listeners;

@@ -57,34 +57,34 @@ namespace EnterpriseDT.Net.FtpServer.Http
                     path = fsPath;
                 }
 
-                Directories2.VirtualFile file = session.ParseFilePath(path, false);
+                Directories2.VirtualFile file = session.GetVirtualFile(path);
                 // no authentication required when the file can be read by the anonymous user
-                if (file.CanRead(session))
+                if (session.GetFilePermissions(file)[PermissionBits.FileRead])
                 {
-                    logger.Debug("Doesn't require authentication because {0} has read-permission for file {1}", Session.UserName, file.FullName);
+                    logger.Debug("Doesn't require authentication because {0} has read-permission for file {1}", Session.UserName, file.FullPath);
                     return false;
                 }
                 else
                 {
                     // this could be a directory having an "index." file
-                    if (file.IsDirectory(session))
+                    if (file.DirectoryExists(session))
                     {
                         // Index names are tried in order, and the first readable one is enough to
                         // skip authentication.
                         foreach (string indexName in App.Web.FileHandling.StaticFileHandler.IndexFileNames)
                         {
                             string indexFilePath = PathUtil.Combine(path, indexName);
-                            Directories2.VirtualFile indexFile = session.ParseFilePath(indexFilePath, false);
-                            if (indexFile.CanRead(session))
+                            Directories2.VirtualFile indexFile = session.GetVirtualFile(indexFilePath);
+                            if (session.GetFilePermissions(indexFile)[PermissionBits.FileRead])
                             {
-                                logger.Debug("Doesn't require authentication because {0} has read-permission for index file {1}", Session.UserName, indexFile.FullName);
+                                logger.Debug("Doesn't require authentication because {0} has read-permission for index file {1}", Session.UserName, indexFile.FullPath);
                                 return false;
                             }
                         }
                         // also try the list-permission
-                        if (file.CanList(session))
+                        if (session.GetFilePermissions(file)[PermissionBits.DirList])
                         {
-                            logger.Debug("Doesn't require authentication because {0} has list-permission for directory {1}", Session.UserName, file.FullName);
+                            logger.Debug("Doesn't require authentication because {0} has list-permission for directory {1}", Session.UserName, file.FullPath);
                             return false;
                         }
                     }
@@ -132,7 +132,7 @@ namespace EnterpriseDT.Net.FtpServer.Http
             Guid? nodeId = this.NodeID;
             if (nodeId.HasValue)
             {
-                return this.site.SubHomeManager.GetById(session, nodeId.Value, null).FullName;
+                return this.site.FileSystem.GetFile(session, nodeId.Value, "").FullPath;
             }
             return null;
         }
@@ -307,14 +307,14 @@ namespace EnterpriseDT.Net.FtpServer.Http
                     logger.Warn("anonymous user disabled");
                     return false;
                 }
-                if (site.UserManager.HasAccountExpired(anonymous))
+                if (site.UserManager.IsExpired(anonymous))
                 {
                     logger.Warn("Anonymous user expired on {0}", anonymous.ExpiryDate);
                     return false;
                 }
                 // Secure connections check the HTTPS flag and all others check the HTTP flag; the
                 // two are never combined.
-                if (connection.Protocol is Protocols.SecureProtocol2)
+                if (((global::Http.Connections.HttpConnection)connection).IsSecure())
                 {
                     if (!anonymous.HTTPSEnabled)
                     {

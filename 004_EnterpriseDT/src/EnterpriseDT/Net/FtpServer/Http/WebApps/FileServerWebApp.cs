@@ -3,7 +3,6 @@ using EnterpriseDT.Util;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Util.Debug;
 using Directories2;
-using MountPoints;
 using UserSessions;
 
 
@@ -50,7 +49,7 @@ namespace EnterpriseDT.Net.FtpServer.Http.WebApps
 			string rel = path.StartsWith("/") ? path.Substring(1) : path;
 			string rero = path.StartsWith("/") ? path : "/" + path;
 
-			if (session.IsAnonymous || session.Site.Configuration.AllowsAnonymousHttpAccess())
+			if (session.IsAnonymous || session.Site.HTTPConfiguration.IsAnonymousHttpEnabled())
 			{
 				if (path == "/")
 				{
@@ -65,15 +64,13 @@ namespace EnterpriseDT.Net.FtpServer.Http.WebApps
 				return path;
 			}
 
-			VirtualFile rolePath = server.GetRolePathManager().GetRolePathByPath(session, rero);
-			if (rolePath.IsReadable(session) || rolePath.IsWritable(session))
+			VirtualFile rolePath = session.GetTransport().GetFile(session, rero);
+			if (session.GetFilePermissions(rolePath)[EnterpriseDT.Net.FtpServer.FileSystem.PermissionBits.AllRead] || session.GetFilePermissions(rolePath)[EnterpriseDT.Net.FtpServer.FileSystem.PermissionBits.AllWrite])
 			{
 				return rero;
 			}
 
-			IUserManager userManager = server.UserManager.GetUserManagerById(site);
-			MountPoint mountPoint = userManager.GetUserByName(session);
-			string localhome = mountPoint.GetResolvedDirPath(session).GetPath();
+			string localhome = session.FullHomePath;
 
 			if (path == "/")
 			{
@@ -92,10 +89,10 @@ namespace EnterpriseDT.Net.FtpServer.Http.WebApps
 		public override string GetUploadPath(WebAppRequest request, WebAppFileArgument fileArgument)
 		{
 			string path = GetFileSystemPath(request.Uri.AbsolutePath);
-			VirtualFile rolePath = server.GetRolePathManager().GetRolePathByPath(session, path);
-			if (rolePath.IsReadable(session))
+			VirtualFile rolePath = session.GetTransport().GetFile(session, path);
+			if (session.GetFilePermissions(rolePath)[EnterpriseDT.Net.FtpServer.FileSystem.PermissionBits.AllRead])
 			{
-				path = rolePath.GetTrueDiskPath(session).GetPath();
+				path = rolePath.GetFullPath();
 			}
 			if (fileArgument.FileName != null && HasParentSegment(fileArgument.FileName))
 			{
