@@ -287,21 +287,21 @@ INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Guest
 
 -- HTTP: the web apps (plug-ins) and the paths the Default Site serves them on; the login and
 -- file-manager pages are the files of hidden folders mapped to config/webapps.
-INSERT INTO [PlugInType] ([PlugInTypeID], [Name]) VALUES ('WEBAPP', 'Web app');
+INSERT INTO [PlugInType] ([PlugInTypeID], [Name]) VALUES ('WebApp', 'Web app');
 INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
-  VALUES ('a3b2c1d0-0000-4000-8000-000000000411', 'WEBAPP', 'Login', 'EnterpriseDT.Net.FtpServer.Http.WebApps.LoginWebApp', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000411', 'WebApp', 'Login', 'EnterpriseDT.Net.FtpServer.Http.WebApps.LoginWebApp', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
-  VALUES ('a3b2c1d0-0000-4000-8000-000000000412', 'WEBAPP', 'File Server', 'EnterpriseDT.Net.FtpServer.Http.WebApps.FileServerWebApp', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000412', 'WebApp', 'File Server', 'EnterpriseDT.Net.FtpServer.Http.WebApps.FileServerWebApp', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
-  VALUES ('a3b2c1d0-0000-4000-8000-000000000413', 'WEBAPP', 'File Manager', 'EnterpriseDT.Net.FtpServer.Extensions.ElFinder.ElFinderWebApp', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000413', 'WebApp', 'File Manager', 'EnterpriseDT.Net.FtpServer.Extensions.ElFinder.ElFinderWebApp', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
-  VALUES ('a3b2c1d0-0000-4000-8000-000000000414', 'WEBAPP', 'Custom Commands', 'EnterpriseDT.Net.FtpServer.Http.WebApps.CustomCommandWebApp', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000414', 'WebApp', 'Custom Commands', 'EnterpriseDT.Net.FtpServer.Http.WebApps.CustomCommandWebApp', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
-  VALUES ('a3b2c1d0-0000-4000-8000-000000000415', 'WEBAPP', 'Share', 'EnterpriseDT.Net.FtpServer.Extensions.Share.ShareWebApp', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000415', 'WebApp', 'Share', 'EnterpriseDT.Net.FtpServer.Extensions.Share.ShareWebApp', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [Permissions], [Configuration], [Hidden], [System], [CreatedTime], [ModifiedTime])
-  VALUES ('a3b2c1d0-0000-4000-8000-000000000103', 'a3b2c1d0-0000-4000-8000-000000000100', 'Login', 'a3b2c1d0-0000-4000-8000-000000000202', '755', 'config/webapps/login', 1, 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000103', NULL, 'Login', 'a3b2c1d0-0000-4000-8000-000000000202', '755', 'config/webapps/login', 1, 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [Permissions], [Configuration], [Hidden], [System], [CreatedTime], [ModifiedTime])
-  VALUES ('a3b2c1d0-0000-4000-8000-000000000104', 'a3b2c1d0-0000-4000-8000-000000000100', 'FileManager', 'a3b2c1d0-0000-4000-8000-000000000202', '755', 'config/webapps/files', 1, 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000104', NULL, 'FileManager', 'a3b2c1d0-0000-4000-8000-000000000202', '755', 'config/webapps/files', 1, 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [WebApp] ([WebAppID], [Name], [PlugInID], [NodeID]) VALUES ('a3b2c1d0-0000-4000-8000-000000000402', 'Login', 'a3b2c1d0-0000-4000-8000-000000000411', 'a3b2c1d0-0000-4000-8000-000000000103');
 INSERT INTO [WebApp] ([WebAppID], [Name], [PlugInID], [NodeID]) VALUES ('a3b2c1d0-0000-4000-8000-000000000401', 'File Manager', 'a3b2c1d0-0000-4000-8000-000000000413', 'a3b2c1d0-0000-4000-8000-000000000104');
 INSERT INTO [WebApp] ([WebAppID], [Name], [PlugInID], [NodeID]) VALUES ('a3b2c1d0-0000-4000-8000-000000000406', 'File Server', 'a3b2c1d0-0000-4000-8000-000000000412', NULL);

@@ -45,13 +45,5 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
         }
 
         #endregion
-
-        /// <summary>
-        /// The permissions either of two grants.
-        /// </summary>
-        public static EffectivePermissions operator |(EffectivePermissions a, EffectivePermissions b)
-        {
-            return new EffectivePermissions(a.bits | b.bits);
-        }
     }
 }

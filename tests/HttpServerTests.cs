@@ -1,0 +1,296 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace Tests
+{
+  /// <summary>
+  /// The console server from the shipped configuration with HTTP on a free port, the Home folder
+  /// in a temporary folder; stopped when the tests of the class are done.
+  /// </summary>
+  public class HttpServerFixture : IDisposable
+  {
+    public readonly string Dir;
+    public readonly int Port;
+    private readonly Process process;
+    private readonly StringBuilder output = new StringBuilder();
+
+    public HttpServerFixture() : this(true)
+    {
+    }
+
+    public HttpServerFixture(bool basicAuth)
+    {
+      Dir = Path.Combine(Path.GetTempPath(), "edt-http-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(Path.Combine(Dir, "ftproot", "test", "site"));
+      File.WriteAllText(Path.Combine(Dir, "ftproot", "test", "hello.txt"), "Hello over HTTP\n");
+      File.WriteAllText(Path.Combine(Dir, "ftproot", "test", "site", "index.html"), "<html>index page</html>");
+      Port = ServerTests.FreePort();
+      string webapps = Path.Combine(TestSupport.RepoRoot, "config", "webapps");
+      string sql = File.ReadAllText(Path.Combine(TestSupport.RepoRoot, "config", "config.sql")) +
+        string.Format("UPDATE [Site] SET PortFTP={0}, PortSFTP={1}, PortHTTP={2}, PortHTTPS={3}, PortFTPSImplicit={4}, HTTPBasicAuth={5};",
+          ServerTests.FreePort(), ServerTests.FreePort(), Port, ServerTests.FreePort(), ServerTests.FreePort(), basicAuth ? 1 : 0) +
+        string.Format("UPDATE [Node] SET Configuration='{0}' WHERE Name='Login';", Path.Combine(webapps, "login")) +
+        string.Format("UPDATE [Node] SET Configuration='{0}' WHERE Name='FileManager';", Path.Combine(webapps, "files"));
+      string config = Path.Combine(Dir, "config.db");
+      File.Move(TestSupport.CreateConfig(sql), config);
+      var info = new ProcessStartInfo("mono", "\"" + Path.Combine(TestSupport.OutputDir, "ServerConsole.exe") + "\" \"" + config + "\"")
+      {
+        UseShellExecute = false,
+        RedirectStandardOutput = true,
+        RedirectStandardError = true,
+        WorkingDirectory = Dir
+      };
+      info.EnvironmentVariables["MONO_IOMAP"] = "all";
+      process = Process.Start(info);
+      process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+      process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+      process.BeginOutputReadLine();
+      process.BeginErrorReadLine();
+      for (int i = 0; i < 300 && !process.HasExited; i++)
+      {
+        lock (output)
+          if (output.ToString().Contains("Press Ctrl+C to stop"))
+            return;
+        Thread.Sleep(100);
+      }
+      throw new Exception("server did not start: " + Log);
+    }
+
+    public string Log
+    {
+      get { lock (output) return output.ToString(); }
+    }
+
+    public void Dispose()
+    {
+      if (!process.HasExited)
+        process.Kill();
+      process.WaitForExit();
+      Directory.Delete(Dir, true);
+    }
+
+    public string File(string path)
+    {
+      return Path.Combine(Dir, "ftproot", "test", path);
+    }
+  }
+
+  /// <summary>
+  /// One response read off the socket: status, headers (names in lower case) and body.
+  /// </summary>
+  public class HttpReply
+  {
+    public int Status;
+    public Dictionary<string, string> Headers = new Dictionary<string, string>();
+    public List<string> Cookies = new List<string>();
+    public byte[] Body = new byte[0];
+
+    public string Text
+    {
+      get { return Encoding.UTF8.GetString(Body); }
+    }
+
+    /// <summary>
+    /// The value of the session cookie the response sets.
+    /// </summary>
+    public string SessionCookie
+    {
+      get
+      {
+        foreach (string cookie in Cookies)
+          if (cookie.StartsWith("__cftp_sessid_http="))
+            return cookie.Substring(0, cookie.IndexOf(';'));
+        return null;
+      }
+    }
+
+    /// <summary>
+    /// Sends one request (a new connection each time) and reads the response; HEAD responses
+    /// have no body whatever their Content-Length says.
+    /// </summary>
+    public static HttpReply Send(int port, string method, string path, string headers = "", byte[] body = null, bool chunked = false)
+    {
+      using (var client = new TcpClient())
+      {
+        client.Connect(IPAddress.Loopback, port);
+        client.ReceiveTimeout = 30000;
+        NetworkStream stream = client.GetStream();
+        string head = method + " " + path + " HTTP/1.1\r\nHost: localhost:" + port + "\r\nConnection: close\r\n" + headers +
+          (body != null && !chunked ? "Content-Length: " + body.Length + "\r\n" : "") + "\r\n";
+        byte[] headBytes = Encoding.ASCII.GetBytes(head);
+        stream.Write(headBytes, 0, headBytes.Length);
+        if (body != null)
+          stream.Write(body, 0, body.Length);
+        return Read(stream, method == "HEAD");
+      }
+    }
+
+    public static HttpReply Read(Stream stream, bool headOnly)
+    {
+      var reply = new HttpReply();
+      string status = ReadLine(stream);
+      while (status != null && status.StartsWith("HTTP/1.1 100"))
+      {
+        ReadLine(stream);
+        status = ReadLine(stream);
+      }
+      Assert.NotNull(status);
+      reply.Status = int.Parse(status.Split(' ')[1]);
+      string line;
+      while (!string.IsNullOrEmpty(line = ReadLine(stream)))
+      {
+        int colon = line.IndexOf(':');
+        string name = line.Substring(0, colon).ToLowerInvariant();
+        string value = line.Substring(colon + 1).Trim();
+        if (name == "set-cookie")
+          reply.Cookies.Add(value);
+        reply.Headers[name] = value;
+      }
+      if (headOnly)
+        return reply;
+      var body = new MemoryStream();
+      string length;
+      if (reply.Headers.TryGetValue("content-length", out length))
+      {
+        long left = long.Parse(length);
+        byte[] buffer = new byte[8192];
+        while (left > 0)
+        {
+          int n = stream.Read(buffer, 0, (int)Math.Min(buffer.Length, left));
+          Assert.True(n > 0, "connection closed before the body was read");
+          body.Write(buffer, 0, n);
+          left -= n;
+        }
+      }
+      else
+        stream.CopyTo(body);
+      reply.Body = body.ToArray();
+      return reply;
+    }
+
+    private static string ReadLine(Stream stream)
+    {
+      var line = new MemoryStream();
+      int b;
+      while ((b = stream.ReadByte()) != -1 && b != '\n')
+        line.WriteByte((byte)b);
+      if (b == -1 && line.Length == 0)
+        return null;
+      return Encoding.ASCII.GetString(line.ToArray()).TrimEnd('\r');
+    }
+  }
+
+  /// <summary>
+  /// The HTTP server of the console server as a browser or curl uses it, with basic
+  /// authentication (the site's setting in the shipped configuration).
+  /// </summary>
+  public class HttpServerTests : IClassFixture<HttpServerFixture>
+  {
+    private readonly HttpServerFixture server;
+    private const string TestAuth = "Authorization: Basic dGVzdDp0ZXN0\r\n";
+
+    public HttpServerTests(HttpServerFixture server)
+    {
+      this.server = server;
+    }
+
+    private HttpReply Send(string method, string path, string headers = "", byte[] body = null)
+    {
+      return HttpReply.Send(server.Port, method, path, headers, body);
+    }
+
+    [Fact]
+    public void BasicAuthenticationListsAFolderGetsAFileAndPutsOne()
+    {
+      HttpReply denied = Send("GET", "/Home/test/");
+      Assert.Equal(401, denied.Status);
+      Assert.StartsWith("Basic realm=", denied.Headers["www-authenticate"]);
+      Assert.Equal(401, Send("GET", "/Home/test/", "Authorization: Basic dGVzdDp3cm9uZw==\r\n").Status);
+
+      HttpReply listing = Send("GET", "/Home/test/", TestAuth);
+      Assert.Equal(200, listing.Status);
+      Assert.Contains("<a href=\"hello.txt\">hello.txt</a>", listing.Text);
+      Assert.Contains("site/", listing.Text);
+
+      HttpReply file = Send("GET", "/Home/test/hello.txt", TestAuth);
+      Assert.Equal(200, file.Status);
+      Assert.Equal(System.IO.File.ReadAllBytes(server.File("hello.txt")), file.Body);
+      Assert.Equal("text/plain", file.Headers["content-type"]);
+
+      HttpReply head = Send("HEAD", "/Home/test/hello.txt", TestAuth);
+      Assert.Equal(200, head.Status);
+      Assert.Equal("16", head.Headers["content-length"]);
+
+      byte[] data = new byte[200000];
+      new Random(7).NextBytes(data);
+      Assert.Equal(201, Send("PUT", "/Home/test/put.bin", TestAuth, data).Status);
+      Assert.Equal(data, System.IO.File.ReadAllBytes(server.File("put.bin")));
+      Assert.Equal(200, Send("PUT", "/Home/test/put.bin", TestAuth, new byte[] { 1, 2 }).Status);
+      Assert.Equal(new byte[] { 1, 2 }, System.IO.File.ReadAllBytes(server.File("put.bin")));
+    }
+
+    [Fact]
+    public void TheSessionCookieReplacesTheLoginUntilLogout()
+    {
+      HttpReply login = Send("GET", "/Home/test/hello.txt", TestAuth);
+      Assert.Equal(200, login.Status);
+      string cookie = login.SessionCookie;
+      Assert.NotNull(cookie);
+
+      Assert.Equal(200, Send("GET", "/Home/test/hello.txt", "Cookie: " + cookie + "\r\n").Status);
+      HttpReply logout = Send("GET", "/logout", "Cookie: " + cookie + "\r\n");
+      Assert.Equal(200, logout.Status);
+      Assert.Contains("Logged out successfully", logout.Text);
+      Assert.Equal(401, Send("GET", "/Home/test/hello.txt", "Cookie: " + cookie + "\r\n").Status);
+    }
+
+    [Fact]
+    public void MultipartPostUploadsIntoTheFolder()
+    {
+      string boundary = "------------------------5f1c3a7e9b2d4c60";
+      var body = new MemoryStream();
+      byte[] content = Encoding.ASCII.GetBytes("line one\r\n--not a boundary\r\n-" + boundary.Substring(2) + "x\r\nend");
+      Action<string> write = s => { byte[] b = Encoding.ASCII.GetBytes(s); body.Write(b, 0, b.Length); };
+      write("--" + boundary + "\r\nContent-Disposition: form-data; name=\"note\"\r\n\r\nhello\r\n");
+      write("--" + boundary + "\r\nContent-Disposition: form-data; name=\"upfile\"; filename=\"posted.txt\"\r\nContent-Type: text/plain\r\n\r\n");
+      body.Write(content, 0, content.Length);
+      write("\r\n--" + boundary + "--\r\n");
+
+      HttpReply reply = Send("POST", "/Home/test/", TestAuth + "Content-Type: multipart/form-data; boundary=" + boundary + "\r\n", body.ToArray());
+      Assert.True(reply.Status == 200, reply.Status + " " + reply.Text);
+      Assert.Equal(content, System.IO.File.ReadAllBytes(server.File("posted.txt")));
+    }
+
+    [Fact]
+    public void AFolderWithAnIndexFileServesIt()
+    {
+      HttpReply redirect = Send("GET", "/Home/test/site", TestAuth);
+      Assert.Equal(302, redirect.Status);
+      Assert.Equal("/Home/test/site/", redirect.Headers["location"]);
+      HttpReply index = Send("GET", "/Home/test/site/", TestAuth);
+      Assert.Equal(200, index.Status);
+      Assert.Equal("<html>index page</html>", index.Text);
+    }
+
+    [Fact]
+    public void RequestsTheServerCannotReadAreRefused()
+    {
+      Assert.Equal(400, Send("GET", "no-slash").Status);
+      Assert.Equal(405, Send("DELETE", "/Home/test/hello.txt", TestAuth).Status);
+      Assert.Equal(404, Send("GET", "/Home/test/missing.txt", TestAuth).Status);
+
+      // a chunked body, sent after the server's 100 Continue, is stored as a plain one
+      HttpReply put = HttpReply.Send(server.Port, "PUT", "/Home/test/chunked.txt", TestAuth + "Transfer-Encoding: chunked\r\nExpect: 100-continue\r\n",
+        Encoding.ASCII.GetBytes("6\r\nchunk \r\nb;ext=1\r\nis complete\r\n0\r\n\r\n"), true);
+      Assert.Equal(201, put.Status);
+      Assert.Equal("chunk is complete", System.IO.File.ReadAllText(server.File("chunked.txt")));
+    }
+  }
+}
