@@ -56,10 +56,10 @@ namespace ElFinderVirtualFs
 
 			var relatifPath = remaining != root.Directory.Name ? remaining : string.Empty;
 
-			var abstractpath = fileSystem.GetFile(session, root.GetRootPath() + relatifPath);
+			var abstractpath = fileSystem.GetFile(session, root.GetDirectoryPath() + relatifPath);
 			CheckWithinRoot(abstractpath, root);
 
-			var virtualPath = abstractpath.GetFullPath().Substring(root.GetRootPath().Length).Replace('\\', '/');
+			var virtualPath = abstractpath.GetFullPath().Substring(root.GetDirectoryPath().Length).Replace('\\', '/');
 
 			return new ElFinderRequestPath(abstractpath, root, Directories2.VirtualFile.CreateRelativePath(root.Alias, virtualPath));
 		}
@@ -67,7 +67,7 @@ namespace ElFinderVirtualFs
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static void CheckWithinRoot(Directories2.VirtualFile file, EnterpriseDT.Net.FtpServer.Extensions.ElFinder.Root rootBase)
 		{
-			var rootPath = ((EnterpriseDT.Net.FtpServer.Extensions.ElFinder.VirtualRoot)rootBase).GetRootPath();
+			var rootPath = ((EnterpriseDT.Net.FtpServer.Extensions.ElFinder.VirtualRoot)rootBase).GetDirectoryPath();
 			var fullPath = file.GetFullPath();
 			if (!fullPath.StartsWith(rootPath, StringComparison.OrdinalIgnoreCase))
 			{
@@ -153,7 +153,7 @@ namespace ElFinderVirtualFs
 				ret.AddFiles(GetDirectoryItems(root, root.Directory));
 			}
 
-			var current = target == null ? root.Alias : root.Alias + directory.GetFullPath().Substring(root.GetRootPath().Length).Replace('\\', '/');
+			var current = target == null ? root.Alias : root.Alias + directory.GetFullPath().Substring(root.GetDirectoryPath().Length).Replace('\\', '/');
 
 			ret.Options.Path = current;
 			ret.Options.Url = root.Url;
@@ -201,7 +201,7 @@ namespace ElFinderVirtualFs
 
 			var ret = new TreeResponse();
 
-			if (tA.GetFullPath() == ((EnterpriseDT.Net.FtpServer.Extensions.ElFinder.VirtualRoot)tA.Root).GetRootPath())
+			if (tA.GetFullPath() == ((EnterpriseDT.Net.FtpServer.Extensions.ElFinder.VirtualRoot)tA.Root).GetDirectoryPath())
 			{
 				ret.Tree.Add(CreateDirectoryDto(tA.VirtualPath, tA.Root));
 			}
@@ -269,7 +269,7 @@ namespace ElFinderVirtualFs
 
 			var p2 = fileSystem.GetFile(session, EnterpriseDT.Util.PathUtil.Combine(path.GetFullPath(), name));
 			CheckWithinRoot(p2, path.Root);
-			p2.Open(session, EnterpriseDT.Net.FtpServer.FileSystem.VirtualFileMode.Create).Close();
+			p2.GetWriteStream(session, EnterpriseDT.Net.FtpServer.FileSystem.VirtualFileMode.Create).Close();
 
 			var ret = new EnterpriseDT.Net.FtpServer.Extensions.ElFinder.Response.AddResponse();
 			ret.Added.Add(CreateFileDto(p2, path.Root));
@@ -334,7 +334,7 @@ namespace ElFinderVirtualFs
 			var path = ToRequestPath(target);
 
 			var ret = new GetResponse();
-			using (var sr = new System.IO.StreamReader(path.VirtualPath.OpenRead(session)))
+			using (var sr = new System.IO.StreamReader(path.VirtualPath.GetReadStream(session)))
 			{
 				ret.Content = sr.ReadToEnd();
 			}
@@ -349,7 +349,7 @@ namespace ElFinderVirtualFs
 
 			var ret = new PutResponse();
 
-			using (var sw = new System.IO.StreamWriter(path.VirtualPath.Open(session, EnterpriseDT.Net.FtpServer.FileSystem.VirtualFileMode.Create)))
+			using (var sw = new System.IO.StreamWriter(path.VirtualPath.GetWriteStream(session, EnterpriseDT.Net.FtpServer.FileSystem.VirtualFileMode.Create)))
 			{
 				sw.Write(content);
 			}
@@ -390,7 +390,7 @@ namespace ElFinderVirtualFs
 
 				if (toPath2.DirectoryExists(session))
 				{
-					toPath2.RemoveDirectory(session);
+					toPath2.DeleteDirectory(session);
 				}
 				else if (toPath2.FileExists(session))
 				{
@@ -493,7 +493,7 @@ namespace ElFinderVirtualFs
 
 			System.Drawing.Image img;
 
-			using (var s = path.OpenRead(session))
+			using (var s = path.GetReadStream(session))
 			{
 				img = System.Drawing.Image.FromStream(s);
 			}
@@ -590,7 +590,7 @@ namespace ElFinderVirtualFs
 				throw new ArgumentNullException("root");
 			}
 
-			if (root.GetRootPath() == path.GetFullPath())
+			if (root.GetDirectoryPath() == path.GetFullPath())
 			{
 				return CreateVolumeInfo(path, root, lastWriteTimeUtc);
 			}
@@ -604,14 +604,14 @@ namespace ElFinderVirtualFs
 		private ElFinderDto.ElFinderDirectoryInfo CreateDirectoryInfo(Directories2.VirtualFile directory, EnterpriseDT.Net.FtpServer.Extensions.ElFinder.VirtualRoot root, DateTime? lastWriteTimeUtc)
 		{
 			var parentPath = directory.GetParent(session);
-			var path = parentPath.GetFullPath().Substring(root.GetRootPath().Length);
+			var path = parentPath.GetFullPath().Substring(root.GetDirectoryPath().Length);
 
 			var di = new ElFinderDto.ElFinderDirectoryInfo();
 
 			di.Mime = "directory";
 			di.DirectoryCount = HasChildren(directory);
 
-			di.Hash = root.VolumeId + HashCodec.Encode(directory.GetFullPath().Substring(root.GetRootPath().Length));
+			di.Hash = root.VolumeId + HashCodec.Encode(directory.GetFullPath().Substring(root.GetDirectoryPath().Length));
 			di.Locked = root.IsReadOnly ? (byte)1 : (byte)0;
 			di.Read = 1;
 			di.Size = 0;
@@ -622,7 +622,7 @@ namespace ElFinderVirtualFs
 			{
 				try
 				{
-					lastWriteTimeUtc = directory.GetLastWriteTime(session);
+					lastWriteTimeUtc = directory.GetModifiedTime(session);
 				}
 				catch (Exception ex)
 				{
@@ -671,7 +671,7 @@ namespace ElFinderVirtualFs
 			{
 				try
 				{
-					lastWriteTimeUtc = directory.GetLastWriteTime(session);
+					lastWriteTimeUtc = directory.GetModifiedTime(session);
 				}
 				catch (Exception ex)
 				{
@@ -700,12 +700,12 @@ namespace ElFinderVirtualFs
 			var root = (EnterpriseDT.Net.FtpServer.Extensions.ElFinder.VirtualRoot)rootBase;
 			var ext = EnterpriseDT.Util.PathUtil.GetExtension(info.Name);
 
-			var filePath = directory.GetFullPath().Substring(root.GetRootPath().Length);
+			var filePath = directory.GetFullPath().Substring(root.GetDirectoryPath().Length);
 
 			ElFinder.Hash.HashInfo fi;
 
 			string fullpath = EnterpriseDT.Util.PathUtil.Combine(directory.GetFullPath(), info.Name);
-			var hash = rootBase.VolumeId + HashCodec.Encode(fullpath.Substring(root.GetRootPath().Length));
+			var hash = rootBase.VolumeId + HashCodec.Encode(fullpath.Substring(root.GetDirectoryPath().Length));
 
 			if (ext == ".png" || ext == ".jpg" || ext == ".jpeg" || ext == ".gif")
 			{

@@ -616,6 +616,34 @@ namespace Directories2
             Node.NodeType.GetFileSystemAdapter(session).DeleteDirectory(session, Node, RelativePath);
         }
 
+        /// <summary>
+        /// Copies a file, or a folder with everything in it, to a path that does not exist yet,
+        /// with the rights the session has to read and to write there.
+        /// </summary>
+        public void CopyTo(ISession session, VirtualFile toFile)
+        {
+            if (DirectoryExists(session))
+            {
+                toFile.CreateDirectory(session);
+                foreach (VirtualFileInfo info in GetFileInfos(session, null))
+                    NewChild(session, info.Name).CopyTo(session, toFile.NewChild(session, info.Name));
+                return;
+            }
+            if (!FileExists(session))
+                throw new VirtualNotFoundException(FullPath);
+            using (Stream input = GetReadStream(session))
+            using (Stream output = toFile.GetWriteStream(session, VirtualFileMode.Create))
+                input.CopyTo(output);
+        }
+
+        /// <summary>
+        /// A path below a folder shown under the given name: ("test/", "/a/b") gives "test/a/b".
+        /// </summary>
+        public static string CreateRelativePath(string folderName, string relativePath)
+        {
+            return folderName.TrimEnd(SeparatorChar) + Separator + relativePath.TrimStart(SeparatorChar);
+        }
+
         /**
          * Moves a file or directory virtual file to a new filename or directory, the destination must not exist and must be
          * on the same FtpFileSystemNode

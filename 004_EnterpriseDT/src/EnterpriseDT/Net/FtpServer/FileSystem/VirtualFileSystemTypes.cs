@@ -43,6 +43,11 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
     /// </summary>
     public class VirtualFileSystemException : Exception
     {
+        /// <summary>
+        /// The file the error concerns, where the thrower knows it.
+        /// </summary>
+        public Directories2.VirtualFile VirtualPath { get; set; }
+
         public VirtualFileSystemException(string messageFormat, params object[] messageArgs)
             : base(messageArgs != null && messageArgs.Length > 0 ? String.Format(messageFormat, messageArgs) : messageFormat)
         {

@@ -5,6 +5,7 @@ using EnterpriseDT.Net.FtpServer.Http;
 using EnterpriseDT.Net.FtpServer.Utility;
 
 using EnterpriseDT.Util.Debug;
+using ElFinderVirtualFs;
 
 namespace EnterpriseDT.Net.FtpServer.Extensions.ElFinder {
     /// <summary>
@@ -261,7 +262,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.ElFinder {
                     // ElFinderRequestPath.
                     ElFinderRequestPath fq = (ElFinderRequestPath)(object)driver.ParsePath(targetArg.Value);
                     
-                    result.DownloadFilePath = fq.VirtualPath.GetAbsolutePath();
+                    result.DownloadFilePath = fq.VirtualPath.GetFullPath();
                     
                     return result;
 

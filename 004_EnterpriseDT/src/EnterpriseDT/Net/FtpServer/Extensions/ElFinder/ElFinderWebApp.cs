@@ -36,7 +36,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.ElFinder
         private void ConfigureConnector()
         {
             Server server = (Server)oP.GetObject("server");
-            Transports.VirtualFileSystem sConfig = server.Configuration;
+            Transports.VirtualFileSystem sConfig = server.GetVirtualFileSystem();
             ElFinderVirtualFs.VirtualFileSystemDriver config = new ElFinderVirtualFs.VirtualFileSystemDriver(this, sConfig, Session);
             // Only one root is added: the user's home. Its alias is the home path relative to the
             // user root, with a trailing separator.
@@ -46,7 +46,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.ElFinder
 
         private void AddRoot(Transports.VirtualFileSystem serverConfiguration, ElFinderVirtualFs.VirtualFileSystemDriver config, string userFullHomePath)
         {
-            Directories2.VirtualFile rootHome = serverConfiguration.ParseFilePath(Session, userFullHomePath);
+            Directories2.VirtualFile rootHome = serverConfiguration.GetFile(Session, userFullHomePath);
             string volumeAlias = Session.GetUserRootRelativePath(userFullHomePath);
             volumeAlias = PathUtil.EnsureTrailingSeparator(volumeAlias);
             VirtualRoot root = new VirtualRoot(Session, rootHome, volumeAlias);
@@ -78,7 +78,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.ElFinder
                     {
                         // The archive path is reported relative to the user root, not as the full
                         // virtual path.
-                        connectorResult = ErrorResults.ResultFactory.CreateErrorResult("errNoArchive", Session.GetUserRootRelativePath(zipFileEx.VirtualPath.FullName));
+                        connectorResult = ErrorResults.ResultFactory.CreateErrorResult("errNoArchive", Session.GetUserRootRelativePath(zipFileEx.VirtualPath.FullPath));
                     }
                     else
                     {
@@ -90,7 +90,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.ElFinder
                     logger.Error(fileSystemEx);
                     if (fileSystemEx.VirtualPath != null)
                     {
-                        connectorResult = ErrorResults.ResultFactory.CreateErrorResult("errAccess", Session.GetUserRootRelativePath(fileSystemEx.VirtualPath.FullName));
+                        connectorResult = ErrorResults.ResultFactory.CreateErrorResult("errAccess", Session.GetUserRootRelativePath(fileSystemEx.VirtualPath.FullPath));
                     }
                     else
                     {

@@ -70,7 +70,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.ElFinder
 			{
 				return path;
 			}
-			return VirtualFile.CombinePaths(this._rootDirectory.GetFullPath(), path);
+			return VirtualFile.Combine(this._rootDirectory.GetFullPath(), path);
 		}
 	}
 }
