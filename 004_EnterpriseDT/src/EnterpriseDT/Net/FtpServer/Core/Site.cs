@@ -31,6 +31,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
         private ListenerManager listeners = new ListenerManager();
         private HttpConfiguration httpConfiguration;
         private MemorySessionStore httpSessionManager;
+        private Dictionary<string, Queue<DateTime>> apiCalls = new Dictionary<string, Queue<DateTime>>();
         private VirtualFileSystem fileSystem;
 
         internal Site(ConfigDataSet.SiteRow siteRow, Server server)
@@ -131,6 +132,29 @@ namespace EnterpriseDT.Net.FtpServer.Core
         internal PermissionNameResolver UserManager
         {
             get { return server.UserManager; }
+        }
+
+        /// <summary>
+        /// Counts a call of a web API method (named by its URL and method); throws when the method
+        /// has been called more than maxPerMinute times in the last minute. A limit of zero or
+        /// less sets none.
+        /// </summary>
+        internal void ThrottleAPICall(string name, int maxPerMinute)
+        {
+            if (maxPerMinute <= 0)
+                return;
+            lock (apiCalls)
+            {
+                Queue<DateTime> calls;
+                if (!apiCalls.TryGetValue(name, out calls))
+                    apiCalls[name] = calls = new Queue<DateTime>();
+                DateTime now = DateTime.Now;
+                while (calls.Count > 0 && (now - calls.Peek()).TotalMinutes >= 1)
+                    calls.Dequeue();
+                if (calls.Count >= maxPerMinute)
+                    throw new ServerException("Too many calls of {0}: at most {1} a minute", name, maxPerMinute);
+                calls.Enqueue(now);
+            }
         }
 
         /// <summary>
