@@ -293,4 +293,49 @@ namespace Tests
       Assert.Equal("chunk is complete", System.IO.File.ReadAllText(server.File("chunked.txt")));
     }
   }
+
+  /// <summary>
+  /// The rules the HTTP jobs rest on: how form bodies, JSON-RPC calls and cookies are read.
+  /// </summary>
+  public class HttpRequestRuleTests
+  {
+    private static Stream Body(string text)
+    {
+      return new MemoryStream(Encoding.UTF8.GetBytes(text));
+    }
+
+    [Fact]
+    public void UrlEncodedFormsKeepRepeatedAndBracketedNames()
+    {
+      var form = new UrlEncodedForms.FormDataDecoder().Decode(null, null,
+        Body("cmd=rm&targets%5B%5D=v1_a&targets%5B%5D=v1_b&name=caf%C3%A9+bar&flag"), "application/x-www-form-urlencoded; charset=UTF-8", null);
+      Assert.Equal("rm", form["cmd"].Value);
+      Assert.Equal("café bar", form["name"].Value);
+      Assert.Equal("", form["flag"].Value);
+      Assert.Null(form["targets"].Value);
+      Assert.Equal(new[] { "v1_a", "v1_b" }, form["targets"][""].Values);
+      Assert.Null(new UrlEncodedForms.FormDataDecoder().Decode(null, null, Body("a=1"), "text/plain", null));
+    }
+
+    [Fact]
+    public void JsonRpcBodiesGiveMethodParamsAndId()
+    {
+      var decoder = new JsonRpcForms.ResponseHeaderFilter();
+      var form = decoder.Decode(null, null, Body("{\"jsonrpc\":\"2.0\",\"method\":\"xcrc\",\"params\":[\"/a.txt\",2],\"id\":7}"), "application/json", null);
+      Assert.Equal("xcrc", form["method"].Value);
+      Assert.Equal("[\"/a.txt\",2]", form["params"].Value.Replace(" ", ""));
+      Assert.Equal("7", form["id"].Value);
+      Assert.Throws<InvalidDataException>(() => decoder.Decode(null, null, Body("{\"method\":5}"), "application/json", null));
+    }
+
+    [Fact]
+    public void CookieHeadersSkipPairsWithoutNameOrValue()
+    {
+      var cookies = new EnterpriseDT.Net.FtpServer.Http.RequestCookies("__cftp_sessid_http=abc; theme=a=b; =x; empty=");
+      Assert.Equal(2, cookies.Count);
+      Assert.Equal("abc", cookies["__cftp_sessid_http"].Value);
+      Assert.Equal("a=b", cookies["theme"].Value);
+      Assert.Null(cookies["empty"]);
+    }
+  }
 }
