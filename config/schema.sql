@@ -53,6 +53,7 @@ CREATE TABLE [PlugIn] (
   [Name] TEXT,
   [ClassName] TEXT,
   [Configuration] TEXT,
+  [EditorClassName] TEXT,
   [System] BOOLEAN NOT NULL DEFAULT 0,
   [CreatedTime] DATETIME,
   [ModifiedTime] DATETIME,
@@ -265,6 +266,8 @@ CREATE TABLE [Site] (
   [HTTPSEnabled] BOOLEAN NOT NULL DEFAULT 0,
   [HideProductVersion] BOOLEAN NOT NULL DEFAULT 0,
   [AllowRemoteAdmin] BOOLEAN NOT NULL DEFAULT 0,
+  [ActiveModeDisabled] BOOLEAN NOT NULL DEFAULT 0,
+  [RedirectPassiveIPSecureOnly] BOOLEAN NOT NULL DEFAULT 0,
   [ArchiveNavEnabled] BOOLEAN NOT NULL DEFAULT 0,
   [ArchiveNavSuffix] TEXT,
   PRIMARY KEY ([SiteID])

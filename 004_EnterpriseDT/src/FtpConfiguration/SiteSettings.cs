@@ -16,7 +16,6 @@ namespace FtpConfiguration
 		private static Logger log = Logger.GetLogger( "FTPConfiguration" );
 
         private ListingFormat listingFormatType;
-        private bool hideProductVersion;
         private Queue<int> passivePortsQueue;
         private List<int> inUsePassivePorts;
         private int portRangeMax;
@@ -92,6 +91,17 @@ namespace FtpConfiguration
             get { return ServerSettings.IsSSLCipherSuitesNull() ? EnterpriseDT.Mentalis.Security.Ssl.SslAlgorithms.SECURE_CIPHERS : (EnterpriseDT.Mentalis.Security.Ssl.SslAlgorithms)ServerSettings.SSLCipherSuites; }
         }
 
+        /// <summary>
+        /// The site's certificate for FTPS, with its private key; null when the site has none.
+        /// </summary>
+        internal Endpoints.RemoteEndpoint GetFtpsCertificate()
+        {
+            if (ServerSettings.IsSSLCertificateNull())
+                return null;
+            return Endpoints.RemoteEndpoint.LoadX509FromPKCS12(ServerSettings.SSLCertificate,
+                ServerSettings.IsSSLCertificatePasswordNull() ? null : ServerSettings.SSLCertificatePassword, false);
+        }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal ListingFormat GetListingFormat()
         {
@@ -116,11 +126,14 @@ namespace FtpConfiguration
 			get { return ServerSettings.IsTimeoutPassiveWaitNull() ? -1 : ServerSettings.TimeoutPassiveWait; }
 		} 		
 
+        /// <summary>
+        /// Whether active data connections (PORT) are refused
+        /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal  bool HideProductVersion()
-		{
-			return hideProductVersion;
-		} 
+        internal bool IsActiveModeDisabled()
+        {
+            return ServerSettings.ActiveModeDisabled;
+        }
 
 		/// <summary>
 		/// Text encoding for commands/responses

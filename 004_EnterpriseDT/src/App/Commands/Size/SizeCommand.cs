@@ -7,10 +7,10 @@ using Directories2;
 using FtpReplies;
 using FtpServer.Commands;
 using FtpSessions;
-using Ftp = EnterpriseDT.Net.FtpServer.Ftp;
 
 namespace App.Commands.Size
 {
+	using Ftp = EnterpriseDT.Net.FtpServer.Ftp;
 	
 	/// <summary>
 	/// Answers SIZE with the file length as reported by the virtual file system. Error replies keep
@@ -37,12 +37,12 @@ namespace App.Commands.Size
 		{		
 			try
 			{				
-                VirtualFile aFile = aSession.ResolveFile(aParams);
+                VirtualFile aFile = aSession.GetVirtualFile(aParams);
                 
                 return CreateResponse(aSession.GetState()
                     , Ftp.FTPResponseCode.C_213_FileStatus
                     , MessageID.FileSize
-                    , new Object[] { aFile.GetLength(aSession) });
+                    , new Object[] { aFile.Length(aSession) });
 			}
 			catch (InvalidVirtualPathException e)
 			{

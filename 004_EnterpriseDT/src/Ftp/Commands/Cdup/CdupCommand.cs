@@ -13,6 +13,12 @@ namespace Ftp.Commands.Cdup
 	/// </summary>
 	internal class CdupCommand : FtpCommandBase
 	{
+		internal CdupCommand(Site site)
+			: base(site)
+		{
+			logger = Logger.GetLogger("CDUPCommand");
+		}
+
 		private Logger logger;
 		private static readonly string name = "CDUP";
 		private static readonly string parentDirectory = "..";
@@ -25,7 +31,7 @@ namespace Ftp.Commands.Cdup
 		    try
 			{
 				// if not already in the home dir
-				if(session.GetCurrentWorkingDirectory().GetFullName() != session.HomeDirectory.GetFullName())
+				if(session.GetCurrentWorkingDirectory().GetFullPath() != session.HomeDirectory.GetFullPath())
 				{
 					// The change is relative to the current directory; ".." moves one level up.
 					session.ChangeWorkingDirectory(parentDirectory);
@@ -33,7 +39,7 @@ namespace Ftp.Commands.Cdup
 				return CreateResponse(CommandState.AwaitCommand,
 					FTPResponseCode.C_250_RequestedFileActionOK,
 					MessageID.ChangedDir,
-					new object[]{session.GetCurrentWorkingDirectoryPath()});
+					new object[]{session.GetWorkingDirectory()});
 			}
 			catch(Exception e)
 			{

@@ -14,6 +14,12 @@ namespace Ftp.Commands.Cwd
     /// </summary>
     class CwdCommand : FtpCommandBase
     {
+        internal CwdCommand(Site site)
+            : base(site)
+        {
+            logger = Logger.GetLogger("CWDCommand");
+        }
+
         private Logger logger;
 
         /// <exclude/>
@@ -43,7 +49,7 @@ namespace Ftp.Commands.Cwd
                 return CreateResponse(session.GetState(),
                     FTPResponseCode.C_250_RequestedFileActionOK,
                     MessageID.ChangedDir,
-                    new object[] { session.GetCurrentWorkingDirectoryPath() });
+                    new object[] { session.GetWorkingDirectory() });
             }
             catch (InvalidVirtualPathException ipe)
             {

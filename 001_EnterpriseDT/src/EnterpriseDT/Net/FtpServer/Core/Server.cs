@@ -66,6 +66,12 @@ namespace EnterpriseDT.Net.FtpServer.Core
         private TimedEventThread            timeoutManager                  = new TimedEventThread( new LogTag( "Timeouts" ) );
         // Sites managed by this server
         private List<Site>                  sites                           = new List<Site>();
+        // Makes the configured plug-ins (custom commands, triggers)
+        private PlugIns.PlugInManager       plugInManager                   = null;
+        // Tells the configured triggers of the server's events
+        private ClusterServices.TriggerManager2 triggerManager              = null;
+        // The machine's addresses, for the local-only rule
+        private NetworkInfo                 networkInfo                     = new NetworkInfo();
         // Finds the configuration's users and groups and works out their permissions
         private PermissionNameResolver      userManager                     = null;
         // The virtual file system of the configuration, as administration sees it
@@ -132,6 +138,8 @@ namespace EnterpriseDT.Net.FtpServer.Core
                 configDataSet = configStore.Load();
                 config = configDataSet;
                 messageTranslator = new MessageTranslator( configDataSet );
+                plugInManager = new PlugIns.PlugInManager( this, configDataSet );
+                triggerManager = new ClusterServices.TriggerManager2( plugInManager, this );
                 // Cleared first so the admin messages afterwards come only from this start: the
                 // edition error and each site's display key.
                 configDataSet.ClearServerMessages();
@@ -423,6 +431,12 @@ namespace EnterpriseDT.Net.FtpServer.Core
             return timeoutManager;
         }
 
+        // the machine's network addresses
+        internal NetworkInfo GetNetworkInfo()
+        {
+            return networkInfo;
+        }
+
         // the configuration store
         internal ClusterHost ConfigStore
         {
@@ -455,6 +469,18 @@ namespace EnterpriseDT.Net.FtpServer.Core
         internal PermissionNameResolver UserManager
         {
             get { return userManager; }
+        }
+
+        // the configured plug-ins
+        internal PlugIns.PlugInManager PlugInManager
+        {
+            get { return plugInManager; }
+        }
+
+        // the configured triggers
+        internal ClusterServices.TriggerManager2 TriggerManager
+        {
+            get { return triggerManager; }
         }
 
         // translates the messages of replies

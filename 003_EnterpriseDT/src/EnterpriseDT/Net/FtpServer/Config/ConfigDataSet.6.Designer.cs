@@ -1399,6 +1399,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
             private global::System.Data.DataColumn columnName;
             private global::System.Data.DataColumn columnClassName;
             private global::System.Data.DataColumn columnConfiguration;
+            private global::System.Data.DataColumn columnEditorClassName;
             private global::System.Data.DataColumn columnSystem;
             private global::System.Data.DataColumn columnCreatedTime;
             private global::System.Data.DataColumn columnModifiedTime;
@@ -1453,6 +1454,11 @@ namespace EnterpriseDT.Net.FtpServer.Config {
             public global::System.Data.DataColumn ConfigurationColumn {
                 get {
                     return this.columnConfiguration;
+                }
+            }
+            public global::System.Data.DataColumn EditorClassNameColumn {
+                get {
+                    return this.columnEditorClassName;
                 }
             }
             public global::System.Data.DataColumn SystemColumn {
@@ -1514,6 +1520,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 this.columnName = base.Columns["Name"];
                 this.columnClassName = base.Columns["ClassName"];
                 this.columnConfiguration = base.Columns["Configuration"];
+                this.columnEditorClassName = base.Columns["EditorClassName"];
                 this.columnSystem = base.Columns["System"];
                 this.columnCreatedTime = base.Columns["CreatedTime"];
                 this.columnModifiedTime = base.Columns["ModifiedTime"];
@@ -1529,6 +1536,8 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 base.Columns.Add(this.columnClassName);
                 this.columnConfiguration = new global::System.Data.DataColumn("Configuration", typeof(string), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this.columnConfiguration);
+                this.columnEditorClassName = new global::System.Data.DataColumn("EditorClassName", typeof(string), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnEditorClassName);
                 this.columnSystem = new global::System.Data.DataColumn("System", typeof(bool), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this.columnSystem);
                 this.columnCreatedTime = new global::System.Data.DataColumn("CreatedTime", typeof(System.DateTime), null, global::System.Data.MappingType.Element);
@@ -1635,6 +1644,19 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 }
                 set {
                     this[this.plugInTable.ClassNameColumn] = value;
+                }
+            }
+            public string EditorClassName {
+                get {
+                    try {
+                        return ((string)(this[this.plugInTable.EditorClassNameColumn]));
+                    }
+                    catch (global::System.InvalidCastException e) {
+                        throw new global::System.Data.StrongTypingException("The value for column \'EditorClassName\' in table \'PlugIn\' is DBNull.", e);
+                    }
+                }
+                set {
+                    this[this.plugInTable.EditorClassNameColumn] = value;
                 }
             }
             public string Configuration {
@@ -5952,6 +5974,8 @@ namespace EnterpriseDT.Net.FtpServer.Config {
             private global::System.Data.DataColumn columnHTTPSEnabled;
             private global::System.Data.DataColumn columnHideProductVersion;
             private global::System.Data.DataColumn columnAllowRemoteAdmin;
+            private global::System.Data.DataColumn columnActiveModeDisabled;
+            private global::System.Data.DataColumn columnRedirectPassiveIPSecureOnly;
             private global::System.Data.DataColumn columnArchiveNavEnabled;
             private global::System.Data.DataColumn columnArchiveNavSuffix;
             public global::System.Data.DataColumn MaxConnectionsPerUserColumn {
@@ -5989,6 +6013,16 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                     return this.columnAllowRemoteAdmin;
                 }
             }
+            public global::System.Data.DataColumn ActiveModeDisabledColumn {
+                get {
+                    return this.columnActiveModeDisabled;
+                }
+            }
+            public global::System.Data.DataColumn RedirectPassiveIPSecureOnlyColumn {
+                get {
+                    return this.columnRedirectPassiveIPSecureOnly;
+                }
+            }
             public global::System.Data.DataColumn ArchiveNavEnabledColumn {
                 get {
                     return this.columnArchiveNavEnabled;
@@ -6007,6 +6041,8 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 this.columnHTTPSEnabled = base.Columns["HTTPSEnabled"];
                 this.columnHideProductVersion = base.Columns["HideProductVersion"];
                 this.columnAllowRemoteAdmin = base.Columns["AllowRemoteAdmin"];
+                this.columnActiveModeDisabled = base.Columns["ActiveModeDisabled"];
+                this.columnRedirectPassiveIPSecureOnly = base.Columns["RedirectPassiveIPSecureOnly"];
                 this.columnArchiveNavEnabled = base.Columns["ArchiveNavEnabled"];
                 this.columnArchiveNavSuffix = base.Columns["ArchiveNavSuffix"];
             }
@@ -6037,6 +6073,14 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 this.columnHideProductVersion.DefaultValue = ((bool)(false));
                 this.columnAllowRemoteAdmin.AllowDBNull = false;
                 this.columnAllowRemoteAdmin.DefaultValue = ((bool)(false));
+                this.columnActiveModeDisabled = new global::System.Data.DataColumn("ActiveModeDisabled", typeof(bool), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnActiveModeDisabled);
+                this.columnActiveModeDisabled.AllowDBNull = false;
+                this.columnActiveModeDisabled.DefaultValue = ((bool)(false));
+                this.columnRedirectPassiveIPSecureOnly = new global::System.Data.DataColumn("RedirectPassiveIPSecureOnly", typeof(bool), null, global::System.Data.MappingType.Element);
+                base.Columns.Add(this.columnRedirectPassiveIPSecureOnly);
+                this.columnRedirectPassiveIPSecureOnly.AllowDBNull = false;
+                this.columnRedirectPassiveIPSecureOnly.DefaultValue = ((bool)(false));
                 this.columnArchiveNavEnabled.AllowDBNull = false;
                 this.columnArchiveNavEnabled.DefaultValue = ((bool)(false));
                 this.InitClassHttp();
@@ -6133,6 +6177,32 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 }
                 set {
                     this[this.siteTable.AllowRemoteAdminColumn] = value;
+                }
+            }
+            public bool ActiveModeDisabled {
+                get {
+                    try {
+                        return ((bool)(this[this.siteTable.ActiveModeDisabledColumn]));
+                    }
+                    catch (global::System.InvalidCastException e) {
+                        throw new global::System.Data.StrongTypingException("The value for column \'ActiveModeDisabled\' in table \'Site\' is DBNull.", e);
+                    }
+                }
+                set {
+                    this[this.siteTable.ActiveModeDisabledColumn] = value;
+                }
+            }
+            public bool RedirectPassiveIPSecureOnly {
+                get {
+                    try {
+                        return ((bool)(this[this.siteTable.RedirectPassiveIPSecureOnlyColumn]));
+                    }
+                    catch (global::System.InvalidCastException e) {
+                        throw new global::System.Data.StrongTypingException("The value for column \'RedirectPassiveIPSecureOnly\' in table \'Site\' is DBNull.", e);
+                    }
+                }
+                set {
+                    this[this.siteTable.RedirectPassiveIPSecureOnlyColumn] = value;
                 }
             }
             public bool ArchiveNavEnabled {

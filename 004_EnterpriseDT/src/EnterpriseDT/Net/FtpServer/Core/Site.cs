@@ -7,6 +7,7 @@ using Connections2;
 using EnterpriseDT.Net.FtpServer.Config;
 using EnterpriseDT.Util.Debug;
 using FtpConfiguration;
+using FtpServer.Connections;
 using Http.Connections;
 using HttpSettings;
 using SessionStorage;
@@ -28,6 +29,10 @@ namespace EnterpriseDT.Net.FtpServer.Core
         private ConfigDataSet.SiteRow siteRow;
         private Server server;
         private SiteConfigBase configuration;
+        private SiteSettings ftpConfiguration;
+        private SiteMonitor monitor = new SiteMonitor();
+        private AutoBanner autoBanner;
+        private SiteIPFilter ipFilter;
         private ListenerManager listeners = new ListenerManager();
         private HttpConfiguration httpConfiguration;
         private MemorySessionStore httpSessionManager;
@@ -39,6 +44,9 @@ namespace EnterpriseDT.Net.FtpServer.Core
             this.siteRow = siteRow;
             this.server = server;
             this.configuration = new SiteConfigBase(siteRow);
+            this.ftpConfiguration = new SiteSettings(siteRow);
+            this.autoBanner = new AutoBanner(siteRow);
+            this.ipFilter = new SiteIPFilter(siteRow);
             this.httpConfiguration = new HttpConfiguration(siteRow);
             this.fileSystem = new VirtualFileSystem(server.Config, this);
         }
@@ -69,6 +77,63 @@ namespace EnterpriseDT.Net.FtpServer.Core
         internal SiteConfigBase Configuration
         {
             get { return configuration; }
+        }
+
+        /// <summary>
+        /// The site's FTP settings, with its pool of passive ports.
+        /// </summary>
+        internal SiteSettings FTPConfiguration
+        {
+            get { return ftpConfiguration; }
+        }
+
+        /// <summary>
+        /// The site's counters of logins and transfers.
+        /// </summary>
+        internal SiteMonitor GetMonitor()
+        {
+            return monitor;
+        }
+
+        internal AutoBanner AutoBanner
+        {
+            get { return autoBanner; }
+        }
+
+        /// <summary>
+        /// The TLS versions the site's servers speak: every version the SSL library knows.
+        /// </summary>
+        internal EnterpriseDT.Mentalis.Security.Ssl.SecureProtocol GetServerFactory()
+        {
+            EnterpriseDT.Mentalis.Security.Ssl.SecureProtocol protocols = EnterpriseDT.Mentalis.Security.Ssl.SecureProtocol.None;
+            foreach (SslVersions.SslVersion version in SslVersions.SslVersion.All)
+                protocols |= (EnterpriseDT.Mentalis.Security.Ssl.SecureProtocol)version.ID;
+            return protocols;
+        }
+
+        /// <summary>
+        /// The site's certificates, from which a TLS connection picks one for its local address.
+        /// </summary>
+        internal EnterpriseDT.Mentalis.Security.Certificates.CertificateStore GetCertificates()
+        {
+            EnterpriseDT.Mentalis.Security.Certificates.CertificateStore store = new EnterpriseDT.Mentalis.Security.Certificates.CertificateStore();
+            Endpoints.RemoteEndpoint certificate = ftpConfiguration.GetFtpsCertificate();
+            if (certificate != null)
+                store.Add(certificate);
+            return store;
+        }
+
+        internal SiteIPFilter IPFilter
+        {
+            get { return ipFilter; }
+        }
+
+        /// <summary>
+        /// Whether the site's row has been deleted from the configuration.
+        /// </summary>
+        internal bool IsDeleted
+        {
+            get { return siteRow.RowState == System.Data.DataRowState.Deleted || siteRow.RowState == System.Data.DataRowState.Detached; }
         }
 
         /// <summary>
@@ -242,6 +307,24 @@ namespace EnterpriseDT.Net.FtpServer.Core
         }
 
         /// <summary>
+        /// The number of the site's sessions logged in as the user with the given key.
+        /// </summary>
+        internal int CountUserSessions(string userKey)
+        {
+            int count = 0;
+            foreach (Listener listener in listeners)
+            {
+                foreach (ConnectionBase connection in listener.GetConnections())
+                {
+                    if (connection.Session != null && connection.Session.IsLoggedIn() && connection.Session.User != null &&
+                        connection.Session.User.GetKey() == userKey)
+                        count++;
+                }
+            }
+            return count;
+        }
+
+        /// <summary>
         /// The reasons the site's listeners could not start, one per line, for the
         /// administrator; empty when all started.
         /// </summary>
@@ -263,6 +346,8 @@ namespace EnterpriseDT.Net.FtpServer.Core
         {
             switch (listener.Protocol)
             {
+                case ConnectionContext.FTPProtocolName:
+                    return new FtpConnection(this, listener, socket, true, logTag);
                 case ConnectionContext.HTTPProtocolName:
                     return new HttpConnection(this, listener, socket, true, logTag);
                 default:
