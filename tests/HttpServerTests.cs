@@ -25,21 +25,21 @@ namespace Tests
     {
     }
 
-    public HttpServerFixture(bool basicAuth)
+    protected HttpServerFixture(bool basicAuth)
     {
       Dir = Path.Combine(Path.GetTempPath(), "edt-http-" + Guid.NewGuid().ToString("N"));
       Directory.CreateDirectory(Path.Combine(Dir, "ftproot", "test", "site"));
-      File.WriteAllText(Path.Combine(Dir, "ftproot", "test", "hello.txt"), "Hello over HTTP\n");
-      File.WriteAllText(Path.Combine(Dir, "ftproot", "test", "site", "index.html"), "<html>index page</html>");
+      System.IO.File.WriteAllText(Path.Combine(Dir, "ftproot", "test", "hello.txt"), "Hello over HTTP\n");
+      System.IO.File.WriteAllText(Path.Combine(Dir, "ftproot", "test", "site", "index.html"), "<html>index page</html>");
       Port = ServerTests.FreePort();
       string webapps = Path.Combine(TestSupport.RepoRoot, "config", "webapps");
-      string sql = File.ReadAllText(Path.Combine(TestSupport.RepoRoot, "config", "config.sql")) +
+      string sql = System.IO.File.ReadAllText(Path.Combine(TestSupport.RepoRoot, "config", "config.sql")) +
         string.Format("UPDATE [Site] SET PortFTP={0}, PortSFTP={1}, PortHTTP={2}, PortHTTPS={3}, PortFTPSImplicit={4}, HTTPBasicAuth={5};",
           ServerTests.FreePort(), ServerTests.FreePort(), Port, ServerTests.FreePort(), ServerTests.FreePort(), basicAuth ? 1 : 0) +
         string.Format("UPDATE [Node] SET Configuration='{0}' WHERE Name='Login';", Path.Combine(webapps, "login")) +
         string.Format("UPDATE [Node] SET Configuration='{0}' WHERE Name='FileManager';", Path.Combine(webapps, "files"));
       string config = Path.Combine(Dir, "config.db");
-      File.Move(TestSupport.CreateConfig(sql), config);
+      System.IO.File.Move(TestSupport.CreateConfig(sql), config);
       var info = new ProcessStartInfo("mono", "\"" + Path.Combine(TestSupport.OutputDir, "ServerConsole.exe") + "\" \"" + config + "\"")
       {
         UseShellExecute = false,
@@ -76,7 +76,7 @@ namespace Tests
       Directory.Delete(Dir, true);
     }
 
-    public string File(string path)
+    public string HomeFile(string path)
     {
       return Path.Combine(Dir, "ftproot", "test", path);
     }
@@ -221,7 +221,7 @@ namespace Tests
 
       HttpReply file = Send("GET", "/Home/test/hello.txt", TestAuth);
       Assert.Equal(200, file.Status);
-      Assert.Equal(System.IO.File.ReadAllBytes(server.File("hello.txt")), file.Body);
+      Assert.Equal(System.IO.File.ReadAllBytes(server.HomeFile("hello.txt")), file.Body);
       Assert.Equal("text/plain", file.Headers["content-type"]);
 
       HttpReply head = Send("HEAD", "/Home/test/hello.txt", TestAuth);
@@ -231,9 +231,9 @@ namespace Tests
       byte[] data = new byte[200000];
       new Random(7).NextBytes(data);
       Assert.Equal(201, Send("PUT", "/Home/test/put.bin", TestAuth, data).Status);
-      Assert.Equal(data, System.IO.File.ReadAllBytes(server.File("put.bin")));
+      Assert.Equal(data, System.IO.File.ReadAllBytes(server.HomeFile("put.bin")));
       Assert.Equal(200, Send("PUT", "/Home/test/put.bin", TestAuth, new byte[] { 1, 2 }).Status);
-      Assert.Equal(new byte[] { 1, 2 }, System.IO.File.ReadAllBytes(server.File("put.bin")));
+      Assert.Equal(new byte[] { 1, 2 }, System.IO.File.ReadAllBytes(server.HomeFile("put.bin")));
     }
 
     [Fact]
@@ -256,7 +256,7 @@ namespace Tests
     {
       string boundary = "------------------------5f1c3a7e9b2d4c60";
       var body = new MemoryStream();
-      byte[] content = Encoding.ASCII.GetBytes("line one\r\n--not a boundary\r\n-" + boundary.Substring(2) + "x\r\nend");
+      byte[] content = Encoding.ASCII.GetBytes("line one\r\n--not a boundary\r\n\r\n-" + boundary.Substring(0, 10) + "\r\nend");
       Action<string> write = s => { byte[] b = Encoding.ASCII.GetBytes(s); body.Write(b, 0, b.Length); };
       write("--" + boundary + "\r\nContent-Disposition: form-data; name=\"note\"\r\n\r\nhello\r\n");
       write("--" + boundary + "\r\nContent-Disposition: form-data; name=\"upfile\"; filename=\"posted.txt\"\r\nContent-Type: text/plain\r\n\r\n");
@@ -265,7 +265,7 @@ namespace Tests
 
       HttpReply reply = Send("POST", "/Home/test/", TestAuth + "Content-Type: multipart/form-data; boundary=" + boundary + "\r\n", body.ToArray());
       Assert.True(reply.Status == 200, reply.Status + " " + reply.Text);
-      Assert.Equal(content, System.IO.File.ReadAllBytes(server.File("posted.txt")));
+      Assert.Equal(content, System.IO.File.ReadAllBytes(server.HomeFile("posted.txt")));
     }
 
     [Fact]
@@ -290,7 +290,7 @@ namespace Tests
       HttpReply put = HttpReply.Send(server.Port, "PUT", "/Home/test/chunked.txt", TestAuth + "Transfer-Encoding: chunked\r\nExpect: 100-continue\r\n",
         Encoding.ASCII.GetBytes("6\r\nchunk \r\nb;ext=1\r\nis complete\r\n0\r\n\r\n"), true);
       Assert.Equal(201, put.Status);
-      Assert.Equal("chunk is complete", System.IO.File.ReadAllText(server.File("chunked.txt")));
+      Assert.Equal("chunk is complete", System.IO.File.ReadAllText(server.HomeFile("chunked.txt")));
     }
   }
 

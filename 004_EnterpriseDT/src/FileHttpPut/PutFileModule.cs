@@ -71,9 +71,9 @@ namespace FileHttpPut
                                                         "Must upload to a file, not a directory"
                                                     );
                                             }
-                                        // The status has to be chosen before OpenStream runs. With
-                                        // OpenOrCreate the file always exists afterwards, so
-                                        // checking later would always give 200 instead of 201.
+                                        // The status has to be chosen before OpenStream runs. The
+                                        // file always exists afterwards, so checking later would
+                                        // always give 200 instead of 201.
                                         if (file.Exists(context.UserSession))
                                             {
                                                 response.SetStatus(HttpStatusCode.OK);
@@ -85,7 +85,7 @@ namespace FileHttpPut
 
                                         fileStream = file.GetWriteStream(
                                             context.UserSession,
-                                            EnterpriseDT.Net.FtpServer.FileSystem.VirtualFileMode.OpenOrCreate);
+                                            EnterpriseDT.Net.FtpServer.FileSystem.VirtualFileMode.Create);
                                         BufferedStream inputStream = null;
                                         try
                                             {

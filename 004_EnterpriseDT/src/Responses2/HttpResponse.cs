@@ -97,6 +97,11 @@ namespace Responses2
         /// </summary>
         public void AddHeader(string name, string value)
         {
+            if (string.Equals(name, "Content-Type", StringComparison.OrdinalIgnoreCase))
+            {
+                contentType = value;
+                return;
+            }
             headers.RemoveAll(h => string.Equals(h.Key, name, StringComparison.OrdinalIgnoreCase));
             headers.Add(new KeyValuePair<string, string>(name, value));
         }

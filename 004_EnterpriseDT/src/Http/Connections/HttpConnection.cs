@@ -946,7 +946,7 @@ namespace Http.Connections
                     userName, Site.Name);
             }
             else if (Session.Site.IPFilter.GetFilterAction(
-                         Session.RemoteEndPoint.Address, user.UserID) == IPFilterAction.Deny)
+                         Session.RemoteEndPoint.Address, user.UserID) == EnterpriseDT.Net.FtpServer.IPFilterAction.Deny)
             {
                 logger.Warn("IP address {0} not allowed by filter: {1}",
                     Session.RemoteEndPoint.Address.ToString(), Session.Site.IPFilter.Reason);

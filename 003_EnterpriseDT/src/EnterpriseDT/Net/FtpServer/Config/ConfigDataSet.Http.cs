@@ -446,30 +446,6 @@ namespace EnterpriseDT.Net.FtpServer.Config
             {
                 return IsNull("ConfigurationPath");
             }
-
-            /// <summary>
-            /// Whether the user, or a group the user belongs to, may use the plug-in.
-            /// </summary>
-            public bool UserHasPermission(Guid userID)
-            {
-                DataSet ds = Table.DataSet;
-                foreach (DataRow permission in ds.Tables["UserPlugInPermission"].Rows)
-                {
-                    if (permission.RowState != DataRowState.Deleted && (Guid)permission["UserID"] == userID && (Guid)permission["PlugInID"] == PlugInID)
-                        return true;
-                }
-                foreach (DataRow membership in ds.Tables["Membership"].Rows)
-                {
-                    if (membership.RowState == DataRowState.Deleted || (Guid)membership["UserID"] != userID)
-                        continue;
-                    foreach (DataRow permission in ds.Tables["GroupPlugInPermission"].Rows)
-                    {
-                        if (permission.RowState != DataRowState.Deleted && permission["GroupID"].Equals(membership["GroupID"]) && (Guid)permission["PlugInID"] == PlugInID)
-                            return true;
-                    }
-                }
-                return false;
-            }
         }
     }
 

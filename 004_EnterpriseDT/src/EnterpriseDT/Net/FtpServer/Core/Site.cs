@@ -230,14 +230,6 @@ namespace EnterpriseDT.Net.FtpServer.Core
             get { return siteRow.ResolveHostName; }
         }
 
-        /// <summary>
-        /// Whether the site's row has been deleted from the configuration.
-        /// </summary>
-        internal bool IsDeleted
-        {
-            get { return siteRow.RowState == System.Data.DataRowState.Deleted || siteRow.RowState == System.Data.DataRowState.Detached; }
-        }
-
         internal ListenerManager GetListeners()
         {
             return listeners;

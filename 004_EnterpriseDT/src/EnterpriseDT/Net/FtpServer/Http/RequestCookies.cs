@@ -29,7 +29,7 @@ namespace EnterpriseDT.Net.FtpServer.Http
                 return;
             }
 
-            string[] cookieArray = cookies.Split(';');
+            string[] cookieArray = System.Text.RegularExpressions.Regex.Split(cookies, ";\\s*");
             foreach(string aCookie in cookieArray)
             {
                 // Each pair is split at its first '=', so "a=b=c" gives name "a" and value "b=c".
