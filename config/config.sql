@@ -309,11 +309,11 @@ INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System],
 INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000415', 'WebApp', 'Share', 'EnterpriseDT.Net.FtpServer.Extensions.Share.ShareWebApp', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [Permissions], [Configuration], [Hidden], [System], [CreatedTime], [ModifiedTime])
-  VALUES ('a3b2c1d0-0000-4000-8000-000000000103', NULL, 'Login', 'a3b2c1d0-0000-4000-8000-000000000202', '755', 'config/webapps/login', 1, 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000181', NULL, 'Login', 'a3b2c1d0-0000-4000-8000-000000000202', '755', 'config/webapps/login', 1, 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [Permissions], [Configuration], [Hidden], [System], [CreatedTime], [ModifiedTime])
-  VALUES ('a3b2c1d0-0000-4000-8000-000000000104', NULL, 'FileManager', 'a3b2c1d0-0000-4000-8000-000000000202', '755', 'config/webapps/files', 1, 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
-INSERT INTO [WebApp] ([WebAppID], [Name], [PlugInID], [NodeID]) VALUES ('a3b2c1d0-0000-4000-8000-000000000402', 'Login', 'a3b2c1d0-0000-4000-8000-000000000411', 'a3b2c1d0-0000-4000-8000-000000000103');
-INSERT INTO [WebApp] ([WebAppID], [Name], [PlugInID], [NodeID]) VALUES ('a3b2c1d0-0000-4000-8000-000000000401', 'File Manager', 'a3b2c1d0-0000-4000-8000-000000000413', 'a3b2c1d0-0000-4000-8000-000000000104');
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000182', NULL, 'FileManager', 'a3b2c1d0-0000-4000-8000-000000000202', '755', 'config/webapps/files', 1, 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [WebApp] ([WebAppID], [Name], [PlugInID], [NodeID]) VALUES ('a3b2c1d0-0000-4000-8000-000000000402', 'Login', 'a3b2c1d0-0000-4000-8000-000000000411', 'a3b2c1d0-0000-4000-8000-000000000181');
+INSERT INTO [WebApp] ([WebAppID], [Name], [PlugInID], [NodeID]) VALUES ('a3b2c1d0-0000-4000-8000-000000000401', 'File Manager', 'a3b2c1d0-0000-4000-8000-000000000413', 'a3b2c1d0-0000-4000-8000-000000000182');
 INSERT INTO [WebApp] ([WebAppID], [Name], [PlugInID], [NodeID]) VALUES ('a3b2c1d0-0000-4000-8000-000000000406', 'File Server', 'a3b2c1d0-0000-4000-8000-000000000412', NULL);
 INSERT INTO [WebApp] ([WebAppID], [Name], [PlugInID], [NodeID]) VALUES ('a3b2c1d0-0000-4000-8000-000000000407', 'Custom Commands', 'a3b2c1d0-0000-4000-8000-000000000414', NULL);
 INSERT INTO [WebApp] ([WebAppID], [Name], [PlugInID], [NodeID]) VALUES ('a3b2c1d0-0000-4000-8000-000000000408', 'Share', 'a3b2c1d0-0000-4000-8000-000000000415', NULL);
