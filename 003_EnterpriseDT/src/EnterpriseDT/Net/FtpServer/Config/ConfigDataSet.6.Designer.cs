@@ -6045,6 +6045,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 this.columnRedirectPassiveIPSecureOnly = base.Columns["RedirectPassiveIPSecureOnly"];
                 this.columnArchiveNavEnabled = base.Columns["ArchiveNavEnabled"];
                 this.columnArchiveNavSuffix = base.Columns["ArchiveNavSuffix"];
+                InitVarsSsh();
             }
             private void InitClassMain() {
                 this.columnMaxConnectionsPerUser = new global::System.Data.DataColumn("MaxConnectionsPerUser", typeof(int), null, global::System.Data.MappingType.Element);
@@ -6084,6 +6085,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 this.columnArchiveNavEnabled.AllowDBNull = false;
                 this.columnArchiveNavEnabled.DefaultValue = ((bool)(false));
                 this.InitClassHttp();
+                InitClassSsh();
             }
         }
 

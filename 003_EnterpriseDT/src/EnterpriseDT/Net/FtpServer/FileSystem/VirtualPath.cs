@@ -617,26 +617,6 @@ namespace Directories2
         }
 
         /// <summary>
-        /// Copies a file, or a folder with everything in it, to a path that does not exist yet,
-        /// with the rights the session has to read and to write there.
-        /// </summary>
-        public void CopyTo(ISession session, VirtualFile toFile)
-        {
-            if (DirectoryExists(session))
-            {
-                toFile.CreateDirectory(session);
-                foreach (VirtualFileInfo info in GetFileInfos(session, null))
-                    NewChild(session, info.Name).CopyTo(session, toFile.NewChild(session, info.Name));
-                return;
-            }
-            if (!FileExists(session))
-                throw new VirtualNotFoundException(FullPath);
-            using (Stream input = GetReadStream(session))
-            using (Stream output = toFile.GetWriteStream(session, VirtualFileMode.Create))
-                input.CopyTo(output);
-        }
-
-        /// <summary>
         /// A path below a folder shown under the given name: ("test/", "/a/b") gives "test/a/b".
         /// </summary>
         public static string CreateRelativePath(string folderName, string relativePath)
@@ -733,6 +713,27 @@ namespace Directories2
             fromFile.Node.NodeType.GetFileSystemAdapter(session).MoveFile(session, fromFile.Node, fromFile.RelativePath, toFile.Node.NodeType.GetFileSystemAdapter(session), toFile.Node, toFile.RelativePath);
         }
 
+
+        /// <summary>
+        /// Copies this file to another path (into it when it is a folder). Needs read permission
+        /// here and write permission there.
+        /// </summary>
+        public void CopyTo(ISession session, VirtualFile toFile)
+        {
+            if (!FileExists(session))
+            {
+                throw new VirtualFileNotFoundException(FullPath);
+            }
+            if (!session.GetFilePermissions(FullPath)[PermissionBits.FileRead])
+            {
+                throw new VirtualFilePermissionException(PermissionBits.FileRead, session.GetUserRootRelativePath(FullPath));
+            }
+            if (!session.GetFilePermissions(toFile.FullPath)[PermissionBits.FileWrite])
+            {
+                throw new VirtualFilePermissionException(PermissionBits.FileWrite, session.GetUserRootRelativePath(toFile.FullPath));
+            }
+            node.NodeType.GetFileSystemAdapter(session).CopyFile(session, node, RelativePath, toFile.Node.NodeType.GetFileSystemAdapter(session), toFile.Node, toFile.RelativePath);
+        }
 
         /**
          * Returns the separator char for paths

@@ -11,6 +11,8 @@ using FtpServer.Connections;
 using Http.Connections;
 using HttpSettings;
 using SessionStorage;
+using SftpConfiguration;
+using SftpServer;
 using ListenerManagement;
 using Transports;
 using UserStores;
@@ -30,6 +32,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
         private Server server;
         private SiteConfigBase configuration;
         private SiteSettings ftpConfiguration;
+        private SshServerConfiguration sftpConfiguration;
         private SiteMonitor monitor = new SiteMonitor();
         private AutoBanner autoBanner;
         private SiteIPFilter ipFilter;
@@ -45,6 +48,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
             this.server = server;
             this.configuration = new SiteConfigBase(siteRow);
             this.ftpConfiguration = new SiteSettings(siteRow);
+            this.sftpConfiguration = new SshServerConfiguration(siteRow);
             this.autoBanner = new AutoBanner(siteRow);
             this.ipFilter = new SiteIPFilter(siteRow);
             this.httpConfiguration = new HttpConfiguration(siteRow);
@@ -90,6 +94,14 @@ namespace EnterpriseDT.Net.FtpServer.Core
         /// <summary>
         /// The site's counters of logins and transfers.
         /// </summary>
+        /// <summary>
+        /// The site's SSH settings (SFTP, SCP, shell and forwarding).
+        /// </summary>
+        internal SshServerConfiguration SFTPConfiguration
+        {
+            get { return sftpConfiguration; }
+        }
+
         internal SiteMonitor GetMonitor()
         {
             return monitor;
@@ -247,6 +259,8 @@ namespace EnterpriseDT.Net.FtpServer.Core
             AddListeners(siteRow.HTTPEnabled, ConnectionContext.HTTPProtocolName, null, siteRow.PortHTTP);
             if (siteRow.HTTPEnabled && httpSessionManager == null)
                 httpSessionManager = new MemorySessionStore(this);
+            IPAddress[] sftpAddresses = ParseAddresses(serverSiteRow != null ? serverSiteRow.GetSFTPInterfaces() : null);
+            AddListeners(siteRow.SFTPEnabled || siteRow.SCPEnabled, ConnectionContext.SFTPProtocolName, sftpAddresses, siteRow.PortSFTP);
             listeners.StartListeners();
             int listening = 0;
             foreach (Listener listener in listeners)
@@ -342,6 +356,8 @@ namespace EnterpriseDT.Net.FtpServer.Core
                     return new FtpConnection(this, listener, socket, true, logTag);
                 case ConnectionContext.HTTPProtocolName:
                     return new HttpConnection(this, listener, socket, true, logTag);
+                case ConnectionContext.SFTPProtocolName:
+                    return new SftpConnection(this, listener, socket, true, logTag);
                 default:
                     throw new ServerException("No connection for protocol {0}", listener.Protocol);
             }
