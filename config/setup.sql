@@ -1,19 +1,9 @@
 -- What the setup wizard adds to the starting configuration (it runs schema.sql, config.sql and
 -- then this script on a new database, see build/Setup/ConfigScripts.props), before it sets the
--- values of its screens: the administrator, whose password it sets, the default Windows user of
--- the file-transfer site, whose protocols it sets, the admin site's FTP on the admin port it
--- sets, and the users' home folders in the folder it makes beside the database
--- (@{UserRootPath}). Like config.sql it runs with sqlite3 too, once @{UserRootPath} is replaced.
-
--- The administrator (the System user): enabled on the admin site only, in the Admins group.
-INSERT INTO [User] ([UserID], [UserName], [FullName], [AuthenticationTypeID], [AuthorizationTypeID], [LanguageID], [Enabled], [System], [CreatedTime], [ModifiedTime])
-  VALUES ('a3b2c1d0-0000-4000-8000-000000000501', 'admin', 'Administrator', 'SERVER', 'SERVER', 'en', 1, 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
-INSERT INTO [SiteUser] ([SiteID], [UserID], [Enabled], [CreatedTime], [ModifiedTime])
-  VALUES ('a3b2c1d0-0000-4000-8000-000000000010', 'a3b2c1d0-0000-4000-8000-000000000501', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
-INSERT INTO [SiteUser] ([SiteID], [UserID], [Enabled], [CreatedTime], [ModifiedTime])
-  VALUES ('a3b2c1d0-0000-4000-8000-000000000011', 'a3b2c1d0-0000-4000-8000-000000000501', 0, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
-INSERT INTO [Membership] ([UserID], [GroupID], [CreatedTime], [ModifiedTime])
-  VALUES ('a3b2c1d0-0000-4000-8000-000000000501', 'a3b2c1d0-0000-4000-8000-000000000302', '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+-- values of its screens (the password of config.sql's administrator, the System user, among
+-- them): the default Windows user of the file-transfer site, whose protocols it sets, the admin
+-- site's FTP on the admin port it sets, and the users' home folders in the folder it makes
+-- beside the database (@{UserRootPath}).
 
 -- The default Windows user: the settings of Windows users who log in to the file-transfer site
 -- without an account of their own (Site.DefaultWindowsUserID).

@@ -51,6 +51,32 @@ namespace Tests
       return path;
     }
 
+    private static Process display;
+
+    /// <summary>
+    /// Gives Windows Forms an X display: the one in DISPLAY, else an Xvfb started for this test
+    /// run and stopped when the run ends.
+    /// </summary>
+    public static void EnsureDisplay()
+    {
+      lock (typeof(TestSupport))
+      {
+        if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")))
+          return;
+        var info = new ProcessStartInfo("Xvfb", "-displayfd 1 -nolisten tcp -screen 0 1024x768x24")
+        {
+          UseShellExecute = false,
+          RedirectStandardOutput = true,
+          RedirectStandardError = true
+        };
+        display = Process.Start(info);
+        display.ErrorDataReceived += (s, e) => { };
+        display.BeginErrorReadLine();
+        AppDomain.CurrentDomain.ProcessExit += (s, e) => display.Kill();
+        Environment.SetEnvironmentVariable("DISPLAY", ":" + display.StandardOutput.ReadLine().Trim());
+      }
+    }
+
     /// <summary>
     /// Runs a program of the build output under mono and returns its exit code and output.
     /// </summary>

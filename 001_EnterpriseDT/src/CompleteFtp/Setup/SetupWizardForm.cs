@@ -17,6 +17,7 @@ using EnterpriseDT.Util.License;
 using System.Security.AccessControl;
 using MessageBoxes;
 using Security.FileAccess;
+using EnterpriseDT.Net.Ssh.Tallelio.PKI;
 
 namespace CompleteFtp.Setup
 {
@@ -834,9 +835,8 @@ namespace CompleteFtp.Setup
                 while (dr.Read())
                 {
                     var siteID = (System.Guid)dr[0];
-                    var host = RsaKeyGenerator.Generate(
-                        RsaKeyGenerator.DefaultKeySize, 
-                        new CryptoRandom());
+                    var host = RSAKeyPair.Generate(
+                        RSAKeyPair.DefaultKeySize);
                     var pemKey = new KeyPairExporter(host);
                     var ms = new MemoryStream();
                     pemKey.Write(ms, "", 
@@ -862,8 +862,7 @@ namespace CompleteFtp.Setup
                 while (dr.Read())
                 {
                     var siteID = (System.Guid)dr[0];
-                    var host = DsaKeyGenerator.Generate(1024, 
-                        new CryptoRandom());
+                    var host = DSAKeyPair.Generate();
                     var pemKey = new KeyPairExporter(host);
                     var ms = new MemoryStream();
                     pemKey.Write(ms, "", 
