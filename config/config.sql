@@ -29,7 +29,7 @@ INSERT INTO [Site] ([SiteID], [Name], [Enabled], [System], [PortFTP], [PortFTPSI
   0, 0, 0, 0, 1, 0, 0, 0,
   'Administration', 3, 60000, 600000, 60000, 60000, 0, 0,
   'en', 'UNIX', 'a3b2c1d0-0000-4000-8000-000000000101', 0, 0,
-  10, 60, 600, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+  10, 60000, 600000, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [Site] ([SiteID], [Name], [Enabled], [System], [PortFTP], [PortFTPSImplicit], [PortSFTP], [PortHTTP], [PortHTTPS],
   [FTPEnabled], [FTPSEnabled], [FTPSImplicitEnabled], [FTPSVerifyClient], [SFTPEnabled], [SCPEnabled], [HTTPEnabled], [HTTPSEnabled],
   [WelcomeMessage], [MaxLoginAttempts], [TimeoutLogin], [TimeoutIdle], [TimeoutStalled], [TimeoutPassiveWait], [PASVPortMin], [PASVPortMax],
@@ -39,27 +39,35 @@ INSERT INTO [Site] ([SiteID], [Name], [Enabled], [System], [PortFTP], [PortFTPSI
   1, 1, 0, 0, 1, 1, 1, 0,
   'Welcome', 3, 60000, 600000, 60000, 60000, 50000, 50100,
   'en', 'UNIX', 'a3b2c1d0-0000-4000-8000-000000000101', 0, 0,
-  10, 60, 600, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+  10, 60000, 600000, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [ServerSite] ([ServerID], [SiteID], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000001', 'a3b2c1d0-0000-4000-8000-000000000010', '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [ServerSite] ([ServerID], [SiteID], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000001', 'a3b2c1d0-0000-4000-8000-000000000011', '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 
--- The virtual file-system: the root folder and the Home folder mapped to the local directory
--- ftproot, which holds the users' home folders. Each node type is served by the file-system
--- adapter (plug-in) its row names. A folder's permissions (owner, group, others in octal) apply
--- to what it holds and to the folders below it that have none of their own.
+-- The virtual file-system: below its root (which has no row: the rows without a parent are its
+-- folders, and only the administrator and the Admins group may use it) the Home folder mapped
+-- to the local directory ftproot, which holds the users' home folders. Each node type is served
+-- by the file-system adapter (plug-in) its row names; the root is served by the virtual folder's.
+-- A folder's permissions (owner, group, others in octal) apply to what it holds and to the
+-- folders below it that have none of their own.
 INSERT INTO [PlugInType] ([PlugInTypeID], [Name]) VALUES ('FileSystem', 'File system');
 INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000501', 'FileSystem', 'Virtual folder', 'FtpServer.FileSystemHooks.RootDirectoryAdapter', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000502', 'FileSystem', 'Windows folder', 'EnterpriseDT.Net.FtpServer.FileSystem.Windows.FolderAdapter', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+-- The custom (SITE) commands: plug-ins of type 1, open to the users of the groups that hold a
+-- permission for them (CPWD and XCRC for Users and Admins, the admin commands such as useradd
+-- and folderadd for Admins).
+INSERT INTO [PlugInType] ([PlugInTypeID], [Name]) VALUES ('1', 'Custom commands');
+INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000503', '1', 'UserCommands', 'EnterpriseDT.Net.FtpServer.Core.UserCustomCommands', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000504', '1', 'AdminCommands', 'EnterpriseDT.Net.FtpServer.Admin.AdminCustomCommands', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [NodeType] ([NodeTypeID], [PlugInID], [Name]) VALUES ('a3b2c1d0-0000-4000-8000-000000000201', 'a3b2c1d0-0000-4000-8000-000000000501', 'Virtual folder');
 INSERT INTO [NodeType] ([NodeTypeID], [PlugInID], [Name]) VALUES ('a3b2c1d0-0000-4000-8000-000000000202', 'a3b2c1d0-0000-4000-8000-000000000502', 'Windows folder');
 INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [OwnerID], [GroupID], [Permissions], [Configuration], [Hidden], [System], [CreatedTime], [ModifiedTime])
-  VALUES ('a3b2c1d0-0000-4000-8000-000000000100', NULL, '', 'a3b2c1d0-0000-4000-8000-000000000201', 'a3b2c1d0-0000-4000-8000-000000000601', 'a3b2c1d0-0000-4000-8000-000000000302', '755', NULL, 0, 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
-INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [OwnerID], [GroupID], [Permissions], [Configuration], [Hidden], [System], [CreatedTime], [ModifiedTime])
-  VALUES ('a3b2c1d0-0000-4000-8000-000000000101', 'a3b2c1d0-0000-4000-8000-000000000100', 'Home', 'a3b2c1d0-0000-4000-8000-000000000202', 'a3b2c1d0-0000-4000-8000-000000000601', 'a3b2c1d0-0000-4000-8000-000000000301', '755', 'ftproot', 0, 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000101', NULL, 'Home', 'a3b2c1d0-0000-4000-8000-000000000202', 'a3b2c1d0-0000-4000-8000-000000000601', 'a3b2c1d0-0000-4000-8000-000000000301', '755', 'ftproot', 0, 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 
 -- The built-in groups (SystemGuids.UsersGroup and AdminsGroup).
 INSERT INTO [Group] ([GroupID], [Name], [System], [CreatedTime], [ModifiedTime])
@@ -67,7 +75,11 @@ INSERT INTO [Group] ([GroupID], [Name], [System], [CreatedTime], [ModifiedTime])
 INSERT INTO [Group] ([GroupID], [Name], [System], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000302', 'Admins', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 
--- The users: admin (password admin, in Admins, home the root folder on both sites) and test
+INSERT INTO [GroupPlugInPermission] ([GroupID], [PlugInID]) VALUES ('a3b2c1d0-0000-4000-8000-000000000301', 'a3b2c1d0-0000-4000-8000-000000000503');
+INSERT INTO [GroupPlugInPermission] ([GroupID], [PlugInID]) VALUES ('a3b2c1d0-0000-4000-8000-000000000302', 'a3b2c1d0-0000-4000-8000-000000000503');
+INSERT INTO [GroupPlugInPermission] ([GroupID], [PlugInID]) VALUES ('a3b2c1d0-0000-4000-8000-000000000302', 'a3b2c1d0-0000-4000-8000-000000000504');
+
+-- The users: admin (password admin, in Admins, home /Home on both sites) and test
 -- (password test, in Users, home /Home/test, the local directory ftproot/test). A password
 -- hash is the upper-case hex MD5 of the user's ID followed by the password.
 INSERT INTO [User] ([UserID], [UserName], [FullName], [AuthenticationTypeID], [AuthorizationTypeID], [Enabled], [System], [PasswordHash], [CreatedTime], [ModifiedTime])
@@ -81,9 +93,9 @@ INSERT INTO [Membership] ([UserID], [GroupID], [CreatedTime], [ModifiedTime])
 INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [OwnerID], [GroupID], [Permissions], [Configuration], [Hidden], [System], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000102', 'a3b2c1d0-0000-4000-8000-000000000101', 'test', 'a3b2c1d0-0000-4000-8000-000000000202', 'a3b2c1d0-0000-4000-8000-000000000602', 'a3b2c1d0-0000-4000-8000-000000000301', '700', 'ftproot/test', 0, 0, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [SiteUser] ([SiteID], [UserID], [NodeID], [Enabled], [CreatedTime], [ModifiedTime])
-  VALUES ('a3b2c1d0-0000-4000-8000-000000000010', 'a3b2c1d0-0000-4000-8000-000000000601', 'a3b2c1d0-0000-4000-8000-000000000100', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000010', 'a3b2c1d0-0000-4000-8000-000000000601', 'a3b2c1d0-0000-4000-8000-000000000101', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [SiteUser] ([SiteID], [UserID], [NodeID], [Enabled], [CreatedTime], [ModifiedTime])
-  VALUES ('a3b2c1d0-0000-4000-8000-000000000011', 'a3b2c1d0-0000-4000-8000-000000000601', 'a3b2c1d0-0000-4000-8000-000000000100', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000011', 'a3b2c1d0-0000-4000-8000-000000000601', 'a3b2c1d0-0000-4000-8000-000000000101', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [SiteUser] ([SiteID], [UserID], [NodeID], [Enabled], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000011', 'a3b2c1d0-0000-4000-8000-000000000602', 'a3b2c1d0-0000-4000-8000-000000000102', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 
@@ -163,12 +175,11 @@ INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('NotIm
 INSERT INTO [Message] ([MessageID]) VALUES ('LangOK');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('LangOK', 'en', 'Language set to {0}');
 INSERT INTO [Message] ([MessageID]) VALUES ('Welcome');
-INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Welcome', 'en', '{0}
-{1} {2} server ready');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Welcome', 'en', '{0}' || char(13) || char(10) || '{1} {2} server ready');
 INSERT INTO [Message] ([MessageID]) VALUES ('Goodbye');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Goodbye', 'en', 'Goodbye');
 INSERT INTO [Message] ([MessageID]) VALUES ('EnteringPassiveMode');
-INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('EnteringPassiveMode', 'en', 'Entering Passive Mode ({0})');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('EnteringPassiveMode', 'en', 'Entering Passive Mode {0}');
 INSERT INTO [Message] ([MessageID]) VALUES ('ServiceNotAvailable');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('ServiceNotAvailable', 'en', 'Service not available, closing control connection');
 INSERT INTO [Message] ([MessageID]) VALUES ('RestartMarkerInvalid');
@@ -272,8 +283,7 @@ INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('FileE
 INSERT INTO [Message] ([MessageID]) VALUES ('QuotaReached');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('QuotaReached', 'en', 'Storage quota of {0} bytes reached');
 INSERT INTO [Message] ([MessageID]) VALUES ('WelcomeNoProductVersion');
-INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('WelcomeNoProductVersion', 'en', '{0}
-Server ready');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('WelcomeNoProductVersion', 'en', '{0}' || char(13) || char(10) || 'Server ready');
 INSERT INTO [Message] ([MessageID]) VALUES ('ArchiveOperationNotPermitted');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('ArchiveOperationNotPermitted', 'en', '{0}: Operation not permitted in an archive');
 INSERT INTO [Message] ([MessageID]) VALUES ('DeveloperMode');
@@ -281,6 +291,6 @@ INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Devel
 INSERT INTO [Message] ([MessageID]) VALUES ('FilenameNotAllowed');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('FilenameNotAllowed', 'en', 'File name not allowed');
 INSERT INTO [Message] ([MessageID]) VALUES ('Status');
-INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Status', 'en', '{0} status:{1}End of status');
+INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Status', 'en', '{0}status:{1}End of status');
 INSERT INTO [Message] ([MessageID]) VALUES ('GuestPasswordRequired');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('GuestPasswordRequired', 'en', 'Guest login ok, send your password');

@@ -21,6 +21,7 @@ namespace FtpSessions
     private System.Globalization.CultureInfo culture;
     private long transferOffset;
     private Directories2.VirtualFile securityMode;
+    private System.DateTime lastTransferTime;
 
     internal FtpSession(EnterpriseDT.Net.FtpServer.Core.Site site, FtpServer.Connections.FtpConnection connection)
       : base(site, connection)
@@ -76,6 +77,41 @@ namespace FtpSessions
       {
         return (FtpServer.Connections.FtpConnection)BaseConnection;
       }
+    }
+
+    /// <summary>
+    /// The listener that accepted the session's connection.
+    /// </summary>
+    internal ListenerManagement.Listener GetListener()
+    {
+      return (ListenerManagement.Listener)FTPConnection.Server;
+    }
+
+    /// <summary>
+    /// When the last data connection was opened.
+    /// </summary>
+    internal System.DateTime GetLastTransferTime()
+    {
+      return lastTransferTime;
+    }
+
+    internal void jRrKWIc65F(System.DateTime value)
+    {
+      lastTransferTime = value;
+    }
+
+    /// <summary>
+    /// Counts bytes written to (or, negative, freed from) a file of the home folder against the
+    /// user's quota; throws QuotaException, counting nothing, when they would exceed it.
+    /// </summary>
+    internal void MoveTransferPointer(long delta)
+    {
+      long excess = CurrentDiskUsage() + delta - QuotaStorage;
+      if (delta > 0 && excess > 0)
+      {
+        throw new EnterpriseDT.Net.FtpServer.FileSystem.QuotaException("Quota of " + QuotaStorage + " bytes exceeded", excess);
+      }
+      ChangeQuota(delta);
     }
 
     internal bool IsPassiveMode()
