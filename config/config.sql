@@ -22,6 +22,8 @@ INSERT INTO [AuthorizationType] ([AuthorizationTypeID], [Name], [IsDefault], [Cr
 -- Sites: the admin site (SFTP, for the manager) and the file-transfer site.
 -- Each site has its SSH host keys (RSA and DSA), made by the code's key generation (RsaKeyGenerator,
 -- DsaKeyGenerator) and kept as PEM encrypted with SecretProvider's passphrase.
+-- A key's END line starts its text anew, so that no line begins with "--", which the setup
+-- wizard drops as a comment.
 INSERT INTO [Site] ([SiteID], [Name], [Enabled], [System], [PortFTP], [PortFTPSImplicit], [PortSFTP], [PortHTTP], [PortHTTPS],
   [FTPEnabled], [FTPSEnabled], [FTPSImplicitEnabled], [FTPSVerifyClient], [SFTPEnabled], [SCPEnabled], [HTTPEnabled], [HTTPSEnabled],
   [WelcomeMessage], [MaxLoginAttempts], [TimeoutLogin], [TimeoutIdle], [TimeoutStalled], [TimeoutPassiveWait], [PASVPortMin], [PASVPortMax],
@@ -61,7 +63,7 @@ zqmCc/UbJ925ZfmDNeb1kTNJvTPUYXYCx3xyHtZu0WRRVJ7cQn/b8ckjddcK/dA7
 b6B+zWgpSke6r28lEyThprEJOXHJNkxh/AFADtaH1GAymRknW/yUmCr2MEy+qUec
 puc10xBFXPEUo/Mw1AYtbx+lzejtcYdQ9LBo5iYt+mURm3B5CVTwzJQSHOWQyg+8
 /q0fGByops2ncszvzyOIniumNQgV71aAMmRGS+maA0EgFTIALM4Irg==
------END RSA PRIVATE KEY-----' AS BLOB),
+' || '-----END RSA PRIVATE KEY-----' AS BLOB),
   CAST('-----BEGIN DSA PRIVATE KEY-----
 Proc-Type: 4,ENCRYPTED
 DEK-Info: DES-EDE3-CBC,70EF37734752FB8D
@@ -76,7 +78,7 @@ B9cJO+W+A0sJ+xR9A+cE8RTogZhn8MJuzR/75wdn6+PZHiR1hbEMNqu/27zCJLJv
 cCTODPiFeRX6gyvuN+cgzEfwvu4jTiJJn0s4QD/6LloDo/0bVWHb82CDDRHrD+/g
 EXuwebCvzXsgRPyjb6xS/5t3YBbZyBgpDhp3sc5sktd7cSM1MEjW1vDsL6QJ5jGQ
 CR2pv7ooWfTX2u1ok+ARbQ==
------END DSA PRIVATE KEY-----' AS BLOB));
+' || '-----END DSA PRIVATE KEY-----' AS BLOB));
 INSERT INTO [Site] ([SiteID], [Name], [Enabled], [System], [PortFTP], [PortFTPSImplicit], [PortSFTP], [PortHTTP], [PortHTTPS],
   [FTPEnabled], [FTPSEnabled], [FTPSImplicitEnabled], [FTPSVerifyClient], [SFTPEnabled], [SCPEnabled], [HTTPEnabled], [HTTPSEnabled],
   [WelcomeMessage], [MaxLoginAttempts], [TimeoutLogin], [TimeoutIdle], [TimeoutStalled], [TimeoutPassiveWait], [PASVPortMin], [PASVPortMax],
@@ -116,7 +118,7 @@ XtE3NhYwnaltBq1PdISoSdCfaVmn5tZRUW4qFdsZJWjhugcsHOSTQA/U7J1D8YQh
 Hp5rVW1mCQC/15ABUPSo8cu/66L98X/CuGB8bvvieKmekPZk9zcTuVZNHJO3nWbM
 D8zPdryQLg9iy+7Dpz9oHx2f7UJEDZh8xvNlIDu7wqeKoKv/sA7F0B5AHQKnOpDI
 nS56cPttmDGI0xrrnXBeMH0EQgG5B3+mRvK2LVZUdRfO9PSkgpmqvipwW4/vGago
------END RSA PRIVATE KEY-----' AS BLOB),
+' || '-----END RSA PRIVATE KEY-----' AS BLOB),
   CAST('-----BEGIN DSA PRIVATE KEY-----
 Proc-Type: 4,ENCRYPTED
 DEK-Info: DES-EDE3-CBC,7C9349366CC57930
@@ -131,7 +133,7 @@ kWpfihDgPGo1rwXkvpWPsCmS+PA8WIGftz15zp48UJpQGCV1DaI/+iBptX+ZPOzi
 z8EXDIaEjRc+mmVozIpF6mtUWydHBAWrsWZ3Zjbs2frpp1zi5l7Hdadb8Z6GZlZt
 4KZMzm7iAtsYJ4CocxjiPHB24b1tsRA89yU4dd0DVEusLKP+6y+5EqoSKgJb1ScR
 6H5m7PhP/Cd7wP6q2YBOxQ==
------END DSA PRIVATE KEY-----' AS BLOB));
+' || '-----END DSA PRIVATE KEY-----' AS BLOB));
 INSERT INTO [ServerSite] ([ServerID], [SiteID], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000001', 'a3b2c1d0-0000-4000-8000-000000000010', '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [ServerSite] ([ServerID], [SiteID], [CreatedTime], [ModifiedTime])

@@ -3,6 +3,7 @@ using System.Data;
 using System.IO;
 using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using CompleteFtp.Setup;
@@ -107,6 +108,7 @@ namespace Tests
       RunWizard(database, "first-secret", port, form => Field<CheckBox>(form, "dwuSFTP").Checked = false);
 
       string secret = SecretProvider.Instance.GetPassword();
+      string shipped = File.ReadAllText(Path.Combine(TestSupport.RepoRoot, "config", "config.sql"));
       using (var connection = new SqliteConnection("Data Source=" + database))
       {
         connection.Open();
@@ -131,6 +133,7 @@ namespace Tests
               Assert.True(certificate.HasPrivateKey);
               Assert.Contains("CN=localhost", certificate.Subject);
               Assert.IsType<RSAKeyPair>(new KeyPairLoader().GetKeyPair((byte[])reader[1], secret));
+              Assert.DoesNotContain(Encoding.ASCII.GetString((byte[])reader[1]).Split('\n')[4], shipped);
               Assert.IsType<DSAKeyPair>(new KeyPairLoader().GetKeyPair((byte[])reader[2], secret));
             }
             Assert.Equal(2, sites);
