@@ -39,6 +39,8 @@ namespace PlugInHosts
         private bool loggedIn;
         private int loginAttempts;
         private string userName;
+        private DateTime lastActivity = DateTime.Now;
+        private DateTime lastFileTransfer = DateTime.Now;
         private DateTime startTime = DateTime.Now;
         private bool closed;
 
@@ -114,11 +116,13 @@ namespace PlugInHosts
         public IPEndPoint RemoteEndPoint
         {
             get { return remoteEndPoint; }
+            internal set { remoteEndPoint = value; }
         }
 
         public IPEndPoint LocalEndPoint
         {
             get { return localEndPoint; }
+            internal set { localEndPoint = value; }
         }
 
         /// <summary>
@@ -153,6 +157,27 @@ namespace PlugInHosts
         {
             get { return loggedIn; }
             set { loggedIn = value; }
+        }
+
+        /// <summary>
+        /// When the client last did something.
+        /// </summary>
+        internal DateTime GetLastActivity()
+        {
+            return lastActivity;
+        }
+
+        internal void SetLastActivity(DateTime value)
+        {
+            lastActivity = value;
+        }
+
+        /// <summary>
+        /// When the session last transferred a file.
+        /// </summary>
+        internal void SetLastFileTransfer(DateTime value)
+        {
+            lastFileTransfer = value;
         }
 
         internal int GetLoginAttempts()
@@ -507,23 +532,31 @@ namespace PlugInHosts
         }
 
         /// <summary>
-        /// The local folder of the user's home folder.
+        /// The local folder configured for the user's home folder, with the user's name filled in
+        /// (the folder adapters fill in these paths, so they are not asked for them).
         /// </summary>
         public string ExtHomePath
         {
-            get { return HomeDirectory != null ? HomeDirectory.GetRealPath(this) : null; }
+            get
+            {
+                string path = HomeDirectory != null ? HomeDirectory.Node.Configuration : null;
+                if (path == null)
+                    return null;
+                int options = path.IndexOf('?');
+                return (options >= 0 ? path.Substring(0, options) : path).Replace("%UserName%", UserName);
+            }
         }
 
         /// <summary>
-        /// The local folder of the site's folder for home folders.
+        /// The local folder configured for the site's folder of home folders.
         /// </summary>
         public string DefaultHomePath
         {
             get
             {
-                if (site.SiteRow.IsDefaultHomeDirIDNull())
+                if (site.SiteRow.IsDefaultHomeDirIDNull() || site.SiteRow.DefaultHomeDirRow == null)
                     return null;
-                return site.FileSystem.GetFile(this, site.SiteRow.DefaultHomeDirID, "").GetRealPath(this);
+                return site.SiteRow.DefaultHomeDirRow.IsConfigurationNull() ? null : site.SiteRow.DefaultHomeDirRow.Configuration;
             }
         }
 

@@ -6045,6 +6045,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 this.columnRedirectPassiveIPSecureOnly = base.Columns["RedirectPassiveIPSecureOnly"];
                 this.columnArchiveNavEnabled = base.Columns["ArchiveNavEnabled"];
                 this.columnArchiveNavSuffix = base.Columns["ArchiveNavSuffix"];
+                InitVarsSsh();
             }
             private void InitClassMain() {
                 this.columnMaxConnectionsPerUser = new global::System.Data.DataColumn("MaxConnectionsPerUser", typeof(int), null, global::System.Data.MappingType.Element);
@@ -6083,6 +6084,8 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 this.columnRedirectPassiveIPSecureOnly.DefaultValue = ((bool)(false));
                 this.columnArchiveNavEnabled.AllowDBNull = false;
                 this.columnArchiveNavEnabled.DefaultValue = ((bool)(false));
+                this.InitClassHttp();
+                InitClassSsh();
             }
         }
 
@@ -6442,6 +6445,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
             this.Relations.Add(this.relationNode_Node);
             this.relationSite_DefaultHomeDir = new global::System.Data.DataRelation("Site_DefaultHomeDir", new global::System.Data.DataColumn[] {this.tableNode.NodeIDColumn}, new global::System.Data.DataColumn[] {this.tableSite.DefaultHomeDirIDColumn}, false);
             this.Relations.Add(this.relationSite_DefaultHomeDir);
+            this.InitClassHttp();
         }
         internal void InitVarsMain(bool initTable) {
             this.tableChangeSet = ((ChangeSetDataTable)(base.Tables["ChangeSet"]));
@@ -6452,6 +6456,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
             this.relationChangeSet_Membership = this.Relations["ChangeSet_Membership"];
             this.relationNode_Node = this.Relations["Node_Node"];
             this.relationSite_DefaultHomeDir = this.Relations["Site_DefaultHomeDir"];
+            this.InitVarsHttp();
         }
         private ChangeSetDataTable tableChangeSet;
         [global::System.ComponentModel.Browsable(false)]

@@ -616,6 +616,14 @@ namespace Directories2
             Node.NodeType.GetFileSystemAdapter(session).DeleteDirectory(session, Node, RelativePath);
         }
 
+        /// <summary>
+        /// A path below a folder shown under the given name: ("test/", "/a/b") gives "test/a/b".
+        /// </summary>
+        public static string CreateRelativePath(string folderName, string relativePath)
+        {
+            return folderName.TrimEnd(SeparatorChar) + Separator + relativePath.TrimStart(SeparatorChar);
+        }
+
         /**
          * Moves a file or directory virtual file to a new filename or directory, the destination must not exist and must be
          * on the same FtpFileSystemNode
@@ -705,6 +713,27 @@ namespace Directories2
             fromFile.Node.NodeType.GetFileSystemAdapter(session).MoveFile(session, fromFile.Node, fromFile.RelativePath, toFile.Node.NodeType.GetFileSystemAdapter(session), toFile.Node, toFile.RelativePath);
         }
 
+
+        /// <summary>
+        /// Copies this file to another path (into it when it is a folder). Needs read permission
+        /// here and write permission there.
+        /// </summary>
+        public void CopyTo(ISession session, VirtualFile toFile)
+        {
+            if (!FileExists(session))
+            {
+                throw new VirtualFileNotFoundException(FullPath);
+            }
+            if (!session.GetFilePermissions(FullPath)[PermissionBits.FileRead])
+            {
+                throw new VirtualFilePermissionException(PermissionBits.FileRead, session.GetUserRootRelativePath(FullPath));
+            }
+            if (!session.GetFilePermissions(toFile.FullPath)[PermissionBits.FileWrite])
+            {
+                throw new VirtualFilePermissionException(PermissionBits.FileWrite, session.GetUserRootRelativePath(toFile.FullPath));
+            }
+            node.NodeType.GetFileSystemAdapter(session).CopyFile(session, node, RelativePath, toFile.Node.NodeType.GetFileSystemAdapter(session), toFile.Node, toFile.RelativePath);
+        }
 
         /**
          * Returns the separator char for paths
