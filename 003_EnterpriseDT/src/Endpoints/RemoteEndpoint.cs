@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
@@ -8,6 +9,8 @@ using EnterpriseDT.Mentalis.Security.Certificates;
 using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Crypto.Parameters;
+using Org.BouncyCastle.Ocsp;
+using CertificateStatus = EnterpriseDT.Mentalis.Security.Certificates.CertificateStatus;
 using Org.BouncyCastle.Pkcs;
 using Org.BouncyCastle.Security;
 using BcInteger = Org.BouncyCastle.Math.BigInteger;
@@ -24,6 +27,7 @@ namespace Endpoints
 		private const int RsaPrivateKeyMagic = 0x32415352;
 
 		private X509Certificate2 certificate;
+		private DateTime nextOcspCheck = DateTime.MinValue;
 
 		public RemoteEndpoint(X509Certificate2 certificate)
 		{
@@ -272,6 +276,83 @@ namespace Endpoints
 			chain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
 			chain.Build(certificate);
 			return new CertificateChain(chain, this);
+		}
+
+		/// <summary>
+		/// When the certificate's revocation status is next to be asked of the OCSP responder its
+		/// authority information names: never (MaxValue) when it names none, at once until
+		/// CheckOcsp has recorded the responder's next update.
+		/// </summary>
+		public DateTime GetNextOcspCheck()
+		{
+			return GetOcspResponder() == null ? DateTime.MaxValue : nextOcspCheck;
+		}
+
+		/// <summary>
+		/// Asks the certificate's OCSP responder for its status, checks the answer's signature
+		/// with the issuer's key (or that of a responder certificate the issuer signed) and
+		/// records when to ask next: the answer's next update, else a day on.
+		/// </summary>
+		public CertificateStatus CheckOcsp()
+		{
+			string responder = GetOcspResponder();
+			RemoteEndpoint[] chain = GetCertificateChain().Certificates;
+			if (responder == null || chain.Length < 2)
+				throw new CertificateException("The certificate names no OCSP responder or its issuer is unknown");
+			Org.BouncyCastle.X509.X509Certificate own = ToBouncyCastle(certificate), issuer = ToBouncyCastle(chain[1].certificate);
+			OcspReqGenerator generator = new OcspReqGenerator();
+			generator.AddRequest(new CertificateID(CertificateID.DigestSha1, issuer, own.SerialNumber));
+			byte[] request = generator.Generate().GetEncoded();
+			HttpWebRequest http = (HttpWebRequest)WebRequest.Create(responder);
+			http.Method = "POST";
+			http.ContentType = "application/ocsp-request";
+			using (Stream body = http.GetRequestStream())
+				body.Write(request, 0, request.Length);
+			OcspResp response;
+			using (WebResponse answer = http.GetResponse())
+				response = new OcspResp(answer.GetResponseStream());
+			BasicOcspResp basic = response.GetResponseObject() as BasicOcspResp;
+			if (basic == null)
+				throw new CertificateException("The OCSP responder answered with status " + response.Status);
+			bool signedByIssuer = basic.Verify(issuer.GetPublicKey());
+			foreach (Org.BouncyCastle.X509.X509Certificate delegated in basic.GetCerts())
+				signedByIssuer |= delegated.IssuerDN.Equivalent(issuer.SubjectDN) && IsSignedBy(delegated, issuer) && basic.Verify(delegated.GetPublicKey());
+			if (!signedByIssuer)
+				throw new CertificateException("The OCSP answer is not signed by the certificate's issuer");
+			SingleResp single = basic.Responses[0];
+			nextOcspCheck = single.NextUpdate.HasValue ? single.NextUpdate.Value.ToLocalTime() : DateTime.Now.AddDays(1);
+			object status = single.GetCertStatus();
+			if (status == null)
+				return CertificateStatus.ValidCertificate;
+			return status is RevokedStatus ? CertificateStatus.Revoked : CertificateStatus.RevocationFailure;
+		}
+
+		/// <summary>
+		/// The address of the OCSP responder in the certificate's authority information access
+		/// extension, or null.
+		/// </summary>
+		private string GetOcspResponder()
+		{
+			System.Security.Cryptography.X509Certificates.X509Extension extension = certificate.Extensions["1.3.6.1.5.5.7.1.1"];
+			if (extension == null)
+				return null;
+			foreach (AccessDescription description in AuthorityInformationAccess.GetInstance(Asn1Object.FromByteArray(extension.RawData)).GetAccessDescriptions())
+				if (description.AccessMethod.Equals(AccessDescription.IdADOcsp) && description.AccessLocation.TagNo == GeneralName.UniformResourceIdentifier)
+					return description.AccessLocation.Name.ToString();
+			return null;
+		}
+
+		private static bool IsSignedBy(Org.BouncyCastle.X509.X509Certificate certificate, Org.BouncyCastle.X509.X509Certificate issuer)
+		{
+			try
+			{
+				certificate.Verify(issuer.GetPublicKey());
+				return true;
+			}
+			catch (Exception)
+			{
+				return false;
+			}
 		}
 
 		public override bool Equals(object other)

@@ -151,6 +151,33 @@ namespace ClusterServices
 		/// </summary>
 		private System.DateTime lastCertificateExpiredTime = System.DateTime.MinValue;
 
+		/// <summary>
+		/// Asks, on a worker thread, the OCSP responder of the site's certificate for the
+		/// certificate's status, so that the answer is at hand before the certificate's next
+		/// check falls due; a revoked certificate is reported to the triggers.
+		/// </summary>
+		internal void PerformOCSPCheck(string siteName)
+		{
+			Site site = ((Server)objectProvider).GetSites().Find(candidate => candidate.Name == siteName);
+			if (site == null)
+				return;
+			System.Threading.ThreadPool.QueueUserWorkItem(state =>
+			{
+				try
+				{
+					Endpoints.RemoteEndpoint certificate = site.FTPConfiguration.GetFtpsCertificate();
+					EnterpriseDT.Mentalis.Security.Certificates.CertificateStatus status = certificate.CheckOcsp();
+					logger.Info("OCSP status of the certificate of site {0}: {1}", siteName, status);
+					if (status == EnterpriseDT.Mentalis.Security.Certificates.CertificateStatus.Revoked)
+						RaiseCertificateExpired("The certificate of site " + siteName + " has been revoked");
+				}
+				catch (Exception ex)
+				{
+					logger.Warn("OCSP check of the certificate of site {0} failed", ex, siteName);
+				}
+			});
+		}
+
 		internal void RaiseCertificateExpired(string error)
 		{
 			// repeat the CertificateExpired trigger at most once per day

@@ -91,15 +91,37 @@ namespace FtpConfiguration
             get { return ServerSettings.IsSSLCipherSuitesNull() ? EnterpriseDT.Mentalis.Security.Ssl.SslAlgorithms.SECURE_CIPHERS : (EnterpriseDT.Mentalis.Security.Ssl.SslAlgorithms)ServerSettings.SSLCipherSuites; }
         }
 
+        private Endpoints.RemoteEndpoint ftpsCertificate;
+        private byte[] ftpsCertificateData;
+
         /// <summary>
-        /// The site's certificate for FTPS, with its private key; null when the site has none.
+        /// The site's certificate for FTPS, with its private key: read from the PKCS#12 data of
+        /// the site's row with its certificate password, and read again only when the row holds
+        /// other data, so that what the certificate records (its next OCSP check) stays; null
+        /// when the site has none or it cannot be read.
         /// </summary>
         internal Endpoints.RemoteEndpoint GetFtpsCertificate()
         {
-            if (ServerSettings.IsSSLCertificateNull())
-                return null;
-            return Endpoints.RemoteEndpoint.LoadX509FromPKCS12(ServerSettings.SSLCertificate,
-                ServerSettings.IsSSLCertificatePasswordNull() ? null : ServerSettings.SSLCertificatePassword, false);
+            lock (this)
+            {
+                byte[] data = ServerSettings.IsSSLCertificateNull() ? null : ServerSettings.SSLCertificate;
+                if (data != ftpsCertificateData)
+                {
+                    ftpsCertificate = null;
+                    ftpsCertificateData = data;
+                    try
+                    {
+                        if (data != null)
+                            ftpsCertificate = Endpoints.RemoteEndpoint.LoadX509FromPKCS12(data,
+                                ServerSettings.IsSSLCertificatePasswordNull() ? null : ServerSettings.SSLCertificatePassword, false);
+                    }
+                    catch (Exception e)
+                    {
+                        log.Error("Unable to read the SSL certificate of site {0}", e, ServerSettings.Name);
+                    }
+                }
+                return ftpsCertificate;
+            }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -8,6 +8,7 @@ using EnterpriseDT.Net.FtpServer.Config;
 using EnterpriseDT.Util.Debug;
 using FtpConfiguration;
 using FtpServer.Connections;
+using FtpServer.ImplicitSsl;
 using ListenerManagement;
 using Transports;
 using UserStores;
@@ -173,6 +174,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
             ConfigDataSet.ServerSiteRow serverSiteRow = server.Config.ServerSite.FindByServerIDSiteID(server.Config.ServerID, SiteID);
             IPAddress[] ftpAddresses = ParseAddresses(serverSiteRow != null && !serverSiteRow.IsFTPInterfacesNull() ? serverSiteRow.GetFTPInterfaces() : null);
             AddListeners(siteRow.FTPEnabled || siteRow.FTPSEnabled, ConnectionContext.FTPProtocolName, ftpAddresses, siteRow.PortFTP);
+            AddListeners(siteRow.FTPSImplicitEnabled, ConnectionContext.FTPSProtocolName, ftpAddresses, siteRow.PortFTPSImplicit);
             listeners.StartListeners();
             int listening = 0;
             foreach (Listener listener in listeners)
@@ -261,6 +263,8 @@ namespace EnterpriseDT.Net.FtpServer.Core
             {
                 case ConnectionContext.FTPProtocolName:
                     return new FtpConnection(this, listener, socket, true, logTag);
+                case ConnectionContext.FTPSProtocolName:
+                    return new ImplicitSslConnection(this, listener, socket, true, logTag);
                 default:
                     throw new ServerException("No connection for protocol {0}", listener.Protocol);
             }
