@@ -9,6 +9,8 @@ using EnterpriseDT.Util.Debug;
 using FtpConfiguration;
 using FtpServer.Connections;
 using FtpServer.ImplicitSsl;
+using SftpConfiguration;
+using SftpServer;
 using ListenerManagement;
 using Transports;
 using UserStores;
@@ -28,6 +30,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
         private Server server;
         private SiteConfigBase configuration;
         private SiteSettings ftpConfiguration;
+        private SshServerConfiguration sftpConfiguration;
         private SiteMonitor monitor = new SiteMonitor();
         private AutoBanner autoBanner;
         private SiteIPFilter ipFilter;
@@ -40,6 +43,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
             this.server = server;
             this.configuration = new SiteConfigBase(siteRow);
             this.ftpConfiguration = new SiteSettings(siteRow);
+            this.sftpConfiguration = new SshServerConfiguration(siteRow);
             this.autoBanner = new AutoBanner(siteRow);
             this.ipFilter = new SiteIPFilter(siteRow);
             this.fileSystem = new VirtualFileSystem(server.Config, this);
@@ -84,6 +88,14 @@ namespace EnterpriseDT.Net.FtpServer.Core
         /// <summary>
         /// The site's counters of logins and transfers.
         /// </summary>
+        /// <summary>
+        /// The site's SSH settings (SFTP, SCP, shell and forwarding).
+        /// </summary>
+        internal SshServerConfiguration SFTPConfiguration
+        {
+            get { return sftpConfiguration; }
+        }
+
         internal SiteMonitor GetMonitor()
         {
             return monitor;
@@ -175,6 +187,8 @@ namespace EnterpriseDT.Net.FtpServer.Core
             IPAddress[] ftpAddresses = ParseAddresses(serverSiteRow != null && !serverSiteRow.IsFTPInterfacesNull() ? serverSiteRow.GetFTPInterfaces() : null);
             AddListeners(siteRow.FTPEnabled || siteRow.FTPSEnabled, ConnectionContext.FTPProtocolName, ftpAddresses, siteRow.PortFTP);
             AddListeners(siteRow.FTPSImplicitEnabled, ConnectionContext.FTPSProtocolName, ftpAddresses, siteRow.PortFTPSImplicit);
+            IPAddress[] sftpAddresses = ParseAddresses(serverSiteRow != null ? serverSiteRow.GetSFTPInterfaces() : null);
+            AddListeners(siteRow.SFTPEnabled || siteRow.SCPEnabled, ConnectionContext.SFTPProtocolName, sftpAddresses, siteRow.PortSFTP);
             listeners.StartListeners();
             int listening = 0;
             foreach (Listener listener in listeners)
@@ -265,6 +279,8 @@ namespace EnterpriseDT.Net.FtpServer.Core
                     return new FtpConnection(this, listener, socket, true, logTag);
                 case ConnectionContext.FTPSProtocolName:
                     return new ImplicitSslConnection(this, listener, socket, true, logTag);
+                case ConnectionContext.SFTPProtocolName:
+                    return new SftpConnection(this, listener, socket, true, logTag);
                 default:
                     throw new ServerException("No connection for protocol {0}", listener.Protocol);
             }
