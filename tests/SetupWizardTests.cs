@@ -100,7 +100,7 @@ namespace Tests
     }
 
     [Fact]
-    public void NewConfigurationHasTheAdminPasswordPortEditionKeysAndCertificatesAndTheServerStartsFromIt()
+    public void NewConfigurationHasTheAdminPasswordPortEditionKeysAndCertificatesAndTheAdminLogsInToTheServer()
     {
       string dir = NewFolder();
       string database = Path.Combine(dir, "config.db");
@@ -148,8 +148,13 @@ namespace Tests
           command.ExecuteNonQuery();
         }
       }
-      string log = ServerTests.RunConsole(database, port, () => { });
-      Assert.Contains("Listening: FTP on 0.0.0.0:" + port + " (Admin)", log);
+      ServerTests.RunConsole(database, port, () =>
+      {
+        using (var ftp = new FtpTestClient(port))
+          Assert.Equal(230, ftp.Login("admin", "first-secret"));
+        using (var ftp = new FtpTestClient(port))
+          Assert.Equal(530, ftp.Login("admin", "admin"));
+      });
     }
 
     [Fact]
