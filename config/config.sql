@@ -386,3 +386,8 @@ INSERT INTO [Message] ([MessageID]) VALUES ('Status');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Status', 'en', '{0}status:{1}End of status');
 INSERT INTO [Message] ([MessageID]) VALUES ('GuestPasswordRequired');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('GuestPasswordRequired', 'en', 'Guest login ok, send your password');
+
+-- SSH: the test user may forward TCP connections (ssh -L). Forwarding needs the Standard edition
+-- or higher; the configuration is at the edition the setup wizard selects first, Professional.
+UPDATE [Version] SET [Edition] = 2;
+UPDATE [User] SET [SSHForwardingEnabled] = 1 WHERE [UserName] = 'test';

@@ -1,13 +1,344 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using EnterpriseDT.Net.Ssh.Tallelio.PKI;
+using EnterpriseDT.Net.Ssh.Tallelio.SSHC;
 using Xunit;
 
 namespace Tests
 {
-  public class SshServerTests
+  /// <summary>
+  /// The console server from the shipped configuration with its Default Site's SFTP port on a
+  /// free port and an RSA key (made by ssh-keygen) given to the test user; OpenSSH's clients
+  /// are run against it as a user runs them.
+  /// </summary>
+  public class SshServerFixture : FtpServerFixture
   {
+    public int SftpPort;
+    public string KeyFile;
+
+    public SshServerFixture() : this(ServerTests.FreePort(), NewUserKey()) { }
+
+    private SshServerFixture(int sftpPort, string keyFile)
+      : base(string.Format("UPDATE [Site] SET PortSFTP={0} WHERE [Name]='Default Site'; UPDATE [User] SET SSHPublicKeyRSA='{1}' WHERE UserName='test';",
+          sftpPort, File.ReadAllText(keyFile + ".pub").Trim()))
+    {
+      SftpPort = sftpPort;
+      KeyFile = keyFile;
+    }
+
+    private static string NewUserKey()
+    {
+      string dir = Path.Combine(Path.GetTempPath(), "edt-ssh-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(dir);
+      string key = Path.Combine(dir, "id_rsa");
+      Assert.Equal(0, SshServerTests.Run("ssh-keygen", "-q -t rsa -b 2048 -N \"\" -f \"" + key + "\"", null, null).Item1);
+      return key;
+    }
+  }
+
+  public class SshServerTests : IClassFixture<SshServerFixture>
+  {
+    /// <summary>
+    /// What OpenSSH needs for the algorithms the server offers (SHA-1 key exchange, ssh-rsa host
+    /// keys and signatures, CBC ciphers).
+    /// </summary>
+    private const string Options = "-o StrictHostKeyChecking=no -o UserKnownHostsFile=/dev/null -o LogLevel=ERROR " +
+      "-o KexAlgorithms=+diffie-hellman-group14-sha1 -o HostKeyAlgorithms=+ssh-rsa -o Ciphers=+aes128-cbc " +
+      "-o PubkeyAcceptedAlgorithms=+ssh-rsa";
+
+    private SshServerFixture server;
+
+    public SshServerTests(SshServerFixture server)
+    {
+      this.server = server;
+    }
+
+    /// <summary>
+    /// Runs a program with its input; returns its exit code and everything it wrote.
+    /// </summary>
+    internal static Tuple<int, string> Run(string program, string arguments, string input, string workingDirectory)
+    {
+      var info = new ProcessStartInfo(program, arguments)
+      {
+        UseShellExecute = false,
+        RedirectStandardInput = true,
+        RedirectStandardOutput = true,
+        RedirectStandardError = true,
+        WorkingDirectory = workingDirectory ?? Path.GetTempPath()
+      };
+      var output = new StringBuilder();
+      using (Process process = Process.Start(info))
+      {
+        process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+        process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+        process.BeginOutputReadLine();
+        process.BeginErrorReadLine();
+        if (input != null)
+          process.StandardInput.Write(input);
+        process.StandardInput.Close();
+        if (!process.WaitForExit(60000))
+          process.Kill();
+        process.WaitForExit();
+        lock (output)
+          return Tuple.Create(process.ExitCode, output.ToString());
+      }
+    }
+
+    /// <summary>
+    /// Runs an OpenSSH client as the test user, logging in with a password (sshpass).
+    /// </summary>
+    private Tuple<int, string> WithPassword(string password, string client, string arguments, string input, string dir)
+    {
+      return Run("sshpass", "-p " + password + " " + client + " " + Options + " " + arguments, input, dir);
+    }
+
+    private string LocalDir()
+    {
+      string dir = Path.Combine(Path.GetTempPath(), "edt-ssh-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(dir);
+      return dir;
+    }
+
+    private static byte[] RandomBytes(int length)
+    {
+      var data = new byte[length];
+      new Random(length).NextBytes(data);
+      return data;
+    }
+
+    [Fact]
+    public void SftpTransfersAndManagesFilesWithAPassword()
+    {
+      string dir = LocalDir();
+      byte[] content = RandomBytes(300000);
+      File.WriteAllBytes(Path.Combine(dir, "up.bin"), content);
+      var result = WithPassword("test", "sftp", "-P " + server.SftpPort + " test@127.0.0.1",
+        "put up.bin\nget up.bin down.bin\nmkdir folder\nrename up.bin folder/moved.bin\nchmod 600 folder/moved.bin\nls -l folder\n" +
+        "rm folder/moved.bin\nrmdir folder\nrealpath .\nls\n", dir);
+      Assert.True(result.Item1 == 0, result.Item2 + server.Log);
+      Assert.Equal(content, File.ReadAllBytes(Path.Combine(dir, "down.bin")));
+      Assert.Contains("moved.bin", result.Item2);
+      Assert.Contains("/Home/test", result.Item2);
+      Assert.False(Directory.Exists(Path.Combine(server.UserDir, "folder")));
+      Assert.False(File.Exists(Path.Combine(server.UserDir, "up.bin")));
+    }
+
+    [Fact]
+    public void SftpLogsInWithTheUsersPublicKey()
+    {
+      File.WriteAllText(Path.Combine(server.UserDir, "key.txt"), "key");
+      var result = Run("sftp", Options + " -o BatchMode=yes -i \"" + server.KeyFile + "\" -b - -P " + server.SftpPort + " test@127.0.0.1",
+        "ls\n", null);
+      Assert.True(result.Item1 == 0, result.Item2 + server.Log);
+      Assert.Contains("key.txt", result.Item2);
+    }
+
+    [Fact]
+    public void AWrongPasswordIsRefused()
+    {
+      var result = WithPassword("wrong", "sftp", "-P " + server.SftpPort + " test@127.0.0.1", "ls\n", null);
+      Assert.NotEqual(0, result.Item1);
+      Assert.Contains("Permission denied", result.Item2);
+      for (int i = 0; i < 100 && !server.Log.Contains("User test failed to authenticate"); i++)
+        Thread.Sleep(100);
+      Assert.Contains("User test failed to authenticate", server.Log);
+    }
+
+    [Fact]
+    public void ScpCopiesFilesUpAndDownBeyondTheChannelWindow()
+    {
+      string dir = LocalDir();
+      byte[] content = RandomBytes(3 * 1024 * 1024);
+      File.WriteAllBytes(Path.Combine(dir, "big.bin"), content);
+      File.WriteAllText(Path.Combine(dir, "scp-small.txt"), "small");
+      var up = WithPassword("test", "scp", "-O -P " + server.SftpPort + " big.bin scp-small.txt test@127.0.0.1:", null, dir);
+      Assert.True(up.Item1 == 0, up.Item2 + server.Log);
+      Assert.Equal(content, File.ReadAllBytes(Path.Combine(server.UserDir, "big.bin")));
+      var down = WithPassword("test", "scp", "-O -P " + server.SftpPort + " test@127.0.0.1:big.bin copy.bin", null, dir);
+      Assert.True(down.Item1 == 0, down.Item2 + server.Log);
+      Assert.Equal(content, File.ReadAllBytes(Path.Combine(dir, "copy.bin")));
+      Directory.CreateDirectory(Path.Combine(dir, "matched"));
+      var wildcard = WithPassword("test", "scp", "-O -P " + server.SftpPort + " \"test@127.0.0.1:scp-s*.t?t\" matched", null, dir);
+      Assert.True(wildcard.Item1 == 0, wildcard.Item2 + server.Log);
+      Assert.Equal(new[] { "scp-small.txt" }, Array.ConvertAll(Directory.GetFiles(Path.Combine(dir, "matched")), Path.GetFileName));
+    }
+
+    [Fact]
+    public void TheShellRunsItsCommands()
+    {
+      File.WriteAllText(Path.Combine(server.UserDir, "shell.txt"), "shell");
+      string script = "pwd\nmkdir sub\ncd sub\npwd\ncp ../shell.txt copy.txt\nmv copy.txt moved.txt\nls\nrm moved.txt\ncd ..\nrm sub\n" +
+        "quota\nhelp\nnosuch\nexit\n";
+      var result = WithPassword("test", "ssh", "-tt -p " + server.SftpPort + " test@127.0.0.1", script, null);
+      Assert.True(result.Item1 == 0, result.Item2 + server.Log);
+      string output = result.Item2;
+      Assert.Contains("test@", output);
+      Assert.Contains("/Home/test/sub", output);
+      Assert.Contains("moved.txt", output);
+      Assert.Contains("No quota for this user", output);
+      Assert.Contains("passwd\tchange user password", output);
+      Assert.Contains("nosuch: command not found", output);
+      Assert.False(Directory.Exists(Path.Combine(server.UserDir, "sub")));
+      var exec = WithPassword("test", "ssh", "-p " + server.SftpPort + " test@127.0.0.1 pwd", null, null);
+      Assert.True(exec.Item1 == 0, exec.Item2);
+      Assert.StartsWith("/Home/test", exec.Item2);
+    }
+
+    [Fact]
+    public void LocalForwardingReachesAListenerOnThisMachine()
+    {
+      var target = new TcpListener(IPAddress.Loopback, 0);
+      target.Start();
+      int targetPort = ((IPEndPoint)target.LocalEndpoint).Port;
+      int localPort = ServerTests.FreePort();
+      var served = new Thread(() =>
+      {
+        using (TcpClient client = target.AcceptTcpClient())
+        {
+          NetworkStream stream = client.GetStream();
+          var buffer = new byte[64];
+          int count = stream.Read(buffer, 0, buffer.Length);
+          byte[] reply = Encoding.ASCII.GetBytes("echo:" + Encoding.ASCII.GetString(buffer, 0, count));
+          stream.Write(reply, 0, reply.Length);
+        }
+      });
+      served.Start();
+      var info = new ProcessStartInfo("sshpass", "-p test ssh " + Options + " -N -L 127.0.0.1:" + localPort + ":127.0.0.1:" + targetPort +
+        " -p " + server.SftpPort + " test@127.0.0.1") { UseShellExecute = false };
+      using (Process ssh = Process.Start(info))
+      {
+        try
+        {
+          string answer = null;
+          for (int i = 0; i < 100 && answer == null; i++)
+          {
+            try
+            {
+              using (var client = new TcpClient("127.0.0.1", localPort))
+              {
+                NetworkStream stream = client.GetStream();
+                stream.Write(Encoding.ASCII.GetBytes("ping"), 0, 4);
+                answer = new StreamReader(stream).ReadToEnd();
+              }
+            }
+            catch (SocketException)
+            {
+              Thread.Sleep(100);
+            }
+          }
+          Assert.Equal("echo:ping", answer);
+        }
+        finally
+        {
+          ssh.Kill();
+          target.Stop();
+        }
+      }
+    }
+
+    private static byte[] Packet(Action<SshDataWriter> write)
+    {
+      var body = new SshDataWriter();
+      write(body);
+      var packet = new SshDataWriter();
+      packet.WriteString(body.ToByteArray());
+      return packet.ToByteArray();
+    }
+
+    [Fact]
+    public void SftpRequestsDecodeAndRepliesEncodeAsVersion3Says()
+    {
+      byte[] open = Packet(w =>
+      {
+        w.WriteByte(3);
+        w.WriteInt32(42);
+        w.WriteString(Encoding.UTF8.GetBytes("/Home/t\u00e9st.txt"));
+        w.WriteInt32(0x1A);
+        w.WriteInt32(0x1 | 0x4 | 0x8);
+        w.WriteInt64(1234);
+        w.WriteInt32(0x1A4);
+        w.WriteInt32(100);
+        w.WriteInt32(200);
+      });
+      var frames = new System.Collections.Generic.List<EnterpriseDT.Net.Ftp.Ssh.SFTPMessage>();
+      var window = new Transport.Channels.ChannelWindow(new Sink(frames));
+      byte[] twice = new byte[open.Length * 2];
+      Buffer.BlockCopy(open, 0, twice, 0, open.Length);
+      Buffer.BlockCopy(open, 0, twice, open.Length, open.Length);
+      window.OnData(twice, 0, 3);
+      window.OnData(twice, 3, open.Length);
+      Assert.Single(frames);
+      window.OnData(twice, open.Length + 3, open.Length - 3);
+      Assert.Equal(2, frames.Count);
+      var request = Assert.IsType<SftpServerMessages.OpenFileRequest>(frames[1]);
+      Assert.Equal(42, request.GetRequestId());
+      Assert.Equal("/Home/t\u00e9st.txt", request.Path);
+      Assert.Equal(0x1A, request.GetFlags());
+
+      byte[] setstat = Packet(w =>
+      {
+        w.WriteByte(9);
+        w.WriteInt32(7);
+        w.WriteString("a");
+        w.WriteInt32(0x4 | 0x8);
+        w.WriteInt32(0x81ED);
+        w.WriteInt32(0);
+        w.WriteInt32(86400);
+      });
+      var set = (QOQPMJHZdgAJJIhLWcY.SetStatRequest)SftpServerMessages.SftpServerMessageFactory.Create(setstat, 4, setstat.Length - 4);
+      Assert.True(set.GetAttributes().HasPermissions());
+      Assert.Equal(new DateTime(1970, 1, 2, 0, 0, 0, DateTimeKind.Utc), set.GetAttributes().GetModifyDate());
+      Assert.Equal("-rwxr-xr-x", set.GetAttributes().GetPermissionString());
+
+      var status = new SftpServerMessages.SshFxpStatus(7, 2, "no such file", Encoding.UTF8);
+      Assert.Equal(new byte[] { 0, 0, 0, 9, 101, 0, 0, 0, 7, 0, 0, 0, 2 }, status.ToByteArray(2));
+      var reader = new SSHDataReader(status.ToByteArray(3));
+      Assert.Equal(reader.Rest - 4, reader.ReadInt32());
+      Assert.Equal(101, reader.ReadByte());
+      Assert.Equal(7, reader.ReadInt32());
+      Assert.Equal(2, reader.ReadInt32());
+      Assert.Equal("no such file", Encoding.UTF8.GetString(reader.ReadString()));
+
+      var attributes = new Sftp.Attributes.SftpFileAttributes();
+      attributes.SetDirectory(true);
+      attributes.SetPermissionString("rwxr-x---");
+      attributes.Size = 0;
+      attributes.User = "test";
+      string line = new SftpServerMessages.NameEntry("docs", attributes, null).ToString();
+      Assert.StartsWith("drwxr-x--- 1 test", line);
+      Assert.EndsWith(" docs", line);
+    }
+
+    private class Sink : Transport.Channels.IChannelEventSink
+    {
+      private System.Collections.Generic.List<EnterpriseDT.Net.Ftp.Ssh.SFTPMessage> received;
+
+      public Sink(System.Collections.Generic.List<EnterpriseDT.Net.Ftp.Ssh.SFTPMessage> received)
+      {
+        this.received = received;
+      }
+
+      public EnterpriseDT.Net.Ftp.Ssh.SFTPMessage ParseMessage(byte[] payload)
+      {
+        return SftpServerMessages.SftpServerMessageFactory.Create(payload);
+      }
+
+      public EnterpriseDT.Net.Ftp.Ssh.SFTPMessage ParseMessage(byte[] buffer, int start, int length)
+      {
+        return SftpServerMessages.SftpServerMessageFactory.Create(buffer, start, length);
+      }
+
+      public void DispatchMessage(EnterpriseDT.Net.Ftp.Ssh.SFTPMessage message)
+      {
+        received.Add(message);
+      }
+    }
+
     [Fact]
     public void GeneratedHostKeysSignAfterAPemRoundTripWithTheSitePassphrase()
     {
