@@ -186,7 +186,7 @@ namespace Tests
       Assert.False(Directory.Exists(Path.Combine(server.UserDir, "sub")));
       var exec = WithPassword("test", "ssh", "-p " + server.SftpPort + " test@127.0.0.1 pwd", null, null);
       Assert.True(exec.Item1 == 0, exec.Item2);
-      Assert.StartsWith("/Home/test", exec.Item2);
+      Assert.StartsWith("/Home/test", exec.Item2.TrimStart());
     }
 
     [Fact]
