@@ -51,6 +51,7 @@ namespace PlugInHosts
         private Dictionary<string, object> tags = new Dictionary<string, object>();
         private SessionToken sessionToken;
         private object sessionLock = new object();
+        private object quotaLock = new object();
         private Dictionary<string, IPlugIn> plugIns = new Dictionary<string, IPlugIn>();
 
         internal IUserSession(Site site, ConnectionBase connection)
@@ -685,7 +686,7 @@ namespace PlugInHosts
         /// </summary>
         internal long CurrentDiskUsage()
         {
-            lock (sessionLock)
+            lock (quotaLock)
             {
                 if (quotaUsed < 0)
                     quotaUsed = GetFolderSize(HomeDirectory);
@@ -695,7 +696,7 @@ namespace PlugInHosts
 
         internal void ChangeQuota(long delta)
         {
-            lock (sessionLock)
+            lock (quotaLock)
             {
                 quotaUsed = CurrentDiskUsage() + delta;
             }
@@ -707,7 +708,7 @@ namespace PlugInHosts
         /// </summary>
         internal void ReserveQuota(long bytes)
         {
-            lock (sessionLock)
+            lock (quotaLock)
             {
                 long excess = CurrentDiskUsage() + bytes - QuotaStorage;
                 if (excess > 0)
