@@ -17,7 +17,7 @@ namespace HttpSettings
 	/// HTTP and HTTPS settings for one site, read from the site's configuration row; most members
 	/// read straight through to ServerSettings.
 	/// </summary>
-	class HttpConfiguration: SiteConfigBase
+	class HttpConfiguration: FtpConfiguration.SiteConfigBase
 	{
 		Logger log;
 		
@@ -111,6 +111,14 @@ namespace HttpSettings
 			if (this.ServerSettings.IsAnonymousMaxConnectionsNull())
 				return 0;
 			return this.ServerSettings.AnonymousMaxConnections;
+		}
+
+		/// <summary>
+		/// True if the product's name and version are kept from clients.
+		/// </summary>
+		public bool HideProductVersion
+		{
+			get { return this.ServerSettings.HideProductVersion; }
 		}
 
 		/// <summary>
@@ -344,14 +352,14 @@ Index of %FolderPath%</title>
 			ConfigDataSet.PlugInRow plugInRow = webAppRow.WebAppRow.PlugInRow;
 			string extensionClassName = plugInRow.Name;
 			// NOTE: make sure that no two threads are accessing the session's plug-ins at the same time:
-			lock (transferContext.UserSession.GetSyncRoot())
+			lock (transferContext.UserSession.GetPlugInLock())
 			{
 				// Extensions are cached per session by plug-in name, so a later request to the
 				// same web-app reuses this instance.
 				IPlugIn mappedExtension = transferContext.UserSession.GetPlugIn (extensionClassName);
 				if (mappedExtension == null)
 				{
-					mappedExtension = transferContext.UserSession.Site.Server.PlugInManager.GetPlugIn (transferContext, extensionClassName, false);
+					mappedExtension = transferContext.UserSession.Site.Server.PlugInManager.CreatePlugIn (transferContext, extensionClassName, false);
 					// The plug-in is added to the session before the type check, so a wrong type
 					// still stays cached; a later request then fails on the cast below.
 					transferContext.UserSession.AddPlugIn (extensionClassName, mappedExtension);
@@ -359,7 +367,7 @@ Index of %FolderPath%</title>
 						throw new InvalidCastException ("Class defined for extension " + extensionClassName + 
 							" does not extend " + typeof (WebAppExtension).Name);
 					// Set site-extension:
-					((WebAppExtension)mappedExtension).SetWebApp (webAppRow);
+					((WebAppExtension)mappedExtension).SetSiteWebAppRow (webAppRow);
 				}
 				return (WebAppExtension)mappedExtension;
 			}

@@ -104,7 +104,7 @@ namespace App.Web.FileHandling
             {
                 // Maps the request URI to a path in the virtual file system under this web-app's
                 // base path.
-                string virtPath = GetVirtualPath(request.GetUri());
+                string virtPath = GetLocalPath(request.GetUri());
 
                 // Everything that touches the file system runs under the user's identity, so the
                 // file system applies that user's permissions.
@@ -143,7 +143,7 @@ namespace App.Web.FileHandling
 
                     // The web-app runs only if nothing has handled the response yet; it may set
                     // DownloadFile, a stream, a redirect or a different session.
-                    if (!context.GetWebAppResponse().IsHandled())
+                    if (!context.GetWebAppResponse().HasContent())
                     {
                         context.WebApp.Process(req, context.GetWebAppResponse());
                     }
@@ -158,19 +158,20 @@ namespace App.Web.FileHandling
                         {
                             // The directory is resolved inside the loop, once for each candidate
                             // name.
-                            var file = context.UserSession.GetTransport().GetDirectory(context.UserSession, context.GetWebAppResponse().DownloadFile);
-                            var indexFile = file.GetChild(context.UserSession, index);
+                            var file = context.UserSession.GetTransport().GetFile(context.UserSession, context.GetWebAppResponse().DownloadFile);
+                            var indexFile = file.NewChild(context.UserSession, index);
 
                             if (indexFile.Exists(context.UserSession))
                             {
-                                context.GetWebAppResponse().DownloadFile = indexFile.GetPath();
+                                context.GetWebAppResponse().DownloadFile = indexFile.GetFullPath();
                                 context.GetWebAppResponse().ContentType = Constants.MIME_TYPES["html"];
-                                log.Debug("Using index file " + indexFile.GetPath());
+                                log.Debug("Using index file " + indexFile.GetFullPath());
                                 break;
                             }
                         }
                     }
 
+#if SCRIPTING
                     // Forced downloads skip script execution so that the file's source is sent
                     // rather than its output.
                     if (!context.GetWebAppResponse().ForceDownload)
@@ -185,6 +186,7 @@ namespace App.Web.FileHandling
                             context.JavascriptProcessor.ExecuteScript(req, context.GetWebAppResponse(), srcFile);
                         }
                     }
+#endif
 
                     // A redirect set by the web-app or a script takes precedence over every other
                     // kind of response.
@@ -195,7 +197,7 @@ namespace App.Web.FileHandling
                         return true;
                     }
 
-                    fileStr = context.GetWebAppResponse().GetStream();
+                    fileStr = context.GetWebAppResponse().GetBodyStream();
 
                     SessionContracts.ISessionContext session = context.UserSession;
 
@@ -205,8 +207,8 @@ namespace App.Web.FileHandling
                     // close callback are used instead of the file's.
                     if (fileStr != null)
                     {
-                        lastModified = context.GetWebAppResponse().GetLastModified();
-                        responseLength = context.GetWebAppResponse().GetContentLength();
+                        lastModified = context.GetWebAppResponse().GetLastWriteTime();
+                        responseLength = context.GetWebAppResponse().GetLength();
                         response.SetContentType(context.GetWebAppResponse().ContentType);
                         bi = context.GetWebAppResponse().StreamCloseCallback;
                     }
@@ -216,10 +218,10 @@ namespace App.Web.FileHandling
 
                         // The web-app may supply another session so that the file is resolved with
                         // that session's rights.
-                        if (context.GetWebAppResponse().GetSession() != null)
-                            session = context.GetWebAppResponse().GetSession();
+                        if (context.GetWebAppResponse().GetResponseHandler() != null)
+                            session = context.GetWebAppResponse().GetResponseHandler();
 
-                        responseLength = context.GetWebAppResponse().GetContentLength();
+                        responseLength = context.GetWebAppResponse().GetLength();
 
                         if (context.GetWebAppResponse().ContentType != null)
                             response.SetContentType(context.GetWebAppResponse().ContentType);
@@ -258,24 +260,24 @@ namespace App.Web.FileHandling
                     }
                     else
                     {
-                        bt.fileToDownload = session.ResolveDirectory(virtPath, false);
+                        bt.fileToDownload = session.GetTransport().GetFile(session, virtPath);
 
                         if (forceDownload)
                         {
-                            string delimiters = bt.fileToDownload.GetDelimiters(session);
+                            string delimiters = Directories2.VirtualFile.Separator;
 
                             // The leaf name is cut at one separator character, so a file system
                             // with a multi-character delimiter cannot be used for attachments.
                             if (delimiters.Length != 1)
                                 throw new NotSupportedException("Delimiters must be a single character");
 
-                            string leafName = name ?? PathUtil.GetFileName(delimiters[0], bt.fileToDownload.GetAbsolutePath(session));
+                            string leafName = name ?? PathUtil.GetFileName(delimiters[0], bt.fileToDownload.GetFullPath());
                             response.SetAttachment(leafName, session.Site.HTTPConfiguration.GetMimeType(PathUtil.GetExtension(virtPath)));
                         }
 
                         bool virtReportsExists = false;
 
-                        if (bt.fileToDownload.IsDirectory(session))
+                        if (bt.fileToDownload.DirectoryExists(session))
                         {
                             // A directory URL without a trailing slash is redirected so that
                             // relative links in the listing or index page resolve inside the
@@ -320,19 +322,19 @@ namespace App.Web.FileHandling
                         }
                         else
                         {
-                            lastModified = bt.fileToDownload.GetLastWriteTime(session);
+                            lastModified = bt.fileToDownload.GetModifiedTime(session);
 
                             // A length given by the web-app is kept; otherwise the file's length
                             // is used, or -1 when the file system reports none.
                             if (responseLength < 0)
-                                responseLength = bt.fileToDownload.HasLength(session) ? bt.fileToDownload.GetLength(session) : -1;
+                                responseLength = bt.fileToDownload.Length(session);
 
                             // The close callback defaults to notifying the file of the download's
                             // end with the byte count actually sent.
                             if (bi == null)
                                 bi = bt.OnStreamClosed;
 
-                            fileStr = bt.fileToDownload.OpenRead(session);
+                            fileStr = bt.fileToDownload.GetReadStream(session);
                         }
                     }
 
@@ -358,7 +360,7 @@ namespace App.Web.FileHandling
 
                     // The length is sent as computed above, including -1 when it is unknown.
                     response.SetContentLength(responseLength);
-                    response.AddHeaders(context.UserSession.Site.HTTPConfiguration.GetCustomHeaders());
+                    response.AddHeaders(context.UserSession.Site.HTTPConfiguration.GetHttpHeaders());
 
                     if (response.GetStatusCode() != HttpStatusCode.NotModified)
                     {
@@ -472,15 +474,15 @@ namespace App.Web.FileHandling
 
             // When the file manager is enabled and this user may use it, the user is redirected to
             // it instead of getting a listing.
-            if (session.Site.HTTPConfiguration.IsFileManagerEnabled() && session.Site.HTTPConfiguration.IsFileManagerAllowed(session.User))
+            if (session.Site.HTTPConfiguration.IsFileManagerEnabled() && session.Site.HTTPConfiguration.CanUserAccessFileManager(session.User))
             {
                 log.Debug("Redirecting to FileManager");
-                response.Redirect(session.Site.HTTPConfiguration.GetFileManagerUrl());
+                response.Redirect(session.Site.HTTPConfiguration.ExtensionFolderPath);
                 return;
             }
 
             // Serve listing
-            log.Debug("Listing " + dir.GetPath());
+            log.Debug("Listing " + dir.GetFullPath());
 
             string str = GenerateListing(session, request.GetUri().AbsolutePath, dir);
 
@@ -490,7 +492,7 @@ namespace App.Web.FileHandling
             response.SetContentLength(bytes.Length);
             response.SetContentType("text/html");
 
-            response.AddHeaders(session.Site.HTTPConfiguration.GetCustomHeaders());
+            response.AddHeaders(session.Site.HTTPConfiguration.GetHttpHeaders());
             response.Write(bytes, 0, bytes.Length);
             // Listing bytes are added to BytesDownloaded, but FilesDownloaded is not incremented.
             session.Site.GetMonitor().Add(MonitorCounter.BytesDownloaded, MonitorProtocol.HTTP, bytes.Length);
@@ -504,7 +506,7 @@ namespace App.Web.FileHandling
         {
             var templ = session.GetTransport().GetListingTemplate();
 
-            var vFiles = dir.ListFiles(session, null);
+            var vFiles = dir.GetFileInfos(session, null);
 
             // Folder names get "/" before sorting, so the trailing slash is part of the name being
             // compared.
@@ -534,7 +536,7 @@ namespace App.Web.FileHandling
             // rendered as 5.
             templ.SetValue("%TimeZoneOffset%", TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Hours);
 
-            return templ.RenderCollection(vFiles, session.Site.HTTPConfiguration.GetListingFormat());
+            return templ.RenderCollection(vFiles, session.Site.HTTPConfiguration.GetHtmlListingTemplate());
         }
 
         /// <summary>
@@ -945,7 +947,7 @@ namespace App.Web.FileHandling
             [MethodImpl(MethodImplOptions.NoInlining)]
             public void OnStreamClosed(ISession sess, Stream stream, Exception ex)
             {
-                fileToDownload.OnDownloadClosed(sess, stream, owner.bytesTransferred, ex);
+                fileToDownload.NotifyReadStreamClosed(sess, stream, owner.bytesTransferred, ex);
             }
         }
 

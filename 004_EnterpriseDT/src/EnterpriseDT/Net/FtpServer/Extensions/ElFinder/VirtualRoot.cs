@@ -1,5 +1,4 @@
 using EnterpriseDT.Net.FtpServer.Core;
-using EnterpriseDT.Net.FtpServer.Extensions.ElFinder.Plugin;
 
 namespace EnterpriseDT.Net.FtpServer.Extensions.ElFinder
 {
@@ -71,7 +70,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.ElFinder
 			{
 				return path;
 			}
-			return VirtualFile.CombinePaths(this._rootDirectory.GetFullPath(), path);
+			return VirtualFile.Combine(this._rootDirectory.GetFullPath(), path);
 		}
 	}
 }
