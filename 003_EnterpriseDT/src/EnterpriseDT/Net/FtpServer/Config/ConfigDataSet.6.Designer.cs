@@ -6084,6 +6084,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 this.columnRedirectPassiveIPSecureOnly.DefaultValue = ((bool)(false));
                 this.columnArchiveNavEnabled.AllowDBNull = false;
                 this.columnArchiveNavEnabled.DefaultValue = ((bool)(false));
+                this.InitClassHttp();
                 InitClassSsh();
             }
         }
@@ -6444,6 +6445,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
             this.Relations.Add(this.relationNode_Node);
             this.relationSite_DefaultHomeDir = new global::System.Data.DataRelation("Site_DefaultHomeDir", new global::System.Data.DataColumn[] {this.tableNode.NodeIDColumn}, new global::System.Data.DataColumn[] {this.tableSite.DefaultHomeDirIDColumn}, false);
             this.Relations.Add(this.relationSite_DefaultHomeDir);
+            this.InitClassHttp();
         }
         internal void InitVarsMain(bool initTable) {
             this.tableChangeSet = ((ChangeSetDataTable)(base.Tables["ChangeSet"]));
@@ -6454,6 +6456,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
             this.relationChangeSet_Membership = this.Relations["ChangeSet_Membership"];
             this.relationNode_Node = this.Relations["Node_Node"];
             this.relationSite_DefaultHomeDir = this.Relations["Site_DefaultHomeDir"];
+            this.InitVarsHttp();
         }
         private ChangeSetDataTable tableChangeSet;
         [global::System.ComponentModel.Browsable(false)]

@@ -8,6 +8,9 @@ using EnterpriseDT.Net.FtpServer.Config;
 using EnterpriseDT.Util.Debug;
 using FtpConfiguration;
 using FtpServer.Connections;
+using Http.Connections;
+using HttpSettings;
+using SessionStorage;
 using SftpConfiguration;
 using SftpServer;
 using ListenerManagement;
@@ -34,6 +37,9 @@ namespace EnterpriseDT.Net.FtpServer.Core
         private AutoBanner autoBanner;
         private SiteIPFilter ipFilter;
         private ListenerManager listeners = new ListenerManager();
+        private HttpConfiguration httpConfiguration;
+        private MemorySessionStore httpSessionManager;
+        private Dictionary<string, Queue<DateTime>> apiCalls = new Dictionary<string, Queue<DateTime>>();
         private VirtualFileSystem fileSystem;
 
         internal Site(ConfigDataSet.SiteRow siteRow, Server server)
@@ -45,6 +51,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
             this.sftpConfiguration = new SshServerConfiguration(siteRow);
             this.autoBanner = new AutoBanner(siteRow);
             this.ipFilter = new SiteIPFilter(siteRow);
+            this.httpConfiguration = new HttpConfiguration(siteRow);
             this.fileSystem = new VirtualFileSystem(server.Config, this);
         }
 
@@ -159,6 +166,39 @@ namespace EnterpriseDT.Net.FtpServer.Core
         }
 
         /// <summary>
+        /// The site's HTTP and HTTPS settings.
+        /// </summary>
+        internal HttpConfiguration HTTPConfiguration
+        {
+            get { return httpConfiguration; }
+        }
+
+        /// <summary>
+        /// The HTTP sessions of the site's browsers, kept by their cookie while the site runs.
+        /// </summary>
+        internal MemorySessionStore HttpSessionManager
+        {
+            get { return httpSessionManager; }
+        }
+
+        /// <summary>
+        /// The number of open HTTP connections.
+        /// </summary>
+        internal int HttpConnectionCount
+        {
+            get
+            {
+                int count = 0;
+                foreach (Listener listener in listeners)
+                {
+                    if (listener.Protocol == ConnectionContext.HTTPProtocolName)
+                        count += listener.GetConnectionCount();
+                }
+                return count;
+            }
+        }
+
+        /// <summary>
         /// The site's virtual file system.
         /// </summary>
         internal VirtualFileSystem FileSystem
@@ -169,6 +209,37 @@ namespace EnterpriseDT.Net.FtpServer.Core
         internal PermissionNameResolver UserManager
         {
             get { return server.UserManager; }
+        }
+
+        /// <summary>
+        /// Counts a call of a web API method (named by its URL and method); throws when the method
+        /// has been called more than maxPerMinute times in the last minute. A limit of zero or
+        /// less sets none.
+        /// </summary>
+        internal void ThrottleAPICall(string name, int maxPerMinute)
+        {
+            if (maxPerMinute <= 0)
+                return;
+            lock (apiCalls)
+            {
+                Queue<DateTime> calls;
+                if (!apiCalls.TryGetValue(name, out calls))
+                    apiCalls[name] = calls = new Queue<DateTime>();
+                DateTime now = DateTime.Now;
+                while (calls.Count > 0 && (now - calls.Peek()).TotalMinutes >= 1)
+                    calls.Dequeue();
+                if (calls.Count >= maxPerMinute)
+                    throw new ServerException("Too many calls of {0}: at most {1} a minute", name, maxPerMinute);
+                calls.Enqueue(now);
+            }
+        }
+
+        /// <summary>
+        /// Whether the host names of clients are looked up and logged.
+        /// </summary>
+        internal bool ResolveHostName
+        {
+            get { return siteRow.ResolveHostName; }
         }
 
         internal ListenerManager GetListeners()
@@ -185,6 +256,9 @@ namespace EnterpriseDT.Net.FtpServer.Core
             ConfigDataSet.ServerSiteRow serverSiteRow = server.Config.ServerSite.FindByServerIDSiteID(server.Config.ServerID, SiteID);
             IPAddress[] ftpAddresses = ParseAddresses(serverSiteRow != null && !serverSiteRow.IsFTPInterfacesNull() ? serverSiteRow.GetFTPInterfaces() : null);
             AddListeners(siteRow.FTPEnabled || siteRow.FTPSEnabled, ConnectionContext.FTPProtocolName, ftpAddresses, siteRow.PortFTP);
+            AddListeners(siteRow.HTTPEnabled, ConnectionContext.HTTPProtocolName, null, siteRow.PortHTTP);
+            if (siteRow.HTTPEnabled && httpSessionManager == null)
+                httpSessionManager = new MemorySessionStore(this);
             IPAddress[] sftpAddresses = ParseAddresses(serverSiteRow != null ? serverSiteRow.GetSFTPInterfaces() : null);
             AddListeners(siteRow.SFTPEnabled || siteRow.SCPEnabled, ConnectionContext.SFTPProtocolName, sftpAddresses, siteRow.PortSFTP);
             listeners.StartListeners();
@@ -215,6 +289,11 @@ namespace EnterpriseDT.Net.FtpServer.Core
         internal void Stop()
         {
             listeners.StopListeners();
+            if (httpSessionManager != null)
+            {
+                httpSessionManager.StopExpiryTimer();
+                httpSessionManager = null;
+            }
             fileSystem.Dispose();
             log.Info("Site {0} stopped", Name);
         }
@@ -275,6 +354,8 @@ namespace EnterpriseDT.Net.FtpServer.Core
             {
                 case ConnectionContext.FTPProtocolName:
                     return new FtpConnection(this, listener, socket, true, logTag);
+                case ConnectionContext.HTTPProtocolName:
+                    return new HttpConnection(this, listener, socket, true, logTag);
                 case ConnectionContext.SFTPProtocolName:
                     return new SftpConnection(this, listener, socket, true, logTag);
                 default:
