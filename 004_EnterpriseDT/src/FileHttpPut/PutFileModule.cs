@@ -49,7 +49,7 @@ namespace FileHttpPut
 
                         try
                             {
-                                string path = GetVirtualPath(request.GetUri());
+                                string path = GetLocalPath(request.GetUri());
                                 log.Info("Putting file {0}",
                                                 path);
                                 // Every file-system call below runs under the session's
@@ -59,22 +59,21 @@ namespace FileHttpPut
                                     {
                                         Stream fileStream = null;
                                         Directories2.VirtualFile file =
-                                            context.UserSession.GetFile(
-                                                path,
-                                                false
+                                            context.UserSession.GetVirtualFile(
+                                                path
                                             );
                                         // Directories are rejected before any status is set or any
                                         // stream is opened, so nothing is created for them.
-                                        if (file.IsDirectory(context.UserSession))
+                                        if (file.DirectoryExists(context.UserSession))
                                             {
                                                 throw new
                                                     EnterpriseDT.Net.FtpServer.Http.BadRequestException(
                                                         "Must upload to a file, not a directory"
                                                     );
                                             }
-                                        // The status has to be chosen before OpenStream runs. With
-                                        // OpenOrCreate the file always exists afterwards, so
-                                        // checking later would always give 200 instead of 201.
+                                        // The status has to be chosen before OpenStream runs. The
+                                        // file always exists afterwards, so checking later would
+                                        // always give 200 instead of 201.
                                         if (file.Exists(context.UserSession))
                                             {
                                                 response.SetStatus(HttpStatusCode.OK);
@@ -84,15 +83,15 @@ namespace FileHttpPut
                                                 response.SetStatus(HttpStatusCode.Created);
                                             }
 
-                                        fileStream = file.OpenStream(
+                                        fileStream = file.GetWriteStream(
                                             context.UserSession,
-                                            EnterpriseDT.Net.FtpServer.FileSystem.VirtualFileMode.OpenOrCreate);
+                                            EnterpriseDT.Net.FtpServer.FileSystem.VirtualFileMode.Create);
                                         BufferedStream inputStream = null;
                                         try
                                             {
                                                 // Site-configured headers are applied to every
                                                 // successful upload.
-                                                response.SetHeaders(context.UserSession.Site.HTTPConfiguration.GetResponseHeaders());
+                                                response.SetHeaders(context.UserSession.Site.HTTPConfiguration.GetHttpHeaders());
                                                 inputStream = new BufferedStream(request.GetInputStream());
                                                 // One buffer is reused for the whole body, so memory
                                                 // use stays at BufferSize however large the upload

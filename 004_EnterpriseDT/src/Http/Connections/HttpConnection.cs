@@ -6,36 +6,32 @@ using System.Net.Sockets;
 using EnterpriseDT.Mentalis.Security.Ssl;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.Http;
-using EnterpriseDT.Net.FtpServer.Http.Authentication;
 using EnterpriseDT.Net.FtpServer.Utility;
 using EnterpriseDT.Util;
 using EnterpriseDT.Util.Debug;
-using Accounts;
 using App.Web.FileHandling;
 using Authenticators;
 using BandwidthControl;
 using BasicAuthentication;
 using BindingTemplates;
-using ConnectionContexts;
+using JsonRpcForms;
 using Connections2;
-using CookieSessions;
+using App.Filters2;
 using FileHttpPut;
 using FileServer.Handlers;
-using FormDecoding;
+using UrlEncodedForms;
 using Http.Handlers;
 using HttpSessions;
 using Processing;
 using RequestPipelines;
 using Requests;
 using Responses2;
-using ResponseFilters;
+using MultipartForms;
 using ServerContexts;
 using ServerCore;
-using SessionFilters;
-using SessionTracking;
+using App.Logout;
 using Sockets2;
 using SocketStreams;
-using SslContexts;
 using StateEvents;
 using Transports;
 using UserSessions;
@@ -105,12 +101,12 @@ namespace Http.Connections
 
             if (secure)
             {
-                sp = new SslContext(site.SSLProtocol,
-                    site.FTPConfiguration.Certificate, ConnectionEnd.Server);
-                sp.CipherSuites = site.HTTPConfiguration.SSLCipherSuites;
+                sp = new SslContext(site.GetServerFactory(),
+                    site.FTPConfiguration.GetFtpsCertificate(), ConnectionEnd.Server);
+                sp.SetCipherSuites(site.HTTPConfiguration.SSLCipherSuites);
                 sp.CheckCertificateRevocation = true;
-                if (site.FTPConfiguration.Certificate.ValidToDate < DateTime.Now)
-                    site.Server.TriggerManager.TriggerSslExpired(site.Name);
+                if (site.FTPConfiguration.GetFtpsCertificate().GetValidUntil() < DateTime.Now)
+                    site.Server.TriggerManager.RaiseCertificateExpired(site.Name);
             }
             else
             {
@@ -120,8 +116,8 @@ namespace Http.Connections
             this.Transport = new SecureSocket(sock, sp,
                 (ILogTag)this.LogTag);
 
-            this.LocalEndPoint = (IPEndPoint)this.Transport.LocalEndPoint;
-            this.RemoteEndPoint = (IPEndPoint)this.Transport.RemoteEndPoint;
+            this.LocalSocketAddress = (IPEndPoint)this.Transport.LocalEndPoint;
+            this.RemoteSocketAddress = (IPEndPoint)this.Transport.RemoteEndPoint;
 
             this.Transport.OnBytesReceived += new SocketTransferEventDelegate(
                 OnBytesReceived);
@@ -134,13 +130,13 @@ namespace Http.Connections
             processorChain.Add(new SessionTrackingHandler());
 
             errorRenderer = new TemplateRenderer();
-            errorRenderer.SectionsEnabled(false);
+            errorRenderer.SectionsEnabled = false;
         }
 
         /// <summary>
         /// Gets the protocol prefix of the connection.
         /// </summary>
-        public override string GetScheme()
+        public override string GetProtocolName()
         {
             if (IsSecure())
                 return "HTTPS";
@@ -153,7 +149,7 @@ namespace Http.Connections
             return Transport.Protocol != SecureProtocol.None;
         }
 
-        internal override bool GetIsClosed()
+        internal override bool IsClosed()
         {
             return disconnected;
         }
@@ -239,9 +235,8 @@ namespace Http.Connections
             return httpCtx;
         }
 
-        internal override void RefreshSession()
+        internal void RefreshSession()
         {
-            base.RefreshSession();
             try
             {
                 Session = GetNewFTPConnection(Site, Transport);
@@ -263,7 +258,7 @@ namespace Http.Connections
                 return;
             this.disconnected = true;
 
-            this.ConnectionManager.RemoveConnection(this);
+            this.Server.RemoveConnection(this);
 
             try
             {
@@ -297,11 +292,11 @@ namespace Http.Connections
         /// <returns>A new session that represents the connection from
         /// which a user accesses the Web Interface.</returns>
         private HttpUserSession GetNewFTPConnection(EnterpriseDT.Net.FtpServer.Core.Site site,
-            ITransport transport)
+            SecureSocket transport)
         {
             HttpUserSession connection = new HttpUserSession(site, this);
-            connection.User = site.UserManager.LoadAnonymousUser(site);
-            connection.SetUserName("anonymous");
+            connection.User = site.UserManager.GetAnonymousUser(site);
+            connection.UserName = "anonymous";
 
             try
             {
@@ -373,11 +368,11 @@ namespace Http.Connections
         }
 
         internal HttpUserSession LoginWithContext(string loginString,
-            string password, UserAccount account)
+            string password, FtpUser account)
         {
             HttpUserSession authContext = null;
             FtpUser user =
-                Site.UserManager.LoadUser(Site, Session, loginString);
+                Site.UserManager.GetUser(Site, Session, loginString);
             if (user == null)
             {
                 logger.Warn("User {0} not found", loginString);
@@ -389,16 +384,16 @@ namespace Http.Connections
                     try
                     {
                         Session.User = user;
-                        Session.SetUserName(loginString);
+                        Session.UserName = loginString;
                         ((HttpUserSession)Session).SetPermissionOverride(account);
-                        Session.SetPassword(password);
+                        Session.Authenticate(password);
                         Session.SetLoggedIn(true);
 
                         authContext = (HttpUserSession)Session;
                     }
                     catch (Exception e)
                     {
-                        Site.Server.TriggerManager.TriggerLoginEmailFailed(Session, e);
+                        Site.Server.TriggerManager.RaiseLogInWithException(Session, e);
                         logger.Warn("Authentication failed for user {0}", e, loginString);
                     }
                 }
@@ -410,23 +405,23 @@ namespace Http.Connections
 
             if (authContext != null)
             {
-                this.Site.MonitorHandler.Increment(
+                this.Site.GetMonitor().Increment(
                     MonitorCounter.Logins, MonitorProtocol.HTTP);
             }
             else
             {
-                this.Site.MonitorHandler.Increment(
+                this.Site.GetMonitor().Increment(
                     MonitorCounter.FailedLogins, MonitorProtocol.HTTP);
 
-                if (IsAutoBanEnabled() &&
-                    this.Site.AutoBanner.BanIfNecessary(
-                        this.RemoteEndPoint.Address))
+                if (this.Site.AutoBanner.IsEnabled() &&
+                    this.Site.AutoBanner.RegisterFailure(
+                        this.RemoteSocketAddress.Address))
                 {
-                    this.Site.MonitorHandler.Increment(
+                    this.Site.GetMonitor().Increment(
                         MonitorCounter.AutoBanBlocks, MonitorProtocol.HTTP);
                     logger.Warn(
                         "IP address {0} banned - disconnecting",
-                        RemoteEndPoint.Address.ToString());
+                        RemoteSocketAddress.Address.ToString());
                     Close();
                     return null;
                 }
@@ -517,7 +512,7 @@ namespace Http.Connections
 
             StreamWriter responseStream = new StreamWriter(stream);
             responseStream.Write(errorRenderer.Render(null,
-                Session.Site.HTTPConfiguration.ErrorPageTemplate));
+                Session.Site.HTTPConfiguration.GetHtmlErrorTemplate()));
             responseStream.Flush();
         }
 
@@ -547,7 +542,7 @@ namespace Http.Connections
                 try
                 {
                     callbackContext.UserSession = (HttpUserSession)Session;
-                    callbackContext.WebApp = Site.HTTPConfiguration.GetWebApp(
+                    callbackContext.WebApp = Site.HTTPConfiguration.GetWebAppExtension(
                         callbackContext, request.Url.AbsolutePath);
 
                     if (TryAuthenticate(request, response, callbackContext))
@@ -555,7 +550,7 @@ namespace Http.Connections
                         if ((object)callbackContext.UserSession != (object)Session)
                         {
                             callbackContext.UserSession = (HttpUserSession)Session;
-                            callbackContext.WebApp = Site.HTTPConfiguration.GetWebApp(
+                            callbackContext.WebApp = Site.HTTPConfiguration.GetWebAppExtension(
                                 callbackContext, request.Url.AbsolutePath);
                         }
 
@@ -586,7 +581,7 @@ namespace Http.Connections
                             if (handler.Process(request, response, callbackContext))
                             {
                                 fileFound = true;
-                                if (!handler.ContinueProcessing)
+                                if (!handler.IsFallback())
                                     break;
                             }
                         }
@@ -624,7 +619,7 @@ namespace Http.Connections
                 }
 
                 if (!response.HeadersSent)
-                    response.AddHeaders(Site.HTTPConfiguration.ResponseHeaders);
+                    response.AddHeaders(Site.HTTPConfiguration.GetHttpHeaders());
 
                 logger.Debug("Request {0} processed", path);
             }
@@ -632,7 +627,7 @@ namespace Http.Connections
 
         internal void RegisterSession(WebAppContext context)
         {
-            Site.HttpSessionManager.Save(context.GetSessionState());
+            Site.HttpSessionManager.SaveSession(context.GetSessionState());
         }
 
         protected virtual void OnContextClosed(HttpServerContext context, SocketError error)
@@ -649,7 +644,7 @@ namespace Http.Connections
             if (authenticators.Count > 0)
             {
                 if (callbackContext.GetSessionState() != null &&
-                    callbackContext.GetSessionState().GetData("__authtag") != null)
+                    callbackContext.GetSessionState()["__authtag"] != null)
                     return true;
 
                 bool isAuthenticating = false;
@@ -693,8 +688,7 @@ namespace Http.Connections
                         if (authResponse != null)
                         {
                             // authentication is successfull
-                            callbackContext.GetSessionState().AddData(
-                                "__authtag", authResponse);
+                            callbackContext.GetSessionState()["__authtag"] = authResponse;
 
                             Session = (HttpUserSession)authResponse;
                             if (!Session.IsAnonymous)
@@ -744,10 +738,10 @@ namespace Http.Connections
         protected virtual void RequireAuthentication(IAuthenticator authenticator, ConnectionState2 request,
                                               HttpResponse response)
         {
-            if (!Site.HTTPConfiguration.BasicAuthenticationEnabled)
+            if (!Site.HTTPConfiguration.IsHttpBasicAuthEnabled())
             {
                 logger.Debug("Redirecting to login");
-                response.Redirect(Site.HTTPConfiguration.LoginUrl + "/?redirect="
+                response.Redirect(Site.HTTPConfiguration.GetLoginPath() + "/?redirect="
                     + System.Web.HttpUtility.UrlEncode(request.Url.PathAndQuery));
                 return;
             }
@@ -776,11 +770,11 @@ namespace Http.Connections
             HttpServerContext context = (HttpServerContext)sender;
             ConnectionState2 request = e.GetState();
 
-            if (Site.Server.IsRestrictedMode && !Site.IgnoresServerMode &&
+            if (Site.Server.IsRestrictedMode && !Site.IsSystemSite &&
                 !LocalAddress.IsAddressLocal(request.RemoteEndPoint.Address,
-                    Site.Server.NetworkInfo.MachineIPAddresses))
+                    Site.Server.GetNetworkInfo().MachineIPAddresses))
             {
-                ServerMode mode = Site.Server.Mode;
+                ServerMode mode = Site.Server.Mode();
                 string message = "Server in Restricted Mode - local connections only";
                 if (mode == ServerMode.DeveloperMode)
                     message = "Server in Developer Mode - local connections only";
@@ -792,11 +786,11 @@ namespace Http.Connections
                 return;
             }
 
-            if (Site.Configuration.MaxConnectionsHTTP > 0 &&
-                Site.HttpConnectionCount > Site.Configuration.MaxConnectionsHTTP)
+            if (Site.Configuration.MaxConnections > 0 &&
+                Site.HttpConnectionCount > Site.Configuration.MaxConnections)
             {
                 logger.Warn("Maximum site connections (HTTP) exceeded - {0} allowed",
-                    (Exception)null, Site.Configuration.MaxConnectionsHTTP);
+                    (Exception)null, Site.Configuration.MaxConnections);
                 context.SendErrorResponse(request.ResponseStream,
                     HttpStatusCode.ServiceUnavailable,
                     HttpStatusCode.ServiceUnavailable.ToString(), "Too many connections", "text/plain");
@@ -840,11 +834,11 @@ namespace Http.Connections
                             if (sessionId.Length > 40)
                             {
                                 logger.Warn("Session cookie is invalid");
-                                Site.HttpSessionManager.Remove(sessionId);
+                                Site.HttpSessionManager.AbandonSession(sessionId);
                             }
                             else
                             {
-                                session = Site.HttpSessionManager.Find(sessionId);
+                                session = Site.HttpSessionManager.FindSession(sessionId);
                                 if (session == null)
                                     logger.Debug("HTTP session not found");
                             }
@@ -855,7 +849,7 @@ namespace Http.Connections
                             }
                             else
                             {
-                                userSession = (HttpUserSession)session.GetData("__authtag");
+                                userSession = (HttpUserSession)session["__authtag"];
                                 if (userSession != null)
                                 {
                                     if (userSession.User != null)
@@ -890,7 +884,7 @@ namespace Http.Connections
 
                         if (session == null)
                         {
-                            session = Site.HttpSessionManager.Create();
+                            session = Site.HttpSessionManager.CreateSession();
                             logger.Debug("Created session");
                             session.SetSecure(IsSecure());
                         }
@@ -900,7 +894,7 @@ namespace Http.Connections
                             if (processor.Process(request, response, session,
                                     (HttpUserSession)Session))
                             {
-                                response.AddHeaders(Site.HTTPConfiguration.ResponseHeaders);
+                                response.AddHeaders(Site.HTTPConfiguration.GetHttpHeaders());
                                 return;
                             }
                         }
@@ -931,7 +925,7 @@ namespace Http.Connections
                     if (Session == null || !Session.IsAnonymous)
                     {
                         newSession = GetNewFTPConnection(Site, Transport);
-                        newSession.SetUserName(Session.UserName);
+                        newSession.UserName = Session.UserName;
                         Session = newSession;
                     }
                 }
@@ -942,23 +936,23 @@ namespace Http.Connections
         {
             string userName = user.UserName;
             if (user.UserID == Site.Configuration.AnonymousUserID &&
-                !Site.HTTPConfiguration.AnonymousEnabled)
+                !Site.HTTPConfiguration.IsAnonymousHttpEnabled())
             {
                 logger.Warn("Anonymous access not enabled");
             }
-            else if (!user.IsAvailableOnSite(Site))
+            else if (!user.IsAvailableToSite(Site))
             {
                 logger.Warn("User {0} found but not available on site {1}",
                     userName, Site.Name);
             }
             else if (Session.Site.IPFilter.GetFilterAction(
-                         Session.RemoteEndPoint.Address, user.UserID) == IPFilterAction.Deny)
+                         Session.RemoteEndPoint.Address, user.UserID) == EnterpriseDT.Net.FtpServer.IPFilterAction.Deny)
             {
                 logger.Warn("IP address {0} not allowed by filter: {1}",
                     Session.RemoteEndPoint.Address.ToString(), Session.Site.IPFilter.Reason);
             }
             else if (Site.Configuration.MaxConnectionsPerUser > 0 &&
-                     Site.CountUserConnections(user.ConnectionKey) >= Site.Configuration.MaxConnectionsPerUser)
+                     Site.CountUserSessions(user.GetKey()) >= Site.Configuration.MaxConnectionsPerUser)
             {
                 logger.Warn("Too many connections for user {0} on site {1}",
                     userName, Site.Name);
@@ -989,24 +983,24 @@ namespace Http.Connections
         private void OnBytesReceived(object sender, int bytesReceived)
         {
             if (Session == null || Session.User == null ||
-                !Session.User.IsUploadThrottlingEnabled)
+                !Session.User.HasUploadLimit())
             {
                 return;
             }
 
-            int delay = Session.User.UploadThrottlingProfile.ComputeDelay(bytesReceived);
+            int delay = Session.User.GetUploadLimiter().ComputeDelay(bytesReceived);
             BandwidthLimiter.SleepWhile(delay, ref errorThrottlingRequest, true);
         }
 
         private void OnBytesSent(object sender, int bytesSent)
         {
             if (Session == null || Session.User == null ||
-                !Session.User.IsDownloadThrottlingEnabled)
+                !Session.User.HasDownloadLimit())
             {
                 return;
             }
 
-            int delay = Session.User.DownloadThrottlingProfile.ComputeDelay(bytesSent);
+            int delay = Session.User.GetDownloadLimiter().ComputeDelay(bytesSent);
             BandwidthLimiter.SleepWhile(delay, ref errorThrottlingRequest, true);
         }
     }

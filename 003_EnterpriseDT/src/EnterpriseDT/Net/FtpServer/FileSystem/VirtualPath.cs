@@ -616,6 +616,14 @@ namespace Directories2
             Node.NodeType.GetFileSystemAdapter(session).DeleteDirectory(session, Node, RelativePath);
         }
 
+        /// <summary>
+        /// A path below a folder shown under the given name: ("test/", "/a/b") gives "test/a/b".
+        /// </summary>
+        public static string CreateRelativePath(string folderName, string relativePath)
+        {
+            return folderName.TrimEnd(SeparatorChar) + Separator + relativePath.TrimStart(SeparatorChar);
+        }
+
         /**
          * Moves a file or directory virtual file to a new filename or directory, the destination must not exist and must be
          * on the same FtpFileSystemNode
