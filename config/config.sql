@@ -22,6 +22,8 @@ INSERT INTO [AuthorizationType] ([AuthorizationTypeID], [Name], [IsDefault], [Cr
 -- Sites: the admin site (SFTP, for the manager) and the file-transfer site.
 -- Each site has its SSH host keys (RSA and DSA), made by the code's key generation (RsaKeyGenerator,
 -- DsaKeyGenerator) and kept as PEM encrypted with SecretProvider's passphrase.
+-- A key's END line starts its text anew, so that no line begins with "--", which the setup
+-- wizard drops as a comment.
 INSERT INTO [Site] ([SiteID], [Name], [Enabled], [System], [PortFTP], [PortFTPSImplicit], [PortSFTP], [PortHTTP], [PortHTTPS],
   [FTPEnabled], [FTPSEnabled], [FTPSImplicitEnabled], [FTPSVerifyClient], [SFTPEnabled], [SCPEnabled], [HTTPEnabled], [HTTPSEnabled],
   [WelcomeMessage], [MaxLoginAttempts], [TimeoutLogin], [TimeoutIdle], [TimeoutStalled], [TimeoutPassiveWait], [PASVPortMin], [PASVPortMax],
@@ -61,7 +63,7 @@ zqmCc/UbJ925ZfmDNeb1kTNJvTPUYXYCx3xyHtZu0WRRVJ7cQn/b8ckjddcK/dA7
 b6B+zWgpSke6r28lEyThprEJOXHJNkxh/AFADtaH1GAymRknW/yUmCr2MEy+qUec
 puc10xBFXPEUo/Mw1AYtbx+lzejtcYdQ9LBo5iYt+mURm3B5CVTwzJQSHOWQyg+8
 /q0fGByops2ncszvzyOIniumNQgV71aAMmRGS+maA0EgFTIALM4Irg==
------END RSA PRIVATE KEY-----' AS BLOB),
+' || '-----END RSA PRIVATE KEY-----' AS BLOB),
   CAST('-----BEGIN DSA PRIVATE KEY-----
 Proc-Type: 4,ENCRYPTED
 DEK-Info: DES-EDE3-CBC,70EF37734752FB8D
@@ -76,7 +78,7 @@ B9cJO+W+A0sJ+xR9A+cE8RTogZhn8MJuzR/75wdn6+PZHiR1hbEMNqu/27zCJLJv
 cCTODPiFeRX6gyvuN+cgzEfwvu4jTiJJn0s4QD/6LloDo/0bVWHb82CDDRHrD+/g
 EXuwebCvzXsgRPyjb6xS/5t3YBbZyBgpDhp3sc5sktd7cSM1MEjW1vDsL6QJ5jGQ
 CR2pv7ooWfTX2u1ok+ARbQ==
------END DSA PRIVATE KEY-----' AS BLOB));
+' || '-----END DSA PRIVATE KEY-----' AS BLOB));
 INSERT INTO [Site] ([SiteID], [Name], [Enabled], [System], [PortFTP], [PortFTPSImplicit], [PortSFTP], [PortHTTP], [PortHTTPS],
   [FTPEnabled], [FTPSEnabled], [FTPSImplicitEnabled], [FTPSVerifyClient], [SFTPEnabled], [SCPEnabled], [HTTPEnabled], [HTTPSEnabled],
   [WelcomeMessage], [MaxLoginAttempts], [TimeoutLogin], [TimeoutIdle], [TimeoutStalled], [TimeoutPassiveWait], [PASVPortMin], [PASVPortMax],
@@ -116,7 +118,7 @@ XtE3NhYwnaltBq1PdISoSdCfaVmn5tZRUW4qFdsZJWjhugcsHOSTQA/U7J1D8YQh
 Hp5rVW1mCQC/15ABUPSo8cu/66L98X/CuGB8bvvieKmekPZk9zcTuVZNHJO3nWbM
 D8zPdryQLg9iy+7Dpz9oHx2f7UJEDZh8xvNlIDu7wqeKoKv/sA7F0B5AHQKnOpDI
 nS56cPttmDGI0xrrnXBeMH0EQgG5B3+mRvK2LVZUdRfO9PSkgpmqvipwW4/vGago
------END RSA PRIVATE KEY-----' AS BLOB),
+' || '-----END RSA PRIVATE KEY-----' AS BLOB),
   CAST('-----BEGIN DSA PRIVATE KEY-----
 Proc-Type: 4,ENCRYPTED
 DEK-Info: DES-EDE3-CBC,7C9349366CC57930
@@ -131,7 +133,7 @@ kWpfihDgPGo1rwXkvpWPsCmS+PA8WIGftz15zp48UJpQGCV1DaI/+iBptX+ZPOzi
 z8EXDIaEjRc+mmVozIpF6mtUWydHBAWrsWZ3Zjbs2frpp1zi5l7Hdadb8Z6GZlZt
 4KZMzm7iAtsYJ4CocxjiPHB24b1tsRA89yU4dd0DVEusLKP+6y+5EqoSKgJb1ScR
 6H5m7PhP/Cd7wP6q2YBOxQ==
------END DSA PRIVATE KEY-----' AS BLOB));
+' || '-----END DSA PRIVATE KEY-----' AS BLOB));
 INSERT INTO [ServerSite] ([ServerID], [SiteID], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000001', 'a3b2c1d0-0000-4000-8000-000000000010', '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [ServerSite] ([ServerID], [SiteID], [CreatedTime], [ModifiedTime])
@@ -386,6 +388,40 @@ INSERT INTO [Message] ([MessageID]) VALUES ('Status');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Status', 'en', '{0}status:{1}End of status');
 INSERT INTO [Message] ([MessageID]) VALUES ('GuestPasswordRequired');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('GuestPasswordRequired', 'en', 'Guest login ok, send your password');
+
+-- HTTP: the web apps (plug-ins) and the paths the Default Site serves them on; the login and
+-- file-manager pages are the files of hidden folders mapped to config/webapps.
+INSERT INTO [PlugInType] ([PlugInTypeID], [Name]) VALUES ('WebApp', 'Web app');
+INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000411', 'WebApp', 'Login', 'EnterpriseDT.Net.FtpServer.Http.WebApps.LoginWebApp', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000412', 'WebApp', 'File Server', 'EnterpriseDT.Net.FtpServer.Http.WebApps.FileServerWebApp', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000413', 'WebApp', 'File Manager', 'EnterpriseDT.Net.FtpServer.Extensions.ElFinder.ElFinderWebApp', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000414', 'WebApp', 'Custom Commands', 'EnterpriseDT.Net.FtpServer.Http.WebApps.CustomCommandWebApp', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000415', 'WebApp', 'Share', 'EnterpriseDT.Net.FtpServer.Extensions.Share.ShareWebApp', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [Permissions], [Configuration], [Hidden], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000181', NULL, 'Login', 'a3b2c1d0-0000-4000-8000-000000000202', '755', 'config/webapps/login', 1, 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [Permissions], [Configuration], [Hidden], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000182', NULL, 'FileManager', 'a3b2c1d0-0000-4000-8000-000000000202', '755', 'config/webapps/files', 1, 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [WebApp] ([WebAppID], [Name], [PlugInID], [NodeID]) VALUES ('a3b2c1d0-0000-4000-8000-000000000402', 'Login', 'a3b2c1d0-0000-4000-8000-000000000411', 'a3b2c1d0-0000-4000-8000-000000000181');
+INSERT INTO [WebApp] ([WebAppID], [Name], [PlugInID], [NodeID]) VALUES ('a3b2c1d0-0000-4000-8000-000000000401', 'File Manager', 'a3b2c1d0-0000-4000-8000-000000000413', 'a3b2c1d0-0000-4000-8000-000000000182');
+INSERT INTO [WebApp] ([WebAppID], [Name], [PlugInID], [NodeID]) VALUES ('a3b2c1d0-0000-4000-8000-000000000406', 'File Server', 'a3b2c1d0-0000-4000-8000-000000000412', NULL);
+INSERT INTO [WebApp] ([WebAppID], [Name], [PlugInID], [NodeID]) VALUES ('a3b2c1d0-0000-4000-8000-000000000407', 'Custom Commands', 'a3b2c1d0-0000-4000-8000-000000000414', NULL);
+INSERT INTO [WebApp] ([WebAppID], [Name], [PlugInID], [NodeID]) VALUES ('a3b2c1d0-0000-4000-8000-000000000408', 'Share', 'a3b2c1d0-0000-4000-8000-000000000415', NULL);
+INSERT INTO [SiteWebApp] ([SiteID], [WebAppID], [Path], [Enabled], [Precedence]) VALUES ('a3b2c1d0-0000-4000-8000-000000000011', 'a3b2c1d0-0000-4000-8000-000000000402', '/Login', 1, 1);
+INSERT INTO [SiteWebApp] ([SiteID], [WebAppID], [Path], [Enabled], [Precedence]) VALUES ('a3b2c1d0-0000-4000-8000-000000000011', 'a3b2c1d0-0000-4000-8000-000000000401', '/Files', 1, 2);
+INSERT INTO [SiteWebApp] ([SiteID], [WebAppID], [Path], [Enabled], [Precedence]) VALUES ('a3b2c1d0-0000-4000-8000-000000000011', 'a3b2c1d0-0000-4000-8000-000000000407', '/Command', 1, 3);
+INSERT INTO [SiteWebApp] ([SiteID], [WebAppID], [Path], [Enabled], [Precedence]) VALUES ('a3b2c1d0-0000-4000-8000-000000000011', 'a3b2c1d0-0000-4000-8000-000000000408', '/Share', 1, 4);
+INSERT INTO [SiteWebApp] ([SiteID], [WebAppID], [Path], [Enabled], [Precedence]) VALUES ('a3b2c1d0-0000-4000-8000-000000000011', 'a3b2c1d0-0000-4000-8000-000000000406', '/', 1, 10);
+UPDATE [Site] SET [TimeoutHTTP] = 1800000 WHERE [SiteID] = 'a3b2c1d0-0000-4000-8000-000000000011';
+
+-- SSH: the test user may forward TCP connections (ssh -L). Forwarding needs the Standard edition
+-- or higher; the configuration is at the edition the setup wizard selects first, Professional.
+UPDATE [Version] SET [Edition] = 2;
+UPDATE [User] SET [SSHForwardingEnabled] = 1 WHERE [UserName] = 'test';
 
 -- FTPS: the file-transfer site's certificate, a self-signed one for localhost with a 2048-bit
 -- RSA key (PKCS#12, password in SSLCertificatePassword), and implicit FTPS on its own port.
