@@ -11,9 +11,10 @@ using Xunit;
 namespace Tests
 {
   /// <summary>
-  /// FTPS on the console server started from the shipped configuration, whose file-transfer
-  /// site holds a self-signed certificate: curl as the client (its -k accepts the certificate),
-  /// and for CCC a client on the SSL library's socket, in the order the server closes TLS.
+  /// FTPS and HTTPS on the console server started from the shipped configuration, whose
+  /// file-transfer site holds a self-signed certificate: curl as the client (its -k accepts the
+  /// certificate), and for CCC a client on the SSL library's socket, in the order the server
+  /// closes TLS.
   /// </summary>
   public class FtpsTests
   {
@@ -107,17 +108,38 @@ namespace Tests
       });
     }
 
+    [Fact]
+    public void HttpsServesAFileOverTls()
+    {
+      int ftp, implicitPort, https;
+      string config = Config("", out ftp, out implicitPort, out https);
+      File.WriteAllText(Path.Combine(UserFolder(config), "page.txt"), "over https");
+      ServerTests.RunConsole(config, ftp, () =>
+      {
+        string log = Curl("-v https://127.0.0.1:" + https + "/Home/test/page.txt");
+        Assert.Contains("SSL connection using TLSv1.2", log);
+        Assert.Contains("over https", log);
+      });
+    }
+
+    private static string Config(string sql, out int ftp, out int implicitPort)
+    {
+      int https;
+      return Config(sql, out ftp, out implicitPort, out https);
+    }
+
     /// <summary>
     /// The shipped configuration with free ports for every site, then the given SQL.
     /// </summary>
-    private static string Config(string sql, out int ftp, out int implicitPort)
+    private static string Config(string sql, out int ftp, out int implicitPort, out int https)
     {
       ftp = ServerTests.FreePort();
       implicitPort = ServerTests.FreePort();
+      https = ServerTests.FreePort();
       int passive = ServerTests.FreePort();
       return TestSupport.CreateConfig(File.ReadAllText(Path.Combine(TestSupport.RepoRoot, "config", "config.sql")) +
         string.Format("UPDATE [Site] SET PortFTP={0}, PortFTPSImplicit={1}, PortSFTP={2}, PortHTTP={3}, PortHTTPS={4}, PASVPortMin={5}, PASVPortMax={5};",
-          ftp, implicitPort, ServerTests.FreePort(), ServerTests.FreePort(), ServerTests.FreePort(), passive) + sql);
+          ftp, implicitPort, ServerTests.FreePort(), ServerTests.FreePort(), https, passive) + sql);
     }
 
     /// <summary>

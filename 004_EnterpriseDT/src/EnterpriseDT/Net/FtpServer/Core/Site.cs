@@ -259,7 +259,8 @@ namespace EnterpriseDT.Net.FtpServer.Core
             AddListeners(siteRow.FTPEnabled || siteRow.FTPSEnabled, ConnectionContext.FTPProtocolName, ftpAddresses, siteRow.PortFTP);
             AddListeners(siteRow.FTPSImplicitEnabled, ConnectionContext.FTPSProtocolName, ftpAddresses, siteRow.PortFTPSImplicit);
             AddListeners(siteRow.HTTPEnabled, ConnectionContext.HTTPProtocolName, null, siteRow.PortHTTP);
-            if (siteRow.HTTPEnabled && httpSessionManager == null)
+            AddListeners(siteRow.HTTPSEnabled, ConnectionContext.HTTPSProtocolName, null, siteRow.PortHTTPS);
+            if ((siteRow.HTTPEnabled || siteRow.HTTPSEnabled) && httpSessionManager == null)
                 httpSessionManager = new MemorySessionStore(this);
             IPAddress[] sftpAddresses = ParseAddresses(serverSiteRow != null ? serverSiteRow.GetSFTPInterfaces() : null);
             AddListeners(siteRow.SFTPEnabled || siteRow.SCPEnabled, ConnectionContext.SFTPProtocolName, sftpAddresses, siteRow.PortSFTP);
@@ -360,6 +361,8 @@ namespace EnterpriseDT.Net.FtpServer.Core
                     return new ImplicitSslConnection(this, listener, socket, true, logTag);
                 case ConnectionContext.HTTPProtocolName:
                     return new HttpConnection(this, listener, socket, true, logTag);
+                case ConnectionContext.HTTPSProtocolName:
+                    return new HttpConnection(this, listener, socket, true, true, logTag);
                 case ConnectionContext.SFTPProtocolName:
                     return new SftpConnection(this, listener, socket, true, logTag);
                 default:
