@@ -280,6 +280,49 @@ namespace Tests
     }
 
     [Fact]
+    public void TheFileManagerConnectorOpensListsMakesUploadsRenamesAndRemoves()
+    {
+      HttpReply open = Send("GET", "/Files/elfinder?cmd=open&init=1", TestAuth);
+      Assert.Equal(200, open.Status);
+      Assert.Contains("\"api\":\"2.0\"", open.Text);
+      Assert.Contains("\"name\":\"hello.txt\"", open.Text);
+      string home = System.Text.RegularExpressions.Regex.Match(open.Text, "\"cwd\":\\{[^}]*\"hash\":\"([^\"]+)\"").Groups[1].Value;
+      Assert.StartsWith("v1_", home);
+
+      Assert.Contains("\"hello.txt\"", Send("GET", "/Files/elfinder?cmd=ls&target=" + home, TestAuth).Text);
+      Assert.Contains("\"name\":\"made\"", Send("GET", "/Files/elfinder?cmd=mkdir&name=made&target=" + home, TestAuth).Text);
+      Assert.True(Directory.Exists(server.HomeFile("made")));
+
+      string boundary = "elfinderboundary";
+      string body = "--" + boundary + "\r\nContent-Disposition: form-data; name=\"cmd\"\r\n\r\nupload\r\n" +
+        "--" + boundary + "\r\nContent-Disposition: form-data; name=\"target\"\r\n\r\n" + home + "\r\n" +
+        "--" + boundary + "\r\nContent-Disposition: form-data; name=\"upload[]\"; filename=\"fm.txt\"\r\nContent-Type: text/plain\r\n\r\nfrom the file manager\r\n" +
+        "--" + boundary + "--\r\n";
+      HttpReply upload = Send("POST", "/Files/elfinder", TestAuth + "Content-Type: multipart/form-data; boundary=" + boundary + "\r\n", Encoding.ASCII.GetBytes(body));
+      Assert.Contains("\"name\":\"fm.txt\"", upload.Text);
+      Assert.Equal("from the file manager", System.IO.File.ReadAllText(server.HomeFile("fm.txt")));
+
+      string file = System.Text.RegularExpressions.Regex.Match(upload.Text, "\"hash\":\"([^\"]+)\"").Groups[1].Value;
+      HttpReply rename = Send("GET", "/Files/elfinder?cmd=rename&name=fm2.txt&target=" + file, TestAuth);
+      Assert.Contains("\"removed\":[\"" + file + "\"]", rename.Text);
+      Assert.True(System.IO.File.Exists(server.HomeFile("fm2.txt")));
+      string renamed = System.Text.RegularExpressions.Regex.Match(rename.Text, "\"hash\":\"([^\"]+)\"").Groups[1].Value;
+      Assert.Contains(renamed, Send("GET", "/Files/elfinder?cmd=rm&targets%5B%5D=" + renamed, TestAuth).Text);
+      Assert.False(System.IO.File.Exists(server.HomeFile("fm2.txt")));
+      Assert.Contains("errUnknownCmd", Send("GET", "/Files/elfinder?cmd=nosuch", TestAuth).Text);
+    }
+
+    [Fact]
+    public void ACustomCommandAnswersOverJsonRpc()
+    {
+      byte[] call = Encoding.ASCII.GetBytes("{\"jsonrpc\":\"2.0\",\"method\":\"xcrc\",\"params\":[\"/Home/test/hello.txt\"],\"id\":1}");
+      HttpReply reply = Send("POST", "/Command", TestAuth + "Content-Type: application/json\r\n", call);
+      Assert.Equal(200, reply.Status);
+      Assert.Equal("{\"id\":0,\"result\":1952902805}", reply.Text);
+      Assert.Contains("\"error\"", Send("GET", "/Command?method=nosuch", TestAuth).Text);
+    }
+
+    [Fact]
     public void RequestsTheServerCannotReadAreRefused()
     {
       Assert.Equal(400, Send("GET", "no-slash").Status);
@@ -291,6 +334,44 @@ namespace Tests
         Encoding.ASCII.GetBytes("6\r\nchunk \r\nb;ext=1\r\nis complete\r\n0\r\n\r\n"), true);
       Assert.Equal(201, put.Status);
       Assert.Equal("chunk is complete", System.IO.File.ReadAllText(server.HomeFile("chunked.txt")));
+    }
+  }
+
+  /// <summary>
+  /// A site that sends browsers to its login page instead of asking for basic authentication.
+  /// </summary>
+  public class HttpLoginPageFixture : HttpServerFixture
+  {
+    public HttpLoginPageFixture() : base(false)
+    {
+    }
+  }
+
+  public class HttpLoginPageTests : IClassFixture<HttpLoginPageFixture>
+  {
+    private readonly HttpLoginPageFixture server;
+
+    public HttpLoginPageTests(HttpLoginPageFixture server)
+    {
+      this.server = server;
+    }
+
+    [Fact]
+    public void AGetWithoutALoginIsSentToTheLoginPageWhichLogsIn()
+    {
+      HttpReply redirect = HttpReply.Send(server.Port, "GET", "/Home/test/hello.txt");
+      Assert.Equal(302, redirect.Status);
+      Assert.Equal("/Login/?redirect=%2fHome%2ftest%2fhello.txt", redirect.Headers["location"]);
+      HttpReply page = HttpReply.Send(server.Port, "GET", "/Login/?redirect=%2fHome%2ftest%2fhello.txt");
+      Assert.Equal(200, page.Status);
+      Assert.Contains("<form id=\"login\">", page.Text);
+
+      // the page's script sends the user and password with the request it was asked for
+      HttpReply login = HttpReply.Send(server.Port, "GET", "/Home/test/hello.txt", "Authorization: Basic dGVzdDp0ZXN0\r\n");
+      Assert.Equal(200, login.Status);
+      Assert.Equal("Hello over HTTP\n", login.Text);
+      Assert.Equal(200, HttpReply.Send(server.Port, "GET", "/Home/test/", "Cookie: " + login.SessionCookie + "\r\n").Status);
+      Assert.Equal(302, HttpReply.Send(server.Port, "GET", "/Home/test/", "Authorization: Basic dGVzdDp3cm9uZw==\r\n").Status);
     }
   }
 

@@ -292,7 +292,7 @@ namespace ElFinderVirtualFs
 
 			path.VirtualPath.MoveTo(session, newVPath);
 
-			var newFI = newVPath.GetFileInfo(session);
+			var newFI = EntryInfo(newVPath);
 			if (newFI.IsDirectory)
 			{
 				ret.Added.Add(CreateDirectoryDto(newVPath, path.Root));
@@ -354,7 +354,7 @@ namespace ElFinderVirtualFs
 				sw.Write(content);
 			}
 
-			var newVPath = path.VirtualPath.GetFileInfo(session);
+			var newVPath = EntryInfo(path.VirtualPath);
 
 			ret.Changed.Add((ElFinder.Hash.HashInfo)CreateFileDto(newVPath, path.VirtualPath.GetParent(session), path.Root));
 
@@ -436,7 +436,7 @@ namespace ElFinderVirtualFs
 			{
 				var path = ToRequestPath(item);
 
-				var isDir = path.VirtualPath.GetFileInfo(session).IsDirectory;
+				var isDir = EntryInfo(path.VirtualPath).IsDirectory;
 				var isFile = !isDir;
 
 				var dir = path.VirtualPath.GetParent(session).GetFullPath();
@@ -476,6 +476,24 @@ namespace ElFinderVirtualFs
 			return ToResult(ret);
 		}
 
+		/// <summary>
+		/// The entry of a file or folder as its folder lists it (VirtualFile.GetFileInfo describes
+		/// a path as the "." entry of a folder).
+		/// </summary>
+		private EnterpriseDT.Net.FtpServer.FileSystem.VirtualFileInfo EntryInfo(Directories2.VirtualFile file)
+		{
+			var parent = file.GetParent(session);
+			if (parent != null)
+			{
+				foreach (var info in parent.GetFileInfos(session, null))
+				{
+					if (info.Name == file.Name)
+						return info;
+				}
+			}
+			return file.GetFileInfo(session);
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public EnterpriseDT.Net.FtpServer.Extensions.ElFinder.DTO.DTOBase GetFileDTO(EnterpriseDT.Net.FtpServer.Extensions.ElFinder.FullPath path, string newfilename)
 		{
@@ -483,7 +501,7 @@ namespace ElFinderVirtualFs
 
 			var newvp = fileSystem.GetFile(session, p3);
 
-			return CreateFileDto(newvp.GetFileInfo(session), newvp.GetParent(session), path.Root);
+			return CreateFileDto(EntryInfo(newvp), newvp.GetParent(session), path.Root);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -558,7 +576,7 @@ namespace ElFinderVirtualFs
 			var subpath = EnterpriseDT.Util.PathUtil.Combine(directory.GetFullPath(), info.Name);
 			var vpath = fileSystem.GetFile(session, subpath);
 
-			var vfinfo = vpath.GetFileInfo(session);
+			var vfinfo = EntryInfo(vpath);
 			if (vfinfo.IsDirectory)
 			{
 				return CreateDirectoryDto(vpath, root);
@@ -691,7 +709,7 @@ namespace ElFinderVirtualFs
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private EnterpriseDT.Net.FtpServer.Extensions.ElFinder.DTO.DTOBase CreateFileDto(Directories2.VirtualFile file, EnterpriseDT.Net.FtpServer.Extensions.ElFinder.Root root)
 		{
-			return CreateFileDto(file.GetFileInfo(session), file.GetParent(session), root);
+			return CreateFileDto(EntryInfo(file), file.GetParent(session), root);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

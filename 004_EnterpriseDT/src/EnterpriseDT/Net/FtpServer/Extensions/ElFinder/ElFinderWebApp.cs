@@ -36,7 +36,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.ElFinder
         private void ConfigureConnector()
         {
             Server server = (Server)oP.GetObject("server");
-            Transports.VirtualFileSystem sConfig = server.GetVirtualFileSystem();
+            Transports.VirtualFileSystem sConfig = ((Site)oP.GetObject("site")).FileSystem;
             ElFinderVirtualFs.VirtualFileSystemDriver config = new ElFinderVirtualFs.VirtualFileSystemDriver(this, sConfig, Session);
             // Only one root is added: the user's home. Its alias is the home path relative to the
             // user root, with a trailing separator.
@@ -201,6 +201,11 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.ElFinder
             // State is passed by reference and written back, so later calls on the same request
             // see what the connector stored.
             object state = request.State;
+            // An upload reaches the connector while the form is decoded, before Process.
+            if (this.connector == null)
+            {
+                ConfigureConnector();
+            }
             ConnectorResult r = connector.Process(args, ref state);
             request.State = state;
             return r;
