@@ -41,6 +41,180 @@ namespace Tests
     }
   }
 
+  /// <summary>
+  /// A small SSH client on the library's own transport and key exchange, for what OpenSSH's
+  /// clients cannot do: name themselves otherwise (WinSCP), or hold a channel's window shut.
+  /// </summary>
+  internal class SshTestClient : IKeyExchangeHost, Core.Listeners.ISessionListener, IDisposable
+  {
+    private TcpClient socket;
+    private NetworkStream stream;
+    private SshTransport transport;
+    private KeyExchange kex;
+    private ClientInfo info = new ClientInfo();
+    private BlockCiphers.BlockTransformBase cipher;
+    private Crypto.HashAlgorithmBase mac;
+    private Ssh.Compression.ICompressor compressor;
+    private int sequence;
+    private object sendLock = new object();
+    private System.Collections.Concurrent.BlockingCollection<byte[]> received = new System.Collections.Concurrent.BlockingCollection<byte[]>();
+
+    public SshTestClient(int port, string version)
+    {
+      socket = new TcpClient("127.0.0.1", port);
+      stream = socket.GetStream();
+      info.ClientVersion = version;
+      byte[] line = Encoding.ASCII.GetBytes(version + "\r\n");
+      stream.Write(line, 0, line.Length);
+      var serverVersion = new StringBuilder();
+      int b;
+      while ((b = stream.ReadByte()) != '\n')
+        serverVersion.Append((char)b);
+      info.ServerVersion = serverVersion.ToString().Trim();
+      transport = new SshTransport(this);
+      var parameters = new ChannelParameters();
+      parameters.SetKeyExchangeMethods(new[] { KeyExchangeMethod.DiffieHellmanGroup14Sha1 });
+      kex = new KeyExchange(this, parameters, null);
+      new Thread(ReadLoop) { IsBackground = true }.Start();
+      kex.Start();
+      for (int i = 0; i < 200 && kex.GetStatus() != KeyExchangeResult.Status.FINISHED; i++)
+        Thread.Sleep(50);
+      Assert.Equal(KeyExchangeResult.Status.FINISHED, kex.GetStatus());
+    }
+
+    public bool IsServer { get { return false; } }
+    public ClientInfo Versions { get { return info; } }
+    public KeyPair GetHostKey(PublicKeyAlgorithm algorithm) { return null; }
+
+    public void SetKeys(byte[] sessionId, BlockCiphers.BlockTransformBase outCipher, BlockCiphers.BlockTransformBase inCipher,
+      Crypto.HashAlgorithmBase outMac, Crypto.HashAlgorithmBase inMac, Ssh.Compression.ICompressor outCompressor, Ssh.Compression.ICompressor inCompressor)
+    {
+      lock (sendLock)
+      {
+        cipher = outCipher;
+        mac = outMac;
+        compressor = outCompressor;
+      }
+      transport.SetIncomingKeys(inCipher, inMac);
+      transport.SetDecompressor(inCompressor);
+    }
+
+    public void Send(byte[] payload)
+    {
+      lock (sendLock)
+      {
+        if (compressor != null)
+          payload = compressor.Compress(payload);
+        Ssh.Packets.SshPacket packet = transport.BuildPacket(payload, cipher == null ? 8 : cipher.BlockSize, true);
+        if (mac != null)
+          packet.ComputeMac(mac, sequence);
+        sequence++;
+        byte[] wire = packet.Encrypt(cipher);
+        stream.Write(wire, 0, wire.Length);
+      }
+    }
+
+    public void Send(Action<Ssh.Packets.SshPacketBuilder> write)
+    {
+      var builder = new Ssh.Packets.SshPacketBuilder();
+      write(builder);
+      Send(builder.ToByteArray());
+    }
+
+    private void ReadLoop()
+    {
+      var buffer = new byte[65536];
+      try
+      {
+        int count;
+        while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
+          transport.ProcessData(buffer, 0, count);
+      }
+      catch (Exception)
+      {
+      }
+      received.CompleteAdding();
+    }
+
+    public void OnSession(Ssh.Packets.SshPacket packet)
+    {
+      byte type = packet.GetData()[0];
+      if (type >= 20 && type < 50)
+        kex.ProcessPacket(packet);
+      else if (type != 2 && type != 53)
+        received.Add(packet.GetData());
+    }
+
+    public void OnClosed() { }
+    public void OnError(Exception exception, string message) { }
+
+    /// <summary>
+    /// The next message from the server; null when none comes within the time.
+    /// </summary>
+    public byte[] Receive(int milliseconds = 20000)
+    {
+      byte[] message;
+      return received.TryTake(out message, milliseconds) ? message : null;
+    }
+
+    /// <summary>
+    /// Asks for the user authentication service and logs in with a password; returns the
+    /// server's answer (SSH_MSG_USERAUTH_SUCCESS or _FAILURE).
+    /// </summary>
+    public byte[] Login(string user, string method, string password)
+    {
+      Send(w => { w.WriteByte(5); w.WriteString("ssh-userauth"); });
+      Assert.Equal(6, Receive()[0]);
+      return Authenticate(user, method, password);
+    }
+
+    public byte[] Authenticate(string user, string method, string password)
+    {
+      Send(w =>
+      {
+        w.WriteByte(50);
+        w.WriteString(user);
+        w.WriteString("ssh-connection");
+        w.WriteString(method);
+        if (method == "password")
+        {
+          w.WriteBool(false);
+          w.WriteString(password);
+        }
+      });
+      return Receive();
+    }
+
+    /// <summary>
+    /// Opens a session channel with the given window and packet size and makes a request of it;
+    /// returns the server's channel number.
+    /// </summary>
+    public int OpenSession(uint window, int maxPacket, string request, string argument)
+    {
+      Send(w => { w.WriteByte(90); w.WriteString("session"); w.WriteInt32(0); w.WriteUInt32(window); w.WriteInt32(maxPacket); });
+      var confirmation = new SSHDataReader(Receive());
+      Assert.Equal(91, confirmation.ReadByte());
+      Assert.Equal(0, confirmation.ReadInt32());
+      int serverChannel = confirmation.ReadInt32();
+      Send(w =>
+      {
+        w.WriteByte(98);
+        w.WriteInt32(serverChannel);
+        w.WriteString(request);
+        w.WriteBool(true);
+        if (argument != null)
+          w.WriteString(argument);
+      });
+      Assert.Equal(99, Receive()[0]);
+      return serverChannel;
+    }
+
+    public void Dispose()
+    {
+      socket.Close();
+    }
+  }
+
   public class SshServerTests : IClassFixture<SshServerFixture>
   {
     /// <summary>
@@ -119,11 +293,11 @@ namespace Tests
       File.WriteAllBytes(Path.Combine(dir, "up.bin"), content);
       var result = WithPassword("test", "sftp", "-P " + server.SftpPort + " test@127.0.0.1",
         "put up.bin\nget up.bin down.bin\nmkdir folder\nrename up.bin folder/moved.bin\nchmod 600 folder/moved.bin\nls -l folder\n" +
-        "rm folder/moved.bin\nrmdir folder\nrealpath .\nls\n", dir);
+        "rm folder/moved.bin\nrmdir folder\ncd ../test/./folderless/..\npwd\n", dir);
       Assert.True(result.Item1 == 0, result.Item2 + server.Log);
       Assert.Equal(content, File.ReadAllBytes(Path.Combine(dir, "down.bin")));
       Assert.Contains("moved.bin", result.Item2);
-      Assert.Contains("/Home/test", result.Item2);
+      Assert.Contains("Remote working directory: /Home/test\n", result.Item2);
       Assert.False(Directory.Exists(Path.Combine(server.UserDir, "folder")));
       Assert.False(File.Exists(Path.Combine(server.UserDir, "up.bin")));
     }
@@ -239,6 +413,108 @@ namespace Tests
           target.Stop();
         }
       }
+    }
+
+    /// <summary>
+    /// The text of the channel data that arrives until it holds <paramref name="expected"/>.
+    /// </summary>
+    private static string ReadUntil(SshTestClient client, string expected)
+    {
+      var text = new StringBuilder();
+      byte[] message;
+      while (!text.ToString().Contains(expected) && (message = client.Receive()) != null)
+      {
+        var reader = new SSHDataReader(message);
+        if (reader.ReadByte() == 94)
+        {
+          reader.ReadInt32();
+          text.Append(Encoding.ASCII.GetString(reader.ReadString()));
+        }
+      }
+      return text.ToString();
+    }
+
+    private static void SendData(SshTestClient client, int channel, string text)
+    {
+      client.Send(w => { w.WriteByte(94); w.WriteInt32(channel); w.WriteString(text); });
+    }
+
+    [Fact]
+    public void WinScpGetsTheShellOfItsScpMode()
+    {
+      using (var client = new SshTestClient(server.SftpPort, "SSH-2.0-WinSCP_release_5.21.8"))
+      {
+        Assert.Equal(52, client.Login("test", "password", "test")[0]);
+        int channel = client.OpenSession(2 * 1024 * 1024, 32768, "shell", null);
+        SendData(client, channel, "mkdir \"winscp\"; cd winscp; pwd; echo \"WinSCP: this is end-of-file:$?\"\n");
+        string output = ReadUntil(client, "end-of-file:0");
+        Assert.Contains("/Home/test/winscp\n", output);
+        Assert.True(Directory.Exists(Path.Combine(server.UserDir, "winscp")), output);
+      }
+    }
+
+    [Fact]
+    public void ServerDataStaysWithinTheClientsWindowAndPacketSize()
+    {
+      byte[] content = RandomBytes(20000);
+      File.WriteAllBytes(Path.Combine(server.UserDir, "window.bin"), content);
+      using (var client = new SshTestClient(server.SftpPort, "SSH-2.0-WindowTest"))
+      {
+        Assert.Equal(52, client.Login("test", "password", "test")[0]);
+        const int window = 1000, maxPacket = 400;
+        int channel = client.OpenSession(window, maxPacket, "exec", "scp -f window.bin");
+        SendData(client, channel, "\0");
+        long granted = window, used = 0;
+        var data = new MemoryStream();
+        byte[] message;
+        string header = "C0644 20000 window.bin\n";
+        while (data.Length < header.Length + content.Length && (message = client.Receive()) != null)
+        {
+          var reader = new SSHDataReader(message);
+          if (reader.ReadByte() != 94)
+            continue;
+          reader.ReadInt32();
+          byte[] chunk = reader.ReadString();
+          Assert.True(chunk.Length <= maxPacket, "packet of " + chunk.Length);
+          used += chunk.Length;
+          Assert.True(used <= granted, used + " bytes sent in a window of " + granted);
+          if (data.Length == 0)
+            SendData(client, channel, "\0");
+          data.Write(chunk, 0, chunk.Length);
+          client.Send(w => { w.WriteByte(93); w.WriteInt32(channel); w.WriteUInt32((uint)chunk.Length); });
+          granted += chunk.Length;
+        }
+        byte[] received = data.ToArray();
+        Assert.Equal(header, Encoding.ASCII.GetString(received, 0, header.Length));
+        byte[] body = new byte[content.Length];
+        Buffer.BlockCopy(received, header.Length, body, 0, body.Length);
+        Assert.Equal(content, body);
+      }
+    }
+
+    [Fact]
+    public void AuthenticationFailuresNameTheMethodsLeft()
+    {
+      using (var client = new SshTestClient(server.SftpPort, "SSH-2.0-AuthTest"))
+      {
+        byte[] none = client.Login("test", "none", null);
+        var reader = new SSHDataReader(none);
+        Assert.Equal(51, reader.ReadByte());
+        Assert.Equal(new[] { "password", "publickey" }, Sorted(Encoding.ASCII.GetString(reader.ReadString())));
+        reader = new SSHDataReader(client.Authenticate("nobody", "password", "test"));
+        Assert.Equal(51, reader.ReadByte());
+        Assert.Equal(new[] { "publickey" }, Sorted(Encoding.ASCII.GetString(reader.ReadString())));
+        reader = new SSHDataReader(client.Authenticate("test", "password", "test"));
+        Assert.Equal(51, reader.ReadByte());
+        Assert.False(reader.ReadBool());
+      }
+    }
+
+    private static string[] Sorted(string list)
+    {
+      string[] names = list.Split(',');
+      Array.Sort(names);
+      return names;
     }
 
     private static byte[] Packet(Action<SshDataWriter> write)
