@@ -418,3 +418,8 @@ INSERT INTO [SiteWebApp] ([SiteID], [WebAppID], [Path], [Enabled], [Precedence])
 INSERT INTO [SiteWebApp] ([SiteID], [WebAppID], [Path], [Enabled], [Precedence]) VALUES ('a3b2c1d0-0000-4000-8000-000000000011', 'a3b2c1d0-0000-4000-8000-000000000408', '/Share', 1, 4);
 INSERT INTO [SiteWebApp] ([SiteID], [WebAppID], [Path], [Enabled], [Precedence]) VALUES ('a3b2c1d0-0000-4000-8000-000000000011', 'a3b2c1d0-0000-4000-8000-000000000406', '/', 1, 10);
 UPDATE [Site] SET [TimeoutHTTP] = 1800000 WHERE [SiteID] = 'a3b2c1d0-0000-4000-8000-000000000011';
+
+-- SSH: the test user may forward TCP connections (ssh -L). Forwarding needs the Standard edition
+-- or higher; the configuration is at the edition the setup wizard selects first, Professional.
+UPDATE [Version] SET [Edition] = 2;
+UPDATE [User] SET [SSHForwardingEnabled] = 1 WHERE [UserName] = 'test';
