@@ -96,7 +96,8 @@ namespace FtpConfiguration
 
         /// <summary>
         /// The site's certificate for FTPS, with its private key: read from the PKCS#12 data of
-        /// the site's row with its certificate password, and read again only when the row holds
+        /// the site's row with its certificate password, else with the passphrase the setup wizard
+        /// writes certificates with, and read again only when the row holds
         /// other data, so that what the certificate records (its next OCSP check) stays; null
         /// when the site has none or it cannot be read.
         /// </summary>
@@ -113,7 +114,7 @@ namespace FtpConfiguration
                     {
                         if (data != null)
                             ftpsCertificate = Endpoints.RemoteEndpoint.LoadX509FromPKCS12(data,
-                                ServerSettings.IsSSLCertificatePasswordNull() ? null : ServerSettings.SSLCertificatePassword, false);
+                                ServerSettings.IsSSLCertificatePasswordNull() ? SecretProvider.Instance.GetPassword() : ServerSettings.SSLCertificatePassword, false);
                     }
                     catch (Exception e)
                     {
