@@ -364,6 +364,14 @@ namespace Tests
     }
 
     [Fact]
+    public void AnAdministratorRunsAdminCommandsInTheShell()
+    {
+      var result = WithPassword("admin", "ssh", "-tt -p " + server.SftpPort + " admin@127.0.0.1", "useradd -r s3cret shelluser\nexit\n", null);
+      Assert.True(result.Item1 == 0, result.Item2 + server.Log);
+      Assert.Contains("New user shelluser created successfully", result.Item2);
+    }
+
+    [Fact]
     public void LocalForwardingReachesAListenerOnThisMachine()
     {
       var target = new TcpListener(IPAddress.Loopback, 0);
