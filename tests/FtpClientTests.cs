@@ -285,6 +285,29 @@ namespace Tests
     }
 
     [Fact]
+    public void ConcurrentTransfersRunOnCopiesOfTheConnection()
+    {
+      using (SecureFTPConnection c = server.Connection())
+      {
+        var connections = new HashSet<int>();
+        c.Uploaded += (s, e) => { lock (connections) connections.Add(e.ConnectionInstanceNumber); };
+        c.ConcurrentTransferSettings.Enabled = true;
+        c.ConcurrentTransferSettings.MaxConnections = 3;
+        c.Connect();
+        c.ChangeWorkingDirectory("pub");
+        var tasks = new List<IAsyncResult>();
+        for (int i = 0; i < 6; i++)
+          tasks.Add(c.BeginUploadFile(LocalFile("p" + i, RandomBytes(300000, i)), "p" + i, null, null));
+        foreach (IAsyncResult task in tasks)
+          c.EndUploadFile(task);
+        for (int i = 0; i < 6; i++)
+          Assert.Equal(File.ReadAllBytes(Path.Combine(local, "p" + i)), File.ReadAllBytes(Path.Combine(server.Pub, "p" + i)));
+        Assert.True(connections.Count > 1, "all uploads ran on one connection");
+        c.Close();
+      }
+    }
+
+    [Fact]
     public void DirectoriesTransferWithWildcardsResumeAndCancel()
     {
       LocalFile("tree/a.dat", RandomBytes(1000, 2));
