@@ -3,7 +3,7 @@ namespace Http.Processors
     using EnterpriseDT.Net.FtpServer.Core;
     using Requests;
     using Responses2;
-    using Contexts;
+    using HttpSessions;
     using ServerCore;
 
     /// <summary>
