@@ -328,6 +328,9 @@ namespace Tests
       Assert.Equal(400, Send("GET", "no-slash").Status);
       Assert.Equal(405, Send("DELETE", "/Home/test/hello.txt", TestAuth).Status);
       Assert.Equal(404, Send("GET", "/Home/test/missing.txt", TestAuth).Status);
+      // an encoded ".." is refused; a plain one is resolved by the URL before the file system
+      Assert.Equal(404, Send("GET", "/Home/test/..%2fhello.txt", TestAuth).Status);
+      Assert.Equal(200, Send("GET", "/Home/test/../test/hello.txt", TestAuth).Status);
 
       // a chunked body, sent after the server's 100 Continue, is stored as a plain one
       HttpReply put = HttpReply.Send(server.Port, "PUT", "/Home/test/chunked.txt", TestAuth + "Transfer-Encoding: chunked\r\nExpect: 100-continue\r\n",
