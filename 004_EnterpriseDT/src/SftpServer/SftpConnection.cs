@@ -1302,7 +1302,8 @@ namespace SftpServer
 			if(site.Server.LocalOnly()
 				&& !site.AllowRemoteAdmin()
 				&& !LocalAddress.IsAddressLocal(
-				ClientAddress().Address
+				ClientAddress().Address,
+				site.Server.GetNetworkInfo().MachineIPAddresses
 			))
 			{
 				// Developer and Restricted modes differ only in the message sent and logged.
