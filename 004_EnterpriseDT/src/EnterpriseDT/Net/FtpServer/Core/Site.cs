@@ -8,6 +8,7 @@ using EnterpriseDT.Net.FtpServer.Config;
 using EnterpriseDT.Util.Debug;
 using FtpConfiguration;
 using FtpServer.Connections;
+using FtpServer.ImplicitSsl;
 using Http.Connections;
 using HttpSettings;
 using SessionStorage;
@@ -256,8 +257,10 @@ namespace EnterpriseDT.Net.FtpServer.Core
             ConfigDataSet.ServerSiteRow serverSiteRow = server.Config.ServerSite.FindByServerIDSiteID(server.Config.ServerID, SiteID);
             IPAddress[] ftpAddresses = ParseAddresses(serverSiteRow != null && !serverSiteRow.IsFTPInterfacesNull() ? serverSiteRow.GetFTPInterfaces() : null);
             AddListeners(siteRow.FTPEnabled || siteRow.FTPSEnabled, ConnectionContext.FTPProtocolName, ftpAddresses, siteRow.PortFTP);
+            AddListeners(siteRow.FTPSImplicitEnabled, ConnectionContext.FTPSProtocolName, ftpAddresses, siteRow.PortFTPSImplicit);
             AddListeners(siteRow.HTTPEnabled, ConnectionContext.HTTPProtocolName, null, siteRow.PortHTTP);
-            if (siteRow.HTTPEnabled && httpSessionManager == null)
+            AddListeners(siteRow.HTTPSEnabled, ConnectionContext.HTTPSProtocolName, null, siteRow.PortHTTPS);
+            if ((siteRow.HTTPEnabled || siteRow.HTTPSEnabled) && httpSessionManager == null)
                 httpSessionManager = new MemorySessionStore(this);
             IPAddress[] sftpAddresses = ParseAddresses(serverSiteRow != null ? serverSiteRow.GetSFTPInterfaces() : null);
             AddListeners(siteRow.SFTPEnabled || siteRow.SCPEnabled, ConnectionContext.SFTPProtocolName, sftpAddresses, siteRow.PortSFTP);
@@ -354,8 +357,12 @@ namespace EnterpriseDT.Net.FtpServer.Core
             {
                 case ConnectionContext.FTPProtocolName:
                     return new FtpConnection(this, listener, socket, true, logTag);
+                case ConnectionContext.FTPSProtocolName:
+                    return new ImplicitSslConnection(this, listener, socket, true, logTag);
                 case ConnectionContext.HTTPProtocolName:
                     return new HttpConnection(this, listener, socket, true, logTag);
+                case ConnectionContext.HTTPSProtocolName:
+                    return new HttpConnection(this, listener, socket, true, true, logTag);
                 case ConnectionContext.SFTPProtocolName:
                     return new SftpConnection(this, listener, socket, true, logTag);
                 default:
