@@ -17,9 +17,9 @@ INSERT INTO [Membership] ([UserID], [GroupID], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000502', 'a3b2c1d0-0000-4000-8000-000000000301', '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 UPDATE [Site] SET [DefaultWindowsUserID]='a3b2c1d0-0000-4000-8000-000000000502' WHERE [SiteID]='a3b2c1d0-0000-4000-8000-000000000011';
 
--- Each installation gets SSH host keys of its own: the wizard generates them where none is set
--- (config.sql's are the same for every configuration made from it).
-UPDATE [Site] SET [SSHKeyPairRSA]=NULL, [SSHKeyPairDSA]=NULL;
+-- Each installation gets SSH host keys and SSL certificates of its own: the wizard generates them
+-- where none is set (config.sql's are the same for every configuration made from it).
+UPDATE [Site] SET [SSHKeyPairRSA]=NULL, [SSHKeyPairDSA]=NULL, [SSLCertificate]=NULL;
 
 -- The admin site serves FTP on the admin port (the PortFTP of the System site).
 UPDATE [Site] SET [FTPEnabled]=1 WHERE [System]=1;

@@ -132,6 +132,7 @@ namespace Tests
               var certificate = new X509Certificate2((byte[])reader[0], secret);
               Assert.True(certificate.HasPrivateKey);
               Assert.Contains("CN=localhost", certificate.Subject);
+              Assert.DoesNotContain(BitConverter.ToString((byte[])reader[0], 1000, 32).Replace("-", ""), shipped);
               Assert.IsType<RSAKeyPair>(new KeyPairLoader().GetKeyPair((byte[])reader[1], secret));
               Assert.DoesNotContain(Encoding.ASCII.GetString((byte[])reader[1]).Split('\n')[4], shipped);
               Assert.IsType<DSAKeyPair>(new KeyPairLoader().GetKeyPair((byte[])reader[2], secret));
