@@ -37,7 +37,7 @@ namespace Tests
     {
       byte[] data = Sample(200000, 1);
       var wire = new MemoryStream();
-      using (var output = new ZOutputStream(new NoCloseStream(wire), 4096))
+      using (var output = new ZOutputStream(new NoCloseStream(wire), 8))
       {
         output.Write(data, 0, 100);
         output.Write(data, 100, data.Length - 100);

@@ -15,15 +15,15 @@ namespace EnterpriseDT.Net.Zlib
 		private bool closed;
 
 		/// <param name="output">the stream the compressed data goes to</param>
-		/// <param name="bufferSize">size of the buffer the compressed data is gathered in</param>
-		public ZOutputStream(Stream output, int bufferSize)
+		/// <param name="level">the compression level, 0 to 9 (MODE Z's level; OPTS MODE Z LEVEL sets it)</param>
+		public ZOutputStream(Stream output, int level)
 		{
 			this.output = output;
-			buffer = new byte[bufferSize];
-			zstream.deflateInit(ZLibConstants.Z_DEFAULT_COMPRESSION);
+			buffer = new byte[16384];
+			zstream.deflateInit(level);
 		}
 
-		public ZOutputStream(Stream output) : this(output, 16384)
+		public ZOutputStream(Stream output) : this(output, ZLibConstants.Z_DEFAULT_COMPRESSION)
 		{
 		}
 
