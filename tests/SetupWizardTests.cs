@@ -161,14 +161,11 @@ namespace Tests
     [Fact]
     public void KeptConfigurationIsBackedUpAndGetsTheNewPasswordWithoutRerunningTheScripts()
     {
-      string dir = NewFolder();
-      string database = Path.Combine(dir, "config.db");
-      int port = ServerTests.FreePort();
-      RunWizard(database, "first-secret", port);
+      string database = TestSupport.CreateConfig(File.ReadAllText(Path.Combine(TestSupport.RepoRoot, "config", "config.sql")));
       string before = Rows(database);
-      RunWizard(database, "second-secret", port);
+      RunWizard(database, "second-secret", ServerTests.FreePort());
 
-      Assert.True(File.Exists(Path.Combine(dir, "config_backup_1.db")));
+      Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(database), "config_backup_1.db")));
       Assert.Equal(before, Rows(database));
       using (var connection = new SqliteConnection("Data Source=" + database))
       {

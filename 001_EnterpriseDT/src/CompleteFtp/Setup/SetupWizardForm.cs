@@ -835,8 +835,9 @@ namespace CompleteFtp.Setup
                 while (dr.Read())
                 {
                     var siteID = (System.Guid)dr[0];
-                    var host = RSAKeyPair.Generate(
-                        RSAKeyPair.DefaultKeySize);
+                    var host = RsaKeyGenerator.Generate(
+                        RsaKeyGenerator.DefaultKeySize, 
+                        new CryptoRandom());
                     var pemKey = new KeyPairExporter(host);
                     var ms = new MemoryStream();
                     pemKey.Write(ms, "", 
@@ -862,7 +863,8 @@ namespace CompleteFtp.Setup
                 while (dr.Read())
                 {
                     var siteID = (System.Guid)dr[0];
-                    var host = DSAKeyPair.Generate();
+                    var host = DsaKeyGenerator.Generate(1024, 
+                        new CryptoRandom());
                     var pemKey = new KeyPairExporter(host);
                     var ms = new MemoryStream();
                     pemKey.Write(ms, "", 

@@ -11,11 +11,6 @@ namespace EnterpriseDT.Net.Ssh.Tallelio.PKI
 	/// </summary>
 	public class RSAKeyPair : KeyPair
 	{
-		/// <summary>
-		/// Size in bits of the host keys that the setup wizard generates.
-		/// </summary>
-		public const int DefaultKeySize = 2048;
-
 		internal readonly BigInteger Modulus, PublicExponent, PrivateExponent, PrimeP, PrimeQ;
 		private readonly RsaKey publicKey;
 
