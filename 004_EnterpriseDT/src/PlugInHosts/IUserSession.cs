@@ -39,6 +39,8 @@ namespace PlugInHosts
         private bool loggedIn;
         private int loginAttempts;
         private string userName;
+        private DateTime lastActivity = DateTime.Now;
+        private DateTime lastFileTransfer = DateTime.Now;
         private DateTime startTime = DateTime.Now;
         private bool closed;
 
@@ -51,6 +53,7 @@ namespace PlugInHosts
         private Dictionary<string, object> tags = new Dictionary<string, object>();
         private SessionToken sessionToken;
         private object sessionLock = new object();
+        private object quotaLock = new object();
         private Dictionary<string, IPlugIn> plugIns = new Dictionary<string, IPlugIn>();
 
         internal IUserSession(Site site, ConnectionBase connection)
@@ -114,11 +117,13 @@ namespace PlugInHosts
         public IPEndPoint RemoteEndPoint
         {
             get { return remoteEndPoint; }
+            internal set { remoteEndPoint = value; }
         }
 
         public IPEndPoint LocalEndPoint
         {
             get { return localEndPoint; }
+            internal set { localEndPoint = value; }
         }
 
         /// <summary>
@@ -153,6 +158,27 @@ namespace PlugInHosts
         {
             get { return loggedIn; }
             set { loggedIn = value; }
+        }
+
+        /// <summary>
+        /// When the client last did something.
+        /// </summary>
+        internal DateTime GetLastActivity()
+        {
+            return lastActivity;
+        }
+
+        internal void SetLastActivity(DateTime value)
+        {
+            lastActivity = value;
+        }
+
+        /// <summary>
+        /// When the session last transferred a file.
+        /// </summary>
+        internal void SetLastFileTransfer(DateTime value)
+        {
+            lastFileTransfer = value;
         }
 
         internal int GetLoginAttempts()
@@ -736,7 +762,7 @@ namespace PlugInHosts
         /// </summary>
         internal long CurrentDiskUsage()
         {
-            lock (sessionLock)
+            lock (quotaLock)
             {
                 if (quotaUsed < 0)
                     quotaUsed = GetFolderSize(HomeDirectory);
@@ -746,7 +772,7 @@ namespace PlugInHosts
 
         internal void ChangeQuota(long delta)
         {
-            lock (sessionLock)
+            lock (quotaLock)
             {
                 quotaUsed = CurrentDiskUsage() + delta;
             }
@@ -758,7 +784,7 @@ namespace PlugInHosts
         /// </summary>
         internal void ReserveQuota(long bytes)
         {
-            lock (sessionLock)
+            lock (quotaLock)
             {
                 long excess = CurrentDiskUsage() + bytes - QuotaStorage;
                 if (excess > 0)

@@ -17,6 +17,7 @@ using EnterpriseDT.Util.License;
 using System.Security.AccessControl;
 using MessageBoxes;
 using Security.FileAccess;
+using EnterpriseDT.Net.Ssh.Tallelio.PKI;
 
 namespace CompleteFtp.Setup
 {

@@ -36,7 +36,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.ElFinder
         private void ConfigureConnector()
         {
             Server server = (Server)oP.GetObject("server");
-            Transports.VirtualFileSystem sConfig = server.Configuration;
+            Transports.VirtualFileSystem sConfig = ((Site)oP.GetObject("site")).FileSystem;
             ElFinderVirtualFs.VirtualFileSystemDriver config = new ElFinderVirtualFs.VirtualFileSystemDriver(this, sConfig, Session);
             // Only one root is added: the user's home. Its alias is the home path relative to the
             // user root, with a trailing separator.
@@ -46,7 +46,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.ElFinder
 
         private void AddRoot(Transports.VirtualFileSystem serverConfiguration, ElFinderVirtualFs.VirtualFileSystemDriver config, string userFullHomePath)
         {
-            Directories2.VirtualFile rootHome = serverConfiguration.ParseFilePath(Session, userFullHomePath);
+            Directories2.VirtualFile rootHome = serverConfiguration.GetFile(Session, userFullHomePath);
             string volumeAlias = Session.GetUserRootRelativePath(userFullHomePath);
             volumeAlias = PathUtil.EnsureTrailingSeparator(volumeAlias);
             VirtualRoot root = new VirtualRoot(Session, rootHome, volumeAlias);
@@ -78,7 +78,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.ElFinder
                     {
                         // The archive path is reported relative to the user root, not as the full
                         // virtual path.
-                        connectorResult = ErrorResults.ResultFactory.CreateErrorResult("errNoArchive", Session.GetUserRootRelativePath(zipFileEx.VirtualPath.FullName));
+                        connectorResult = ErrorResults.ResultFactory.CreateErrorResult("errNoArchive", Session.GetUserRootRelativePath(zipFileEx.VirtualPath.FullPath));
                     }
                     else
                     {
@@ -90,7 +90,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.ElFinder
                     logger.Error(fileSystemEx);
                     if (fileSystemEx.VirtualPath != null)
                     {
-                        connectorResult = ErrorResults.ResultFactory.CreateErrorResult("errAccess", Session.GetUserRootRelativePath(fileSystemEx.VirtualPath.FullName));
+                        connectorResult = ErrorResults.ResultFactory.CreateErrorResult("errAccess", Session.GetUserRootRelativePath(fileSystemEx.VirtualPath.FullPath));
                     }
                     else
                     {
@@ -201,6 +201,11 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.ElFinder
             // State is passed by reference and written back, so later calls on the same request
             // see what the connector stored.
             object state = request.State;
+            // An upload reaches the connector while the form is decoded, before Process.
+            if (this.connector == null)
+            {
+                ConfigureConnector();
+            }
             ConnectorResult r = connector.Process(args, ref state);
             request.State = state;
             return r;
