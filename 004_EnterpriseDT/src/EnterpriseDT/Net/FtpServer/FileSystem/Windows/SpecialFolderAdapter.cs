@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 
-using EnterpriseDT.Net.Ftp.FileSystem;
 using EnterpriseDT.Net.FtpServer.FileSystem;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.Utility;
@@ -15,7 +14,7 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem.Windows
     public class SpecialFolderAdapter : WindowsArchiveAdapter, IPlugIn
     {
         #region WindowsArchiveAdapter Implementation
-        internal override string ResolvePath(ISession session, IFileSystemNode node, string virtualPath)
+        internal override string ResolveNodePath(ISession session, IFileSystemNode node, string virtualPath)
         {
             if (!session.IsWindowsUser)
             {
@@ -23,7 +22,7 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem.Windows
             }
 
             // Fix path seperator
-            virtualPath = virtualPath.Replace(FtpUtility.VirtualPathSeparator, Path.DirectorySeparatorChar);
+            virtualPath = virtualPath.Replace(Directories2.VirtualFile.GetSeparatorChar(), Path.DirectorySeparatorChar);
 
             // Check there isn't attempt to access outside node
             if (virtualPath.Length > 0 && Path.IsPathRooted(virtualPath))
