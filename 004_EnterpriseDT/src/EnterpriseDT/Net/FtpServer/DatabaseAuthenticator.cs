@@ -10,7 +10,6 @@ using EnterpriseDT.Net.Ftp.Ssh;
 using EnterpriseDT.Net.FtpServer;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.Config;
-using EnterpriseDT.Net.FtpServer.Utils;
 using EnterpriseDT.Net.Ssh.Tallelio.PKI;
 
 namespace EnterpriseDT.Net.FtpServer

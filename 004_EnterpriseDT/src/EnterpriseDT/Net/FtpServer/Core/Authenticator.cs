@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using EnterpriseDT.Net.Ftp.Ssh;
-using EnterpriseDT.Net.Ftp.Ssh.Core;
 
-using EnterpriseDT.Net.FtpServer.Exceptions;
 using EnterpriseDT.Net.FtpServer.Config;
 using EnterpriseDT.Util.License;
 using EnterpriseDT.Util.Debug;
@@ -178,7 +176,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
 
             // Every algorithm other than DSA takes the RSA branch, so stored RSA keys are used for
             // any non-DSA request.
-            if (authInfo.KeyAlgorithm == KeyAlgorithm.DSA)
+            if (authInfo.KeyAlgorithm == EnterpriseDT.Net.Ssh.Tallelio.SSHC.PublicKeyAlgorithm.DSA)
             {
                 List<PublicKeys.DsaKey> keys = new List<PublicKeys.DsaKey>();
                 foreach (byte[] buffer in loadedUserInfo.DSAPublicKeys)
@@ -312,7 +310,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
 
 
 
-        protected PublicKeyFactory keyFactory;
+        internal PublicKeyFactory keyFactory;
 
         /// <summary>
         /// Initializes an instance of the Authenticator class.
