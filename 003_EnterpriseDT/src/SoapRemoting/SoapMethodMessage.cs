@@ -7,13 +7,14 @@ using System.Runtime.Serialization.Formatters;
 
 #endregion
 
-namespace SoapRemoting
+namespace SoapMessages
 {
 	/// <summary>
 	/// Marshallable class holding the data of a method call
 	/// for SOAP remoting
 	/// </summary>
-	internal class SoapMethodMessage : ISoapMessage
+	[Serializable]
+	internal class SoapCommandMessage : ISoapMessage
 	{
 		#region Private fields
 
@@ -51,7 +52,7 @@ namespace SoapRemoting
 		/// <summary>
 		/// Constructor
 		/// </summary>
-		public SoapMethodMessage()
+		public SoapCommandMessage()
 		{
 		}
 
@@ -61,7 +62,7 @@ namespace SoapRemoting
 		/// <param name="plugInName">name of plugin</param>
 		/// <param name="method">method of plugin</param>
 		/// <param name="paramValues">values of parameters</param>
-		public SoapMethodMessage(string plugInName, MethodInfo method, object[] paramValues)
+		public SoapCommandMessage(string plugInName, MethodInfo method, object[] paramValues)
 		{ 
 			// Method name
 			this.methodName = method.Name;

@@ -27,6 +27,7 @@ namespace SiteCommands2
 		{
             soapFormatter = new SoapFormatter();
             soapFormatter.FilterLevel = TypeFilterLevel.Low;
+            soapFormatter.SurrogateSelector = DateTimeSurrogate.CreateSelector();
 			this.plugInManager = plugInManager;
 		}
 
@@ -377,7 +378,7 @@ namespace SiteCommands2
 					}
 					else
 					{
-						outArgs.Add(Convert.ChangeType(arg, type));
+						outArgs.Add(ChangeType(arg, type));
 					}
 				} 
 				catch 
@@ -404,13 +405,26 @@ namespace SiteCommands2
 		{
 			try 
 			{
-				Convert.ChangeType(argValue, type);
+				ChangeType(argValue, type);
 				return true;
 			} 
 			catch 
 			{
 			}
 			return false;
+		}
+
+		/// <summary>
+		/// Converts an argument to a parameter's type; a text argument may also be a GUID (such as
+		/// a site's ID) or the name of an enumeration value.
+		/// </summary>
+		object ChangeType(object argValue, Type type)
+		{
+			if (argValue is string && type == typeof(Guid))
+				return new Guid((string)argValue);
+			if (argValue is string && type.IsEnum)
+				return Enum.Parse(type, (string)argValue, true);
+			return Convert.ChangeType(argValue, type);
 		}
 
 		DateTime ParseDate(string strInput)

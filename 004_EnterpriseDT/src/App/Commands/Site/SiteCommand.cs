@@ -38,7 +38,8 @@ namespace App.Commands.Site
 		{
 			try
 			{
-                string s = m_pluginContext.ExecuteCommand(params_Renamed, aSession);
+                // A result of several lines (JSON, say) is sent as a multi-line reply: its lines end with CRLF.
+                string s = m_pluginContext.ExecuteCommand(params_Renamed, aSession).Replace("\r\n", "\n").Replace("\n", "\r\n");
                 return CreateResponse(Ftp.CommandState.AwaitCommand
                     , Ftp.FTPResponseCode.C_200_CommandOK
                     , MessageID.SiteReturnValue

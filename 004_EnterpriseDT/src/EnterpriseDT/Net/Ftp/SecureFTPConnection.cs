@@ -2337,7 +2337,8 @@ namespace EnterpriseDT.Net.Ftp
 						|| ftpType == FileTransferProtocol.FTPSExplicit)
 				{
 					sslFTPClient.Site(buf.ToString());
-					return LastValidReply.ReplyData[0];
+					// A one-line reply ("200 result") holds the result in its text.
+					return LastValidReply.ReplyData != null ? LastValidReply.ReplyData[0] : LastValidReply.ReplyText;
 				}
 				else
 				{	

@@ -13,7 +13,9 @@ namespace EnterpriseDT.Net.FtpServer.Config
 			this.Prefix = "";
 			this.Namespace = "http://tempuri.org/ConfigDataSet.xsd";
 			this.EnforceConstraints = true;
-			this.SchemaSerializationMode = global::System.Data.SchemaSerializationMode.IncludeSchema;
+			// Sent without its schema, which both ends know: the schema alone (some 60 KB) would
+			// not fit in a SITE command of the admin API.
+			this.SchemaSerializationMode = global::System.Data.SchemaSerializationMode.ExcludeSchema;
 			this.tableGroup = new GroupDataTable();
 			base.Tables.Add(this.tableGroup);
 			this.tableMembership = new MembershipDataTable();

@@ -98,6 +98,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                     base.Tables.Add(new UserPlugInPermissionDataTable(schemaSet.Tables["UserPlugInPermission"]));
                 if (schemaSet.Tables["RuntimeVariable"] != null)
                     base.Tables.Add(new RuntimeVariableDataTable(schemaSet.Tables["RuntimeVariable"]));
+                this.AddTypedTables(schemaSet);
                 this.DataSetName = schemaSet.DataSetName;
                 this.Prefix = schemaSet.Prefix;
                 this.Namespace = schemaSet.Namespace;
@@ -111,6 +112,10 @@ namespace EnterpriseDT.Net.FtpServer.Config {
             }
             else
             {
+                // The typed tables come from InitializeDerivedDataSet, which the base constructor
+                // calls for a data set sent without its schema (Mono's does not).
+                if (base.Tables.Count == 0)
+                    this.InitializeDerivedDataSet();
                 this.ReadXmlSchema(new global::System.Xml.XmlTextReader(new global::System.IO.StringReader(schemaXml)));
             }
             // Row data is loaded only after the schema is in place; handlers are attached last so
@@ -119,6 +124,19 @@ namespace EnterpriseDT.Net.FtpServer.Config {
             global::System.ComponentModel.CollectionChangeEventHandler schemaChangedHandler = new global::System.ComponentModel.CollectionChangeEventHandler(this.SchemaChanged);
             base.Tables.CollectionChanged += schemaChangedHandler;
             this.Relations.CollectionChanged += schemaChangedHandler;
+        }
+
+        /// <summary>
+        /// Adds the typed tables of the other slices (ChangeSet, the HTTP tables) that the schema
+        /// holds and the list above does not, as the data set's own InitClass makes them.
+        /// </summary>
+        private void AddTypedTables(global::System.Data.DataSet schemaSet)
+        {
+            foreach (global::System.Data.DataTable table in new ConfigDataSet().Tables)
+            {
+                if (base.Tables[table.TableName] == null && schemaSet.Tables[table.TableName] != null)
+                    base.Tables.Add(table.Clone());
+            }
         }
 
         #endregion Construction

@@ -92,6 +92,47 @@ namespace EnterpriseDT.Net.FtpServer.Core
         }
 
         /// <summary>
+        /// The bans in force (for the admin API's list of bans).
+        /// </summary>
+        internal TemporaryBan[] GetCurrentBans()
+        {
+            lock (this)
+            {
+                List<TemporaryBan> current = new List<TemporaryBan>();
+                foreach (TemporaryBan ban in bans.Values)
+                {
+                    if ((DateTime.Now - ban.Time).TotalMilliseconds < siteRow.AutoBanDuration)
+                        current.Add(ban);
+                }
+                return current.ToArray();
+            }
+        }
+
+        /// <summary>
+        /// Lifts the ban of the address (as its ban lists it) and forgets its failed logins.
+        /// </summary>
+        internal void Unban(string address)
+        {
+            lock (this)
+            {
+                bans.Remove(address);
+                failures.Remove(address);
+            }
+        }
+
+        /// <summary>
+        /// Lifts every ban of the site.
+        /// </summary>
+        internal void UnbanAll()
+        {
+            lock (this)
+            {
+                bans.Clear();
+                failures.Clear();
+            }
+        }
+
+        /// <summary>
         /// Whether a connection from the address is to be refused; counts the refusal.
         /// </summary>
         internal bool IsBanned(IPAddress address)

@@ -60,6 +60,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
 			// Serialize the raw call into SOAP format
 			SoapCommandMessage m = new SoapCommandMessage(plugInName, methodInfo, methodArguments);
 			SoapFormatter bf = new SoapFormatter();
+			bf.SurrogateSelector = DateTimeSurrogate.CreateSelector();
 			string result = "";			
 			using (resultStream = new MemoryStream())
 			{
