@@ -81,6 +81,8 @@ namespace EnterpriseDT.Net.FtpServer.Admin
                 {
                     log.Error("Failed to save configuration changes", e);
                     Server.Config.RejectChanges();
+                    // A merge that broke a constraint leaves the constraints off.
+                    Server.Config.EnforceConstraints = true;
                     throw;
                 }
             }
