@@ -285,6 +285,29 @@ namespace Tests
     }
 
     [Fact]
+    public void ConcurrentTransfersRunOnCopiesOfTheConnection()
+    {
+      using (SecureFTPConnection c = server.Connection())
+      {
+        var connections = new HashSet<int>();
+        c.Uploaded += (s, e) => { lock (connections) connections.Add(e.ConnectionInstanceNumber); };
+        c.ConcurrentTransferSettings.Enabled = true;
+        c.ConcurrentTransferSettings.MaxConnections = 3;
+        c.Connect();
+        c.ChangeWorkingDirectory("pub");
+        var tasks = new List<IAsyncResult>();
+        for (int i = 0; i < 6; i++)
+          tasks.Add(c.BeginUploadFile(LocalFile("p" + i, RandomBytes(300000, i)), "p" + i, null, null));
+        foreach (IAsyncResult task in tasks)
+          c.EndUploadFile(task);
+        for (int i = 0; i < 6; i++)
+          Assert.Equal(File.ReadAllBytes(Path.Combine(local, "p" + i)), File.ReadAllBytes(Path.Combine(server.Pub, "p" + i)));
+        Assert.True(connections.Count > 1, "all uploads ran on one connection");
+        c.Close();
+      }
+    }
+
+    [Fact]
     public void DirectoriesTransferWithWildcardsResumeAndCancel()
     {
       LocalFile("tree/a.dat", RandomBytes(1000, 2));
@@ -424,18 +447,28 @@ namespace Tests
     }
 
     [Fact]
-    public void InvokesFtpCommands()
+    public void InvokesFtpAndSiteCommandsOnTheProjectServer()
     {
-      using (SecureFTPConnection c = server.Connection())
+      using (var projectServer = new FtpServerFixture())
+      using (var c = new SecureFTPConnection())
       {
+        c.ServerAddress = "127.0.0.1";
+        c.ServerPort = projectServer.Port;
+        c.UserName = FtpTestClient.User;
+        c.Password = FtpTestClient.Password;
+        c.KeepAliveIdle = false;
         c.Connect();
+        byte[] content = RandomBytes(5000, 10);
+        c.UploadByteArray(content, "crc.bin");
+        FTPReply reply = c.EndInvokeSiteCommand(c.BeginInvokeSiteCommand("XCRC", new[] { "crc.bin" }, null, null));
+        Assert.Equal("200", reply.ReplyCode);
+        Assert.Equal(new EnterpriseDT.Util.CRC32().CalculateCRC(new MemoryStream(content)).ToString(), reply.ReplyText);
+        FTPException refused = Assert.Throws<FTPException>(() => c.InvokeSiteCommand("NOSUCHCOMMAND"));
+        Assert.Equal(501, refused.ReplyCode);
+        reply = c.InvokeFTPCommand("STAT", "211");
+        Assert.Contains(reply.ReplyData, line => line.Contains("Logged in user: test"));
         Assert.Equal("UNIX Type: L8", c.GetSystemType());
-        Assert.Contains("EPSV", c.GetFeatures());
-        FTPReply reply = c.InvokeFTPCommand("STAT", "211");
-        Assert.Equal("211", reply.ReplyCode);
-        Assert.Contains(reply.ReplyData, line => line.Contains("Connected to 127.0.0.1"));
-        FTPException refused = Assert.Throws<FTPException>(() => c.InvokeSiteCommand("CHMOD", "644", "x"));
-        Assert.Equal(550, refused.ReplyCode);
+        Assert.Contains("MDTM", c.GetFeatures());
         c.Close();
       }
     }
