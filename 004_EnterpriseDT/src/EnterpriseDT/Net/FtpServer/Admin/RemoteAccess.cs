@@ -322,28 +322,29 @@ namespace EnterpriseDT.Net.FtpServer.Admin
 
         /// <summary>
         /// Makes a self-signed certificate for the site and returns it as the site keeps it
-        /// (PKCS#12, protected by the site's certificate password).
+        /// (PKCS#12, protected by the site's certificate password or else the configuration's
+        /// secret).
         /// </summary>
         public byte[] GenerateSSLCertificate(Guid siteId, CertificateInfo info)
         {
             ConfigDataSet.SiteRow siteRow = GetSiteRow(siteId);
             X509Certificate2 certificate = Certificates.CertificateFactory.CreateCertificate(info.CommonName, info.Organization,
                 info.OrganizationalUnit, info.Street, info.Locality, info.State, info.Country, info.NotBefore, info.NotAfter, info.KeySize);
-            byte[] data = certificate.Export(X509ContentType.Pfx, siteRow.IsSSLCertificatePasswordNull() ? null : siteRow.SSLCertificatePassword);
+            byte[] data = certificate.Export(X509ContentType.Pfx, CertificatePassword(siteRow));
             ImportSSLCertificate(siteId, data);
             return data;
         }
 
         /// <summary>
         /// Sets the site's certificate: PKCS#12 data with its private key, protected by the site's
-        /// certificate password.
+        /// certificate password or else the configuration's secret.
         /// </summary>
         public void ImportSSLCertificate(Guid siteId, byte[] bytes)
         {
             lock (Server.Config)
             {
                 ConfigDataSet.SiteRow siteRow = GetSiteRow(siteId);
-                Endpoints.RemoteEndpoint.LoadX509FromPKCS12(bytes, siteRow.IsSSLCertificatePasswordNull() ? null : siteRow.SSLCertificatePassword, false);
+                Endpoints.RemoteEndpoint.LoadX509FromPKCS12(bytes, CertificatePassword(siteRow), false);
                 siteRow.SSLCertificate = bytes;
                 siteRow.ModifiedTime = DateTime.Now;
                 Server.ConfigStore.Save(true);
@@ -442,6 +443,11 @@ namespace EnterpriseDT.Net.FtpServer.Admin
             if (siteRow == null)
                 throw new ServerException("No such site: {0}", siteId);
             return siteRow;
+        }
+
+        private static string CertificatePassword(ConfigDataSet.SiteRow siteRow)
+        {
+            return siteRow.IsSSLCertificatePasswordNull() ? SecretProvider.Instance.GetPassword() : siteRow.SSLCertificatePassword;
         }
 
         private static bool IsRunning(Site site)
