@@ -52,6 +52,9 @@ namespace TransferCommands
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal override FtpReply Process(FtpSession session, string command, string arguments)
 		{
+			// Set before Execute: a passive data connection that is already open starts the
+			// transfer on another thread, whose callbacks stop when the flag is clear.
+			this.XWIbTWVenf9(true);
 			FtpReply reply = this.Execute(session, command, arguments);
 			// Only a transfer that is still in progress waits for its reply to be sent. Any other
 			// result frees the session's transfer resources at once.
