@@ -9,7 +9,7 @@ namespace PropertyDescriptors {
 	/// This is a property of PropertyCategory.
 	/// </summary>
 	internal class PropertySpec : IComparable {
-		private PropertyModel.PropertyCategory category;
+		private Model.Menu.PropertyCategory category;
 		private string propertyName;
 		private string displayName;
 		private string description;
@@ -20,7 +20,7 @@ namespace PropertyDescriptors {
 		/// </summary>
 		private int order = -1;
 
-		internal PropertySpec(PropertyModel.PropertyCategory category, PropertyInfo propInfo ) {
+		internal PropertySpec(Model.Menu.PropertyCategory category, PropertyInfo propInfo ) {
 			this.category = category;
 			this.propertyName = propInfo.Name;
 			this.displayName = SplitName(this.propertyName);
@@ -36,7 +36,7 @@ namespace PropertyDescriptors {
 			this.order = (order!=null)?order.Order:-1;
 		}
 
-		internal PropertySpec(PropertyModel.PropertyCategory category, string name, string displayName, string description, 
+		internal PropertySpec(Model.Menu.PropertyCategory category, string name, string displayName, string description, 
 			bool visible, int order) {
 			this.category = category;
 			propertyName = name;
@@ -76,7 +76,7 @@ namespace PropertyDescriptors {
 		/// is cleared.
 		/// </summary>
 		internal void BindDescriptor(PropertyInfo propInfo, object component){
-			if(visible && category.IsVisible()){
+			if(visible && category.GetVisible()){
 				ArrayList list = new ArrayList(propInfo.GetCustomAttributes(true));
 				System.Attribute[] attributes = (System.Attribute[]) list.ToArray(typeof(System.Attribute));
 				descriptor = new App.PropertyBinding.ReflectedPropertyDescriptor(this, propInfo, attributes, component);
@@ -88,7 +88,7 @@ namespace PropertyDescriptors {
 			return propertyName;
 		}
 
-		internal PropertyModel.PropertyCategory GetCategory(){
+		internal Model.Menu.PropertyCategory GetCategory(){
 			return category;
 		}
 		internal string GetDisplayName(){

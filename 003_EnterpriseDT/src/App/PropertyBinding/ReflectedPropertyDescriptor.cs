@@ -34,7 +34,7 @@ namespace App.PropertyBinding {
             {
                 // Hidden when either the whole category is not browsable or the spec itself is not
                 // visible.
-                return this.spec.GetCategory().IsBrowsable() && this.spec.IsVisible();
+                return this.spec.GetCategory().GetVisible() && this.spec.IsVisible();
             }
         }
 

@@ -52,6 +52,7 @@ namespace EnterpriseDT.Net.Ftp
 		private bool autoLogin = true;
 		private bool autoFeatures = true;
 		private bool useGuiThread = true;
+		private Control parentControl;
 		private string name;
 		private string publicIPAddress;
 		private string initialServerDir;
@@ -583,6 +584,15 @@ namespace EnterpriseDT.Net.Ftp
 				if (changed)
 					OnPropertyChanged("UseGuiThreadIfAvailable");
 			}
+		}
+
+		/// <summary>The control (such as a form's control bound to this connection) on whose
+		/// thread event handlers run; without one, the application's first open form.</summary>
+		[Browsable(false), DefaultValue(null), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public Control ParentControl
+		{
+			get { return parentControl; }
+			set { parentControl = value; }
 		}
 
 		/// <summary>Whether events are raised.</summary>
@@ -1852,7 +1862,7 @@ namespace EnterpriseDT.Net.Ftp
 		/// <summary>Runs a delegate, on the GUI thread if preferred and there is one.</summary>
 		internal void InvokeDelegate(bool preferGuiThread, bool permitAsync, Delegate del, params object[] args)
 		{
-			Control gui = preferGuiThread && useGuiThread ? GuiControl() : null;
+			Control gui = preferGuiThread && useGuiThread ? GuiControl(parentControl) : null;
 			if (gui != null && gui.InvokeRequired)
 			{
 				foreach (object arg in args)
@@ -1869,10 +1879,12 @@ namespace EnterpriseDT.Net.Ftp
 			}
 		}
 
-		private static Control GuiControl()
+		private static Control GuiControl(Control parentControl)
 		{
 			try
 			{
+				if (parentControl != null && parentControl.IsHandleCreated && !parentControl.IsDisposed)
+					return parentControl;
 				FormCollection forms = Application.OpenForms;
 				if (forms.Count > 0 && forms[0].IsHandleCreated && !forms[0].IsDisposed)
 					return forms[0];

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Windows.Forms;
+using SizeFormatting;
 
 namespace EnterpriseDT.Net.Ftp.Forms
 {
@@ -44,7 +45,7 @@ namespace EnterpriseDT.Net.Ftp.Forms
 					case FTPColumnHeader.ColumnType.Size:
 						// Directories and links show an empty size cell, so only plain files show
 						// a byte count.
-						AddColumn(file.Dir || file.Link ? "" : ByteCountFormatter.Bytes(file.Size));
+						AddColumn(file.Dir || file.Link ? "" : ByteCountFormatter.FormatKilobytes(file.Size));
 						break;
 				}
 			}
@@ -124,7 +125,7 @@ namespace EnterpriseDT.Net.Ftp.Forms
 			set {
 				fInfo.Size = value;
 				// Same empty-size rule for directories and links as the constructor.
-				SubItems[GetColumnIndex(FTPColumnHeader.ColumnType.Size)].Text = fInfo.Dir || fInfo.Link ? "" : ByteCountFormatter.Bytes(fInfo.Size);
+				SubItems[GetColumnIndex(FTPColumnHeader.ColumnType.Size)].Text = fInfo.Dir || fInfo.Link ? "" : ByteCountFormatter.FormatKilobytes(fInfo.Size);
 			}
 		}
 

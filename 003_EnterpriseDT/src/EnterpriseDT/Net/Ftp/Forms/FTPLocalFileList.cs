@@ -234,7 +234,7 @@ namespace EnterpriseDT.Net.Ftp.Forms
 				workingDirectory = value;
 				// Without a connection nothing else raises the event, so the handler is called
 				// directly.
-				OnLocalDirectoryChanged(this, new FTPDirectoryEventArgs(oldWorkingDirectory, workingDirectory, (Exception)null));
+				OnLocalDirectoryChanged(this, new FTPDirectoryEventArgs(false, oldWorkingDirectory, workingDirectory, false, (Exception)null));
 			}
 		}
 
@@ -876,7 +876,7 @@ namespace EnterpriseDT.Net.Ftp.Forms
 		/// Add event-handlers to the connection for connection and directory changes, so we can update our display
 		/// </summary>
 		private void AddConnectionEventHandlers(ExFTPConnection conn) {
-			log.Debug("Adding event-handlers to {1}.{2} for connection {0}", conn.FireEventsTo, 
+			log.Debug("Adding event-handlers to {1}.{2} for connection {0}", conn.ParentControl, 
 				ParentForm != null ? ParentForm.Name : "?", Name);
 			conn.Connected += new FTPConnectionEventHandler(OnConnected);
 			conn.LocalDirectoryChanged += new FTPDirectoryEventHandler(OnLocalDirectoryChanged);
@@ -886,7 +886,7 @@ namespace EnterpriseDT.Net.Ftp.Forms
 		/// Remove event-handlers from the connection
 		/// </summary>
 		private void RemoveConnectionEventHandlers() {
-			log.Debug("Removing event-handlers from {1}.{2} for connection {0}", Connection.FireEventsTo,
+			log.Debug("Removing event-handlers from {1}.{2} for connection {0}", Connection.ParentControl,
 				ParentForm != null ? ParentForm.Name : "?", Name);
 			Connection.Connected -= new FTPConnectionEventHandler(OnConnected);
 			Connection.LocalDirectoryChanged -= new FTPDirectoryEventHandler(OnLocalDirectoryChanged);

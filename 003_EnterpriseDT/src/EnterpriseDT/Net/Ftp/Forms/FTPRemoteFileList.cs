@@ -430,7 +430,7 @@ namespace EnterpriseDT.Net.Ftp.Forms
 			}
 
 			// The task returned by the Begin call is passed back to the connection for dispatch.
-			Connection.DispatchTask(task);
+			Connection.PrioritizeTask(task);
 		}
 
 		/// <summary>
@@ -516,7 +516,7 @@ namespace EnterpriseDT.Net.Ftp.Forms
 		{
 			// A refresh happens only when the created directory's parent is the directory
 			// currently shown.
-			if (PathUtility.FileUtils.GetParentDir(e.NewDirectoryPath) == refreshingDir)
+			if (EnterpriseDT.Util.PathUtil.GetFolderPath(e.NewDirectoryPath) == refreshingDir)
 			{
 				RefreshFileList();
 			}
@@ -528,7 +528,7 @@ namespace EnterpriseDT.Net.Ftp.Forms
 		///
 		private void Connection_DeletedDirectory(object obj, FTPDirectoryEventArgs e)
 		{
-			if (PathUtility.FileUtils.GetParentDir(e.NewDirectoryPath) == refreshingDir)
+			if (EnterpriseDT.Util.PathUtil.GetFolderPath(e.NewDirectoryPath) == refreshingDir)
 			{
 				RefreshFileList();
 			}
@@ -557,7 +557,7 @@ namespace EnterpriseDT.Net.Ftp.Forms
 		{
 			// A rename into or out of the shown directory changes its contents, so either side
 			// matching triggers a refresh.
-			if (e.OldDirectory == refreshingDir || e.NewDirectory == refreshingDir)
+			if (EnterpriseDT.Util.PathUtil.GetFolderPath(e.OldFilePath) == refreshingDir || EnterpriseDT.Util.PathUtil.GetFolderPath(e.NewFilePath) == refreshingDir)
 			{
 				RefreshFileList();
 			}
@@ -721,7 +721,7 @@ namespace EnterpriseDT.Net.Ftp.Forms
 		{
             // The format arguments are ordered host, form, control. The placeholders {1}.{2} come
             // before {0} in the text.
-            log.Debug("Adding event-handlers to {1}.{2} for connection {0}", connection.RemoteHost, ParentForm != null ? ParentForm.Name : "?", Name);
+            log.Debug("Adding event-handlers to {1}.{2} for connection {0}", connection.ServerAddress, ParentForm != null ? ParentForm.Name : "?", Name);
             connection.ServerDirectoryChanged += new FTPDirectoryEventHandler(this.Connection_ServerDirectoryChanged);
             connection.CreatedDirectory += new FTPDirectoryEventHandler(this.Connection_CreatedDirectory);
 			connection.DeletedDirectory += new FTPDirectoryEventHandler(this.Connection_DeletedDirectory);
@@ -734,7 +734,7 @@ namespace EnterpriseDT.Net.Ftp.Forms
 
 		private void RemoveConnectionEvents()
 		{
-            log.Debug("Removing event-handlers from {1}.{2} for connection {0}", Connection.RemoteHost, ParentForm != null ? ParentForm.Name : "?", Name);
+            log.Debug("Removing event-handlers from {1}.{2} for connection {0}", Connection.ServerAddress, ParentForm != null ? ParentForm.Name : "?", Name);
             Connection.ServerDirectoryChanged -= new FTPDirectoryEventHandler(this.Connection_ServerDirectoryChanged);
 			Connection.CreatedDirectory -= new FTPDirectoryEventHandler(this.Connection_CreatedDirectory);
 			Connection.DeletedDirectory -= new FTPDirectoryEventHandler(this.Connection_DeletedDirectory);

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 
 using EnterpriseDT.Net.Ftp;
 using EnterpriseDT.Util.Debug;
+using SizeFormatting;
 
 
 namespace EnterpriseDT.Net.Ftp.Forms
@@ -746,8 +747,8 @@ namespace EnterpriseDT.Net.Ftp.Forms
 				// set some default values for design mode
 				LocalStatusLabelText = messages_.TextDownload + " filename";
 				transferPanel.Visible = transferVisible;
-				sizeLabel.Text = ByteCountFormatter.Format(12345L);
-				speedLabel.Text = ByteCountFormatter.Format(3456L) + "/s";
+				sizeLabel.Text = ByteCountFormatter.FormatKilobytes(12345L);
+				speedLabel.Text = ByteCountFormatter.FormatKilobytes(3456L) + "/s";
 				percentageLabel.Text = "28%";
 				timeLeftLabel.Text = new TimeSpan(0,3,45).ToString();
 				progressBar.Value = 28;
@@ -1026,7 +1027,7 @@ namespace EnterpriseDT.Net.Ftp.Forms
 		private void linkFTPConnection(ExFTPConnection connection)
 		{
 			log.Debug("Adding event-handlers to {1}.{2} for connection {0}",
-				new object[] { connection.ToLog(), (this.ParentForm != null? this.ParentForm.Name :"?"), this.Name });
+				new object[] { connection.ToString(), (this.ParentForm != null? this.ParentForm.Name :"?"), this.Name });
 
 			connection.Connecting						+= new FTPConnectionEventHandler(ftpConnectionConnecting);
 			connection.Connected						+= new FTPConnectionEventHandler(ftpConnectionConnected);
@@ -1050,7 +1051,7 @@ namespace EnterpriseDT.Net.Ftp.Forms
 		private void unlinkFTPConnection()
 		{
 			log.Debug("Removing event-handlers from {1}.{2} for connection {0}",
-				new object[] { Connection.ToLog(), (this.ParentForm != null? this.ParentForm.Name :"?"), this.Name });
+				new object[] { Connection.ToString(), (this.ParentForm != null? this.ParentForm.Name :"?"), this.Name });
 
 			// Removal works with fresh delegate instances because delegates compare equal by
 			// target and method.
@@ -1221,10 +1222,10 @@ namespace EnterpriseDT.Net.Ftp.Forms
 								lastTransferMessageTime = DateTime.Now;
 
 								// Always update the file size.
-								sizeLabel.Text  = ByteCountFormatter.Format(numBytes);
+								sizeLabel.Text  = ByteCountFormatter.FormatKilobytes(numBytes);
 
 								// Update the speed label.
-								speedLabel.Text = ByteCountFormatter.Format((long) averageBytesPerSecond) + "/s";
+								speedLabel.Text = ByteCountFormatter.FormatKilobytes((long) averageBytesPerSecond) + "/s";
 
 								// Size known?
 								if (totalFileSize >= 0)
@@ -1260,7 +1261,7 @@ namespace EnterpriseDT.Net.Ftp.Forms
 
 				case TransferStage.Completed:
 					// set the data in the label
-					sizeLabel.Text = ByteCountFormatter.Format(totalFileSize);
+					sizeLabel.Text = ByteCountFormatter.FormatKilobytes(totalFileSize);
 
 					// Update the status message on the status bar
 					LocalStatusLabelText = (isDownload ? messages_.TextDownloadComplete : messages_.TextUploadComplete);
@@ -1268,7 +1269,7 @@ namespace EnterpriseDT.Net.Ftp.Forms
 					if (transferVisible)
 					{
 						// Update size label
-						sizeLabel.Text = ByteCountFormatter.Format(numBytes);
+						sizeLabel.Text = ByteCountFormatter.FormatKilobytes(numBytes);
 
 						// Hold the progress bar at 100%
 						percentageLabel.Text = "100%";
@@ -1297,7 +1298,7 @@ namespace EnterpriseDT.Net.Ftp.Forms
 							// This is the overall average across the whole transfer. With an
 							// unknown (negative) size, the figure comes out negative.
 							long averageSpeed = (long) (totalFileSize / timeToComplete.TotalSeconds);
-							speedLabel.Text = ByteCountFormatter.Format(averageSpeed) + "/s";
+							speedLabel.Text = ByteCountFormatter.FormatKilobytes(averageSpeed) + "/s";
 						}
 					}
 					break;
@@ -1308,7 +1309,7 @@ namespace EnterpriseDT.Net.Ftp.Forms
 					remotePath = (string) statusLabel.Tag;
 
 					// set the data in the label
-					sizeLabel.Text = ByteCountFormatter.Format(totalFileSize);
+					sizeLabel.Text = ByteCountFormatter.FormatKilobytes(totalFileSize);
 
 					// Update the status message on the status bar
 					LocalStatusLabelText = (remotePath + ": " + (isDownload ? messages_.TextDownloadCancelled : messages_.TextUploadCancelled));
@@ -1316,7 +1317,7 @@ namespace EnterpriseDT.Net.Ftp.Forms
 					if (transferVisible)
 					{
 						// Update size label
-						 sizeLabel.Text = ByteCountFormatter.Format(totalFileSize);
+						 sizeLabel.Text = ByteCountFormatter.FormatKilobytes(totalFileSize);
 
 						// Reset the button to disabled
 						btState = System.Windows.Forms.ButtonState.Inactive;

@@ -2008,9 +2008,9 @@ namespace EnterpriseDT.Net.Ftp.Forms
 					{
 						if (listFile.Name == file)
 						{
-							// The server time is corrected by the connection's time difference so
-							// it can be compared with local times.
-							listFile.AdjustLastModified (lastWriteTime, Connection.TimeDifference);
+							// The server time arrives corrected by the connection's time difference,
+							// so it can be compared with local times.
+							listFile.LastModified = lastWriteTime;
 							CompareFileLists();
 							break;
 						}
@@ -2041,7 +2041,7 @@ namespace EnterpriseDT.Net.Ftp.Forms
 		{
 			LOG.Debug("Adding event-handlers to " +
 				(this.ParentForm != null? this.ParentForm.Name: "?") +
-				"." + this.Name + " for connection " + connection.GetInstanceId());
+				"." + this.Name + " for connection " + connection.ToString());
 
 			connection.Connected += new FTPConnectionEventHandler(this.OnConnected);
 			connection.Closed += new FTPConnectionEventHandler(this.OnClosed);
@@ -2065,7 +2065,7 @@ namespace EnterpriseDT.Net.Ftp.Forms
 		{
 			LOG.Debug("Removing event-handlers from " +
 				(this.ParentForm != null? this.ParentForm.Name: "?") +
-				"." + this.Name + " for connection " + Connection.GetInstanceId());
+				"." + this.Name + " for connection " + Connection.ToString());
 
 			Connection.Connected -= new FTPConnectionEventHandler(this.OnConnected);
 			Connection.Closed -= new FTPConnectionEventHandler(this.OnClosed);
