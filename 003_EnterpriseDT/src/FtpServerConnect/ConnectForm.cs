@@ -349,7 +349,7 @@ namespace FtpServerConnect
 		private void getConfigAndClose()
 		{
 			// Load the server and user configuration
-			ServerHost.AdminServerLink.GetInstance().Load();
+			ServerHost.AdminServerLink.GetInstance().InitializeConfig();
 
             string sverdata1 = "";
 
@@ -358,24 +358,24 @@ namespace FtpServerConnect
             try
             {
                 String hostIP = ServerHost.AdminServerLink.GetInstance().GetConfigData().MachineID;
-                Licensing.ActivationLicense msrow =
-						ServerHost.AdminServerLink.GetInstance().GetConfigData().MachineServerRow.GetMachineServer(hostIP);
+                ActivationKeys.ActivationKeyReader msrow =
+						ServerHost.AdminServerLink.GetInstance().GetConfigData().MachineServerRow.CreateLicenseValidator(hostIP);
 
                 if (msrow == null)
                 {
                     sverdata1 = "No license installed for this server";
                 }
-                else if (msrow.IsLicensed())
+                else if (msrow.IsMachineValid())
                 {
                     isValidLicense = true;
                 }
-                else if (msrow.IsFirstFlagSet() && msrow.ExpiryDate().CompareTo(DateTime.Now) <= 0)
+                else if (msrow.IsTrial() && msrow.ExpiryDate().CompareTo(DateTime.Now) <= 0)
                 {
                     sverdata1 = "Your trial license has expired";
                 }
                 else
                 {
-                    sverdata1 = msrow.ErrorMessage();
+                    sverdata1 = msrow.LastError();
                 }
             }
             catch (Exception ex)
@@ -470,7 +470,7 @@ namespace FtpServerConnect
 
 		private void ShowLicenceDialog(string licinfo)
 		{
-			cg.LicenseInfoForm li = new cg.LicenseInfoForm();
+			cg.LicenseReminderForm li = new cg.LicenseReminderForm();
 			li.SetReason(licinfo);
 			li.ShowDialog(this);
 			this.Enabled = false ;

@@ -9,6 +9,7 @@ using EnterpriseDT.Net.FtpServer.FileSystem;
 using DevExpress.XtraEditors;
 using ServerHost;
 using MessageBoxes;
+using NodeTreeView2;
 
 namespace HomeFolderWizard {
 	internal class HomeFolderDialog : Form {	
@@ -49,7 +50,7 @@ namespace HomeFolderWizard {
 		#region Public Methods
 
 		public FileSystemNode GetSelectedNode() {
-			return nodeTree1.SelectedNode;
+			return nodeTree1.GetFocusedNode();
 		}
 
 		public void SetUserName(string value) {

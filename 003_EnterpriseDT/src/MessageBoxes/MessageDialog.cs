@@ -138,6 +138,7 @@ namespace MessageBoxes
 
         public string Title { get { return title; } set { title = value; } }
         public string TitleText { get { return title; } set { title = value; } }
+        public string Caption { get { return title; } set { title = value; } }
         public string Message { get { return message; } set { message = value; } }
         public string MessageText { get { return message; } set { message = value; } }
         public string Description { get { return message; } set { message = value; } }
@@ -295,6 +296,11 @@ namespace MessageBoxes
         public DialogResult Show()
         {
             return Display(null);
+        }
+
+        public DialogResult ShowMessage(IWin32Window owner)
+        {
+            return Display(owner);
         }
 
         public DialogResult Prompt(IWin32Window owner)

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Data;
 
 using EnterpriseDT.Util;
-using EnterpriseDT.Net.FtpServer.Users;
 using EnterpriseDT.Net.FtpServer.FileSystem;
 using EnterpriseDT.Net.FtpServer.Config;
 
@@ -66,6 +65,14 @@ namespace NodeTreeView2 {
         /// <summary>
         /// Gets whether or not the Owner column is visible
         /// </summary>
+        /// <summary>
+        /// Whether folders marked hidden are listed (system folders never are).
+        /// </summary>
+        public bool ShowHiddenNodes {
+            get { return nodeBindingSource.Filter == "NOT System"; }
+            set { nodeBindingSource.Filter = value ? "NOT System" : "NOT System AND NOT Hidden"; }
+        }
+
         public bool IsOwnerColumnVisible() {
             return colOwner.Visible;
         }

@@ -54,6 +54,18 @@ namespace PasswordDialogs
 		}
 
 		/// <summary>
+		/// Closes the dialog the control is on with OK when the password is valid
+		/// </summary>
+		private void ok_Click(object sender, EventArgs e)
+		{
+			Form form = FindForm();
+			if (ValidatePassword() && form != null)
+			{
+				form.DialogResult = DialogResult.OK;
+			}
+		}
+
+		/// <summary>
 		/// Checks that a password was entered and that both versions match
 		/// </summary>
 		/// <returns>true if the password is valid</returns>

@@ -68,7 +68,7 @@ namespace ServerStatus
 			InitializeComponent();
 			
 			// ensure the correct cursor is displayed
-			serverOffIcon.Cursor = Common2.Cursors2.GetHandCursor();
+			serverOffIcon.Cursor = CursorResources.Cursors2.HandCursor;
 			// The designer positions and bottom margin are saved so SetDetailsVisible can restore
 			// them after collapsing; for the designer layout bottomGap is 160 - 149 = 11.
 			startStopLoc = startStop.Location;

@@ -10,7 +10,7 @@ using EnterpriseDT.Net.FtpServer.Manager;
 using DevExpress.XtraEditors;
 using log4net;
 using MessageBoxes;
-using Common2;
+using CursorResources;
 
 namespace SiteManager
 {
@@ -55,7 +55,7 @@ namespace SiteManager
 		{
 			InitializeComponent();
 
-			this.siteIcon.Cursor = Cursors2.GetHandCursor();
+			this.siteIcon.Cursor = Cursors2.HandCursor;
 		}
 
 		public void SetConfigData(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet value)
@@ -302,6 +302,30 @@ namespace SiteManager
 			}
 			if (removeUserMenuItem.DropDownItems.Count == 0)
 				removeUserMenuItem.DropDownItems.Add("None");
+		}
+
+		/// <summary>
+		/// Adds the user of the clicked item to this site.
+		/// </summary>
+		private void addTSMI_Click(object sender, EventArgs e)
+		{
+			AddSiteUser((EnterpriseDT.Net.FtpServer.Config.ConfigDataSet.UserRow)((ToolStripMenuItem)sender).Tag);
+		}
+
+		/// <summary>
+		/// Adds the user dragged onto the control ("User:" and its ID) to this site.
+		/// </summary>
+		private void SiteControl_DragDrop(object sender, DragEventArgs e)
+		{
+			string userID = GetDraggedUser(e.Data);
+			if (userID != null)
+				AddSiteUser(this.configDataSet.User.FindByUserID(new Guid(userID)));
+		}
+
+		private void AddSiteUser(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet.UserRow user)
+		{
+			if (user != null && this.configDataSet.SiteUser.FindBySiteIDUserID(this.CurrentSite.SiteID, user.UserID) == null)
+				this.configDataSet.SiteUser.AddSiteUserRow(this.CurrentSite, user, DateTime.Now, DateTime.Now, null);
 		}
 
 		private void removeTSMI_Click(object sender, EventArgs e)

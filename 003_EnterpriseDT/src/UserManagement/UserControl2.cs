@@ -30,7 +30,7 @@ namespace UserManagement
             InitializeComponent() ;
 
             // The hand cursor marks the icon as something to drag or double-click.
-            userIcon.Cursor = Cursors2.HandCursor ( ) ;
+            userIcon.Cursor = Cursors2.HandCursor ;
         }
 
         public void SetDataSet

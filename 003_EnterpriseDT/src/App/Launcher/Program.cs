@@ -184,7 +184,7 @@ namespace App.Launcher
                 log.Debug("Saving configuration");
                 if (Settings.Default.SaveAdminPassword)
                 {
-                    ServerHost.AdminServerLink.GetInstance().GetConnection().Password = PasswordCipher.XorString(ServerHost.AdminServerLink.GetInstance().GetConnection().Password);
+                    ServerHost.AdminServerLink.GetInstance().GetConnection().Password = ba.PasswordCipher.XorString(ServerHost.AdminServerLink.GetInstance().GetConnection().Password);
                 }
                 else
                 {

@@ -189,8 +189,8 @@ namespace EnterpriseDT.Net.FtpServer.Manager {
 
 			DetectRestrictedMode();
 			try {
-				ActivationLicense license = ServerHost.AdminServerLink.GetInstance().GetConfigData().MachineServerRow.GetLicense(ServerHost.AdminServerLink.GetInstance().GetConfigData().MachineID);
-				if (license != null && license.IsFirstFlagSet()) {
+				ActivationKeys.ActivationKeyReader license = ServerHost.AdminServerLink.GetInstance().GetConfigData().MachineServerRow.CreateLicenseValidator(ServerHost.AdminServerLink.GetInstance().GetConfigData().MachineID);
+				if (license != null && license.IsTrial()) {
 					DateTime expiry = license.ExpiryDate();
 					TimeSpan diff = expiry.Date - DateTime.Today;
 					int daysLeft = diff.Days;
@@ -663,11 +663,11 @@ namespace EnterpriseDT.Net.FtpServer.Manager {
 		/// </summary>
 		internal void DetectRestrictedMode() {
 			string machineId = ServerHost.AdminServerLink.GetInstance().GetConfigData().MachineID;
-			ActivationLicense license = ServerHost.AdminServerLink.GetInstance().GetConfigData().MachineServerRow.GetLicense(machineId);
+			ActivationKeys.ActivationKeyReader license = ServerHost.AdminServerLink.GetInstance().GetConfigData().MachineServerRow.CreateLicenseValidator(machineId);
 			licenseWarning.Text = license == null ? "WARNING: No license has been installed" :
 				"WARNING: Your trial period has expired";
 
-			this.restrictedModePanel.Visible = (license == null) || !license.IsLicensed();
+			this.restrictedModePanel.Visible = (license == null) || !license.IsMachineValid();
 		}
 
 		private void contactSupportLinkClick(object sender, ItemClickEventArgs e) {
@@ -677,8 +677,8 @@ namespace EnterpriseDT.Net.FtpServer.Manager {
 			// get label text
 			dlg.Message = "";
 			try {
-				ActivationLicense license = ServerHost.AdminServerLink.GetInstance().GetConfigData().MachineServerRow.GetLicense(ServerHost.AdminServerLink.GetInstance().GetConfigData().MachineID);
-				if (license != null && license.IsFirstFlagSet()) {
+				ActivationKeys.ActivationKeyReader license = ServerHost.AdminServerLink.GetInstance().GetConfigData().MachineServerRow.CreateLicenseValidator(ServerHost.AdminServerLink.GetInstance().GetConfigData().MachineID);
+				if (license != null && license.IsTrial()) {
 					dlg.Message = "EnterpriseDT offers free support for the CompleteFTP trial.\n\n";
 				}
 			} catch {
@@ -697,8 +697,8 @@ namespace EnterpriseDT.Net.FtpServer.Manager {
 					System.Diagnostics.Process.Start(@"http://www.vendor.example/support/open.php");
 					break;
 				case DialogResult.No:
-					ActivationLicense licenseRow = ServerHost.AdminServerLink.GetInstance().GetConfigData().MachineServerRow.GetLicense(ServerHost.AdminServerLink.GetInstance().GetConfigData().MachineID);
-					string msgId = licenseRow != null ? licenseRow.ProductName() : "NoLicense";
+					ActivationKeys.ActivationKeyReader licenseRow = ServerHost.AdminServerLink.GetInstance().GetConfigData().MachineServerRow.CreateLicenseValidator(ServerHost.AdminServerLink.GetInstance().GetConfigData().MachineID);
+					string msgId = licenseRow != null ? licenseRow.OwnerName() : "NoLicense";
 					string email = string.Format("mailto:support@vendor.example?body=ENTER%20MESSAGE%20HERE%0D%0A%0D%0A%0D%0A" +
 						"(Reference={0})", msgId);
 					System.Diagnostics.Process.Start(email);
@@ -799,8 +799,8 @@ namespace EnterpriseDT.Net.FtpServer.Manager {
 									System.Diagnostics.Process.Start("http://www.vendor.example/products/completeftp/history.html");
 									break;
 								case DialogResult.No:
-									ActivationLicense license = ServerHost.AdminServerLink.GetInstance().GetConfigData().MachineServerRow.GetLicense(ServerHost.AdminServerLink.GetInstance().GetConfigData().MachineID);
-									bool isTrial = license != null && license.IsFirstFlagSet();
+									ActivationKeys.ActivationKeyReader license = ServerHost.AdminServerLink.GetInstance().GetConfigData().MachineServerRow.CreateLicenseValidator(ServerHost.AdminServerLink.GetInstance().GetConfigData().MachineID);
+									bool isTrial = license != null && license.IsTrial();
 									string url = isTrial ? "http://www.vendor.example/products/completeftp/downloadlink.html" : 
 										"http://www.vendor.example/products/completeftp/customer/CompleteFTPSetup.exe";
 									System.Diagnostics.Process.Start(url);

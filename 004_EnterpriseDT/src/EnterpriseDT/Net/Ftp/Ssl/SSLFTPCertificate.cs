@@ -510,6 +510,20 @@ namespace EnterpriseDT.Net.Ftp.Ssl
 			RemoveFromStore(certificate, SSLFTPStoreLocation.LocalMachine, SSLFTPStoreName.TrustedRootCAs);
 		}
 
+        /// <summary>
+        /// Shows the certificate manager (the trusted root CAs: import and remove), modal to
+        /// the parent.
+        /// </summary>
+        public static void ShowCertificateManager(string title, System.Windows.Forms.IWin32Window parent)
+        {
+            using (CertificateManagerForm form = new CertificateManagerForm())
+            {
+                if (title != null)
+                    form.Text = title;
+                form.ShowDialog(parent);
+            }
+        }
+
         #endregion
 
         #region PUBLIC API - PROPERTIES

@@ -59,7 +59,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 		private void Refresh(object sender, CancelEventArgs e)
 		{
 			//commit any edits in progress so that Filter works
-			siteConfigControl1.EndEdit(siteBindingSource, null, true);
+			siteConfigControl1.LoadView(siteBindingSource, null, true);
 			
 			//filter the sites and step through rows
 			DataRowView drs = (DataRowView) siteBindingSource.Current;

@@ -1251,7 +1251,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
             this.Name = "FileSysManView";
             this.Size = new global::System.Drawing.Size(769, 562);
             this.ViewOpening += new global::System.ComponentModel.CancelEventHandler(this.FileSysEditView_ViewOpening);
-            this.EditionChanged += new EnterpriseDT.Net.FtpServer.Manager.View.Configuration.EditionChangedEventHandler(this.FileSysManView_EditionChanged);
+            this.EditionChanged += new EnterpriseDT.Net.FtpServer.Manager.View.EditionChangedEventHandler(this.FileSysManView_EditionChanged);
             ((global::System.ComponentModel.ISupportInitialize)(this.fileTree)).EndInit();
             ((global::System.ComponentModel.ISupportInitialize)(this.nameEdit)).EndInit();
             ((global::System.ComponentModel.ISupportInitialize)(this.typeLookUpEdit)).EndInit();
@@ -1314,7 +1314,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 		private static global::System.Collections.Generic.Dictionary<global::EnterpriseDT.Net.FtpServer.FileSystem.PermissionBits, string> permCodes;
 		private global::DevExpress.XtraTreeList.Nodes.TreeListNode contextMenuNode;
 
-		private global::FileSystemBridge.AdapterManager adapterManager;
+		private global::PlugIns.PlugInManager adapterManager;
 
 		private global::DevExpress.XtraTreeList.TreeList fileTree;
 		private global::DevExpress.XtraTreeList.Columns.TreeListColumn colName;
@@ -1395,6 +1395,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
         private global::DevExpress.XtraEditors.PopupContainerControl permProPopUp;
         private global::System.Windows.Forms.TabControl tabControl1;
         private global::System.Windows.Forms.TabPage permTabOwner;
+        private global::System.Windows.Forms.Label label4;
         private global::System.Windows.Forms.Label label5;
         private global::System.Windows.Forms.CheckedListBox permListOwner;
         private global::System.Windows.Forms.TabPage permTabGroup;

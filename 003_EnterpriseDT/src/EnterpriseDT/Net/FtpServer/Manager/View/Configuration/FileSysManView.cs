@@ -39,7 +39,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 		public FileSysManView()
 		{
 			InitializeComponent();
-			adapterManager = new global::FileSystemBridge.AdapterManager(null, global::ServerHost.AdminServerLink.GetInstance().GetConfigData());
+			adapterManager = new global::PlugIns.PlugInManager(null, global::ServerHost.AdminServerLink.GetInstance().GetConfigData());
 			// All three lists are filled in the same order from permCodes. The popup handlers read
 			// each item's bit from its Tag, so the order itself does not matter.
 			foreach (PermissionBits bit in permCodes.Keys)
@@ -171,10 +171,10 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 				fileTree.FocusedNode = null;
 		}
 
-		private global::Plugins.IConfigurablePlugin GetPlugIn(FileSystemNode node)
+		private global::FileSystem.Plugins.IConfigurablePlugin GetPlugIn(FileSystemNode node)
 		{
-			IPlugIn plugIn = adapterManager.GetPlugIn(global::ServerHost.AdminServerLink.GetInstance().GetSession(), node.NodeType.PlugInName, true);
-			return (global::Plugins.IConfigurablePlugin)plugIn;
+			IPlugIn plugIn = adapterManager.CreatePlugIn((IObjectProvider)global::ServerHost.AdminServerLink.GetInstance().GetSession(), node.NodeType.PlugInName, true);
+			return (global::FileSystem.Plugins.IConfigurablePlugin)plugIn;
 		}
 
 		private void fileTree_GetNodeDisplayValue(object sender, GetNodeDisplayValueEventArgs e)
@@ -183,7 +183,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 			{
 				try
 				{
-					global::Plugins.IConfigurablePlugin plugIn = GetPlugIn(GetFileSystemNode(e.Node));
+					global::FileSystem.Plugins.IConfigurablePlugin plugIn = GetPlugIn(GetFileSystemNode(e.Node));
 					// A node whose type has no plug-in shows an empty path. A plug-in that throws
 					// shows its error message in the cell instead.
 					e.Value = plugIn != null ? plugIn.GetNodeConfigDescription(GetFileSystemNode(e.Node)) : "";
@@ -197,7 +197,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 
 		private void btnConfigClicked(object sender, DevExpress.XtraEditors.Controls.ButtonPressedEventArgs e)
 		{
-			global::Plugins.IConfigurablePlugin plugIn = GetPlugIn(FocusedFileSystemNode);
+			global::FileSystem.Plugins.IConfigurablePlugin plugIn = GetPlugIn(FocusedFileSystemNode);
 			// The configuration dialog opens only for plug-ins that report themselves as
 			// user-configurable.
 			if (plugIn != null && plugIn.IsUserConfigurable)
@@ -247,7 +247,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 			if (contextMenuNode != null)
 				contextMenuNode.Expanded = true;
 			FileSystemNode newNode = global::ServerHost.AdminServerLink.GetInstance().GetFileSystem().GetNode(global::ServerHost.AdminServerLink.GetInstance().GetSession(), row.NodeID);
-			global::Plugins.IConfigurablePlugin plugIn = GetPlugIn(newNode);
+			global::FileSystem.Plugins.IConfigurablePlugin plugIn = GetPlugIn(newNode);
 			// If the plug-in's configuration dialog returns false, the new row is deleted, so a
 			// folder that was cancelled is not kept.
 			if (plugIn != null && plugIn.IsUserConfigurable && !plugIn.ShowConfigDialog(this, newNode))
@@ -289,7 +289,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 			folderProperties.Enabled = newSubfolder.Enabled = deleteFolder.Enabled = e.Node != null;
 			if (e.Node != null)
 			{
-				global::Plugins.IConfigurablePlugin plugIn = GetPlugIn(GetFileSystemNode(e.Node));
+				global::FileSystem.Plugins.IConfigurablePlugin plugIn = GetPlugIn(GetFileSystemNode(e.Node));
 				rowConfiguration.Enabled = plugIn != null && plugIn.IsUserConfigurable;
 				// The Windows-permissions category is shown only when the plug-in type's namespace
 				// is the Windows file-system namespace. For every other storage type the first

@@ -470,7 +470,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
             this.siteConfig.Name = "siteConfig";
             this.siteConfig.Size = new System.Drawing.Size(320, 294);
             this.siteConfig.TabIndex = 0;
-            this.siteConfig.OnHelpRequired += new EnterpriseDT.Net.FtpServer.Manager.View.Help.HelpRequiredEventDelegate(this.siteConfig_HelpRequired);
+            this.siteConfig.HelpRequired += new EnterpriseDT.Net.FtpServer.Manager.View.Help.HelpRequiredEventDelegate(this.siteConfig_HelpRequired);
             // 
             // helpBrowser1
             // 

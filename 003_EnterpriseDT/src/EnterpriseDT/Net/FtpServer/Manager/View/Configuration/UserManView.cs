@@ -20,7 +20,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 	using Ui.Dialogs;
 	using WindowsUserAdmin;
 	using NewUserWizard;
-	using PublicKeyReaders;
+	using EnterpriseDT.Net.Ftp.Ssh;
 
 	public class UserManView : ViewBase
 	{
@@ -186,7 +186,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 			cfg.SiteUser.AddSiteUserRow( s, u, DateTime.Now, DateTime.Now, null );
 
 			ConfigDataSet.GroupRow g = cfg.Group.FindByGroupID( SessionState.WellKnownIds.GetBuiltInUsersGroupID() );
-			cfg.Membership.AddMembershipRow( u, g, DateTime.Now, DateTime.Now );
+			cfg.Membership.AddMembershipRow( u, g, DateTime.Now, DateTime.Now, null );
 
 			gridControl1.RefreshDataSource();
 
@@ -213,7 +213,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 		{
 			// SCP is shown only from the Professional edition upwards; the other protocol rows
 			// stay visible in every edition.
-			this.editSCPEnabled.Visible = (e.Edition >= ProductEdition.Professional);
+			this.editSCPEnabled.Visible = (e.Edition >= EnterpriseDT.Util.License.Edition.Professional);
 		}
 
 		private void DeleteCurrentUser()
@@ -247,7 +247,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 		{
 			// A password is stored only for password-file authentication; other types never open
 			// the dialog.
-			if( this.CurrentUser.AuthenticationTypeID != AuthenticationTypes.GetPasswordFile().GetID() )
+			if( this.CurrentUser.AuthenticationTypeID != Platforms.PlatformKind.SERVER.ID )
 			{
 				MessageBox.Show( this, "No password is required for the selected type of authentication", "No password required", MessageBoxButtons.OK, MessageBoxIcon.Information );
 			}
@@ -307,12 +307,12 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 			// saved first or the add is abandoned.
 			if (CheckForUnappliedChanges())
 			{
-				WindowsUserForm dlg = new WindowsUserForm(primarySite, GetProxy().ServiceCurrentlyRunning);
+				WindowsUserForm dlg = new WindowsUserForm(primarySite, GetProxy().AreSitesRunning());
 				if (dlg.ShowDialog(this) == DialogResult.OK)
 				{
 					// The new user is saved in the background; this handler does not wait for the
 					// save.
-					ApplicationHost.AsyncMessageService.GetInstance().BeginSaveConfig();
+					App.Launcher.AsyncMessageService.GetMainForm().BeginSaveConfig();
 				}
 			}
 		}
@@ -324,7 +324,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 				NewUserWizardForm uw = new NewUserWizardForm(primarySite);
 				if (uw.ShowDialog(this) == DialogResult.OK)
 				{
-					ApplicationHost.AsyncMessageService.GetInstance().BeginSaveConfig();
+					App.Launcher.AsyncMessageService.GetMainForm().BeginSaveConfig();
 				}
 			}
 		}
@@ -413,14 +413,14 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 
 		private void authkeyEdit_CustomDisplayText(object sender, DevExpress.XtraEditors.Controls.CustomDisplayTextEventArgs e)
 		{
-			if (e.Value is Byte[])
+			if (e.Value is string)
 			{
 				try
 				{
-					RsaPublicKey key = (RsaPublicKey)(new PublicKeyReader()).ConvertToPublicKey((byte[])e.Value);
+					RsaKeys.RsaKey key = (RsaKeys.RsaKey)new PublicKeyFactory().GeneratePublicKey(System.Text.Encoding.ASCII.GetBytes((string)e.Value));
 					// Key size is derived from the modulus length, so a 256-byte modulus shows as
 					// 2048 bits.
-					e.DisplayText = "RSA public key: " + ((key.GetModulus().getBytes().Length * 8)) + " bits";
+					e.DisplayText = "RSA public key: " + ((key.Modulus.getBytes().Length * 8)) + " bits";
 				}
 				catch (System.Exception)
 				{
@@ -433,11 +433,11 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 
 		private void dsaKeyEdit_CustomDisplayText(object sender, DevExpress.XtraEditors.Controls.CustomDisplayTextEventArgs e)
 		{
-			if (e.Value is Byte[])
+			if (e.Value is string)
 			{
 				try
 				{
-					DsaPublicKey key = (DsaPublicKey)(new PublicKeyReader()).ConvertToPublicKey((byte[])e.Value);
+					PublicKeys.DsaKey key = (PublicKeys.DsaKey)new PublicKeyFactory().GeneratePublicKey(System.Text.Encoding.ASCII.GetBytes((string)e.Value));
 					e.DisplayText = "DSA public key: " + 1024 + " bits";
 				}
 				catch (System.Exception)
@@ -491,7 +491,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 							{
 								ms.Write(buffer, 0, read);
 							}
-							PublicKey privateKey = new PublicKeyReader().ConvertToPublicKey( ms.GetBuffer() );
+							PublicKey privateKey = new PublicKeyFactory().GeneratePublicKey( ms.ToArray() );
 
 							//save the key
 							switch (format) 
@@ -507,7 +507,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 									{
 										// Keys are stored in OpenSSH form with the username as the
 										// comment, whatever format the file used.
-										this.CurrentUser.SSHPublicKeyRSA = privateKey.ToByteArrayOpenSSH( this.CurrentUser.UserName );
+										this.CurrentUser.SSHPublicKeyRSA = privateKey.ToStringOpenSSH( this.CurrentUser.UserName );
 									}
 									break;
 								case SSHPublicKeyAlgorithm.DSA:
@@ -517,7 +517,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 									}
 									else
 									{
-										this.CurrentUser.SSHPublicKeyDSA = privateKey.ToByteArrayOpenSSH( this.CurrentUser.UserName );
+										this.CurrentUser.SSHPublicKeyDSA = privateKey.ToStringOpenSSH( this.CurrentUser.UserName );
 									}
 									break;
 								default:
@@ -578,10 +578,10 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 				switch (format) 
 				{
 					case SSHPublicKeyAlgorithm.RSA:
-						publicKey = new PublicKeyReader().ConvertToPublicKey( this.CurrentUser.SSHPublicKeyRSA );
+						publicKey = new PublicKeyFactory().GeneratePublicKey( System.Text.Encoding.ASCII.GetBytes( this.CurrentUser.SSHPublicKeyRSA ) );
 						break;
 					case SSHPublicKeyAlgorithm.DSA:
-						publicKey = new PublicKeyReader().ConvertToPublicKey( this.CurrentUser.SSHPublicKeyDSA );
+						publicKey = new PublicKeyFactory().GeneratePublicKey( System.Text.Encoding.ASCII.GetBytes( this.CurrentUser.SSHPublicKeyDSA ) );
 						break;
 					default:
 						throw new ApplicationException( "Unknown key-type: " + format );

@@ -24,7 +24,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.ControlPanel
         private DevExpress.XtraEditors.SimpleButton addUser;
         private ServerStatus.ServerControl serverControl1;
         private SiteManager.SiteControl siteControl1;
-        private User.UserControl2 systemUserControl1;
+        private UserManagement.UserControl2 systemUserControl1;
         private Panel panel1;
         private Splitter splitter2;
         private Splitter splitter1;
@@ -121,19 +121,19 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.ControlPanel
             // Same scheme for users; the user source has no sort, so positions follow table order.
             for (int i = 0; i < this.userBindingSource.Count; i++)
             {
-                User.UserControl2 ctrl;
+                UserManagement.UserControl2 ctrl;
                 if (i >= this.userPanel.Controls.Count)
                 {
-                    ctrl = new User.UserControl2();
-                    ctrl.SetData((Config.ConfigDataSet)this.userBindingSource.DataSource);
+                    ctrl = new UserManagement.UserControl2();
+                    ctrl.SetDataSet((Config.ConfigDataSet)this.userBindingSource.DataSource);
                     this.userPanel.Controls.Add(ctrl);
                 }
                 else
                 {
-                    ctrl = (User.UserControl2)this.userPanel.Controls[i];
+                    ctrl = (UserManagement.UserControl2)this.userPanel.Controls[i];
                 }
 
-                ctrl.SetControlIndex(i);
+                ctrl.SetPosition(i);
             }
 
             for (int i = this.userBindingSource.Count; i < this.userPanel.Controls.Count; i++)
@@ -223,7 +223,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.ControlPanel
             this.siteLabel = new DevExpress.XtraEditors.LabelControl();
             this.siteBindingSource = new System.Windows.Forms.BindingSource(this.components);
             this.userPanel = new System.Windows.Forms.FlowLayoutPanel();
-            this.systemUserControl1 = new User.UserControl2();
+            this.systemUserControl1 = new UserManagement.UserControl2();
             this.addUser = new DevExpress.XtraEditors.SimpleButton();
             this.labelControl3 = new DevExpress.XtraEditors.LabelControl();
             this.userBindingSource = new System.Windows.Forms.BindingSource(this.components);
@@ -366,7 +366,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.ControlPanel
             this.systemUserControl1.Name = "systemUserControl1";
             this.systemUserControl1.Size = new System.Drawing.Size(89, 35);
             this.systemUserControl1.TabIndex = 2;
-            this.systemUserControl1.SetControlIndex(-1);
+            this.systemUserControl1.SetPosition(-1);
             // 
             // addUser
             // 

@@ -72,18 +72,18 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Licensing
             {
                 // Reading the license goes through the admin server link. Any failure here is
                 // logged and leaves the links with their designer visibility.
-                ActivationLicense license = MachineLicense;
+                ActivationKeys.ActivationKeyReader license = MachineLicense;
                 // Purchase and activate links are offered only when there is no license or when
                 // the first flag is set, which is also what marks a license as Trial.
                 this.purchaseLink.Visible = this.activateManually.Visible = license == null
-                    || license.IsFirstFlagSet();
+                    || license.IsTrial();
                 // Compare editions is also offered to a licensed Standard installation, so it can
                 // see what Professional adds.
-                this.editionLink.Visible = license == null || license.IsFirstFlagSet()
+                this.editionLink.Visible = license == null || license.IsTrial()
                     || ServerHost.AdminServerLink.GetInstance().GetConfigData().ConfigEdition == Edition.Standard;
                 // Support extension is offered only for a production license, never for a trial or
                 // when no license is installed.
-                this.updateSupport.Visible = license != null && !license.IsFirstFlagSet();
+                this.updateSupport.Visible = license != null && !license.IsTrial();
                 // Upgrade appears for any Standard installation that has a license. The click
                 // handler decides between an immediate upgrade and a sales message.
                 this.upgradeToPro.Visible = license != null
@@ -108,11 +108,11 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Licensing
             }
         }
 
-        private ActivationLicense MachineLicense
+        private ActivationKeys.ActivationKeyReader MachineLicense
         {
             get
             {
-                return MachineServerRow.GetLicenseAt(
+                return MachineServerRow.CreateLicenseValidator(
                     ServerHost.AdminServerLink.GetInstance().GetConfigData().MachineID);
             }
         }
@@ -136,20 +136,20 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Licensing
         /// Update the license controls to reflect the given license.
         /// </summary>
         /// <param name="license"></param>
-        private void OnDisplayLicenseStatus(ActivationLicense license)
+        private void OnDisplayLicenseStatus(ActivationKeys.ActivationKeyReader license)
         {
             // With no license, every field shows "(none)". The error link keeps its current
             // visibility, because only the licensed branch sets it.
             if (license != null)
             {
-                licenseOwner.Text = license.ProductName();
-                licenseType.Text = license.IsFirstFlagSet() ? "Trial" : "Production";
+                licenseOwner.Text = license.OwnerName();
+                licenseType.Text = license.IsTrial() ? "Trial" : "Production";
                 licenseEdition.Text = ServerHost.AdminServerLink.GetInstance().GetConfigData().ConfigEdition.ToString();
                 // Edition values are compared by their integer order, so this relies on a lower
                 // enum value meaning a lesser edition. The error link appears when the configured
                 // edition is above what the license covers.
                 licenseError.Visible =
-                    ((int)license.Edition() < (int)ServerHost.AdminServerLink.GetInstance().GetConfigData().ConfigEdition);
+                    ((int)license.EditionLevel() < (int)ServerHost.AdminServerLink.GetInstance().GetConfigData().ConfigEdition);
                 // A year of 9999 marks a license that never expires, so it is shown as "Never"
                 // rather than as a date.
                 if (license.ExpiryDate().Year == 9999)
@@ -288,15 +288,15 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Licensing
                 MachineServerRow.ActivationKey = frm.GetActivationKey();
                 //we must write back the edition, as this is not stored in the
                 //activation key
-                ServerHost.AdminServerLink.GetInstance().GetConfigData().Version[0].Edition = (int)MachineLicense.Edition();
+                ServerHost.AdminServerLink.GetInstance().GetConfigData().Version[0].Edition = (int)MachineLicense.EditionLevel();
                 // The display is refreshed before SaveChanges, so the view shows the new license
                 // even if saving fails.
                 OnDisplayLicenseStatus(MachineLicense);
                 ServerHost.AdminServerLink.GetInstance().SaveChanges();
                 // Menus and access are rebuilt from the edition saved just above. Calling this
                 // before the edition write-back would keep the previous edition's features.
-                GetController().LicenseChanged(ServerHost.AdminServerLink.GetInstance().GetConfigData().ConfigEdition);
-                GetController().SetupMenus();
+                OwnerForm.ApplyEdition(ServerHost.AdminServerLink.GetInstance().GetConfigData().ConfigEdition);
+                OwnerForm.DetectRestrictedMode();
             }
         }
 
@@ -306,36 +306,36 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Licensing
         /// <param name="activationKey"></param>
         private bool LicenseValidateActivation(string activationKey)
         {
-            ActivationLicense item;
+            ActivationKeys.ActivationKeyReader item;
             // try the first key, then the second one
             String machineID = ServerHost.AdminServerLink.GetInstance().GetConfigData().MachineID;
             // Two fixed values are tried in turn. The second is used only when the key does not
             // activate against the first, so a key accepted by either one passes.
-            item = new ActivationLicense(
+            item = new ActivationKeys.ActivationKeyReader(
                 "0011010001040097BEC4C3BF19A537AFFFA37FCB881A3AA6DF99F12A6068F87199463CBE7414BDA33E49266C485F613510AE63CF735295D9B2513AD29D3419FEF76D0BA7F97E97152218DA5A4050B780894F1BED760FE5327CC27A8A0EB55089D94FD8A9E3BA248FEBCB39218BBD5FCFD07425E4EF1B5DC169F1AFBDD831769C8E86D45F99B6E7",
                 activationKey,
                 machineID);
-            if (!item.IsActive())
+            if (!item.IsDecrypted())
             {
-                item = new ActivationLicense(
+                item = new ActivationKeys.ActivationKeyReader(
                     "0011010001040081FC3EFE8095FB65477D474EBF3B51C44D681E179104861ABD99A98947B8D1059681239E88E7BACB9A2F27F0CF1B179F18214674CCF734860303EA0904FA14CB6D0652EF1031BF25A8F2BBD59C0653E4CB7BD745B0AAFA5AC734CBAAC919263D9F5027C0206D184F6AEF5574A593DC0F0820C28B7F55FFEE76C3F47498311F17",
                     activationKey,
                     machineID);
             }
             // The key is rejected when neither value yields an active license. Nothing is stored
             // in that case.
-            if (!item.IsActive())
+            if (!item.IsDecrypted())
             {
                 MessageBoxes.MessageDialog.Show(this, "Corrupt license.  Please contact support (support@vendor.example).",
                     "License Error",
                     MessageBoxIcon.Error);
                 return false;
             }
-            else if ((int)item.Edition() < (int)ServerHost.AdminServerLink.GetInstance().GetConfigData().ConfigEdition)
+            else if ((int)item.EditionLevel() < (int)ServerHost.AdminServerLink.GetInstance().GetConfigData().ConfigEdition)
             {
                 String msg = String.Format("This license is for a lower edition.  {0} " +
                     "features have been enabled, but the license is only for the {1} " +
-                    "edition.", ServerHost.AdminServerLink.GetInstance().GetConfigData().ConfigEdition, item.Edition());
+                    "edition.", ServerHost.AdminServerLink.GetInstance().GetConfigData().ConfigEdition, item.EditionLevel());
                 MessageBoxes.MessageDialog.Show(this, msg, "License Error",
                     MessageBoxIcon.Error);
                 return false;
@@ -352,7 +352,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Licensing
             String msg = String.Format("The installed license is for a lower edition.  {0} " +
                "features have been enabled, but the installed license is only for the {1} " +
                "edition.", ServerHost.AdminServerLink.GetInstance().GetConfigData().ConfigEdition,
-               (Edition)(MachineLicense != null ? (int)MachineLicense.Edition()
+               (Edition)(MachineLicense != null ? (int)MachineLicense.EditionLevel()
                     : (int)Edition.Professional));
             MessageBoxes.MessageDialog.Show(this, msg, "License Error",
                MessageBoxIcon.Error);
@@ -391,11 +391,11 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Licensing
                 MachineServerRow.ActivationKey = frm.ActivationKey;
                 // Same edition write-back as in enterKey_LinkClicked, and for the same reason it
                 // follows the key assignment.
-                ServerHost.AdminServerLink.GetInstance().GetConfigData().Version[0].Edition = (int)MachineLicense.Edition();
+                ServerHost.AdminServerLink.GetInstance().GetConfigData().Version[0].Edition = (int)MachineLicense.EditionLevel();
                 OnDisplayLicenseStatus(MachineLicense);
                 ServerHost.AdminServerLink.GetInstance().SaveChanges();
-                GetController().LicenseChanged(ServerHost.AdminServerLink.GetInstance().GetConfigData().ConfigEdition);// refresh ui access
-                GetController().SetupMenus();
+                OwnerForm.ApplyEdition(ServerHost.AdminServerLink.GetInstance().GetConfigData().ConfigEdition);// refresh ui access
+                OwnerForm.DetectRestrictedMode();
             }
         }
         /// <summary>
@@ -429,12 +429,12 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Licensing
         /// </summary>
         private void upgradeToPro_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            ActivationLicense license = MachineLicense;
+            ActivationKeys.ActivationKeyReader license = MachineLicense;
             MessageBoxes.MessageDialog msgDlg = new MessageBoxes.MessageDialog();
             msgDlg.TitleText = "Upgrade to Professional Edition";
             // Only a trial license is upgraded in place. A production license is directed to
             // sales.
-            if (license != null && license.IsFirstFlagSet())
+            if (license != null && license.IsTrial())
             {
                 msgDlg.MessageIcon = MessageBoxIcon.Question;
                 msgDlg.MessageText = "Are you sure you want to upgrade to CompleteFTP Professional?\n"
@@ -448,8 +448,8 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Licensing
                     // edition changed, and that is read fresh for display.
                     OnDisplayLicenseStatus(license);
                     ServerHost.AdminServerLink.GetInstance().SaveChanges();
-                    GetController().LicenseChanged(ServerHost.AdminServerLink.GetInstance().GetConfigData().ConfigEdition);// refresh ui access
-                    GetController().SetupMenus();
+                    OwnerForm.ApplyEdition(ServerHost.AdminServerLink.GetInstance().GetConfigData().ConfigEdition);// refresh ui access
+                    OwnerForm.DetectRestrictedMode();
                 }
             }
             else

@@ -2,6 +2,7 @@ using EnterpriseDT.Net.FtpServer.Admin;
 using EnterpriseDT.Net.FtpServer;
 using EnterpriseDT.Net.FtpServer.Config;
 using EnterpriseDT.Net.FtpServer.Core;
+using EnterpriseDT.Util.License;
 using System.Windows.Forms;
 using System;
 using System.Collections.Generic;
@@ -306,10 +307,10 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Monitoring
             // One filter is built per site from the configuration as it stands now. It does not
             // see the rules queued in newFilters below, so each address is checked only against
             // the existing rules.
-            Dictionary<Guid, IPFiltering.SiteBanFilter> ipChecker = new Dictionary<Guid, IPFiltering.SiteBanFilter>();
+            Dictionary<Guid, SiteIPFilter> ipChecker = new Dictionary<Guid, SiteIPFilter>();
             foreach (ConfigDataSet.SiteRow site in ServerHost.AdminServerLink.GetInstance().GetConfigData().Site)
             {
-                ipChecker[site.SiteID] = new IPFiltering.SiteBanFilter(site);
+                ipChecker[site.SiteID] = new SiteIPFilter(site);
             }
             MessageBoxes.MessageDialog dialog = new MessageBoxes.MessageDialog();
             dialog.SetCaption("Add IP Filter Rule");
@@ -351,11 +352,11 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Monitoring
                     }
                     // The address is not matched by a specific rule but is still denied by some
                     // other rule, so the user chooses whether a specific rule is worth adding.
-                    if (!ipChecker[banRow.SiteID].IsAddressAllowed(banRow.IPAddress))
+                    if (ipChecker[banRow.SiteID].GetFilterAction(System.Net.IPAddress.Parse(banRow.IPAddress), null) == IPFilterAction.Deny)
                     {
                         // Address is already denied by another rule - ask
                         dialog.FormatMessage("The IP address, {0}, is already banned by the filter rule, {1}.\nDo you want add an rule for this specific IP address?",
-                            banRow.IPAddress, ipChecker[banRow.SiteID].DescribeIPFilterRule());
+                            banRow.IPAddress, ipChecker[banRow.SiteID].Reason);
                         dialog.SetMessageButtons(MessageBoxButtons.YesNo);
                         if (dialog.ShowDialogAbove(this) == DialogResult.No)
                         {
@@ -414,7 +415,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Monitoring
         {
             // The permanent-ban link is shown only for the Pro edition and above. Lower editions
             // still see unban.
-            banPermanentlyLink.Visible = e.Edition >= ServerEdition.Pro;
+            banPermanentlyLink.Visible = e.Edition >= Edition.Professional;
         }
         #endregion
 

@@ -10,9 +10,9 @@ using System.Web;
 using EnterpriseDT.Util.Debug;
 using EnterpriseDT.Net.Ftp;
 using EnterpriseDT.Net.Ftp.Forms;
-using EnterpriseDT.Net.FtpServer.Manager.Common;
 using EnterpriseDT.Net.FtpServer.Utility;
 using EnterpriseDT.Net.FtpServer.Config;
+using EnterpriseDT.Util.License;
 
 namespace EnterpriseDT.Net.FtpServer.Manager.View.Monitoring
 {
@@ -142,7 +142,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Monitoring
             // compared with the root.
             if (!newDir.StartsWith("/"))
             {
-                newDir = FileSystem.VirtualPath.Combine(
+                newDir = Directories2.VirtualFile.Combine(
                     ServerHost.AdminServerLink.GetInstance().GetConnection().ServerDirectory,
                     e.NewDirectory);
             }

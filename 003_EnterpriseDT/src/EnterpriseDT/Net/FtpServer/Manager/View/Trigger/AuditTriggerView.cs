@@ -24,7 +24,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Trigger
                 // Select(...)[0] throws when no matching row exists. Any failure here surfaces as
                 // the ApplicationException below.
                 plugIn = (ConfigDataSet.PlugInRow)ServerHost.AdminServerLink.GetInstance().GetConfigData().PlugIn.Select(
-                    "PlugInID='" + SessionState.WellKnownIds.GetTriggerPlugInId() + "'")[0];
+                    "PlugInID='" + SessionState.WellKnownIds.GetAuditTriggerPlugInId() + "'")[0];
             }
             catch
             {
