@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
+using EnterpriseDT.Net.FtpServer.Config;
 using System.Windows.Forms;
 using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraVerticalGrid;
@@ -19,6 +21,8 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 	public class SiteConfigControl : UserControl
 	{
 		private VGridControl grid = new VGridControl();
+		private LinkLabel ipFilterLink = new LinkLabel();
+		private BindingSource siteSource;
 		private RepositoryItemCheckEdit checkEdit = new RepositoryItemCheckEdit();
 		private RepositoryItemTextEdit textEdit = new RepositoryItemTextEdit();
 		private List<EditorRow> siteOnlyRows = new List<EditorRow>();
@@ -76,7 +80,12 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 				Row("AutoBanTriggerCount", "Failed logins before ban", textEdit, false),
 				Row("AutoBanTriggerPeriod", "Counted over (ms)", textEdit, false),
 				Row("AutoBanDuration", "Ban duration (ms)", textEdit, false));
+			ipFilterLink.Text = "IP filter rules...";
+			ipFilterLink.Dock = DockStyle.Bottom;
+			ipFilterLink.Name = "ipFilterLink";
+			ipFilterLink.LinkClicked += new LinkLabelLinkClickedEventHandler(OnIPFilterClicked);
 			Controls.Add(grid);
+			Controls.Add(ipFilterLink);
 			Name = "SiteConfigControl";
 		}
 
@@ -114,6 +123,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 		public void LoadView(BindingSource siteSource, BindingSource userSource, bool adminSite)
 		{
 			this.adminSite = adminSite;
+			this.siteSource = siteSource;
 			ShowRows();
 			grid.DataSource = siteSource;
 		}
@@ -133,6 +143,33 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 				row.Visible = !adminSite;
 			foreach (EditorRow row in professionalRows)
 				row.Visible = edition >= Edition.Professional;
+		}
+
+		/// <summary>
+		/// Edits the IP filter of the site (giving it one first if it has none).
+		/// </summary>
+		private void OnIPFilterClicked(object sender, LinkLabelLinkClickedEventArgs e)
+		{
+			DataRowView view = siteSource == null ? null : siteSource.Current as DataRowView;
+			if (view == null)
+				return;
+			ConfigDataSet.SiteRow site = (ConfigDataSet.SiteRow)view.Row;
+			ConfigDataSet config = (ConfigDataSet)site.Table.DataSet;
+			if (site.IsIPFilterIDNull())
+			{
+				ConfigDataSet.IPFilterRow filter = config.IPFilter.NewIPFilterRow();
+				filter.Name = site.Name;
+				filter.IsDenyBeforeAllow = true;
+				config.IPFilter.AddIPFilterRow(filter);
+				site.IPFilterRow = filter;
+			}
+			using (IPFilter.IPFilterForm form = new IPFilter.IPFilterForm())
+			{
+				form.ConfigDataSet = config;
+				form.ShowSingleFilter = true;
+				form.SelectSiteRow(site);
+				form.ShowDialog(this);
+			}
 		}
 
 		private void OnFocusedRowChanged(object sender, FocusedRowChangedEventArgs e)
