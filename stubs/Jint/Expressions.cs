@@ -5,11 +5,12 @@ namespace Jint.Expressions
 {
     public class Program
     {
-        internal Program(Jint.Parser.Ast.Program ast, string source, string sourceName)
+        internal Program(Jint.Parser.Ast.Program ast, string source, string sourceName, bool givesValue)
         {
             Ast = ast;
             Source = source;
             SourceName = sourceName;
+            GivesValue = givesValue;
         }
 
         internal Jint.Parser.Ast.Program Ast { get; private set; }
@@ -17,6 +18,12 @@ namespace Jint.Expressions
         internal string Source { get; private set; }
 
         internal string SourceName { get; private set; }
+
+        /// <summary>
+        /// Whether running the program gives a value: it returns at the top level, or it is one
+        /// expression.
+        /// </summary>
+        internal bool GivesValue { get; private set; }
     }
 
     public class Identifier

@@ -81,18 +81,20 @@ namespace Jint
         }
 
         /// <summary>
-        /// Runs the script in the global scope. Returns the value of a return at the top level, or
-        /// else of the last expression statement; null when there is none or it is undefined.
+        /// Runs the script in the global scope. Returns the value of a return at the top level;
+        /// a script that is one expression (as typed at a prompt) returns its value. Null when
+        /// there is none or it is undefined.
         /// </summary>
         public object Run(string script, string sourceName)
         {
             errorSource = null;
             Program program = CompileProgram(script, sourceName, true);
-            return Unwrap(Guard(() =>
+            object result = Unwrap(Guard(() =>
             {
                 engine.Execute(program.Ast);
                 return engine.GetCompletionValue();
             }));
+            return program.GivesValue ? result : null;
         }
 
         /// <summary>
@@ -114,7 +116,9 @@ namespace Jint
             var errors = (ast.Errors ?? new List<ParserException>()).Where(e => !e.Message.EndsWith(IllegalReturn)).ToList();
             if (errors.Count > 0)
                 throw CompileError(errors);
-            var program = new Program(ast, script, sourceName);
+            bool globalReturn = ast.Errors != null && ast.Errors.Any(e => e.Message.EndsWith(IllegalReturn));
+            bool expression = ast.Body.Count() == 1 && ast.Body.First() is Jint.Parser.Ast.ExpressionStatement;
+            var program = new Program(ast, script, sourceName, globalReturn || expression);
             programs.Add(key, program);
             return program;
         }

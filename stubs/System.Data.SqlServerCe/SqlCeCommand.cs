@@ -34,6 +34,11 @@ namespace System.Data.SqlServerCe
       set { connection = (SqlCeConnection)value; }
     }
 
+    public new SqlCeParameterCollection Parameters
+    {
+      get { return parameters; }
+    }
+
     protected override DbParameterCollection DbParameterCollection
     {
       get { return parameters; }

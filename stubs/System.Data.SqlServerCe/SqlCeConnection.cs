@@ -86,9 +86,14 @@ namespace System.Data.SqlServerCe
       return new SqlCeCommand(this);
     }
 
+    public new SqlCeTransaction BeginTransaction()
+    {
+      return new SqlCeTransaction(this, connection.BeginTransaction());
+    }
+
     protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
     {
-      return connection.BeginTransaction(isolationLevel);
+      return new SqlCeTransaction(this, connection.BeginTransaction(isolationLevel));
     }
 
     protected override DbCommand CreateDbCommand()

@@ -5,13 +5,23 @@ using Mono.Data.Sqlite;
 
 namespace System.Data.SqlServerCe
 {
-  public class SqlCeEngine
+  public class SqlCeEngine : IDisposable
   {
-    private readonly string connectionString;
+    private string connectionString;
+
+    public SqlCeEngine()
+    {
+    }
 
     public SqlCeEngine(string connectionString)
     {
       this.connectionString = connectionString;
+    }
+
+    public string LocalConnectionString
+    {
+      get { return connectionString; }
+      set { connectionString = value; }
     }
 
     /// <summary>
@@ -25,6 +35,10 @@ namespace System.Data.SqlServerCe
         throw new IOException("The database file already exists: " + path);
       using (var connection = new SqliteConnection(SqlCeConnection.ToSqlite(connectionString)))
         connection.Open();
+    }
+
+    public void Dispose()
+    {
     }
   }
 }

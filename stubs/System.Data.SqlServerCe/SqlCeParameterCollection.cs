@@ -26,6 +26,16 @@ namespace System.Data.SqlServerCe
       return items.Count - 1;
     }
 
+    /// <summary>
+    /// Adds a parameter of that name whose type follows its value.
+    /// </summary>
+    public SqlCeParameter Add(string parameterName, object value)
+    {
+      var parameter = new SqlCeParameter { ParameterName = parameterName, Value = value };
+      items.Add(parameter);
+      return parameter;
+    }
+
     public override void AddRange(Array values)
     {
       foreach (object value in values)

@@ -70,6 +70,8 @@ namespace PlugIns
         private IObjectProvider objectProvider;
         private Logger log = Logger.GetLogger("PlugInManager");
         private Dictionary<string, ConfigDataSet.PlugInRow> plugIns = new Dictionary<string, ConfigDataSet.PlugInRow>();
+        private Dictionary<Guid, PlugInUpdateEventHandler> updateHandlers = new Dictionary<Guid, PlugInUpdateEventHandler>();
+        private static Dictionary<Guid, ScriptExtensions.ScriptRunState> plugInStates = new Dictionary<Guid, ScriptExtensions.ScriptRunState>();
 
         internal PlugInManager(IObjectProvider objectProvider, ConfigDataSet config)
         {
@@ -77,6 +79,11 @@ namespace PlugIns
             {
                 // With duplicate names, the later row replaces the earlier one.
                 plugIns[row.Name] = row;
+                lock (plugInStates)
+                {
+                    if (!plugInStates.ContainsKey(row.PlugInID))
+                        plugInStates[row.PlugInID] = new ScriptExtensions.ScriptRunState();
+                }
             }
 
             this.objectProvider = objectProvider ;
@@ -190,6 +197,63 @@ namespace PlugIns
         {
             // An unknown name throws KeyNotFoundException here, not ServerErrorException.
             return plugIns[name];
+        }
+
+        /// <summary>
+        /// The row of the plug-in with the given ID.
+        /// </summary>
+        public ConfigDataSet.PlugInRow GetPlugIn(Guid plugInID)
+        {
+            foreach (ConfigDataSet.PlugInRow row in plugIns.Values)
+            {
+                if (row.PlugInID == plugInID)
+                    return row;
+            }
+            throw new ServerErrorException("No such plug-in: {0}", plugInID);
+        }
+
+        /// <summary>
+        /// Creates and initializes the plug-in with the given ID for the provider's objects.
+        /// </summary>
+        public IPlugIn CreatePlugInInstance(IObjectProvider objectProvider, Guid plugInID, bool editorClass)
+        {
+            return CreatePlugIn(objectProvider, GetPlugIn(plugInID).Name, editorClass);
+        }
+
+        public void AddPlugInUpdateEventHandler(Guid plugInID, PlugInUpdateEventHandler handler)
+        {
+            lock (updateHandlers)
+            {
+                PlugInUpdateEventHandler handlers;
+                updateHandlers.TryGetValue(plugInID, out handlers);
+                updateHandlers[plugInID] = handlers + handler;
+            }
+        }
+
+        public void RemovePlugInUpdateEventHandler(Guid plugInID, PlugInUpdateEventHandler handler)
+        {
+            lock (updateHandlers)
+            {
+                PlugInUpdateEventHandler handlers;
+                if (updateHandlers.TryGetValue(plugInID, out handlers))
+                    updateHandlers[plugInID] = handlers - handler;
+            }
+        }
+
+        /// <summary>
+        /// The state of each script plug-in's last load, by plug-in ID.
+        /// </summary>
+        public static Dictionary<Guid, ScriptExtensions.ScriptRunState> GetPlugInStates()
+        {
+            return plugInStates;
+        }
+
+        /// <summary>
+        /// The folder the server runs from; relative script paths of plug-ins are taken from it.
+        /// </summary>
+        public static string InstallDir
+        {
+            get { return AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\', '/'); }
         }
     }
 }

@@ -10,10 +10,20 @@ namespace ClientSessions
     /// </summary>
     internal interface IClientSession
     {
-        IUserSession UserSession { get; }
+        IUserSession UserSession { get; set; }
 
         VirtualFileSystem GetTransport();
 
         Uri GetUri();
+
+        /// <summary>
+        /// Logs the named user in, so that the session acts as that user from then on.
+        /// </summary>
+        void Login(string username, string password, bool anonymousLogin, string path, bool rememberMe);
+
+        /// <summary>
+        /// Ends the login.
+        /// </summary>
+        void Disconnect();
     }
 }

@@ -18,7 +18,6 @@ using ClientSessions;
 using DatabaseConnections;
 using Directories2;
 using PlugInHosts;
-using UserAccounts;
 
 namespace DatabaseAccess
 {
@@ -115,23 +114,23 @@ namespace DatabaseAccess
             if (PathUtil.IsRelative(databaseName))
                 databaseName = PathUtil.Combine(GetWorkDir(), databaseName);
 
-            VirtualFile file = worker.UserSession.Site.FileSystem.CreateFileAndIgnoreCase(session, databaseName);
+            VirtualFile file = worker.UserSession.Site.FileSystem.GetFile(session, databaseName);
 
             // The database engines need a real disk path, so only Windows-backed folders are
             // accepted.
-            if (!(file.GetBasicFile(session) is WindowsAdapter))
+            if (!(file.Node.NodeType.GetFileSystemAdapter(session) is WindowsAdapter))
                 throw new IncompatibleAdapterException("SQL Server Compact databases must be in Windows folders.");
 
             // Permissions are checked for the file's owner rather than for the session user, and
             // the owner needs both read and write.
-            IUserAccount owner = worker.UserSession.Site.UserManager.GetUserByID(file.GetExistingFile(session).GetAppliedPermissions(session).OwnerID);
+            Users2.FtpUser owner = worker.UserSession.Site.UserManager.GetUserByID(file.Node.GetAppliedPermissions(session).OwnerID);
             EffectivePermissions permissions = worker.UserSession.Site.UserManager.GetEffectivePermissions(
                 owner, file, session, session.Site);
             if (!permissions[PermissionBits.FileRead] || !permissions[PermissionBits.FileWrite])
                 throw new VirtualFilePermissionException("The owner of {0} doesn't have read and write permissions.", 
-                    file.JoinVirtualPath());
+                    file.GetFullPath());
 
-            string discDBName = file.GetUnderlyingFileName(session);
+            string discDBName = file.GetRealPath(session);
 
             string fullString = "Data Source = " + discDBName;
 

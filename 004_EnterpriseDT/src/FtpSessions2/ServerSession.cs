@@ -11,8 +11,17 @@ namespace FtpSessions2
     /// </summary>
     internal class ServerSession : IUserSession
     {
-        internal ServerSession(Site site, IPEndPoint remoteEP, IPEndPoint localEP, LogTag securityLogTag)
+        internal ServerSession(Site site, IPEndPoint remoteEP, IPEndPoint localEP, ILogTag securityLogTag)
             : base(site, remoteEP, localEP, securityLogTag)
+        {
+        }
+
+        /// <summary>
+        /// A session of the server's own, with no client: scripts that no client runs act through
+        /// it.
+        /// </summary>
+        internal ServerSession(Site site, ILogTag securityLogTag)
+            : base(site, null, null, securityLogTag)
         {
         }
     }

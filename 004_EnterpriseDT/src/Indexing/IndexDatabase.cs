@@ -571,7 +571,7 @@ namespace Indexing {
             }
 
             public void Dispose() {
-                if (!m_owner.m_closeTimer.IsRunning()) {
+                if (!m_owner.m_closeTimer.IsAlive) {
                     m_owner.m_closeTimer.Start();
                 }
 
@@ -597,7 +597,7 @@ namespace Indexing {
                         m_owner.m_connection.Close();
                     }
 
-                    if (m_owner.m_closeTimer.IsRunning()) {
+                    if (m_owner.m_closeTimer.IsAlive) {
                         m_owner.m_closeTimer.Stop();
                         m_owner.m_closeTimer.Join();
                     }

@@ -37,8 +37,8 @@ namespace JsonDb
             this.engine = engine;
             this.basePath = basePath;
             this.jsonUser = jsonUser;
-            VirtualFile file = jsonUser.UserSession.Site.GetFileSystem().GetMappedObject(jsonUser.UserSession, relativePath);
-            this.path = file.GetActualFile(jsonUser.UserSession);
+            VirtualFile file = jsonUser.UserSession.Site.FileSystem.GetFile(jsonUser.UserSession, relativePath);
+            this.path = file.GetRealPath(jsonUser.UserSession);
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace JsonDb
             }
             else
             {
-                scanners[path] = scanner = new JsonFileIndexer(this, index, engine, jsonUser.UserSession.Site.Server.GetLogger());
+                scanners[path] = scanner = new JsonFileIndexer(this, index, engine, jsonUser.UserSession.LogTag);
             }
 
             log.Info("Scanning {0}", path);
@@ -99,7 +99,7 @@ namespace JsonDb
                     .AddValue("containers", existingFoundObject.GetContainers())
                     .AddValue("target", existingFoundObject.GetTarget())
                     .AddValue("error", engine.ToJsValue(existingFoundObject.Error))
-                    .Build();
+                    .GetScriptObject();
             }
         }
 
@@ -142,15 +142,15 @@ namespace JsonDb
                         else
                         {
                             refFile = FtpJavascriptBridge.CreateFileEntry(prefix, jsonUser, engine, basePath);
-                            if (refFile.Path.IsDirectory(refFile.UserSession))
+                            if (refFile.Path.DirectoryExists(refFile.UserSession))
                             {
                                 ScriptObjectBuilder ob = engine.CreateObjectBuilder();
-                                foreach (VirtualFileInfo vfi in refFile.Path.EnumerateFiles(refFile.UserSession, null))
+                                foreach (VirtualFileInfo vfi in refFile.Path.GetFileInfos(refFile.UserSession, null))
                                 {
                                     string name = vfi.Name.Replace(".json", "");
                                     ob.AddValue(name, QueryDocument(PathUtil.Combine(path, name), false));
                                 }
-                                json = ob.Build();
+                                json = ob.GetScriptObject();
                             }
                             else
                             {
@@ -295,7 +295,7 @@ namespace JsonDb
             // from then on.
             if (!scanners.TryGetValue(path, out dtIndex))
             {
-                scanners[path] = dtIndex = new JsonFileIndexer(this, index, engine, jsonUser.UserSession.Site.Server.GetLogger());
+                scanners[path] = dtIndex = new JsonFileIndexer(this, index, engine, jsonUser.UserSession.LogTag);
                 dtIndex.Start();
             }
 
@@ -320,7 +320,7 @@ namespace JsonDb
             }
 
             JsArray results = engine.CreateJsArray();
-            IEnumerable<string> found = index.GetMatches(objectPath, indexPath, subQuery);
+            IEnumerable<string> found = index.Find(objectPath, indexPath, subQuery);
             foreach (string item in found)
             {
                 results.put(results.Length, engine.ToJsValue(item));
@@ -338,7 +338,7 @@ namespace JsonDb
             IndexDatabase index;
             if (!indexes.TryGetValue(path, out index))
             {
-                indexes[path] = index = new IndexDatabase(Path.Combine(path, "index.sdf"), jsonUser.UserSession.Site.Server.GetLogger());
+                indexes[path] = index = new IndexDatabase(Path.Combine(path, "index.sdf"), jsonUser.UserSession.LogTag);
             }
             return index;
         }
@@ -400,7 +400,7 @@ namespace JsonDb
             }
             else if (instance is JsObject)
             {
-                dereferenced = engine.CreateObjectBuilder().Build();
+                dereferenced = engine.CreateObjectBuilder().GetScriptObject();
                 dereferencedInstances[instance] = dereferenced;
 
                 JsObject obj = (JsObject) dereferenced;
@@ -514,7 +514,7 @@ namespace JsonDb
                 FtpJavascriptBridge.FileEntryWrapper file = FtpJavascriptBridge.CreateFileEntry(relativePath + name + ".json", jsonUser, engine, basePath);
                 // Parent folders are created before the write, so a name like "a/b/c" can be saved
                 // into folders that do not exist yet.
-                MakeDirs(VirtualFile.GetParentPath(file.Path.GetFullPath()));
+                MakeDirs(VirtualFile.GetFolderPath(file.Path.GetFullPath()));
                 file.WriteJson(instance);
 
                 // Every known scanner is told about the file, including scanners for other
@@ -576,12 +576,12 @@ namespace JsonDb
         private void MakeDirs(string path)
         {
             FtpJavascriptBridge.FileEntryWrapper fileRef = FtpJavascriptBridge.CreateFileEntry(path, jsonUser, engine, basePath);
-            if (fileRef.Path.IsDirectory(fileRef.UserSession))
+            if (fileRef.Path.DirectoryExists(fileRef.UserSession))
             {
                 return;
             }
             MakeDirs(fileRef.Path.GetParent(fileRef.UserSession).GetFullPath());
-            fileRef.Path.Mkdir(fileRef.UserSession);
+            fileRef.Path.CreateDirectory(fileRef.UserSession);
         }
 
         /// <summary>
@@ -597,15 +597,15 @@ namespace JsonDb
                     if (!refFile.Path.Exists(refFile.UserSession))
                     {
                         refFile = FtpJavascriptBridge.CreateFileEntry(relativePath + part.GetValue(), jsonUser, engine, basePath);
-                        if (!refFile.Path.IsDirectory(refFile.UserSession))
+                        if (!refFile.Path.DirectoryExists(refFile.UserSession))
                         {
                             throw new JsException(engine.ToJsValue("JsonDb timestamp error - no object returned: " + part.GetValue()));
                         }
                     }
                     return engine.CreateObjectBuilder()
-                        .AddValue("created", engine.ToJsValue(refFile.Path.Stat(refFile.UserSession).CreationTime))
-                        .AddValue("modified", engine.ToJsValue(refFile.Path.Stat(refFile.UserSession).LastWriteTime))
-                        .Build();
+                        .AddValue("created", engine.ToJsValue(refFile.Path.GetParent(refFile.UserSession).GetFileInfos(refFile.UserSession, refFile.Path.Name)[0].CreationTime))
+                        .AddValue("modified", engine.ToJsValue(refFile.Path.GetModifiedTime(refFile.UserSession)))
+                        .GetScriptObject();
                 }
             }
             // Reached only when the query has no file part.

@@ -118,12 +118,8 @@ namespace MultipartForms
             var fileSystemPath = site.WebApp.GetFileSystemPath(webAppReq.Uri.AbsolutePath);
 
             VirtualFile obj = site.UserSession.GetTransport().GetFile(site.UserSession, fileSystemPath);
-#if SCRIPTING
             bool useWebApp = FtpJavascriptBridge.IsJavascriptAccessAllowed(
 				site.UserSession, obj, site.HttpRequest.GetUri().AbsolutePath);
-#else
-            bool useWebApp = false;
-#endif
             try
             {
                 MultipartReader.MultipartPart element;
@@ -188,7 +184,6 @@ namespace MultipartForms
 
                         uploadPath = site.WebApp.GetUploadPath(webAppReq, arg);
 
-#if SCRIPTING
                         if (useWebApp)
                         {
                             var result = GetScriptUploadPath(
@@ -199,7 +194,6 @@ namespace MultipartForms
                                 uploadPath = result;
                             }
                         }
-#endif
 
                         if (uploadPath == null)
                         {
@@ -282,12 +276,10 @@ namespace MultipartForms
                         }
 
                         site.WebApp.SetUploadResponse(webAppReq, site.GetWebAppResponse());
-#if SCRIPTING
                         if (useWebApp)
                         {
                             SetScriptUploadResponse(site.JavascriptProcessor, webAppReq, site.GetWebAppResponse(), arg, obj);
                         }
-#endif
                     }
 
                     log.Debug("Uploaded form data as file " 
@@ -301,22 +293,17 @@ namespace MultipartForms
                 log.Error("Multi-part upload failed: "+e.Message);
                 if (! site.WebApp.OnUploadError(webAppReq, site.GetWebAppResponse(), e))
                 {
-#if SCRIPTING
                     if (! useWebApp || ! HandleScriptError(e, site.JavascriptProcessor, 
                                                      webAppReq, site.GetWebAppResponse(), obj))
                     {
                         throw;
                     }
-#else
-                    throw;
-#endif
                 }
             }
             
             return form;
         }
 
-#if SCRIPTING
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string GetScriptUploadPath(FtpJavascriptBridge scripting, EnterpriseDT.Net.FtpServer.Http.WebAppRequest request, EnterpriseDT.Net.FtpServer.Http.WebAppResponse response, EnterpriseDT.Net.FtpServer.Http.WebAppFileArgument fileArg, VirtualFile file)
         {
@@ -366,7 +353,6 @@ namespace MultipartForms
             }
             return false;
         }
-#endif
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static bool TransferPart(Stream sourceStream, Stream transferStream, MultipartReader reader, 

@@ -34,5 +34,16 @@ namespace Scheduling2
         {
             alive = false;
         }
+
+        /// <summary>
+        /// Waits for the thread to end; on the thread itself (a stop from its own work) it
+        /// returns at once.
+        /// </summary>
+        internal void Join()
+        {
+            Thread started = thread;
+            if (started != null && started != Thread.CurrentThread)
+                started.Join();
+        }
     }
 }

@@ -122,9 +122,7 @@ namespace ScriptExtensions
 		/// </summary>
 		internal void Initialize(PlugInHosts.IUserSession session, Guid extensionId, string name, string configuration, string filename)
 		{
-			// The groups and default home path are read once here, so later changes to the session
-			// are not seen by scripts.
-			this.session = new JsHostBridge(session, session.GetGroups(), session.GetDefaultHomePath());
+			this.session = new JsHostBridge(session);
 
 			this.extensionId = extensionId;
 			this.displayName = name;
@@ -400,7 +398,7 @@ namespace ScriptExtensions
 				.AddValue("siteID", engine.ToJsValue<string>(session.SiteID.ToString()))
 				.AddValue("siteName", engine.ToJsValue<string>(session.SiteName))
 				.AddValue("userName", engine.ToJsValue<string>(session.UserName))
-				.Build();
+				.GetScriptObject();
 		}
 
 		/// <summary>
@@ -412,7 +410,7 @@ namespace ScriptExtensions
 			return GetEngine().CreateObjectBuilder()
 				.AddValue("ip", GetEngine().ToJsValue<string>(endPoint.Address.ToString()))
 				.AddValue("port", GetEngine().ToJsValue<int>(endPoint.Port))
-				.Build();
+				.GetScriptObject();
 		}
 
 		/// <summary>
@@ -437,14 +435,14 @@ namespace ScriptExtensions
 				.AddValue("path", GetEngine().ToJsValue<string>(node.GetPath(session)))
 				.AddValue("permissions", GetEngine().CreateObjectBuilder()
 					.AddValue("isInherited", GetEngine().ToJsValue<bool>(node.Permissions == null))
-					.AddValue("group", GetEngine().ToJsValue<string>(permLib.GetGroupName(perms.GroupID)))
-					.AddValue("owner", GetEngine().ToJsValue<string>(permLib.GetUserName(perms.OwnerID)))
+					.AddValue("group", GetEngine().ToJsValue<string>(permLib.GetGroupNameByID(perms.GroupID)))
+					.AddValue("owner", GetEngine().ToJsValue<string>(permLib.GetUserNameByID(perms.OwnerID)))
 					.AddValue("groupPermissionBits", GetEngine().ToJsValue<string>(perms.GroupPermissionBits.ToString()))
 					.AddValue("ownerPermissionBits", GetEngine().ToJsValue<string>(perms.OwnerPermissionBits.ToString()))
 					.AddValue("worldPermissionBits", GetEngine().ToJsValue<string>(perms.WorldPermissionBits.ToString()))
 					.AddValue("permissionCode", GetEngine().ToJsValue<string>(perms.PermissionCode))
-					.Build()
-					).Build();
+					.GetScriptObject()
+					).GetScriptObject();
 		}
 		#endregion
 

@@ -118,7 +118,6 @@ namespace ServerCore
 			_msgResponse = msgResponse;
 		}
 
-#if SCRIPTING
 		internal FtpJavascriptBridge JavascriptProcessor
 		{
 			get
@@ -132,7 +131,6 @@ namespace ServerCore
 				return _processor;
 			}
 		}
-#endif
 
 		/// <summary>
 		/// Returns an arbitrary object from this context

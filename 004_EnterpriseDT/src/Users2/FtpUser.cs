@@ -110,6 +110,11 @@ namespace Users2
             get { return userRow.SSHForwardingEnabled; }
         }
 
+        public bool JSSEnabled
+        {
+            get { return userRow.JSSEnabled; }
+        }
+
         /// <summary>
         /// How the user may log in over SSH; all ways when the row names none.
         /// </summary>

@@ -7,6 +7,7 @@ using Jint.Delegates;
 using Jint.Expressions;
 using Jint.Native;
 using App.ScriptBinding;
+using App.Scripting;
 
 namespace App.Converters {
     class ScriptEngineHost : JintEngine, IDisposable {
@@ -81,7 +82,7 @@ namespace App.Converters {
               }))
               .AddFunction("toBase64", new Jint.Delegates.Func<JsString>(() => (JsString)this.ToJsValue(Convert.ToBase64String(value))))
               .AddFunction("toString", new Jint.Delegates.Func<JsString>(() => (JsString)this.ToJsValue(System.Text.Encoding.UTF8.GetString(value))))
-              .Build();
+              .GetScriptObject();
         }
 
         public JsArray CreateJsArray() {
@@ -89,16 +90,16 @@ namespace App.Converters {
         }
 
         public ScriptObjectBuilder CreateObjectBuilder() {
-            return new ScriptObjectBuilder(this);
+            return new ScriptObjectBuilder(this, new JsObject());
         }
 
         public ScriptObjectBuilder WrapObject(object target) {
-            return new ScriptObjectBuilder(this, target);
+            return new ScriptObjectBuilder(this, (JsObject)Global.WrapClr(target));
         }
 
         public ScriptObjectBuilder DefineGlobalObject(string name) {
-            var builder = new ScriptObjectBuilder(this);
-            Visitor.GlobalScope[name] = builder.Build();
+            var builder = new ScriptObjectBuilder(this, new JsObject());
+            Visitor.GlobalScope[name] = builder.GetScriptObject();
             return builder;
         }
 
@@ -192,7 +193,7 @@ namespace App.Converters {
         }
 
         JsObject ConvertDictionary(IDictionary dictionary) {
-            JsObject result = this.CreateObjectBuilder().Build();
+            JsObject result = this.CreateObjectBuilder().GetScriptObject();
             object obj;
             // Keys must be strings. Any other key type makes the foreach cast throw
             // InvalidCastException.

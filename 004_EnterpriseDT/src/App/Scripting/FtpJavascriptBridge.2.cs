@@ -25,7 +25,7 @@ namespace App.Scripting {
                 methodName = "processRequest";
             }
 
-            JsObject parameters = engine.CreateObjectBuilder().BdeIOuQ4obj();
+            JsObject parameters = engine.CreateObjectBuilder().GetScriptObject();
             FillArguments(engine, parameters, request.AllArguments.Values);
 
             List<object> arguments = new List<object>();
@@ -52,7 +52,7 @@ namespace App.Scripting {
             }
             catch (JintCompileException exx) {
                 foreach (JintCompileError error in exx.Errors) {
-                    log.Error(((((file.jZwq2yQLVV().TrimEnd(new char[] {
+                    log.Error(((((file.GetFullPath().TrimEnd(new char[] {
                                             '/'}) + " (")
                                         + (error.LineNumber + (", " + error.CharNumber)))
                                     + ("): " + error.Message))));
@@ -103,7 +103,7 @@ namespace App.Scripting {
                     List<WebAppArgument> namedSubItems = argument.GetNamedSubItems();
                     List<WebAppArgument> unnamedSubItems = argument.GetUnnamedSubItems();
                     if ((namedSubItems.Count > 0)) {
-                        JsObject obj = engine.CreateObjectBuilder().BdeIOuQ4obj();
+                        JsObject obj = engine.CreateObjectBuilder().GetScriptObject();
                         FillArguments(engine, obj, namedSubItems);
                         element = obj;
                     }
@@ -122,7 +122,7 @@ namespace App.Scripting {
         }
 
         string ReadScriptFile(Directories2.VirtualFile file) {
-            using (StreamReader reader = new StreamReader(file.v0kqE8lX6u(this.host.UserSession)))
+            using (StreamReader reader = new StreamReader(file.GetReadStream(this.host.UserSession)))
                 return reader.ReadToEnd();
         }
 
@@ -161,11 +161,11 @@ namespace App.Scripting {
             _.getWorkDir = getWorkDir;
             _.site = _.context.UserSession.Site;
             _.server = _.site.Server;
-            _.engine.DefineGlobalObject("system").AddFunction("login", new Jint.Delegates.Action<JsString, JsString, JsBoolean, JsBoolean>(_.Login)).AddFunction("logout", new Jint.Delegates.Action(_.Logout)).AddFunction("getFile", new Jint.Delegates.Func<string, JsObject>(_.OpenFileSystem)).AddProperty<string>("currentFolder", new Jint.Delegates.Func<string>(_.GetSessionId), new Jint.Delegates.Action<string>(_.SetWorkingDirectory)).AddFunction("executeCustomCommand", new Jint.Delegates.Func<string, JsArray, JsObject>(_.ExecuteCommand)).AddFunction("sudo", new Jint.Delegates.Action<JsFunction>(_.RunAsAdmin)).AddObject("user", engine.CreateObjectBuilder().AddReadOnlyProperty<string>("userName", new Jint.Delegates.Func<string>(_.GetUserName)).AddReadOnlyProperty<bool>("isAnonymous", new Jint.Delegates.Func<bool>(_.IsAnonymous)).AddReadOnlyProperty<string>("homeFolder", new Jint.Delegates.Func<string>(_.GetSessionToken)).AddFunction("changePassword", new Jint.Delegates.Action<JsString>(_.ChangePassword)).AddValue("tags", engine.CreateObjectBuilder().AddFunction("set", new Jint.Delegates.Action<JsString, JsInstance>(_.SetTag)).AddFunction("get", new Jint.Delegates.Func<JsString, JsInstance>(_.GetTag)).AddFunction("remove", new Jint.Delegates.Action<JsString>(_.RemoveTag)).AddFunction("clear", new Jint.Delegates.Action(_.ClearTags)).BdeIOuQ4obj())).AddObject("server", engine.CreateObjectBuilder().AddReadOnlyProperty<string>("name", new Jint.Delegates.Func<string>(_.GetServerName))).AddObject("site", engine.CreateObjectBuilder().AddReadOnlyProperty<string>("name", new Jint.Delegates.Func<string>(_.GetSiteName)).AddReadOnlyProperty<string>("welcomeMessage", new Jint.Delegates.Func<string>(_.GetWelcomeMessage))).AddFunction("openDatabaseSync", new Jint.Delegates.Func<JsString, JsString, JsObject>(_.OpenDatabase)).AddFunction("getConfig", new Jint.Delegates.Func<JsObject>(_.OpenRemoteAdmin)).AddProperty<bool>("debugMode", new Jint.Delegates.Func<bool>(_.IsDebugging), new Jint.Delegates.Action<bool>(_.SetDebugging));
+            _.engine.DefineGlobalObject("system").AddFunction("login", new Jint.Delegates.Action<JsString, JsString, JsBoolean, JsBoolean>(_.Login)).AddFunction("logout", new Jint.Delegates.Action(_.Logout)).AddFunction("getFile", new Jint.Delegates.Func<string, JsObject>(_.OpenFileSystem)).AddProperty<string>("currentFolder", new Jint.Delegates.Func<string>(_.GetSessionId), new Jint.Delegates.Action<string>(_.SetWorkingDirectory)).AddFunction("executeCustomCommand", new Jint.Delegates.Func<string, JsArray, JsObject>(_.ExecuteCommand)).AddFunction("sudo", new Jint.Delegates.Action<JsFunction>(_.RunAsAdmin)).AddObject("user", engine.CreateObjectBuilder().AddReadOnlyProperty<string>("userName", new Jint.Delegates.Func<string>(_.GetUserName)).AddReadOnlyProperty<bool>("isAnonymous", new Jint.Delegates.Func<bool>(_.IsAnonymous)).AddReadOnlyProperty<string>("homeFolder", new Jint.Delegates.Func<string>(_.GetSessionToken)).AddFunction("changePassword", new Jint.Delegates.Action<JsString>(_.ChangePassword)).AddValue("tags", engine.CreateObjectBuilder().AddFunction("set", new Jint.Delegates.Action<JsString, JsInstance>(_.SetTag)).AddFunction("get", new Jint.Delegates.Func<JsString, JsInstance>(_.GetTag)).AddFunction("remove", new Jint.Delegates.Action<JsString>(_.RemoveTag)).AddFunction("clear", new Jint.Delegates.Action(_.ClearTags)).GetScriptObject())).AddObject("server", engine.CreateObjectBuilder().AddReadOnlyProperty<string>("name", new Jint.Delegates.Func<string>(_.GetServerName))).AddObject("site", engine.CreateObjectBuilder().AddReadOnlyProperty<string>("name", new Jint.Delegates.Func<string>(_.GetSiteName)).AddReadOnlyProperty<string>("welcomeMessage", new Jint.Delegates.Func<string>(_.GetWelcomeMessage))).AddFunction("openDatabaseSync", new Jint.Delegates.Func<JsString, JsString, JsObject>(_.OpenDatabase)).AddFunction("getConfig", new Jint.Delegates.Func<JsObject>(_.OpenRemoteAdmin)).AddProperty<bool>("debugMode", new Jint.Delegates.Func<bool>(_.IsDebugging), new Jint.Delegates.Action<bool>(_.SetDebugging));
         }
 
         static void EnsureAdmin(ScriptEngineHost engine, ClientSessions.IClientSession context) {
-            if ((context.UserSession.User.WQHbfQnnDFK(context.UserSession.UserManager.RbPeUJHy45(EnterpriseDT.Net.FtpServer.Core.SystemGuids.AdminsGroup)) == false)) {
+            if ((context.UserSession.User.IsMemberOfGroup(context.UserSession.UserManager.GetGroupByID(EnterpriseDT.Net.FtpServer.Core.SystemGuids.AdminsGroup)) == false)) {
                 throw new JsException(engine.ToJsValue<string>("Only members of the admin group may execute the sudo function."));
             }
         }
@@ -174,14 +174,14 @@ namespace App.Scripting {
             DatabaseApi _ = new DatabaseApi();
             _.engine = engine;
             _.database = databases.OpenConnection(((name != null) ? name.ToString() : null), ((version != null) ? version.ToString() : null));
-            return _.engine.CreateObjectBuilder().AddReadOnlyProperty<JsString>("lastRowIdQuery", new Jint.Delegates.Func<JsString>(_.GetDatabaseName)).AddFunction("transaction", new Jint.Delegates.Action<JsFunction>(_.BeginTransaction)).AddFunction("readTransaction", new Jint.Delegates.Action<JsFunction>(_.BeginTransactionAsync)).BdeIOuQ4obj();
+            return _.engine.CreateObjectBuilder().AddReadOnlyProperty<JsString>("lastRowIdQuery", new Jint.Delegates.Func<JsString>(_.GetDatabaseName)).AddFunction("transaction", new Jint.Delegates.Action<JsFunction>(_.BeginTransaction)).AddFunction("readTransaction", new Jint.Delegates.Action<JsFunction>(_.BeginTransactionAsync)).GetScriptObject();
         }
 
         static JsObject CreateTransactionObject(ScriptEngineHost engine, DatabaseTransactions.TransactionExecutor transaction) {
             TransactionApi _ = new TransactionApi();
             _.engine = engine;
             _.transaction = transaction;
-            return _.engine.CreateObjectBuilder().AddFunction("executeSql", new Jint.Delegates.Func<JsString, JsObject>(_.ExecuteQuery)).AddFunction("executeSql", new Jint.Delegates.Func<JsString, JsObject, JsObject>(_.ExecuteQueryWithParameters)).AddFunction("executeSql", new Jint.Delegates.Func<JsString, JsArray, JsObject>(_.ExecuteQueryWithArguments)).BdeIOuQ4obj();
+            return _.engine.CreateObjectBuilder().AddFunction("executeSql", new Jint.Delegates.Func<JsString, JsObject>(_.ExecuteQuery)).AddFunction("executeSql", new Jint.Delegates.Func<JsString, JsObject, JsObject>(_.ExecuteQueryWithParameters)).AddFunction("executeSql", new Jint.Delegates.Func<JsString, JsArray, JsObject>(_.ExecuteQueryWithArguments)).GetScriptObject();
         }
 
         static JsObject CreateSqlResult(ScriptEngineHost engine, QueryCursor resultSet) {
@@ -189,11 +189,11 @@ namespace App.Scripting {
             if ((resultSet.GetTable() != null)) {
                 rows = engine.CreateJsArray();
                 for (int i = 0; (i < resultSet.GetTable().Length); i = (i + 1)) {
-                    rows.put(i, ((JsInstance)resultSet.GetTable().S91IZFaDPlb(i)));
+                    rows.put(i, ((JsInstance)resultSet.GetTable()[i]));
                 }
             }
 
-            return engine.CreateObjectBuilder().AddValue("insertId", engine.ToJsValue<long>(resultSet.GetPosition())).AddValue("rowsAffected", engine.ToJsValue<long>(resultSet.GetQueryId())).AddValue("rows", ((object)rows == null) ? (JsInstance)JsNull.Instance : rows).BdeIOuQ4obj();
+            return engine.CreateObjectBuilder().AddValue("insertId", engine.ToJsValue<long>(resultSet.GetPosition())).AddValue("rowsAffected", engine.ToJsValue<long>(resultSet.GetQueryId())).AddValue("rows", ((object)rows == null) ? (JsInstance)JsNull.Instance : rows).GetScriptObject();
         }
 
         static JsObject CreateAdminApi(ScriptEngineHost engine, EnterpriseDT.Net.FtpServer.Core.Server server, EnterpriseDT.Net.FtpServer.Admin.RemoteAccess remoteAccess) {
@@ -203,7 +203,7 @@ namespace App.Scripting {
             _.remoteAccess = remoteAccess;
             _.config = _.remoteAccess.GetConfig();
             _.config.Initialize();
-            JsObject result = _.engine.CreateObjectBuilder().AddObject("users", CreateUsersApi(_.engine, _.config)).AddValue("folders", CreateRootsApi(_.engine, _.config)).AddReadOnlyProperty<JsArray>("sites", new Jint.Delegates.Func<JsArray>(_.GetSites)).AddFunction("applyChanges", new Jint.Delegates.Action(_.SaveChanges)).BdeIOuQ4obj();
+            JsObject result = _.engine.CreateObjectBuilder().AddObject("users", CreateUsersApi(_.engine, _.config)).AddValue("folders", CreateRootsApi(_.engine, _.config)).AddReadOnlyProperty<JsArray>("sites", new Jint.Delegates.Func<JsArray>(_.GetSites)).AddFunction("applyChanges", new Jint.Delegates.Action(_.SaveChanges)).GetScriptObject();
             return result;
         }
 
@@ -211,7 +211,7 @@ namespace App.Scripting {
             NodeApi _ = new NodeApi();
             _.engine = engine;
             _.config = config;
-            return new ScriptObjectBuilder(_.engine).AddReadOnlyProperty<JsArray>("roots", new Jint.Delegates.Func<JsArray>(_.GetRootNodes)).AddFunction("add", new Jint.Delegates.Func<JsString, JsObject>(_.AddNode)).AddFunction("toArray", new Jint.Delegates.Func<JsArray>(_.GetUsers)).BdeIOuQ4obj();
+            return _.engine.CreateObjectBuilder().AddReadOnlyProperty<JsArray>("roots", new Jint.Delegates.Func<JsArray>(_.GetRootNodes)).AddFunction("add", new Jint.Delegates.Func<JsString, JsObject>(_.AddNode)).AddFunction("toArray", new Jint.Delegates.Func<JsArray>(_.GetUsers)).GetScriptObject();
         }
 
         static JsObject CreateNodeObject(ScriptEngineHost engine, ConfigDataSet.NodeRow nodeRow, ConfigDataSet config) {
@@ -226,14 +226,14 @@ namespace App.Scripting {
                     "Configuration",
                     "Permissions"}).AddDataRowFields<DateTime>(_.nodeRow, new string[] {
                     "CreatedTime",
-                    "ModifiedTime"}).AddReadOnlyProperty<string>("type", new Jint.Delegates.Func<string>(_.GetNodeTypeName)).AddProperty<JsObject>("parent", new Jint.Delegates.Func<JsObject>(_.GetParentNode), new Jint.Delegates.Action<JsObject>(_.SetParentNode)).AddReadOnlyProperty<JsArray>("children", new Jint.Delegates.Func<JsArray>(_.GetChildNodes)).AddReadOnlyProperty<JsObject>("owner", new Jint.Delegates.Func<JsObject>(_.GetOwner)).BdeIOuQ4obj();
+                    "ModifiedTime"}).AddReadOnlyProperty<string>("type", new Jint.Delegates.Func<string>(_.GetNodeTypeName)).AddProperty<JsObject>("parent", new Jint.Delegates.Func<JsObject>(_.GetParentNode), new Jint.Delegates.Action<JsObject>(_.SetParentNode)).AddReadOnlyProperty<JsArray>("children", new Jint.Delegates.Func<JsArray>(_.GetChildNodes)).AddReadOnlyProperty<JsObject>("owner", new Jint.Delegates.Func<JsObject>(_.GetOwner)).GetScriptObject();
         }
 
         static ScriptObjectBuilder CreateUsersApi(ScriptEngineHost engine, ConfigDataSet config) {
             UserCollectionBinding _ = new UserCollectionBinding();
             _.engine = engine;
             _.config = config;
-            return new ScriptObjectBuilder(_.engine).AddFunction("add", new Jint.Delegates.Func<JsObject>(_.GetDefaultUser)).AddFunction("remove", new Jint.Delegates.Action<JsString>(_.DeleteUser)).AddFunction("get", new Jint.Delegates.Func<JsString, JsObject>(_.FindUser)).AddFunction("toArray", new Jint.Delegates.Func<JsArray>(_.ListUsers));
+            return _.engine.CreateObjectBuilder().AddFunction("add", new Jint.Delegates.Func<JsObject>(_.GetDefaultUser)).AddFunction("remove", new Jint.Delegates.Action<JsString>(_.DeleteUser)).AddFunction("get", new Jint.Delegates.Func<JsString, JsObject>(_.FindUser)).AddFunction("toArray", new Jint.Delegates.Func<JsArray>(_.ListUsers));
         }
 
         static JsObject CreateUserObject(ScriptEngineHost engine, ConfigDataSet.UserRow userRow) {
@@ -262,14 +262,14 @@ namespace App.Scripting {
                     "QuotaStorage"}).AddDataRowFields<DateTime>(_.userRow, new string[] {
                     "CreatedTime",
                     "ModifiedTime",
-                    "ExpiryDate"}).AddReadOnlyProperty<string>("status", new Jint.Delegates.Func<string>(_.GetRowStateName)).AddFunction("remove", new Jint.Delegates.Action(_.DeleteRow)).BdeIOuQ4obj();
+                    "ExpiryDate"}).AddReadOnlyProperty<string>("status", new Jint.Delegates.Func<string>(_.GetRowStateName)).AddFunction("remove", new Jint.Delegates.Action(_.DeleteRow)).GetScriptObject();
         }
 
         static JsInstance CreateSiteObject(ScriptEngineHost engine, ConfigDataSet.SiteRow siteRow, EnterpriseDT.Net.FtpServer.Core.Server server) {
             SiteBinding _ = new SiteBinding();
             _.siteRow = siteRow;
-            _.site = server.Sites.Find(new Predicate<EnterpriseDT.Net.FtpServer.Core.Site>(_.MatchesSite));
-            return engine.CreateObjectBuilder().AddValue("isAdmin", engine.ToJsValue<bool>(_.siteRow.System)).AddValue("name", engine.ToJsValue<string>(_.siteRow.Name)).AddObject("sslCertificate", engine.CreateObjectBuilder().AddReadOnlyProperty<DateTime>("expiryDate", new Jint.Delegates.Func<DateTime>(_.GetConfigTimestamp))).BdeIOuQ4obj();
+            _.site = server.GetSites().Find(new Predicate<EnterpriseDT.Net.FtpServer.Core.Site>(_.MatchesSite));
+            return engine.CreateObjectBuilder().AddValue("isAdmin", engine.ToJsValue<bool>(_.siteRow.System)).AddValue("name", engine.ToJsValue<string>(_.siteRow.Name)).AddObject("sslCertificate", engine.CreateObjectBuilder().AddReadOnlyProperty<DateTime>("expiryDate", new Jint.Delegates.Func<DateTime>(_.GetConfigTimestamp))).GetScriptObject();
         }
 
         static void RegisterMailApi(ScriptEngineHost engine, SmtpMailer mail) {
@@ -287,12 +287,12 @@ namespace App.Scripting {
         void PopulateRequest(WebAppRequest request, ScriptEngineHost engine, string scriptPath) {
             ScriptObjectBuilder query = engine.CreateObjectBuilder();
             foreach (WebAppArgument argument in request.GetArguments.Values) {
-                query.AddValue(argument.Name, this.ConvertArgument(engine, argument));
+                query.AddValue(argument.Name, ConvertArgument(engine, argument));
             }
 
             ScriptObjectBuilder form = engine.CreateObjectBuilder();
             foreach (WebAppArgument argument in request.PostArguments.Values) {
-                form.AddValue(argument.Name, this.ConvertArgument(engine, argument));
+                form.AddValue(argument.Name, ConvertArgument(engine, argument));
             }
 
             ScriptObjectBuilder cookies = engine.CreateObjectBuilder();

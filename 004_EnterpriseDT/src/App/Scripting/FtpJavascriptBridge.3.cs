@@ -41,7 +41,7 @@ namespace App.Scripting
 					{
 						builder.AddValue(item.Name, FtpJavascriptBridge.ConvertArgument(engine, item));
 					}
-					jsInstance = builder.Build();
+					jsInstance = builder.GetScriptObject();
 				}
 				else if (argument.UnnamedSubItemCount > 0)
 				{
@@ -95,14 +95,14 @@ namespace App.Scripting
 			{
 				path = PathUtil.Combine(getWorkDir(), path);
 			}
-			Directories2.VirtualFile virtualFile = context.UserSession.GetTransport().GetVirtualFile(context.UserSession, path);
+			Directories2.VirtualFile virtualFile = context.UserSession.GetTransport().GetFile(context.UserSession, path);
 			// Missing data is passed as the script null rather than a CLR null, so the renderer
 			// always receives a non-null model.
 			object dataObject = (data != null) ? FtpJavascriptBridge.ToClrObject(data) : JsNull.Instance;
 			string result;
 			// Disposing the reader also closes the stream returned by OpenRead, even when
 			// rendering throws.
-			using (StreamReader streamReader = new StreamReader(virtualFile.OpenRead(context.UserSession)))
+			using (StreamReader streamReader = new StreamReader(virtualFile.GetReadStream(context.UserSession)))
 			{
 				// The decode runs over the whole rendered output, so it undoes entity encoding
 				// from the template text as well as from the substituted values.
@@ -148,7 +148,7 @@ namespace App.Scripting
 				'/'
 			});
 			bindings.db = new JsonDb.JsonDbBridge(bindings.dbRootPath, bindings.engine, bindings.workDir, bindings.context);
-			return bindings.engine.CreateObjectBuilder().AddFunction("reindex", new Jint.Delegates.Action(bindings.CommitDatabase)).AddFunction("read", new Jint.Delegates.Func<JsString, JsBoolean, JsInstance>(bindings.ReadValue)).AddFunction("list", new Jint.Delegates.Func<JsString, JsArray>(bindings.FindKeys)).AddFunction("query", new Jint.Delegates.Func<JsString, JsString, JsInstance, JsString, JsFunction, JsFunction, JsArray>(bindings.QueryValues)).AddFunction("write", new Jint.Delegates.Action<JsString, JsInstance>(bindings.WriteValue)).AddFunction("update", new Jint.Delegates.Action<JsString, JsFunction>(bindings.Subscribe)).AddFunction("remove", new Jint.Delegates.Action<JsString>(bindings.RemoveValue)).AddFunction("dereference", new Jint.Delegates.Func<JsInstance, JsInstance>(bindings.ResolveValue)).AddFunction("writeText", new Jint.Delegates.Action<JsString, JsLiteral>(bindings.AppendToFile)).AddFunction("appendText", new Jint.Delegates.Action<JsString, JsLiteral>(bindings.WriteToFile)).AddFunction("readText", new Jint.Delegates.Func<JsString, JsString>(bindings.ReadFromFile)).AddFunction("writeBase64", new Jint.Delegates.Action<JsString, JsString>(bindings.OverwriteFile)).AddFunction("readBase64", new Jint.Delegates.Func<JsString, JsString>(bindings.ReadFileLines)).AddFunction("getTimestamps", new Jint.Delegates.Func<JsString, JsObject>(bindings.SelectObjects)).Build();
+			return bindings.engine.CreateObjectBuilder().AddFunction("reindex", new Jint.Delegates.Action(bindings.CommitDatabase)).AddFunction("read", new Jint.Delegates.Func<JsString, JsBoolean, JsInstance>(bindings.ReadValue)).AddFunction("list", new Jint.Delegates.Func<JsString, JsArray>(bindings.FindKeys)).AddFunction("query", new Jint.Delegates.Func<JsString, JsString, JsInstance, JsString, JsFunction, JsFunction, JsArray>(bindings.QueryValues)).AddFunction("write", new Jint.Delegates.Action<JsString, JsInstance>(bindings.WriteValue)).AddFunction("update", new Jint.Delegates.Action<JsString, JsFunction>(bindings.Subscribe)).AddFunction("remove", new Jint.Delegates.Action<JsString>(bindings.RemoveValue)).AddFunction("dereference", new Jint.Delegates.Func<JsInstance, JsInstance>(bindings.ResolveValue)).AddFunction("writeText", new Jint.Delegates.Action<JsString, JsLiteral>(bindings.AppendToFile)).AddFunction("appendText", new Jint.Delegates.Action<JsString, JsLiteral>(bindings.WriteToFile)).AddFunction("readText", new Jint.Delegates.Func<JsString, JsString>(bindings.ReadFromFile)).AddFunction("writeBase64", new Jint.Delegates.Action<JsString, JsString>(bindings.OverwriteFile)).AddFunction("readBase64", new Jint.Delegates.Func<JsString, JsString>(bindings.ReadFileLines)).AddFunction("getTimestamps", new Jint.Delegates.Func<JsString, JsObject>(bindings.SelectObjects)).GetScriptObject();
 		}
 
 		/// <summary>
@@ -175,7 +175,7 @@ namespace App.Scripting
 			resolver.plugInManager = resolver.context.UserSession.Site.Server.PlugInManager;
 			// Kind 5 plug-ins are created for every session with no permission check, and each is
 			// exposed to scripts as a global under its plug-in name.
-			foreach (string text in resolver.plugInManager.GetPlugInNames(5))
+			foreach (string text in resolver.plugInManager.GetPlugInNamesOfType(5))
 			{
 				try
 				{
@@ -185,7 +185,7 @@ namespace App.Scripting
 				}
 				catch (Exception ex)
 				{
-					cvKIEz8GetA.Error("Could not create JSS wrapper plug-in {0}", ex, new object[]
+					log.Error("Could not create JSS wrapper plug-in {0}", ex, new object[]
 					{
 						text
 					});
@@ -194,13 +194,13 @@ namespace App.Scripting
 			// Kind 6 plug-ins are created only when the current user holds permission on the
 			// plug-in's definition. The created object is not kept here; only the resolver
 			// callback connects it to the engine.
-			foreach (string text2 in resolver.plugInManager.GetPlugInNames(6))
+			foreach (string text2 in resolver.plugInManager.GetPlugInNamesOfType(6))
 			{
 				try
 				{
-					if (resolver.plugInManager.GetPlugInDefinition(text2).UserHasPermission(resolver.context.UserSession.User.UserID))
+					if (resolver.plugInManager.GetPlugInRow(text2).UserHasPermission(resolver.context.UserSession.User.UserID))
 					{
-						cvKIEz8GetA.Debug("Adding JSS API plug-in {0}", new object[]
+						log.Debug("Adding JSS API plug-in {0}", new object[]
 						{
 							text2
 						});
@@ -208,7 +208,7 @@ namespace App.Scripting
 					}
 					else
 					{
-						cvKIEz8GetA.Debug("Skipping JSS API plug-in {0} as user has no permission", new object[]
+						log.Debug("Skipping JSS API plug-in {0} as user has no permission", new object[]
 						{
 							text2
 						});
@@ -216,7 +216,7 @@ namespace App.Scripting
 				}
 				catch (Exception ex2)
 				{
-					cvKIEz8GetA.Error("Could not create JSS API plug-in {0}", ex2, new object[]
+					log.Error("Could not create JSS API plug-in {0}", ex2, new object[]
 					{
 						text2
 					});
@@ -231,12 +231,12 @@ namespace App.Scripting
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static FtpJavascriptBridge.FileEntryWrapper CreateFileEntry(string path, ClientSessions.IClientSession context, ScriptEngineHost engine, string workDir)
 		{
-			Transports.VirtualFileSystem fileSystem = context.UserSession.Site.GetFileSystem();
+			Transports.VirtualFileSystem fileSystem = context.UserSession.Site.FileSystem;
 			if (PathUtil.IsRelative(path))
 			{
 				path = PathUtil.Combine(workDir, path);
 			}
-			return new FtpJavascriptBridge.FileEntryWrapper(context, fileSystem.GetVirtualFile(context.UserSession, path), engine);
+			return new FtpJavascriptBridge.FileEntryWrapper(context, fileSystem.GetFile(context.UserSession, path), engine);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -248,7 +248,7 @@ namespace App.Scripting
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static JsObject CreateFileObjectFromInfo(Directories2.VirtualFile virtualFile, VirtualFileInfo vfi, ClientSessions.IClientSession context, ScriptEngineHost engine, string workDir)
 		{
-			context.UserSession.Site.GetFileSystem();
+			_ = context.UserSession.Site.FileSystem;
 			FtpJavascriptBridge.FileEntryWrapper fileInfo = new FtpJavascriptBridge.FileEntryWrapper(context, virtualFile, vfi, engine);
 			return FtpJavascriptBridge.BuildFileObject(fileInfo, context, engine, workDir);
 		}
@@ -265,8 +265,8 @@ namespace App.Scripting
 			bindings.context = context;
 			bindings.engine = engine;
 			bindings.workDir = workDir;
-			bindings.fileSystem = bindings.wrapper.UserSession.Site.GetFileSystem();
-			return bindings.engine.CreateObjectBuilder().AddReadOnlyProperty<DateTime>("modifiedTime", new Jint.Delegates.Func<DateTime>(bindings.GetPathTimestamp)).AddReadOnlyProperty<bool>("canList", new Jint.Delegates.Func<bool>(bindings.PathExists)).AddReadOnlyProperty<bool>("canRead", new Jint.Delegates.Func<bool>(bindings.CanRead)).AddReadOnlyProperty<bool>("canWrite", new Jint.Delegates.Func<bool>(bindings.CanWrite)).AddFunction("exists", new Jint.Delegates.Func<JsBoolean>(bindings.ExistsAsJsBoolean)).AddReadOnlyProperty<bool>("isFolder", new Jint.Delegates.Func<bool>(bindings.FolderExists)).AddReadOnlyProperty<bool>("isFile", new Jint.Delegates.Func<bool>(bindings.FileExists)).AddReadOnlyProperty<bool>("isExecutable", new Jint.Delegates.Func<bool>(bindings.IsRootPath)).AddReadOnlyProperty<bool>("isLengthKnown", new Jint.Delegates.Func<bool>(bindings.IsHidden)).AddReadOnlyProperty<bool>("isVirtualFileSystemFolder", new Jint.Delegates.Func<bool>(bindings.IsReadOnly)).AddReadOnlyProperty<long>("length", new Jint.Delegates.Func<long>(bindings.GetFileSize)).AddReadOnlyProperty<string>("extension", new Jint.Delegates.Func<string>(bindings.GetExtension)).AddReadOnlyProperty<string>("fullPath", new Jint.Delegates.Func<string>(bindings.GetFullPath)).AddReadOnlyProperty<string>("adapterAbsolutePath", new Jint.Delegates.Func<string>(bindings.GetMimeType)).AddReadOnlyProperty<string>("name", new Jint.Delegates.Func<string>(bindings.GetName)).AddReadOnlyProperty<string>("nameWithoutExtension", new Jint.Delegates.Func<string>(bindings.GetNameWithoutExtension)).AddFunction("copyTo", new Jint.Delegates.Action<string>(bindings.CopyTo)).AddFunction("createFolder", new Jint.Delegates.Action(bindings.Delete3)).AddFunction("remove", new Jint.Delegates.Action(bindings.Invalidate)).AddFunction("removeFolder", new Jint.Delegates.Action(bindings.Create)).AddFunction("removeFolder", new Jint.Delegates.Action<bool>(bindings.DeleteDirectory)).AddFunction("removeFile", new Jint.Delegates.Action(bindings.Sync)).AddFunction("getParent", new Jint.Delegates.Func<JsObject>(bindings.GetParent)).AddFunction("moveTo", new Jint.Delegates.Action<string>(bindings.MoveTo)).AddFunction("getFiles", new Jint.Delegates.Func<string, JsObject>(bindings.ListFiles)).AddFunction("rename", new Jint.Delegates.Func<string, JsObject>(bindings.Rename)).AddFunction("readText", new Jint.Delegates.Func<JsString>(bindings.ReadText)).AddFunction("readLines", new Jint.Delegates.Func<int, JsArray>(bindings.ReadLines)).AddFunction("createFile", new Jint.Delegates.Action(bindings.CreateEmptyFile)).AddFunction("writeText", new Jint.Delegates.Action<JsLiteral>(bindings.AppendText)).AddFunction("appendText", new Jint.Delegates.Action<JsLiteral>(bindings.WriteText)).AddFunction("toURL", new Jint.Delegates.Func<JsString>(bindings.GetUrl)).AddFunction("readObject", new Jint.Delegates.Func<JsInstance>(bindings.GetMetadata)).AddFunction("writeObject", new Jint.Delegates.Action<JsInstance>(bindings.SetMetadata)).AddFunction("readBase64", new Jint.Delegates.Func<JsString>(bindings.ReadBase64)).AddFunction("writeBase64", new Jint.Delegates.Action<JsString>(bindings.WriteBase64)).Build();
+			bindings.fileSystem = bindings.wrapper.UserSession.Site.FileSystem;
+			return bindings.engine.CreateObjectBuilder().AddReadOnlyProperty<DateTime>("modifiedTime", new Jint.Delegates.Func<DateTime>(bindings.GetPathTimestamp)).AddReadOnlyProperty<bool>("canList", new Jint.Delegates.Func<bool>(bindings.PathExists)).AddReadOnlyProperty<bool>("canRead", new Jint.Delegates.Func<bool>(bindings.CanRead)).AddReadOnlyProperty<bool>("canWrite", new Jint.Delegates.Func<bool>(bindings.CanWrite)).AddFunction("exists", new Jint.Delegates.Func<JsBoolean>(bindings.ExistsAsJsBoolean)).AddReadOnlyProperty<bool>("isFolder", new Jint.Delegates.Func<bool>(bindings.FolderExists)).AddReadOnlyProperty<bool>("isFile", new Jint.Delegates.Func<bool>(bindings.FileExists)).AddReadOnlyProperty<bool>("isExecutable", new Jint.Delegates.Func<bool>(bindings.IsRootPath)).AddReadOnlyProperty<bool>("isLengthKnown", new Jint.Delegates.Func<bool>(bindings.IsHidden)).AddReadOnlyProperty<bool>("isVirtualFileSystemFolder", new Jint.Delegates.Func<bool>(bindings.IsReadOnly)).AddReadOnlyProperty<long>("length", new Jint.Delegates.Func<long>(bindings.GetFileSize)).AddReadOnlyProperty<string>("extension", new Jint.Delegates.Func<string>(bindings.GetExtension)).AddReadOnlyProperty<string>("fullPath", new Jint.Delegates.Func<string>(bindings.GetFullPath)).AddReadOnlyProperty<string>("adapterAbsolutePath", new Jint.Delegates.Func<string>(bindings.GetMimeType)).AddReadOnlyProperty<string>("name", new Jint.Delegates.Func<string>(bindings.GetName)).AddReadOnlyProperty<string>("nameWithoutExtension", new Jint.Delegates.Func<string>(bindings.GetNameWithoutExtension)).AddFunction("copyTo", new Jint.Delegates.Action<string>(bindings.CopyTo)).AddFunction("createFolder", new Jint.Delegates.Action(bindings.Delete3)).AddFunction("remove", new Jint.Delegates.Action(bindings.Invalidate)).AddFunction("removeFolder", new Jint.Delegates.Action(bindings.Create)).AddFunction("removeFolder", new Jint.Delegates.Action<bool>(bindings.DeleteDirectory)).AddFunction("removeFile", new Jint.Delegates.Action(bindings.Sync)).AddFunction("getParent", new Jint.Delegates.Func<JsObject>(bindings.GetParent)).AddFunction("moveTo", new Jint.Delegates.Action<string>(bindings.MoveTo)).AddFunction("getFiles", new Jint.Delegates.Func<string, JsObject>(bindings.ListFiles)).AddFunction("rename", new Jint.Delegates.Func<string, JsObject>(bindings.Rename)).AddFunction("readText", new Jint.Delegates.Func<JsString>(bindings.ReadText)).AddFunction("readLines", new Jint.Delegates.Func<int, JsArray>(bindings.ReadLines)).AddFunction("createFile", new Jint.Delegates.Action(bindings.CreateEmptyFile)).AddFunction("writeText", new Jint.Delegates.Action<JsLiteral>(bindings.AppendText)).AddFunction("appendText", new Jint.Delegates.Action<JsLiteral>(bindings.WriteText)).AddFunction("toURL", new Jint.Delegates.Func<JsString>(bindings.GetUrl)).AddFunction("readObject", new Jint.Delegates.Func<JsInstance>(bindings.GetMetadata)).AddFunction("writeObject", new Jint.Delegates.Action<JsInstance>(bindings.SetMetadata)).AddFunction("readBase64", new Jint.Delegates.Func<JsString>(bindings.ReadBase64)).AddFunction("writeBase64", new Jint.Delegates.Action<JsString>(bindings.WriteBase64)).GetScriptObject();
 		}
 
 		/// <summary>
@@ -311,7 +311,7 @@ namespace App.Scripting
 			bindings.engine = engine;
 			bindings.context = context;
 			bindings.getWorkDir = getWorkDir;
-			bindings.fileSystem = bindings.context.UserSession.Site.GetFileSystem();
+			bindings.fileSystem = bindings.context.UserSession.Site.FileSystem;
 			bindings.session = bindings.context.UserSession;
 			bindings.ftp = new SecureFTPConnection();
 			bindings.hasConnected = false;
@@ -371,7 +371,7 @@ namespace App.Scripting
 			bindings.ftpObject.AddFunction("listNames", new Jint.Delegates.Func<JsString, JsArray>(bindings.ListFileNames));
 			bindings.ftpObject.AddFunction("setAdvancedProperty", new Jint.Delegates.Action<JsString, JsInstance>(bindings.SetProperty));
 			bindings.ftpObject.AddFunction("getAdvancedProperty", new Jint.Delegates.Func<JsString, JsInstance>(bindings.GetProperty2));
-			return bindings.ftpObject.Build();
+			return bindings.ftpObject.GetScriptObject();
 		}
 
 		/// <summary>
@@ -386,7 +386,7 @@ namespace App.Scripting
 			{
 				text = PathUtil.Combine(workDir, text);
 			}
-			Directories2.VirtualFile virtualFile = fileSystem.GetVirtualFile(session, text);
+			Directories2.VirtualFile virtualFile = fileSystem.GetFile(session, text);
 			return virtualFile;
 		}
 

@@ -31,7 +31,7 @@ namespace App.Scripting
 	{
 		static FtpJavascriptBridge ()
 		{
-			cvKIEz8GetA = Logger.GetLogger ("JavascriptProcessor");
+			log = Logger.GetLogger ("JavascriptProcessor");
 			ScriptLog = Logger.GetLogger ("JSS");
 		}
 
@@ -165,7 +165,7 @@ namespace App.Scripting
 					jso.AddMethod (jsName, method, clrObject);
 				}
 			}
-			return jso.BdeIOuQ4obj ();
+			return jso.GetScriptObject();
 		}
 
 		private static JsObject SendHttpRequest (ScriptEngineHost engine, 
@@ -195,7 +195,7 @@ namespace App.Scripting
 					}
 				}
 
-				cvKIEz8GetA.Debug ("Creating HTTP {0} request: {1}", method, p);
+				log.Debug ("Creating HTTP {0} request: {1}", method, p);
 
 				var request = (HttpWebRequest)WebRequest.Create (p);
 				request.Method = method;
@@ -265,7 +265,7 @@ namespace App.Scripting
 					// non-ASCII text is present.
 					request.ContentLength = buffer.Length;
 
-					cvKIEz8GetA.Debug ("Sending HTTP content - {0} chars", body.Length);
+					log.Debug ("Sending HTTP content - {0} chars", body.Length);
 
 					using (var stream = request.GetRequestStream ()) {
 						stream.Write (buffer, 0, buffer.Length);
@@ -273,13 +273,13 @@ namespace App.Scripting
 				}
 
 				// Get the response
-				cvKIEz8GetA.Debug ("Getting HTTP response");
+				log.Debug ("Getting HTTP response");
 
 				HttpWebResponse response;
 				try {
 					response = (HttpWebResponse)request.GetResponse ();
 				} catch (WebException ex) {
-					cvKIEz8GetA.Error (ex.Message);
+					log.Error (ex.Message);
 					// An HTTP error status still yields the server's response so scripts can read
 					// the code and body; with no response at all this is null and the read below
 					// fails into the outer catch.
@@ -288,12 +288,12 @@ namespace App.Scripting
 				// Read the body out as a string
 				using (var reader = new StreamReader (response.GetResponseStream (), Encoding.UTF8)) {
 					var body = reader.ReadToEnd ();
-					cvKIEz8GetA.Debug ("Read HTTP response body - {0} chars", body.Length);
+					log.Debug ("Read HTTP response body - {0} chars", body.Length);
 					// The returned object has status.code, status.description and body; toString
 					// gives the body so the result can be used as a string.
-					return engine.CreateObjectBuilder ().AddValue ("status", engine.CreateObjectBuilder ().AddValue ("code", engine.ToJsValue ((int)response.StatusCode)).AddValue ("description", engine.ToJsValue (response.StatusDescription)).BdeIOuQ4obj ()).AddValue ("body", engine.ToJsValue (body)).AddFunction ("toString", new Jint.Delegates.Func<JsString> (delegate {
+					return engine.CreateObjectBuilder ().AddValue ("status", engine.CreateObjectBuilder ().AddValue ("code", engine.ToJsValue ((int)response.StatusCode)).AddValue ("description", engine.ToJsValue (response.StatusDescription)).GetScriptObject()).AddValue ("body", engine.ToJsValue (body)).AddFunction ("toString", new Jint.Delegates.Func<JsString> (delegate {
 							return (JsString)engine.ToJsValue (body);
-						})).BdeIOuQ4obj ();
+						})).GetScriptObject();
 				}
 			} catch (Exception x) {
 				// Every failure, including the JsExceptions thrown above, reaches the script as
@@ -365,7 +365,7 @@ namespace App.Scripting
 			public VirtualFile Path {
 				get {
 					if (path == null)
-						path = parentPath.EfyqPVB9uV (context2.UserSession, fileInfo.Name);
+						path = parentPath.NewChild(context2.UserSession, fileInfo.Name);
 					return path;
 				}
 			}
@@ -376,38 +376,38 @@ namespace App.Scripting
 			/// </summary>
 			public ISessionContext UserSession {
 				get {
-					Guid ownerId = Path.ViVtSR1eQ7 (context2.UserSession).GetAppliedPermissions (context2.UserSession).OwnerID;
-					var user = context2.UserSession.UserManager.pIh2sKMXg7 (ownerId);
+					Guid ownerId = Path.Node.GetAppliedPermissions (context2.UserSession).OwnerID;
+					var user = context2.UserSession.UserManager.GetUserByID(ownerId);
 					return new UserSessionContext (context2.UserSession, user);
 				}
 			}
 
 			public bool Exists () {
 				var us = UserSession;
-				return Path.qRdqb8YBKP (us) || Path.Bg6qBb91qT (us);
+				return Path.FileExists(us) || Path.DirectoryExists(us);
 			}
 
 			public string ReadAllText () {
 				var us = UserSession;
-				var size = Path.VCmqTY2Ehs (us);
+				var size = Path.Length(us);
 				// Limit the file size read into a string to 1 MB
 				if (size > 1048576)
 					throw new JsException (engine2.ToJsValue ("File too big to read into string: " + size + " bytes (limit is 1MB)"));
-				using (var reader = new StreamReader (Path.v0kqE8lX6u (us))) {
+				using (var reader = new StreamReader (Path.GetReadStream(us))) {
 					return reader.ReadToEnd ();
 				}
 			}
 
 			public void WriteAllText (string value) {
 				var us = UserSession;
-				using (var writer = new StreamWriter (Path.u7nqZ3ot4J (us, VirtualFileMode.Create))) {
+				using (var writer = new StreamWriter (Path.GetWriteStream(us, VirtualFileMode.Create))) {
 					writer.Write (value.ToString ());
 				}
 			}
 
 			internal void AppendText (string value) {
 				var us = UserSession;
-				using (var writer = new StreamWriter (Path.u7nqZ3ot4J (us, VirtualFileMode.OpenOrCreate))) {
+				using (var writer = new StreamWriter (Path.GetWriteStream(us, VirtualFileMode.OpenOrCreate))) {
 					// OpenOrCreate starts at offset 0, so without seeking to the end the text
 					// would overwrite the start of the file.
 					writer.BaseStream.Seek(0, SeekOrigin.End);
@@ -436,21 +436,21 @@ namespace App.Scripting
 			/// missing path throws not-found.
 			/// </summary>
 			internal void Delete2 (ISessionContext us) {
-				if (Path.qRdqb8YBKP (us))
-					Path.bWlqnPnpER (us);
-				else if (Path.Bg6qBb91qT (us))
-					Path.icEqv5vvH0 (us, true);
+				if (Path.FileExists(us))
+					Path.DeleteFile(us);
+				else if (Path.DirectoryExists(us))
+					Path.DeleteDirectory(us, true);
 				else
-					throw new VirtualFileNotFoundException (Path.jZwq2yQLVV ());
+					throw new VirtualFileNotFoundException (Path.GetFullPath());
 			}
 
 			public string ReadAllBase64 () {
 				var us = UserSession;
-				var size = Path.VCmqTY2Ehs (us);
+				var size = Path.Length(us);
 				// Limit the file size read into a string to 1 MB
 				if (size > 1048576)
 					throw new JsException (engine2.ToJsValue ("File too big to read into string: " + size + " bytes (limit is 1MB)"));
-				using (Stream stream = Path.v0kqE8lX6u (us)) {
+				using (Stream stream = Path.GetReadStream(us)) {
 					// Read the whole file contents in one hit.
 					byte[] buffer = new byte[size];
 					// A single Read may return fewer bytes than requested; only the count actually
@@ -463,7 +463,7 @@ namespace App.Scripting
 
 			internal void WriteBase64 (string value) {
 				var us = UserSession;
-				using (Stream stream = Path.u7nqZ3ot4J (us, VirtualFileMode.Create)) {
+				using (Stream stream = Path.GetWriteStream(us, VirtualFileMode.Create)) {
 					var buffer = Convert.FromBase64String (value.ToString ());
 					stream.Write(buffer, 0, buffer.Length);
 				}

@@ -15,6 +15,13 @@ using EnterpriseDT.Net.FtpServer.Http.Javascript;
 using App.Converters;
 using SiteCommands2;
 using Transactions.Callbacks;
+using ClientSessions;
+using DatabaseAccess;
+using DatabaseConnections;
+using DatabaseTransactions;
+using Directories2;
+using FtpSessions2;
+using PlugInHosts;
 
 namespace App.Scripting
 {
@@ -171,10 +178,10 @@ namespace App.Scripting
 									{
 										attPath = PathUtil.Combine(getWorkDir2(), attPath);
 									}
-									VirtualFile attFile = fileStore.GetFileByPath(session2, attPath);
+									VirtualFile attFile = fileStore.GetFile(session2, attPath);
 									msg.Attachments.Add (
 											new Attachment (
-													attFile.GetDataAsStream(session2),
+													attFile.GetReadStream(session2),
 													attFile.Name));
 								}
 							}
@@ -314,12 +321,12 @@ namespace App.Scripting
 
 			public string GetSessionId ()
 			{
-				return context.UserSession.GetRootPath ();
+				return context.UserSession.GetWorkingDirectory ();
 			}
 
 			public void SetWorkingDirectory (string path)
 			{
-				context.UserSession.ChangeDirectory(path, true);
+				context.UserSession.ChangeWorkingDirectory(path);
 			}
 
 			public JsObject ExecuteCommand (string command, JsArray arguments)
@@ -364,7 +371,7 @@ namespace App.Scripting
 			public void RunAsAdmin (JsFunction function)
 			{
 				EnsureAdmin(engine, context);
-				List<Site> sites = server.Sites;
+				List<Site> sites = server.GetSites();
 				// The predicate is created once and cached in a static field that all instances
 				// share.
 				if (siteFilter == null)
@@ -413,7 +420,7 @@ namespace App.Scripting
 
 			public String GetSessionToken () 
 			{
-				return context.UserSession.GetWorkingDirectory ();
+				return context.UserSession.FullHomePath;
 			}
 
 			/// <summary>
@@ -430,13 +437,13 @@ namespace App.Scripting
 
 				// Password changes are refused when they are disabled server-wide, and also for
 				// Windows (NT) users.
-				if (!server.GetServerConfigBE().AllowChangePassword)
+				if (!server.Config.AllowChangePassword)
 				{
 					log.Warn ("Attempt to change password disallowed because password changes are disabled.");
 					throw new JsException (engine.ToJsValue<string>("Password changes not permitted"));
 				}
 
-				if (context.UserSession.User.IsNTUser())
+				if (context.UserSession.User.IsWindowsUser())
 				{
 					log.Warn ("Windows users can't change password.");
 					throw new JsException (engine.ToJsValue<string>("Password changes not permitted"));
@@ -498,7 +505,7 @@ namespace App.Scripting
 			/// </summary>
 			public String GetServerName () 
 			{
-				return server.Name;
+				return server.Config.MachineServerRow.Name;
 			}
 
 			/// <summary>
@@ -547,7 +554,7 @@ namespace App.Scripting
 				}
 				
 				// Login to API
-				var remoteAccess = (RemoteAccess)server.PlugInManager.LoginToPlugIn(
+				var remoteAccess = (RemoteAccess)server.PlugInManager.CreatePlugInInstance(
 					context.UserSession, 
 					SystemGuids.AdminAPI, 
 					false);
@@ -574,7 +581,7 @@ namespace App.Scripting
 
 			private static bool IsNotSystemSite (Site s)
 			{
-				return !s.IsSystem();
+				return !s.IsSystemSite;
 			}
 		}
 

@@ -115,8 +115,8 @@ internal partial class FtpJavascriptBridge {
    return s.SiteID == siteRow.SiteID;
   }
   public System.DateTime GetConfigTimestamp() {
-   // Reads the last write time of the site's configuration store, not of the in-memory row.
-   return site.FTPConfiguration.GetConfigStore().GetLastWriteTime();
+   // The expiry of the site's SSL certificate.
+   return site.FTPConfiguration.GetFtpsCertificate().GetValidUntil();
   }
  }
  private sealed class MailContext {
@@ -212,11 +212,11 @@ internal partial class FtpJavascriptBridge {
    }
    // The path is resolved in the user's virtual file system before anything is assigned. If
    // resolution throws, the response keeps its earlier download settings.
-   FileEntryWrapper virtualWrapper = new FileEntryWrapper(context, context.UserSession.GetTransport().ResolvePath(context.UserSession, checkedValue), engine);
+   FileEntryWrapper virtualWrapper = new FileEntryWrapper(context, context.UserSession.GetTransport().GetFile(context.UserSession, checkedValue), engine);
    response.DownloadFile = checkedValue;
    // The download runs under the session of the resolved file entry, not necessarily under the
    // caller's own session.
-   response.SetDownloadSession(virtualWrapper.UserSession);
+   response.SetResponseHandler(virtualWrapper.UserSession);
   }
   public EnterpriseDT.Net.FtpServer.Http.Javascript.GetWorkDirDelegate getWorkDir;
   public string GetDownloadName() {
@@ -236,7 +236,7 @@ internal partial class FtpJavascriptBridge {
    return response.RedirectUrl;
   }
   public void SetRedirectUrl(string value) {
-   DebugLog.Debug("RedirectUrl set in JSS to {0}", value);
+   log.Debug("RedirectUrl set in JSS to {0}", value);
    response.RedirectUrl = value;
   }
  }
@@ -298,7 +298,7 @@ internal partial class FtpJavascriptBridge {
      throw new Jint.JintException("Type could not be inferred from argument");
     }
    }
-   Jint.Native.JsArray qs = db.SelectByValue(((object)pattern).ToString(), ((object)type).ToString(), ((object)comparer).ToString(), value, function);
+   Jint.Native.JsArray qs = db.QueryIndex(((object)pattern).ToString(), ((object)type).ToString(), ((object)comparer).ToString(), value, function);
    // The callback runs once per result, in result order, after the whole query has finished. The
    // same array is still returned.
    if (callback != null) {
@@ -326,25 +326,25 @@ internal partial class FtpJavascriptBridge {
   public void AppendToFile(Jint.Native.JsString path, Jint.Native.JsLiteral text) {
    // The path is appended to dbRootPath with no separator. For example, root "/db" and "x.txt"
    // give "/dbx.txt", so the script path must supply the separator.
-   FileEntryWrapper virtualTextFile = GetFileEntry(dbRootPath + ((object)path).ToString(), context, engine, workDir);
+   FileEntryWrapper virtualTextFile = CreateFileEntry(dbRootPath + ((object)path).ToString(), context, engine, workDir);
    virtualTextFile.WriteAllText(((object)text).ToString());
   }
   public ClientSessions.IClientSession context;
   public void WriteToFile(Jint.Native.JsString path, Jint.Native.JsLiteral text) {
-   FileEntryWrapper virtualTextFile = GetFileEntry(dbRootPath + ((object)path).ToString(), context, engine, workDir);
+   FileEntryWrapper virtualTextFile = CreateFileEntry(dbRootPath + ((object)path).ToString(), context, engine, workDir);
    virtualTextFile.AppendText(((object)text).ToString());
   }
   public Jint.Native.JsString ReadFromFile(Jint.Native.JsString path) {
-   FileEntryWrapper virtualTextFile = GetFileEntry(dbRootPath + ((object)path).ToString(), context, engine, workDir);
+   FileEntryWrapper virtualTextFile = CreateFileEntry(dbRootPath + ((object)path).ToString(), context, engine, workDir);
    return (Jint.Native.JsString)engine.ToJsValue<string>(virtualTextFile.ReadAllText());
   }
   public void OverwriteFile(Jint.Native.JsString path, Jint.Native.JsString data) {
-   FileEntryWrapper virtualTextFile = GetFileEntry(dbRootPath + ((object)path).ToString(), context, engine, workDir);
+   FileEntryWrapper virtualTextFile = CreateFileEntry(dbRootPath + ((object)path).ToString(), context, engine, workDir);
    // The data is handled as base64 text, not plain text.
    virtualTextFile.WriteBase64(((object)data).ToString());
   }
   public Jint.Native.JsString ReadFileLines(Jint.Native.JsString path) {
-   FileEntryWrapper virtualTextFile = GetFileEntry(dbRootPath + ((object)path).ToString(), context, engine, workDir);
+   FileEntryWrapper virtualTextFile = CreateFileEntry(dbRootPath + ((object)path).ToString(), context, engine, workDir);
    return (Jint.Native.JsString)engine.ToJsValue<string>(virtualTextFile.ReadAllBase64());
   }
   public Jint.Native.JsObject SelectObjects(Jint.Native.JsString expression) {
@@ -365,7 +365,7 @@ internal partial class FtpJavascriptBridge {
   public Jint.Native.JsInstance PostJson(Jint.Native.JsString url, Jint.Native.JsInstance data, Jint.Native.JsObject config) {
    // A null config is replaced by an empty object, so the content type can always be set on it.
    if (config == null) {
-    config = engine.CreateObjectBuilder().Build();
+    config = engine.CreateObjectBuilder().GetScriptObject();
    }
    ((Jint.Native.JsDictionaryObject)config)["contentType"] = (Jint.Native.JsInstance)engine.ToJsValue<string>("application/json");
    // The request is a POST when data is supplied and a GET when data is null.

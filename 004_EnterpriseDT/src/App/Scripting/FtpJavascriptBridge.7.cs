@@ -21,7 +21,7 @@ namespace App.Scripting
 
                 if (!hasConnected) connect();
                 ftp.RenameFile(fromRemotePath.ToString(), toRemotePath.ToString());
-                return ftpObject.toObject();
+                return ftpObject.GetScriptObject();
             }
 
             /// <summary>
@@ -46,7 +46,7 @@ namespace App.Scripting
                         .AddValue("permissions", engine.ToJsValue(ftpFile.Permissions))
                         .AddValue("owner", engine.ToJsValue(ftpFile.Owner))
                         .AddValue("group", engine.ToJsValue(ftpFile.Group))
-                        .toObject()
+                        .GetScriptObject()
                         );
                 }
                 return jsFiles;
@@ -105,7 +105,7 @@ namespace App.Scripting
                 PropertyInfo property = ftp.GetType().GetProperty(propName);
                 object value = property.GetValue(ftp, new object[] { });
 
-                return engine.WrapObject(value).toObject();
+                return engine.WrapObject(value).GetScriptObject();
             }
         }
 

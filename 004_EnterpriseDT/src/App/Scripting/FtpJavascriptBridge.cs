@@ -53,26 +53,26 @@ namespace App.Scripting
 			var site = session.Site;
 			// Editions below Professional never run server-side scripts, whatever the file or user
 			// settings.
-			if (site.Server.Wbpyg1sn1i().ConfigEdition < FtpEdition.Professional)
+			if (site.Server.Config.ConfigEdition < EnterpriseDT.Util.License.Edition.Professional)
 				return false;
-			if (!IsJavascriptFile(file.fAsq1XZCcs(session)))
+			if (!IsJavascriptFile(file.GetRealPath(session)))
 				return false;
 
-			var configEngineScriptPath = site.HTTPConfiguration.v9VsAm09D8();
+			var configEngineScriptPath = site.HTTPConfiguration.ExtensionFolderPath;
 			// A path equal to the engine-script folder from the HTTP configuration, or anywhere
 			// beneath it, is allowed before the per-user check. The prefix match ignores case, and
 			// the trailing separator stops a sibling such as "/scripts2" from matching "/scripts".
 			if (path == configEngineScriptPath || path.StartsWith(PathUtil.EnsureTrailingSeparator(configEngineScriptPath), true, null))
 				return true;
 
-			if (!site.HTTPConfiguration.atIsXZidq3())
+			if (!site.HTTPConfiguration.IsJssEnabled())
 				return false;
 
 			// Outside the engine-script folder, a script runs only if the site-wide switch is on
 			// and the user who owns the file has JSSEnabled. Ownership comes from the permissions
 			// applied for the requesting session.
-			var ownerId = file.ViVtSR1eQ7(session).GetAppliedPermissions(session).OwnerID;
-			var user = site.UserManager.pIh2sKMXg7(ownerId);
+			var ownerId = file.Node.GetAppliedPermissions(session).OwnerID;
+			var user = site.UserManager.GetUserByID(ownerId);
 			return user.JSSEnabled;
 		}
 
@@ -86,7 +86,7 @@ namespace App.Scripting
 			ScriptEngineHost sx = null;
 			try
 			{
-				sx = RunScript(request, response, file.jZwq2yQLVV());
+				sx = RunScript(request, response, file.GetFullPath());
 
 				// These are the functions the host defines before the page script runs.
 				// GetExportedFunctions uses this snapshot so host functions are never offered to
@@ -96,13 +96,13 @@ namespace App.Scripting
 				string str = ReadScriptFile(file);
 				// A non-null value here is a global return from the script. It is taken as the
 				// page's whole result, and no function dispatch happens.
-				object result = sx.Run(str, file.jZwq2yQLVV());
+				object result = sx.Run(str, file.GetFullPath());
 
 				var localFunctions = GetExportedFunctions(sx, functions);
 
 				// Dispatch only when the script neither returned a value nor wrote a response
 				// itself.
-				if (result == null && !response.mqKIxRp5KxD())
+				if (result == null && !response.HasContent())
 				{
 					if (IsJsonRpcRequest(request))
 					{
@@ -132,7 +132,7 @@ namespace App.Scripting
 
 						// The called function may already have written the response. Writing again
 						// would replace it.
-						if (!response.mqKIxRp5KxD())
+						if (!response.HasContent())
 							WriteJsonRpcResponse(response, result, sx.IsClrAccessAllowed());
 					}
 					else
@@ -149,7 +149,7 @@ namespace App.Scripting
 							{
 								throw (Exception)result;
 							}
-							if (!response.mqKIxRp5KxD())
+							if (!response.HasContent())
 								WriteJsonRpcResponse(response, result, sx.IsClrAccessAllowed());
 						}
 						else if (request.PostArguments.Count == 0)
@@ -175,7 +175,7 @@ namespace App.Scripting
 			{
 				foreach (var error in compileException.Errors)
 				{
-					log.Error(file.jZwq2yQLVV().TrimEnd(new char[]
+					log.Error(file.GetFullPath().TrimEnd(new char[]
 					{
 						'/'
 					}) + " (" + error.LineNumber + ", " + error.CharNumber + "): " + error.Message);
@@ -201,11 +201,11 @@ namespace App.Scripting
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal object InvokeScriptFunction(WebAppRequest request, WebAppResponse response, Directories2.VirtualFile file, bool mustExist, string functionName, params string[] parameters)
 		{
-			ScriptEngineHost sx = RunScript(request, response, file.jZwq2yQLVV());
+			ScriptEngineHost sx = RunScript(request, response, file.GetFullPath());
 			IndexFunctionsByName(sx);
 
 			string str = ReadScriptFile(file);
-			object obj = sx.Run(str, file.jZwq2yQLVV());
+			object obj = sx.Run(str, file.GetFullPath());
 
 			// A missing function is checked before the global-return and response rules. With
 			// mustExist false, a script without the function gives null even if it returned a
@@ -214,17 +214,17 @@ namespace App.Scripting
 			{
 				if (mustExist)
 				{
-					throw new JavascriptException("Script in {0} does not contain function {1}.", file.jZwq2yQLVV(), functionName);
+					throw new JavascriptException("Script in {0} does not contain function {1}.", file.GetFullPath(), functionName);
 				}
 				return null;
 			}
 			if (obj != null)
 			{
-				throw new JavascriptException("Script in {0} must not have a global return.", file.jZwq2yQLVV());
+				throw new JavascriptException("Script in {0} must not have a global return.", file.GetFullPath());
 			}
-			if (response.mqKIxRp5KxD())
+			if (response.HasContent())
 			{
-				throw new JavascriptException("Script in {0} must not write a response.", file.jZwq2yQLVV());
+				throw new JavascriptException("Script in {0} must not write a response.", file.GetFullPath());
 			}
 			return sx.CallFunction(functionName, parameters);
 		}
@@ -239,7 +239,7 @@ namespace App.Scripting
 				// start with "_", and the engine's flag map does not mark it true.
 				if (!predefinedFunctions.ContainsKey(function.Name) && !function.Name.StartsWith("_"))
 				{
-					if (!engine.nJDIO83b5R0().ContainsKey(function.Name) || !engine.nJDIO83b5R0()[function.Name])
+					if (!engine.GetFlags().ContainsKey(function.Name) || !engine.GetFlags()[function.Name])
 					{
 						dictionary.Add(function.Name, function);
 					}

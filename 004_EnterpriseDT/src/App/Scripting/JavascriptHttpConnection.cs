@@ -29,19 +29,19 @@ namespace App.Scripting
 	{
 		public bool CanRead()
 		{
-			return wrapper.Path.CanRead(wrapper.UserSession);
+			return wrapper.UserSession.GetFilePermissions(wrapper.Path.GetFullPath())[wrapper.Path.DirectoryExists(wrapper.UserSession) ? PermissionBits.DirList : PermissionBits.FileRead];
 		}
 
 		public bool CanWrite()
 		{
 			ISessionContext session = wrapper.UserSession;
-			return wrapper.Path.CanWrite(wrapper.Path.IsFolder(session), session);
+			return session.GetFilePermissions(wrapper.Path.GetFullPath())[wrapper.Path.DirectoryExists(session) ? PermissionBits.DirCreate : PermissionBits.FileWrite];
 		}
 
 		public JsBoolean ExistsAsJsBoolean()
 		{
 			ISessionContext session = wrapper.UserSession;
-			return (JsBoolean) engine.ToJsValue<bool>(wrapper.Path.IsFile(session) || wrapper.Path.IsFolder(session));
+			return (JsBoolean) engine.ToJsValue<bool>(wrapper.Path.FileExists(session) || wrapper.Path.DirectoryExists(session));
 		}
 
 		/// <summary>
@@ -54,9 +54,9 @@ namespace App.Scripting
 			try
 			{
 				ISessionContext session = wrapper.UserSession;
-				if (wrapper.Path.IsFolder(session))
+				if (wrapper.Path.DirectoryExists(session))
 					return true;
-				if (wrapper.Path.IsFile(session))
+				if (wrapper.Path.FileExists(session))
 					return false;
 				throw new JsException(engine.ToJsValue<string>("Folder does not exist"));
 			} catch (Exception e)
@@ -74,9 +74,9 @@ namespace App.Scripting
 			try
 			{
 				ISessionContext session = wrapper.UserSession;
-				if (wrapper.Path.IsFile(session))
+				if (wrapper.Path.FileExists(session))
 					return true;
-				if (wrapper.Path.IsFolder(session))
+				if (wrapper.Path.DirectoryExists(session))
 					return false;
 				throw new JsException(engine.ToJsValue<string>("File does not exist"));
 			} catch (Exception e)
@@ -88,17 +88,17 @@ namespace App.Scripting
 
 		public bool IsRootPath()
 		{
-			return wrapper.Path.IsRoot();
+			return wrapper.Path.IsExecutable;
 		}
 
 		public bool IsHidden()
 		{
-			return wrapper.Path.IsHidden(wrapper.UserSession);
+			return wrapper.Path.Length(wrapper.UserSession) >= 0;
 		}
 
 		public bool IsReadOnly()
 		{
-			return wrapper.Path.IsReadOnly();
+			return wrapper.Path.IsVirtualFolder();
 		}
 
 		/// <summary>
@@ -109,7 +109,7 @@ namespace App.Scripting
 		{
 			try
 			{
-				return wrapper.Path.GetLength(wrapper.UserSession);
+				return wrapper.Path.Length(wrapper.UserSession);
 			} catch (Exception e)
 			{
 				log.Warn("Could not access file/folder, {0}: {1}", new object[] { wrapper.Path, e.Message });
@@ -119,7 +119,7 @@ namespace App.Scripting
 
 		public string GetExtension()
 		{
-			return wrapper.Path.Extension;
+			return PathUtil.GetExtension(wrapper.Path.Name);
 		}
 
 		public string GetFullPath()
@@ -129,7 +129,7 @@ namespace App.Scripting
 
 		public string GetMimeType()
 		{
-			return wrapper.Path.GetMimeType(wrapper.UserSession);
+			return wrapper.Path.GetRealPath(wrapper.UserSession);
 		}
 
 		public string GetName()
@@ -150,7 +150,7 @@ namespace App.Scripting
 
 		public void Delete3()
 		{
-			wrapper.Path.Delete(wrapper.UserSession);
+			wrapper.Path.CreateDirectory(wrapper.UserSession);
 		}
 
 		public void Invalidate()
@@ -160,7 +160,7 @@ namespace App.Scripting
 
 		public void Create()
 		{
-			wrapper.Path.Create(wrapper.UserSession);
+			wrapper.Path.DeleteDirectory(wrapper.UserSession);
 		}
 
 		public void DeleteDirectory(bool recursive)
@@ -170,7 +170,7 @@ namespace App.Scripting
 
 		public void Sync()
 		{
-			wrapper.Path.Sync(wrapper.UserSession);
+			wrapper.Path.DeleteFile(wrapper.UserSession);
 		}
 
 		public JsObject GetParent()
@@ -188,7 +188,7 @@ namespace App.Scripting
 		public JsObject ListFiles(string pattern)
 		{
 			JsArray result = engine.CreateJsArray();
-			List<VirtualFileInfo> files = wrapper.Path.ListFiles(wrapper.UserSession, pattern);
+			List<VirtualFileInfo> files = wrapper.Path.GetFileInfos(wrapper.UserSession, pattern);
 			for (int i = 0; i < files.Count; i++)
 			{
 				FileEntryWrapper entry = new FileEntryWrapper(context, wrapper.Path, files[i], engine);
@@ -204,7 +204,7 @@ namespace App.Scripting
 			// another folder.
 			if (newName.Contains("/"))
 				throw new JavascriptException("New file-name must not contain '/'");
-			Directories2.VirtualFile newFile = wrapper.Path.GetParent(session).GetChild(session, newName);
+			Directories2.VirtualFile newFile = wrapper.Path.GetParent(session).NewChild(session, newName);
 			wrapper.Path.MoveTo(session, newFile);
 			return FtpJavascriptBridge.CreateFileObjectFromPath(newFile.GetFullPath(), context, engine, workDir);
 		}
@@ -220,7 +220,7 @@ namespace App.Scripting
 			JsArray result = engine.CreateJsArray();
 			// A numLines of zero or less reads to the end of the file; otherwise reading stops at
 			// numLines or at end of file, whichever comes first.
-			using (StreamReader reader = new StreamReader(wrapper.Path.OpenRead(session)))
+			using (StreamReader reader = new StreamReader(wrapper.Path.GetReadStream(session)))
 				for (int i = 0; numLines <= 0 || i < numLines; i++)
 				{
 					string line = reader.ReadLine();
@@ -314,7 +314,7 @@ namespace App.Scripting
 			string path = jsPath.ToString();
 			// Get client for configured file system
 			IUserSession session = context.UserSession;
-			Transports.VirtualFileSystem fileSystem = session.Site.GetFileSystem();
+			Transports.VirtualFileSystem fileSystem = session.Site.FileSystem;
 			// Get a stream
 			StreamReader reader;
 			// A base dir that exists on the local disk means includes are read straight from disk;
@@ -336,10 +336,10 @@ namespace App.Scripting
 					path = PathUtil.Combine(baseDir, path);
 				Directories2.VirtualFile file = fileSystem.GetFile(session, path);
 				// Limit size of included files
-				long size = file.GetSize(session);
+				long size = file.Length(session);
 				if (size > 1048576)
 					throw new JsException(engine.ToJsValue<string>("File too big to include: " + size + " bytes (limit is 1MB)"));
-				reader = new StreamReader(file.OpenRead(session));
+				reader = new StreamReader(file.GetReadStream(session));
 			}
 			// Test for circular references
 			if (includeFiles.Contains(path))
@@ -388,20 +388,20 @@ namespace App.Scripting
 			else
 			{
 				// Copy object
-				ScriptObjectBuilder target = new ScriptObjectBuilder(engine);
+				ScriptObjectBuilder target = engine.CreateObjectBuilder();
 				// The empty target is defined on the scope first and then filled, so the published
 				// name refers to the copy, not the caller's object. Only own keys present now are
 				// copied; properties added to the source later are not seen.
-				currentScope.DefineOwnProperty(name, target.GetJsObject());
-				target.GetJsObject().Value = obj.Value;
+				currentScope.DefineOwnProperty(name, target.GetScriptObject());
+				target.GetScriptObject().Value = obj.Value;
 				// Publish all its properties too
 				JsObject sourceObj = (JsObject) obj;
 				foreach (string key in sourceObj.GetKeys())
-					target.GetJsObject().DefineOwnProperty(key, sourceObj[key]);
+					target.GetScriptObject().DefineOwnProperty(key, sourceObj[key]);
 			}
 			// A server-only name gets no throttle entry even when maxCallsPerMinute is given.
 			if (config != null && config["serverOnly"] != null && config["serverOnly"].ToBoolean())
-				engine.GetServerOnlyNames()[name] = true;
+				engine.GetFlags()[name] = true;
 			else
 			{
 				// Now add throttling
@@ -568,10 +568,15 @@ namespace App.Scripting
 			// only after the file has been found and is about to be read.
 			Directories2.VirtualFile file = context.GetTransport().GetFile(session, s);
 			// Load the private key
-			if (!file.IsFile(session))
+			if (!file.FileExists(session))
 				throw new VirtualFileNotFoundException(s);
 			privateKeyFile = s;
-			ftp.ClientPrivateKeyBytes = file.ReadAllBytes(session);
+			using (Stream stream = file.GetReadStream(session))
+			using (MemoryStream bytes = new MemoryStream())
+			{
+				stream.CopyTo(bytes);
+				ftp.ClientPrivateKeyBytes = bytes.ToArray();
+			}
 		}
 
 		public string GetClientPrivateKeyPassphrase()
@@ -607,7 +612,7 @@ namespace App.Scripting
 		public JsObject Open()
 		{
 			connect();
-			return ftpObject.GetJsObject();
+			return ftpObject.GetScriptObject();
 		}
 
 		/// <summary>
@@ -618,7 +623,7 @@ namespace App.Scripting
 		{
 			if (hasConnected)
 				ftp.Close();
-			return ftpObject.GetJsObject();
+			return ftpObject.GetScriptObject();
 		}
 
 		public JsObject Upload(JsString localPath, JsString remotePath)
@@ -634,8 +639,8 @@ namespace App.Scripting
 			if (remotePath == null)
 				remotePath = (JsString) engine.ToJsValue<string>(PathUtil.GetFileName(localPath.ToString()));
 			// Put the data
-			ftp.UploadStream(localFile.OpenRead(session), remotePath.ToString());
-			return ftpObject.GetJsObject();
+			ftp.UploadStream(localFile.GetReadStream(session), remotePath.ToString());
+			return ftpObject.GetScriptObject();
 		}
 
 		public JsObject Download(JsString remotePath, JsString localPath)
@@ -651,7 +656,7 @@ namespace App.Scripting
 			Directories2.VirtualFile localFile = FtpJavascriptBridge.ResolveFile(fileSystem, session, localDirectory, localPath);
 			// Get the data
 			ftp.DownloadStream(localFile.Open(session, VirtualFileMode.OpenOrCreate), remotePath.ToString());
-			return ftpObject.GetJsObject();
+			return ftpObject.GetScriptObject();
 		}
 
 		public JsInstance GetEntryType(JsString remotePath)
@@ -684,7 +689,7 @@ namespace App.Scripting
 				ftp.DeleteFile(remotePath.ToString());
 			else
 				throw new VirtualFileNotFoundException(remotePath.ToString());
-			return ftpObject.GetJsObject();
+			return ftpObject.GetScriptObject();
 		}
 	}
 

@@ -65,7 +65,7 @@ namespace Ssh.Javascript {
 		private bool execMode;
 		private bool isWindowsUser;
 		private ScriptEngineHost engine;
-		private f74RqU7mplfdh1BeGZd.JsHostBridge hostBridge;
+		private App.Scripting.JsHostBridge hostBridge;
 		private Process currentProcess;
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal JavascriptShell(SshServerChannels.SshServerChannel channel, App.Sessions.SftpSession session) : this(channel, session, true, false) {
@@ -74,7 +74,7 @@ namespace Ssh.Javascript {
 		internal JavascriptShell(SshServerChannels.SshServerChannel channel, App.Sessions.SftpSession session, bool printWelcome, bool execMode) {
 			this.channel = channel;
 			Session = session;
-			isWindowsUser = Session.User.GetPlatformKind() == Platforms.PlatformKind.WINDOWS;
+			isWindowsUser = Session.User.GetPlatform() == Platforms.PlatformKind.WINDOWS;
 			terminal = new Terminal.TerminalSession(channel, "", 0, 0);
 			terminal.SetLineMode(2);
 			commandBuffer = new StringBuilder();
@@ -85,19 +85,18 @@ namespace Ssh.Javascript {
 				terminal.SendText(Prompt);
 			}
 			engine = new ScriptEngineHost();
-			hostBridge = new f74RqU7mplfdh1BeGZd.JsHostBridge((PlugInHosts.IUserSession) session,
-					session.GetServer(), session.GetFileSystem());
+			hostBridge = new App.Scripting.JsHostBridge((PlugInHosts.IUserSession) session);
 			App.Scripting.FtpJavascriptBridge.ConfigureEngine(engine, new GetWorkDirDelegate(GetWorkDir), null,
 					hostBridge, new ConsoleWriteDelegate(WriteConsoleLine));
 			engine.AllowClr(true);
 			engine.DisableSecurity();
 			try {
-				String scriptPath = Directories2.VirtualFile.CombinePaths(
-						Session.HomeDirectory.GetPath(), ".jssrc");
-				Directories2.VirtualFile scriptFile = Session.GetFileSystem().GetFile(Session, scriptPath);
+				String scriptPath = Directories2.VirtualFile.Combine(
+						Session.HomeDirectory.GetFullPath(), ".jssrc");
+				Directories2.VirtualFile scriptFile = Session.GetTransport().GetFile(Session, scriptPath);
 				if (scriptFile.Exists(Session)) {
 					Log.Debug("Executing .jssrc");
-					using(var sr = new System.IO.StreamReader(scriptFile.OpenRead(Session))) {
+					using(var sr = new System.IO.StreamReader(scriptFile.GetReadStream(Session))) {
 						try {
 							string rc = sr.ReadToEnd();
 							engine.Run(rc);
@@ -308,7 +307,7 @@ namespace Ssh.Javascript {
 				object result = engine.Run(line, null);
 				if (!line.Trim().StartsWith("var ")) {
 					if (result is Jint.Native.JsInstance) {
-						var ro = App.Scripting.FtpJavascriptBridge.ConvertToObject(result);
+						var ro = App.Scripting.FtpJavascriptBridge.ToClrObject(result);
 						terminal.SendText(EnterpriseDT.Util.Json.JsonSerializer.SerializeObject(ro, JsonFormat.Pretty));
 						terminal.SendText("\r\n");
 					} else if (result != null) {
@@ -416,11 +415,11 @@ namespace Ssh.Javascript {
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public void RedrawLine() {
-			terminal.MoveCursorBack(previousCursorPosition);
+			terminal.MoveCursorRight(previousCursorPosition);
 			terminal.SendEraseScreen();
 			terminal.SendText(commandBuffer.ToString());
 			if (cursorPosition < commandBuffer.Length) {
-				terminal.MoveCursorBack(commandBuffer.Length - cursorPosition);
+				terminal.MoveCursorRight(commandBuffer.Length - cursorPosition);
 			}
 		}
 		/// <summary>
@@ -442,7 +441,7 @@ namespace Ssh.Javascript {
 		private bool MoveLeft() {
 			if (cursorPosition > 0) {
 				cursorPosition--;
-				terminal.MoveCursorBack(1);
+				terminal.MoveCursorRight(1);
 				return true;
 			}
 			return false;

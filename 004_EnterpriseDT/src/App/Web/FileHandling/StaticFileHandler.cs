@@ -171,12 +171,11 @@ namespace App.Web.FileHandling
                         }
                     }
 
-#if SCRIPTING
                     // Forced downloads skip script execution so that the file's source is sent
-                    // rather than its output.
-                    if (!context.GetWebAppResponse().ForceDownload)
+                    // rather than its output; a web app that answered itself names no file.
+                    if (!context.GetWebAppResponse().ForceDownload && context.GetWebAppResponse().DownloadFile != null)
                     {
-                        var srcFile = context.UserSession.ResolveDirectory(context.GetWebAppResponse().DownloadFile, false);
+                        var srcFile = context.UserSession.GetTransport().GetFile(context.UserSession, context.GetWebAppResponse().DownloadFile);
 
                         // Any file type may run as a script if access is allowed for this session,
                         // file and path, not only .jss files.
@@ -186,7 +185,6 @@ namespace App.Web.FileHandling
                             context.JavascriptProcessor.ExecuteScript(req, context.GetWebAppResponse(), srcFile);
                         }
                     }
-#endif
 
                     // A redirect set by the web-app or a script takes precedence over every other
                     // kind of response.

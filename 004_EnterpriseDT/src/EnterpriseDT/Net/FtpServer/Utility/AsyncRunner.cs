@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 namespace EnterpriseDT.Net.FtpServer.Utility
 {
-    public class AsyncRunner
+    internal class AsyncRunner
     {
         static readonly EnterpriseDT.Util.Debug.Logger logger = EnterpriseDT.Util.Debug.Logger.GetLogger("AsyncRunner");
 

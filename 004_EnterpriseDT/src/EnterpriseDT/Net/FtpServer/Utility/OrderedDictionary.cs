@@ -35,13 +35,18 @@ namespace EnterpriseDT.Net.FtpServer.Utility
             get { return keys.AsReadOnly(); }
         }
 
-        public IEnumerable<TValue> Values
+        public ICollection<TValue> Values
         {
-            get
-            {
-                foreach (TKey key in keys)
-                    yield return values[key];
-            }
+            get { return keys.ConvertAll(key => values[key]); }
+        }
+
+        /// <summary>
+        /// The entries in the order their keys were first added.
+        /// </summary>
+        public IEnumerator<KeyValuePair<TKey, TValue>> GetEnumerator()
+        {
+            foreach (TKey key in keys)
+                yield return new KeyValuePair<TKey, TValue>(key, values[key]);
         }
 
         public bool ContainsKey(TKey key)

@@ -286,7 +286,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript
             {
                 return Engine.CreateObjectBuilder()
                     .AddValue("file", Engine.ToJsValue(path))
-                    .Build();
+                    .GetScriptObject();
             };
 
             _baseObject.AddFunction("read", executor);
@@ -341,7 +341,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript
             {
                 return Engine.CreateObjectBuilder()
                     .AddValue("file", Engine.ToJsValue(path))
-                    .Build();
+                    .GetScriptObject();
             };
 
             _baseObject.AddFunction("onWriteBegin", executor);
@@ -442,7 +442,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript
                         .AddValue("length", Engine.ToJsValue(entry.Length))
                         .AddValue("createdTime", Engine.ToJsValue(entry.CreationTime))
                         .AddValue("modifiedTime", Engine.ToJsValue(entry.LastWriteTime))
-                        .Build());
+                        .GetScriptObject());
                 }
 
                 return entries;
@@ -895,7 +895,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript
                 // opens the file for reading.
                 if (name.ToLower().Contains("read"))
                 {
-                    return  System.IO.File.OpenRead(filePath);
+                    return  System.IO.File.GetReadStream(filePath);
                 }
                 else
                 {

@@ -94,7 +94,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript
                     .Add("path", helperX.ToJsValue<string>(eventInfo.Path))
                     .Add("session", helper.BuildSessionObject(eventInfo.Session))
                     .Add("succeeded", helperX.ToJsValue<bool>(eventInfo.Succeeded))
-                    .Build();
+                    .GetScriptObject();
 
 				helperX.CallFunction(f, o);
 			}

@@ -235,7 +235,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 			// With create false, an unknown path yields null; every caller here passes true.
 			if (itemWrapper == null && create)
 			{
-				itemWrapper = shareIndex.AddItem(GetGlobalShareFolder(Session).jZwq2yQLVV(), GetUserId(Session), filePath, DateTime.UtcNow);
+				itemWrapper = shareIndex.AddItem(GetGlobalShareFolder(Session).GetFullPath(), GetUserId(Session), filePath, DateTime.UtcNow);
 			}
 			return itemWrapper;
 		}
@@ -243,11 +243,11 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 		private JsonObject CreateItemJson(Directories2.VirtualFile shareFolder, ItemWrapper item)
 		{
 			JsonObject jsonObject = item.JsonObject.Clone();
-			Directories2.VirtualFile file = shareFolder.EfyqPVB9uV(Session, item.FilePath);
-			bool flag = file.qRdqb8YBKP(Session);
+			Directories2.VirtualFile file = shareFolder.NewChild(Session, item.FilePath);
+			bool flag = file.FileExists(Session);
 			// A size of -1 and a date of DateTime.MinValue stand in for the file when the check
 			// above fails.
-			jsonObject.Add("actualFileSize", flag ? file.VCmqTY2Ehs(Session) : (-1L));
+			jsonObject.Add("actualFileSize", flag ? file.Length(Session) : (-1L));
 			jsonObject.Add("fileModifiedDateUTC", flag ? file.WLMq0JX0GD(Session).ToUniversalTime() : DateTime.MinValue);
 			return jsonObject;
 		}
@@ -320,7 +320,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 			try
 			{
 				JsonObject jsonObject = new JsonObject();
-				jsonObject["globalShareDirectoryPath"] = GetGlobalShareFolder(Session).jZwq2yQLVV();
+				jsonObject["globalShareDirectoryPath"] = GetGlobalShareFolder(Session).GetFullPath();
 				// Relative to the user's home, matching the "Shares" folder created in
 				// GetUserShareFolder.
 				jsonObject["userShareDirectoryPath"] = PathUtil.EnsureTrailingSeparator("Shares");
@@ -362,7 +362,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 			CheckSharingAvailable();
 			Directories2.VirtualFile shareFolder = GetUserShareFolder(session);
 			// The index lives as index.json inside the user's share folder on disk.
-			string file = Path.Combine(shareFolder.fAsq1XZCcs(session), "index.json");
+			string file = Path.Combine(shareFolder.GetRealPath(session), "index.json");
 			return new ShareIndex(session, file);
 		}
 
@@ -399,7 +399,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 				log.Error(e);
 				throw new ServerErrorException("Global share folder does not exist in the virtual file-system.");
 			}
-			if (!shareFolder.Bg6qBb91qT(session))
+			if (!shareFolder.DirectoryExists(session))
 			{
 				throw new ServerErrorException("Global share folder does not exist on disk.");
 			}
@@ -408,13 +408,13 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 
 		private Directories2.VirtualFile GetUserShareFolder(SessionContracts.ISessionContext session)
 		{
-			Directories2.VirtualFile shareFolder = session.HomeDirectory.EfyqPVB9uV(session, "Shares");
+			Directories2.VirtualFile shareFolder = session.HomeDirectory.NewChild(session, "Shares");
 			using (UbwuEm7QTpxKp1DQGwX.ContextScopeFactory.lOFJWsPc0F().FOEJuhshYF())
 			{
 				if (!shareFolder.W77q53rll6())
 				{
 					CheckShareLicenseLimit();
-					string text = GetGlobalShareFolder(session).fAsq1XZCcs(session);
+					string text = GetGlobalShareFolder(session).GetRealPath(session);
 					string path = Path.Combine(text, "Sites");
 					// The %...% placeholders stay literal in the stored path.
 					string path2 = string.Format("{0}\\{1}-{2} ({3})", "%SiteID%", "%UserIDHash%", "%UserNameHash%", "%UserName%");
@@ -422,16 +422,16 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 					shareFolder = Server.dcGyydqhZc().KGkh37GNYs(session, session.HomeDirectory, "Shares", SystemGuids.NetworkMacroFolder, path3);
 					if (session.User.uXjbfrdJl9s())
 					{
-						NKAlPwtPHY1bZNI49Q6.AccessRuleHelper.IBV1n2ZoQi5(shareFolder.fAsq1XZCcs(session), session.User.UserName, FileSystemRights.FullControl, AccessControlType.Allow, true);
+						NKAlPwtPHY1bZNI49Q6.AccessRuleHelper.IBV1n2ZoQi5(shareFolder.GetRealPath(session), session.User.UserName, FileSystemRights.FullControl, AccessControlType.Allow, true);
 					}
 					Server.ConfigStore.mU9dztCYAe(true, true, true);
 				}
-				else if (!shareFolder.Bg6qBb91qT(session))
+				else if (!shareFolder.DirectoryExists(session))
 				{
 					shareFolder.GIiq3sxGYN(session);
 					if (session.User.uXjbfrdJl9s())
 					{
-						NKAlPwtPHY1bZNI49Q6.AccessRuleHelper.IBV1n2ZoQi5(shareFolder.fAsq1XZCcs(session), session.User.UserName, FileSystemRights.FullControl, AccessControlType.Allow, true);
+						NKAlPwtPHY1bZNI49Q6.AccessRuleHelper.IBV1n2ZoQi5(shareFolder.GetRealPath(session), session.User.UserName, FileSystemRights.FullControl, AccessControlType.Allow, true);
 					}
 				}
 			}

@@ -1,7 +1,5 @@
 using System;
-using EnterpriseDT.Net.FtpServer.Http.Database;
 using Jint.Native;
-using EnterpriseDT.Net.FtpServer.Http.Parser;
 using System.Data.Common;
 using System.Dynamic;
 using log4net;
@@ -10,7 +8,6 @@ using Jint.Delegates;
 using Jint.Native.Global;
 using Jint.Native.Array;
 using Jint.Native.Object;
-using EnterpriseDT.Net.FtpServer.Http.IO;
 using Jint.Expressions;
 
 namespace EnterpriseDT.Net.FtpServer.Http.Javascript
