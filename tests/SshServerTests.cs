@@ -221,7 +221,7 @@ namespace Tests
     /// What OpenSSH needs for the algorithms the server offers (SHA-1 key exchange, ssh-rsa host
     /// keys and signatures, CBC ciphers).
     /// </summary>
-    private const string Options = "-o StrictHostKeyChecking=no -o UserKnownHostsFile=/dev/null -o LogLevel=ERROR " +
+    internal const string Options = "-o StrictHostKeyChecking=no -o UserKnownHostsFile=/dev/null -o LogLevel=ERROR " +
       "-o KexAlgorithms=+diffie-hellman-group14-sha1 -o HostKeyAlgorithms=+ssh-rsa -o Ciphers=+aes128-cbc " +
       "-o PubkeyAcceptedAlgorithms=+ssh-rsa";
 

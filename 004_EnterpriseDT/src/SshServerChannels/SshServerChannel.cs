@@ -182,7 +182,9 @@ namespace SshServerChannels
                     if (accepted && IsStartRequest(request))
                     {
                         receiver.Disconnect();
-                        if (script != null)
+                        if (script != null && receiver is Ssh.Javascript.JavascriptShell)
+                            ((Ssh.Javascript.JavascriptShell)receiver).RunScript(script);
+                        else if (script != null)
                             ((App.Terminal.UnixShell)receiver).RunScript(script);
                     }
                     break;
@@ -260,7 +262,10 @@ namespace SshServerChannels
                     }
                     if (!configuration.SSHTerminalEnabled || !user.SSHTerminalEnabled)
                         return false;
-                    receiver = new App.Terminal.UnixShell(this, Session, false, true);
+                    if (UsesJavascriptShell())
+                        receiver = new Ssh.Javascript.JavascriptShell(this, Session, false, true);
+                    else
+                        receiver = new App.Terminal.UnixShell(this, Session, false, true);
                     script = command;
                     return true;
                 case "shell":
@@ -278,15 +283,26 @@ namespace SshServerChannels
         }
 
         /// <summary>
-        /// The shell of the client: the shell WinSCP runs its commands in, else the Unix-like
-        /// shell.
+        /// The shell of the client: the shell WinSCP runs its commands in, else the user's shell:
+        /// the JavaScript shell or the Unix-like shell.
         /// </summary>
         private IDataChannel CreateShell()
         {
             string client = Session.ClientVersion ?? "";
             if (client.IndexOf("WinSCP", StringComparison.OrdinalIgnoreCase) >= 0)
                 return new SftpAdminShell.AdminShellChannel(this, Session);
+            if (UsesJavascriptShell())
+                return new Ssh.Javascript.JavascriptShell(this, Session);
             return new App.Terminal.UnixShell(this, Session);
+        }
+
+        /// <summary>
+        /// Whether the user's shell (the SSHTerminalShell of the user's row) is the JavaScript
+        /// shell.
+        /// </summary>
+        private bool UsesJavascriptShell()
+        {
+            return "JavaScript".Equals(Session.User.SSHTerminalShell, StringComparison.OrdinalIgnoreCase);
         }
 
         private SshPacketBuilder Message(PacketType type)

@@ -116,6 +116,14 @@ namespace Users2
         }
 
         /// <summary>
+        /// The user's own SSH shell, or null for the standard one.
+        /// </summary>
+        public string SSHTerminalShell
+        {
+            get { return userRow.IsSSHTerminalShellNull() ? null : userRow.SSHTerminalShell; }
+        }
+
+        /// <summary>
         /// How the user may log in over SSH; all ways when the row names none.
         /// </summary>
         public EnterpriseDT.Net.Ssh.SSHAuthenticationType GetAuthenticationTypes()

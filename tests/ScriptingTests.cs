@@ -1,0 +1,208 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Threading;
+using App.Converters;
+using App.Scripting;
+using Jint.Native;
+using Xunit;
+
+namespace Tests
+{
+  /// <summary>
+  /// The console server from the shipped configuration on free ports, with server-side
+  /// JavaScript turned on for the Default Site and the test user, the JavaScript shell for admin
+  /// and the script plug-ins the tests use; stopped when the tests of the class are done.
+  /// </summary>
+  public class ScriptServerFixture : IDisposable
+  {
+    public readonly string Dir;
+    public readonly int FtpPort = ServerTests.FreePort();
+    public readonly int SftpPort = ServerTests.FreePort();
+    public readonly int HttpPort = ServerTests.FreePort();
+    private readonly Process process;
+    private readonly StringBuilder output = new StringBuilder();
+
+    public ScriptServerFixture()
+    {
+      Dir = Path.Combine(Path.GetTempPath(), "edt-script-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(Path.Combine(Dir, "ftproot", "test"));
+      File.WriteAllText(Path.Combine(Dir, "ftproot", "test", "hello.txt"), "hi there");
+      File.WriteAllText(Path.Combine(Dir, "ftproot", "test", "page.jss"),
+        "function add(a, b) { return a + b; }\n" +
+        "function fail() { throw { code: 7, message: 'bad thing' }; }\n" +
+        "var calls = 0;\n" +
+        "calls = 1;\n" +
+        "if (request.query.show)\n" +
+        "  response.write(system.user.userName + ' read ' + new File('hello.txt').readText() + ' for ' + request.query.show);\n");
+      File.WriteAllText(Path.Combine(Dir, "commands.js"),
+        "function hello(name) { return 'Hello ' + name + ' from ' + system.user.userName; }\n");
+      string sql = File.ReadAllText(Path.Combine(TestSupport.RepoRoot, "config", "config.sql")) +
+        string.Format("UPDATE [Site] SET PortFTP={0}, PortSFTP={1}, PortHTTP={2}, PortHTTPS={3}, PortFTPSImplicit={4} WHERE Name='Default Site';",
+          FtpPort, SftpPort, HttpPort, ServerTests.FreePort(), ServerTests.FreePort()) +
+        string.Format("UPDATE [Site] SET PortFTP={0}, PortSFTP={1} WHERE Name='Admin';", ServerTests.FreePort(), ServerTests.FreePort()) +
+        "UPDATE [Site] SET JSSEnabled=1 WHERE Name='Default Site';" +
+        "UPDATE [User] SET JSSEnabled=1 WHERE UserName='test';" +
+        "UPDATE [User] SET SSHTerminalShell='JavaScript' WHERE UserName='admin';" +
+        PlugIn("1", "ScriptCommands", "EnterpriseDT.Net.FtpServer.Extensions.Javascript.CustomCommandScript", Path.Combine(Dir, "commands.js"), "901") +
+        "INSERT INTO [GroupPlugInPermission] ([GroupID], [PlugInID]) VALUES ('a3b2c1d0-0000-4000-8000-000000000301', 'a3b2c1d0-0000-4000-8000-000000000901');";
+      string config = Path.Combine(Dir, "config.db");
+      File.Move(TestSupport.CreateConfig(sql), config);
+      var info = new ProcessStartInfo("mono", "\"" + Path.Combine(TestSupport.OutputDir, "ServerConsole.exe") + "\" \"" + config + "\"")
+      {
+        UseShellExecute = false,
+        RedirectStandardOutput = true,
+        RedirectStandardError = true,
+        WorkingDirectory = Dir
+      };
+      info.EnvironmentVariables["MONO_IOMAP"] = "all";
+      process = Process.Start(info);
+      process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+      process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+      process.BeginOutputReadLine();
+      process.BeginErrorReadLine();
+      for (int i = 0; i < 300 && !process.HasExited && !Log.Contains("Press Ctrl+C to stop"); i++)
+        Thread.Sleep(100);
+      Assert.False(process.HasExited, "server exited: " + Log);
+    }
+
+    /// <summary>
+    /// A plug-in row whose script is the file at the path.
+    /// </summary>
+    private static string PlugIn(string type, string name, string className, string path, string id)
+    {
+      return string.Format("INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [ConfigurationPath], [CreatedTime], [ModifiedTime]) " +
+        "VALUES ('a3b2c1d0-0000-4000-8000-000000000{0}', '{1}', '{2}', '{3}', 0, '{4}', '2026-01-01 00:00:00', '2026-01-01 00:00:00');", id, type, name, className, path);
+    }
+
+    public string Log
+    {
+      get { lock (output) return output.ToString(); }
+    }
+
+    public void Dispose()
+    {
+      if (!process.HasExited)
+        process.Kill();
+      process.WaitForExit();
+      Directory.Delete(Dir, true);
+    }
+  }
+
+  /// <summary>
+  /// Each script host through the running server, as its users reach it.
+  /// </summary>
+  public class ScriptingTests : IClassFixture<ScriptServerFixture>
+  {
+    private const string TestAuth = "Authorization: Basic dGVzdDp0ZXN0\r\n";
+    private const string Json = "Content-Type: application/json\r\n";
+    private ScriptServerFixture server;
+
+    public ScriptingTests(ScriptServerFixture server)
+    {
+      this.server = server;
+    }
+
+    private HttpReply Post(string path, string body)
+    {
+      return HttpReply.Send(server.HttpPort, "POST", path, TestAuth + Json, Encoding.UTF8.GetBytes(body));
+    }
+
+    [Fact]
+    public void AJssPageWritesWhatItComputesAndAnswersJsonRpc()
+    {
+      HttpReply page = HttpReply.Send(server.HttpPort, "GET", "/Home/test/page.jss?show=curl", TestAuth);
+      Assert.Equal(200, page.Status);
+      Assert.Equal("test read hi there for curl", page.Text);
+      // the page's last statement is an assignment, not a global return: the call is dispatched
+      Assert.Equal("{\"id\":0,\"result\":5}", Post("/Home/test/page.jss", "{\"method\":\"add\",\"params\":[2,3],\"id\":1}").Text);
+    }
+
+    [Fact]
+    public void AScriptCommandAnswersOverSiteAndJsonRpc()
+    {
+      using (FtpTestClient ftp = new FtpTestClient(server.FtpPort))
+      {
+        ftp.Send("USER test");
+        Assert.Equal(230, FtpTestClient.Code(ftp.Send("PASS test")));
+        Assert.Equal("200 Hello ftp from test", ftp.Send("SITE hello ftp"));
+      }
+      Assert.Equal("{\"id\":0,\"result\":\"Hello json from test\"}", Post("/Command", "{\"method\":\"hello\",\"params\":[\"json\"],\"id\":1}").Text);
+    }
+
+    [Fact]
+    public void TheJavascriptShellEvaluatesAnExpression()
+    {
+      var result = SshServerTests.Run("sshpass", "-p admin ssh " + SshServerTests.Options + " -p " + server.SftpPort + " admin@127.0.0.1 \"6 * 7\"", null, null);
+      Assert.Equal(0, result.Item1);
+      Assert.StartsWith("42\r\n", result.Item2.Replace("\n", "\r\n").Replace("\r\r", "\r"));
+    }
+
+    [Fact]
+    public void ScriptErrorsReachTheCallerAsTheHandlerReportsThem()
+    {
+      // a value a function throws becomes a JSON-RPC error with the thrown code
+      string error = Post("/Home/test/page.jss", "{\"method\":\"fail\",\"id\":1}").Text;
+      Assert.StartsWith("{\"id\":0,\"error\":{\"code\":7,\"message\":\"bad thing", error);
+      // a page that does not compile answers that the log tells why
+      File.WriteAllText(Path.Combine(server.Dir, "ftproot", "test", "broken.jss"), "var x = ;\n");
+      Assert.Equal("Compile error - check log", HttpReply.Send(server.HttpPort, "GET", "/Home/test/broken.jss", TestAuth).Text);
+      // a page that fails while running answers with the script's error and where it was thrown
+      File.WriteAllText(Path.Combine(server.Dir, "ftproot", "test", "fails.jss"), "response.write('lost');\nnoSuchFunction();\n");
+      string failure = HttpReply.Send(server.HttpPort, "GET", "/Home/test/fails.jss", TestAuth).Text;
+      Assert.StartsWith("ReferenceError: noSuchFunction is not defined", failure);
+      Assert.Contains("fails.jss:2", failure);
+    }
+  }
+
+  /// <summary>
+  /// How values cross between the server's code and scripts.
+  /// </summary>
+  public class ScriptValueTests
+  {
+    [Fact]
+    public void ClrValuesBecomeScriptValuesAndComeBack()
+    {
+      var engine = new ScriptEngineHost();
+      var list = new ArrayList { 1.5, "two", true, null };
+      var map = new Dictionary<string, object> { { "name", "x" }, { "items", list }, { "inner", new Dictionary<string, object> { { "n", 3 } } } };
+      JsInstance value = engine.ConvertToJsInstance(map);
+      var back = (Dictionary<string, object>)FtpJavascriptBridge.ToClrObject(value);
+      Assert.Equal("x", back["name"]);
+      Assert.Equal(new List<object> { 1.5, "two", true, null }, back["items"]);
+      Assert.Equal(3.0, ((Dictionary<string, object>)back["inner"])["n"]);
+      // a cycle of objects comes back as null where it closes
+      engine.Run("var a = { name: 'a' }; a.self = a;", null);
+      var cyclic = (Dictionary<string, object>)FtpJavascriptBridge.ToClrObject(engine.GetGlobalScope()["a"]);
+      Assert.Equal("a", cyclic["name"]);
+      Assert.Null(cyclic["self"]);
+    }
+
+    [Fact]
+    public void HostMethodsConvertTheirArgumentsAndRefuseWrongCalls()
+    {
+      var engine = new ScriptEngineHost();
+      engine.DefineGlobalObject("host").AddMethod("repeat", typeof(Target).GetMethod("Repeat"), new Target());
+      Assert.Equal("ababab", engine.Run("host.repeat('ab', 3)", null));
+      var wrong = Assert.Throws<Jint.JintRuntimeException>(() => engine.Run("host.repeat('ab')", null));
+      Assert.StartsWith("Wrong number of arguments in call to repeat", wrong.Message);
+      var bad = Assert.Throws<Jint.JintRuntimeException>(() => engine.Run("host.repeat('ab', 'x')", null));
+      Assert.StartsWith("Could not convert argument 1 to type Int32: x", bad.Message);
+      Assert.Throws<ArgumentException>(() => engine.ToJsValue<decimal>(1m));
+    }
+
+    public class Target
+    {
+      public string Repeat(string text, int count)
+      {
+        var result = new StringBuilder();
+        for (int i = 0; i < count; i++)
+          result.Append(text);
+        return result.ToString();
+      }
+    }
+  }
+}
