@@ -1,7 +1,11 @@
 // Stand-in for System.Data.SqlServerCe's SqlCeCommand (SQL Server Compact, not served): each run
-// hands the text and the parameters on to a Mono.Data.Sqlite command on the same connection.
+// hands the text and the parameters on to a Mono.Data.Sqlite command on the same connection. The
+// SQL Server Compact forms SQLite lacks are written in SQLite's: an IDENTITY column, constraints
+// added to a table (a primary key as a unique index, a cascading foreign key as a trigger) and
+// @@IDENTITY.
 using System.Data;
 using System.Data.Common;
+using System.Text.RegularExpressions;
 using Mono.Data.Sqlite;
 
 namespace System.Data.SqlServerCe
@@ -65,7 +69,7 @@ namespace System.Data.SqlServerCe
     private SqliteCommand CreateSqliteCommand()
     {
       SqliteCommand command = connection.Connection.CreateCommand();
-      command.CommandText = CommandText;
+      command.CommandText = ToSqlite(CommandText);
       foreach (DbParameter p in parameters)
       {
         var sqlite = new SqliteParameter(p.ParameterName, p.DbType);
@@ -73,6 +77,23 @@ namespace System.Data.SqlServerCe
         command.Parameters.Add(sqlite);
       }
       return command;
+    }
+
+    /// <summary>
+    /// The statement in SQLite's words.
+    /// </summary>
+    internal static string ToSqlite(string sql)
+    {
+      if (sql == null)
+        return null;
+      const string name = @"(\[?\w+\]?)";
+      sql = Regex.Replace(sql, @"\bint\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)", "INTEGER PRIMARY KEY AUTOINCREMENT", RegexOptions.IgnoreCase);
+      sql = Regex.Replace(sql, @"^\s*ALTER\s+TABLE\s+" + name + @"\s+ADD\s+CONSTRAINT\s+" + name + @"\s+PRIMARY\s+KEY\s*(\([^)]*\))\s*;?\s*$",
+        "CREATE UNIQUE INDEX $2 ON $1 $3;", RegexOptions.IgnoreCase);
+      sql = Regex.Replace(sql, @"^\s*ALTER\s+TABLE\s+" + name + @"\s+ADD\s+CONSTRAINT\s+" + name + @"\s+FOREIGN\s+KEY\s*\(\s*" + name +
+        @"\s*\)\s*REFERENCES\s+" + name + @"\s*\(\s*" + name + @"\s*\)\s*ON\s+DELETE\s+CASCADE.*$",
+        "CREATE TRIGGER $2 AFTER DELETE ON $4 BEGIN DELETE FROM $1 WHERE $3 = OLD.$5; END;", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+      return Regex.Replace(sql, @"SELECT\s+@@IDENTITY", "SELECT last_insert_rowid() AS [@@IDENTITY]", RegexOptions.IgnoreCase);
     }
 
     public override int ExecuteNonQuery()

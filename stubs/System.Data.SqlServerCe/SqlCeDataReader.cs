@@ -97,10 +97,16 @@ namespace System.Data.SqlServerCe
       return IsInt(i) ? typeof(int) : reader.GetFieldType(i);
     }
 
+    /// <summary>
+    /// As SQL Server Compact types them: an int column and COUNT give Int32, @@IDENTITY a decimal.
+    /// </summary>
     public override object GetValue(int i)
     {
       object value = reader.GetValue(i);
-      return value is long && IsInt(i) ? (object)checked((int)(long)value) : value;
+      if (value is long && reader.GetName(i) == "@@IDENTITY")
+        return (decimal)(long)value;
+      bool count = reader.GetName(i).StartsWith("COUNT(", StringComparison.OrdinalIgnoreCase);
+      return value is long && (IsInt(i) || count) ? (object)checked((int)(long)value) : value;
     }
 
     public override int GetValues(object[] values)

@@ -630,7 +630,7 @@ namespace JsonDb
             }
 
             List<QueryPart> parts = new List<QueryPart>();
-            for (int i = 0; i < m.Groups.Count; i++)
+            for (int i = 1; i < m.Groups.Count; i++)
             {
                 Group g = m.Groups[i];
                 foreach (Capture capture in g.Captures)
@@ -712,7 +712,7 @@ namespace JsonDb
 
             public int GetEndOffset()
             {
-                return capture.Index + capture.Length + (int) this.Type == 3 ? 1 : 0;
+                return capture.Index + capture.Length + ((int) this.Type == 3 ? 1 : 0);
             }
 
             public string GetValue()

@@ -12,7 +12,7 @@ namespace EnterpriseDT.Util.Json
 	/// A JSON object: named members kept in the order they were added, reachable by name or by
 	/// position.
 	/// </summary>
-	public class JsonObject : IDictionary<string, object>
+	public class JsonObject : IDictionary<string, object>, IDictionary
 	{
 		private readonly Dictionary<string, object> members;
 		private readonly List<string> order = new List<string>();
@@ -134,6 +134,67 @@ namespace EnterpriseDT.Util.Json
 		IEnumerator IEnumerable.GetEnumerator()
 		{
 			return GetEnumerator();
+		}
+
+		// The members as any dictionary, in their order, for callers that take one.
+		object IDictionary.this[object key]
+		{
+			get { return members[(string)key]; }
+			set { this[(string)key] = value; }
+		}
+
+		ICollection IDictionary.Keys
+		{
+			get { return order.AsReadOnly(); }
+		}
+
+		ICollection IDictionary.Values
+		{
+			get { return order.ConvertAll(k => members[k]); }
+		}
+
+		bool IDictionary.IsFixedSize
+		{
+			get { return false; }
+		}
+
+		bool ICollection.IsSynchronized
+		{
+			get { return false; }
+		}
+
+		object ICollection.SyncRoot
+		{
+			get { return members; }
+		}
+
+		void IDictionary.Add(object key, object value)
+		{
+			Add((string)key, value);
+		}
+
+		bool IDictionary.Contains(object key)
+		{
+			return key is string && members.ContainsKey((string)key);
+		}
+
+		void IDictionary.Remove(object key)
+		{
+			Remove((string)key);
+		}
+
+		IDictionaryEnumerator IDictionary.GetEnumerator()
+		{
+			var ordered = new System.Collections.Specialized.OrderedDictionary();
+			foreach (string key in order)
+				ordered.Add(key, members[key]);
+			return ordered.GetEnumerator();
+		}
+
+		void ICollection.CopyTo(Array array, int index)
+		{
+			foreach (KeyValuePair<string, object> member in this)
+				array.SetValue(new DictionaryEntry(member.Key, member.Value), index++);
 		}
 
 		public override string ToString()
