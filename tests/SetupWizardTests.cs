@@ -132,6 +132,7 @@ namespace Tests
               var certificate = new X509Certificate2((byte[])reader[0], secret);
               Assert.True(certificate.HasPrivateKey);
               Assert.Contains("CN=localhost", certificate.Subject);
+              Assert.DoesNotContain(BitConverter.ToString((byte[])reader[0], 1000, 32).Replace("-", ""), shipped);
               Assert.IsType<RSAKeyPair>(new KeyPairLoader().GetKeyPair((byte[])reader[1], secret));
               Assert.DoesNotContain(Encoding.ASCII.GetString((byte[])reader[1]).Split('\n')[4], shipped);
               Assert.IsType<DSAKeyPair>(new KeyPairLoader().GetKeyPair((byte[])reader[2], secret));
@@ -160,14 +161,11 @@ namespace Tests
     [Fact]
     public void KeptConfigurationIsBackedUpAndGetsTheNewPasswordWithoutRerunningTheScripts()
     {
-      string dir = NewFolder();
-      string database = Path.Combine(dir, "config.db");
-      int port = ServerTests.FreePort();
-      RunWizard(database, "first-secret", port);
+      string database = TestSupport.CreateConfig(File.ReadAllText(Path.Combine(TestSupport.RepoRoot, "config", "config.sql")));
       string before = Rows(database);
-      RunWizard(database, "second-secret", port);
+      RunWizard(database, "second-secret", ServerTests.FreePort());
 
-      Assert.True(File.Exists(Path.Combine(dir, "config_backup_1.db")));
+      Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(database), "config_backup_1.db")));
       Assert.Equal(before, Rows(database));
       using (var connection = new SqliteConnection("Data Source=" + database))
       {
