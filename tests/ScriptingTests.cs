@@ -40,15 +40,22 @@ namespace Tests
         "  response.write(system.user.userName + ' read ' + new File('hello.txt').readText() + ' for ' + request.query.show);\n");
       File.WriteAllText(Path.Combine(Dir, "commands.js"),
         "function hello(name) { return 'Hello ' + name + ' from ' + system.user.userName; }\n");
+      File.WriteAllText(Path.Combine(Dir, "trigger.js"),
+        "function handleEvent(e) {\n" +
+        "  if (e.eventType == 'UploadFile' && e.path.indexOf('uploads.log') < 0)\n" +
+        "    new File('/Home/test/uploads.log').appendText(e.session.userName + ' uploaded ' + e.path + ' (' + e.bytesTransferred + ' bytes)\\n');\n" +
+        "}\n");
+      int pasv = 20000 + new Random().Next(20000);
       string sql = File.ReadAllText(Path.Combine(TestSupport.RepoRoot, "config", "config.sql")) +
-        string.Format("UPDATE [Site] SET PortFTP={0}, PortSFTP={1}, PortHTTP={2}, PortHTTPS={3}, PortFTPSImplicit={4} WHERE Name='Default Site';",
-          FtpPort, SftpPort, HttpPort, ServerTests.FreePort(), ServerTests.FreePort()) +
+        string.Format("UPDATE [Site] SET PortFTP={0}, PortSFTP={1}, PortHTTP={2}, PortHTTPS={3}, PortFTPSImplicit={4}, PASVPortMin={5}, PASVPortMax={6} WHERE Name='Default Site';",
+          FtpPort, SftpPort, HttpPort, ServerTests.FreePort(), ServerTests.FreePort(), pasv, pasv + 20) +
         string.Format("UPDATE [Site] SET PortFTP={0}, PortSFTP={1} WHERE Name='Admin';", ServerTests.FreePort(), ServerTests.FreePort()) +
         "UPDATE [Site] SET JSSEnabled=1 WHERE Name='Default Site';" +
         "UPDATE [User] SET JSSEnabled=1 WHERE UserName='test';" +
         "UPDATE [User] SET SSHTerminalShell='JavaScript' WHERE UserName='admin';" +
         PlugIn("1", "ScriptCommands", "EnterpriseDT.Net.FtpServer.Extensions.Javascript.CustomCommandScript", Path.Combine(Dir, "commands.js"), "901") +
-        "INSERT INTO [GroupPlugInPermission] ([GroupID], [PlugInID]) VALUES ('a3b2c1d0-0000-4000-8000-000000000301', 'a3b2c1d0-0000-4000-8000-000000000901');";
+        "INSERT INTO [GroupPlugInPermission] ([GroupID], [PlugInID]) VALUES ('a3b2c1d0-0000-4000-8000-000000000301', 'a3b2c1d0-0000-4000-8000-000000000901');" +
+        PlugIn("2", "ScriptTrigger", "EnterpriseDT.Net.FtpServer.Extensions.Javascript.TriggerScript", Path.Combine(Dir, "trigger.js"), "902");
       string config = Path.Combine(Dir, "config.db");
       File.Move(TestSupport.CreateConfig(sql), config);
       var info = new ProcessStartInfo("mono", "\"" + Path.Combine(TestSupport.OutputDir, "ServerConsole.exe") + "\" \"" + config + "\"")
@@ -126,11 +133,24 @@ namespace Tests
     {
       using (FtpTestClient ftp = new FtpTestClient(server.FtpPort))
       {
-        ftp.Send("USER test");
-        Assert.Equal(230, FtpTestClient.Code(ftp.Send("PASS test")));
+        Assert.Equal(230, ftp.Login());
         Assert.Equal("200 Hello ftp from test", ftp.Send("SITE hello ftp"));
       }
       Assert.Equal("{\"id\":0,\"result\":\"Hello json from test\"}", Post("/Command", "{\"method\":\"hello\",\"params\":[\"json\"],\"id\":1}").Text);
+    }
+
+    [Fact]
+    public void AScriptTriggerRunsOnAnUpload()
+    {
+      using (FtpTestClient ftp = new FtpTestClient(server.FtpPort))
+      {
+        ftp.Login();
+        Assert.Equal(226, FtpTestClient.Code(ftp.Store("STOR up.txt", Encoding.UTF8.GetBytes("payload"))));
+      }
+      string log = Path.Combine(server.Dir, "ftproot", "test", "uploads.log");
+      for (int i = 0; i < 100 && !(File.Exists(log) && File.ReadAllText(log).EndsWith("\n")); i++)
+        Thread.Sleep(100);
+      Assert.Equal("test uploaded /Home/test/up.txt (7 bytes)\n", File.ReadAllText(log));
     }
 
     [Fact]

@@ -93,7 +93,7 @@ namespace App.Scripting
 
 		public bool IsHidden()
 		{
-			return wrapper.Path.Length(wrapper.UserSession) >= 0;
+			return wrapper.Path.Node.NodeType.GetFileSystemAdapter(wrapper.UserSession).IsFileLengthKnown(wrapper.UserSession, wrapper.Path.Node, wrapper.Path.RelativePath);
 		}
 
 		public bool IsReadOnly()

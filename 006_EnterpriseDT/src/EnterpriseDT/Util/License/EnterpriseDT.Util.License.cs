@@ -7,7 +7,11 @@ namespace EnterpriseDT.Util.License {
     /// <summary>
     /// Trial is an alias with the same value as Enterprise, so the two cannot be told apart.
     /// </summary>
-    Trial = Enterprise
+    Trial = Enterprise,
+    /// <summary>
+    /// The edition above Enterprise; file sharing needs it.
+    /// </summary>
+    System
   }
 
   public enum MachineIDType {

@@ -106,6 +106,14 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
         }
 
         /// <summary>
+        /// The separator of the folders of a path in this file system
+        /// </summary>
+        public virtual string PathDelimiter
+        {
+            get { return VirtualFile.Separator; }
+        }
+
+        /// <summary>
         /// Whether the length of the given entity can be told before it is read
         /// </summary>
         public virtual bool IsFileLengthKnown( ISession session, IFileSystemNode node, string path )

@@ -12,6 +12,7 @@ using App.Converters;
 using App.ScriptBinding;
 using CallbackStreams;
 using Directories2;
+using FileSizeWatching;
 using FtpServer.FileSystemHooks;
 using FtpServer.WindowsFolders;
 using PlugIns;
@@ -895,7 +896,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript
                 // opens the file for reading.
                 if (name.ToLower().Contains("read"))
                 {
-                    return  System.IO.File.GetReadStream(filePath);
+                    return  System.IO.File.OpenRead(filePath);
                 }
                 else
                 {

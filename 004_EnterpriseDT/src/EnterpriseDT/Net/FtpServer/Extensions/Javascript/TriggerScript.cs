@@ -87,13 +87,13 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript
 			try
 			{
 				// create a javascript object representing the trigger event
-                Jint.Native.JsObject o = helperX.CreateObjectBuilder().Add("bytesTransferred", helperX.ToJsValue<long>(eventInfo.BytesTransferred))
-                    .Add("eventType", helperX.ToJsValue<string>(eventInfo.EventType.ToString()))
-                    .Add("exception",  eventInfo.Exception != null ? helperX.ToJsValue<string>(eventInfo.Exception.Message) : Jint.Native.JsNull.Instance)
-                    .Add("oldPath", helperX.ToJsValue<string>(eventInfo.OldPath))
-                    .Add("path", helperX.ToJsValue<string>(eventInfo.Path))
-                    .Add("session", helper.BuildSessionObject(eventInfo.Session))
-                    .Add("succeeded", helperX.ToJsValue<bool>(eventInfo.Succeeded))
+                Jint.Native.JsObject o = helperX.CreateObjectBuilder().AddValue("bytesTransferred", helperX.ToJsValue<long>(eventInfo.BytesTransferred))
+                    .AddValue("eventType", helperX.ToJsValue<string>(eventInfo.EventType.ToString()))
+                    .AddValue("exception",  eventInfo.Exception != null ? helperX.ToJsValue<string>(eventInfo.Exception.Message) : Jint.Native.JsNull.Instance)
+                    .AddValue("oldPath", helperX.ToJsValue<string>(eventInfo.OldPath))
+                    .AddValue("path", helperX.ToJsValue<string>(eventInfo.Path))
+                    .AddValue("session", helper.BuildSessionObject(eventInfo.Session))
+                    .AddValue("succeeded", helperX.ToJsValue<bool>(eventInfo.Succeeded))
                     .GetScriptObject();
 
 				helperX.CallFunction(f, o);

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Security.AccessControl;
 using EnterpriseDT.Net.FtpServer.Core;
-using EnterpriseDT.Net.FtpServer.Shared;
 using EnterpriseDT.Util;
 using EnterpriseDT.Util.Debug;
 using EnterpriseDT.Util.Json;
@@ -341,7 +340,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 		private void CheckSharingAvailable()
 		{
 			// Editions are compared by order; anything below System cannot share.
-			if (Session.Site.Server.Wbpyg1sn1i().ConfigEdition < EnterpriseDT.Net.FtpServer.Shared.Edition.System)
+			if (Session.Site.Server.Config.ConfigEdition < EnterpriseDT.Util.License.Edition.System)
 			{
 				throw new ShareApiException(101, "File-sharing is not supported by this version.");
 			}
@@ -368,7 +367,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 
 		private void CheckShareLicenseLimit()
 		{
-			int num = ShareFolderAdapter.GetShareUserCount(Session, Server.Wbpyg1sn1i());
+			int num = ShareFolderAdapter.GetShareUserCount(Session, Server.Config);
 			// Throws once the user count reaches the limit, so with the default limit of 1 only
 			// one user can have a share folder. It runs only when a user's share folder is first
 			// created.
@@ -380,9 +379,9 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 
 		private int GetShareLicenseCount()
 		{
-			if (Server.Wbpyg1sn1i().MachineServerRow.AIjOmpXihc() != null)
+			if (Server.Config.MachineServerRow.AIjOmpXihc() != null)
 			{
-				return Server.Wbpyg1sn1i().MachineServerRow.AIjOmpXihc().UE913v5hn88();
+				return Server.Config.MachineServerRow.AIjOmpXihc().UE913v5hn88();
 			}
 			return 1;
 		}
