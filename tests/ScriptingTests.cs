@@ -162,6 +162,13 @@ namespace Tests
     }
 
     [Fact]
+    public void FileSharingRefusesBelowTheSystemEdition()
+    {
+      Assert.Equal("{\"id\":0,\"error\":{\"code\":101,\"message\":\"File-sharing is not supported by this version.\"}}",
+        Post("/Command", "{\"method\":\"ShareFile\",\"params\":[\"hello.txt\"],\"id\":1}").Text);
+    }
+
+    [Fact]
     public void ScriptErrorsReachTheCallerAsTheHandlerReportsThem()
     {
       // a value a function throws becomes a JSON-RPC error with the thrown code

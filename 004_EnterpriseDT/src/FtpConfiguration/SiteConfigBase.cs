@@ -106,6 +106,19 @@ namespace FtpConfiguration
         /// <summary>
         /// Whether a zip file in a folder can be entered as a folder (archive navigation).
         /// </summary>
+        /// <summary>
+        /// Whether the site shares files: it serves the share web app, enabled.
+        /// </summary>
+        public bool IsSharingEnabled()
+        {
+            foreach (ConfigDataSet.SiteWebAppRow row in ServerSettings.GetSiteWebAppRows())
+            {
+                if (row.Enabled && row.WebAppRow.PlugInRow.ClassName == typeof(EnterpriseDT.Net.FtpServer.Extensions.Share.ShareWebApp).FullName)
+                    return true;
+            }
+            return false;
+        }
+
         public bool IsArchiveNavEnabled()
         {
             return siteRow.ArchiveNavEnabled;

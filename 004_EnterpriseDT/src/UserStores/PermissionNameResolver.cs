@@ -119,7 +119,8 @@ namespace UserStores
         }
 
         /// <summary>
-        /// The user's permissions on a file: those of the folder node that serves it, as its
+        /// The user's permissions on a file: those its folder's file system gives, else those of
+        /// the folder node that serves it, as its
         /// owner, as a member of its group or as anyone else. A Windows user gets all of them where
         /// the folder's adapter leaves the checks to Windows. Without a user only anyone else's
         /// permissions apply.
@@ -128,6 +129,9 @@ namespace UserStores
         {
             if (user != null && user.IsWindowsUser() && file.Node.GetAdapter(session).HandlesPermissions)
                 return new EffectivePermissions(PermissionBits.All);
+            EffectivePermissions adapterPermissions = file.Node.GetAdapter(session).GetPermissions(session, file.Node, file.RelativePath);
+            if (adapterPermissions != null)
+                return adapterPermissions;
             NodePermissions permissions = file.Node.GetAppliedPermissions(session);
             bool isOwner = user != null && permissions.OwnerID == user.UserID;
             bool isGroupMember = user != null && user.IsMemberOf(permissions.GroupID);

@@ -120,6 +120,11 @@ namespace Users2
             get { return userRow.JSSEnabled; }
         }
 
+        public bool SharingEnabled
+        {
+            get { return userRow.SharingEnabled; }
+        }
+
         /// <summary>
         /// The user's own SSH shell, or null for the standard one.
         /// </summary>

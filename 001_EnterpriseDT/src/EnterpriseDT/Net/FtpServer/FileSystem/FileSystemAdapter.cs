@@ -106,6 +106,15 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
         }
 
         /// <summary>
+        /// The permissions this file system gives on a path whatever the folder's own; null when
+        /// the folder's permissions apply
+        /// </summary>
+        public virtual EffectivePermissions GetPermissions( ISession session, IFileSystemNode node, string path )
+        {
+            return null;
+        }
+
+        /// <summary>
         /// The separator of the folders of a path in this file system
         /// </summary>
         public virtual string PathDelimiter

@@ -11,6 +11,11 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
 		{
 		}
 
+		public VirtualFileNotFoundException(string messageFormat, params object[] messageArgs)
+			: base(null, String.Format(messageFormat, messageArgs))
+		{
+		}
+
 		public VirtualFileNotFoundException(Exception innerException, string messageFormat, params object[] messageArgs)
 			: base(innerException, String.Format(messageFormat, messageArgs))
 		{

@@ -23,6 +23,13 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
             this.jsonObject = jsonObject;
         }
 
+        /// <summary>
+        /// A new item, on an empty JSON object.
+        /// </summary>
+        public ItemWrapper() : this(new JsonObject())
+        {
+        }
+
         public string FilePath
         {
             get { return (string)jsonObject["filePath"];  }

@@ -145,7 +145,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 				// DateTime.MinValue selects the default expiry of 30 days from now, e.g. shared on
 				// day 1, expires on day 31.
 				itemWrapper.ExpiryDateUTC = ((expiryDateUTC != DateTime.MinValue) ? expiryDateUTC : DateTime.UtcNow.AddDays(30.0));
-				itemWrapper.Shares.HxO1B3c5H1d().Enabled = true;
+				itemWrapper.Shares.Shares().Enabled = true;
 				itemWrapper.ModifiedDateUTC = DateTime.UtcNow;
 				shareIndex.Save(Session);
 				return new JsonRpcResult(itemWrapper.SharePath);
@@ -181,7 +181,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 				Directories2.VirtualFile shareFolder = GetUserShareFolder(Session);
 				// Returns the current item without saving when nothing would change: same enabled
 				// state, not re-enabling an expired link, and no expiry given or the same one.
-				bool unchanged = itemWrapper.Shares.HxO1B3c5H1d().Enabled == enableLinkSharing
+				bool unchanged = itemWrapper.Shares.Shares().Enabled == enableLinkSharing
 					&& !(enableLinkSharing && itemWrapper.IsExpired)
 					&& (!expiryDateUtc.HasValue || expiryDateUtc.Value == itemWrapper.ExpiryDateUTC);
 				if (unchanged)
@@ -200,7 +200,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 					// re-enabled on day 10 it expires on day 40.
 					itemWrapper.ExpiryDateUTC = DateTime.UtcNow.AddDays(30.0);
 				}
-				itemWrapper.Shares.HxO1B3c5H1d().Enabled = enableLinkSharing;
+				itemWrapper.Shares.Shares().Enabled = enableLinkSharing;
 				itemWrapper.ModifiedDateUTC = DateTime.UtcNow;
 				shareIndex.Save(Session);
 				return new JsonRpcResult(CreateItemJson(shareFolder, itemWrapper));
@@ -247,7 +247,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 			// A size of -1 and a date of DateTime.MinValue stand in for the file when the check
 			// above fails.
 			jsonObject.Add("actualFileSize", flag ? file.Length(Session) : (-1L));
-			jsonObject.Add("fileModifiedDateUTC", flag ? file.WLMq0JX0GD(Session).ToUniversalTime() : DateTime.MinValue);
+			jsonObject.Add("fileModifiedDateUTC", flag ? file.GetModifiedTime(Session).ToUniversalTime() : DateTime.MinValue);
 			return jsonObject;
 		}
 
@@ -344,7 +344,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 			{
 				throw new ShareApiException(101, "File-sharing is not supported by this version.");
 			}
-			if (!Session.Site.Configuration.DrOrVJjLBW())
+			if (!Session.Site.Configuration.IsSharingEnabled())
 			{
 				throw new ShareApiException(102, "File-sharing is not enabled on this site.");
 			}
@@ -379,9 +379,9 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 
 		private int GetShareLicenseCount()
 		{
-			if (Server.Config.MachineServerRow.AIjOmpXihc() != null)
+			if (Server.Config.MachineServerRow.CreateLicenseValidator(null) != null)
 			{
-				return Server.Config.MachineServerRow.AIjOmpXihc().UE913v5hn88();
+				return Server.Config.MachineServerRow.CreateLicenseValidator(null).MaxLinkBoxUsers();
 			}
 			return 1;
 		}
@@ -391,7 +391,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 			Directories2.VirtualFile shareFolder;
 			try
 			{
-				shareFolder = Server.dcGyydqhZc().nCFhjOqmYQ(session, SystemGuids.ShareFolder, null);
+				shareFolder = Server.GetVirtualFileSystem().GetFile(session, SystemGuids.ShareFolder, null);
 			}
 			catch (ServerErrorException e)
 			{
@@ -408,9 +408,9 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 		private Directories2.VirtualFile GetUserShareFolder(SessionContracts.ISessionContext session)
 		{
 			Directories2.VirtualFile shareFolder = session.HomeDirectory.NewChild(session, "Shares");
-			using (UbwuEm7QTpxKp1DQGwX.ContextScopeFactory.lOFJWsPc0F().FOEJuhshYF())
+			using (ContextScopeFactory.GetInstance().CreateScope())
 			{
-				if (!shareFolder.W77q53rll6())
+				if (!shareFolder.IsVirtualFolder())
 				{
 					CheckShareLicenseLimit();
 					string text = GetGlobalShareFolder(session).GetRealPath(session);
@@ -418,19 +418,20 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 					// The %...% placeholders stay literal in the stored path.
 					string path2 = string.Format("{0}\\{1}-{2} ({3})", "%SiteID%", "%UserIDHash%", "%UserNameHash%", "%UserName%");
 					string path3 = Path.Combine(path, path2);
-					shareFolder = Server.dcGyydqhZc().KGkh37GNYs(session, session.HomeDirectory, "Shares", SystemGuids.NetworkMacroFolder, path3);
-					if (session.User.uXjbfrdJl9s())
+					new global::FtpServer.FolderAdmin.FolderAdministrator(Server, session).AddNetworkMacroFolder(shareFolder.FullPath, path3, session.UserName, null);
+					shareFolder = Server.GetVirtualFileSystem().GetFile(session, shareFolder.FullPath);
+					if (session.User.IsWindowsUser())
 					{
-						NKAlPwtPHY1bZNI49Q6.AccessRuleHelper.IBV1n2ZoQi5(shareFolder.GetRealPath(session), session.User.UserName, FileSystemRights.FullControl, AccessControlType.Allow, true);
+						EnterpriseDT.Net.FtpServer.FileSystem.Windows.AccessRuleHelper.AddDirectorySecurity(shareFolder.GetRealPath(session), session.User.UserName, FileSystemRights.FullControl, AccessControlType.Allow, true);
 					}
-					Server.ConfigStore.mU9dztCYAe(true, true, true);
+					Server.ConfigStore.CommitAsync(true);
 				}
 				else if (!shareFolder.DirectoryExists(session))
 				{
-					shareFolder.GIiq3sxGYN(session);
-					if (session.User.uXjbfrdJl9s())
+					shareFolder.CreateDirectory(session);
+					if (session.User.IsWindowsUser())
 					{
-						NKAlPwtPHY1bZNI49Q6.AccessRuleHelper.IBV1n2ZoQi5(shareFolder.GetRealPath(session), session.User.UserName, FileSystemRights.FullControl, AccessControlType.Allow, true);
+						EnterpriseDT.Net.FtpServer.FileSystem.Windows.AccessRuleHelper.AddDirectorySecurity(shareFolder.GetRealPath(session), session.User.UserName, FileSystemRights.FullControl, AccessControlType.Allow, true);
 					}
 				}
 			}
@@ -439,11 +440,11 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 
 		private static uint GetUserId(SessionContracts.ISessionContext session)
 		{
-			if (!(session.User is FoNiOd7Zp0B9mSnayrr.GuestUser))
+			if (!session.IsAnonymous)
 			{
-				return session.User.S6qbfSg5HpY();
+				return session.User.GetUserIdHash();
 			}
-			return session.User.vnw2UrCOo0();
+			return session.User.GetUserNameHash();
 		}
 
 		public ShareAPI()

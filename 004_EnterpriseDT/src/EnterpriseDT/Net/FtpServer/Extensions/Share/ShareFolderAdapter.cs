@@ -154,7 +154,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 						string resolvedFSPath = Path.Combine(shareDir, itemWrapper.FilePath);
 
 						// This file is no longer shared
-						if (!itemWrapper.Shares.GetCurrent().Enabled)
+						if (!itemWrapper.Shares.Shares().Enabled)
 						{
 							throw new VirtualFileNotFoundException("Stopped attempt to access share of unshared file - path={0}", resolvedFSPath);
 						}

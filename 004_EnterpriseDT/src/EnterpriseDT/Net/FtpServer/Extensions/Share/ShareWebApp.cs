@@ -24,13 +24,13 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 				SessionContracts.ISessionContext session = (SessionContracts.ISessionContext)this.Session;
 
 				var fsManager = session.GetTransport();
-				Directories2.VirtualFile mountNode = fsManager.GetMountNode(session, fsPath);
-				FileSystemAdapter adapter = mountNode.GetAdapter(session);
+				Directories2.VirtualFile mountNode = fsManager.GetFile(session, fsPath);
+				FileSystemAdapter adapter = mountNode.Node.GetAdapter(session);
 				if (adapter is ShareFolderAdapter)
 				{
 					ShareFolderAdapter sfa = (ShareFolderAdapter)adapter;
 					string shareResolvedFSPath = null;
-					sfa.ResolveShare(session, mountNode.GetFileSystemNode(session), mountNode.GetVirtualPath(), ref shareResolvedFSPath, ref shareInfo);
+					sfa.ResolveShare(session, mountNode.Node, mountNode.RelativePath, ref shareResolvedFSPath, ref shareInfo);
 				}
 			}
 
