@@ -701,7 +701,7 @@ namespace App.Scripting
 					return;
 				} 
 				
-				remoteAccess.SaveConfigChanges(changes, config.LatestChangeSetID);
+				remoteAccess.SaveConfigDataSet(changes);
 				// AcceptChanges runs only after the save succeeds, so the next save sends only
 				// later edits. If SaveConfigChanges throws, the edits stay pending.
 				config.AcceptChanges();
