@@ -158,7 +158,7 @@ namespace Tests
     {
       var result = SshServerTests.Run("sshpass", "-p admin ssh " + SshServerTests.Options + " -p " + server.SftpPort + " admin@127.0.0.1 \"6 * 7\"", null, null);
       Assert.Equal(0, result.Item1);
-      Assert.StartsWith("42\r\n", result.Item2.Replace("\n", "\r\n").Replace("\r\r", "\r"));
+      Assert.Equal("42", result.Item2.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)[0]);
     }
 
     [Fact]
