@@ -27,7 +27,7 @@ namespace Tests
   {
     public static readonly Guid AdminSite = new Guid("a3b2c1d0-0000-4000-8000-000000000010");
     public static readonly Guid DefaultSite = new Guid("a3b2c1d0-0000-4000-8000-000000000011");
-    public int AdminPort, SftpPort, HttpPort;
+    public int AdminPort, AdminSftpPort, SftpPort, HttpPort;
 
     public AdminServerFixture() : this(ServerTests.FreePort(), ServerTests.FreePort(), ServerTests.FreePort(), ServerTests.FreePort()) { }
 
@@ -36,6 +36,7 @@ namespace Tests
           "UPDATE [Site] SET AutoBanTriggerCount=2, PortSFTP={2}, PortHTTP={3} WHERE SiteID='{5}';", admin, adminSftp, sftp, http, AdminSite, DefaultSite))
     {
       AdminPort = admin;
+      AdminSftpPort = adminSftp;
       SftpPort = sftp;
       HttpPort = http;
     }
@@ -303,6 +304,44 @@ namespace Tests
         }
         Assert.Equal("Welcome", ((ConfigDataSet)Call(ftp, "GetConfigDataSet")).Site.FindBySiteID(AdminServerFixture.DefaultSite).WelcomeMessage);
       }
+    }
+
+    /// <summary>
+    /// Runs admin API commands over SFTP (the exec-command extended request) on a site's SFTP
+    /// port with Debian's paramiko, and returns each command's result or error.
+    /// </summary>
+    private static string CallOverSftp(int port, string user, string password, params string[] commands)
+    {
+      const string script = "import sys, paramiko\n" +
+        "t = paramiko.Transport(('127.0.0.1', int(sys.argv[1])))\n" +
+        "o = t.get_security_options(); o.kex = ['diffie-hellman-group14-sha1']; o.ciphers = ['aes128-cbc']; o.key_types = ['ssh-rsa']\n" +
+        "t.connect(username=sys.argv[2], password=sys.argv[3])\n" +
+        "s = paramiko.SFTPClient.from_transport(t)\n" +
+        "for c in sys.argv[4:]:\n" +
+        "  try: print(s._request(paramiko.sftp.CMD_EXTENDED, 'exec-command@sftpvendor.example', c)[1].get_string().decode())\n" +
+        "  except IOError as e: print(e)\n";
+      var info = new ProcessStartInfo("/usr/bin/python3", "-c \"" + script + "\" " + port + " " + user + " " + password + " " +
+        string.Join(" ", commands.Select(c => "'" + c + "'")))
+      {
+        UseShellExecute = false,
+        RedirectStandardOutput = true,
+        RedirectStandardError = true
+      };
+      using (Process python = Process.Start(info))
+      {
+        string output = python.StandardOutput.ReadToEnd() + python.StandardError.ReadToEnd();
+        python.WaitForExit();
+        return output;
+      }
+    }
+
+    [Fact]
+    public void TheApiAnswersOverTheAdminSitesSftpPort()
+    {
+      string output = CallOverSftp(server.AdminSftpPort, "admin", "admin", "AreSitesRunning", "GetActiveSessions " + AdminServerFixture.AdminSite);
+      Assert.StartsWith("True\n[", output);
+      Assert.Contains("\"Protocol\": \"SFTP\"", output);
+      Assert.Contains("User test does not have permission for plug-in Admin API", CallOverSftp(server.SftpPort, "test", "test", "AreSitesRunning"));
     }
 
     [Fact]
