@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Security.AccessControl;
 using EnterpriseDT.Net.FtpServer.Core;
-using EnterpriseDT.Net.FtpServer.Shared;
 using EnterpriseDT.Util;
 using EnterpriseDT.Util.Debug;
 using EnterpriseDT.Util.Json;
@@ -146,7 +145,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 				// DateTime.MinValue selects the default expiry of 30 days from now, e.g. shared on
 				// day 1, expires on day 31.
 				itemWrapper.ExpiryDateUTC = ((expiryDateUTC != DateTime.MinValue) ? expiryDateUTC : DateTime.UtcNow.AddDays(30.0));
-				itemWrapper.Shares.HxO1B3c5H1d().Enabled = true;
+				itemWrapper.Shares.Shares().Enabled = true;
 				itemWrapper.ModifiedDateUTC = DateTime.UtcNow;
 				shareIndex.Save(Session);
 				return new JsonRpcResult(itemWrapper.SharePath);
@@ -182,7 +181,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 				Directories2.VirtualFile shareFolder = GetUserShareFolder(Session);
 				// Returns the current item without saving when nothing would change: same enabled
 				// state, not re-enabling an expired link, and no expiry given or the same one.
-				bool unchanged = itemWrapper.Shares.HxO1B3c5H1d().Enabled == enableLinkSharing
+				bool unchanged = itemWrapper.Shares.Shares().Enabled == enableLinkSharing
 					&& !(enableLinkSharing && itemWrapper.IsExpired)
 					&& (!expiryDateUtc.HasValue || expiryDateUtc.Value == itemWrapper.ExpiryDateUTC);
 				if (unchanged)
@@ -201,7 +200,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 					// re-enabled on day 10 it expires on day 40.
 					itemWrapper.ExpiryDateUTC = DateTime.UtcNow.AddDays(30.0);
 				}
-				itemWrapper.Shares.HxO1B3c5H1d().Enabled = enableLinkSharing;
+				itemWrapper.Shares.Shares().Enabled = enableLinkSharing;
 				itemWrapper.ModifiedDateUTC = DateTime.UtcNow;
 				shareIndex.Save(Session);
 				return new JsonRpcResult(CreateItemJson(shareFolder, itemWrapper));
@@ -235,7 +234,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 			// With create false, an unknown path yields null; every caller here passes true.
 			if (itemWrapper == null && create)
 			{
-				itemWrapper = shareIndex.AddItem(GetGlobalShareFolder(Session).jZwq2yQLVV(), GetUserId(Session), filePath, DateTime.UtcNow);
+				itemWrapper = shareIndex.AddItem(GetGlobalShareFolder(Session).GetFullPath(), GetUserId(Session), filePath, DateTime.UtcNow);
 			}
 			return itemWrapper;
 		}
@@ -243,12 +242,12 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 		private JsonObject CreateItemJson(Directories2.VirtualFile shareFolder, ItemWrapper item)
 		{
 			JsonObject jsonObject = item.JsonObject.Clone();
-			Directories2.VirtualFile file = shareFolder.EfyqPVB9uV(Session, item.FilePath);
-			bool flag = file.qRdqb8YBKP(Session);
+			Directories2.VirtualFile file = shareFolder.NewChild(Session, item.FilePath);
+			bool flag = file.FileExists(Session);
 			// A size of -1 and a date of DateTime.MinValue stand in for the file when the check
 			// above fails.
-			jsonObject.Add("actualFileSize", flag ? file.VCmqTY2Ehs(Session) : (-1L));
-			jsonObject.Add("fileModifiedDateUTC", flag ? file.WLMq0JX0GD(Session).ToUniversalTime() : DateTime.MinValue);
+			jsonObject.Add("actualFileSize", flag ? file.Length(Session) : (-1L));
+			jsonObject.Add("fileModifiedDateUTC", flag ? file.GetModifiedTime(Session).ToUniversalTime() : DateTime.MinValue);
 			return jsonObject;
 		}
 
@@ -320,7 +319,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 			try
 			{
 				JsonObject jsonObject = new JsonObject();
-				jsonObject["globalShareDirectoryPath"] = GetGlobalShareFolder(Session).jZwq2yQLVV();
+				jsonObject["globalShareDirectoryPath"] = GetGlobalShareFolder(Session).GetFullPath();
 				// Relative to the user's home, matching the "Shares" folder created in
 				// GetUserShareFolder.
 				jsonObject["userShareDirectoryPath"] = PathUtil.EnsureTrailingSeparator("Shares");
@@ -341,11 +340,11 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 		private void CheckSharingAvailable()
 		{
 			// Editions are compared by order; anything below System cannot share.
-			if (Session.Site.Server.Wbpyg1sn1i().ConfigEdition < EnterpriseDT.Net.FtpServer.Shared.Edition.System)
+			if (Session.Site.Server.Config.ConfigEdition < EnterpriseDT.Util.License.Edition.System)
 			{
 				throw new ShareApiException(101, "File-sharing is not supported by this version.");
 			}
-			if (!Session.Site.Configuration.DrOrVJjLBW())
+			if (!Session.Site.Configuration.IsSharingEnabled())
 			{
 				throw new ShareApiException(102, "File-sharing is not enabled on this site.");
 			}
@@ -362,13 +361,13 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 			CheckSharingAvailable();
 			Directories2.VirtualFile shareFolder = GetUserShareFolder(session);
 			// The index lives as index.json inside the user's share folder on disk.
-			string file = Path.Combine(shareFolder.fAsq1XZCcs(session), "index.json");
+			string file = Path.Combine(shareFolder.GetRealPath(session), "index.json");
 			return new ShareIndex(session, file);
 		}
 
 		private void CheckShareLicenseLimit()
 		{
-			int num = ShareFolderAdapter.GetShareUserCount(Session, Server.Wbpyg1sn1i());
+			int num = ShareFolderAdapter.GetShareUserCount(Session, Server.Config);
 			// Throws once the user count reaches the limit, so with the default limit of 1 only
 			// one user can have a share folder. It runs only when a user's share folder is first
 			// created.
@@ -380,9 +379,9 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 
 		private int GetShareLicenseCount()
 		{
-			if (Server.Wbpyg1sn1i().MachineServerRow.AIjOmpXihc() != null)
+			if (Server.Config.MachineServerRow.CreateLicenseValidator(null) != null)
 			{
-				return Server.Wbpyg1sn1i().MachineServerRow.AIjOmpXihc().UE913v5hn88();
+				return Server.Config.MachineServerRow.CreateLicenseValidator(null).MaxLinkBoxUsers();
 			}
 			return 1;
 		}
@@ -392,14 +391,14 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 			Directories2.VirtualFile shareFolder;
 			try
 			{
-				shareFolder = Server.dcGyydqhZc().nCFhjOqmYQ(session, SystemGuids.ShareFolder, null);
+				shareFolder = Server.GetVirtualFileSystem().GetFile(session, SystemGuids.ShareFolder, null);
 			}
 			catch (ServerErrorException e)
 			{
 				log.Error(e);
 				throw new ServerErrorException("Global share folder does not exist in the virtual file-system.");
 			}
-			if (!shareFolder.Bg6qBb91qT(session))
+			if (!shareFolder.DirectoryExists(session))
 			{
 				throw new ServerErrorException("Global share folder does not exist on disk.");
 			}
@@ -408,30 +407,31 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 
 		private Directories2.VirtualFile GetUserShareFolder(SessionContracts.ISessionContext session)
 		{
-			Directories2.VirtualFile shareFolder = session.HomeDirectory.EfyqPVB9uV(session, "Shares");
-			using (UbwuEm7QTpxKp1DQGwX.ContextScopeFactory.lOFJWsPc0F().FOEJuhshYF())
+			Directories2.VirtualFile shareFolder = session.HomeDirectory.NewChild(session, "Shares");
+			using (ContextScopeFactory.GetInstance().CreateScope())
 			{
-				if (!shareFolder.W77q53rll6())
+				if (!shareFolder.IsVirtualFolder())
 				{
 					CheckShareLicenseLimit();
-					string text = GetGlobalShareFolder(session).fAsq1XZCcs(session);
+					string text = GetGlobalShareFolder(session).GetRealPath(session);
 					string path = Path.Combine(text, "Sites");
 					// The %...% placeholders stay literal in the stored path.
 					string path2 = string.Format("{0}\\{1}-{2} ({3})", "%SiteID%", "%UserIDHash%", "%UserNameHash%", "%UserName%");
 					string path3 = Path.Combine(path, path2);
-					shareFolder = Server.dcGyydqhZc().KGkh37GNYs(session, session.HomeDirectory, "Shares", SystemGuids.NetworkMacroFolder, path3);
-					if (session.User.uXjbfrdJl9s())
+					new global::FtpServer.FolderAdmin.FolderAdministrator(Server, session).AddNetworkMacroFolder(shareFolder.FullPath, path3, session.UserName, null);
+					shareFolder = Server.GetVirtualFileSystem().GetFile(session, shareFolder.FullPath);
+					if (session.User.IsWindowsUser())
 					{
-						NKAlPwtPHY1bZNI49Q6.AccessRuleHelper.IBV1n2ZoQi5(shareFolder.fAsq1XZCcs(session), session.User.UserName, FileSystemRights.FullControl, AccessControlType.Allow, true);
+						EnterpriseDT.Net.FtpServer.FileSystem.Windows.AccessRuleHelper.AddDirectorySecurity(shareFolder.GetRealPath(session), session.User.UserName, FileSystemRights.FullControl, AccessControlType.Allow, true);
 					}
-					Server.ConfigStore.mU9dztCYAe(true, true, true);
+					Server.ConfigStore.CommitAsync(true);
 				}
-				else if (!shareFolder.Bg6qBb91qT(session))
+				else if (!shareFolder.DirectoryExists(session))
 				{
-					shareFolder.GIiq3sxGYN(session);
-					if (session.User.uXjbfrdJl9s())
+					shareFolder.CreateDirectory(session);
+					if (session.User.IsWindowsUser())
 					{
-						NKAlPwtPHY1bZNI49Q6.AccessRuleHelper.IBV1n2ZoQi5(shareFolder.fAsq1XZCcs(session), session.User.UserName, FileSystemRights.FullControl, AccessControlType.Allow, true);
+						EnterpriseDT.Net.FtpServer.FileSystem.Windows.AccessRuleHelper.AddDirectorySecurity(shareFolder.GetRealPath(session), session.User.UserName, FileSystemRights.FullControl, AccessControlType.Allow, true);
 					}
 				}
 			}
@@ -440,11 +440,11 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 
 		private static uint GetUserId(SessionContracts.ISessionContext session)
 		{
-			if (!(session.User is FoNiOd7Zp0B9mSnayrr.GuestUser))
+			if (!session.IsAnonymous)
 			{
-				return session.User.S6qbfSg5HpY();
+				return session.User.GetUserIdHash();
 			}
-			return session.User.vnw2UrCOo0();
+			return session.User.GetUserNameHash();
 		}
 
 		public ShareAPI()
