@@ -115,6 +115,24 @@ namespace Users2
             get { return userRow.SSHForwardingEnabled; }
         }
 
+        public bool JSSEnabled
+        {
+            get { return userRow.JSSEnabled; }
+        }
+
+        public bool SharingEnabled
+        {
+            get { return userRow.SharingEnabled; }
+        }
+
+        /// <summary>
+        /// The user's own SSH shell, or null for the standard one.
+        /// </summary>
+        public string SSHTerminalShell
+        {
+            get { return userRow.IsSSHTerminalShellNull() ? null : userRow.SSHTerminalShell; }
+        }
+
         /// <summary>
         /// How the user may log in over SSH; all ways when the row names none.
         /// </summary>

@@ -106,6 +106,23 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
         }
 
         /// <summary>
+        /// The permissions this file system gives on a path whatever the folder's own; null when
+        /// the folder's permissions apply
+        /// </summary>
+        public virtual EffectivePermissions GetPermissions( ISession session, IFileSystemNode node, string path )
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// The separator of the folders of a path in this file system
+        /// </summary>
+        public virtual string PathDelimiter
+        {
+            get { return VirtualFile.Separator; }
+        }
+
+        /// <summary>
         /// Whether the length of the given entity can be told before it is read
         /// </summary>
         public virtual bool IsFileLengthKnown( ISession session, IFileSystemNode node, string path )

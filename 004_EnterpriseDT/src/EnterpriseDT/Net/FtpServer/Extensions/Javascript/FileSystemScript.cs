@@ -12,6 +12,7 @@ using App.Converters;
 using App.ScriptBinding;
 using CallbackStreams;
 using Directories2;
+using FileSizeWatching;
 using FtpServer.FileSystemHooks;
 using FtpServer.WindowsFolders;
 using PlugIns;
@@ -286,7 +287,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript
             {
                 return Engine.CreateObjectBuilder()
                     .AddValue("file", Engine.ToJsValue(path))
-                    .Build();
+                    .GetScriptObject();
             };
 
             _baseObject.AddFunction("read", executor);
@@ -341,7 +342,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript
             {
                 return Engine.CreateObjectBuilder()
                     .AddValue("file", Engine.ToJsValue(path))
-                    .Build();
+                    .GetScriptObject();
             };
 
             _baseObject.AddFunction("onWriteBegin", executor);
@@ -442,7 +443,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript
                         .AddValue("length", Engine.ToJsValue(entry.Length))
                         .AddValue("createdTime", Engine.ToJsValue(entry.CreationTime))
                         .AddValue("modifiedTime", Engine.ToJsValue(entry.LastWriteTime))
-                        .Build());
+                        .GetScriptObject());
                 }
 
                 return entries;
