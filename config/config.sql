@@ -173,6 +173,23 @@ INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System],
   VALUES ('a3b2c1d0-0000-4000-8000-000000000506', '2', 'AuditTrigger', 'EnterpriseDT.Net.FtpServer.Trigger.AuditTrigger', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [NodeType] ([NodeTypeID], [PlugInID], [Name]) VALUES ('a3b2c1d0-0000-4000-8000-000000000201', 'a3b2c1d0-0000-4000-8000-000000000501', 'Virtual folder');
 INSERT INTO [NodeType] ([NodeTypeID], [PlugInID], [Name]) VALUES ('a3b2c1d0-0000-4000-8000-000000000202', 'a3b2c1d0-0000-4000-8000-000000000502', 'Windows folder');
+-- The authenticators: a site's Authenticator rows name them and the user their users log in as
+-- (asked in order of Precedence for names the configuration does not hold). The database
+-- authenticator's Configuration is "connection string-&&-query with %UserName%-&&-1 if the
+-- passwords are hashed, else 0-&&-provider" (the query gives password, home folder, groups,
+-- salt); the gateway authenticator's is a GatewayDataSet's XML (the FTP servers to log in to),
+-- the automatic Windows user's the groups its users must belong to.
+INSERT INTO [PlugInType] ([PlugInTypeID], [Name]) VALUES ('Authenticator', 'Authenticators');
+INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000521', 'Authenticator', 'DatabaseAuthenticator', 'EnterpriseDT.Net.FtpServer.Extensions.DBAuth.DatabaseAuthenticator', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000522', 'Authenticator', 'GatewayAuthenticator', 'EnterpriseDT.Net.FtpServer.Extensions.Gateway.GatewayAuthenticator', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+-- The gateway folder: the files of another FTP server (its node's Configuration is a
+-- GatewayDataSet's Node row: the connection the user logged in with through the gateway
+-- authenticator, or one of its own).
+INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000524', 'FileSystem', 'Gateway folder', 'EnterpriseDT.Net.FtpServer.Extensions.Gateway.GatewayFileSystemAdapter', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [NodeType] ([NodeTypeID], [PlugInID], [Name]) VALUES ('a3b2c1d0-0000-4000-8000-000000000224', 'a3b2c1d0-0000-4000-8000-000000000524', 'Gateway folder');
 INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [OwnerID], [GroupID], [Permissions], [Configuration], [Hidden], [System], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000101', NULL, 'Home', 'a3b2c1d0-0000-4000-8000-000000000202', 'a3b2c1d0-0000-4000-8000-000000000601', 'a3b2c1d0-0000-4000-8000-000000000301', '755', 'ftproot', 0, 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 

@@ -345,3 +345,13 @@ CREATE TABLE [HttpHeader] (
   [FieldValue] TEXT NOT NULL,
   PRIMARY KEY ([SiteID], [FieldName])
 );
+
+CREATE TABLE [Authenticator] (
+  [SiteID] GUID NOT NULL,
+  [PlugInID] GUID NOT NULL,
+  [UserID] GUID NOT NULL,
+  [Configuration] TEXT,
+  [Enabled] BOOLEAN NOT NULL,
+  [Precedence] INTEGER NOT NULL,
+  PRIMARY KEY ([SiteID], [PlugInID])
+);

@@ -55,6 +55,8 @@ namespace PlugInHosts
         private object sessionLock = new object();
         private object quotaLock = new object();
         private Dictionary<string, IPlugIn> plugIns = new Dictionary<string, IPlugIn>();
+        private IAuthenticatorPlugIn authenticator;
+        private string authenticatedHome;
 
         internal IUserSession(Site site, ConnectionBase connection)
             : this(site, connection.RemoteSocketAddress, connection.LocalSocketAddress, connection.LogTag)
@@ -280,6 +282,7 @@ namespace PlugInHosts
             StopIdleTimer();
             if (sessionToken != null)
                 sessionToken.Dispose();
+            Authenticator = null;
             log.Debug("Session closed: {0}", Name);
         }
 
@@ -427,18 +430,62 @@ namespace PlugInHosts
         {
             if (user == null)
                 throw new ServerException("Can't authenticate since no user has been set.");
-            if (!IsAnonymous)
+            if (authenticator != null)
+                AuthenticateWith(authenticator, password);
+            else if (!IsAnonymous)
                 windowsIdentity = user.Authenticate(password);
             this.password = password;
         }
 
         /// <summary>
-        /// Runs what follows (in a using block) as the Windows user the session logged in as; null
-        /// (no change) for other users.
+        /// The site's authenticator that knows the user (null for the configuration's own users):
+        /// it checks the password, and is disposed when it is replaced or the session closes.
+        /// </summary>
+        internal IAuthenticatorPlugIn Authenticator
+        {
+            get { return authenticator; }
+            set
+            {
+                if (authenticator != null && authenticator != value && authenticator is IDisposable)
+                    ((IDisposable)authenticator).Dispose();
+                authenticator = value;
+                authenticatedHome = null;
+            }
+        }
+
+        /// <summary>
+        /// Has the authenticator check the password; what it gives for the user (home folder,
+        /// groups, tags, a password to change) applies to the session.
+        /// </summary>
+        private void AuthenticateWith(IAuthenticatorPlugIn authenticator, string password)
+        {
+            Authentication.AuthenticatedUserInfo info = new Authentication.AuthenticatedUserInfo(this, UserName, password, null);
+            authenticator.Authenticate(info);
+            if (!info.IsCorrectPassword)
+                throw new ServerException("Incorrect password");
+            Authenticator loaded = authenticator as Authenticator;
+            LoadedUserInfo loadedInfo = loaded != null ? loaded.LoadedUserInfo : null;
+            authenticatedHome = info.HomeDirectory ?? (loadedInfo != null ? loadedInfo.HomeDirectory : null);
+            homeDirectory = null;
+            currentDirectory = null;
+            user.AddGroups(info.Groups);
+            if (loadedInfo != null)
+                user.AddGroups(loadedInfo.Groups);
+            user.MustChangePassword = info.MustChangePassword;
+            foreach (KeyValuePair<string, object> tag in info.Tags)
+                tags[tag.Key] = tag.Value;
+        }
+
+        /// <summary>
+        /// Runs what follows (in a using block) as the Windows user the session logged in as, or
+        /// in what the user's authenticator activates; null (no change) for other users.
         /// </summary>
         internal IDisposable Impersonate()
         {
-            return windowsIdentity != null ? windowsIdentity.Impersonate() : null;
+            if (windowsIdentity != null)
+                return windowsIdentity.Impersonate();
+            // (the password is kept once the authenticator has accepted it)
+            return authenticator != null && password != null ? authenticator.Activate() : null;
         }
 
         public void LoadWindowsUserProfile()
@@ -566,6 +613,8 @@ namespace PlugInHosts
         {
             get
             {
+                if (homeDirectory == null && user != null && authenticatedHome != null)
+                    homeDirectory = site.FileSystem.GetFile(this, authenticatedHome);
                 if (homeDirectory == null && user != null)
                 {
                     Guid nodeID = user.GetHomeNodeID(site);

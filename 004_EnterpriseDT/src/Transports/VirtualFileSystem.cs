@@ -37,6 +37,19 @@ namespace Transports
             this.site = site;
             this.rootNode = new RootFileSystemNode(this);
             this.rootNodeType = new RootFileSystemNodeType(this);
+            config.Node.RowChanged += OnNodeRowChanged;
+        }
+
+        private void OnNodeRowChanged(object sender, System.Data.DataRowChangeEventArgs e)
+        {
+            FileSystemNode node = null;
+            lock (nodes)
+            {
+                if (e.Action == System.Data.DataRowAction.Change)
+                    nodes.TryGetValue(((ConfigDataSet.NodeRow)e.Row).NodeID, out node);
+            }
+            if (node != null && node.GetNodeRow() == e.Row)
+                node.OnChanged();
         }
 
         public ConfigDataSet ConfigDataSet
@@ -201,6 +214,7 @@ namespace Transports
         /// </summary>
         public void Dispose()
         {
+            config.Node.RowChanged -= OnNodeRowChanged;
             lock (adapters)
             {
                 foreach (FileSystemAdapter adapter in adapters.Values)

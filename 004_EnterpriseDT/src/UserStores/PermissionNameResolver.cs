@@ -33,7 +33,9 @@ namespace UserStores
         }
 
         /// <summary>
-        /// The user who logs in with the given name on the site; null when there is none.
+        /// The user who logs in with the given name on the site; null when there is none. A name
+        /// that is not one of the site's users is offered to the site's authenticators (for a
+        /// session's login).
         /// </summary>
         internal FtpUser GetUser(Site site, IUserSession session, string userName)
         {
@@ -41,7 +43,46 @@ namespace UserStores
                 string.Format("UserName='{0}'", ConfigDataSet.Escape(userName)));
             if (rows.Length > 1)
                 throw new ConfigException("There are multiple users with the user-name, {0}.", userName);
-            return rows.Length == 1 ? new FtpUser(rows[0]) : null;
+            FtpUser user = rows.Length == 1 ? new FtpUser(rows[0]) : null;
+            if (session == null)
+                return user;
+            session.Authenticator = null;
+            if (user != null && user.IsAvailableToSite(site))
+                return user;
+            return GetAuthenticatedUser(site, session, userName) ?? user;
+        }
+
+        /// <summary>
+        /// Asks the site's authenticators, in their order, whether they know the name. The first
+        /// that does stays with the session to check the password, and the user logs in as the
+        /// authenticator's user; null when none knows it.
+        /// </summary>
+        private FtpUser GetAuthenticatedUser(Site site, IUserSession session, string userName)
+        {
+            foreach (ConfigDataSet.AuthenticatorRow row in site.SiteRow.GetAuthenticatorRows())
+            {
+                IAuthenticatorPlugIn authenticator = null;
+                try
+                {
+                    authenticator = (IAuthenticatorPlugIn)server.PlugInManager.CreatePlugInInstance(session, row.PlugInID, false);
+                    authenticator.Initialize(new AuthInitInfo(Config.ConfigEdition, row));
+                    Users.BaseUserInfo userInfo = new Users.BaseUserInfo(session, userName, null);
+                    authenticator.CheckUserName(userInfo);
+                    if (userInfo.IsValidUserName)
+                    {
+                        log.Debug("User {0} found by authenticator {1}; logs in as {2}", userName, row.PlugInRow.Name, row.UserRow.UserName);
+                        session.Authenticator = authenticator;
+                        return new FtpUser(row.UserRow);
+                    }
+                }
+                catch (Exception e)
+                {
+                    log.Error("Authenticator {0} failed to check user {1}", e, row.PlugInRow.Name, userName);
+                }
+                if (authenticator is IDisposable)
+                    ((IDisposable)authenticator).Dispose();
+            }
+            return null;
         }
 
         /// <summary>

@@ -24,6 +24,7 @@ namespace Users2
         private Guid userID;
         private BandwidthLimiter uploadLimiter;
         private BandwidthLimiter downloadLimiter;
+        private List<string> addedGroups = new List<string>();
         // what a connection throttles by when the user has no limit: it never waits
         private static readonly BandwidthLimiter Unlimited = new BandwidthLimiter(0);
 
@@ -269,7 +270,23 @@ namespace Users2
         public bool IsMemberOf(Guid groupID)
         {
             ConfigDataSet ds = (ConfigDataSet)userRow.Table.DataSet;
-            return ds.Membership.FindByUserIDGroupID(UserID, groupID) != null;
+            if (ds.Membership.FindByUserIDGroupID(UserID, groupID) != null)
+                return true;
+            ConfigDataSet.GroupRow group = ds.Group.FindByGroupID(groupID);
+            return group != null && !group.IsNameNull() && addedGroups.Contains(group.Name);
+        }
+
+        /// <summary>
+        /// Makes the user a member of the named groups for this login (as an authenticator names
+        /// them for a user it knows).
+        /// </summary>
+        internal void AddGroups(IEnumerable<string> names)
+        {
+            foreach (string name in names)
+            {
+                if (!addedGroups.Contains(name))
+                    addedGroups.Add(name);
+            }
         }
 
         public bool IsMemberOfGroup(GroupItem group)
@@ -287,6 +304,11 @@ namespace Users2
                 List<string> names = new List<string>();
                 foreach (ConfigDataSet.MembershipRow membership in userRow.GetMembershipRows())
                     names.Add(membership.GroupRow.Name);
+                foreach (string name in addedGroups)
+                {
+                    if (!names.Contains(name))
+                        names.Add(name);
+                }
                 return names.ToArray();
             }
         }

@@ -6446,6 +6446,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
             this.relationSite_DefaultHomeDir = new global::System.Data.DataRelation("Site_DefaultHomeDir", new global::System.Data.DataColumn[] {this.tableNode.NodeIDColumn}, new global::System.Data.DataColumn[] {this.tableSite.DefaultHomeDirIDColumn}, false);
             this.Relations.Add(this.relationSite_DefaultHomeDir);
             this.InitClassHttp();
+            this.InitClassAuth();
         }
         internal void InitVarsMain(bool initTable) {
             this.tableChangeSet = ((ChangeSetDataTable)(base.Tables["ChangeSet"]));
@@ -6457,6 +6458,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
             this.relationNode_Node = this.Relations["Node_Node"];
             this.relationSite_DefaultHomeDir = this.Relations["Site_DefaultHomeDir"];
             this.InitVarsHttp();
+            this.InitVarsAuth();
         }
         private ChangeSetDataTable tableChangeSet;
         [global::System.ComponentModel.Browsable(false)]

@@ -38,6 +38,18 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
 		}
 
 		/// <summary>
+		/// Raised when the node's row changes in the configuration.
+		/// </summary>
+		public event EventHandler Changed;
+
+		internal void OnChanged()
+		{
+			EventHandler handler = Changed;
+			if (handler != null)
+				handler(this, EventArgs.Empty);
+		}
+
+		/// <summary>
 		/// Get the file-system-node's unique identifier.  Note: a node's identifier is unique
 		/// across the entire virtual-file-system. Also will be System.Guid.Empty for the root node.
 		/// </summary>

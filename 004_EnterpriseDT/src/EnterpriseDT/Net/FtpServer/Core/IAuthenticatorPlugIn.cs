@@ -57,6 +57,11 @@ namespace EnterpriseDT.Net.FtpServer.Core
         string SiteName { get; }
 
         Guid SiteID { get; }
+
+        /// <summary>
+        /// The session that logs in.
+        /// </summary>
+        ISession Session { get; }
     }
 
     /// <summary>

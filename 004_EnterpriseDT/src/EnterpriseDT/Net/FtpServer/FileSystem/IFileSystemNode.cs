@@ -56,5 +56,10 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
         List<IFileSystemNode> GetChildNodes(ISession session);
 
         FileSystemAdapter GetAdapter(ISession session);
+
+        /// <summary>
+        /// Raised when the node's row changes in the configuration.
+        /// </summary>
+        event EventHandler Changed;
     }
 }

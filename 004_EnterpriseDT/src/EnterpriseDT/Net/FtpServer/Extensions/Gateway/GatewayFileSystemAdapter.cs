@@ -16,6 +16,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Gateway
 	using TransferBuffers;
 	using CallbackStreams;
 	using SessionContracts;
+	using FileSizeWatching;
 
     /// <summary>
     /// Gateway filesystem adapter, gateways access to virtual files and
