@@ -184,6 +184,8 @@ INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System],
   VALUES ('a3b2c1d0-0000-4000-8000-000000000521', 'Authenticator', 'DatabaseAuthenticator', 'EnterpriseDT.Net.FtpServer.Extensions.DBAuth.DatabaseAuthenticator', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000522', 'Authenticator', 'GatewayAuthenticator', 'EnterpriseDT.Net.FtpServer.Extensions.Gateway.GatewayAuthenticator', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000523', 'Authenticator', 'AWUAuthenticator', 'EnterpriseDT.Net.FtpServer.Extensions.AWU.AWUAuthenticator', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 -- The gateway folder: the files of another FTP server (its node's Configuration is a
 -- GatewayDataSet's Node row: the connection the user logged in with through the gateway
 -- authenticator, or one of its own).

@@ -59,7 +59,11 @@ namespace UserStores
         /// </summary>
         private FtpUser GetAuthenticatedUser(Site site, IUserSession session, string userName)
         {
-            foreach (ConfigDataSet.AuthenticatorRow row in site.SiteRow.GetAuthenticatorRows())
+            List<ConfigDataSet.AuthenticatorRow> authenticators = new List<ConfigDataSet.AuthenticatorRow>(site.SiteRow.GetAuthenticatorRows());
+            ConfigDataSet.AuthenticatorRow windowsUsers = GetDefaultWindowsUserAuthenticator(site.SiteRow);
+            if (windowsUsers != null)
+                authenticators.Add(windowsUsers);
+            foreach (ConfigDataSet.AuthenticatorRow row in authenticators)
             {
                 IAuthenticatorPlugIn authenticator = null;
                 try
@@ -83,6 +87,28 @@ namespace UserStores
                     ((IDisposable)authenticator).Dispose();
             }
             return null;
+        }
+
+        /// <summary>
+        /// The site's automatic Windows users, when it has them, as its last authenticator: the
+        /// active Windows user authenticator (of the groups the site names), logging in as the
+        /// site's default Windows user. The row is not added to the configuration.
+        /// </summary>
+        private ConfigDataSet.AuthenticatorRow GetDefaultWindowsUserAuthenticator(ConfigDataSet.SiteRow siteRow)
+        {
+            if (!siteRow.DefaultWindowsUserEnabled || siteRow.IsDefaultWindowsUserIDNull())
+                return null;
+            ConfigDataSet.PlugInRow[] plugIns = (ConfigDataSet.PlugInRow[])Config.PlugIn.Select(
+                string.Format("ClassName='{0}'", typeof(EnterpriseDT.Net.FtpServer.Extensions.AWU.AWUAuthenticator).FullName));
+            if (plugIns.Length == 0)
+                return null;
+            ConfigDataSet.AuthenticatorRow row = (ConfigDataSet.AuthenticatorRow)Config.Authenticator.NewRow();
+            row.SiteID = siteRow.SiteID;
+            row.PlugInID = plugIns[0].PlugInID;
+            row.UserID = siteRow.DefaultWindowsUserID;
+            if (!siteRow.IsDefaultWindowsUserGroupsNull())
+                row.Configuration = siteRow.DefaultWindowsUserGroups;
+            return row;
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using EnterpriseDT.Common;
 using EnterpriseDT.Util;
 using EnterpriseDT.Util.Debug;
 using EnterpriseDT.Util.License;
@@ -8,6 +7,7 @@ using System.Security.Principal;
 using System.Threading;
 using EnterpriseDT.Net.FtpServer;
 using EnterpriseDT.Net.FtpServer.Core;
+using WindowsUsers;
 
 namespace EnterpriseDT.Net.FtpServer.Extensions.AWU
 {
@@ -35,7 +35,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.AWU
 				Edition licenceEdition = ((AuthInitInfo)info).GetEdition();
 				// Below Professional the group list stays empty, so any Windows user passes the
 				// group check.
-				if (licenceEdition < Edition.ProfessionalEdition)
+				if (licenceEdition < Edition.Professional)
 				{
 					LOG.Warn("Automatic Window user filtering by AD group is not available in editions lower than Professional");
 				}
@@ -58,11 +58,11 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.AWU
 
 			// Authenticate relies on windowsUser and domain, so CheckUserName must run first.
 			windowsUser = userInfo.UserName;
-			domain = UserNameNormalizer.GetDomain(windowsUser);
+			domain = WindowsUserHelper.GetDomainFromUserName(windowsUser);
 
 			// Let's see if we should interfere with the login process
-			Edition licenceEdition = ((SessionContracts.ISessionContext)userInfo.Session).Site.Server.GetLoadedLicense().ConfigEdition;
-			bool professional = licenceEdition >= Edition.ProfessionalEdition;
+			Edition licenceEdition = ((SessionContracts.ISessionContext)userInfo.Session).Site.Server.Config.ConfigEdition;
+			bool professional = licenceEdition >= Edition.Professional;
 			// The default domain is only applied in Professional or above, e.g. "alice" with
 			// default CORP becomes CORP\alice. Otherwise a name without a domain is a local login
 			// with domain ".".
@@ -83,9 +83,9 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.AWU
 
 		public override void Authenticate(IAuthenticationInfo authInfo)
 		{
-			if (authInfo.AuthenticationMethod == AuthenticationMethods.NamePassword)
+			if (authInfo.AuthenticationMethod == AuthenticationMethod.Password)
 			{
-				logonInfo = WindowsLogon.Logon(windowsUser, authInfo.Password);
+				logonInfo = Impersonation2.WindowsImpersonator.GetWindowsIdentity(domain, WindowsUserHelper.GetWindowsUsername(windowsUser), authInfo.Password);
 				authInfo.IsValidUserName = true;
 				if (_userGroups == null || _userGroups.Count == 0)
 				{
@@ -156,7 +156,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.AWU
 		public override IDisposable Activate()
 		{
 			// Impersonates the identity obtained by the name/password logon in Authenticate.
-			return new ImpersonationScope(logonInfo.Impersonate());
+			return logonInfo.Impersonate();
 		}
 
 		private bool IsBuiltinGroup(string name)
