@@ -1,5 +1,6 @@
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Tests
@@ -45,6 +46,31 @@ namespace Tests
         Assert.Equal(226, FtpTestClient.Code(reply));
         Assert.Equal(250, FtpTestClient.Code(ftp.Send("CWD arc.zip/inner")));
         Assert.Equal(450, FtpTestClient.Code(ftp.Store("STOR b.txt", new byte[1])));
+      }
+    }
+
+    [Fact]
+    public void AdminFolderListsAndServesTheLogFiles()
+    {
+      using (FtpTestClient ftp = server.Connect())
+      {
+        Assert.Equal(230, ftp.Login("admin", "admin"));
+        string reply;
+        string listing = Encoding.ASCII.GetString(ftp.Retrieve("LIST /Admin/log", out reply));
+        Assert.Equal(226, FtpTestClient.Code(reply));
+        Assert.Matches(@"(?m)^d\S+ .* Audit\r?$", listing);
+        Assert.Matches(@"(?m)^-\S+ .* Diagnostics\.log\r?$", listing);
+        Assert.Contains("Realtime.log", listing);
+        Assert.Contains("Audit.log", Encoding.ASCII.GetString(ftp.Retrieve("NLST /Admin/log/Audit", out reply)));
+        string log = Encoding.UTF8.GetString(ftp.Retrieve("RETR /Admin/log/Diagnostics.log", out reply));
+        Assert.Equal(226, FtpTestClient.Code(reply));
+        Assert.Contains("Logged in FTP-", log);
+        Assert.Equal(550, FtpTestClient.Code(ftp.Send("DELE /Admin/log/Diagnostics.log")));
+      }
+      using (FtpTestClient ftp = server.Connect())
+      {
+        Assert.Equal(230, ftp.Login());
+        Assert.Equal(550, FtpTestClient.Code(ftp.Send("CWD /Admin")));
       }
     }
   }

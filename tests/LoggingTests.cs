@@ -1,6 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Threading;
+using EnterpriseDT.Net.Ftp;
+using EnterpriseDT.Net.FtpServer.Admin;
 using EnterpriseDT.Util.Debug;
+using RealtimeLogging;
 using Xunit;
 
 namespace Tests
@@ -67,6 +72,36 @@ namespace Tests
       Assert.Contains("/Home/test/" + name + "-info for writing", log);
       Assert.DoesNotContain("/Home/test/" + name + " for writing", log);
       Assert.DoesNotContain(name, warnServer.Log);
+    }
+
+    [Fact]
+    public void RealtimeLogStreamsTheServersLinesToAChannel()
+    {
+      var connection = new SecureFTPConnection { ServerAddress = "127.0.0.1", ServerPort = server.Port, UserName = "admin", Password = "admin" };
+      var channel = new RealtimeLogChannel(connection);
+      var received = new List<LogMessage>();
+      LogMessageHandler handler = (sender, e) => { lock (received) received.AddRange(e.Messages); };
+      channel.AddMessageReceived(handler);
+      try
+      {
+        for (int i = 0; i < 300 && channel.GetStatus() != LogChannelStatus.Running; i++)
+          Thread.Sleep(100);
+        LogMessage line = null;
+        for (int i = 0; i < 300 && line == null; i++)
+        {
+          Upload(server, "realtime-" + i);
+          Thread.Sleep(100);
+          lock (received)
+            line = received.Find(m => m.Message.StartsWith("Opened file /Home/test/realtime-"));
+        }
+        Assert.NotNull(line);
+        Assert.Equal("INFO", line.Level);
+        Assert.Equal("Default Site-FTP", line.Connection);
+      }
+      finally
+      {
+        channel.RemoveMessageReceived(handler);
+      }
     }
 
     [Fact]

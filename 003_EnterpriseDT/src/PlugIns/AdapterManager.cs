@@ -249,6 +249,14 @@ namespace PlugIns
         }
 
         /// <summary>
+        /// A plug-in's file path: a relative one is taken from the folder the server runs from.
+        /// </summary>
+        public static string GetAbsolutePath(string path)
+        {
+            return System.IO.Path.Combine(InstallDir, path);
+        }
+
+        /// <summary>
         /// The folder the server runs from; relative script paths of plug-ins are taken from it.
         /// </summary>
         public static string InstallDir

@@ -25,7 +25,7 @@ namespace RealtimeLogging
         private List<LogMessage> pendingMessages = new List<LogMessage>();
         private AutoResetEvent messageEvent = new AutoResetEvent(false);
         private EventHandler statusChanged;
-        private LogMessageEventHandler messageReceived;
+        private LogMessageHandler messageReceived;
 
         public RealtimeLogChannel(SecureFTPConnection connection)
         {
@@ -101,35 +101,35 @@ namespace RealtimeLogging
         /// <summary>
         /// The first receiver starts the channel; later ones only add to the count.
         /// </summary>
-        public void AddMessageReceived(LogMessageEventHandler handler)
+        public void AddMessageReceived(LogMessageHandler handler)
         {
             receiverCount++;
-            messageReceived = (LogMessageEventHandler)Delegate.Combine(messageReceived, handler);
+            messageReceived = (LogMessageHandler)Delegate.Combine(messageReceived, handler);
             SetActive(true);
         }
 
-        public void RemoveMessageReceived(LogMessageEventHandler handler)
+        public void RemoveMessageReceived(LogMessageHandler handler)
         {
             receiverCount--;
             // The channel stops when the last receiver leaves; the handler is removed after, so a
             // closing message can still reach it.
             SetActive(receiverCount > 0);
-            messageReceived = (LogMessageEventHandler)Delegate.Remove(messageReceived, handler);
+            messageReceived = (LogMessageHandler)Delegate.Remove(messageReceived, handler);
         }
 
-        private void AddMessageReceivedSynchronized(LogMessageEventHandler handler)
+        private void AddMessageReceivedSynchronized(LogMessageHandler handler)
         {
             lock (this)
             {
-                messageReceived = (LogMessageEventHandler)Delegate.Combine(messageReceived, handler);
+                messageReceived = (LogMessageHandler)Delegate.Combine(messageReceived, handler);
             }
         }
 
-        private void RemoveMessageReceivedSynchronized(LogMessageEventHandler handler)
+        private void RemoveMessageReceivedSynchronized(LogMessageHandler handler)
         {
             lock (this)
             {
-                messageReceived = (LogMessageEventHandler)Delegate.Remove(messageReceived, handler);
+                messageReceived = (LogMessageHandler)Delegate.Remove(messageReceived, handler);
             }
         }
 

@@ -31,7 +31,7 @@ namespace App.Logging
             this.softLimit = softLimit;
             this.hardLimit = hardLimit;
             this.filter = filter;
-            (this).Threshold = Level.Debug;
+            (this).Threshold = log4net.Core.Level.Debug;
         }
 
         protected override void Append(LoggingEvent[] loggingEvents)
@@ -96,6 +96,9 @@ namespace App.Logging
                     eventQueue.Dequeue();
                 }
             }
+            // The thread's properties (its log tag) are taken now, before another thread reads the
+            // event.
+            loggingEvent.Fix = FixFlags.Properties;
             eventQueue.Enqueue(loggingEvent);
             return true;
         }

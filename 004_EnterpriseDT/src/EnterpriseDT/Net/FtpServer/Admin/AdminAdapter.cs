@@ -29,7 +29,7 @@ namespace EnterpriseDT.Net.FtpServer.Admin
         private DateTime lastFilesLoadTime = DateTime.MinValue;
         private Dictionary<string, LogFile> logFiles = new Dictionary<string, LogFile>();
         private List<string> nonExportedTables = new List<string>();
-        private KeyPairLoader keyPairLoader = new KeyPairLoader();
+        private EnterpriseDT.Net.Ssh.Tallelio.PKI.KeyPairLoader keyPairLoader = new EnterpriseDT.Net.Ssh.Tallelio.PKI.KeyPairLoader();
         private Dictionary<string, string> categoryMap = new Dictionary<string, string>();
         /// <summary>
         /// Maximum number of event messages to buffer when streaming Realtime.log
@@ -145,8 +145,8 @@ namespace EnterpriseDT.Net.FtpServer.Admin
                 return true;
             }
 
-            Config.ConfigDataSet _config = ((SessionContracts.ISessionContext)session).Site.Server.GetConfig();
-            List<string> _children = Directories2.VirtualFile.StringToStringList(path);
+            Config.ConfigDataSet _config = ((SessionContracts.ISessionContext)session).Site.Server.GetConfigSet();
+            List<string> _children = Directories2.VirtualFile.ExplodePath(path);
             if (_children.Count == 2 && _children[0] == CONFIG_DIRECTORY && _config.Tables.Contains(_children[1]))
             {
                 return true;
@@ -183,7 +183,7 @@ namespace EnterpriseDT.Net.FtpServer.Admin
 
             if (path == UserListPath)
             {
-                EnterpriseDT.Util.License.Edition _edition = ((SessionContracts.ISessionContext)session).Site.Server.GetConfig().ConfigEdition;
+                EnterpriseDT.Util.License.Edition _edition = ((SessionContracts.ISessionContext)session).Site.Server.GetConfigSet().ConfigEdition;
                 if (_edition < EnterpriseDT.Util.License.Edition.Professional)
                 {
                     throw new FileSystem.VirtualFilePermissionException(
@@ -194,13 +194,13 @@ namespace EnterpriseDT.Net.FtpServer.Admin
 
                 return GetStream(GetUserList(session, true));
             }
-            List<string> _children = Directories2.VirtualFile.StringToStringList(path);
+            List<string> _children = Directories2.VirtualFile.ExplodePath(path);
             if (_children[0] == CONFIG_DIRECTORY)
             {
                 if (_children[1] == CONFIG_FILE)
                 {
                     byte[] _buffer = new byte[0];
-                    _buffer = ((SessionContracts.ISessionContext)session).Site.Server.ConfigStore.GetConfigDataSet();
+                    _buffer = ((SessionContracts.ISessionContext)session).Site.Server.ConfigStore.GetConfigFile();
                     return new MemoryStream(_buffer);
                 }
 
@@ -222,16 +222,6 @@ namespace EnterpriseDT.Net.FtpServer.Admin
                 eventQueue, signal, 900, MAX_EVENT_BUFFER_SIZE,  
                 delegate(log4net.Core.LoggingEvent a)
                 {
-                    TaggedLogging.TaggedMessage _message = a.MessageObject as TaggedLogging.TaggedMessage;
-                    if (_message != null)
-                    {
-                        SiteLogContext _context = _message.GetLogTag() as SiteLogContext;
-                        if (_context != null && _context.Site.IsMailSite())
-                        {
-                            return false;
-                        }
-                    }
-
                     if (a.LoggerName == "ConfigLog" || a.LoggerName == "Audit")
                     {
                         return false;
@@ -284,9 +274,9 @@ namespace EnterpriseDT.Net.FtpServer.Admin
                             _categoryName = "None";
                         }
 
-                        string _str = string.Format("{0:yyyy-MM-dd HH:mm:ss,fff} {1} {2}.{3} {4}\r\n",
+                        string _str = string.Format("{0:yyyy-MM-dd HH:mm:ss,fff} {1} {2}.{3} [{4}] {5}\r\n",
                             _event.TimeStamp, _event.Level, _categoryName, 
-                            _event.LoggerName, _event.RenderedMessage);
+                            _event.LoggerName, _event.Properties["tag"], _event.RenderedMessage);
                         buffer = System.Text.Encoding.UTF8.GetBytes(_str);
                         PutBuffer(ref buffer, ref bufferOffset, requestBuffer, ref requestOffset, ref requestCount, ref _totalRead);
                     }
@@ -341,7 +331,7 @@ namespace EnterpriseDT.Net.FtpServer.Admin
                 throw new FileSystem.InvalidVirtualPathException("Extension plug-ins may only be loaded from /{0}", EXTENSIONS_DIRECTORY);
             }
 
-            EnterpriseDT.Net.FtpServer.Config.ConfigDataSet _config = ((SessionContracts.ISessionContext)session).Site.Server.GetConfig();
+            EnterpriseDT.Net.FtpServer.Config.ConfigDataSet _config = ((SessionContracts.ISessionContext)session).Site.Server.GetConfigSet();
             string _fileName = PathUtil.GetFileName(path);
             return _config.PlugIn.FindByPlugInID(new Guid(_fileName));
         }
@@ -450,11 +440,11 @@ namespace EnterpriseDT.Net.FtpServer.Admin
             }
             else if (path == CONFIG_DIRECTORY)
             {
-                int _length = ((SessionContracts.ISessionContext)session).Site.Server.ConfigStore.GetConfigDataSet().Length;
+                int _length = ((SessionContracts.ISessionContext)session).Site.Server.ConfigStore.GetConfigFile().Length;
                 _files.Add(new FileSystem.VirtualFileInfo(CONFIG_FILE, _length,
                     DateTime.Now, DateTime.Now, null));
 
-                EnterpriseDT.Net.FtpServer.Config.ConfigDataSet _config = ((SessionContracts.ISessionContext)session).Site.Server.GetConfig();
+                EnterpriseDT.Net.FtpServer.Config.ConfigDataSet _config = ((SessionContracts.ISessionContext)session).Site.Server.GetConfigSet();
                 foreach (DataTable _table in _config.Tables)
                 {
                     if (!nonExportedTables.Contains(_table.TableName))
@@ -465,10 +455,10 @@ namespace EnterpriseDT.Net.FtpServer.Admin
             }
             else if (path.StartsWith(CONFIG_DIRECTORY + "/"))
             {
-                List<string> _children = Directories2.VirtualFile.StringToStringList(path);
+                List<string> _children = Directories2.VirtualFile.ExplodePath(path);
                 if (_children.Count == 2)
                 {
-                    EnterpriseDT.Net.FtpServer.Config.ConfigDataSet _config = ((SessionContracts.ISessionContext)session).Site.Server.GetConfig();
+                    EnterpriseDT.Net.FtpServer.Config.ConfigDataSet _config = ((SessionContracts.ISessionContext)session).Site.Server.GetConfigSet();
                     string _childName = _children[1];
                     if (_config.Tables.Contains(_childName))
                     {
@@ -532,10 +522,10 @@ namespace EnterpriseDT.Net.FtpServer.Admin
             }
             else if (PathUtil.GetFolderPath(path) == EXTENSIONS_DIRECTORY)
             {
-                Config.ConfigDataSet _config = ((SessionContracts.ISessionContext)session).Site.Server.GetConfig();
+                Config.ConfigDataSet _config = ((SessionContracts.ISessionContext)session).Site.Server.GetConfigSet();
                 foreach (EnterpriseDT.Net.FtpServer.Config.ConfigDataSet.PlugInRow _row in _config.PlugIn)
                 {
-                    if (!_row.IsAssemblyPathNull() && PathUtil.GetExtension(_row.ConfigurationPath) == ".jss")
+                    if (!_row.IsConfigurationPathNull() && PathUtil.GetExtension(_row.ConfigurationPath) == ".jss")
                     {
                         try
                         {
@@ -607,12 +597,12 @@ namespace EnterpriseDT.Net.FtpServer.Admin
                 }
             }
 
-            List<string> _children = Directories2.VirtualFile.StringToStringList(path);
+            List<string> _children = Directories2.VirtualFile.ExplodePath(path);
             if (_children[0] == CONFIG_DIRECTORY)
             {
                 if (_children[1] == CONFIG_FILE)
                 {
-                    return ((SessionContracts.ISessionContext)session).Site.Server.ConfigStore.GetConfigDataSet().Length;
+                    return ((SessionContracts.ISessionContext)session).Site.Server.ConfigStore.GetConfigFile().Length;
                 }
 
                 DataRow _row = GetRow(session, _children);
@@ -683,7 +673,7 @@ namespace EnterpriseDT.Net.FtpServer.Admin
             throw new FileSystem.VirtualFilePermissionException("Cannot copy file");
         }
 
-        public override FileSystem.ISizeWatcher GetSizeWatcher(EnterpriseDT.Net.FtpServer.Core.ISession session,
+        public override FileSizeWatching.ISizeWatcher GetSizeWatcher(EnterpriseDT.Net.FtpServer.Core.ISession session,
             EnterpriseDT.Net.FtpServer.FileSystem.IFileSystemNode node, string path)
         {
             return null;
@@ -739,13 +729,13 @@ namespace EnterpriseDT.Net.FtpServer.Admin
 
         private DataRow GetRow(EnterpriseDT.Net.FtpServer.Core.ISession session, string path)
         {
-            List<string> _children = Directories2.VirtualFile.StringToStringList(path);
+            List<string> _children = Directories2.VirtualFile.ExplodePath(path);
             return GetRow(session, _children);
         }
 
         private DataRow GetRow(EnterpriseDT.Net.FtpServer.Core.ISession session, List<string> children)
         {
-            EnterpriseDT.Net.FtpServer.Config.ConfigDataSet _config = ((SessionContracts.ISessionContext)session).Site.Server.GetConfig();
+            EnterpriseDT.Net.FtpServer.Config.ConfigDataSet _config = ((SessionContracts.ISessionContext)session).Site.Server.GetConfigSet();
             if (children.Count == 3 && children[0] == CONFIG_DIRECTORY && _config.Tables.Contains(children[1]))
             {
                 string _tableName = children[1];
@@ -844,7 +834,7 @@ namespace EnterpriseDT.Net.FtpServer.Admin
             _doc.AppendChild(_usersNode);
 
             EnterpriseDT.Net.FtpServer.Core.Server _server = ((SessionContracts.ISessionContext)session).Site.Server;
-            foreach (UserAccount _user in _server.UserManager.GetUsers())
+            foreach (Users2.FtpUser _user in _server.UserManager.GetUsers())
             {
                 System.Xml.XmlElement _userNode = _doc.CreateElement("User");
                 _userNode.SetAttribute("UserName", _user.UserName);
@@ -854,14 +844,14 @@ namespace EnterpriseDT.Net.FtpServer.Admin
                     _userNode.SetAttribute("ExpiryDate", _user.ExpiryDate.ToString());
                 }
 
-                _userNode.SetAttribute("AuthenticationMethod", _user.AuthenticationMethod);
+                _userNode.SetAttribute("AuthenticationMethod", _user.GetPlatform().ToString());
                 if (_user.FullName != null)
                 {
                     _userNode.SetAttribute("FullName", _user.FullName);
                 }
                 _userNode.SetAttribute("ID", _user.UserID.ToString());
 
-                if (!_user.IsUNIXUser())
+                if (!_user.IsWindowsUser())
                 {
                     string _hash = _user.PasswordHash;
                     if (_hash != null)
@@ -872,7 +862,7 @@ namespace EnterpriseDT.Net.FtpServer.Admin
                         _passwordNode.InnerText = _hash;
                     }
 
-                    string _password = _user.GetPassword(session.Password);
+                    string _password = _user.UserRow.Password;
                     if (includePasswords && _password != null)
                     {
                         System.Xml.XmlElement _passwordNode = _doc.CreateElement("Password");
@@ -882,11 +872,11 @@ namespace EnterpriseDT.Net.FtpServer.Admin
                     }
                 }
 
-                if (_user.HasSSHPublicKeyDSA())
+                if (_user.GetPublicKeys(EnterpriseDT.Net.Ssh.Tallelio.SSHC.PublicKeyAlgorithm.DSA).Length > 0)
                 {
                     System.Xml.XmlElement _publicKeysNode = _doc.CreateElement("PublicKey");
                     _userNode.AppendChild(_publicKeysNode);
-                    foreach (PublicKeys.DsaKey _key in _user.SSHPublicKeyDSA)
+                    foreach (PublicKeys.DsaKey _key in _user.GetPublicKeys(EnterpriseDT.Net.Ssh.Tallelio.SSHC.PublicKeyAlgorithm.DSA))
                     {
                         System.Xml.XmlElement _publicKeyNode = _doc.CreateElement("PublicKey");
                         _publicKeysNode.AppendChild(_publicKeyNode);
@@ -895,11 +885,11 @@ namespace EnterpriseDT.Net.FtpServer.Admin
                     }
                 }
 
-                if (_user.HasSSHPublicKeyRSA())
+                if (_user.GetPublicKeys(EnterpriseDT.Net.Ssh.Tallelio.SSHC.PublicKeyAlgorithm.RSA).Length > 0)
                 {
                     System.Xml.XmlElement _publicKeysNode = _doc.CreateElement("PublicKey");
                     _userNode.AppendChild(_publicKeysNode);
-                    foreach (RsaKeys.RsaKey _key in _user.SSHPublicKeyRSA)
+                    foreach (RsaKeys.RsaKey _key in _user.GetPublicKeys(EnterpriseDT.Net.Ssh.Tallelio.SSHC.PublicKeyAlgorithm.RSA))
                     {
                         System.Xml.XmlElement _publicKeyNode = _doc.CreateElement("PublicKey");
                         _publicKeysNode.AppendChild(_publicKeyNode);
@@ -908,12 +898,12 @@ namespace EnterpriseDT.Net.FtpServer.Admin
                     }
                 }
 
-                foreach (EnterpriseDT.Net.FtpServer.Core.Site _site in _server.Sites)
+                foreach (EnterpriseDT.Net.FtpServer.Core.Site _site in _server.GetSites())
                 {
-                    if (_user.HasSiteHome(_site))
+                    if (_user.GetHomeNodeID(_site) != Guid.Empty)
                     {
-                        MountPoints.MountPoint _node =
-                            _user.GetSiteHome((SessionContracts.ISessionContext)session, _site);
+                        FileSystem.FileSystemNode _node =
+                            _site.FileSystem.GetNode(session, _user.GetHomeNodeID(_site));
                         System.Xml.XmlElement _siteHomeNode = _doc.CreateElement("SiteHome");
                         _userNode.AppendChild(_siteHomeNode); 
                         _siteHomeNode.SetAttribute("Site", _site.Name);

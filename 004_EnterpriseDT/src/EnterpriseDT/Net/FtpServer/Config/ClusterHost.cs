@@ -129,6 +129,14 @@ namespace EnterpriseDT.Net.FtpServer.Config
         }
 
         /// <summary>
+        /// The bytes of the configuration's database file (as the admin folder serves it).
+        /// </summary>
+        internal byte[] GetConfigFile()
+        {
+            return File.ReadAllBytes(configPath);
+        }
+
+        /// <summary>
         /// Time of the last load or save of the configuration.
         /// </summary>
         internal DateTime GetLastModifiedTime()

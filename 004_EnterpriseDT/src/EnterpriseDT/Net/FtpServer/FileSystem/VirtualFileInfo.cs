@@ -45,6 +45,14 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
 		public VirtualFileInfo()
 		{
 		}
+
+		/// <summary>
+		/// Creates a <see cref="VirtualFileInfo"/> object for a folder of the given name, created
+		/// and modified now.
+		/// </summary>
+		public VirtualFileInfo(string name) : this(name, true, 0, DateTime.Now, DateTime.Now, null)
+		{
+		}
 		
 		/// <summary>
 		/// Creates a <see cref="VirtualFileInfo"/> object from the
