@@ -10,6 +10,7 @@ CREATE TABLE [Group] (
   [ModifiedTime] DATETIME,
   [System] BOOLEAN NOT NULL DEFAULT 0,
   [Description] TEXT,
+  [LastChangeID] GUID,
   PRIMARY KEY ([GroupID])
 );
 
@@ -25,6 +26,7 @@ CREATE TABLE [Membership] (
 CREATE TABLE [Language] (
   [LanguageID] TEXT NOT NULL,
   [Name] TEXT,
+  [LastChangeID] GUID,
   PRIMARY KEY ([LanguageID])
 );
 
@@ -32,18 +34,21 @@ CREATE TABLE [LanguageMessage] (
   [MessageID] TEXT NOT NULL,
   [LanguageID] TEXT NOT NULL,
   [Text] TEXT,
+  [LastChangeID] GUID,
   PRIMARY KEY ([MessageID], [LanguageID])
 );
 
 CREATE TABLE [Message] (
   [MessageID] TEXT NOT NULL,
   [Description] TEXT,
+  [LastChangeID] GUID,
   PRIMARY KEY ([MessageID])
 );
 
 CREATE TABLE [PlugInType] (
   [PlugInTypeID] TEXT NOT NULL,
   [Name] TEXT,
+  [LastChangeID] GUID,
   PRIMARY KEY ([PlugInTypeID])
 );
 
@@ -57,6 +62,7 @@ CREATE TABLE [PlugIn] (
   [System] BOOLEAN NOT NULL DEFAULT 0,
   [CreatedTime] DATETIME,
   [ModifiedTime] DATETIME,
+  [LastChangeID] GUID,
   PRIMARY KEY ([PlugInID])
 );
 
@@ -94,6 +100,7 @@ CREATE TABLE [User] (
   [Permissions] TEXT,
   [CreatedTime] DATETIME,
   [ModifiedTime] DATETIME,
+  [LastChangeID] GUID,
   PRIMARY KEY ([UserID])
 );
 
@@ -103,6 +110,7 @@ CREATE TABLE [NodeType] (
   [Name] TEXT,
   [Description] TEXT,
   [CanHaveChildren] BOOLEAN NOT NULL DEFAULT 1,
+  [LastChangeID] GUID,
   PRIMARY KEY ([NodeTypeID])
 );
 
@@ -112,6 +120,7 @@ CREATE TABLE [AuthenticationType] (
   [CreatedTime] DATETIME,
   [ModifiedTime] DATETIME,
   [IsDefault] BOOLEAN,
+  [LastChangeID] GUID,
   PRIMARY KEY ([AuthenticationTypeID])
 );
 
@@ -121,6 +130,7 @@ CREATE TABLE [AuthorizationType] (
   [CreatedTime] DATETIME NOT NULL,
   [ModifiedTime] DATETIME NOT NULL,
   [IsDefault] BOOLEAN,
+  [LastChangeID] GUID,
   PRIMARY KEY ([AuthorizationTypeID])
 );
 
@@ -132,6 +142,14 @@ CREATE TABLE [ChangeSet] (
   PRIMARY KEY ([ChangeSetID])
 );
 
+-- The keys (values joined by "|") of the rows that a change-set deleted.
+CREATE TABLE [ChangeSetDeletion] (
+  [ChangeSetID] GUID NOT NULL,
+  [TableName] TEXT NOT NULL,
+  [RowKey] TEXT NOT NULL,
+  PRIMARY KEY ([ChangeSetID], [TableName], [RowKey])
+);
+
 CREATE TABLE [Server] (
   [ServerID] GUID NOT NULL,
   [Name] TEXT,
@@ -140,6 +158,14 @@ CREATE TABLE [Server] (
   [ModifiedTime] DATETIME,
   [ActivationKey] TEXT,
   [LogLevel] TEXT,
+  [IPAddresses] TEXT,
+  [LatestMachineID] TEXT,
+  [ConnectionInfo] TEXT,
+  [SyncEnabled] BOOLEAN NOT NULL DEFAULT 0,
+  [SyncPeriod] INTEGER NOT NULL DEFAULT 60000,
+  [IsPrimary] BOOLEAN NOT NULL DEFAULT 1,
+  [SyncChangeSetID] GUID,
+  [LastChangeID] GUID,
   PRIMARY KEY ([ServerID])
 );
 
@@ -150,6 +176,9 @@ CREATE TABLE [ServerSite] (
   [ModifiedTime] DATETIME NOT NULL,
   [FTPInterfaces] TEXT,
   [SFTPInterfaces] TEXT,
+  [HTTPInterfaces] TEXT,
+  [Enabled] BOOLEAN NOT NULL DEFAULT 1,
+  [LastChangeID] GUID,
   PRIMARY KEY ([ServerID], [SiteID])
 );
 
@@ -168,6 +197,7 @@ CREATE TABLE [ListingFormat] (
   [ListingFormatID] TEXT NOT NULL,
   [Name] TEXT,
   [IsDefault] BOOLEAN NOT NULL DEFAULT 0,
+  [LastChangeID] GUID,
   PRIMARY KEY ([ListingFormatID])
 );
 
@@ -184,6 +214,7 @@ CREATE TABLE [Node] (
   [System] BOOLEAN NOT NULL DEFAULT 0,
   [CreatedTime] DATETIME,
   [ModifiedTime] DATETIME,
+  [LastChangeID] GUID,
   PRIMARY KEY ([NodeID])
 );
 
@@ -192,18 +223,21 @@ CREATE TABLE [Version] (
   [Middle] INTEGER NOT NULL,
   [Minor] INTEGER NOT NULL,
   [Edition] INTEGER NOT NULL DEFAULT 0,
+  [LastChangeID] GUID,
   PRIMARY KEY ([Major], [Middle], [Minor])
 );
 
 CREATE TABLE [GroupPlugInPermission] (
   [GroupID] GUID NOT NULL,
   [PlugInID] GUID NOT NULL,
+  [LastChangeID] GUID,
   PRIMARY KEY ([GroupID], [PlugInID])
 );
 
 CREATE TABLE [UserPlugInPermission] (
   [UserID] GUID NOT NULL,
   [PlugInID] GUID NOT NULL,
+  [LastChangeID] GUID,
   PRIMARY KEY ([UserID], [PlugInID])
 );
 
@@ -272,6 +306,7 @@ CREATE TABLE [Site] (
   [ArchiveNavSuffix] TEXT,
   [SSHTerminalEnabled] BOOLEAN NOT NULL DEFAULT 1,
   [SSHForwardingEnabled] BOOLEAN NOT NULL DEFAULT 1,
+  [LastChangeID] GUID,
   PRIMARY KEY ([SiteID])
 );
 
@@ -280,6 +315,7 @@ CREATE TABLE [Global] (
   [StorePasswords] BOOLEAN NOT NULL,
   [ApplyPasswordPolicy] BOOLEAN NOT NULL,
   [AllowChangePassword] BOOLEAN NOT NULL,
+  [LastChangeID] GUID,
   PRIMARY KEY ([GlobalID])
 );
 
@@ -289,6 +325,7 @@ CREATE TABLE [IPFilter] (
   [IsDenyBeforeAllow] BOOLEAN NOT NULL,
   [CreatedTime] DATETIME NOT NULL,
   [ModifiedTime] DATETIME,
+  [LastChangeID] GUID,
   PRIMARY KEY ([IPFilterID])
 );
 
@@ -299,6 +336,7 @@ CREATE TABLE [IPFilterRule] (
   [IsDeny] BOOLEAN NOT NULL,
   [CreatedTime] DATETIME NOT NULL,
   [ModifiedTime] DATETIME,
+  [LastChangeID] GUID,
   PRIMARY KEY ([IPFilterRuleID])
 );
 
@@ -320,6 +358,7 @@ CREATE TABLE [WebApp] (
   [Name] TEXT NOT NULL,
   [PlugInID] GUID NOT NULL,
   [NodeID] GUID,
+  [LastChangeID] GUID,
   PRIMARY KEY ([WebAppID])
 );
 
@@ -329,6 +368,7 @@ CREATE TABLE [SiteWebApp] (
   [Path] TEXT NOT NULL,
   [Enabled] BOOLEAN NOT NULL,
   [Precedence] INTEGER NOT NULL,
+  [LastChangeID] GUID,
   PRIMARY KEY ([SiteID], [WebAppID])
 );
 
@@ -336,6 +376,7 @@ CREATE TABLE [MimeType] (
   [SiteID] GUID NOT NULL,
   [Extension] TEXT NOT NULL,
   [MimeType] TEXT NOT NULL,
+  [LastChangeID] GUID,
   PRIMARY KEY ([SiteID], [Extension])
 );
 
@@ -343,5 +384,6 @@ CREATE TABLE [HttpHeader] (
   [SiteID] GUID NOT NULL,
   [FieldName] TEXT NOT NULL,
   [FieldValue] TEXT NOT NULL,
+  [LastChangeID] GUID,
   PRIMARY KEY ([SiteID], [FieldName])
 );

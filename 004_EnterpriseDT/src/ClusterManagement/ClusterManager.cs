@@ -9,7 +9,6 @@ using EnterpriseDT.Util.License;
 using EnterpriseDT.Util.Debug;
 using App.Cluster;
 using ClusterServices;
-using aZkMGUDkqeDsn04OFbS;
 
 namespace ClusterManagement
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Net;
 using System.Threading;
 
+using EnterpriseDT.Net.FtpServer;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.Config;
 using EnterpriseDT.Net.FtpServer.Cluster;
@@ -14,9 +15,6 @@ using EnterpriseDT.Util.License;
 using ClusterManagement;
 using RemoteAdmin;
 using Encryption;
-using aZkMGUDkqeDsn04OFbS;
-using DeVgWFDNJqs2U91AON4;
-using pF5x5cN1nTNHJYjWjlh;
 
 namespace ClusterRegistration
 {
@@ -75,7 +73,7 @@ namespace ClusterRegistration
 			// A separate clone is used for restart polling because the main remote connection is
 			// closed once the config is pushed.
 			this.checkConnectionToRemoteServer = (SecureFTPConnection) localServer.Clone();
-			checkConnectionToRemoteServer.ServerAddress = localServer.ServerAddress;
+			checkConnectionToRemoteServer.ServerAddress = remoteServer.ServerAddress;
 
 			// Only builds the iterator; nothing in GetSteps runs until the first NextStatus call.
 			this.steps = GetSteps(configStore).GetEnumerator();
@@ -114,7 +112,7 @@ namespace ClusterRegistration
 
 			yield return "Querying remote server";
 
-			Version t = remoteClient.GetVersionNumber();
+			Version t = new Version(remoteClient.GetVersionNumber());
 			Installer.CheckCompatibleVersions(t);
 
 			// ---- Work out local/remote IP addresses ----
@@ -147,7 +145,8 @@ namespace ClusterRegistration
 				remoteMachineRow.ActivationKey : null;
 
 			// A corporate licence on this machine overrides whatever key the remote server had.
-			if(localConfig.MachineServerRow.GetLicense().LicenseType == LicenseType.Corporate)
+			ActivationKeys.ActivationKeyReader license = localConfig.MachineServerRow.CreateLicenseValidator(null);
+			if(license != null && license.IsDecrypted() && license.LicenseKind() == LicenseType.Corporate)
 			{
 				activationKey = localConfig.MachineServerRow.ActivationKey;
 
@@ -279,7 +278,7 @@ namespace ClusterRegistration
 				// A null parse result or an exception leaves secondaryAllowed false, so an allow
 				// rule is added rather than skipped.
 				secondaryAllowed = remoteIPAddress != null && localSite.IPFilter.GetFilterAction(
-					remoteIPAddress) != IPFilterAction.Deny;
+					remoteIPAddress, null) != IPFilterAction.Deny;
 			}
 			catch (Exception ex)
 			{
@@ -313,7 +312,7 @@ namespace ClusterRegistration
 			{
 				IPAddress localIPAddress = IPFilter.ParseIPAddress(localAddress);
 				primaryAllowed = localIPAddress != null && localSite.IPFilter.GetFilterAction(
-					localIPAddress) != IPFilterAction.Deny;
+					localIPAddress, null) != IPFilterAction.Deny;
 			}
 			catch (Exception ex)
 			{
@@ -402,7 +401,7 @@ namespace ClusterRegistration
 
 			if (reconnected)
 			{
-				machineStatus.GetNode(newServerRow).SetRestartTime(DateTime.Now);
+				machineStatus.GetNode(newServerRow).SetLastSyncTime(DateTime.Now);
 				yield return "Remote server restarted successfully.";
 			}
 			else

@@ -23,7 +23,7 @@ namespace ConfigDataSetMerging
             merger["User", RowState.Added | RowState.Modified | RowState.Unchanged, RowState.Modified] = new DataSetMergeAction(ConfigDataSetMerger.MergeUserRow);
             // Change-set rows the primary lacks are skipped so they never reach the Disallow rules
             // below.
-            merger["ChangeSetRow", RowState.Missing, RowState.Added | RowState.Modified | RowState.Unchanged] = new DataSetMergeAction(ConfigDataSetMerger.IgnoreChangeSetRow);
+            merger["ChangeSet", RowState.Missing, RowState.Added | RowState.Modified | RowState.Unchanged] = new DataSetMergeAction(ConfigDataSetMerger.IgnoreChangeSetRow);
             // These catch-all rules make any secondary edit, addition or deletion not handled
             // above abort the merge with an exception.
             merger[RowState.Any, RowState.Modified] = new DataSetMergeAction(ConfigDataSetMerger.DisallowModification);

@@ -47,6 +47,12 @@ namespace RemoteAdmin
             }
 
             //-----------------------------------------------------
+            public int GetSessionId()
+            {
+                throw new NotSupportedException();
+            }
+
+            //-----------------------------------------------------
             public SessionToken SessionToken
             {
                 get { throw new NotSupportedException(); }
@@ -279,6 +285,22 @@ namespace RemoteAdmin
 		EventHandler       configReloaded;
 		EventHandler       serverInfoUpdated;
 		ConfigSaveErrorEventHandler    configSaveError;
+
+		//-----------------------------------------------------
+		// A proxy for the "Admin API" plug-in of the server that
+		// the connection reaches; nothing is sent until the
+		// first call.
+		//-----------------------------------------------------
+		public RemoteAdminProxy(SecureFTPConnection ftp)
+			: base(ftp, typeof(RemoteAccess))
+		{
+			log = Logger.GetLogger("RemoteAdminProxy");
+			logTag = ftp.LogTag;
+			session = new ProxySession(this);
+			lastContactTimes = new System.Collections.Generic.Dictionary<Guid, DateTime>();
+			configSaveEnabled = true;
+			sourceCodeManager = new SourceCodeManager(this);
+		}
 
 		//----------------------------------------------------------
 		#region Event handlers
@@ -1121,6 +1143,78 @@ namespace RemoteAdmin
 		public SiteStatus[] GetSiteStatuses()
 		{
 			return (SiteStatus[])InvokeMethod(false, "Admin API", "GetSiteStatuses");
+		}
+
+		//-----------------------------------------------------
+		public ConfigDataSet GetConfigDataSet()
+		{
+			return (ConfigDataSet)InvokeMethod(true, "Admin API", "GetConfigDataSet");
+		}
+
+		//-----------------------------------------------------
+		public void SaveConfigDataSet(ConfigDataSet ds1)
+		{
+			InvokeMethod(false, "Admin API", "SaveConfigDataSet", ds1);
+		}
+
+		//-----------------------------------------------------
+		public SessionInfo[] GetAllActiveSessions()
+		{
+			return (SessionInfo[])InvokeMethod(false, "Admin API", "GetAllActiveSessions");
+		}
+
+		//-----------------------------------------------------
+		public SessionInfo[] GetActiveSessions(Guid siteID)
+		{
+			return (SessionInfo[])InvokeMethod(true, "Admin API", "GetActiveSessions", siteID);
+		}
+
+		//-----------------------------------------------------
+		public WindowsUserInfo[] GetDomainUsers(string domain, string filter, int maxEntries)
+		{
+			return (WindowsUserInfo[])InvokeMethod(true, "Admin API", "GetDomainUsers", domain, filter, maxEntries);
+		}
+
+		//-----------------------------------------------------
+		public string[] GetServerInterfaces()
+		{
+			return (string[])InvokeMethod(true, "Admin API", "GetServerInterfaces");
+		}
+
+		//-----------------------------------------------------
+		public bool AreSitesRunning()
+		{
+			return (bool)InvokeMethod(false, "Admin API", "AreSitesRunning");
+		}
+
+		//-----------------------------------------------------
+		public byte[] ImportSSHKeyPair(Guid siteID, EnterpriseDT.Net.Ssh.SSHPublicKeyAlgorithm type, byte[] privateKey, string password)
+		{
+			return (byte[])InvokeMethod(false, "Admin API", "ImportSSHKeyPair", siteID, type, privateKey, password);
+		}
+
+		//-----------------------------------------------------
+		public byte[] GenerateSSHKeyPairRSA(Guid siteID, int keySize)
+		{
+			return (byte[])InvokeMethod(false, "Admin API", "GenerateSSHKeyPairRSA", siteID, keySize);
+		}
+
+		//-----------------------------------------------------
+		public byte[] GenerateSSHKeyPairDSA(Guid siteID)
+		{
+			return (byte[])InvokeMethod(false, "Admin API", "GenerateSSHKeyPairDSA", siteID);
+		}
+
+		//-----------------------------------------------------
+		public byte[] GenerateSSLCertificate(Guid siteID, CertificateInfo info)
+		{
+			return (byte[])InvokeMethod(false, "Admin API", "GenerateSSLCertificate", siteID, info);
+		}
+
+		//-----------------------------------------------------
+		public void ImportSSLCertificate(Guid siteID, byte[] bytes)
+		{
+			InvokeMethod(false, "Admin API", "ImportSSLCertificate", siteID, bytes);
 		}
 
 		//-----------------------------------------------------

@@ -21,6 +21,18 @@ namespace Scheduling2
             get { return alive; }
         }
 
+        /// <summary>
+        /// Whether the thread has started and not yet ended (it ends soon after Stop).
+        /// </summary>
+        internal bool IsThreadRunning
+        {
+            get
+            {
+                Thread started = thread;
+                return started != null && started.IsAlive;
+            }
+        }
+
         protected void Start(ThreadStart start)
         {
             alive = true;

@@ -175,6 +175,22 @@ namespace Scheduling2
 		}
 
     /// <summary>
+    /// Whether the queue runs: started and not stopped.
+    /// </summary>
+    internal bool HasPending()
+    {
+      return IsAlive;
+    }
+
+    /// <summary>
+    /// Whether the queue's thread is still active (it ends soon after Stop; Join waits for it).
+    /// </summary>
+    internal bool HasActive()
+    {
+      return IsThreadRunning;
+    }
+
+    /// <summary>
     /// Refresh member that provides a mechanism to refresh the event thread.
     /// </summary>
     private bool refresh;

@@ -7,7 +7,6 @@ using EnterpriseDT.Net.FtpServer.Cluster;
 using EnterpriseDT.Net.FtpServer.Config;
 using EnterpriseDT.Net.FtpServer.Utility;
 using EnterpriseDT.Util.Debug;
-using aZkMGUDkqeDsn04OFbS;
 using App.Cluster.Logging;
 using ClusterServices;
 using ConfigDataSetMerging;

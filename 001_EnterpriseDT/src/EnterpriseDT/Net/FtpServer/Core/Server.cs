@@ -297,6 +297,8 @@ namespace EnterpriseDT.Net.FtpServer.Core
 
                 WriteEventEntry( "Started sites: " + ListJoiner.JoinItems( sites, ", " ), EventLogEntryType.Information );
 
+                configStore.StartCluster( triggerManager );
+
                 // Started last; if any step above throws, the timeout manager is never started.
                 timeoutManager.Start();
                 log.Info( "Server running: {0} - {1}", serverRow.Name, ListJoiner.JoinItems( sites, ", " ) );
@@ -351,6 +353,8 @@ namespace EnterpriseDT.Net.FtpServer.Core
                 site.CloseAll();             
                 site.Stop();
             }
+
+            configStore.StopCluster();
 
             // generate all server-stop events
             if ( triggerManager != null )

@@ -62,6 +62,21 @@ namespace EnterpriseDT.Net.FtpServer.Utility
 		}
 
 		/// <summary>
+		/// Returns true if the host name or IP address is one of the given addresses of this
+		/// machine
+		/// </summary>
+		/// <param name="address">host name or IP address to inspect</param>
+		/// <param name="machineAddresses">the machine's addresses</param>
+		/// <returns>whether address is local</returns>
+		public static bool IsAddressLocal(string address, IPAddress[] machineAddresses)
+		{
+			foreach (IPAddress remoteAddr in Dns.GetHostAddresses(address))
+				if (IsAddressLocal(remoteAddr, machineAddresses))
+					return true ;
+			return false ;
+		}
+
+		/// <summary>
 		/// Gets a collection of IP addresses that represent the local host
 		/// </summary>
 		public static IPAddress[] GetLocalAddresses()

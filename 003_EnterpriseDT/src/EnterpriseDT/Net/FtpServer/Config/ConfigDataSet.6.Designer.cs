@@ -6446,6 +6446,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
             this.relationSite_DefaultHomeDir = new global::System.Data.DataRelation("Site_DefaultHomeDir", new global::System.Data.DataColumn[] {this.tableNode.NodeIDColumn}, new global::System.Data.DataColumn[] {this.tableSite.DefaultHomeDirIDColumn}, false);
             this.Relations.Add(this.relationSite_DefaultHomeDir);
             this.InitClassHttp();
+            this.InitClassCluster();
         }
         internal void InitVarsMain(bool initTable) {
             this.tableChangeSet = ((ChangeSetDataTable)(base.Tables["ChangeSet"]));

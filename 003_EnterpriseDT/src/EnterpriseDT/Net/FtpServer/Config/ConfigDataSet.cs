@@ -506,7 +506,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
         /// <summary>
         /// Get a new name for a item in the root group or for a new user
         /// </summary>
-        private string GetNewName(global::System.Data.DataTable table, string nameField, string prefix) 
+        internal static string GetNewName(global::System.Data.DataTable table, string nameField, string prefix) 
         {
         	prefix = prefix + " ";
 

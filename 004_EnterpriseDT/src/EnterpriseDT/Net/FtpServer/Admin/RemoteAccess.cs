@@ -23,7 +23,7 @@ namespace EnterpriseDT.Net.FtpServer.Admin
     /// the other nodes of a cluster call over the admin site (SITE commands or SFTP), in any of
     /// the site command processor's protocols. Each admin session gets its own instance.
     /// </summary>
-    public class RemoteAccess : RemoteCommands, IRemoteAccess
+    public partial class RemoteAccess : RemoteCommands, IRemoteAccess
     {
         private static Logger log = Logger.GetLogger("RemoteAccess");
 

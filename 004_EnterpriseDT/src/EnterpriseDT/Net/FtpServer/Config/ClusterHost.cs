@@ -12,7 +12,7 @@ namespace EnterpriseDT.Net.FtpServer.Config
     /// The configuration store of a server (Server.ConfigStore): loads config.db into the
     /// ConfigDataSet through SQLite and writes the data set's changes back.
     /// </summary>
-    internal class ClusterHost
+    internal partial class ClusterHost
     {
         private static Logger log = Logger.GetLogger("ClusterHost");
 
@@ -115,6 +115,7 @@ namespace EnterpriseDT.Net.FtpServer.Config
 
             configDataSet = ds;
             lastModifiedTime = File.GetLastWriteTime(configPath);
+            RecordMachine(ds, serverRow);
             return ds;
         }
 
@@ -144,11 +145,25 @@ namespace EnterpriseDT.Net.FtpServer.Config
         /// </summary>
         internal void Save(bool acceptChanges)
         {
+            Save(acceptChanges, true);
+            SynchronizeSecondaries();
+        }
+
+        /// <summary>
+        /// With newChangeSet, changes that no change-set holds yet are put into a new one first.
+        /// </summary>
+        private void Save(bool acceptChanges, bool newChangeSet)
+        {
             lock (saveLock)
             {
                 ConfigDataSet ds = GetConfigDataSet();
                 if (!ds.HasChanges())
                     return;
+                if (newChangeSet && ds.HasUnstampedChanges())
+                {
+                    ds.NewChangeSet();
+                    ds.UpdateChangeSet();
+                }
                 List<DataTable> tables = OrderTables(ds);
                 using (SqliteConnection connection = Open())
                 using (SqliteTransaction transaction = connection.BeginTransaction())

@@ -1,0 +1,39 @@
+using System;
+
+namespace EnterpriseDT.Net.FtpServer.Core
+{
+    /// <summary>
+    /// Keeps the plug-ins (and plug-in editors) made for a session, by name.
+    /// </summary>
+    public interface IPlugInProvider
+    {
+        IPlugIn GetPlugIn(string name);
+
+        void AddPlugIn(string name, IPlugIn plugin);
+
+        IPlugIn GetPlugInEditor(string name);
+
+        void AddPlugInEditor(string name, IPlugIn plugin);
+    }
+
+    /// <summary>
+    /// A plug-in of that name has already been added.
+    /// </summary>
+    [Serializable]
+    public class PlugInExistsException : ServerException
+    {
+        public PlugInExistsException(string messageFormat, params object[] messageArgs)
+            : base(messageFormat, messageArgs)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Resolves the host names of IP filter rules; released (sZSb5IBPVbT) when its owner is
+    /// disposed.
+    /// </summary>
+    public interface IIpFilterResolver
+    {
+        void sZSb5IBPVbT();
+    }
+}
