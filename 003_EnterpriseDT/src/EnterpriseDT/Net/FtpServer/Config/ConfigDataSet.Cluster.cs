@@ -111,7 +111,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                         if (deletions.Rows.Find(new object[] { changeSetID, table.TableName, key }) == null)
                             deletions.Rows.Add(changeSetID, table.TableName, key);
                     }
-                    else if (!changeSetID.Equals(row[LastChangeIDColumn]))
+                    else if (!changeSetID.Equals(row[LastChangeIDColumn]) && IsChanged(row))
                         row[LastChangeIDColumn] = changeSetID;
                 }
             }
@@ -126,9 +126,24 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 if (!IsStamped(table))
                     continue;
                 foreach (DataRow row in table.Select(null, null, DataViewRowState.Added | DataViewRowState.ModifiedCurrent | DataViewRowState.Deleted)) {
-                    if (row.RowState == DataRowState.Deleted || !changeSetID.Equals(row[LastChangeIDColumn]))
+                    if (row.RowState == DataRowState.Deleted || (!changeSetID.Equals(row[LastChangeIDColumn]) && IsChanged(row)))
                         return true;
                 }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Whether an added or modified row holds a value other than it had (a merge marks rows
+        /// modified that it gave the same values).
+        /// </summary>
+        private static bool IsChanged(DataRow row) {
+            if (row.RowState != DataRowState.Modified)
+                return true;
+            foreach (DataColumn column in row.Table.Columns) {
+                if (column.ColumnName != "ModifiedTime" && !Equals(row[column, DataRowVersion.Original], row[column]) &&
+                    !(row[column] is byte[] && ByteArrays.ByteArrayComparer.AreEqual((byte[])row[column, DataRowVersion.Original], (byte[])row[column])))
+                    return true;
             }
             return false;
         }
