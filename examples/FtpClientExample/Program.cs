@@ -1,13 +1,16 @@
 // Example: a small command-line client on the library's SecureFTPConnection.
-//   FtpClientExample ftp[s|si]://user:password@host:port [-active] [-cert server.pem] command...
+//   FtpClientExample ftp[s|si]|sftp|scp|http://user:password@host:port [-active] [-cert server.pem]
+//     [-key private-key-file] [-kbi] [-knownhosts file] [-proxy socks4|socks5|http://host:port] command...
 // Commands: ls [dir] | cd dir | get remote local | put local remote | rm file | mv from to |
-//   mkdir dir | rmdir dir | size file | mtime file | quote "cmd" | site "cmd" |
+//   mkdir dir | rmdir dir | size file | mtime file | quote "cmd" | site "cmd" | chmod octal file |
 //   putdir local remote wildcard | getdir local remote wildcard | sync up|down local remote |
 //   fxp url source target | watch seconds (polls the server directory; needs a display, e.g.
 //   xvfb-run) | save file.xml | load file.xml
 using System;
 using EnterpriseDT.Net.Ftp;
 using EnterpriseDT.Net.Ftp.Ssl;
+using EnterpriseDT.Net.Proxy;
+using EnterpriseDT.Net.Ssh;
 
 class FtpClientExample
 {
@@ -16,7 +19,8 @@ class FtpClientExample
         Uri uri = new Uri(url);
         var ftp = new SecureFTPConnection();
         ftp.Protocol = uri.Scheme == "ftps" ? FileTransferProtocol.FTPSExplicit
-            : uri.Scheme == "ftpsi" ? FileTransferProtocol.FTPSImplicit : FileTransferProtocol.FTP;
+            : uri.Scheme == "ftpsi" ? FileTransferProtocol.FTPSImplicit : uri.Scheme == "sftp" ? FileTransferProtocol.SFTP
+            : uri.Scheme == "scp" ? FileTransferProtocol.SCP : uri.Scheme == "http" ? FileTransferProtocol.HTTP : FileTransferProtocol.FTP;
         ftp.ServerAddress = uri.Host;
         if (uri.Port > 0)
             ftp.ServerPort = uri.Port;
@@ -40,6 +44,25 @@ class FtpClientExample
             {
                 ftp.ServerValidation = SecureFTPServerValidationType.AutomaticNoNameCheck;
                 ftp.ServerValidationCertificate = SSLFTPCertificate.CreateFromFile(args[++i]);
+            }
+            else if (args[i] == "-key")
+            {
+                ftp.AuthenticationMethod = AuthenticationType.PublicKey;
+                ftp.ClientPrivateKeyFile = args[++i];
+            }
+            else if (args[i] == "-kbi")
+                ftp.AuthenticationMethod = AuthenticationType.KeyboardInteractive;
+            else if (args[i] == "-knownhosts")
+            {
+                ftp.ServerValidation = SecureFTPServerValidationType.Automatic;
+                ftp.KnownHosts.LoadKnownHosts(args[++i]);
+            }
+            else if (args[i] == "-proxy")
+            {
+                Uri proxy = new Uri(args[++i]);
+                ftp.ProxySettings = new ProxySettings(proxy.Host, proxy.Port);
+                ftp.ProxySettings.ProxyType = proxy.Scheme == "socks4" ? ProxyType.Socks4 : proxy.Scheme == "socks5" ? ProxyType.Socks5 : ProxyType.Http;
+                ftp.ProxySettings.NullAuthenticationEnabled = true;
             }
         }
         try
@@ -108,6 +131,7 @@ class FtpClientExample
                     System.Windows.Forms.Application.DoEvents();
                 watcher.Connection = null;
                 break;
+            case "chmod": ftp.ChangeMode(a[i + 1], a[i + 2]); i += 2; break;
             case "save": ftp.Save(a[++i]); break;
             case "load": i++; break;
             default: throw new ArgumentException("Unknown command " + a[i]);
@@ -117,6 +141,6 @@ class FtpClientExample
     static bool IsCommand(string word)
     {
         return Array.IndexOf(new[] { "ls", "cd", "get", "put", "rm", "mv", "mkdir", "rmdir", "size", "mtime",
-            "quote", "site", "putdir", "getdir", "sync", "fxp", "watch", "save", "load" }, word) >= 0;
+            "quote", "site", "chmod", "putdir", "getdir", "sync", "fxp", "watch", "save", "load" }, word) >= 0;
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using EnterpriseDT.Net.Ftp.Ssh;
+using EnterpriseDT.Net.Ssh.Tallelio.PKI;
 using EnterpriseDT.Net.Ssh.Tallelio.SSHC;
 using EnterpriseDT.Net.Ssh.Tallelio.SSHCV2;
 using EnterpriseDT.Util;
@@ -54,7 +55,7 @@ namespace PuttyKeys
 		/// <param name="data"></param>
 		/// <param name="passphrase"></param>
 		/// <exception cref="SFTPException" />       
-		public ParsedPrivateKey ReadPrivateKey(byte[] data,string passphrase)
+		public override KeyPair ReadPrivateKey(byte[] data,string passphrase)
 		{
 			log.Info("Unpacking puTTY formatted private key");
 
@@ -119,15 +120,15 @@ namespace PuttyKeys
 				Array.Copy(m.ToArray(),0,m2,0,32);
 
 				//decrypt cryptedblob
-				byte[] ivec=new byte[32];
+				byte[] ivec=new byte[16];
 				// The IV is all zeros, so the cipher is chosen only by the Encryption header and
 				// the derived key.
 				for(int ii=0;ii<ivec.Length;ii++) ivec[ii]=0;
 				string type=(string)ht[KEY_TYPE];
-				CipherAlgorithm algo=CipherFactory.AlgorithmFromName(type);
-				BlockCipher ic=CipherFactory.CreateCipher(algo,m2,ivec);
+				CipherAlgorithm algo=AlgorithmNames.ParseCipher(type);
+				SymmetricCiphers.SymmetricCipher ic=new SymmetricCiphers.SymmetricCipher(m2,ivec);
 				finalCryptedBlob=new byte[this.cryptedBlob.Length];
-				ic.Transform(this.cryptedBlob,0,this.cryptedBlob.Length,finalCryptedBlob,0);
+				ic.DecryptBlock(this.cryptedBlob,0,this.cryptedBlob.Length,finalCryptedBlob,0);
 			} 
 			else 
 			{
@@ -139,7 +140,7 @@ namespace PuttyKeys
 			string t=(string)ht[FILE_HEADER];
 			string t1=(string)ht[KEY_TYPE];
 			string t2=(string)ht[KEY_COMMENT];
-			SshDataWriter cb=new SshDataWriter();
+			Ssh.Packets.SshPacketBuilder cb=new Ssh.Packets.SshPacketBuilder();
 			cb.WriteString(t);
 			cb.WriteString(t1);
 			cb.WriteString(t2);
@@ -178,7 +179,7 @@ namespace PuttyKeys
 			cs3.FlushFinalBlock();
 			cs3.Close();
 			byte[] h31=sha3.Hash;
-			string macStr=HexEncoder.Encode(h31);
+			string macStr=BitConverter.ToString(h31).Replace("-","");
 			string HMAC=(string)ht[MAC_NAME];
 			// The comparison ignores case, so upper- and lower-case hex in the file both match.
 			if(HMAC.ToUpper()!=macStr.ToUpper()) 

@@ -10,11 +10,11 @@ namespace Keys2 {
         /// The format is chosen from the bytes themselves, so the file name or extension plays no
         /// part.
         /// </summary>
-        internal Keys.Base.PublicKeyInfo ReadKey(byte[] keyData, string passphrase) {
+        internal EnterpriseDT.Net.Ssh.Tallelio.PKI.KeyPair ReadKey(byte[] keyData, string passphrase) {
             Lookups.ILookupService format = FindKeyFormat(keyData);
-            return format.ppioiT6SKg(keyData, passphrase);
+            return format.ParseKey(keyData, passphrase);
         }
-        internal Keys.Base.PublicKeyInfo ReadKeyFile(string path, string passphrase) {
+        internal EnterpriseDT.Net.Ssh.Tallelio.PKI.KeyPair ReadKeyFile(string path, string passphrase) {
             System.IO.FileStream file = null;
             try {
                 // The file is read in 1 KB chunks until Read returns zero, so a file of any length
@@ -42,14 +42,14 @@ namespace Keys2 {
         /// checks is read by the earlier one.
         /// </summary>
         private Lookups.ILookupService FindKeyFormat(byte[] keyData) {
-            if (Ssh.KeyFormats.OpenSshPrivateKeyFormat.GD7bDns0U(keyData)) {
+            if (Ssh.KeyFormats.OpenSshPrivateKeyFormat.IsOpenSshKey(keyData)) {
                 return new Ssh.KeyFormats.OpenSshPrivateKeyFormat();
             }
-            if (ad.qIEfwV6OV9L9arNbYZj.GD7bDns0U(keyData)) {
-                return new ad.qIEfwV6OV9L9arNbYZj();
+            if (Ssh.KeyFormats.SshComPrivateKeyFormat.IsSshComKey(keyData)) {
+                return new Ssh.KeyFormats.SshComPrivateKeyFormat();
             }
-            if (co3cQj6uG9FIPYXDnwD.Q9dy7p6I3gbFiH6cOwp.GD7bDns0U(keyData)) {
-                return new co3cQj6uG9FIPYXDnwD.Q9dy7p6I3gbFiH6cOwp();
+            if (PuttyKeys.PuttyPrivateKeyReader.IsPuttyKey(keyData)) {
+                return new PuttyKeys.PuttyPrivateKeyReader();
             }
             // Anything unrecognized is logged and raised as an SFTPException rather than returning
             // null.

@@ -3,8 +3,8 @@ namespace Lookups
     internal interface ILookupService
     {
         /// <summary>
-        /// The file name comes with the raw bytes.
+        /// The passphrase comes with the raw bytes.
         /// </summary>
-        Keys.Base.PublicKeyInfo ParseKey(byte[] bytes, string fileName);
+        EnterpriseDT.Net.Ssh.Tallelio.PKI.KeyPair ParseKey(byte[] bytes, string passphrase);
     }
 }

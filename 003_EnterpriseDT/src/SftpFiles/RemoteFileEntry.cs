@@ -5,7 +5,7 @@ using EnterpriseDT.Net.Ftp;
 using EnterpriseDT.Util.Debug;
 using System.Runtime.CompilerServices;
 using SftpClient;
-using SftpModel;
+using Sftp.Attributes;
 
 namespace SftpFiles
 {
@@ -23,9 +23,9 @@ namespace SftpFiles
 		/// <summary>[optional] File handle</summary>
 		private byte[] handle;
 		/// <summary>[optional] Attributes</summary>
-		private RemoteFileInfo attrs;
+		private SftpFileAttributes attrs;
 		/// <summary>SFTP instance</summary>
-		private SftpChannel sftp;
+		private SftpSession sftp;
 		/// <summary>Full path</summary>
 		private string fullPath;
 		/// <summary>Logger</summary>
@@ -37,7 +37,7 @@ namespace SftpFiles
 		/// <param name="path">Full path</param>
 		/// <param name="attrs">[optional] Attributes</param>
 		/// <param name="sftp">SFTP instance</param>
-		public RemoteFileEntry(string path, RemoteFileInfo attrs, SftpChannel sftp)
+		public RemoteFileEntry(string path, SftpFileAttributes attrs, SftpSession sftp)
 		{
 			this.fullPath = path;
 			// The name is the text after the last "/". For example, "/home/a/b.txt" gives "b.txt".
@@ -57,8 +57,8 @@ namespace SftpFiles
 		/// <summary>
 		/// Read the file attributes for this file from the server
 		/// </summary>
-		/// <returns>~RemoteFileInfo</returns>
-		public RemoteFileInfo GetAttributes()
+		/// <returns>~SftpFileAttributes</returns>
+		public SftpFileAttributes GetAttributes()
 		{
 			// Attributes are fetched once and cached. The listing is rebuilt at the same time.
 			if (this.attrs == null)
@@ -73,14 +73,14 @@ namespace SftpFiles
 					}
 					else
 					{
-						this.attrs = new RemoteFileInfo();
+						this.attrs = new SftpFileAttributes();
 					}
 				}
 				catch (SFTPException)
 				{
 					// A server error yields empty attributes instead of an exception. Because they
 					// are cached, the lookup is not retried.
-					this.attrs = new RemoteFileInfo();
+					this.attrs = new SftpFileAttributes();
 				}
 				this.listing = this.constructListing(this.attrs);
 			}
@@ -204,8 +204,8 @@ namespace SftpFiles
 		/// Provides access to the internal SFTP client object used by this
 		/// file so that commands can be sent on the same connection.
 		/// </summary>
-		/// <returns>~SftpChannel</returns>
-		internal SftpChannel GetSftpConnection()
+		/// <returns>~SftpSession</returns>
+		internal SftpSession GetSftpConnection()
 		{
 			return this.sftp;
 		}
@@ -239,11 +239,11 @@ namespace SftpFiles
 		/// </summary>
 		/// <param name="attrs">File attributes</param>
 		/// <returns>Listing line</returns>
-		private string constructListing(RemoteFileInfo attrs)
+		private string constructListing(SftpFileAttributes attrs)
 		{
 			StringBuilder sb = new StringBuilder();
 			//Permissions
-			string permissions = attrs.GetPermissions();
+			string permissions = attrs.GetPermissionString();
 			// Permissions are right-aligned to 10 columns, owner and group left-aligned to 8, size
 			// right-aligned to 8, and date right-aligned to 12. For example, size 1234 becomes
 			// four spaces then "1234". Longer values are not truncated and push later columns
@@ -252,17 +252,17 @@ namespace SftpFiles
 				.Append(permissions).Append("   1 ");
 
 			//Owner
-			sb.Append(attrs.GetUserId()).Append(this.formatLeft(8 - attrs.GetUserId().Length)).Append(" ");
+			sb.Append(attrs.User).Append(this.formatLeft(8 - attrs.User.Length)).Append(" ");
 
 			//Group
-			sb.Append(attrs.GetGroupId()).Append(this.formatLeft(8 - attrs.GetGroupId().Length)).Append(" ");
+			sb.Append(attrs.Group).Append(this.formatLeft(8 - attrs.Group.Length)).Append(" ");
 
 			//File Size
-			string fileSize = Convert.ToString(attrs.GetSize());
+			string fileSize = Convert.ToString(attrs.Size);
 			sb.Append(this.formatLeft(8 - fileSize.Length)).Append(fileSize).Append(" ");
 
 			//Modified Date and Time
-			string mDateTime = attrs.GetModifiedDateTime();
+			string mDateTime = attrs.GetModifyDate().ToLocalTime().ToString("MMM dd HH:mm", System.Globalization.CultureInfo.InvariantCulture);
 			sb.Append(this.formatLeft(12 - mDateTime.Length)).Append(mDateTime).Append(" ").Append(this.fileName);
 			return sb.ToString();
 		}

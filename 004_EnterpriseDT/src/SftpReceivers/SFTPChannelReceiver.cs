@@ -2,6 +2,7 @@ using System;
 using System.Security.Cryptography;
 using EnterpriseDT.Net.Ftp.Ssh;
 using EnterpriseDT.Util.Debug;
+using SftpClient;
 using SshReceivers;
 using Transport.Channels;
 namespace SftpReceivers
@@ -30,7 +31,7 @@ namespace SftpReceivers
 		/// <summary>
 		/// Keeps a reference back to the SFTP session.
 		/// </summary>
-		private SFTPSession sftpSession;
+		private SftpSession sftpSession;
 
 		private ChannelWindow receiver;
 
@@ -75,7 +76,7 @@ namespace SftpReceivers
 		/// <summary>
 		/// Used to link back with the SFTP session class.
 		/// </summary>
-		internal SFTPSession SFTP
+		internal SftpSession SFTP
 		{
 			set
 			{

@@ -35,7 +35,7 @@ namespace App.Sftp
       this.remoteFile = file;
       // When appending, writing starts at the offset read from the file's attributes rather than
       // at zero.
-      if(append) this.position = file.GetAttributes().g03xmmAaH();
+      if(append) this.position = file.GetAttributes().Size;
     }
 
     public override bool CanRead { get { return false; } }
@@ -61,14 +61,14 @@ namespace App.Sftp
       int bufferSizeNeededToWriteHere = 0;
 
       int n;
-      int serverWriteLimit = remoteFile.GetSftpConnection().tJplgy0XC();
+      int serverWriteLimit = remoteFile.GetSftpConnection().GetMaxWriteLength();
 
       while(totalWritten < c)
       {
         // Chunk size is the smaller of the two connection limits, less 60 bytes. With limits of
         // 32768 and 34000, each chunk is 32708 bytes.
-        bufferSizeNeededToWriteHere = (remoteFile.GetSftpConnection().GELMnm2QD() < serverWriteLimit) ?
-          remoteFile.GetSftpConnection().GELMnm2QD() : serverWriteLimit;
+        bufferSizeNeededToWriteHere = (remoteFile.GetSftpConnection().GetChannelWriteLength() < serverWriteLimit) ?
+          remoteFile.GetSftpConnection().GetChannelWriteLength() : serverWriteLimit;
 
         bufferSizeNeededToWriteHere = bufferSizeNeededToWriteHere - 60;
 
@@ -76,7 +76,7 @@ namespace App.Sftp
         // read again before retrying.
         if(bufferSizeNeededToWriteHere <= 0)
         {
-          remoteFile.GetSftpConnection().Girb4ux0x(60);
+          remoteFile.GetSftpConnection().WaitForChannelWindow(60);
           continue;
         }
 
@@ -85,7 +85,7 @@ namespace App.Sftp
 
         if (parallelMode)
         {
-          int reqId = remoteFile.GetSftpConnection().irN7fQUyv(remoteFile.GetContents(), position, a, b + totalWritten, n);
+          int reqId = remoteFile.GetSftpConnection().PostWrite(remoteFile.GetContents(), position, a, b + totalWritten, n);
           // Only ids that are still unconfirmed stay in the list, so it doesn't keep growing
           // across many writes.
           RemoveCompletedRequests();
@@ -93,7 +93,7 @@ namespace App.Sftp
         }
         else
         {
-          remoteFile.GetSftpConnection().bnd(remoteFile.GetContents(), position, a, b + totalWritten, n);					//write bytes
+          remoteFile.GetSftpConnection().WriteFile(remoteFile.GetContents(), position, a, b + totalWritten, n);					//write bytes
         }
         position += n;
         totalWritten += n;
@@ -106,7 +106,7 @@ namespace App.Sftp
       for (int i = 0; i < pendingRequestIds.Count; i++)
       {
         int reqId = (int) (pendingRequestIds[i]);
-        if (remoteFile.GetSftpConnection().EMGakVk6P(reqId) == false)
+        if (remoteFile.GetSftpConnection().IsReplyReceived(reqId) == false)
         {
           temp.Add(reqId);
         }
@@ -125,7 +125,7 @@ namespace App.Sftp
         int reqId = (int) (pendingRequestIds[i]);
         try
         {
-          remoteFile.GetSftpConnection().bnf(reqId);
+          remoteFile.GetSftpConnection().CheckWriteReply(reqId);
         }
         catch (EnterpriseDT.Net.Ftp.Ssh.SFTPException ex)
         {
@@ -142,7 +142,7 @@ namespace App.Sftp
 
       // Single bytes are always sent directly, even in parallel mode, so they never join the
       // pending list.
-      remoteFile.GetSftpConnection().bnd(remoteFile.GetContents(), position, temp, 0, 1);
+      remoteFile.GetSftpConnection().WriteFile(remoteFile.GetContents(), position, temp, 0, 1);
       position += 1;
     }
 
@@ -154,7 +154,7 @@ namespace App.Sftp
         CheckPendingResponses(); // Call it only if the mode is parallel
       }
       // This is skipped if a pending reply failed above.
-      remoteFile.GD7bDns0U();
+      remoteFile.Close();
     }
   }
 }

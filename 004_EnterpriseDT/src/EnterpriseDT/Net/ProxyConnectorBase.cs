@@ -13,6 +13,12 @@ namespace EnterpriseDT.Net
 		private IPEndPoint proxyEndpoint;
 		private ProxySettings settings;
 
+		/// <summary>The destination of the last connection (or the peer a listen accepted).</summary>
+		protected string destHost;
+
+		/// <summary>Its port; -1 when unknown.</summary>
+		protected int destSocketPort = -1;
+
 		/// <summary>A connector with no settings.</summary>
 		protected ProxyConnectorBase()
 		{

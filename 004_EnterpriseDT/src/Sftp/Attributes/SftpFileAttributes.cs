@@ -19,6 +19,7 @@ namespace Sftp.Attributes
 
         private const int DirectoryType = 0x4000;
         private const int FileType = 0x8000;
+        private const int LinkType = 0xA000;
         private const int TypeMask = 0xF000;
 
         internal static readonly DateTime UnixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
@@ -48,6 +49,8 @@ namespace Sftp.Attributes
             {
                 uid = reader.ReadInt32();
                 gid = reader.ReadInt32();
+                User = uid.ToString();
+                Group = gid.ToString();
             }
             if ((flags & PermissionsFlag) != 0)
                 permissions = reader.ReadInt32();
@@ -75,6 +78,81 @@ namespace Sftp.Attributes
                 size = value;
                 flags |= SizeFlag;
             }
+        }
+
+        /// <summary>
+        /// The mode: the file type and permission bits.
+        /// </summary>
+        internal int Permissions
+        {
+            get { return permissions; }
+            set
+            {
+                permissions = value;
+                flags |= PermissionsFlag;
+            }
+        }
+
+        internal int GetUid()
+        {
+            return uid;
+        }
+
+        internal int GetGid()
+        {
+            return gid;
+        }
+
+        /// <summary>
+        /// Sets the owner's user and group ids (SFTP 3 sets both together).
+        /// </summary>
+        internal void SetOwnerIds(int userId, int groupId)
+        {
+            uid = userId;
+            gid = groupId;
+            flags |= UidGidFlag;
+        }
+
+        /// <summary>
+        /// The modify time in seconds since 1970.
+        /// </summary>
+        internal int GetModifyTime()
+        {
+            return modifyTime;
+        }
+
+        internal int GetAccessTime()
+        {
+            return accessTime;
+        }
+
+        internal void SetAccessTime(int seconds)
+        {
+            accessTime = seconds;
+            flags |= TimesFlag;
+        }
+
+        internal bool IsSymbolicLink()
+        {
+            return (permissions & TypeMask) == LinkType;
+        }
+
+        /// <summary>
+        /// The owner's read, write and execute bits.
+        /// </summary>
+        internal bool IsReadable()
+        {
+            return (permissions & 0x100) != 0;
+        }
+
+        internal bool IsWritable()
+        {
+            return (permissions & 0x80) != 0;
+        }
+
+        internal bool IsExecutable()
+        {
+            return (permissions & 0x40) != 0;
         }
 
         internal bool HasTimes()
@@ -152,7 +230,7 @@ namespace Sftp.Attributes
         /// </summary>
         internal string GetPermissionString()
         {
-            StringBuilder text = new StringBuilder(IsDirectory() ? "d" : "-");
+            StringBuilder text = new StringBuilder(IsDirectory() ? "d" : IsSymbolicLink() ? "l" : "-");
             string letters = "rwxrwxrwx";
             for (int i = 0; i < 9; i++)
                 text.Append((permissions & (1 << (8 - i))) != 0 ? letters[i] : '-');

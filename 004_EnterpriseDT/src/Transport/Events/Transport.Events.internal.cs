@@ -1,9 +1,7 @@
 namespace Transport.Events
 {
-    using Sessions;
     using System;
     using Ssh.Packets;
-    using Authentication;
 
     /// <summary>
     /// Events raised by a transport channel on receive, send, errors and negotiation.

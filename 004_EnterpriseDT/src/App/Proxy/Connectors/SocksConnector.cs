@@ -229,7 +229,7 @@ namespace App.Proxy.Connectors
             get 
             { 
                 if (rules == null)
-                    rules = ctx.GetProxyRules();
+                    rules = ctx.CreateNegotiator();
                 return rules; 
             }
         }

@@ -10,6 +10,7 @@ namespace EnterpriseDT.Net.Ftp
 	{
 		private int threshold;
 		private DateTime start = DateTime.Now;
+		private ManualResetEvent cancelled = new ManualResetEvent(false);
 
 		/// <summary>A throttler for the given bytes a second.</summary>
 		public BandwidthThrottler(int threshold)
@@ -28,6 +29,13 @@ namespace EnterpriseDT.Net.Ftp
 		public void Reset()
 		{
 			start = DateTime.Now;
+			cancelled.Reset();
+		}
+
+		/// <summary>Ends a sleep at once (the transfer is being cancelled).</summary>
+		public void Cancel()
+		{
+			cancelled.Set();
 		}
 
 		/// <summary>
@@ -40,7 +48,7 @@ namespace EnterpriseDT.Net.Ftp
 			double dueMs = bytesSoFar * 1000.0 / threshold;
 			double elapsedMs = (DateTime.Now - start).TotalMilliseconds;
 			if (dueMs > elapsedMs)
-				Thread.Sleep((int)Math.Min(dueMs - elapsedMs, int.MaxValue));
+				cancelled.WaitOne((int)Math.Min(dueMs - elapsedMs, int.MaxValue));
 		}
 	}
 }

@@ -140,9 +140,21 @@ namespace EnterpriseDT.Net.Ftp
 		/// </summary>
 		protected virtual ProxyConnectorBase CreateProxyConnector(SocksContext socks, ProxySettings settings)
 		{
-			if (socks == null && (settings == null || settings.ProxyType == ProxyType.NoProxy))
+			ProxyConnectorBase connector;
+			if (socks != null)
+			{
+				connector = ProxyConnectorFactory.BuildSocksProxyConnector(socks);
+				connector.SetProxyEndpoint(new IPEndPoint(socks.ProxyAddress, socks.ProxyPort));
+			}
+			else if (settings != null && settings.ProxyType != ProxyType.NoProxy)
+			{
+				connector = ProxyConnectorFactory.BuildConnector(settings);
+				connector.SetProxyEndpoint(new IPEndPoint(AddressResolver.Resolve(settings.ProxyAddress), settings.ProxyPort));
+			}
+			else
 				return null;
-			throw new FTPException("Connections through proxies need the proxy connectors, which are not built yet");
+			log.Debug("Connecting through {0}", socks != null ? (object)socks : settings);
+			return connector;
 		}
 
 		/// <summary>A socket connected to host:port, directly or through the proxy.</summary>

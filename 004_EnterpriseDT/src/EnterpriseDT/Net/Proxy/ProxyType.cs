@@ -10,6 +10,8 @@ namespace EnterpriseDT.Net.Proxy
 		/// <summary>SOCKS4A, names resolved by the proxy.</summary>
 		Socks4A,
 		/// <summary>SOCKS5.</summary>
-		Socks5
+		Socks5,
+		/// <summary>An HTTP proxy that tunnels with CONNECT.</summary>
+		Http
 	}
 }

@@ -9,6 +9,11 @@ using EnterpriseDT.Util.Debug;
 using Sftp.Attributes;
 using Sftp.Streams;
 using SftpReceivers;
+using SftpClient;
+using SftpFiles;
+using App.Sftp;
+using FtpClient;
+using SshReceivers;
 
 namespace EnterpriseDT.Net.Ftp.Ssh
 {
@@ -51,7 +56,7 @@ namespace EnterpriseDT.Net.Ftp.Ssh
         private SftpSession sftpSession;
         private ISftpSessionHandler sessionHandler;
         private long resumePoint;
-        private BatchTransferEngine sendCommandCallbackWorker;
+        private MultipleFileHandler sendCommandCallbackWorker;
         private Encoding _filenameEncoding = Encoding.UTF8;
         private bool parallelTransferMode = true;
         private LineTerminatorType _serverLineTerminator;
@@ -67,7 +72,7 @@ namespace EnterpriseDT.Net.Ftp.Ssh
             defaultPermissions = Convert.ToInt32(DEFAULT_PERMISSIONS, 8);
             // The batch engine calls back into this client, so it is created after the fields
             // above are set.
-            sendCommandCallbackWorker = new BatchTransferEngine(this);
+            sendCommandCallbackWorker = new MultipleFileHandler(this);
         }
 
         private void Initialize()
@@ -76,7 +81,7 @@ namespace EnterpriseDT.Net.Ftp.Ssh
             sessionHandler = new ISftpSessionHandler(timeout);
             channelReceiver = new SftpChannelReceiver(sessionHandler);
             KbiPromptSet = channelReceiver;
-            KbiPromptSet.SetPrompts(prompts);
+            KbiPromptSet.SetAuthPrompts(prompts);
         }
 
         #region Public Methods
@@ -227,7 +232,7 @@ namespace EnterpriseDT.Net.Ftp.Ssh
             set
             {
                 prompts = value;
-                KbiPromptSet.SetPrompts(value);
+                KbiPromptSet.SetAuthPrompts(value);
             }
         }
 
@@ -781,7 +786,7 @@ namespace EnterpriseDT.Net.Ftp.Ssh
                     // also records the mode that the chmod step after the upload checks against.
                     sftpAttrs.Permissions = permissions = attrs.Permissions;
 
-                    NameEntry open = null;
+                    RemoteFileEntry open = null;
                     try
                     {
                         open = sftpSession.OpenFile(remoteFile, openMode | SSH_FXF_WRITE, sftpAttrs);
@@ -796,7 +801,7 @@ namespace EnterpriseDT.Net.Ftp.Ssh
                         open = sftpSession.OpenFile(remoteFile, openMode | SSH_FXF_WRITE, null);
                     }
                     // Open the output stream
-                    output = new UploadStream2(parallelTransferMode, open, append);
+                    output = new WriteStream(parallelTransferMode, open, append);
                     // On resume the local input skips the bytes already on the server, so the
                     // input stream must support Seek. A non-seekable stream throws here.
                     if (resume && resumePoint > 0)
@@ -817,7 +822,7 @@ namespace EnterpriseDT.Net.Ftp.Ssh
                     // A new file gets the default permissions with the umask bits cleared. With
                     // the defaults this is 0777 & ~0022 = 0755, i.e. 511 & ~18 = 493.
                     sftpAttrs.Permissions = permissions = defaultPermissions & ~umask;
-                    NameEntry open = null;
+                    RemoteFileEntry open = null;
                     try
                     {
                         open = sftpSession.OpenFile(remoteFile,
@@ -834,7 +839,7 @@ namespace EnterpriseDT.Net.Ftp.Ssh
                                                                 SSH_FXF_TRUNC |
                                                                 SSH_FXF_WRITE, null);
                     }
-                    output = new UploadStream2(parallelTransferMode, open, false);
+                    output = new WriteStream(parallelTransferMode, open, false);
                 }
 
                 // Events for a stream upload carry the stream, because there is no local path.
@@ -981,14 +986,14 @@ namespace EnterpriseDT.Net.Ftp.Ssh
             {
                 remotePath = ResolveRemotePath(dir);
             }
-            NameEntry entry = sftpSession.LookupEntry(remotePath);
+            RemoteFileEntry entry = sftpSession.LookupEntry(remotePath);
 
             // cwd holds the server's canonical form, so ".." and symbolic links are collapsed.
-            remotePath = entry.toCanonicalPath();
+            remotePath = entry.GetFullPath();
             log.Debug("ChDir(actual=" + remotePath + ")");
 
             // Perform the change work
-            sftpSession.ChangeDir(entry.GetHandle());
+            sftpSession.ChangeDir(entry.GetContents());
 
             // cwd changes only after the server accepts the change.
             cwd = remotePath;
@@ -1167,14 +1172,14 @@ namespace EnterpriseDT.Net.Ftp.Ssh
         /// </summary>
         /// <param name="path">The path to the file.</param>
         /// <returns>The file entry.</returns>
-        private NameEntry GetFileEntry(string path)
+        private RemoteFileEntry GetFileEntry(string path)
         {
             string resolvedPath = ResolveRemotePath(path);
             // Resolve to a canonical name (i.e. get rid of any . or .. directories)
             string realPath = sftpSession.RealPath(resolvedPath);
             // The path is canonicalised first, so the returned entry's path has no "." or "..".
             SftpFileAttributes attrs = sftpSession.LookupPath(realPath);
-            return new NameEntry(realPath, attrs, sftpSession);
+            return new RemoteFileEntry(realPath, attrs, sftpSession);
         }
 
         /// <summary>
@@ -1192,7 +1197,7 @@ namespace EnterpriseDT.Net.Ftp.Ssh
 
 			// Only the canonical path is needed to open the directory, so no attributes are
 			// supplied.
-			NameEntry dir = new NameEntry(realPath, (SftpFileAttributes)null, sftpSession);
+			RemoteFileEntry dir = new RemoteFileEntry(realPath, (SftpFileAttributes)null, sftpSession);
 
 
             return DoDir(dir, dirListCallback);
@@ -1204,9 +1209,9 @@ namespace EnterpriseDT.Net.Ftp.Ssh
         /// <param name="dirListCallback"></param>
 		/// <returns>The list of details.</returns>
         /// <exception cref="FTPException"></exception>
-        private ArrayList DoDir(NameEntry dir, FTPFileCallback dirListCallback)
+        private ArrayList DoDir(RemoteFileEntry dir, FTPFileCallback dirListCallback)
 		{
-			OnCommandSent(new FTPMessageEventArgs("LIST " + dir.toCanonicalPath()));
+			OnCommandSent(new FTPMessageEventArgs("LIST " + dir.GetFullPath()));
 
 			// Open the dir
 			sftpSession.OpenDir(dir);
@@ -1226,9 +1231,9 @@ namespace EnterpriseDT.Net.Ftp.Ssh
 			{
 				for (int i = 0; i < entries.Count; i++) 
 				{
-                    NameEntry entry = (NameEntry) entries[i];
+                    RemoteFileEntry entry = (RemoteFileEntry) entries[i];
 
-					FTPFile f = ToFTPFile(dir.toCanonicalPath(), entry);
+					FTPFile f = ToFTPFile(dir.GetFullPath(), entry);
 					
 					ret.Add(f);
 			        if (dirListCallback != null)
@@ -1246,7 +1251,7 @@ namespace EnterpriseDT.Net.Ftp.Ssh
 				// Cancel does not stop the listing itself.
 				if (transferNotifyListings && !cancelTransfer && numSinceLastUpdate >= monitorInterval) 
 				{
-					OnBytesTransferred(new BytesTransferredEventArgs(dir.toCanonicalPath(), lastBytesTransferred, 0));
+					OnBytesTransferred(new BytesTransferredEventArgs(dir.GetFullPath(), lastBytesTransferred, 0));
 					numSinceLastUpdate = 0;
 				}
 			}
@@ -1255,7 +1260,7 @@ namespace EnterpriseDT.Net.Ftp.Ssh
 
 			// If notification of the transfer is required, then we need to notify one last time
 			if(transferNotifyListings)
-				OnBytesTransferred(new BytesTransferredEventArgs(dir.toCanonicalPath(), lastBytesTransferred, 0));
+				OnBytesTransferred(new BytesTransferredEventArgs(dir.GetFullPath(), lastBytesTransferred, 0));
 
 			OnReplyReceived(new FTPMessageEventArgs("OK"));
 
@@ -1662,7 +1667,7 @@ namespace EnterpriseDT.Net.Ftp.Ssh
         /// <summary>
         /// Get/set the amount of transfers to perform before sleeping.
         /// </summary>
-        public int CountBeforeSleep
+        public override int CountBeforeSleep
         {
             get
             {
@@ -1677,7 +1682,7 @@ namespace EnterpriseDT.Net.Ftp.Ssh
         /// <summary>
         /// True to enable Sleep functionality, false to disable
         /// </summary>
-        public bool SleepEnabled
+        public override bool SleepEnabled
         {
             get
             {
@@ -1692,7 +1697,7 @@ namespace EnterpriseDT.Net.Ftp.Ssh
         /// <summary>
         /// Get/set the sleeping time in milliseconds
         /// </summary>
-        public int SleepTime
+        public override int SleepTime
         {
             get
             {
@@ -1760,22 +1765,22 @@ namespace EnterpriseDT.Net.Ftp.Ssh
         }
 
 
-        private FTPFile ToFTPFile(string parent, NameEntry entry)
+        private FTPFile ToFTPFile(string parent, RemoteFileEntry entry)
         {
             SftpFileAttributes attrs = entry.GetAttributes();
             DateTime time = attrs.GetModifyDate();
 
-            FTPFile ret = new FTPFile(-1, entry.GetFileType(), entry.Name, attrs.Size, attrs.IsDirectory(), ref time);
+            FTPFile ret = new FTPFile(-1, entry.GetLongName(), entry.GetFileName(), attrs.Size, attrs.IsDirectory(), ref time);
             ret.Owner = attrs.User;
             ret.Group = attrs.Group;
-            ret.Path = entry.toCanonicalPath();
+            ret.Path = entry.GetFullPath();
             ret.Permissions = attrs.GetPermissionString();
             ret.Link = attrs.IsSymbolicLink();
             // Each symbolic link costs one more ReadLink call to the server.
             if (attrs.IsSymbolicLink())
             {
                 // With an empty parent the name alone is used, and it resolves against cwd.
-                string path = (parent.Length > 0 ? parent + "/" + entry.Name : entry.Name);
+                string path = (parent.Length > 0 ? parent + "/" + entry.GetFileName() : entry.GetFileName());
                 // Resolve the target of the link
                 ret.LinkedName = GetSymbolicLinkTarget(path);
             }

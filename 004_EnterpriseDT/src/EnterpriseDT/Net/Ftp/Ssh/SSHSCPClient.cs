@@ -509,11 +509,11 @@ namespace EnterpriseDT.Net.Ftp.Ssh {
     [System.ComponentModel.Description("Preferred algorithms to use for server authentication via public key")]
     public SSHPublicKeyAlgorithm PreferredHostKeyAlgorithms {
       get {
-        return AlgorithmNameMapper.PublicKeyAlgorithmConverter.ToEnum(Profile.GetHostKeyAlgorithms());
+        return SshKeyMapping.HostKeyAlgorithmConverter.ToSshAlgorithms(Profile.GetHostKeyAlgorithmList());
       }
       set {
         CheckConnection(false);
-        Profile.SetHostKeyAlgorithms(AlgorithmNameMapper.PublicKeyAlgorithmConverter.ToNames(value));
+        Profile.SetHostKeyAlgorithms(SshKeyMapping.HostKeyAlgorithmConverter.ToTallelioAlgorithms(value));
       }
     }
     
@@ -530,7 +530,7 @@ namespace EnterpriseDT.Net.Ftp.Ssh {
       set {
         CheckConnection(false);
         compressionAlg = value;
-        Profile.SetCompressionAlgorithms(CompressionConverter.ToNames(value));
+        Profile.SetCompressionAlgorithms(CipherMapping.CompressionConverter.ToNames(value));
       }
     }
     
@@ -541,11 +541,11 @@ namespace EnterpriseDT.Net.Ftp.Ssh {
     [System.ComponentModel.Category("Transfer")]
     public SSHMACAlgorithm PreferredMACAlgorithms {
       get {
-        return MACConverter.ToEnum(Profile.GetMACAlgorithms());
+        return CipherMapping.MACConverter.ToEnum(Profile.GetMACAlgorithmList());
       }
       set {
         CheckConnection(false);
-        Profile.SetMACAlgorithms(MACConverter.ToNames(value));
+        Profile.SetMACAlgorithms(CipherMapping.MACConverter.ToNames(value));
       }
     }
     
@@ -556,11 +556,11 @@ namespace EnterpriseDT.Net.Ftp.Ssh {
     [System.ComponentModel.Category("Authentication")]
     public SSHCipherAlgorithm PreferredCipherAlgorithms {
       get {
-        return CipherConverter.ToEnum(Profile.GetCipherAlgorithms());
+        return CipherMapping.CipherConverter.ToSshCiphers(Profile.GetCipherAlgorithmList());
       }
       set {
         CheckConnection(false);
-        Profile.SetCipherAlgorithms(CipherConverter.ToNames(value));
+        Profile.SetCipherAlgorithms(CipherMapping.CipherConverter.ToTallelioCiphers(value));
       }
     }
     
@@ -571,11 +571,11 @@ namespace EnterpriseDT.Net.Ftp.Ssh {
     [System.ComponentModel.Category("Authentication")]
     public SSHKeyExchangeMethod PreferredKeyExchangeMethods {
       get {
-        return KeyExchangeConverter.ToEnum(Profile.GetKeyExchangeMethods());
+        return SshKeyExchange.KeyExchangeAlgorithmConverter.ToSshKeyExchangeMethods(Profile.GetKeyExchangeMethodList());
       }
       set {
         CheckConnection(false);
-        Profile.SetKeyExchangeMethods(KeyExchangeConverter.ToNames(value));
+        Profile.SetKeyExchangeMethods(SshKeyExchange.KeyExchangeAlgorithmConverter.ToTallelioKeyExchangeMethods(value));
       }
     }
     
@@ -775,6 +775,21 @@ namespace EnterpriseDT.Net.Ftp.Ssh {
     }
     
     
+    /// <summary>
+    /// Gets or sets the number of transfers of a multiple-file operation before a sleep.
+    /// </summary>
+    public virtual int CountBeforeSleep { get; set; }
+
+    /// <summary>
+    /// Gets or sets whether multiple-file operations sleep after CountBeforeSleep transfers.
+    /// </summary>
+    public virtual bool SleepEnabled { get; set; }
+
+    /// <summary>
+    /// Gets or sets the length of a sleep in milliseconds.
+    /// </summary>
+    public virtual int SleepTime { get; set; }
+
     /// <summary>
     /// Returns true if the client is currently resuming a transfer.  This
     /// will be true if resume is in progress and false otherwise. Note that
@@ -1264,7 +1279,7 @@ namespace EnterpriseDT.Net.Ftp.Ssh {
       }
 
       ScpSession ps = new ScpSession(KbiPromptSet);
-      ps.OpenStream(new ScpDirectionOptions(ScpDirectionOptions.Direction.Write, Timeout));
+      ps.OpenStream(new TransferBuffers.TransferBuffer(TransferBuffers.TransferBuffer.Direction.Write, Timeout));
 
       string remoteFile = Path.Combine(cwd, remote).Replace("\\", "/");
 
@@ -1572,7 +1587,7 @@ namespace EnterpriseDT.Net.Ftp.Ssh {
       log.Debug("Remote path=" + remote);
 
       ScpSession ps = new ScpSession(KbiPromptSet);
-      ps.OpenStream(new ScpDirectionOptions(ScpDirectionOptions.Direction.Write, Timeout));
+      ps.OpenStream(new TransferBuffers.TransferBuffer(TransferBuffers.TransferBuffer.Direction.Write, Timeout));
       
       string remoteFile = Path.Combine(cwd, remote).Replace("\\", "/");
 
@@ -2299,7 +2314,7 @@ namespace EnterpriseDT.Net.Ftp.Ssh {
         log.Debug("HostKeyChecker checking for " + algorithm + 
           " public key matching supplied public key");
         foreach (EnterpriseDT.Net.Ssh.Tallelio.PKI.PublicKey publicKey in 
-          knownHostsManager.GetPublicKeys(algorithm)) 
+          knownHostsManager.getHostKeys(algorithm)) 
         {
           if (publicKey.Equals(remoteHostKey)) {
             return true;
@@ -2351,10 +2366,10 @@ namespace EnterpriseDT.Net.Ftp.Ssh {
       // of the type passed in.
 
       EnterpriseDT.Net.Ssh.Tallelio.PKI.PublicKey publicKey = 
-        knownHostsManager.GetPublicKey(remoteHost, algorithm); 
+        knownHostsManager.getHostKey(remoteHost, algorithm); 
 
       if (publicKey == null) {
-        publicKey = knownHostsManager.GetPublicKey(remoteIPAddress, algorithm);
+        publicKey = knownHostsManager.getHostKey(remoteIPAddress, algorithm);
       }
 
       if (publicKey == null) {
