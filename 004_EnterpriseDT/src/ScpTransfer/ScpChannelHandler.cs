@@ -169,7 +169,8 @@ namespace ScpTransfer {
 				}
 			}
 
-			_name = command.Substring(i).Trim();
+			// a name the client quoted as one shell argument loses its quotes
+			_name = command.Substring(i).Trim().Trim(new char[] { '\'', '"' });
 			if (_log.DebugEnabled)
 				_log.Debug("Name='" + _name + "'");
 

@@ -2529,6 +2529,8 @@ namespace EnterpriseDT.Net.Ftp
                             // HttpClient.
                             if (((object)Protocol).Equals((object)FileTransferProtocol.HTTP))
                             {
+                                // the asynchronous calls pass no parameters: a plain GET, as DownloadFile's
+                                transferParams = transferParams ?? new TransferParameters();
                                 ((HttpClient)ActiveClient).HttpMethod = transferParams.HttpMethod;
                                 ((HttpClient)ActiveClient).HttpParameters.Clear();
                                 ((HttpClient)ActiveClient).HttpParameters.Add(

@@ -327,9 +327,12 @@ namespace EnterpriseDT.Net.Ftp
 		{
 			IPEndPoint local = LocalEndPoint;
 			IPAddress listenAddress = local.Address;
-			StandardSocket listener = Listen(listenAddress);
-			int port = ((IPEndPoint)listener.LocalEndPoint).Port;
-			IPAddress announced = activeIPAddress != null ? activeIPAddress : listenAddress;
+			StandardSocket listener = proxyConnector == null ? Listen(listenAddress) : ListenThroughProxy();
+			// through a proxy, the server connects to where the proxy listens (SOCKS BIND)
+			IPEndPoint listening = proxyConnector == null ? (IPEndPoint)listener.LocalEndPoint
+				: ((App.Proxy.Connectors.SocksConnector)proxyConnector).GetProxyEndPoint();
+			int port = listening.Port;
+			IPAddress announced = activeIPAddress != null ? activeIPAddress : proxyConnector == null ? listenAddress : listening.Address;
 			try
 			{
 				if (UseExtensions)
@@ -358,7 +361,27 @@ namespace EnterpriseDT.Net.Ftp
 		/// <summary>Wraps a listening active data socket.</summary>
 		protected virtual FTPActiveDataSocket NewActiveDataSocket(BaseSocket listener)
 		{
-			return new ActiveFtpDataSocket(null, listener);
+			return new ActiveFtpDataSocket(proxyConnector, listener);
+		}
+
+		/// <summary>
+		/// A connection to the proxy on which it listens for the server's data connection.
+		/// </summary>
+		private StandardSocket ListenThroughProxy()
+		{
+			IPEndPoint proxy = proxyConnector.GetProxyEndpoint();
+			StandardSocket sock = new StandardSocket(proxy.AddressFamily, SocketType.Stream, ProtocolType.Tcp, logTag);
+			try
+			{
+				sock.Connect(proxy, timeout);
+				proxyConnector.Listen(sock, remoteAddress);
+				return sock;
+			}
+			catch
+			{
+				sock.Close();
+				throw;
+			}
 		}
 
 		private StandardSocket Listen(IPAddress address)

@@ -2155,6 +2155,8 @@ namespace EnterpriseDT.Net.Ftp.Http
         /// <exception cref="FTPException">if an error occurs getting the listing</exception>
         public virtual FTPFile[] DirDetails(string dirname)
         {
+            if (dirname == null)
+                dirname = "";
             // force it to file for now, as we're just dealing with links
             FTPTransferType ttT = this.transferType;
             // Unlike Dir, currentlyListing is not set here, so this page download is throttled and

@@ -40,6 +40,15 @@ namespace EnterpriseDT.Net.Ftp.Http
 				request.Credentials = new NetworkCredential(userName, password);
 				request.PreAuthenticate = true;
 			}
+			if (proxySettings != null && proxySettings.ProxyType == ProxyType.Http)
+			{
+				WebProxy proxy = new WebProxy(proxySettings.ProxyAddress, proxySettings.ProxyPort);
+				if (proxySettings.UserName != null && proxySettings.UserName.Length > 0)
+					proxy.Credentials = new NetworkCredential(proxySettings.UserName, proxySettings.Password);
+				request.Proxy = proxy;
+			}
+			else if (proxySettings != null && proxySettings.ProxyType != ProxyType.NoProxy)
+				throw new FTPException("HTTP requests go through HTTP proxies only (" + proxySettings.ProxyType + " given)");
 			request.CookieContainer = new CookieContainer();
 			if (cookies != null)
 				request.CookieContainer.Add(request.RequestUri, cookies);
