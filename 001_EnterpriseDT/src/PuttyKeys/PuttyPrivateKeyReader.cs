@@ -211,10 +211,10 @@ namespace PuttyKeys
 			else if("ssh-rsa"==t)
 			{
 				string skt=Encoding.ASCII.GetString(reader.ReadString());
-				BigInteger n=reader.ReadMPInt();
 				BigInteger e=reader.ReadMPInt();
+				BigInteger n=reader.ReadMPInt();
 
-				// The private blob holds d, p, q and iqmp in that order, after n and e from the
+				// The private blob holds d, p, q and iqmp in that order, after e and n from the
 				// public blob.
 				BigInteger d=br.ReadMPInt();
 				BigInteger pp=br.ReadMPInt();

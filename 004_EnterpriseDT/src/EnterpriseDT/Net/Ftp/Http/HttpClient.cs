@@ -1150,8 +1150,8 @@ namespace EnterpriseDT.Net.Ftp.Http
                 CheckResponse(webResponse);
                 // When resuming, 206 Partial Content is accepted as well as 200 OK.
                 if (webResponse.StatusCode() != HttpStatusCode.OK &&
-                    webResponse.StatusCode() != HttpStatusCode.PartialContent &&
-                    resuming)
+                    (webResponse.StatusCode() != HttpStatusCode.PartialContent ||
+                    !resuming))
                 {
                     throw new FTPException("Failed to retrieve file '" + remoteFile + "': " + webResponse.ContentType());
                 }
@@ -1313,8 +1313,8 @@ namespace EnterpriseDT.Net.Ftp.Http
                 webResponse = webRequest.Open();
                 CheckResponse(webResponse);
                 if (webResponse.StatusCode() != HttpStatusCode.OK &&
-                    webResponse.StatusCode() != HttpStatusCode.PartialContent &&
-                    resuming)
+                    (webResponse.StatusCode() != HttpStatusCode.PartialContent ||
+                    !resuming))
                 {
                     throw new FTPException("Failed to retrieve file '" + remoteFile + "': " + webResponse.ContentType());
                 }
