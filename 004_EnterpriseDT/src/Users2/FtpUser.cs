@@ -57,6 +57,11 @@ namespace Users2
             get { return userRow.IsFullNameNull() ? null : userRow.FullName; }
         }
 
+        public string Email
+        {
+            get { return userRow.IsEmailNull() ? null : userRow.Email; }
+        }
+
         public bool Enabled
         {
             get { return userRow.Enabled; }
@@ -108,6 +113,24 @@ namespace Users2
         public bool SSHForwardingEnabled
         {
             get { return userRow.SSHForwardingEnabled; }
+        }
+
+        public bool JSSEnabled
+        {
+            get { return userRow.JSSEnabled; }
+        }
+
+        public bool SharingEnabled
+        {
+            get { return userRow.SharingEnabled; }
+        }
+
+        /// <summary>
+        /// The user's own SSH shell, or null for the standard one.
+        /// </summary>
+        public string SSHTerminalShell
+        {
+            get { return userRow.IsSSHTerminalShellNull() ? null : userRow.SSHTerminalShell; }
         }
 
         /// <summary>
