@@ -51,9 +51,11 @@ namespace Tests
         "HostKeyAlgorithms +ssh-rsa", "PubkeyAcceptedAlgorithms +ssh-rsa",
         "Ciphers +aes128-cbc,aes192-cbc,aes256-cbc,3des-cbc", "MACs +hmac-sha1,hmac-md5",
         "Subsystem sftp internal-sftp", "" }));
-      process = Process.Start(new ProcessStartInfo("/usr/sbin/sshd", "-D -e -f " + config) { UseShellExecute = false, RedirectStandardError = true });
+      process = Process.Start(new ProcessStartInfo("/usr/sbin/sshd", "-D -e -f " + config) { UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true });
       process.ErrorDataReceived += (s, e) => { };
+      process.OutputDataReceived += (s, e) => { };
       process.BeginErrorReadLine();
+      process.BeginOutputReadLine();
       ProxyTests.WaitForPort(Port);
     }
 

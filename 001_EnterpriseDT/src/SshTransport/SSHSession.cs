@@ -521,7 +521,14 @@ internal class SSHSession : IKeyExchangeHost, Core.Listeners.ISessionListener, I
 		}
 		catch (Exception e)
 		{
-			Fail(e);
+			try
+			{
+				Fail(e);
+			}
+			catch (Exception notified)
+			{
+				log.Error("Ending the connection failed", notified);
+			}
 		}
 	}
 
@@ -550,7 +557,16 @@ internal class SSHSession : IKeyExchangeHost, Core.Listeners.ISessionListener, I
 			channels.Clear();
 		}
 		foreach (SSHExecRequest channel in open)
-			channel.OnConnectionLost(e);
+		{
+			try
+			{
+				channel.OnConnectionLost(e);
+			}
+			catch (Exception notified)
+			{
+				log.Warn("Channel {0} not told of the end: {1}", channel.LocalId, notified.Message);
+			}
+		}
 		if (connected && !wasClosed)
 		{
 			receiver.OnError(e, "Connection lost: " + e.Message);

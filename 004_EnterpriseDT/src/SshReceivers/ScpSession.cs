@@ -118,11 +118,9 @@ namespace SshReceivers
         public void RaiseFailure(Exception exception, string message)
         {
             log.Error("SCP channel error: " + message);
-            if (buffer != null)
-                buffer.Exception = exception;
+            EndOutput();
             if (connection != null)
                 connection.OnError(exception, message);
-            EndOutput();
         }
 
         public void WriteEncoded(byte type, byte[] data, int offset, int count)
