@@ -151,13 +151,13 @@ namespace NodeTreeView2 {
             // userBindingSource
             // 
             this.userBindingSource.DataMember = "User";
-            this.userBindingSource.DataSource = typeof(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet);
+            this.userBindingSource.DataSource = new EnterpriseDT.Net.FtpServer.Config.ConfigDataSet();
             this.userBindingSource.Sort = "UserName";
             // 
             // nodeBindingSource
             // 
             this.nodeBindingSource.DataMember = "Node";
-            this.nodeBindingSource.DataSource = typeof(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet);
+            this.nodeBindingSource.DataSource = new EnterpriseDT.Net.FtpServer.Config.ConfigDataSet();
             this.nodeBindingSource.Filter = "NOT System";
             this.nodeBindingSource.Sort = "Name";
             // 

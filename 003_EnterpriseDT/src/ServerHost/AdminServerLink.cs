@@ -13,6 +13,7 @@ namespace ServerHost {
 	using EnterpriseDT.Net.FtpServer.Manager;
 	using EnterpriseDT.Net.FtpServer.Utility;
 	using EnterpriseDT.Util.Debug;
+	using Transports;
 
 	/// <summary>
 	/// Client-side singleton that forwards admin calls to the server's "Admin API" plug-in over the
@@ -91,7 +92,33 @@ namespace ServerHost {
 					return true;
 				}
 			}
-			public event SessionClosedEventHandler SessionClosed;
+			/// <summary>
+			/// The administrator is the user of the admin connection; the members of a user's
+			/// session on a site that the manager's file system does not ask for are not supported.
+			/// </summary>
+			public String UserName {
+				get {
+					return serverLink.GetConnection().UserName;
+				}
+			}
+			public bool IsAnonymous {
+				get {
+					return false;
+				}
+			}
+			public EffectivePermissions GetFilePermissions(Guid nodeId, string relPath) { throw new System.NotSupportedException(); }
+			public int GetSessionId() { throw new System.NotSupportedException(); }
+			public String FullHomePath { get { throw new System.NotSupportedException(); } }
+			public String ExtHomePath { get { throw new System.NotSupportedException(); } }
+			public String Password { get { throw new System.NotSupportedException(); } set { throw new System.NotSupportedException(); } }
+			public String[] Groups { get { throw new System.NotSupportedException(); } }
+			public bool IsHomeRoot { get { throw new System.NotSupportedException(); } }
+			public String DefaultHomePath { get { throw new System.NotSupportedException(); } }
+			public Guid HomeNodeID { get { throw new System.NotSupportedException(); } }
+			public String GetAdapterFilePath(string vpath) { throw new System.NotSupportedException(); }
+			public String SiteName { get { throw new System.NotSupportedException(); } }
+			public Guid SiteID { get { throw new System.NotSupportedException(); } }
+			public SessionToken SessionToken { get { throw new System.NotSupportedException(); } set { throw new System.NotSupportedException(); } }
 			public String UserNameWithoutDomain {
 				get {
 					return null;
@@ -187,14 +214,14 @@ namespace ServerHost {
 		/// thread and the calling thread does not wait. With no main form, nothing is raised.
 		/// </summary>
 		private void BeginProgress() {
-			if (ApplicationHost.AsyncMessageService.GetMainForm() != null) {
-				ApplicationHost.AsyncMessageService.GetMainForm().BeginInvoke(new Action<bool>(RaiseConfigApplying), false);
+			if (App.Launcher.AsyncMessageService.GetMainForm() != null) {
+				App.Launcher.AsyncMessageService.GetMainForm().BeginInvoke(new Action<bool>(RaiseConfigApplying), false);
 			}
 		}
 
 		private void EndProgress(bool accept) {
-			if (ApplicationHost.AsyncMessageService.GetMainForm() != null) {
-				ApplicationHost.AsyncMessageService.GetMainForm().BeginInvoke(
+			if (App.Launcher.AsyncMessageService.GetMainForm() != null) {
+				App.Launcher.AsyncMessageService.GetMainForm().BeginInvoke(
 					new Action<bool>(RaiseConfigApplied), accept);
 			}
 		}
@@ -248,8 +275,7 @@ namespace ServerHost {
 				d.RowDeleted += OnRowDeleted;
 			}
 
-			FileSystemBridge.AdapterManager s = new FileSystemBridge.AdapterManager(this, configData);
-			fileSystem = new VirtualFileSystem(s, configData);
+			fileSystem = new VirtualFileSystem(configData, null);
 		}
 
 		public ConfigDataSet GetConfigDataSet() {

@@ -702,7 +702,7 @@ namespace ServerStatus
 			// dataSetBindingSource
 			// 
 			this.dataSetBindingSource.DataMember = "Server";
-			this.dataSetBindingSource.DataSource = typeof(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet);
+			this.dataSetBindingSource.DataSource = new EnterpriseDT.Net.FtpServer.Config.ConfigDataSet();
 			this.dataSetBindingSource.Sort = "Name";
 			this.dataSetBindingSource.CurrentChanged += new System.EventHandler(this.dataSetBindingSource_CurrentChanged);
 			// 
@@ -959,7 +959,7 @@ namespace ServerStatus
 			// bindingSourceSite
 			// 
 			this.bindingSourceSite.DataMember = "Site";
-			this.bindingSourceSite.DataSource = typeof(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet);
+			this.bindingSourceSite.DataSource = new EnterpriseDT.Net.FtpServer.Config.ConfigDataSet();
 			this.bindingSourceSite.Sort = "Name";
 			// 
 			// ServerControl

@@ -449,7 +449,7 @@ namespace SiteManager
 			// siteBindingSource
 			// 
 			this.siteBindingSource.DataMember = "Site";
-			this.siteBindingSource.DataSource = typeof(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet);
+			this.siteBindingSource.DataSource = new EnterpriseDT.Net.FtpServer.Config.ConfigDataSet();
 			this.siteBindingSource.Sort = "Name";
 			// 
 			// panelControl1
@@ -678,7 +678,7 @@ namespace SiteManager
 			// userBindingSource
 			// 
 			this.userBindingSource.DataMember = "User";
-			this.userBindingSource.DataSource = typeof(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet);
+			this.userBindingSource.DataSource = new EnterpriseDT.Net.FtpServer.Config.ConfigDataSet();
 			// 
 			// SiteControl
 			// 

@@ -193,7 +193,7 @@ namespace UserManagement
             // 
             this.userBindingSource.DataMember = "User" ;
             // Only the schema type at design time. SetDataSet supplies the actual data set.
-            this.userBindingSource.DataSource = typeof ( EnterpriseDT.Net.FtpServer.Config.ConfigDataSet ) ;
+            this.userBindingSource.DataSource = new EnterpriseDT.Net.FtpServer.Config.ConfigDataSet ( ) ;
             // Sorting by UserName defines what GetPosition and SetPosition mean.
             this.userBindingSource.Sort = "UserName" ;
             // 

@@ -101,8 +101,9 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View
 		}
 
 		/// <summary>
-		/// Binds the view's binding sources whose data source is the ConfigDataSet type to the
-		/// configuration loaded from the server.
+		/// Binds the view's binding sources whose data source is a placeholder ConfigDataSet (the
+		/// designer's, which gives the table its DataMember names) to the configuration loaded
+		/// from the server.
 		/// </summary>
 		public virtual void SetDataSources()
 		{
@@ -114,7 +115,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View
 					if (!typeof(BindingSource).IsAssignableFrom(field.FieldType))
 						continue;
 					BindingSource source = (BindingSource)field.GetValue(this);
-					if (source != null && source.DataSource is Type && ((Type)source.DataSource).IsAssignableFrom(typeof(ConfigDataSet)))
+					if (source != null && source.DataSource is ConfigDataSet && source.DataSource != config)
 						source.DataSource = config;
 				}
 			}

@@ -292,7 +292,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 			// siteBindingSource
 			// 
 			this.siteBindingSource.DataMember = "Site";
-			this.siteBindingSource.DataSource = typeof(ConfigDataSet);
+			this.siteBindingSource.DataSource = new ConfigDataSet();
 			this.siteBindingSource.Filter = "System";
 			// 
 			// labelControl2
@@ -324,7 +324,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 			// adminBindingSource
 			// 
 			this.adminBindingSource.DataMember = "User";
-			this.adminBindingSource.DataSource = typeof(ConfigDataSet);
+			this.adminBindingSource.DataSource = new ConfigDataSet();
 			// 
 			// advancedPanel
 			// 

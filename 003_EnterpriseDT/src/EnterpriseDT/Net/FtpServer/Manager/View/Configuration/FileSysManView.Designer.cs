@@ -251,7 +251,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
             // nodeTypeBindingSource
             // 
             this.nodeTypeBindingSource.DataMember = "NodeType";
-            this.nodeTypeBindingSource.DataSource = typeof(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet);
+            this.nodeTypeBindingSource.DataSource = new EnterpriseDT.Net.FtpServer.Config.ConfigDataSet();
             this.nodeTypeBindingSource.Filter = "Visible";
             // 
             // colHidden
@@ -306,7 +306,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
             // NodeRowBindingSource
             // 
             this.NodeRowBindingSource.DataMember = "Node";
-            this.NodeRowBindingSource.DataSource = typeof(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet);
+            this.NodeRowBindingSource.DataSource = new EnterpriseDT.Net.FtpServer.Config.ConfigDataSet();
             this.NodeRowBindingSource.Filter = "NOT System";
             // 
             // contextMenu
@@ -531,7 +531,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
             // userUserBindingSource
             // 
             this.userUserBindingSource.DataMember = "User";
-            this.userUserBindingSource.DataSource = typeof(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet);
+            this.userUserBindingSource.DataSource = new EnterpriseDT.Net.FtpServer.Config.ConfigDataSet();
             this.userUserBindingSource.Sort = "UserName";
             // 
             // groupEditor
@@ -554,7 +554,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
             // groupGroupBindingSource
             // 
             this.groupGroupBindingSource.DataMember = "Group";
-            this.groupGroupBindingSource.DataSource = typeof(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet);
+            this.groupGroupBindingSource.DataSource = new EnterpriseDT.Net.FtpServer.Config.ConfigDataSet();
             this.groupGroupBindingSource.Sort = "Name";
             // 
             // permStdEditor

@@ -26,7 +26,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 		{
 			groupBindingSource = new BindingSource(components);
 			groupBindingSource.DataMember = "Group";
-			groupBindingSource.DataSource = typeof(ConfigDataSet);
+			groupBindingSource.DataSource = new ConfigDataSet();
 			groupBindingSource.Sort = "Name";
 			groupBindingSource.CurrentChanged += new EventHandler(OnGroupChanged);
 

@@ -21,11 +21,11 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 		{
 			nodeTypeBindingSource = new BindingSource(components);
 			nodeTypeBindingSource.DataMember = "NodeType";
-			nodeTypeBindingSource.DataSource = typeof(ConfigDataSet);
+			nodeTypeBindingSource.DataSource = new ConfigDataSet();
 			nodeTypeBindingSource.Sort = "Name";
 			plugInBindingSource = new BindingSource(components);
 			plugInBindingSource.DataMember = "PlugIn";
-			plugInBindingSource.DataSource = typeof(ConfigDataSet);
+			plugInBindingSource.DataSource = new ConfigDataSet();
 			plugInBindingSource.Sort = "Name";
 
 			plugInLookUpEdit.DataSource = plugInBindingSource;

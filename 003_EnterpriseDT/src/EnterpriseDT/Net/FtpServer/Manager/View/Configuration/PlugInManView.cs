@@ -70,7 +70,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 			// plugInBindingSource
 			// 
 			this.plugInBindingSource.DataMember = "PlugIn";
-			this.plugInBindingSource.DataSource = typeof(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet);
+			this.plugInBindingSource.DataSource = new EnterpriseDT.Net.FtpServer.Config.ConfigDataSet();
 			this.plugInBindingSource.Sort = "Name";
 			// 
 			// gridControl1
@@ -178,7 +178,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 			// plugInTypeBindingSource
 			// 
 			this.plugInTypeBindingSource.DataMember = "PlugInType";
-			this.plugInTypeBindingSource.DataSource = typeof(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet);
+			this.plugInTypeBindingSource.DataSource = new EnterpriseDT.Net.FtpServer.Config.ConfigDataSet();
 			this.plugInTypeBindingSource.Sort = "Name";
 			// 
 			// plugInTypeLookUpEdit

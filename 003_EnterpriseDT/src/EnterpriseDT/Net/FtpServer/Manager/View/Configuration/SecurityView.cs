@@ -144,7 +144,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 			// globalBindingSource
 			// 
 			this.globalBindingSource.DataMember = "Global";
-			this.globalBindingSource.DataSource = typeof(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet);
+			this.globalBindingSource.DataSource = new EnterpriseDT.Net.FtpServer.Config.ConfigDataSet();
 			// 
 			// strongPasswords
 			// 

@@ -192,13 +192,13 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
             // SiteBindingSource
             // 
             this.SiteBindingSource.DataMember = "Site";
-            this.SiteBindingSource.DataSource = typeof(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet);
+            this.SiteBindingSource.DataSource = new EnterpriseDT.Net.FtpServer.Config.ConfigDataSet();
             this.SiteBindingSource.Sort = "";
             // 
             // UserBindingSource
             // 
             this.UserBindingSource.DataMember = "User";
-            this.UserBindingSource.DataSource = typeof(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet);
+            this.UserBindingSource.DataSource = new EnterpriseDT.Net.FtpServer.Config.ConfigDataSet();
             // 
             // splitContainer1
             // 

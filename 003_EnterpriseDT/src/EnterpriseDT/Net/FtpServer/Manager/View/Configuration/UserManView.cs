@@ -801,7 +801,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 			// siteBindingSource
 			// 
 			this.siteBindingSource.DataMember = "Site";
-			this.siteBindingSource.DataSource = typeof(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet);
+			this.siteBindingSource.DataSource = new EnterpriseDT.Net.FtpServer.Config.ConfigDataSet();
 			// 
 			// colCreatedTime2
 			// 
@@ -847,7 +847,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 			// userBindingSource
 			// 
 			this.userBindingSource.DataMember = "User";
-			this.userBindingSource.DataSource = typeof(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet);
+			this.userBindingSource.DataSource = new EnterpriseDT.Net.FtpServer.Config.ConfigDataSet();
 			this.userBindingSource.Filter = "NOT System";
 			this.userBindingSource.Sort = "UserName";
 			this.userBindingSource.CurrentChanged += new System.EventHandler(this.userBindingSource_CurrentChanged);
@@ -887,7 +887,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 			// groupBindingSource
 			// 
 			this.groupBindingSource.DataMember = "Group";
-			this.groupBindingSource.DataSource = typeof(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet);
+			this.groupBindingSource.DataSource = new EnterpriseDT.Net.FtpServer.Config.ConfigDataSet();
 			// 
 			// colCreatedTime1
 			// 
@@ -961,7 +961,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 			// authenticationTypeBindingSource
 			// 
 			this.authenticationTypeBindingSource.DataMember = "AuthenticationType";
-			this.authenticationTypeBindingSource.DataSource = typeof(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet);
+			this.authenticationTypeBindingSource.DataSource = new EnterpriseDT.Net.FtpServer.Config.ConfigDataSet();
 			// 
 			// colAuthorizationTypeID
 			// 
@@ -987,7 +987,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 			// authorizationTypeBindingSource
 			// 
 			this.authorizationTypeBindingSource.DataMember = "AuthorizationType";
-			this.authorizationTypeBindingSource.DataSource = typeof(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet);
+			this.authorizationTypeBindingSource.DataSource = new EnterpriseDT.Net.FtpServer.Config.ConfigDataSet();
 			// 
 			// colFirstName
 			// 
@@ -1057,7 +1057,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 			// nodeBindingSource
 			// 
 			this.nodeBindingSource.DataMember = "Node";
-			this.nodeBindingSource.DataSource = typeof(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet);
+			this.nodeBindingSource.DataSource = new EnterpriseDT.Net.FtpServer.Config.ConfigDataSet();
 			this.nodeBindingSource.Filter = "NOT System";
 			// 
 			// vGridControl1
@@ -1135,7 +1135,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 			// languageBindingSource
 			// 
 			this.languageBindingSource.DataMember = "Language";
-			this.languageBindingSource.DataSource = typeof(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet);
+			this.languageBindingSource.DataSource = new EnterpriseDT.Net.FtpServer.Config.ConfigDataSet();
 			// 
 			// passwordEdit
 			// 

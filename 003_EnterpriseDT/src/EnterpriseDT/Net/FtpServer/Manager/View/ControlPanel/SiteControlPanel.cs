@@ -25,7 +25,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.ControlPanel
 		{
 			siteBindingSource = new BindingSource(components);
 			siteBindingSource.DataMember = "Site";
-			siteBindingSource.DataSource = typeof(ConfigDataSet);
+			siteBindingSource.DataSource = new ConfigDataSet();
 			siteBindingSource.Sort = "Name";
 			siteView.Columns.AddRange(new DevExpress.XtraGrid.Columns.GridColumn[] { Column("Name", 0), Column("Enabled", 1), Column("System", 2) });
 			siteView.GridControl = siteGrid;

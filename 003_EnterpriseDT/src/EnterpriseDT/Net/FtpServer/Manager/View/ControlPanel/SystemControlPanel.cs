@@ -276,7 +276,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.ControlPanel
             // serverBindingSource
             // 
             this.serverBindingSource.DataMember = "Server";
-            this.serverBindingSource.DataSource = typeof(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet);
+            this.serverBindingSource.DataSource = new EnterpriseDT.Net.FtpServer.Config.ConfigDataSet();
             this.serverBindingSource.Sort = "Name";
             this.serverBindingSource.ListChanged += new System.ComponentModel.ListChangedEventHandler(this.serverBindingSource_ListChanged);
             // 
@@ -341,7 +341,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.ControlPanel
             // siteBindingSource
             // 
             this.siteBindingSource.DataMember = "Site";
-            this.siteBindingSource.DataSource = typeof(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet);
+            this.siteBindingSource.DataSource = new EnterpriseDT.Net.FtpServer.Config.ConfigDataSet();
             this.siteBindingSource.Sort = "Name";
             this.siteBindingSource.ListChanged += new System.ComponentModel.ListChangedEventHandler(this.siteBindingSource_ListChanged);
             // 
@@ -393,7 +393,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.ControlPanel
             // userBindingSource
             // 
             this.userBindingSource.DataMember = "User";
-            this.userBindingSource.DataSource = typeof(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet);
+            this.userBindingSource.DataSource = new EnterpriseDT.Net.FtpServer.Config.ConfigDataSet();
             this.userBindingSource.ListChanged += new System.ComponentModel.ListChangedEventHandler(this.userBindingSource_ListChanged);
             // 
             // panel1

@@ -187,7 +187,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Trigger
             // auditConfigBindingSource
             // 
             this.auditConfigBindingSource.DataMember = "AuditConfig";
-            this.auditConfigBindingSource.DataSource = typeof(EnterpriseDT.Net.FtpServer.Trigger.TriggerDataSet);
+            this.auditConfigBindingSource.DataSource = new EnterpriseDT.Net.FtpServer.Trigger.TriggerDataSet();
             // 
             // panelControl1
             // 

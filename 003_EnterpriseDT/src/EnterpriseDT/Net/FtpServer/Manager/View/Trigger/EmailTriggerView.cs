@@ -850,7 +850,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Trigger
             // bindingSourceConfig
             // 
             this.bindingSourceConfig.DataMember = "EmailConfig";
-            this.bindingSourceConfig.DataSource = typeof(EnterpriseDT.Net.FtpServer.Trigger.TriggerDataSet);
+            this.bindingSourceConfig.DataSource = new EnterpriseDT.Net.FtpServer.Trigger.TriggerDataSet();
             // 
             // gridView1
             // 

@@ -309,7 +309,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration.IPFilter {
             // bindingSource1
             // 
             this.bindingSource1.DataMember = "IPFilter";
-            this.bindingSource1.DataSource = typeof(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet);
+            this.bindingSource1.DataSource = new EnterpriseDT.Net.FtpServer.Config.ConfigDataSet();
             // 
             // ruleView
             // 
