@@ -408,6 +408,10 @@ INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('Statu
 INSERT INTO [Message] ([MessageID]) VALUES ('GuestPasswordRequired');
 INSERT INTO [LanguageMessage] ([MessageID], [LanguageID], [Text]) VALUES ('GuestPasswordRequired', 'en', 'Guest login ok, send your password');
 
+-- IP filter plug-ins (plug-ins whose class is a filter plug-in, such as a script IP filter) are
+-- asked about each client address of every site before the site's own rules.
+INSERT INTO [PlugInType] ([PlugInTypeID], [Name]) VALUES ('IPFilter', 'IP filters');
+
 -- HTTP: the web apps (plug-ins) and the paths the Default Site serves them on; the login and
 -- file-manager pages are the files of hidden folders mapped to config/webapps, owned by admin
 -- and readable by all, so that the login page can be read before a login.

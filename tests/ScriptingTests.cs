@@ -26,7 +26,14 @@ namespace Tests
     private readonly Process process;
     private readonly StringBuilder output = new StringBuilder();
 
-    public ScriptServerFixture()
+    public ScriptServerFixture() : this("")
+    {
+    }
+
+    /// <summary>
+    /// With SQL run after the starting configuration's; files the SQL names are in Dir.
+    /// </summary>
+    protected ScriptServerFixture(string extraSql)
     {
       Dir = Path.Combine(Path.GetTempPath(), "edt-script-" + Guid.NewGuid().ToString("N"));
       Directory.CreateDirectory(Path.Combine(Dir, "ftproot", "test"));
@@ -40,6 +47,10 @@ namespace Tests
         "  response.write(system.user.userName + ' read ' + new File('hello.txt').readText() + ' for ' + request.query.show);\n");
       File.WriteAllText(Path.Combine(Dir, "commands.js"),
         "function hello(name) { return 'Hello ' + name + ' from ' + system.user.userName; }\n");
+      File.WriteAllText(Path.Combine(Dir, "filter.js"),
+        "function getFilterAction(address) {\n" +
+        "  return address == '127.0.0.1' ? { action: 'deny', reason: 'scripted refusal of ' + address } : 'allow';\n" +
+        "}\n");
       File.WriteAllText(Path.Combine(Dir, "trigger.js"),
         "function handleEvent(e) {\n" +
         "  if (e.eventType == 'UploadFile' && e.path.indexOf('uploads.log') < 0)\n" +
@@ -55,7 +66,8 @@ namespace Tests
         "UPDATE [User] SET SSHTerminalShell='JavaScript' WHERE UserName='admin';" +
         PlugIn("1", "ScriptCommands", "EnterpriseDT.Net.FtpServer.Extensions.Javascript.CustomCommandScript", Path.Combine(Dir, "commands.js"), "901") +
         "INSERT INTO [GroupPlugInPermission] ([GroupID], [PlugInID]) VALUES ('a3b2c1d0-0000-4000-8000-000000000301', 'a3b2c1d0-0000-4000-8000-000000000901');" +
-        PlugIn("2", "ScriptTrigger", "EnterpriseDT.Net.FtpServer.Extensions.Javascript.TriggerScript", Path.Combine(Dir, "trigger.js"), "902");
+        PlugIn("2", "ScriptTrigger", "EnterpriseDT.Net.FtpServer.Extensions.Javascript.TriggerScript", Path.Combine(Dir, "trigger.js"), "902") +
+        extraSql.Replace("$DIR", Dir);
       string config = Path.Combine(Dir, "config.db");
       File.Move(TestSupport.CreateConfig(sql), config);
       var info = new ProcessStartInfo("mono", "\"" + Path.Combine(TestSupport.OutputDir, "ServerConsole.exe") + "\" \"" + config + "\"")
@@ -79,7 +91,7 @@ namespace Tests
     /// <summary>
     /// A plug-in row whose script is the file at the path.
     /// </summary>
-    private static string PlugIn(string type, string name, string className, string path, string id)
+    internal static string PlugIn(string type, string name, string className, string path, string id)
     {
       return string.Format("INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [ConfigurationPath], [CreatedTime], [ModifiedTime]) " +
         "VALUES ('a3b2c1d0-0000-4000-8000-000000000{0}', '{1}', '{2}', '{3}', 0, '{4}', '2026-01-01 00:00:00', '2026-01-01 00:00:00');", id, type, name, className, path);
@@ -182,6 +194,40 @@ namespace Tests
       string failure = HttpReply.Send(server.HttpPort, "GET", "/Home/test/fails.jss", TestAuth).Text;
       Assert.StartsWith("ReferenceError: noSuchFunction is not defined", failure);
       Assert.Contains("fails.jss:2", failure);
+    }
+  }
+
+  /// <summary>
+  /// The script server with a script IP filter that refuses this machine's loopback address.
+  /// </summary>
+  public class ScriptFilterServerFixture : ScriptServerFixture
+  {
+    public ScriptFilterServerFixture()
+      : base(PlugIn("IPFilter", "ScriptFilter", "EnterpriseDT.Net.FtpServer.Extensions.Javascript.IPFilterScript", "$DIR/filter.js", "903"))
+    {
+    }
+  }
+
+  public class ScriptFilterTests : IClassFixture<ScriptFilterServerFixture>
+  {
+    private ScriptFilterServerFixture server;
+
+    public ScriptFilterTests(ScriptFilterServerFixture server)
+    {
+      this.server = server;
+    }
+
+    [Fact]
+    public void AScriptIpFilterRefusesAnAddress()
+    {
+      using (FtpTestClient ftp = new FtpTestClient(server.FtpPort))
+      {
+        Assert.Equal(421, ftp.Login());
+      }
+      const string refusal = "IP address 127.0.0.1 not allowed by filter: scripted refusal of 127.0.0.1";
+      for (int i = 0; i < 100 && !server.Log.Contains(refusal); i++)
+        Thread.Sleep(100);
+      Assert.Contains(refusal, server.Log);
     }
   }
 

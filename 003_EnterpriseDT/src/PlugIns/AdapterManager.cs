@@ -152,6 +152,8 @@ namespace PlugIns
             {
                 throw new ServerErrorException("Plug-in {0}: Error while instantiating class {1}\n{2}: {3}\n{4}", row.Name, row.ClassName, e.GetType().FullName, e.Message, e.StackTrace);
             }
+            if (plugInObj is PlugIn)
+                ((PlugIn)plugInObj).PlugInIdentifier = row.PlugInID;
             try
             {
                 // Uses the provider passed in, not the one given to the constructor.

@@ -20,7 +20,6 @@ namespace EnterpriseDT.Net.FtpServer.Core
         {
             // A non-null object that is not an ISession makes this cast throw.
             session = (ISession) info.ObjectProvider.GetObject("session");
-            PlugInIdentifier = info.PlugInIdentifier;
             // Uses the runtime type, so the list reflects the concrete plug-in subclass, and it is
             // built once per Initialize.
             customCommandInfo = GetCustomCommandInfos(GetType());

@@ -8,9 +8,9 @@ namespace EnterpriseDT.Net.FtpServer.Core
         public abstract void Initialize(IPlugInInfo info);
 
         /// <summary>
-        /// The ID of the plug-in's row in the configuration, set when it is initialized.
+        /// The ID of the plug-in's row in the configuration, set when the plug-in manager makes it.
         /// </summary>
-        public System.Guid PlugInIdentifier { get; protected set; }
+        public System.Guid PlugInIdentifier { get; internal set; }
 
         public virtual void Dispose()
         {

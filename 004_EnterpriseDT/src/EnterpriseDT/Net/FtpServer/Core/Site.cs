@@ -253,6 +253,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
         /// </summary>
         internal void Start()
         {
+            ipFilter.LoadPlugIns(this);
             listeners.ClearListeners();
             ConfigDataSet.ServerSiteRow serverSiteRow = server.Config.ServerSite.FindByServerIDSiteID(server.Config.ServerID, SiteID);
             IPAddress[] ftpAddresses = ParseAddresses(serverSiteRow != null && !serverSiteRow.IsFTPInterfacesNull() ? serverSiteRow.GetFTPInterfaces() : null);

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
 using EnterpriseDT.Net.FtpServer.Config;
+using FilterPlugins;
 
 namespace EnterpriseDT.Net.FtpServer
 {
@@ -10,7 +12,8 @@ namespace EnterpriseDT.Net.FtpServer
     public enum IPFilterAction
     {
         Allow,
-        Deny
+        Deny,
+        AllowAlways
     }
 }
 
@@ -22,12 +25,15 @@ namespace EnterpriseDT.Net.FtpServer.Core
     /// (IsDenyBeforeAllow): an address is allowed only when an allow rule matches and no deny rule
     /// does; allow over deny: an address is denied only when a deny rule matches and no allow rule
     /// does. A site without a filter allows every address, and the admin site always allows this
-    /// machine's loopback address.
+    /// machine's loopback address. The filter plug-ins (the configured plug-ins whose class is an
+    /// IFilterPlugin) are asked first: one that denies an address denies it, one that allows it
+    /// always allows it whatever the rules say.
     /// </summary>
     internal class SiteIPFilter
     {
         private ConfigDataSet.SiteRow siteRow;
         private string reason;
+        private List<IFilterPlugin> plugIns = new List<IFilterPlugin>();
 
         internal SiteIPFilter(ConfigDataSet.SiteRow siteRow)
         {
@@ -42,8 +48,33 @@ namespace EnterpriseDT.Net.FtpServer.Core
             get { return reason; }
         }
 
+        /// <summary>
+        /// Makes the filter plug-ins for the site, with the site and the server as their objects.
+        /// </summary>
+        internal void LoadPlugIns(Site site)
+        {
+            List<IFilterPlugin> loaded = new List<IFilterPlugin>();
+            PlugIns.PlugInManager manager = site.Server.PlugInManager;
+            foreach (string name in manager.GetPlugInNames())
+            {
+                if (typeof(IFilterPlugin).IsAssignableFrom(manager.GetPlugInType(name, false)))
+                    loaded.Add((IFilterPlugin)manager.CreatePlugIn(new Callbacks.CallbackHandle(key => key == "site" ? site : site.Server.GetObject(key)), name, false));
+            }
+            plugIns = loaded;
+        }
+
         internal IPFilterAction GetFilterAction(IPAddress address, Guid? userId)
         {
+            reason = null;
+            if (address.IsIPv4MappedToIPv6)
+                address = address.MapToIPv4();
+            foreach (IFilterPlugin plugIn in plugIns)
+            {
+                IPFilterAction action = plugIn.GetFilterAction(address);
+                reason = plugIn.Reason;
+                if (action != IPFilterAction.Allow)
+                    return action == IPFilterAction.AllowAlways ? IPFilterAction.Allow : action;
+            }
             reason = null;
             ConfigDataSet.IPFilterRow filter = siteRow.IsIPFilterIDNull() ? null : siteRow.IPFilterRow;
             if (filter == null)

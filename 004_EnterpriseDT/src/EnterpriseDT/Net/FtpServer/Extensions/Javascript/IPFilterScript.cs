@@ -53,16 +53,12 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript
 
             // prepare...
             // get the plugIn user information
-            var user = serverInfo.UserManager.GetUserByGuid(mSite, SystemGuids.ScriptUserConfig);
+            var user = serverInfo.UserManager.GetUserByID(SystemGuids.ScriptUserConfig);
 
             // prepare the debug output
-            IUserSession debug = new ServerSession(mSite, serverInfo.GetDebugLog());
+            IUserSession debug = new ServerSession(mSite, new EnterpriseDT.Util.Debug.LogTag(info.PlugInName));
 
-            // allow debugging js scripts
-            debug.SetAllowDebugging(true);
             debug.User = user;
-
-            debug.SetDebugOutput(true);
 
             // prepare the context
             mPlugInHelper.Initialize(debug, info.PlugInIdentifier, info.PlugInName, info.PlugInConfiguration, info.PlugInConfigurationPath);
@@ -72,7 +68,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript
             mPlugInManager = serverInfo.PlugInManager;
 
             // register to receive plug-in updates
-            this.mPlugInManager.RegisterPlugInUpdateHandler(this.PlugInIdentifier, new PlugInUpdateEventHandler(mPlugInHelper.OnPlugInUpdated));
+            this.mPlugInManager.AddPlugInUpdateEventHandler(this.PlugInIdentifier, new PlugInUpdateEventHandler(mPlugInHelper.OnPlugInUpdated));
         }
 
         /// <summary>
@@ -82,7 +78,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript
         public override void Dispose()
         {
             // unregister...
-            this.mPlugInManager.DeregisterPlugInUpdateHandler(this.PlugInIdentifier, new PlugInUpdateEventHandler(this.mPlugInHelper.OnPlugInUpdated));
+            this.mPlugInManager.RemovePlugInUpdateEventHandler(this.PlugInIdentifier, new PlugInUpdateEventHandler(this.mPlugInHelper.OnPlugInUpdated));
         }
 
         #endregion
