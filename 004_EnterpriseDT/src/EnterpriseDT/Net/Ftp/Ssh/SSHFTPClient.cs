@@ -368,7 +368,7 @@ namespace EnterpriseDT.Net.Ftp.Ssh
 					lineTerminator = "\n";
 					break;
 				case LineTerminatorType.Windows:
-					lineTerminator = "\n\r";
+					lineTerminator = "\r\n";
 					break;
 			}
         }
