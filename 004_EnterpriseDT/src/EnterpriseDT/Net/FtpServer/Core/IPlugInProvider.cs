@@ -17,18 +17,6 @@ namespace EnterpriseDT.Net.FtpServer.Core
     }
 
     /// <summary>
-    /// A plug-in of that name has already been added.
-    /// </summary>
-    [Serializable]
-    public class PlugInExistsException : ServerException
-    {
-        public PlugInExistsException(string messageFormat, params object[] messageArgs)
-            : base(messageFormat, messageArgs)
-        {
-        }
-    }
-
-    /// <summary>
     /// Resolves the host names of IP filter rules; released (sZSb5IBPVbT) when its owner is
     /// disposed.
     /// </summary>
