@@ -80,7 +80,7 @@ namespace Tests
       var connection = new SecureFTPConnection { ServerAddress = "127.0.0.1", ServerPort = server.Port, UserName = "admin", Password = "admin" };
       var channel = new RealtimeLogChannel(connection);
       var received = new List<LogMessage>();
-      LogMessageHandler handler = (sender, e) => { lock (received) received.AddRange(e.Messages); };
+      LogMessageEventHandler handler = (sender, e) => { lock (received) received.AddRange(e.Messages); };
       channel.AddMessageReceived(handler);
       try
       {

@@ -1,7 +1,7 @@
 namespace RealtimeLogging
 {
     /// <summary>
-    /// The state of a realtime log channel: connecting, streaming, closing or closed.
+    /// The state of the realtime log channel's connection.
     /// </summary>
     internal enum LogChannelStatus
     {
@@ -10,4 +10,9 @@ namespace RealtimeLogging
         Running,
         Stopping
     }
+}
+
+namespace EnterpriseDT.Net.FtpServer.Admin
+{
+    public delegate void LogMessageEventHandler(object sender, LogMessageEventArgs e);
 }

@@ -6447,6 +6447,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
             this.Relations.Add(this.relationSite_DefaultHomeDir);
             this.InitClassHttp();
             this.InitClassAuth();
+            this.InitClassCluster();
         }
         internal void InitVarsMain(bool initTable) {
             this.tableChangeSet = ((ChangeSetDataTable)(base.Tables["ChangeSet"]));

@@ -1150,8 +1150,8 @@ namespace EnterpriseDT.Net.Ftp.Http
                 CheckResponse(webResponse);
                 // When resuming, 206 Partial Content is accepted as well as 200 OK.
                 if (webResponse.StatusCode() != HttpStatusCode.OK &&
-                    webResponse.StatusCode() != HttpStatusCode.PartialContent &&
-                    resuming)
+                    (webResponse.StatusCode() != HttpStatusCode.PartialContent ||
+                    !resuming))
                 {
                     throw new FTPException("Failed to retrieve file '" + remoteFile + "': " + webResponse.ContentType());
                 }
@@ -1313,8 +1313,8 @@ namespace EnterpriseDT.Net.Ftp.Http
                 webResponse = webRequest.Open();
                 CheckResponse(webResponse);
                 if (webResponse.StatusCode() != HttpStatusCode.OK &&
-                    webResponse.StatusCode() != HttpStatusCode.PartialContent &&
-                    resuming)
+                    (webResponse.StatusCode() != HttpStatusCode.PartialContent ||
+                    !resuming))
                 {
                     throw new FTPException("Failed to retrieve file '" + remoteFile + "': " + webResponse.ContentType());
                 }
@@ -2155,6 +2155,8 @@ namespace EnterpriseDT.Net.Ftp.Http
         /// <exception cref="FTPException">if an error occurs getting the listing</exception>
         public virtual FTPFile[] DirDetails(string dirname)
         {
+            if (dirname == null)
+                dirname = "";
             // force it to file for now, as we're just dealing with links
             FTPTransferType ttT = this.transferType;
             // Unlike Dir, currentlyListing is not set here, so this page download is throttled and
