@@ -17,30 +17,33 @@ namespace Tests
 {
   /// <summary>
   /// A console server for the cluster: its configuration made from the shipped schema and
-  /// starting configuration in the given edition, FTP on the admin site (as the setup wizard sets
-  /// the admin port) and free ports. With a host name it runs in a UTS namespace of its own
-  /// (unshare), so that it is another machine to the cluster while it shares this one's network.
+  /// starting configuration in the given edition, its sites on the given loopback address and
+  /// free ports. With a host name it runs in a UTS namespace of its own (unshare), so that it is
+  /// another machine to the cluster while it shares this one's network.
   /// </summary>
   public class ClusterServer : IDisposable
   {
     public static readonly Guid AdminSite = new Guid("a3b2c1d0-0000-4000-8000-000000000010");
     public static readonly Guid DefaultSite = new Guid("a3b2c1d0-0000-4000-8000-000000000011");
     public int AdminPort, Port;
+    public string Address;
     public string ConfigPath;
     private Process process;
     private StringBuilder output = new StringBuilder();
 
-    public ClusterServer(string hostName, int edition)
+    public ClusterServer(string hostName, int edition, string address)
     {
+      Address = address;
       AdminPort = ServerTests.FreePort();
       Port = ServerTests.FreePort();
       int pasv = 20000 + new Random().Next(20000);
       string sql = File.ReadAllText(Path.Combine(TestSupport.RepoRoot, "config", "config.sql")) + string.Format(
         "UPDATE [Version] SET Edition={0};" +
-        "UPDATE [Site] SET FTPEnabled=1, PortFTP={1}, PortSFTP={2} WHERE SiteID='{3}';" +
-        "UPDATE [Site] SET PortFTP={4}, PortSFTP={5}, PortHTTP={6}, PortHTTPS={7}, PortFTPSImplicit={8}, PASVPortMin={9}, PASVPortMax={10} WHERE SiteID='{11}';",
-        edition, AdminPort, ServerTests.FreePort(), AdminSite, Port, ServerTests.FreePort(), ServerTests.FreePort(), ServerTests.FreePort(),
-        ServerTests.FreePort(), pasv, pasv + 20, DefaultSite);
+        "UPDATE [Site] SET PortSFTP={1} WHERE SiteID='{3}';" +
+        "UPDATE [Site] SET PortFTP={4}, PortSFTP={5}, PortHTTP={6}, PortHTTPS={7}, PortFTPSImplicit={8}, PASVPortMin={9}, PASVPortMax={10} WHERE SiteID='{11}';" +
+        "UPDATE [ServerSite] SET FTPInterfaces='{12}', SFTPInterfaces='{12}', HTTPInterfaces='{12}';",
+        edition, AdminPort, null, AdminSite, Port, ServerTests.FreePort(), ServerTests.FreePort(), ServerTests.FreePort(),
+        ServerTests.FreePort(), pasv, pasv + 20, DefaultSite, address);
       ConfigPath = TestSupport.CreateConfig(sql);
       Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(ConfigPath), "ftproot", FtpTestClient.User));
       string console = "mono \"" + Path.Combine(TestSupport.OutputDir, "ServerConsole.exe") + "\" \"" + ConfigPath + "\"";
@@ -66,12 +69,14 @@ namespace Tests
     }
 
     /// <summary>
-    /// The admin connection as the manager (and a node of the cluster) opens it.
+    /// The admin connection as a node of the cluster opens it (SFTP, the admin site's protocol).
     /// </summary>
     public SecureFTPConnection AdminConnection()
     {
       var ftp = new SecureFTPConnection();
-      ftp.ServerAddress = "127.0.0.1";
+      ftp.Protocol = FileTransferProtocol.SFTP;
+      ftp.ServerValidation = SecureFTPServerValidationType.None;
+      ftp.ServerAddress = Address;
       ftp.ServerPort = AdminPort;
       ftp.UserName = "admin";
       ftp.Password = "admin";
@@ -103,9 +108,9 @@ namespace Tests
 
     public ClusterFixture()
     {
-      A = new ClusterServer(null, 3);
-      B = new ClusterServer("clusternode-b", 3);
-      D = new ClusterServer("clusternode-d", 0);
+      A = new ClusterServer(null, 3, "127.0.0.1");
+      B = new ClusterServer("clusternode-b", 3, "127.0.0.2");
+      D = new ClusterServer("clusternode-d", 0, "127.0.0.3");
     }
 
     public void Dispose()
@@ -248,6 +253,145 @@ namespace Tests
         Assert.Contains("Unknown secondary", Assert.Throws<ClusterException>(() => admin.DemoteToSecondary(Guid.NewGuid())).Message);
         Assert.Contains("Unknown secondary", Assert.Throws<ClusterSyncException>(() => admin.RequestSynchronization(Guid.NewGuid())).Message);
         admin.Connection.Close();
+      }
+    }
+  }
+
+  /// <summary>
+  /// A and B of the Enterprise edition, B on another "machine" and another loopback address.
+  /// </summary>
+  public class ClusterPairFixture : IDisposable
+  {
+    public ClusterServer A, B;
+
+    public ClusterPairFixture()
+    {
+      A = new ClusterServer(null, 3, "127.0.0.1");
+      B = new ClusterServer("clusternode-b", 3, "127.0.0.2");
+    }
+
+    public void Dispose()
+    {
+      A.Dispose();
+      B.Dispose();
+    }
+  }
+
+  /// <summary>
+  /// The steps after the stop, each through the two servers' admin API in the order that
+  /// ClusterNodeBuilder and ClusterNode make them (both need the stored, encrypted connections,
+  /// so here the test makes the calls): B takes A's configuration as its secondary, a user added
+  /// on A reaches B and logs in there, and demote and promote switch their roles.
+  /// </summary>
+  public class ClusterAfterTheStopTests : IClassFixture<ClusterPairFixture>
+  {
+    private ClusterPairFixture servers;
+
+    public ClusterAfterTheStopTests(ClusterPairFixture servers)
+    {
+      this.servers = servers;
+    }
+
+    private static bool LogsIn(string address, int port, string user, string password)
+    {
+      var ftp = new SecureFTPConnection();
+      ftp.ServerAddress = address;
+      ftp.ServerPort = port;
+      ftp.UserName = user;
+      ftp.Password = password;
+      try
+      {
+        ftp.Connect();
+        ftp.Close();
+        return true;
+      }
+      catch (FTPException)
+      {
+        return false;
+      }
+    }
+
+    [Fact]
+    public void TheSecondaryTakesThePrimarysUserAndDemoteAndPromoteSwitchTheirRoles()
+    {
+      ClusterServer a = servers.A, b = servers.B;
+      Guid primaryID, secondaryID = Guid.NewGuid();
+      using (RemoteAdminProxy primary = a.ConnectAdmin())
+      using (RemoteAdminProxy remote = b.ConnectAdmin())
+      {
+        primaryID = primary.GetServerID();
+        // The registration's rows for the new server (its connection is the encrypted part).
+        ConfigDataSet remoteConfig = remote.GetConfig();
+        ConfigDataSet config = primary.GetConfig();
+        config.AcceptChanges();
+        ConfigDataSet.ServerRow remoteRow = remoteConfig.MachineServerRow;
+        ConfigDataSet.ServerRow row = config.Server.AddServerRow(secondaryID, "Server 2", remoteRow.MachineName, DateTime.Now, DateTime.Now,
+          null, config.MachineServerRow.LogLevel, remoteRow.IPAddresses, remoteRow.LatestMachineID, null, null, true,
+          config.MachineServerRow.SyncPeriod, false);
+        foreach (ConfigDataSet.SiteRow site in config.Site)
+          config.ServerSite.AddServerSiteRow(row, site, DateTime.Now, DateTime.Now, b.Address, b.Address, b.Address, null, site.Enabled);
+        primary.SaveConfigChanges((ConfigDataSet)config.GetChanges(), config.LatestChangeSetID);
+        remote.OverwriteConfig(primary.GetConfig());
+        primary.Connection.Close();
+      }
+
+      // B restarts its sites from A's configuration, on its own address.
+      b.AdminPort = a.AdminPort;
+      RemoteAdminProxy secondary = null;
+      for (int i = 0; i < 100 && secondary == null; i++)
+      {
+        try
+        {
+          secondary = b.ConnectAdmin();
+        }
+        catch (Exception)
+        {
+          Thread.Sleep(200);
+        }
+      }
+      Assert.NotNull(secondary);
+      using (secondary)
+      using (RemoteAdminProxy primary = a.ConnectAdmin())
+      {
+        Assert.Equal(secondaryID, secondary.GetServerInfo().ServerID);
+        secondary.CheckPrimaryServer(primaryID);
+
+        ConfigDataSet config = primary.GetConfig();
+        config.AcceptChanges();
+        ConfigDataSet.UserRow user = config.User.NewUserRow();
+        user.UserID = Guid.NewGuid();
+        user.UserName = "erin";
+        user.AuthenticationTypeID = user.AuthorizationTypeID = "SERVER";
+        user.Enabled = true;
+        user.PasswordHash = string.Concat(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(user.UserID + "secret")).Select(x => x.ToString("X2")));
+        user.CreatedTime = user.ModifiedTime = DateTime.Now;
+        config.User.AddUserRow(user);
+        config.SiteUser.AddSiteUserRow(config.Site.FindBySiteID(ClusterServer.DefaultSite), user, DateTime.Now, DateTime.Now,
+          config.Node.Select("Name='Home'").Cast<ConfigDataSet.NodeRow>().First());
+        primary.SaveConfigDataSet((ConfigDataSet)config.GetChanges());
+        Assert.False(LogsIn(b.Address, a.Port, "erin", "secret"));
+
+        // ClusterNode's synchronization of the secondary.
+        Guid synced = secondary.GetServerInfo().SyncChangeSetID;
+        secondary.CheckPrimaryServer(primaryID);
+        Assert.Null(secondary.GetConfigChanges(synced));
+        secondary.UpdateConfig(primary.GetConfigChanges(synced));
+        Assert.True(LogsIn(b.Address, a.Port, "erin", "secret"));
+        synced = secondary.GetServerInfo().SyncChangeSetID;
+        config = primary.GetConfig();
+        config.User.FindByUserID(user.UserID).Delete();
+        primary.SaveConfigDataSet((ConfigDataSet)config.GetChanges());
+        secondary.UpdateConfig(primary.GetConfigChanges(synced));
+        Assert.False(LogsIn(b.Address, a.Port, "erin", "secret"));
+
+        primary.DemoteToSecondary(secondaryID);
+        secondary.PromoteToPrimary();
+        Assert.False(primary.GetConfig().MachineServerRow.IsPrimary);
+        Assert.True(secondary.GetConfig().MachineServerRow.IsPrimary);
+        primary.CheckPrimaryServer(secondaryID);
+        Assert.Throws<ClusterSyncException>(() => secondary.CheckPrimaryServer(primaryID));
+        primary.Connection.Close();
+        secondary.Connection.Close();
       }
     }
   }

@@ -532,6 +532,10 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 get { return (string)this["HTTPInterfaces"]; }
                 set { this["HTTPInterfaces"] = (object)value ?? DBNull.Value; }
             }
+
+            public string[] GetHTTPInterfaces() {
+                return IsHTTPInterfacesNull() ? null : SplitInterfaces(HTTPInterfaces);
+            }
         }
 
         public partial class IPFilterRuleDataTable {

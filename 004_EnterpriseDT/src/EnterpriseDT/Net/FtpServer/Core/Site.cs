@@ -259,8 +259,9 @@ namespace EnterpriseDT.Net.FtpServer.Core
             IPAddress[] ftpAddresses = ParseAddresses(serverSiteRow != null && !serverSiteRow.IsFTPInterfacesNull() ? serverSiteRow.GetFTPInterfaces() : null);
             AddListeners(siteRow.FTPEnabled || siteRow.FTPSEnabled, ConnectionContext.FTPProtocolName, ftpAddresses, siteRow.PortFTP);
             AddListeners(siteRow.FTPSImplicitEnabled, ConnectionContext.FTPSProtocolName, ftpAddresses, siteRow.PortFTPSImplicit);
-            AddListeners(siteRow.HTTPEnabled, ConnectionContext.HTTPProtocolName, null, siteRow.PortHTTP);
-            AddListeners(siteRow.HTTPSEnabled, ConnectionContext.HTTPSProtocolName, null, siteRow.PortHTTPS);
+            IPAddress[] httpAddresses = ParseAddresses(serverSiteRow != null ? serverSiteRow.GetHTTPInterfaces() : null);
+            AddListeners(siteRow.HTTPEnabled, ConnectionContext.HTTPProtocolName, httpAddresses, siteRow.PortHTTP);
+            AddListeners(siteRow.HTTPSEnabled, ConnectionContext.HTTPSProtocolName, httpAddresses, siteRow.PortHTTPS);
             if ((siteRow.HTTPEnabled || siteRow.HTTPSEnabled) && httpSessionManager == null)
                 httpSessionManager = new MemorySessionStore(this);
             IPAddress[] sftpAddresses = ParseAddresses(serverSiteRow != null ? serverSiteRow.GetSFTPInterfaces() : null);
