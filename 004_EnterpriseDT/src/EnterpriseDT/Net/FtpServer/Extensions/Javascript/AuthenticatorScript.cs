@@ -65,7 +65,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript {
             }
 
             try {
-                JsObject userInfoObject = createUserInfoObject(userInfo).ToObject();
+                JsObject userInfoObject = createUserInfoObject(userInfo).GetScriptObject();
                 object value = this.scriptEngine.CallFunction(loadUserInfo, new object[] { userInfo.UserName, userInfoObject });
 
                 if (value == null || value is JsNull || value is JsUndefined) {
@@ -160,7 +160,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript {
             }
 
             try {
-                JsObject userInfoObject = createUserInfoObject(userInfo).ToObject();
+                JsObject userInfoObject = createUserInfoObject(userInfo).GetScriptObject();
                 object value = this.scriptEngine.CallFunction(checkUserName, new object[] { userInfo.UserName, userInfoObject });
                 if (value is JsObject) {
                     userInfo.IsValidUserName = ((JsObject)value).ToBoolean();
@@ -191,7 +191,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript {
                 return;
             }
             try {
-                JsObject userInfoObject = createAuthenticationInfoObject(authInfo).ToObject();
+                JsObject userInfoObject = createAuthenticationInfoObject(authInfo).GetScriptObject();
                 // These functions are registered before the call so the script can use them. They
                 // capture this call's authInfo and are replaced on each Authenticate.
                 this.scriptEngine.SetFunction("isValidDSAKey", (Jint.Delegates.Func<JsString, JsBoolean>)delegate(JsString key) {
@@ -253,7 +253,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript {
 
         /// <summary>
         /// These are the properties scripts see as the userInfo argument. Both callers turn the
-        /// builder into an object with ToObject.
+        /// builder into an object with GetScriptObject.
         /// </summary>
         private ScriptObjectBuilder createUserInfoObject(IUserInfo userInfo) {
             return this.scriptEngine.CreateObjectBuilder()
