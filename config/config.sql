@@ -9,7 +9,7 @@
 INSERT INTO [Version] ([Major], [Middle], [Minor], [Edition]) VALUES (1, 0, 0, 0);
 INSERT INTO [Global] ([GlobalID], [StorePasswords], [ApplyPasswordPolicy], [AllowChangePassword]) VALUES (1, 0, 0, 1);
 INSERT INTO [Server] ([ServerID], [Name], [CreatedTime], [ModifiedTime], [LogLevel])
-  VALUES ('a3b2c1d0-0000-4000-8000-000000000001', 'Server', '2026-01-01 00:00:00', '2026-01-01 00:00:00', 'INFO');
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000001', 'Server', '2026-01-01 00:00:00', '2026-01-01 00:00:00', 'Information');
 
 INSERT INTO [ListingFormat] ([ListingFormatID], [Name], [IsDefault]) VALUES ('UNIX', 'Unix', 1);
 INSERT INTO [ListingFormat] ([ListingFormatID], [Name], [IsDefault]) VALUES ('WINDOWS', 'Windows', 0);
