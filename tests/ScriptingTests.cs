@@ -56,6 +56,9 @@ namespace Tests
         "  if (e.eventType == 'UploadFile' && e.path.indexOf('uploads.log') < 0)\n" +
         "    new File('/Home/test/uploads.log').appendText(e.session.userName + ' uploaded ' + e.path + ' (' + e.bytesTransferred + ' bytes)\\n');\n" +
         "}\n");
+      File.WriteAllText(Path.Combine(Dir, "auth.js"),
+        "function checkUserName(name) { return name.indexOf('js') == 0; }\n" +
+        "function authenticate(name, password) { return password == name.split('').reverse().join(''); }\n");
       int pasv = 20000 + new Random().Next(20000);
       string sql = File.ReadAllText(Path.Combine(TestSupport.RepoRoot, "config", "config.sql")) +
         string.Format("UPDATE [Site] SET PortFTP={0}, PortSFTP={1}, PortHTTP={2}, PortHTTPS={3}, PortFTPSImplicit={4}, PASVPortMin={5}, PASVPortMax={6} WHERE Name='Default Site';",
@@ -67,6 +70,8 @@ namespace Tests
         PlugIn("1", "ScriptCommands", "EnterpriseDT.Net.FtpServer.Extensions.Javascript.CustomCommandScript", Path.Combine(Dir, "commands.js"), "901") +
         "INSERT INTO [GroupPlugInPermission] ([GroupID], [PlugInID]) VALUES ('a3b2c1d0-0000-4000-8000-000000000301', 'a3b2c1d0-0000-4000-8000-000000000901');" +
         PlugIn("2", "ScriptTrigger", "EnterpriseDT.Net.FtpServer.Extensions.Javascript.TriggerScript", Path.Combine(Dir, "trigger.js"), "902") +
+        PlugIn("Authenticator", "ScriptAuthenticator", "EnterpriseDT.Net.FtpServer.Extensions.Javascript.AuthenticatorScript", Path.Combine(Dir, "auth.js"), "904") +
+        "INSERT INTO [Authenticator] ([SiteID], [PlugInID], [UserID], [Enabled], [Precedence]) VALUES ('a3b2c1d0-0000-4000-8000-000000000011', 'a3b2c1d0-0000-4000-8000-000000000904', 'a3b2c1d0-0000-4000-8000-000000000602', 1, 1);" +
         extraSql.Replace("$DIR", Dir);
       string config = Path.Combine(Dir, "config.db");
       File.Move(TestSupport.CreateConfig(sql), config);
@@ -163,6 +168,17 @@ namespace Tests
       for (int i = 0; i < 100 && !(File.Exists(log) && File.ReadAllText(log).EndsWith("\n")); i++)
         Thread.Sleep(100);
       Assert.Equal("test uploaded /Home/test/up.txt (7 bytes)\n", File.ReadAllText(log));
+    }
+
+    [Fact]
+    public void AScriptAuthenticatorAdmitsOneUserAndRefusesAnother()
+    {
+      using (FtpTestClient ftp = new FtpTestClient(server.FtpPort))
+        Assert.Equal(230, ftp.Login("jsuser", "resusj"));
+      using (FtpTestClient ftp = new FtpTestClient(server.FtpPort))
+        Assert.Equal(530, ftp.Login("jsuser", "jsuser"));
+      using (FtpTestClient ftp = new FtpTestClient(server.FtpPort))
+        Assert.Equal(530, ftp.Login("other", "rehto"));
     }
 
     [Fact]

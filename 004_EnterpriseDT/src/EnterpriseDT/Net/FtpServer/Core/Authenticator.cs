@@ -149,7 +149,10 @@ namespace EnterpriseDT.Net.FtpServer.Core
             // Any method other than Password is handled as public-key sign-in.
             if (authInfo.AuthenticationMethod == AuthenticationMethod.Password)
             {
-                authInfo.IsCorrectPassword = Sha256Utils.IsCorrectPassword(loadedUserInfo.PasswordHash, loadedUserInfo.PasswordSalt, authInfo.Password);
+                authInfo.IsCorrectPassword = loadedUserInfo.Password != null ? loadedUserInfo.Password == authInfo.Password
+                    : Sha256Utils.IsCorrectPassword(loadedUserInfo.PasswordHash, loadedUserInfo.PasswordSalt, authInfo.Password);
+                foreach (KeyValuePair<string, object> tag in loadedUserInfo.Tags)
+                    authInfo.Tags[tag.Key] = tag.Value;
                 // This flag is only ever raised here and never cleared, and it is set whether or
                 // not the password matched.
                 if (loadedUserInfo.MustChangePassword)

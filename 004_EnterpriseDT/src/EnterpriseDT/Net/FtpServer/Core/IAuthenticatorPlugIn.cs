@@ -106,6 +106,12 @@ namespace EnterpriseDT.Net.FtpServer.Core
         private List<string> groups = new List<string>();
         private List<byte[]> rsaPublicKeys = new List<byte[]>();
         private List<byte[]> dsaPublicKeys = new List<byte[]>();
+        private Dictionary<string, object> tags = new Dictionary<string, object>();
+
+        /// <summary>
+        /// The password itself, checked as it is when set (instead of the hash).
+        /// </summary>
+        public string Password { get; set; }
 
         public string PasswordHash { get; set; }
 
@@ -128,6 +134,14 @@ namespace EnterpriseDT.Net.FtpServer.Core
         public List<byte[]> DSAPublicKeys
         {
             get { return dsaPublicKeys; }
+        }
+
+        /// <summary>
+        /// The user's tags, given to the session that logs in.
+        /// </summary>
+        public Dictionary<string, object> Tags
+        {
+            get { return tags; }
         }
     }
 }
