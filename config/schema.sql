@@ -103,6 +103,7 @@ CREATE TABLE [NodeType] (
   [Name] TEXT,
   [Description] TEXT,
   [CanHaveChildren] BOOLEAN NOT NULL DEFAULT 1,
+  [Visible] BOOLEAN NOT NULL DEFAULT 1,
   PRIMARY KEY ([NodeTypeID])
 );
 

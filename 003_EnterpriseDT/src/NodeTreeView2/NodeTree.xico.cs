@@ -133,8 +133,6 @@ namespace NodeTreeView2 {
             this.colCreatedTime = new DevExpress.XtraTreeList.Columns.TreeListColumn();
             this.colModifiedTime = new DevExpress.XtraTreeList.Columns.TreeListColumn();
             ((System.ComponentModel.ISupportInitialize)(this.ownerLookup)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.userBindingSource)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.nodeBindingSource)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.nodeTree)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.ownerEdit)).BeginInit();
             this.SuspendLayout();

@@ -638,7 +638,6 @@ namespace ServerStatus
 			((System.ComponentModel.ISupportInitialize)(this.panelControl1)).BeginInit();
 			this.panelControl1.SuspendLayout();
 			((System.ComponentModel.ISupportInitialize)(this.machineNameEdit.Properties)).BeginInit();
-			((System.ComponentModel.ISupportInitialize)(this.dataSetBindingSource)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.nameEdit.Properties)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.serverOffIcon)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.siteGrid)).BeginInit();
@@ -646,7 +645,6 @@ namespace ServerStatus
 			((System.ComponentModel.ISupportInitialize)(this.dataView)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.siteEdit)).BeginInit();
 			this.contextMenuStrip.SuspendLayout();
-			((System.ComponentModel.ISupportInitialize)(this.bindingSourceSite)).BeginInit();
 			this.SuspendLayout();
 			// 
 			// serverOnIcon

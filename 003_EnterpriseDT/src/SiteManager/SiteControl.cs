@@ -406,7 +406,6 @@ namespace SiteManager
 			this.userBindingSource = new System.Windows.Forms.BindingSource(this.components);
 			((System.ComponentModel.ISupportInitialize)(this.siteIcon)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.machineName.Properties)).BeginInit();
-			((System.ComponentModel.ISupportInitialize)(this.siteBindingSource)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.panelControl1)).BeginInit();
 			this.panelControl1.SuspendLayout();
 			((System.ComponentModel.ISupportInitialize)(this.gridControl1)).BeginInit();

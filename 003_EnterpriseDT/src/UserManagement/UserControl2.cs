@@ -170,7 +170,6 @@ namespace UserManagement
             this.userName = new System.Windows.Forms.LinkLabel ( ) ;
             this.checkEdit1 = new DevExpress.XtraEditors.CheckEdit ( ) ;
             ( ( System.ComponentModel.ISupportInitialize ) ( this.userIcon ) ).BeginInit ( ) ;
-            ( ( System.ComponentModel.ISupportInitialize ) ( this.userBindingSource ) ).BeginInit ( ) ;
             ( ( System.ComponentModel.ISupportInitialize ) ( this.checkEdit1.Properties ) ).BeginInit ( ) ;
             this.SuspendLayout ( ) ;
             // 

@@ -3004,6 +3004,12 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 base.Columns.Add(this.columnCanHaveChildren);
                 this.columnCanHaveChildren.AllowDBNull = false;
                 this.columnCanHaveChildren.DefaultValue = ((bool)(true));
+                // Whether the manager offers the type for new folders (its file-system screen
+                // lists the visible types).
+                global::System.Data.DataColumn columnVisible = new global::System.Data.DataColumn("Visible", typeof(bool), null, global::System.Data.MappingType.Element);
+                columnVisible.AllowDBNull = false;
+                columnVisible.DefaultValue = ((bool)(true));
+                base.Columns.Add(columnVisible);
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnNodeTypeID}, true));
                 this.columnNodeTypeID.AllowDBNull = false;
                 this.columnNodeTypeID.Unique = true;

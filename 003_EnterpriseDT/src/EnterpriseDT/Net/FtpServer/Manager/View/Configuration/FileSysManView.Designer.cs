@@ -146,9 +146,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
             ((System.ComponentModel.ISupportInitialize)(this.typeLookup)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.gridConfigEditor)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.ownerEditor)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.userUserBindingSource)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.groupEditor)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.groupGroupBindingSource)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.permStdEditor)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.permProEditor)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.permProPopUp)).BeginInit();

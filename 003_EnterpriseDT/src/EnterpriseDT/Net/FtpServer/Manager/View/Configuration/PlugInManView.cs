@@ -59,11 +59,9 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 			this.colModifiedTime = new DevExpress.XtraGrid.Columns.GridColumn();
 			this.plugInTypeBindingSource = new System.Windows.Forms.BindingSource(this.components);
 			this.plugInTypeLookUpEdit = new DevExpress.XtraEditors.Repository.RepositoryItemLookUpEdit();
-			((System.ComponentModel.ISupportInitialize)(this.plugInBindingSource)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.gridControl1)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.plugInGridView)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.gridView2)).BeginInit();
-			((System.ComponentModel.ISupportInitialize)(this.plugInTypeBindingSource)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.plugInTypeLookUpEdit)).BeginInit();
 			this.SuspendLayout();
 			// 

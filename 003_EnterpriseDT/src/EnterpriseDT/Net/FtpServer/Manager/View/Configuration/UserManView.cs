@@ -729,7 +729,6 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 			((System.ComponentModel.ISupportInitialize)(this.siteLookUpEdit)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.siteBindingSource)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.gridControl1)).BeginInit();
-			((System.ComponentModel.ISupportInitialize)(this.userBindingSource)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.groupView)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.groupLookUpEdit)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.groupBindingSource)).BeginInit();

@@ -231,9 +231,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.ControlPanel
             this.splitter2 = new System.Windows.Forms.Splitter();
             this.splitter1 = new System.Windows.Forms.Splitter();
             this.serverPanel.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.serverBindingSource)).BeginInit();
             this.sitePanel.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.siteBindingSource)).BeginInit();
             this.userPanel.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.userBindingSource)).BeginInit();
             this.panel1.SuspendLayout();

@@ -66,8 +66,11 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Trigger
 
 			// Position 0 selects the single config row, which the notification binding source
 			// follows through the EmailConfig_EmailNotification relation.
+			this.bindingSourceCurrentNotification.DataSource = null;
 			this.bindingSourceConfig.DataSource = this.ds;
 			this.bindingSourceConfig.Position = 0;
+			this.bindingSourceCurrentNotification.DataMember = "EmailConfig_EmailNotification";
+			this.bindingSourceCurrentNotification.DataSource = this.bindingSourceConfig;
 
 			this.SetNotificationControlStates();
 			
