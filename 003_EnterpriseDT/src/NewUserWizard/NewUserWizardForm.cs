@@ -1,6 +1,7 @@
 namespace NewUserWizard
 {
 	using System;
+using System.Data;
 	using System.Drawing;
 	using System.IO;
 	using System.Windows.Forms;
@@ -21,6 +22,7 @@ namespace NewUserWizard
 		private TextBox userName = new TextBox();
 		private PasswordEditControl password = new PasswordEditControl();
 		private Logger log = Logger.GetLogger("NewUserWizardForm");
+		private bool added;
 
 		public NewUserWizardForm(ConfigDataSet.SiteRow site)
 		{
@@ -29,25 +31,39 @@ namespace NewUserWizard
 			FormBorderStyle = FormBorderStyle.FixedDialog;
 			MinimizeBox = MaximizeBox = ShowInTaskbar = false;
 			StartPosition = FormStartPosition.CenterParent;
-			ClientSize = new Size(260, 200);
+			ClientSize = new Size(260, 222);
 			Label label = new Label();
 			label.Text = "User name";
 			label.SetBounds(8, 8, 240, 16);
 			userName.SetBounds(8, 26, 240, 20);
 			userName.Name = "userName";
-			password.SetBounds(8, 52, 240, 110);
+			password.SetBounds(8, 52, 244, 130);
 			password.Name = "password";
 			Button next = new Button();
 			next.Text = "Next >";
-			next.SetBounds(92, 168, 76, 23);
+			next.SetBounds(92, 190, 76, 23);
 			next.Name = "next";
 			next.Click += new EventHandler(OnNext);
 			Button cancel = new Button();
 			cancel.Text = "Cancel";
 			cancel.DialogResult = DialogResult.Cancel;
-			cancel.SetBounds(172, 168, 76, 23);
+			cancel.SetBounds(172, 190, 76, 23);
 			Controls.AddRange(new Control[] { label, userName, password, next, cancel });
 			CancelButton = cancel;
+			FormClosing += new FormClosingEventHandler(OnFormClosing);
+		}
+
+		/// <summary>
+		/// The password control's OK button closes the form with OK: it goes on as Next does.
+		/// </summary>
+		private void OnFormClosing(object sender, FormClosingEventArgs e)
+		{
+			if (DialogResult == DialogResult.OK && !added)
+			{
+				e.Cancel = true;
+				DialogResult = DialogResult.None;
+				OnNext(this, EventArgs.Empty);
+			}
 		}
 
 		private ConfigDataSet Config
@@ -79,6 +95,7 @@ namespace NewUserWizard
 				ConfigDataSet.NodeRow home = homeFolder.IsDefaultHomeDirChosen() ? GetDefaultHomeFolder(name)
 					: homeFolder.GetSelectedNode().GetNodeRow();
 				AddUser(name, password.GetPassword(), home);
+				added = true;
 				DialogResult = DialogResult.OK;
 			}
 			catch (Exception ex)
@@ -106,7 +123,10 @@ namespace NewUserWizard
 			node.ParentNodeRow = parent;
 			node.Name = name;
 			node.NodeTypeID = parent.NodeTypeID;
-			node.Permissions = parent.Permissions;
+			// The user's own folder: the user has all rights in it, as the test user has in
+			// /Home/test; its group is the parent's.
+			node.Permissions = "700";
+			node.GroupID = parent.IsGroupIDNull() ? SessionState.WellKnownIds.GetDefaultGroupID() : parent.GroupID;
 			node.Configuration = parent.IsConfigurationNull() ? name : Path.Combine(parent.Configuration, name);
 			Config.Node.AddNodeRow(node);
 			ServerHost.AdminServerLink.GetInstance().CreateDirectory(node.Configuration);
@@ -120,7 +140,10 @@ namespace NewUserWizard
 			user.Enabled = true;
 			Config.User.AddUserRow(user);
 			user.Password = pwd;
-			home.OwnerID = user.UserID;
+			if (home.RowState == DataRowState.Added)
+			{
+				home.OwnerID = user.UserID;
+			}
 			Config.SiteUser.AddSiteUserRow(site, user, DateTime.Now, DateTime.Now, home);
 			ConfigDataSet.GroupRow group = Config.Group.FindByGroupID(SessionState.WellKnownIds.GetBuiltInUsersGroupID());
 			Config.Membership.AddMembershipRow(user, group, DateTime.Now, DateTime.Now, null);
