@@ -10,6 +10,7 @@ CREATE TABLE [Group] (
   [ModifiedTime] DATETIME,
   [System] BOOLEAN NOT NULL DEFAULT 0,
   [Description] TEXT,
+  [LastChangeID] GUID,
   PRIMARY KEY ([GroupID])
 );
 
@@ -25,6 +26,7 @@ CREATE TABLE [Membership] (
 CREATE TABLE [Language] (
   [LanguageID] TEXT NOT NULL,
   [Name] TEXT,
+  [LastChangeID] GUID,
   PRIMARY KEY ([LanguageID])
 );
 
@@ -32,18 +34,21 @@ CREATE TABLE [LanguageMessage] (
   [MessageID] TEXT NOT NULL,
   [LanguageID] TEXT NOT NULL,
   [Text] TEXT,
+  [LastChangeID] GUID,
   PRIMARY KEY ([MessageID], [LanguageID])
 );
 
 CREATE TABLE [Message] (
   [MessageID] TEXT NOT NULL,
   [Description] TEXT,
+  [LastChangeID] GUID,
   PRIMARY KEY ([MessageID])
 );
 
 CREATE TABLE [PlugInType] (
   [PlugInTypeID] TEXT NOT NULL,
   [Name] TEXT,
+  [LastChangeID] GUID,
   PRIMARY KEY ([PlugInTypeID])
 );
 
@@ -57,6 +62,7 @@ CREATE TABLE [PlugIn] (
   [System] BOOLEAN NOT NULL DEFAULT 0,
   [CreatedTime] DATETIME,
   [ModifiedTime] DATETIME,
+  [LastChangeID] GUID,
   PRIMARY KEY ([PlugInID])
 );
 
@@ -94,6 +100,7 @@ CREATE TABLE [User] (
   [Permissions] TEXT,
   [CreatedTime] DATETIME,
   [ModifiedTime] DATETIME,
+  [LastChangeID] GUID,
   PRIMARY KEY ([UserID])
 );
 
@@ -104,6 +111,7 @@ CREATE TABLE [NodeType] (
   [Description] TEXT,
   [CanHaveChildren] BOOLEAN NOT NULL DEFAULT 1,
   [Visible] BOOLEAN NOT NULL DEFAULT 1,
+  [LastChangeID] GUID,
   PRIMARY KEY ([NodeTypeID])
 );
 
@@ -113,6 +121,7 @@ CREATE TABLE [AuthenticationType] (
   [CreatedTime] DATETIME,
   [ModifiedTime] DATETIME,
   [IsDefault] BOOLEAN,
+  [LastChangeID] GUID,
   PRIMARY KEY ([AuthenticationTypeID])
 );
 
@@ -122,6 +131,7 @@ CREATE TABLE [AuthorizationType] (
   [CreatedTime] DATETIME NOT NULL,
   [ModifiedTime] DATETIME NOT NULL,
   [IsDefault] BOOLEAN,
+  [LastChangeID] GUID,
   PRIMARY KEY ([AuthorizationTypeID])
 );
 
@@ -133,6 +143,14 @@ CREATE TABLE [ChangeSet] (
   PRIMARY KEY ([ChangeSetID])
 );
 
+-- The keys (values joined by "|") of the rows that a change-set deleted.
+CREATE TABLE [ChangeSetDeletion] (
+  [ChangeSetID] GUID NOT NULL,
+  [TableName] TEXT NOT NULL,
+  [RowKey] TEXT NOT NULL,
+  PRIMARY KEY ([ChangeSetID], [TableName], [RowKey])
+);
+
 CREATE TABLE [Server] (
   [ServerID] GUID NOT NULL,
   [Name] TEXT,
@@ -141,6 +159,14 @@ CREATE TABLE [Server] (
   [ModifiedTime] DATETIME,
   [ActivationKey] TEXT,
   [LogLevel] TEXT,
+  [IPAddresses] TEXT,
+  [LatestMachineID] TEXT,
+  [ConnectionInfo] TEXT,
+  [SyncEnabled] BOOLEAN NOT NULL DEFAULT 0,
+  [SyncPeriod] INTEGER NOT NULL DEFAULT 60000,
+  [IsPrimary] BOOLEAN NOT NULL DEFAULT 1,
+  [SyncChangeSetID] GUID,
+  [LastChangeID] GUID,
   PRIMARY KEY ([ServerID])
 );
 
@@ -151,6 +177,9 @@ CREATE TABLE [ServerSite] (
   [ModifiedTime] DATETIME NOT NULL,
   [FTPInterfaces] TEXT,
   [SFTPInterfaces] TEXT,
+  [HTTPInterfaces] TEXT,
+  [Enabled] BOOLEAN NOT NULL DEFAULT 1,
+  [LastChangeID] GUID,
   PRIMARY KEY ([ServerID], [SiteID])
 );
 
@@ -169,6 +198,7 @@ CREATE TABLE [ListingFormat] (
   [ListingFormatID] TEXT NOT NULL,
   [Name] TEXT,
   [IsDefault] BOOLEAN NOT NULL DEFAULT 0,
+  [LastChangeID] GUID,
   PRIMARY KEY ([ListingFormatID])
 );
 
@@ -185,6 +215,7 @@ CREATE TABLE [Node] (
   [System] BOOLEAN NOT NULL DEFAULT 0,
   [CreatedTime] DATETIME,
   [ModifiedTime] DATETIME,
+  [LastChangeID] GUID,
   PRIMARY KEY ([NodeID])
 );
 
@@ -193,18 +224,21 @@ CREATE TABLE [Version] (
   [Middle] INTEGER NOT NULL,
   [Minor] INTEGER NOT NULL,
   [Edition] INTEGER NOT NULL DEFAULT 0,
+  [LastChangeID] GUID,
   PRIMARY KEY ([Major], [Middle], [Minor])
 );
 
 CREATE TABLE [GroupPlugInPermission] (
   [GroupID] GUID NOT NULL,
   [PlugInID] GUID NOT NULL,
+  [LastChangeID] GUID,
   PRIMARY KEY ([GroupID], [PlugInID])
 );
 
 CREATE TABLE [UserPlugInPermission] (
   [UserID] GUID NOT NULL,
   [PlugInID] GUID NOT NULL,
+  [LastChangeID] GUID,
   PRIMARY KEY ([UserID], [PlugInID])
 );
 
@@ -273,6 +307,7 @@ CREATE TABLE [Site] (
   [ArchiveNavSuffix] TEXT,
   [SSHTerminalEnabled] BOOLEAN NOT NULL DEFAULT 1,
   [SSHForwardingEnabled] BOOLEAN NOT NULL DEFAULT 1,
+  [LastChangeID] GUID,
   PRIMARY KEY ([SiteID])
 );
 
@@ -281,6 +316,7 @@ CREATE TABLE [Global] (
   [StorePasswords] BOOLEAN NOT NULL,
   [ApplyPasswordPolicy] BOOLEAN NOT NULL,
   [AllowChangePassword] BOOLEAN NOT NULL,
+  [LastChangeID] GUID,
   PRIMARY KEY ([GlobalID])
 );
 
@@ -290,6 +326,7 @@ CREATE TABLE [IPFilter] (
   [IsDenyBeforeAllow] BOOLEAN NOT NULL,
   [CreatedTime] DATETIME NOT NULL,
   [ModifiedTime] DATETIME,
+  [LastChangeID] GUID,
   PRIMARY KEY ([IPFilterID])
 );
 
@@ -300,6 +337,7 @@ CREATE TABLE [IPFilterRule] (
   [IsDeny] BOOLEAN NOT NULL,
   [CreatedTime] DATETIME NOT NULL,
   [ModifiedTime] DATETIME,
+  [LastChangeID] GUID,
   PRIMARY KEY ([IPFilterRuleID])
 );
 
@@ -321,6 +359,7 @@ CREATE TABLE [WebApp] (
   [Name] TEXT NOT NULL,
   [PlugInID] GUID NOT NULL,
   [NodeID] GUID,
+  [LastChangeID] GUID,
   PRIMARY KEY ([WebAppID])
 );
 
@@ -330,6 +369,7 @@ CREATE TABLE [SiteWebApp] (
   [Path] TEXT NOT NULL,
   [Enabled] BOOLEAN NOT NULL,
   [Precedence] INTEGER NOT NULL,
+  [LastChangeID] GUID,
   PRIMARY KEY ([SiteID], [WebAppID])
 );
 
@@ -337,6 +377,7 @@ CREATE TABLE [MimeType] (
   [SiteID] GUID NOT NULL,
   [Extension] TEXT NOT NULL,
   [MimeType] TEXT NOT NULL,
+  [LastChangeID] GUID,
   PRIMARY KEY ([SiteID], [Extension])
 );
 
@@ -344,5 +385,6 @@ CREATE TABLE [HttpHeader] (
   [SiteID] GUID NOT NULL,
   [FieldName] TEXT NOT NULL,
   [FieldValue] TEXT NOT NULL,
+  [LastChangeID] GUID,
   PRIMARY KEY ([SiteID], [FieldName])
 );

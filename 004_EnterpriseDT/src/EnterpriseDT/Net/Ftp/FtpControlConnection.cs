@@ -140,9 +140,21 @@ namespace EnterpriseDT.Net.Ftp
 		/// </summary>
 		protected virtual ProxyConnectorBase CreateProxyConnector(SocksContext socks, ProxySettings settings)
 		{
-			if (socks == null && (settings == null || settings.ProxyType == ProxyType.NoProxy))
+			ProxyConnectorBase connector;
+			if (socks != null)
+			{
+				connector = ProxyConnectorFactory.BuildSocksProxyConnector(socks);
+				connector.SetProxyEndpoint(new IPEndPoint(socks.ProxyAddress, socks.ProxyPort));
+			}
+			else if (settings != null && settings.ProxyType != ProxyType.NoProxy)
+			{
+				connector = ProxyConnectorFactory.BuildConnector(settings);
+				connector.SetProxyEndpoint(new IPEndPoint(AddressResolver.Resolve(settings.ProxyAddress), settings.ProxyPort));
+			}
+			else
 				return null;
-			throw new FTPException("Connections through proxies need the proxy connectors, which are not built yet");
+			log.Debug("Connecting through {0}", socks != null ? (object)socks : settings);
+			return connector;
 		}
 
 		/// <summary>A socket connected to host:port, directly or through the proxy.</summary>
@@ -315,9 +327,12 @@ namespace EnterpriseDT.Net.Ftp
 		{
 			IPEndPoint local = LocalEndPoint;
 			IPAddress listenAddress = local.Address;
-			StandardSocket listener = Listen(listenAddress);
-			int port = ((IPEndPoint)listener.LocalEndPoint).Port;
-			IPAddress announced = activeIPAddress != null ? activeIPAddress : listenAddress;
+			StandardSocket listener = proxyConnector == null ? Listen(listenAddress) : ListenThroughProxy();
+			// through a proxy, the server connects to where the proxy listens (SOCKS BIND)
+			IPEndPoint listening = proxyConnector == null ? (IPEndPoint)listener.LocalEndPoint
+				: ((App.Proxy.Connectors.SocksConnector)proxyConnector).GetProxyEndPoint();
+			int port = listening.Port;
+			IPAddress announced = activeIPAddress != null ? activeIPAddress : proxyConnector == null ? listenAddress : listening.Address;
 			try
 			{
 				if (UseExtensions)
@@ -346,7 +361,27 @@ namespace EnterpriseDT.Net.Ftp
 		/// <summary>Wraps a listening active data socket.</summary>
 		protected virtual FTPActiveDataSocket NewActiveDataSocket(BaseSocket listener)
 		{
-			return new ActiveFtpDataSocket(null, listener);
+			return new ActiveFtpDataSocket(proxyConnector, listener);
+		}
+
+		/// <summary>
+		/// A connection to the proxy on which it listens for the server's data connection.
+		/// </summary>
+		private StandardSocket ListenThroughProxy()
+		{
+			IPEndPoint proxy = proxyConnector.GetProxyEndpoint();
+			StandardSocket sock = new StandardSocket(proxy.AddressFamily, SocketType.Stream, ProtocolType.Tcp, logTag);
+			try
+			{
+				sock.Connect(proxy, timeout);
+				proxyConnector.Listen(sock, remoteAddress);
+				return sock;
+			}
+			catch
+			{
+				sock.Close();
+				throw;
+			}
 		}
 
 		private StandardSocket Listen(IPAddress address)
