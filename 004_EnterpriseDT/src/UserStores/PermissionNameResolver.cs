@@ -33,7 +33,9 @@ namespace UserStores
         }
 
         /// <summary>
-        /// The user who logs in with the given name on the site; null when there is none.
+        /// The user who logs in with the given name on the site; null when there is none. A name
+        /// that is not one of the site's users is offered to the site's authenticators (for a
+        /// session's login).
         /// </summary>
         internal FtpUser GetUser(Site site, IUserSession session, string userName)
         {
@@ -41,7 +43,72 @@ namespace UserStores
                 string.Format("UserName='{0}'", ConfigDataSet.Escape(userName)));
             if (rows.Length > 1)
                 throw new ConfigException("There are multiple users with the user-name, {0}.", userName);
-            return rows.Length == 1 ? new FtpUser(rows[0]) : null;
+            FtpUser user = rows.Length == 1 ? new FtpUser(rows[0]) : null;
+            if (session == null)
+                return user;
+            session.Authenticator = null;
+            if (user != null && user.IsAvailableToSite(site))
+                return user;
+            return GetAuthenticatedUser(site, session, userName) ?? user;
+        }
+
+        /// <summary>
+        /// Asks the site's authenticators, in their order, whether they know the name. The first
+        /// that does stays with the session to check the password, and the user logs in as the
+        /// authenticator's user; null when none knows it.
+        /// </summary>
+        private FtpUser GetAuthenticatedUser(Site site, IUserSession session, string userName)
+        {
+            List<ConfigDataSet.AuthenticatorRow> authenticators = new List<ConfigDataSet.AuthenticatorRow>(site.SiteRow.GetAuthenticatorRows());
+            ConfigDataSet.AuthenticatorRow windowsUsers = GetDefaultWindowsUserAuthenticator(site.SiteRow);
+            if (windowsUsers != null)
+                authenticators.Add(windowsUsers);
+            foreach (ConfigDataSet.AuthenticatorRow row in authenticators)
+            {
+                IAuthenticatorPlugIn authenticator = null;
+                try
+                {
+                    authenticator = (IAuthenticatorPlugIn)server.PlugInManager.CreatePlugInInstance(session, row.PlugInID, false);
+                    authenticator.Initialize(new AuthInitInfo(Config.ConfigEdition, row));
+                    Users.BaseUserInfo userInfo = new Users.BaseUserInfo(session, userName, null);
+                    authenticator.CheckUserName(userInfo);
+                    if (userInfo.IsValidUserName)
+                    {
+                        log.Debug("User {0} found by authenticator {1}; logs in as {2}", userName, row.PlugInRow.Name, row.UserRow.UserName);
+                        session.Authenticator = authenticator;
+                        return new FtpUser(row.UserRow);
+                    }
+                }
+                catch (Exception e)
+                {
+                    log.Error("Authenticator {0} failed to check user {1}", e, row.PlugInRow.Name, userName);
+                }
+                if (authenticator is IDisposable)
+                    ((IDisposable)authenticator).Dispose();
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The site's automatic Windows users, when it has them, as its last authenticator: the
+        /// active Windows user authenticator (of the groups the site names), logging in as the
+        /// site's default Windows user. The row is not added to the configuration.
+        /// </summary>
+        private ConfigDataSet.AuthenticatorRow GetDefaultWindowsUserAuthenticator(ConfigDataSet.SiteRow siteRow)
+        {
+            if (!siteRow.DefaultWindowsUserEnabled || siteRow.IsDefaultWindowsUserIDNull())
+                return null;
+            ConfigDataSet.PlugInRow[] plugIns = (ConfigDataSet.PlugInRow[])Config.PlugIn.Select(
+                string.Format("ClassName='{0}'", typeof(EnterpriseDT.Net.FtpServer.Extensions.AWU.AWUAuthenticator).FullName));
+            if (plugIns.Length == 0)
+                return null;
+            ConfigDataSet.AuthenticatorRow row = (ConfigDataSet.AuthenticatorRow)Config.Authenticator.NewRow();
+            row.SiteID = siteRow.SiteID;
+            row.PlugInID = plugIns[0].PlugInID;
+            row.UserID = siteRow.DefaultWindowsUserID;
+            if (!siteRow.IsDefaultWindowsUserGroupsNull())
+                row.Configuration = siteRow.DefaultWindowsUserGroups;
+            return row;
         }
 
         /// <summary>
