@@ -53,12 +53,19 @@ namespace Tests
         "}\n");
       File.WriteAllText(Path.Combine(Dir, "trigger.js"),
         "function handleEvent(e) {\n" +
-        "  if (e.eventType == 'UploadFile' && e.path.indexOf('uploads.log') < 0)\n" +
+        "  if (e.eventType == 'UploadFile' && e.path == '/Home/test/up.txt')\n" +
         "    new File('/Home/test/uploads.log').appendText(e.session.userName + ' uploaded ' + e.path + ' (' + e.bytesTransferred + ' bytes)\\n');\n" +
         "}\n");
       File.WriteAllText(Path.Combine(Dir, "auth.js"),
         "function checkUserName(name) { return name.indexOf('js') == 0; }\n" +
         "function authenticate(name, password) { return password == name.split('').reverse().join(''); }\n");
+      File.WriteAllText(Path.Combine(Dir, "folder.js"),
+        "function getFileInfos(path, pattern, session) { return [{ name: 'a.txt', length: ('a.txt for ' + session.userName).length }]; }\n" +
+        "function read(path, session) { return { text: path.substring(path.lastIndexOf('/') + 1) + ' for ' + session.userName }; }\n");
+      // a program and an inline script run on uploads of proc.txt, with the event's values
+      string processes = "<TriggerDataSet><ProcessConfig><ProcessConfigID>1</ProcessConfigID></ProcessConfig>" +
+        Rule(1, 0, "<ProcessPath>/bin/sh</ProcessPath><Arguments>-c \"echo %Event% %VirtualPath% %TransferStatus% &gt;&gt; " + Path.Combine(Dir, "process.log") + "\"</Arguments>") +
+        Rule(2, 4, "<Arguments>new File(''/Home/test/js.log'').appendText(event.type + '' '' + event.virtualPath);</Arguments>") + "</TriggerDataSet>";
       int pasv = 20000 + new Random().Next(20000);
       string sql = File.ReadAllText(Path.Combine(TestSupport.RepoRoot, "config", "config.sql")) +
         string.Format("UPDATE [Site] SET PortFTP={0}, PortSFTP={1}, PortHTTP={2}, PortHTTPS={3}, PortFTPSImplicit={4}, PASVPortMin={5}, PASVPortMax={6} WHERE Name='Default Site';",
@@ -72,6 +79,12 @@ namespace Tests
         PlugIn("2", "ScriptTrigger", "EnterpriseDT.Net.FtpServer.Extensions.Javascript.TriggerScript", Path.Combine(Dir, "trigger.js"), "902") +
         PlugIn("Authenticator", "ScriptAuthenticator", "EnterpriseDT.Net.FtpServer.Extensions.Javascript.AuthenticatorScript", Path.Combine(Dir, "auth.js"), "904") +
         "INSERT INTO [Authenticator] ([SiteID], [PlugInID], [UserID], [Enabled], [Precedence]) VALUES ('a3b2c1d0-0000-4000-8000-000000000011', 'a3b2c1d0-0000-4000-8000-000000000904', 'a3b2c1d0-0000-4000-8000-000000000602', 1, 1);" +
+        "INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [Configuration], [CreatedTime], [ModifiedTime]) " +
+        "VALUES ('a3b2c1d0-0000-4000-8000-000000000905', '2', 'Processes', 'EnterpriseDT.Net.FtpServer.Trigger.ProcessTrigger', 0, '" + processes + "', '2026-01-01', '2026-01-01');" +
+        PlugIn("FileSystem", "ScriptFolder", "EnterpriseDT.Net.FtpServer.Extensions.Javascript.FileSystemScript", Path.Combine(Dir, "folder.js"), "906") +
+        "INSERT INTO [NodeType] ([NodeTypeID], [PlugInID], [Name]) VALUES ('a3b2c1d0-0000-4000-8000-000000000226', 'a3b2c1d0-0000-4000-8000-000000000906', 'Script folder');" +
+        "INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [OwnerID], [GroupID], [Permissions], [Hidden], [System], [CreatedTime], [ModifiedTime]) VALUES " +
+        "('a3b2c1d0-0000-4000-8000-000000000196', 'a3b2c1d0-0000-4000-8000-000000000102', 'scripted', 'a3b2c1d0-0000-4000-8000-000000000226', 'a3b2c1d0-0000-4000-8000-000000000602', 'a3b2c1d0-0000-4000-8000-000000000301', '700', 0, 0, '2026-01-01', '2026-01-01');" +
         extraSql.Replace("$DIR", Dir);
       string config = Path.Combine(Dir, "config.db");
       File.Move(TestSupport.CreateConfig(sql), config);
@@ -100,6 +113,15 @@ namespace Tests
     {
       return string.Format("INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [ConfigurationPath], [CreatedTime], [ModifiedTime]) " +
         "VALUES ('a3b2c1d0-0000-4000-8000-000000000{0}', '{1}', '{2}', '{3}', 0, '{4}', '2026-01-01 00:00:00', '2026-01-01 00:00:00');", id, type, name, className, path);
+    }
+
+    /// <summary>
+    /// A process trigger's rule of the type, run on uploads of proc.txt.
+    /// </summary>
+    private static string Rule(int id, int type, string rest)
+    {
+      return string.Format("<ProcessRule><ProcessRuleID>{0}</ProcessRuleID><ProcessConfigID>1</ProcessConfigID><Name>rule{0}</Name><ProcessType>{1}</ProcessType>" +
+        "<PathFilter>*proc.txt</PathFilter>{2}</ProcessRule><ProcessEvent><ProcessRuleID>{0}</ProcessRuleID><EventType>UploadFile</EventType></ProcessEvent>", id, type, rest);
     }
 
     public string Log
@@ -179,6 +201,34 @@ namespace Tests
         Assert.Equal(530, ftp.Login("jsuser", "jsuser"));
       using (FtpTestClient ftp = new FtpTestClient(server.FtpPort))
         Assert.Equal(530, ftp.Login("other", "rehto"));
+    }
+
+    [Fact]
+    public void AProcessTriggerRunsAProgramAndAScriptOnAnUpload()
+    {
+      using (FtpTestClient ftp = new FtpTestClient(server.FtpPort))
+      {
+        ftp.Login();
+        Assert.Equal(226, FtpTestClient.Code(ftp.Store("STOR proc.txt", Encoding.UTF8.GetBytes("x"))));
+      }
+      string program = Path.Combine(server.Dir, "process.log"), script = Path.Combine(server.Dir, "ftproot", "test", "js.log");
+      for (int i = 0; i < 100 && !(File.Exists(program) && File.Exists(script)); i++)
+        Thread.Sleep(100);
+      Assert.Equal("UploadFile /Home/test/proc.txt success\n", File.ReadAllText(program));
+      Assert.Equal("UploadFile /Home/test/proc.txt", File.ReadAllText(script));
+    }
+
+    [Fact]
+    public void AScriptFolderListsAndServesWhatItsScriptGives()
+    {
+      using (FtpTestClient ftp = new FtpTestClient(server.FtpPort))
+      {
+        ftp.Login();
+        string reply;
+        Assert.Equal("a.txt", Encoding.UTF8.GetString(ftp.Retrieve("NLST scripted", out reply)).Trim());
+        Assert.Equal("a.txt for test", Encoding.UTF8.GetString(ftp.Retrieve("RETR scripted/a.txt", out reply)));
+        Assert.Equal(226, FtpTestClient.Code(reply));
+      }
     }
 
     [Fact]

@@ -130,7 +130,7 @@ namespace Transports
                     if (row == null || row.PlugInRow == null)
                         throw new ConfigException("Node type {0} has no file-system adapter", nodeType.Name);
                     log.Debug("Creating adapter {0} for node type {1}", row.PlugInRow.ClassName, nodeType.Name);
-                    adapter = (FileSystemAdapter)PlugInInfo.Create(this, row.PlugInRow);
+                    adapter = (FileSystemAdapter)PlugInInfo.Create(new Callbacks.CallbackHandle(key => key.ToLower() == "session" ? session : GetObject(key)), row.PlugInRow);
                     adapters[nodeType.Identifier] = adapter;
                 }
                 return adapter;

@@ -132,6 +132,15 @@ namespace UserStores
             return row != null ? new FtpUser(row) : null;
         }
 
+        /// <summary>
+        /// The user with the ID when the site has it; null otherwise.
+        /// </summary>
+        internal FtpUser FindUserInSite(Site site, Guid userID)
+        {
+            FtpUser user = GetUserByID(userID);
+            return user != null && user.IsAvailableToSite(site) ? user : null;
+        }
+
         internal FtpUser[] GetUsers()
         {
             List<FtpUser> users = new List<FtpUser>();

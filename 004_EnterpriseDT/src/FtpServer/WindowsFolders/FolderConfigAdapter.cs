@@ -31,6 +31,14 @@ namespace FtpServer.WindowsFolders
             return base.GetNodeConfiguration(session, node, path);
         }
 
+        /// <summary>
+        /// The node's own configuration (its folder), as it is without the callback.
+        /// </summary>
+        internal string ResolvePath(ISession session, IFileSystemNode node, string path)
+        {
+            return base.GetNodeConfiguration(session, node, path);
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public FolderConfigAdapter()
         {

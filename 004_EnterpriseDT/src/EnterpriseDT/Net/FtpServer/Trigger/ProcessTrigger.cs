@@ -195,7 +195,7 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
 				ScheduleTimedTrigger(ruleRow);
 			}
 
-			if (!m_scheduler.IsRunning())
+			if (!m_scheduler.HasPending())
 			{
 				m_scheduler.Start();
 			}
@@ -310,7 +310,7 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
 				if (m_log.DebugEnabled) m_log.Debug("OnTriggerEvent: {0}", eventInfo.EventType);
 
 				// Enter a context scope for this thread
-				using (ContextScopeFactory.GetInstance().EnterScope())
+				using (ContextScopeFactory.GetInstance().CreateScope())
 				{
 					Runner runner = null;
 					Dictionary<String, Runner> runners = new Dictionary<string, Runner>();
@@ -899,11 +899,11 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
 			{
 				EnterpriseDT.Net.FtpServer.Http.Javascript.GetWorkDirDelegate wd = delegate()
 				{
-					return session.GetRootPath();
+					return session.GetWorkingDirectory();
 				};
 
 				// Create engine
-				JsHostBridge host = new JsHostBridge(session, (ConnectionBase)null, m_server.GetPluginHandler());
+				JsHostBridge host = new JsHostBridge(session);
 				FtpJavascriptBridge.ConfigureEngine(engine, wd, null, host, null);
 
 				// Allow host access

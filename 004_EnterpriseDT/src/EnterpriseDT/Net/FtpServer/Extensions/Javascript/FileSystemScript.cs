@@ -81,7 +81,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript
 
             this._plugInManager = userSession.Site.Server.PlugInManager;
 
-            _plugInManager.AddPlugInUpdateEventHandler(PlugInIdentifier, new PlugInUpdateEventHandler(_scriptExecutor.OnPlugInUpdated));
+            _plugInManager.AddPlugInUpdateEventHandler(Identifier, new PlugInUpdateEventHandler(_scriptExecutor.OnPlugInUpdated));
 
             // This default is used when the script defines no getBaseType or it returns null.
             Type primaryAdapterType = typeof(RootDirectoryAdapter);
@@ -148,7 +148,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript
             base.Dispose();
             // A fresh delegate removes the handler added in Initialize, because delegate equality
             // compares target and method, not instance.
-            _plugInManager.RemovePlugInUpdateEventHandler(PlugInIdentifier, new PlugInUpdateEventHandler(_scriptExecutor.OnPlugInUpdated));
+            _plugInManager.RemovePlugInUpdateEventHandler(Identifier, new PlugInUpdateEventHandler(_scriptExecutor.OnPlugInUpdated));
         }
 
         private void OnScriptNewInstance(ScriptEngineHost evaluator)
