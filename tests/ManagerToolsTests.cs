@@ -53,18 +53,16 @@ namespace Tests
       ManagerTests.OnGuiThread(() =>
       {
         var link = ServerHost.AdminServerLink.GetInstance();
-        if (!link.GetConnection().IsConnected)
-        {
-          link.GetConnection().ServerAddress = "127.0.0.1";
-          link.GetConnection().ServerPort = server.AdminPort;
-          link.GetConnection().UserName = "admin";
-          link.GetConnection().Password = "admin";
-          link.GetConnection().Connect();
-        }
+        link.GetConnection().ServerAddress = "127.0.0.1";
+        link.GetConnection().ServerPort = server.AdminPort;
+        link.GetConnection().UserName = "admin";
+        link.GetConnection().Password = "admin";
+        link.GetConnection().Connect();
         link.InitializeConfig();
         var messages = new List<string>();
-        using (var closer = new Timer { Interval = 50 })
-        using (var form = new MainForm())
+        var closer = new Timer { Interval = 50 };
+        var form = new MainForm();
+        try
         {
           closer.Tick += (s, e) =>
           {
@@ -85,6 +83,14 @@ namespace Tests
           var container = Field<Control>(form, "viewContainer");
           Assert.True(container.Controls.Count == 1, caption + " not shown: " + string.Join("; ", messages));
           check(form, (ViewBase)container.Controls[0], messages);
+        }
+        finally
+        {
+          closer.Dispose();
+          form.Dispose();
+          // the next test (and the connect dialog's) starts from the saved settings again
+          link.GetConnection().Close();
+          typeof(ServerHost.AdminServerLink).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
       });
     }
