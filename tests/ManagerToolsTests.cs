@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using EnterpriseDT.Net.Ftp;
+using EnterpriseDT.Net.FtpServer.Admin;
 using EnterpriseDT.Net.FtpServer.Manager;
 using EnterpriseDT.Net.FtpServer.Manager.View;
+using EnterpriseDT.Net.FtpServer.Manager.View.Monitoring;
 using Xunit;
 
 namespace Tests
@@ -14,7 +17,7 @@ namespace Tests
   /// against the running server: the manager connected to its admin site as the connect dialog
   /// connects it, each screen opened by a click on the main window's navigation bar.
   /// </summary>
-  public class ManagerToolsTests : IClassFixture<AdminServerFixture>
+  public partial class ManagerToolsTests : IClassFixture<AdminServerFixture>
   {
     private AdminServerFixture server;
 
@@ -23,7 +26,7 @@ namespace Tests
       this.server = server;
     }
 
-    private static T Field<T>(object owner, string name)
+    internal static T Field<T>(object owner, string name)
     {
       return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
     }
@@ -50,6 +53,14 @@ namespace Tests
     /// </summary>
     private void WithScreen(string caption, Action<MainForm, ViewBase, List<string>> check)
     {
+      WithScreen(caption, null, check);
+    }
+
+    /// <summary>
+    /// As above; <paramref name="answer"/> answers the screen's other dialogs.
+    /// </summary>
+    internal void WithScreen(string caption, Action<Form> answer, Action<MainForm, ViewBase, List<string>> check)
+    {
       ManagerTests.OnGuiThread(() =>
       {
         var link = ServerHost.AdminServerLink.GetInstance();
@@ -62,6 +73,9 @@ namespace Tests
         var messages = new List<string>();
         var closer = new Timer { Interval = 50 };
         var form = new MainForm();
+        // the program's main window, as Main keeps it
+        FieldInfo mainForm = typeof(FtpServerConnect.ConnectForm).Assembly.GetType("App.Launcher.AsyncMessageService").GetField("mainForm", BindingFlags.NonPublic | BindingFlags.Static);
+        mainForm.SetValue(null, form);
         try
         {
           closer.Tick += (s, e) =>
@@ -73,6 +87,8 @@ namespace Tests
                 messages.Add(((ErrorDialogs.MessageBoxForm)dialog).Message);
                 dialog.DialogResult = DialogResult.OK;
               }
+              else if (dialog.Modal && answer != null && dialog.Visible)
+                answer(dialog);
             }
           };
           closer.Start();
@@ -87,6 +103,7 @@ namespace Tests
         finally
         {
           closer.Dispose();
+          mainForm.SetValue(null, null);
           form.Dispose();
           // the next test (and the connect dialog's) starts from the saved settings again
           link.GetConnection().Close();
@@ -114,6 +131,121 @@ namespace Tests
         level.SelectedItem = "Debug";
         Assert.Equal("Debug", ServerHost.AdminServerLink.GetInstance().GetConfigData().MachineServerRow.LogLevel);
       });
+    }
+
+    /// <summary>Clicks a link label of a screen as the user does.</summary>
+    internal static void Click(object view, string link)
+    {
+      typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance)
+        .Invoke(Field<LinkLabel>(view, link), new object[] { new LinkLabelLinkClickedEventArgs(null) });
+    }
+
+    private static List<T> Rows<T>(DataGridView grid)
+    {
+      return grid.Rows.Cast<DataGridViewRow>().Select(row => (T)row.DataBoundItem).ToList();
+    }
+
+    private static void SelectRows(DataGridView grid, Func<object, bool> match)
+    {
+      grid.ClearSelection();
+      foreach (DataGridViewRow row in grid.Rows)
+        row.Selected = match(row.DataBoundItem);
+    }
+
+    private SecureFTPConnection Login(string password)
+    {
+      var ftp = new SecureFTPConnection { ServerAddress = "127.0.0.1", ServerPort = server.Port, UserName = "test", Password = password };
+      ftp.Connect();
+      return ftp;
+    }
+
+    [Fact]
+    public void MonitoringScreenListsALiveSessionKillsItAndLiftsABan()
+    {
+      using (SecureFTPConnection session = Login("test"))
+      {
+        WithScreen("Monitoring", (form, view, messages) =>
+        {
+          var sessions = Field<DataGridView>(view, "connectionGrid");
+          Assert.Contains(Rows<SessionInfo>(sessions), s => s.UserName == "test");
+          SelectRows(sessions, s => ((SessionInfo)s).UserName == "test");
+          Click(view, "killLink");
+          Assert.DoesNotContain(Rows<SessionInfo>(sessions), s => s.UserName == "test");
+          Assert.ThrowsAny<Exception>(() => session.GetFiles());
+
+          // two failed logins ban the address on the Default Site (the fixture's setting)
+          for (int i = 0; i < 2; i++)
+            Assert.ThrowsAny<Exception>(() => Login("wrong").Dispose());
+          Field<TabControl>(view, "tabControl").SelectedIndex = 1;
+          var bans = Field<DataGridView>(view, "banGrid");
+          Assert.Contains(Rows<AutoBanRow>(bans), ban => ban.IPAddress == "127.0.0.1");
+          SelectRows(bans, ban => true);
+          Click(view, "unbanLink");
+          Assert.Empty(Rows<AutoBanRow>(bans));
+        });
+      }
+      Login("test").Dispose();
+    }
+
+    [Fact]
+    public void LicensingScreenShowsTheMachineIdAndRefusesAnInvalidKey()
+    {
+      string machineId = null;
+      WithScreen("Licensing", dialog =>
+      {
+        var activation = dialog as App.Forms.Activation.ManualActivationForm;
+        if (activation == null)
+          return;
+        machineId = activation.MachineID;
+        Field<TextBox>(activation, "keyText").Text = "0123-4567-89AB-CDEF";
+        activation.DialogResult = DialogResult.OK;
+      }, (form, view, messages) =>
+      {
+        Assert.Equal("(none)", Field<TextBox>(view, "licenseOwner").Text);
+        Click(view, "activateManually");
+        Assert.False(string.IsNullOrEmpty(machineId));
+        Assert.Contains(messages, m => m.StartsWith("Corrupt license"));
+        Assert.True(ServerHost.AdminServerLink.GetInstance().GetConfigData().MachineServerRow.IsActivationKeyNull());
+      });
+    }
+  }
+
+  /// <summary>
+  /// The admin access screen (M9) on a server of its own, whose admin password it changes.
+  /// </summary>
+  public class ManagerAdminAccessTests : IClassFixture<AdminServerFixture>
+  {
+    private AdminServerFixture server;
+
+    public ManagerAdminAccessTests(AdminServerFixture server)
+    {
+      this.server = server;
+    }
+
+    [Fact]
+    public void AdminAccessScreenShowsThePortAndChangesTheAdminPassword()
+    {
+      new ManagerToolsTests(server).WithScreen("Admin Access", dialog =>
+      {
+        var password = dialog as Ui.Dialogs.PasswordForm;
+        if (password != null)
+        {
+          password.SetPassword("n3w-secret");
+          password.DialogResult = DialogResult.OK;
+        }
+        else if (dialog.GetType().Name == "MessageBoxForm")
+          dialog.DialogResult = DialogResult.No;
+      }, (form, view, messages) =>
+      {
+        Assert.Equal((decimal)server.AdminPort, ManagerToolsTests.Field<DevExpress.XtraEditors.SpinEdit>(view, "ftpPortEdit").EditValue);
+        ManagerToolsTests.Click(view, "changeAdminPassword");
+        var apply = ManagerToolsTests.Field<Button>(form, "saveConfig");
+        Assert.True(apply.Enabled);
+        apply.PerformClick();
+        ManagerToolsTests.PumpUntil(() => !apply.Enabled, "changes applied: " + string.Join("; ", messages));
+      });
+      using (var ftp = new SecureFTPConnection { ServerAddress = "127.0.0.1", ServerPort = server.AdminPort, UserName = "admin", Password = "n3w-secret" })
+        ftp.Connect();
     }
   }
 }

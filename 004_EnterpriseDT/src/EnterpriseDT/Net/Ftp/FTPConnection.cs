@@ -242,14 +242,14 @@ namespace EnterpriseDT.Net.Ftp
 			}
 		}
 
-		/// <summary>Password of the account on the server.</summary>
+		/// <summary>Password of the account on the server; may change while connected (the
+		/// manager does when the admin password changes), for the next login.</summary>
 		[Category("Connection"), DefaultValue(null), PasswordPropertyText(true)]
 		public virtual string Password
 		{
 			get { return password; }
 			set
 			{
-				CheckConnection(false);
 				bool changed = password != value;
 				password = value;
 				if (changed)
