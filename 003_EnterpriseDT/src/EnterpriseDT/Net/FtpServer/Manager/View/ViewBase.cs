@@ -119,6 +119,22 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View
 						source.DataSource = config;
 				}
 			}
+			CommitOnChange(Controls);
+		}
+
+		/// <summary>
+		/// Has the bound controls write their values to the configuration as they change. The
+		/// views commit an edit with their binding source's EndEdit, which pulls the controls'
+		/// values under .NET but not under Mono (its CurrencyManager.EndCurrentEdit does not).
+		/// </summary>
+		private static void CommitOnChange(Control.ControlCollection controls)
+		{
+			foreach (Control control in controls)
+			{
+				foreach (Binding binding in control.DataBindings)
+					binding.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
+				CommitOnChange(control.Controls);
+			}
 		}
 
 		/// <summary>
