@@ -114,7 +114,13 @@ namespace EnterpriseDT.Net.Ftp
 		/// <summary>Local end of the control connection.</summary>
 		internal IPEndPoint LocalEndPoint
 		{
-			get { return controlSock == null ? null : controlSock.LocalEndPoint as IPEndPoint; }
+			get
+			{
+				// a socket closed by another thread (or by its stream) has no local end point
+				BaseSocket sock = controlSock;
+				try { return sock == null ? null : sock.LocalEndPoint as IPEndPoint; }
+				catch (ObjectDisposedException) { return null; }
+			}
 		}
 
 		/// <summary>True once opened and until closed.</summary>
