@@ -4,6 +4,8 @@ using System.IO;
 using System.Threading;
 using EnterpriseDT.Net.Ftp;
 using EnterpriseDT.Net.FtpServer.Admin;
+using EnterpriseDT.Net.FtpServer.Config;
+using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Util.Debug;
 using RealtimeLogging;
 using Xunit;
@@ -72,6 +74,16 @@ namespace Tests
       Assert.Contains("/Home/test/" + name + "-info for writing", log);
       Assert.DoesNotContain("/Home/test/" + name + " for writing", log);
       Assert.DoesNotContain(name, warnServer.Log);
+      // A level saved through the admin API, as the manager's Logs view saves it, applies at once.
+      using (var ftp = new SecureFTPConnection { ServerAddress = "127.0.0.1", ServerPort = warnServer.Port, UserName = "admin", Password = "admin" })
+      {
+        ftp.Connect();
+        var config = (ConfigDataSet)RemoteMethodInvoker.InvokeBySOAP(ftp, typeof(IRemoteAccess), "Admin API", "GetConfigDataSet");
+        config.Server[0].LogLevel = "Information";
+        RemoteMethodInvoker.InvokeBySOAP(ftp, typeof(IRemoteAccess), "Admin API", "SaveConfigDataSet", config.GetChanges());
+      }
+      Upload(warnServer, name + "-saved");
+      Assert.Contains("/Home/test/" + name + "-saved for writing", warnServer.Log);
     }
 
     [Fact]

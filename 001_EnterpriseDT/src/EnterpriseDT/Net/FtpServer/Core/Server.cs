@@ -103,6 +103,27 @@ namespace EnterpriseDT.Net.FtpServer.Core
 
         #endregion
 
+        private void OnServerRowChanged( object sender, System.Data.DataRowChangeEventArgs e )
+        {
+            ConfigDataSet.ServerRow serverRow = (ConfigDataSet.ServerRow)e.Row;
+            if ( serverRow.RowState == System.Data.DataRowState.Deleted || serverRow.RowState == System.Data.DataRowState.Detached
+                || serverRow != config.MachineServerRow || serverRow.IsLogLevelNull() )
+                return;
+            try
+            {
+                Level level = Level.GetLevel( LogLevelHelper.GetLogLevel( serverRow.LogLevel ) );
+                if ( level != Logger.CurrentLevel )
+                {
+                    Logger.CurrentLevel = level;
+                    log.Info( "Logging level = " + Logger.CurrentLevel );
+                }
+            }
+            catch ( Exception ex )
+            {
+                log.Error( ex );
+            }
+        }
+
         #region OnUnhandledException
 
         internal void OnUnhandledException( object sender, UnhandledExceptionEventArgs e )
@@ -179,6 +200,8 @@ namespace EnterpriseDT.Net.FtpServer.Core
                 {
                     log.Error( e );
                 }
+                // A level saved later (the manager's Logs view, through the admin API) applies at once.
+                configDataSet.Server.RowChanged += OnServerRowChanged;
                 
                 // Check license
                 log.Debug( "Checking license" );
