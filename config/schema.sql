@@ -110,6 +110,7 @@ CREATE TABLE [NodeType] (
   [Name] TEXT,
   [Description] TEXT,
   [CanHaveChildren] BOOLEAN NOT NULL DEFAULT 1,
+  [Visible] BOOLEAN NOT NULL DEFAULT 1,
   [LastChangeID] GUID,
   PRIMARY KEY ([NodeTypeID])
 );
