@@ -144,6 +144,8 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 				// key that decrypts the existing stored secrets.
 				string oldPassword = ServerHost.AdminServerLink.GetInstance().GetConnection().Password;
 				ur.Password = cpf.GetPassword();
+				// the bound editors hold the row in an edit; the change counts once it ends
+				adminBindingSource.EndEdit();
 
 				//change global admin password
 				ServerHost.AdminServerLink.GetInstance().GetConnection().Password = cpf.GetPassword();
