@@ -116,6 +116,8 @@ namespace Tests
         Main.Close();
         Application.ExitThread();
       });
+      // Other tests start from the saved settings again.
+      typeof(ServerHost.AdminServerLink).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
       base.Dispose();
     }
   }
@@ -147,6 +149,31 @@ namespace Tests
           return (T)field.GetValue(form);
       }
       throw new MissingFieldException(form.GetType().Name, name);
+    }
+
+    /// <summary>
+    /// Runs code on an STA thread with a display, as the manager's forms need.
+    /// </summary>
+    internal static void OnGuiThread(Action action)
+    {
+      TestSupport.EnsureDisplay();
+      Exception error = null;
+      var thread = new Thread(() =>
+      {
+        try
+        {
+          action();
+        }
+        catch (Exception ex)
+        {
+          error = ex;
+        }
+      });
+      thread.SetApartmentState(ApartmentState.STA);
+      thread.Start();
+      thread.Join();
+      if (error != null)
+        throw new Exception("GUI thread failed", error);
     }
 
     /// <summary>
