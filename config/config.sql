@@ -197,8 +197,8 @@ INSERT INTO [NodeType] ([NodeTypeID], [PlugInID], [Name]) VALUES ('a3b2c1d0-0000
 -- The admin folder (/Admin, for the administrator and the Admins group): the log files (log, with
 -- log/Realtime.log streaming the server's log lines as they are written, and log/Audit), the
 -- user list (user), the configuration (config) and the script plug-ins' files (extensions).
-INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime])
-  VALUES ('a3b2c1d0-0000-4000-8000-000000000525', 'FileSystem', 'Admin folder', 'EnterpriseDT.Net.FtpServer.Admin.AdminAdapter', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
+INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [EditorClassName], [System], [CreatedTime], [ModifiedTime])
+  VALUES ('a3b2c1d0-0000-4000-8000-000000000525', 'FileSystem', 'Admin folder', 'EnterpriseDT.Net.FtpServer.Admin.AdminAdapter', 'EnterpriseDT.Net.FtpServer.Admin.AdminAdapterEditor', 1, '2026-01-01 00:00:00', '2026-01-01 00:00:00');
 INSERT INTO [NodeType] ([NodeTypeID], [PlugInID], [Name]) VALUES ('a3b2c1d0-0000-4000-8000-000000000225', 'a3b2c1d0-0000-4000-8000-000000000525', 'Admin folder');
 INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [OwnerID], [GroupID], [Permissions], [Configuration], [Hidden], [System], [CreatedTime], [ModifiedTime])
   VALUES ('a3b2c1d0-0000-4000-8000-000000000101', NULL, 'Home', 'a3b2c1d0-0000-4000-8000-000000000202', 'a3b2c1d0-0000-4000-8000-000000000601', 'a3b2c1d0-0000-4000-8000-000000000301', '755', 'ftproot', 0, 0, '2026-01-01 00:00:00', '2026-01-01 00:00:00');

@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using EnterpriseDT.Net.FtpServer.Config;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.FileSystem;
-using Plugins;
+using FileSystem.Plugins;
 
 namespace EnterpriseDT.Net.FtpServer.Admin
 {
@@ -13,7 +13,7 @@ namespace EnterpriseDT.Net.FtpServer.Admin
   /// </summary>
   public class AdminAdapterEditor : IPlugIn, IConfigurablePlugin
 	{
-		public void  Initialize(IObjectProvider objectProvider, ConfigDataSet.PlugInRow plugInRow)
+		public void  Initialize(IPlugInInfo info)
 		{
 		}
 
@@ -29,12 +29,12 @@ namespace EnterpriseDT.Net.FtpServer.Admin
       }
     }
 
-    public bool ShowConfigDialog(IWin32Window parent, FileSystemNode node)
+    public bool ShowConfigDialog(IWin32Window parent, IFileSystemNode node)
     {
       return false;
     }
 
-    public string GetNodeConfigDescription(FileSystemNode node)
+    public string GetNodeConfigDescription(IFileSystemNode node)
     {
       return "Administration Adapter";
     }

@@ -45,11 +45,12 @@ namespace EnterpriseDT.Net.FtpServer.Config {
             }
 
             /// <summary>
-            /// The user's home folder on a site, or null.
+            /// The user's home folder on a site: its own, else the site's default home folder (as
+            /// for the site's default Windows user).
             /// </summary>
             public NodeRow GetHomeNodeRow(SiteRow site) {
                 SiteUserRow siteUser = ((ConfigDataSet)Table.DataSet).SiteUser.FindBySiteIDUserID(site.SiteID, UserID);
-                return siteUser == null || siteUser.IsNodeIDNull() ? null : siteUser.NodeRow;
+                return siteUser == null || siteUser.IsNodeIDNull() ? ((ConfigDataSet)Table.DataSet).Node.FindByNodeID(site.DefaultHomeDirID) : siteUser.NodeRow;
             }
 
             /// <summary>
