@@ -119,21 +119,26 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View
 						source.DataSource = config;
 				}
 			}
-			CommitOnChange(Controls);
+			AdaptControls(Controls);
 		}
 
 		/// <summary>
-		/// Has the bound controls write their values to the configuration as they change. The
+		/// Has the bound controls write their values to the configuration as they change: the
 		/// views commit an edit with their binding source's EndEdit, which pulls the controls'
 		/// values under .NET but not under Mono (its CurrencyManager.EndCurrentEdit does not).
+		/// Right-aligned link labels are aligned left, since Mono draws their text outside the
+		/// label, where it can't be clicked.
 		/// </summary>
-		private static void CommitOnChange(Control.ControlCollection controls)
+		private static void AdaptControls(Control.ControlCollection controls)
 		{
 			foreach (Control control in controls)
 			{
 				foreach (Binding binding in control.DataBindings)
 					binding.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
-				CommitOnChange(control.Controls);
+				LinkLabel link = control as LinkLabel;
+				if (link != null && link.TextAlign == System.Drawing.ContentAlignment.MiddleRight)
+					link.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+				AdaptControls(control.Controls);
 			}
 		}
 

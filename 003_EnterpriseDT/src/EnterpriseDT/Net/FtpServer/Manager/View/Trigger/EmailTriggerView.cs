@@ -390,6 +390,8 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Trigger
 			// move to the new row
 			int pos = this.bindingSourceCurrentNotification.Find("EmailNotificationID", row.EmailNotificationID); 
 			this.bindingSourceCurrentNotification.Position = pos;
+			// Mono raises no CurrentChanged when the first notification becomes current.
+			this.bindingSource_CurrentChanged(this, EventArgs.Empty);
 
 		}
 
