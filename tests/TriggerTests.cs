@@ -95,16 +95,20 @@ namespace Tests
 
   /// <summary>
   /// A server whose e-mail trigger sends to the test's SMTP listener (on site start, login, the
-  /// upload of a .txt file and a new folder) and whose audit trigger is on.
+  /// upload of a .txt file and a new folder), whose audit trigger is on, and whose process
+  /// trigger has a timed rule (each second, a line in TimerLog).
   /// </summary>
   public class TriggerFixture : FtpServerFixture, IDisposable
   {
     public SmtpListener Smtp;
+    public string TimerLog;
     [ThreadStatic] private static SmtpListener pending;
+    [ThreadStatic] private static string pendingTimerLog;
 
     public TriggerFixture() : base(Sql())
     {
       Smtp = pending;
+      TimerLog = pendingTimerLog;
     }
 
     private static string Notification(int id, string subject, string message, string pathFilter, params string[] events)
@@ -128,8 +132,15 @@ namespace Tests
         Notification(4, "%Event% %VirtualPath%", "", "", "CreateFolder", "DeleteFolder") +
         "</TriggerDataSet>";
       string audit = "<TriggerDataSet><AuditConfig><AuditConfigID>0</AuditConfigID><Enabled>true</Enabled></AuditConfig></TriggerDataSet>";
-      return string.Format("UPDATE [PlugIn] SET Configuration='{0}' WHERE Name='EmailTrigger'; UPDATE [PlugIn] SET Configuration='{1}' WHERE Name='AuditTrigger';",
-        email, audit);
+      pendingTimerLog = Path.Combine(Path.GetTempPath(), "edt-timer-" + Guid.NewGuid().ToString("N") + ".log");
+      string processes = "<TriggerDataSet><ProcessConfig><ProcessConfigID>1</ProcessConfigID></ProcessConfig><ProcessRule><ProcessRuleID>1</ProcessRuleID>" +
+        "<ProcessConfigID>1</ProcessConfigID><Name>tick</Name><ProcessType>0</ProcessType><ProcessPath>/bin/sh</ProcessPath>" +
+        "<Arguments>-c \"echo %Event% &gt;&gt; " + pendingTimerLog + "\"</Arguments><Schedule>cron * * * * * ?</Schedule></ProcessRule>" +
+        "<ProcessEvent><ProcessRuleID>1</ProcessRuleID><EventType>Timer</EventType></ProcessEvent></TriggerDataSet>";
+      return string.Format("UPDATE [PlugIn] SET Configuration='{0}' WHERE Name='EmailTrigger'; UPDATE [PlugIn] SET Configuration='{1}' WHERE Name='AuditTrigger';" +
+        "INSERT INTO [PlugIn] (PlugInID, PlugInTypeID, Name, ClassName, System, Configuration, CreatedTime, ModifiedTime) " +
+        "VALUES ('a3b2c1d0-0000-4000-8000-000000000905', '2', 'Processes', 'EnterpriseDT.Net.FtpServer.Trigger.ProcessTrigger', 0, '{2}', '2026-01-01', '2026-01-01');",
+        email, audit, processes);
     }
 
     void IDisposable.Dispose()
@@ -202,6 +213,19 @@ namespace Tests
       Assert.Contains("\tDefault Site\t127.0.0.1\ttest\tCreateFolder\t/Home/test/" + name + "\t", audit);
       Assert.Contains("\tDefault Site\t127.0.0.1\ttest\tUploadFile\t/Home/test/" + name + ".dat\t10\t", audit);
       Assert.Matches("\tDefault Site\t127.0.0.1\ttest\tLogIn\t\\*+\tFTP\t" + server.Port + "\t", audit);
+    }
+
+    [Fact]
+    public void TimedRuleRunsOnItsSchedule()
+    {
+      string log = "";
+      for (int i = 0; i < 300 && !log.Contains("Timer"); i++)
+      {
+        Thread.Sleep(100);
+        if (File.Exists(server.TimerLog))
+          log = File.ReadAllText(server.TimerLog);
+      }
+      Assert.StartsWith("Timer\n", log);
     }
 
     [Fact]
