@@ -82,7 +82,7 @@ namespace Tests
     /// </summary>
     private void Until(Func<bool> condition, string what)
     {
-      for (int i = 0; i < 600; i++)
+      for (int i = 0; i < 400; i++)
       {
         if (manager.OnGui(condition))
           return;
@@ -215,5 +215,24 @@ namespace Tests
       Assert.Contains(messages, m => m.StartsWith("Corrupt license"));
       Assert.True(ServerHost.AdminServerLink.GetInstance().GetConfigData().MachineServerRow.IsActivationKeyNull());
     }
+
+    [Fact]
+    public void DebugScreensListPlugInsAndStopAndStartTheSites()
+    {
+      ViewBase view = Open("Plug-Ins");
+      Assert.Contains(manager.OnGui(() => Rows<System.Data.DataRowView>(Field<DataGridView>(view, "gridControl1"))), row => (string)row["Name"] == "Admin API");
+
+      view = Open("Server Control Panel");
+      var status = Field<Label>(view, "status");
+      Func<string, Button> button = text => Field<FlowLayoutPanel>(view, "buttons").Controls.OfType<Button>().Single(b => b.Text == text);
+      Assert.Equal("Sites running", manager.OnGui(() => status.Text));
+      manager.OnGui(button("Stop all").PerformClick);
+      Assert.Equal("Sites stopped", manager.OnGui(() => status.Text));
+      Assert.ThrowsAny<Exception>(() => Login("admin", "admin").Dispose());
+      manager.OnGui(button("Start all").PerformClick);
+      Assert.Equal("Sites running", manager.OnGui(() => status.Text));
+      Login("admin", "admin").Dispose();
+    }
+
   }
 }
