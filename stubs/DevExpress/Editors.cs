@@ -379,7 +379,11 @@ namespace DevExpress.XtraEditors
       popup.OwnerEdit = this;
       popup.Visible = true;
       dropDown = new ToolStripDropDown();
-      dropDown.Items.Add(new ToolStripControlHost(popup));
+      // Mono sizes a hosted panel to its preferred size (none): the host keeps the popup's size.
+      ToolStripControlHost host = new ToolStripControlHost(popup);
+      host.AutoSize = false;
+      host.Size = popup.Size;
+      dropDown.Items.Add(host);
       dropDown.Closed += delegate
       {
         object value = Properties.RaiseQueryResultValue(this, EditValue);
