@@ -1,0 +1,219 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using EnterpriseDT.Net.Ftp;
+using EnterpriseDT.Net.Ftp.Forms;
+using EnterpriseDT.Net.FtpServer.Admin;
+using EnterpriseDT.Net.FtpServer.Manager.View;
+using EnterpriseDT.Net.FtpServer.Manager.View.Monitoring;
+using Xunit;
+
+namespace Tests
+{
+  /// <summary>
+  /// The manager's tool screens (M7-M11) and the client library's Windows Forms controls (C12)
+  /// in the manager that the "Manager" collection connects to its running server: each screen
+  /// opened by a click on the main window's navigation bar, its dialogs answered as a user
+  /// answers them.
+  /// </summary>
+  [Collection("Manager")]
+  public class ManagerToolsTests : IDisposable
+  {
+    private readonly ManagerFixture manager;
+    private readonly System.Windows.Forms.Timer closer;
+    private readonly List<string> messages = new List<string>();
+    private Action<Form> answer;
+
+    public ManagerToolsTests(ManagerFixture manager)
+    {
+      this.manager = manager;
+      // Answers the message boxes (noting their text) and hands the other dialogs to the test.
+      closer = manager.OnGui(() => new System.Windows.Forms.Timer { Interval = 50 });
+      closer.Tick += (s, e) =>
+      {
+        foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToArray())
+        {
+          var box = dialog as ErrorDialogs.MessageBoxForm;
+          if (box != null)
+          {
+            messages.Add(box.Message + (box.Exception == null ? "" : " " + (box.Exception.InnerException ?? box.Exception)));
+            box.DialogResult = DialogResult.OK;
+          }
+          else if (answer != null)
+            answer(dialog);
+        }
+      };
+      manager.OnGui(closer.Start);
+    }
+
+    public void Dispose()
+    {
+      manager.OnGui(closer.Dispose);
+    }
+
+    private static T Field<T>(object owner, string name)
+    {
+      return ManagerTests.Field<T>(owner, name);
+    }
+
+    /// <summary>
+    /// Clicks the navigation bar's link with the caption and returns the screen it shows.
+    /// </summary>
+    private ViewBase Open(string caption)
+    {
+      return manager.OnGui(() =>
+      {
+        var navBar = Field<DevExpress.XtraNavBar.NavBarControl>(manager.Main, "mainNavBar");
+        var item = navBar.Items.Cast<DevExpress.XtraNavBar.NavBarItem>().Single(i => i.Caption == caption && i.Tag != null);
+        typeof(DevExpress.XtraNavBar.NavBarItem).GetMethod("RaiseLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(item, new object[] { item.Links[0] });
+        var view = (ViewBase)Field<Panel>(manager.Main, "viewContainer").Controls[0];
+        Assert.True(view.GetType().FullName.EndsWith((string)item.Tag), caption + " not shown: " + string.Join("; ", messages));
+        return view;
+      });
+    }
+
+    /// <summary>
+    /// Waits until the condition holds on the GUI thread (the client library hands its callbacks
+    /// to it); fails after a generous bound.
+    /// </summary>
+    private void Until(Func<bool> condition, string what)
+    {
+      for (int i = 0; i < 600; i++)
+      {
+        if (manager.OnGui(condition))
+          return;
+        Thread.Sleep(50);
+      }
+      Assert.True(false, "not reached: " + what + " " + string.Join("; ", messages));
+    }
+
+    /// <summary>Clicks a link label of a screen as the user does.</summary>
+    private void Click(object view, string link)
+    {
+      manager.OnGui(() => typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance)
+        .Invoke(Field<LinkLabel>(view, link), new object[] { new LinkLabelLinkClickedEventArgs(null) }));
+    }
+
+    private static List<T> Rows<T>(DataGridView grid)
+    {
+      return grid.Rows.Cast<DataGridViewRow>().Select(row => (T)row.DataBoundItem).ToList();
+    }
+
+    private static void SelectRows(DataGridView grid, Func<object, bool> match)
+    {
+      grid.ClearSelection();
+      foreach (DataGridViewRow row in grid.Rows)
+        row.Selected = match(row.DataBoundItem);
+    }
+
+    private SecureFTPConnection Login(string user, string password)
+    {
+      var ftp = new SecureFTPConnection { ServerAddress = "127.0.0.1", ServerPort = manager.Port, UserName = user, Password = password };
+      ftp.Connect();
+      return ftp;
+    }
+
+    [Fact]
+    public void LogsScreenListsTheServersLogsShowsOneAndSetsTheLevel()
+    {
+      ViewBase view = Open("Logs");
+      var level = Field<ComboBox>(view, "loggingLevel");
+      Assert.Equal("Information", manager.OnGui(() => level.SelectedItem));
+      var files = Field<FTPRemoteFileList>(view, "ftpRemoteFileList1");
+      Until(() => files.FileItems.Any(f => f.FileName == "Diagnostics.log"), "log listed");
+      // the audit log: the diagnostic log of every server run on the machine is large
+      manager.OnGui(() => files.ChangeDirectory("Audit"));
+      Until(() => files.FileItems.Any(f => f.FileName == "Audit.log"), "audit log listed");
+      manager.OnGui(() => files.FileItems.First(f => f.FileName == "Audit.log").Selected = true);
+      var text = Field<RichTextBox>(view, "logText");
+      Until(() => text.Text.Contains("\tadmin\tLogIn"), "log shown");
+
+      manager.OnGui(() => level.SelectedItem = "Debug");
+      var server = ServerHost.AdminServerLink.GetInstance().GetConfigData().MachineServerRow;
+      Assert.Equal("Debug", server.LogLevel);
+      Assert.Contains(messages, m => m.Contains("'Apply'"));
+      manager.OnGui(() => server.RejectChanges());
+    }
+
+    [Fact]
+    public void MonitoringScreenListsALiveSessionKillsItAndLiftsABan()
+    {
+      using (SecureFTPConnection session = Login("admin", "admin"))
+      {
+        ViewBase view = Open("Monitoring");
+        var sessions = Field<DataGridView>(view, "connectionGrid");
+        Assert.Contains(manager.OnGui(() => Rows<SessionInfo>(sessions)), s => s.SiteID == AdminServerFixture.DefaultSite);
+        manager.OnGui(() => SelectRows(sessions, s => ((SessionInfo)s).SiteID == AdminServerFixture.DefaultSite));
+        Click(view, "killLink");
+        Assert.DoesNotContain(manager.OnGui(() => Rows<SessionInfo>(sessions)), s => s.SiteID == AdminServerFixture.DefaultSite);
+        Assert.ThrowsAny<Exception>(() => session.GetFiles());
+
+        // two failed logins ban the address on the Default Site (the fixture's setting)
+        for (int i = 0; i < 2; i++)
+          Assert.ThrowsAny<Exception>(() => Login("test", "wrong").Dispose());
+        manager.OnGui(() => Field<TabControl>(view, "tabControl").SelectedIndex = 1);
+        var bans = Field<DataGridView>(view, "banGrid");
+        Assert.Contains(manager.OnGui(() => Rows<AutoBanRow>(bans)), ban => ban.IPAddress == "127.0.0.1");
+        manager.OnGui(() => SelectRows(bans, ban => true));
+        Click(view, "unbanLink");
+        Assert.Empty(manager.OnGui(() => Rows<AutoBanRow>(bans)));
+        manager.OnGui(() => Field<TabControl>(view, "tabControl").SelectedIndex = 0);
+      }
+      Login("admin", "admin").Dispose();
+    }
+
+    [Fact]
+    public void AdminAccessScreenShowsThePortAndChangesTheAdminPassword()
+    {
+      string password = "n3w-secret";
+      answer = dialog =>
+      {
+        var form = dialog as Ui.Dialogs.PasswordForm;
+        if (form != null)
+        {
+          form.SetPassword(password);
+          form.DialogResult = DialogResult.OK;
+        }
+        else if (dialog.GetType().Name == "MessageBoxForm") // "save the password on this computer?"
+          dialog.DialogResult = DialogResult.No;
+      };
+      ViewBase view = Open("Admin Access");
+      Assert.Equal((decimal)manager.AdminPort, manager.OnGui(() => Field<DevExpress.XtraEditors.SpinEdit>(view, "ftpPortEdit").EditValue));
+      var apply = Field<DevExpress.XtraEditors.SimpleButton>(manager.Main, "saveConfig");
+      foreach (string next in new[] { "n3w-secret", "admin" })
+      {
+        password = next;
+        Click(view, "changeAdminPassword");
+        Until(() => apply.Enabled, "change pending");
+        manager.Apply();
+        using (var ftp = new SecureFTPConnection { ServerAddress = "127.0.0.1", ServerPort = manager.AdminPort, UserName = "admin", Password = next })
+          ftp.Connect();
+      }
+    }
+
+    [Fact]
+    public void LicensingScreenShowsTheMachineIdAndRefusesAnInvalidKey()
+    {
+      string machineId = null;
+      answer = dialog =>
+      {
+        var activation = dialog as App.Forms.Activation.ManualActivationForm;
+        if (activation == null)
+          return;
+        machineId = activation.MachineID;
+        Field<TextBox>(activation, "keyText").Text = "0123-4567-89AB-CDEF";
+        activation.DialogResult = DialogResult.OK;
+      };
+      ViewBase view = Open("Licensing");
+      Assert.Equal("(none)", manager.OnGui(() => Field<TextBox>(view, "licenseOwner").Text));
+      Click(view, "activateManually");
+      Assert.False(string.IsNullOrEmpty(machineId));
+      Assert.Contains(messages, m => m.StartsWith("Corrupt license"));
+      Assert.True(ServerHost.AdminServerLink.GetInstance().GetConfigData().MachineServerRow.IsActivationKeyNull());
+    }
+  }
+}
