@@ -234,5 +234,58 @@ namespace Tests
       Login("admin", "admin").Dispose();
     }
 
+
+    [Fact]
+    public void ClientControlsListTransferAndSynchronizeAgainstTheServer()
+    {
+      string local = Path.Combine(Path.GetTempPath(), "edt-client-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(local);
+      File.WriteAllText(Path.Combine(local, "local.txt"), "from the client");
+      string home = manager.Root; // admin's home folder, /Home
+      File.WriteAllText(Path.Combine(home, "remote.txt"), "from the server");
+      var ftp = new SecureFTPConnection { ServerAddress = "127.0.0.1", ServerPort = manager.Port, UserName = "admin", Password = "admin", LocalDirectory = local };
+      // the controls on a window of the manager's GUI thread, each on the one connection
+      var window = manager.OnGui(() => new Form());
+      var remoteList = manager.OnGui(() => new FTPRemoteFileList());
+      var localList = manager.OnGui(() => new FTPLocalFileList());
+      var commands = manager.OnGui(() => new FTPCommandView());
+      var log = manager.OnGui(() => new FTPLogView());
+      var status = manager.OnGui(() => new FTPStatusBar());
+      var sync = manager.OnGui(() => new FTPSynchronizeView());
+      manager.OnGui(window.Show);
+      foreach (FTPControl control in new FTPControl[] { remoteList, localList, commands, log, status, sync })
+      {
+        manager.OnGui(() =>
+        {
+          control.Connection = ftp;
+          window.Controls.Add(control);
+        });
+      }
+      // as an application's worker connects: the controls hear of it on the GUI thread
+      ftp.Connect();
+      manager.OnGui(() => remoteList.ChangeDirectory("/Home"));
+      Until(() => remoteList.FileItems.Any(f => f.FileName == "remote.txt"), "remote list");
+      Until(() => status.StatusLabel.Text == "Listing /Home", "status bar");
+      Until(() => localList.FileItems.Any(f => f.FileName == "local.txt"), "local list");
+      Assert.Contains(manager.OnGui(() => commands.Messages.Cast<string>().ToList()), m => m.Contains("USER admin"));
+      Assert.NotEmpty(manager.OnGui(() => log.Messages.Cast<string>().ToList()));
+
+      // both files differ: the upload sends the client's
+      manager.OnGui(sync.RefreshList);
+      Func<ListViewItem, bool> ours = item => item.Text == "local.txt" || item.Text == "remote.txt";
+      Until(() => sync.Items.Cast<ListViewItem>().Count(ours) == 2, "synchronize view lists both files");
+      manager.OnGui(() =>
+      {
+        sync.Direction = TransferDirection.UPLOAD;
+        foreach (ListViewItem item in sync.Items)
+          item.Checked = ours(item);
+        sync.Synchronize();
+      });
+      Until(() => File.Exists(Path.Combine(home, "local.txt")), "uploaded");
+      Assert.Equal("from the client", File.ReadAllText(Path.Combine(home, "local.txt")));
+      ftp.Close();
+      manager.OnGui(window.Dispose);
+      Directory.Delete(local, true);
+    }
   }
 }

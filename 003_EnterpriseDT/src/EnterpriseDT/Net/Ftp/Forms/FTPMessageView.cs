@@ -340,7 +340,8 @@ namespace EnterpriseDT.Net.Ftp.Forms
 		{
 			get
 			{
-				return SelectedMessage;
+				// empty, not null, with no message selected: Mono's window creation reads it
+				return SelectedMessage ?? "";
 			}
 			set
 			{
