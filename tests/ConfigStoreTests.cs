@@ -53,5 +53,29 @@ namespace Tests
       new ClusterHost(path, Path.Combine(TestSupport.RepoRoot, "config", "schema.sql"));
       Assert.True(File.Exists(path));
     }
+
+    [Fact]
+    public void TheCreateScriptOfTheShippedConfigurationBuildsTheSameRowsInAnEmptyDatabase()
+    {
+      string path = ShippedConfig();
+      ConfigDataSet ds = new ClusterHost(path, null).Load();
+      string script = Path.Combine(Path.GetDirectoryName(path), "create.sql");
+      // As the manager's debug screen (CreateScriptView) writes it.
+      ds.GenerateCreateScript(script, false, false);
+      using (var connection = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + Path.Combine(Path.GetDirectoryName(path), "empty.db")))
+      {
+        connection.Open();
+        using (var command = connection.CreateCommand())
+        {
+          // The script writes binary values as SQL Server's 0x literals; SQLite's are X'...'.
+          command.CommandText = System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(script), "(?<=[(,])0x([0-9A-F]*)", "X'$1'");
+          command.ExecuteNonQuery();
+          command.CommandText = "SELECT COUNT(*) FROM [Node]";
+          Assert.Equal((long)ds.Node.Count, (long)command.ExecuteScalar());
+          command.CommandText = "SELECT [Name] FROM [Site] WHERE [SiteID] = 'a3b2c1d0-0000-4000-8000-000000000011'";
+          Assert.Equal(ds.Site.FindBySiteID(new Guid("a3b2c1d0-0000-4000-8000-000000000011")).Name, command.ExecuteScalar());
+        }
+      }
+    }
   }
 }

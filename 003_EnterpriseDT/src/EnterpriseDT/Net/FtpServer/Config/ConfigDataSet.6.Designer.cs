@@ -2179,6 +2179,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 base.Columns.Add(this.columnModifiedTime);
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnUserID}, true));
                 this.columnUserID.AllowDBNull = false;
+                this.columnAuthorizationTypeID.MaxLength = 40;
                 this.columnEnabled.AllowDBNull = false;
                 this.columnEnabled.DefaultValue = ((bool)(true));
                 this.columnSystem.AllowDBNull = false;
@@ -4429,6 +4430,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
                 base.Columns.Add(this.columnIsDefault);
                 this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {this.columnListingFormatID}, true));
                 this.columnListingFormatID.AllowDBNull = false;
+                this.columnListingFormatID.MaxLength = 40;
                 this.columnIsDefault.AllowDBNull = false;
                 this.columnIsDefault.DefaultValue = ((bool)(false));
                 this.columnListingFormatID.Unique = true;
@@ -6454,6 +6456,12 @@ namespace EnterpriseDT.Net.FtpServer.Config {
             this.InitClassHttp();
             this.InitClassAuth();
             this.InitClassCluster();
+            // A text column with no length of its own is unbounded (TEXT in config/schema.sql), as a
+            // generated data set gives an nvarchar(max) column.
+            foreach (global::System.Data.DataTable table in base.Tables)
+                foreach (global::System.Data.DataColumn column in table.Columns)
+                    if (column.DataType == typeof(string) && column.MaxLength < 0)
+                        column.MaxLength = int.MaxValue;
         }
         internal void InitVarsMain(bool initTable) {
             this.tableChangeSet = ((ChangeSetDataTable)(base.Tables["ChangeSet"]));

@@ -720,10 +720,10 @@ namespace EnterpriseDT.Net.FtpServer.Config {
         	foreach(TableDependencyNode t in d){
         		// A table with two relations to the same parent is added twice to ParentTo; both
         		// copies go when that parent is placed, because it appears twice in its own
-        		// ChildTo list.
+        		// ChildTo list. A relation of a table to itself (a node's parent node) orders nothing.
         		foreach(DataRelation r in t.t.ParentRelations){
         			foreach(TableDependencyNode p in d)
-        				if (p.t == r.ParentTable) {
+        				if (p.t == r.ParentTable && p != t) {
         					t.ParentTo.Add(p);
         					p.ChildTo.Add(t);
         				}
@@ -774,6 +774,8 @@ namespace EnterpriseDT.Net.FtpServer.Config {
         		return "bit";
         	} else if (c.DataType == typeof(int)) {
         		return "int";
+        	} else if (c.DataType == typeof(long)) {
+        		return "bigint";
         	} else if (c.DataType == typeof(DateTime)) {
         		return "datetime";
         	} else if (c.DataType == typeof(Guid)) {
@@ -795,8 +797,9 @@ namespace EnterpriseDT.Net.FtpServer.Config {
         		if (r.ChildColumns.Length > 1) throw new NotSupportedException("Don't support relationships with more than one child column: " + r.RelationName);
         		if (r.ParentColumns.Length > 1) throw new NotSupportedException("Don't support relationships with more than one parent column: " + r.RelationName);
         		if (r.ChildColumns[0].MaxLength != r.ParentColumns[0].MaxLength) throw new ArgumentException("The MaxLength of the child and the parent are not the same: " + r.RelationName);
+        		// A relation with no foreign-key constraint (the rebuilt slices' ones) constrains nothing.
         		foreach(DataColumn c in r.ChildColumns){
-        			if (c == childColumn) return r;
+        			if (c == childColumn && r.ChildKeyConstraint != null) return r;
         		}
         	}
         	return null;
