@@ -281,8 +281,9 @@ namespace Tests
           item.Checked = ours(item);
         sync.Synchronize();
       });
-      Until(() => File.Exists(Path.Combine(home, "local.txt")), "uploaded");
-      Assert.Equal("from the client", File.ReadAllText(Path.Combine(home, "local.txt")));
+      // the server creates the file before its bytes arrive: wait for the whole upload
+      string uploaded = Path.Combine(home, "local.txt");
+      Until(() => { try { return File.ReadAllText(uploaded) == "from the client"; } catch (IOException) { return false; } }, "uploaded");
       ftp.Close();
       manager.OnGui(window.Dispose);
       Directory.Delete(local, true);
