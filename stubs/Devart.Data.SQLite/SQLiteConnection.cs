@@ -58,7 +58,7 @@ namespace Devart.Data.SQLite
 
     protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
     {
-      return connection.BeginTransaction(isolationLevel);
+      return isolationLevel == IsolationLevel.Unspecified ? connection.BeginTransaction() : connection.BeginTransaction(isolationLevel);
     }
 
     protected override DbCommand CreateDbCommand()

@@ -1,75 +1,11 @@
 // Stand-in for System.Data.SQLite's SQLiteConnection: a connection to a database file, handed on
-// to Mono.Data.Sqlite's connection.
-using System.Data.Common;
-using Mono.Data.Sqlite;
-
+// to Mono.Data.Sqlite's connection by the Devart stand-in's connection, which does the same work.
 namespace System.Data.SQLite
 {
-    public class SQLiteConnection : DbConnection
+    public class SQLiteConnection : Devart.Data.SQLite.SQLiteConnection
     {
-        private readonly SqliteConnection connection;
-
-        public SQLiteConnection(string connectionString)
+        public SQLiteConnection(string connectionString) : base(connectionString)
         {
-            connection = new SqliteConnection(connectionString);
-        }
-
-        public override string ConnectionString
-        {
-            get { return connection.ConnectionString; }
-            set { connection.ConnectionString = value; }
-        }
-
-        public override string Database
-        {
-            get { return connection.Database; }
-        }
-
-        public override string DataSource
-        {
-            get { return connection.DataSource; }
-        }
-
-        public override string ServerVersion
-        {
-            get { return connection.ServerVersion; }
-        }
-
-        public override ConnectionState State
-        {
-            get { return connection.State; }
-        }
-
-        public override void ChangeDatabase(string databaseName)
-        {
-            connection.ChangeDatabase(databaseName);
-        }
-
-        public override void Open()
-        {
-            connection.Open();
-        }
-
-        public override void Close()
-        {
-            connection.Close();
-        }
-
-        protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
-        {
-            return isolationLevel == IsolationLevel.Unspecified ? connection.BeginTransaction() : connection.BeginTransaction(isolationLevel);
-        }
-
-        protected override DbCommand CreateDbCommand()
-        {
-            return connection.CreateCommand();
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing)
-                connection.Dispose();
-            base.Dispose(disposing);
         }
     }
 }
