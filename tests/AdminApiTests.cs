@@ -21,7 +21,7 @@ namespace Tests
 {
   /// <summary>
   /// The console server with FTP on its admin site (as the setup wizard sets the admin port) and
-  /// a Default Site that bans an address after two failed logins.
+  /// a Default Site that bans an address after two failed logins; its audit trigger is on.
   /// </summary>
   public class AdminServerFixture : FtpServerFixture
   {
@@ -33,7 +33,8 @@ namespace Tests
 
     private AdminServerFixture(int admin, int adminSftp, int sftp, int http)
       : base(string.Format("UPDATE [Site] SET FTPEnabled=1, PortFTP={0}, PortSFTP={1} WHERE SiteID='{4}';" +
-          "UPDATE [Site] SET AutoBanTriggerCount=2, PortSFTP={2}, PortHTTP={3} WHERE SiteID='{5}';", admin, adminSftp, sftp, http, AdminSite, DefaultSite))
+          "UPDATE [Site] SET AutoBanTriggerCount=2, PortSFTP={2}, PortHTTP={3} WHERE SiteID='{5}';" +
+          "UPDATE [PlugIn] SET Configuration='<TriggerDataSet><AuditConfig><AuditConfigID>0</AuditConfigID><Enabled>true</Enabled></AuditConfig></TriggerDataSet>' WHERE Name='AuditTrigger';", admin, adminSftp, sftp, http, AdminSite, DefaultSite))
     {
       AdminPort = admin;
       AdminSftpPort = adminSftp;

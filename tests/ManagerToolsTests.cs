@@ -120,6 +120,8 @@ namespace Tests
     [Fact]
     public void LogsScreenListsTheServersLogsShowsOneAndSetsTheLevel()
     {
+      // the audit log rolls daily: this login (audited by the fixture) is the line to show
+      Login("admin", "admin").Dispose();
       ViewBase view = Open("Logs");
       var level = Field<ComboBox>(view, "loggingLevel");
       Assert.Equal("Information", manager.OnGui(() => level.SelectedItem));
