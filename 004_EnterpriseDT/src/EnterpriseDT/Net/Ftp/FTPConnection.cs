@@ -613,8 +613,6 @@ namespace EnterpriseDT.Net.Ftp
 				if (localDir == value)
 					return;
 				string newDir = value == null ? null : RelativePathToAbsolute(localDir, value);
-				if (newDir != null && !Directory.Exists(newDir))
-					throw new DirectoryNotFoundException(newDir);
 				if (!RaiseDirectoryEvent(LocalDirectoryChanging, true, localDir, newDir, false, null))
 					return;
 				string oldDir = localDir;
