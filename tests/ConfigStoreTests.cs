@@ -59,6 +59,7 @@ namespace Tests
     {
       string path = ShippedConfig();
       ConfigDataSet ds = new ClusterHost(path, null).Load();
+      ds.User[0].QuotaStorage = 1L << 40; // a bigint value
       string script = Path.Combine(Path.GetDirectoryName(path), "create.sql");
       // As the manager's debug screen (CreateScriptView) writes it.
       ds.GenerateCreateScript(script, false, false);
@@ -74,6 +75,8 @@ namespace Tests
           Assert.Equal((long)ds.Node.Count, (long)command.ExecuteScalar());
           command.CommandText = "SELECT [Name] FROM [Site] WHERE [SiteID] = 'a3b2c1d0-0000-4000-8000-000000000011'";
           Assert.Equal(ds.Site.FindBySiteID(new Guid("a3b2c1d0-0000-4000-8000-000000000011")).Name, command.ExecuteScalar());
+          command.CommandText = "SELECT [QuotaStorage] FROM [User] WHERE [QuotaStorage] IS NOT NULL";
+          Assert.Equal(1L << 40, command.ExecuteScalar());
         }
       }
     }

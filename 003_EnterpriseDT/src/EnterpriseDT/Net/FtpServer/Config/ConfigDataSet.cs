@@ -678,7 +678,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
 			        					sw.Write("'" + Escape(val.ToString()) + "'");
 			        				else if (val is DateTime)
 			        					sw.Write("'" + ((DateTime)val).ToString("yyyy-MM-dd HH:mm:ss") + "'");
-			        				else if (val is int)
+			        				else if (val is int || val is long)
 			        					sw.Write(val.ToString());
 			        				else if (val is bool)
 			        					sw.Write(((bool) val)?1:0);
