@@ -120,8 +120,6 @@ namespace Tests
     [Fact]
     public void LogsScreenListsTheServersLogsShowsOneAndSetsTheLevel()
     {
-      // the audit log rolls daily: this login (audited by the fixture) is the line to show
-      Login("admin", "admin").Dispose();
       ViewBase view = Open("Logs");
       var level = Field<ComboBox>(view, "loggingLevel");
       Assert.Equal("Information", manager.OnGui(() => level.SelectedItem));
@@ -238,7 +236,7 @@ namespace Tests
 
 
     [Fact]
-    public void ClientControlsListAndCompareFoldersAgainstTheServer()
+    public void ClientControlsListTransferAndSynchronizeAgainstTheServer()
     {
       string local = Path.Combine(Path.GetTempPath(), "edt-client-" + Guid.NewGuid().ToString("N"));
       Directory.CreateDirectory(local);
@@ -272,10 +270,27 @@ namespace Tests
       Assert.Contains(manager.OnGui(() => commands.Messages.Cast<string>().ToList()), m => m.Contains("USER admin"));
       Assert.NotEmpty(manager.OnGui(() => log.Messages.Cast<string>().ToList()));
 
-      // the synchronize view compares the two folders: both files differ
+      // both files differ: the upload sends the client's
       manager.OnGui(sync.RefreshList);
       Func<ListViewItem, bool> ours = item => item.Text == "local.txt" || item.Text == "remote.txt";
       Until(() => sync.Items.Cast<ListViewItem>().Count(ours) == 2, "synchronize view lists both files");
+      bool synchronized = false;
+      manager.OnGui(() =>
+      {
+        sync.Synchronized += (sender, e) => synchronized = true;
+        sync.Direction = TransferDirection.UPLOAD;
+        foreach (ListViewItem item in sync.Items)
+          item.Checked = ours(item);
+        sync.Synchronize();
+      });
+      // the server creates the file before its bytes arrive: wait for the whole upload
+      string uploaded = Path.Combine(home, "local.txt");
+      Until(() => { try { return File.ReadAllText(uploaded) == "from the client"; } catch (IOException) { return false; } }, "uploaded");
+      // as a user waits for the lists to settle before closing: a task queued last runs after
+      // those the upload's events queued (a task failing on the closed connection holds it while
+      // its error event waits for the GUI thread, which the window's disposal would block)
+      Until(() => synchronized, "synchronized");
+      ftp.EndGetFileInfos(ftp.BeginGetFileInfos(null, null));
       ftp.Close();
       manager.OnGui(window.Dispose);
       Directory.Delete(local, true);
