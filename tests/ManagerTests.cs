@@ -252,7 +252,9 @@ namespace Tests
         Field<TextBox>(edit, "password1").Text = Field<TextBox>(edit, "password2").Text = "n3w-Passw0rd";
         Field<DevExpress.XtraEditors.SimpleButton>(edit, "ok").PerformClick();
       });
-      for (int i = 0; i < 300 && manager.OnGui(() => Application.OpenForms.OfType<Ui.Dialogs.PasswordForm>().Any()); i++)
+      // the screen stores the password once the dialog's ShowDialog has returned
+      ConfigDataSet.UserRow live = ServerHost.AdminServerLink.GetInstance().GetConfigData().User.Rows.Cast<ConfigDataSet.UserRow>().Single(u => u.UserName == "test");
+      for (int i = 0; i < 300 && !manager.OnGui(() => SaltedMd5PasswordCreator.VerifyHash(live.PasswordHash, live.UserID.ToString(), "n3w-Passw0rd")); i++)
         Thread.Sleep(100);
       ConfigDataSet.UserRow user = manager.Apply().User.Rows.Cast<ConfigDataSet.UserRow>().Single(u => u.UserName == "test");
       Assert.True(SaltedMd5PasswordCreator.VerifyHash(user.PasswordHash, user.UserID.ToString(), "n3w-Passw0rd"));

@@ -265,7 +265,7 @@ namespace Tests
       ftp.Connect();
       manager.OnGui(() => remoteList.ChangeDirectory("/Home"));
       Until(() => remoteList.FileItems.Any(f => f.FileName == "remote.txt"), "remote list");
-      Until(() => status.StatusLabel.Text == "Listing /Home", "status bar");
+      Until(() => status.StatusLabel.Text == "127.0.0.1:" + manager.Port + " /Home", "status bar");
       Until(() => localList.FileItems.Any(f => f.FileName == "local.txt"), "local list");
       Assert.Contains(manager.OnGui(() => commands.Messages.Cast<string>().ToList()), m => m.Contains("USER admin"));
       Assert.NotEmpty(manager.OnGui(() => log.Messages.Cast<string>().ToList()));

@@ -1834,10 +1834,16 @@ namespace EnterpriseDT.Net.Ftp
 			InvokeEventHandler(true, eventHandler, sender, e);
 		}
 
-		/// <summary>Runs an event handler, on the GUI thread if preferred and there is one.</summary>
+		/// <summary>
+		/// Runs an event handler, on the GUI thread if preferred and there is one. Messages,
+		/// progress, listings and errors hand nothing back, so a worker holding the connection
+		/// does not wait for the GUI thread, which may itself be waiting for the connection.
+		/// </summary>
 		protected virtual void InvokeEventHandler(bool preferGuiThread, Delegate eventHandler, object sender, EventArgs e)
 		{
-			InvokeEventHandler(preferGuiThread, false, eventHandler, sender, e);
+			bool notification = e is FTPMessageEventArgs || e is BytesTransferredEventArgs
+				|| e is FTPDirectoryListEventArgs || e is FTPErrorEventArgs;
+			InvokeEventHandler(preferGuiThread, notification, eventHandler, sender, e);
 		}
 
 		/// <summary>
