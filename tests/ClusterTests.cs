@@ -36,7 +36,7 @@ namespace Tests
       Address = address;
       AdminPort = ServerTests.FreePort();
       Port = ServerTests.FreePort();
-      int pasv = 20000 + new Random().Next(20000);
+      int pasv = ServerTests.PassivePorts();
       string sql = File.ReadAllText(Path.Combine(TestSupport.RepoRoot, "config", "config.sql")) + string.Format(
         "UPDATE [Version] SET Edition={0};" +
         "UPDATE [Site] SET PortSFTP={1} WHERE SiteID='{3}';" +

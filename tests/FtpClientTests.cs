@@ -34,7 +34,7 @@ namespace Tests
       Pub = Path.Combine(Dir, "root", "pub");
       Directory.CreateDirectory(Pub);
       Chown(Pub, "ftp");
-      Port = FreePort();
+      Port = ServerTests.FreePort();
       if (tls != null)
       {
         string key = Path.Combine(Dir, "key.pem");
@@ -55,15 +55,6 @@ namespace Tests
         "secure_chroot_dir=/var/run/vsftpd/empty", extraConfig, "" }));
       process = Process.Start(new ProcessStartInfo(File.Exists("/usr/sbin/vsftpd") ? "/usr/sbin/vsftpd" : "vsftpd", config) { UseShellExecute = false });
       WaitForPort(Port);
-    }
-
-    public static int FreePort()
-    {
-      var listener = new TcpListener(IPAddress.Loopback, 0);
-      listener.Start();
-      int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-      listener.Stop();
-      return port;
     }
 
     private static void WaitForPort(int port)

@@ -29,7 +29,7 @@ namespace Tests
     {
       int sftp = ServerTests.FreePort(), http = ServerTests.FreePort(), https = ServerTests.FreePort(), implicitFtps = ServerTests.FreePort();
       Port = ServerTests.FreePort();
-      int pasv = 20000 + new Random().Next(20000);
+      int pasv = ServerTests.PassivePorts();
       string sql = File.ReadAllText(Path.Combine(TestSupport.RepoRoot, "config", "config.sql")) +
         string.Format("UPDATE [Site] SET PortFTP={0}, PortSFTP={1}, PortHTTP={2}, PortHTTPS={3}, PortFTPSImplicit={4}, PASVPortMin={5}, PASVPortMax={6};",
           Port, sftp, http, https, implicitFtps, pasv, pasv + 20) + extraSql;

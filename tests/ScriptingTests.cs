@@ -66,7 +66,7 @@ namespace Tests
       string processes = "<TriggerDataSet><ProcessConfig><ProcessConfigID>1</ProcessConfigID></ProcessConfig>" +
         Rule(1, 0, "<ProcessPath>/bin/sh</ProcessPath><Arguments>-c \"echo %Event% %VirtualPath% %TransferStatus% &gt;&gt; " + Path.Combine(Dir, "process.log") + "\"</Arguments>") +
         Rule(2, 4, "<Arguments>new File(''/Home/test/js.log'').appendText(event.type + '' '' + event.virtualPath);</Arguments>") + "</TriggerDataSet>";
-      int pasv = 20000 + new Random().Next(20000);
+      int pasv = ServerTests.PassivePorts();
       string sql = File.ReadAllText(Path.Combine(TestSupport.RepoRoot, "config", "config.sql")) +
         string.Format("UPDATE [Site] SET PortFTP={0}, PortSFTP={1}, PortHTTP={2}, PortHTTPS={3}, PortFTPSImplicit={4}, PASVPortMin={5}, PASVPortMax={6} WHERE Name='Default Site';",
           FtpPort, SftpPort, HttpPort, ServerTests.FreePort(), ServerTests.FreePort(), pasv, pasv + 20) +

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -15,13 +16,35 @@ namespace Tests
   /// </summary>
   public class ServerTests
   {
+    private static readonly HashSet<int> handedOut = new HashSet<int>();
+
+    /// <summary>
+    /// A free port of the system's ephemeral range, never the same twice in a run (the system
+    /// may hand a closed port out again before the server that was given it binds it).
+    /// </summary>
     internal static int FreePort()
     {
-      var listener = new TcpListener(IPAddress.Loopback, 0);
-      listener.Start();
-      int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-      listener.Stop();
-      return port;
+      while (true)
+      {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        lock (handedOut)
+          if (handedOut.Add(port))
+            return port;
+      }
+    }
+
+    private static int passiveBlock = new Random().Next(120);
+
+    /// <summary>
+    /// The first of a block of 100 passive ports below the system's ephemeral range, a new
+    /// block each time (a fixture may use the block's first 20 ports, a gateway's site the next).
+    /// </summary>
+    internal static int PassivePorts()
+    {
+      return 20000 + 100 * (Interlocked.Increment(ref passiveBlock) % 120);
     }
 
     /// <summary>
