@@ -212,10 +212,13 @@ namespace Tests
         Assert.Equal(226, FtpTestClient.Code(ftp.Store("STOR proc.txt", Encoding.UTF8.GetBytes("x"))));
       }
       string program = Path.Combine(server.Dir, "process.log"), script = Path.Combine(server.Dir, "ftproot", "test", "js.log");
-      for (int i = 0; i < 100 && !(File.Exists(program) && File.Exists(script)); i++)
+      // each file is there before its line is written
+      Func<string, string> read = path => File.Exists(path) ? File.ReadAllText(path) : "";
+      string programLine = "UploadFile /Home/test/proc.txt success\n", scriptLine = "UploadFile /Home/test/proc.txt";
+      for (int i = 0; i < 100 && !(read(program) == programLine && read(script) == scriptLine); i++)
         Thread.Sleep(100);
-      Assert.Equal("UploadFile /Home/test/proc.txt success\n", File.ReadAllText(program));
-      Assert.Equal("UploadFile /Home/test/proc.txt", File.ReadAllText(script));
+      Assert.Equal(programLine, read(program));
+      Assert.Equal(scriptLine, read(script));
     }
 
     [Fact]

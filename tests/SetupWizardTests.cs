@@ -129,7 +129,7 @@ namespace Tests
             int sites = 0;
             for (; reader.Read(); sites++)
             {
-              var certificate = new X509Certificate2((byte[])reader[0], secret);
+              var certificate = (X509Certificate2)Endpoints.RemoteEndpoint.LoadX509FromPKCS12((byte[])reader[0], secret, false).AsX509Certificate();
               Assert.True(certificate.HasPrivateKey);
               Assert.Contains("CN=localhost", certificate.Subject);
               Assert.DoesNotContain(BitConverter.ToString((byte[])reader[0], 1000, 32).Replace("-", ""), shipped);

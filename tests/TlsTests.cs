@@ -71,6 +71,23 @@ namespace Tests
       Assert.NotNull(loaded.GetPrivateKey());
     }
 
+    /// <summary>A throwaway test key whose DP starts with a zero byte.</summary>
+    private const string LeadingZeroKey = "<RSAKeyValue><Modulus>hfINzSSo4gyon3FMdvSJmFA5DHaZJaPSYUvldZib05j8JC5UaQ47f22RBNMNDQ1a9A2qVsU9SxPI3CI6W8YC3n2SYV5CQZJbL8WJWM8O42EQ2h4q55nDRVWfx0tkIn1Devl4Jbv1hu6e2clEF67qdj3iwLV311+ud2B7csiCSMc=</Modulus><Exponent>AQAB</Exponent><P>nY4p7r/vdJnjvkJtxlPOQF8+clo6hTLY9bMAqzYlSvlpgwEtY4ao+aqqx3WvEJn0x1yIpg7OzvyccViD0C0pjQ==</P><Q>2aNfcJ3q5cG13Q3oA27Vusjo385aUmwYi9T8U3+3ulkY7MDh3U9T4vu6JBhPN8/q6jxLKUGfUgFGYX8qDM0kow==</Q><DP>AEYpCINI9Vj3LnOLIVcv+qivwR8rDuRBwFupWqLjebfpWRL9czjevmBvn50yysKZzGb6zd8kuPNzijbvM8OAWQ==</DP><DQ>EuztCLsCyTX+HZnu+hVySorcDVJBcndp7wb3Zj9t96t1ymi/e2JBljRzrF3czaqr7/CMTKsjMptfxmyreG+CZw==</DQ><InverseQ>JuITk34S/pJbB3sz1rywVL9t5HAZ3PsHh4C5aYJfcnrVTJLF9BXnV6L4OJK7L72xKpayOoSyEAggs5a9KgZQbA==</InverseQ><D>C532vHgVfaWDanC1JQwIcwFiMUaH+c+/i1i9yfk2ap+2Hp02DPaDCoZCMZzsYNlrrgcRYv0wV7abkRwW26bM0Mag15rvzFP7Atceorhu6IC6Meenu+3CoNKgTZdg9f11FNk8xa5gCeWNGvWvuXw+YtBACR/dAy/AuOGf9pBG9uE=</D></RSAKeyValue>";
+
+    [Fact]
+    public void Pkcs12ThatMonoWritesForAKeyWithALeadingZeroLoadsWithItsKey()
+    {
+      var key = new RSACryptoServiceProvider();
+      key.FromXmlString(LeadingZeroKey);
+      var certificate = EnterpriseDT.Mentalis.Security.Tools.X509CertificateGenerator.Create(key, "CN=localhost",
+        new EnterpriseDT.Mentalis.Security.Tools.CertificateSettings());
+      // as the setup wizard and the admin API store a site's certificate (Mono writes that
+      // integer unshortened and drops the key when it reads it back)
+      byte[] data = certificate.Export(System.Security.Cryptography.X509Certificates.X509ContentType.Pfx, "pw");
+
+      Assert.NotNull(RemoteEndpoint.LoadX509FromPKCS12(data, "pw", false).GetPrivateKey());
+    }
+
     [Fact]
     public void PvkFileAttachesItsPrivateKey()
     {

@@ -74,28 +74,36 @@ namespace Endpoints
 
 		/// <summary>
 		/// Reads PKCS#12 data with its private key. Data the platform cannot read, such as a file
-		/// encrypted with AES, is read and encoded again with the older algorithms first.
+		/// encrypted with AES, or whose key it drops (Mono drops a key it wrote itself in about
+		/// one export in seventy), is read and encoded again with the older algorithms.
 		/// </summary>
 		public static RemoteEndpoint LoadX509FromPKCS12(byte[] data, string password, bool exportable)
 		{
 			X509KeyStorageFlags flags = exportable ? X509KeyStorageFlags.Exportable : X509KeyStorageFlags.DefaultKeySet;
+			X509Certificate2 read = null;
 			try
 			{
-				return new RemoteEndpoint(new X509Certificate2(data, password, flags));
+				read = new X509Certificate2(data, password, flags);
+				if (read.HasPrivateKey)
+					return new RemoteEndpoint(read);
 			}
 			catch (CryptographicException)
 			{
-				Pkcs12Store store = new Pkcs12StoreBuilder().Build();
-				store.Load(new MemoryStream(data), Chars(password));
-				foreach (string alias in store.Aliases)
-				{
-					if (!store.IsKeyEntry(alias))
-						continue;
-					RsaPrivateCrtKeyParameters key = (RsaPrivateCrtKeyParameters)store.GetKey(alias).Key;
-					return new RemoteEndpoint(Join(store.GetCertificate(alias).Certificate.GetEncoded(), key, flags));
-				}
-				throw new CertificateException("No private key in the PKCS#12 data");
 			}
+			// Mono writes a key's integer that starts with a zero byte without shortening it.
+			Environment.SetEnvironmentVariable(DerInteger.AllowUnsafeProperty, "true");
+			Pkcs12Store store = new Pkcs12StoreBuilder().Build();
+			store.Load(new MemoryStream(data), Chars(password));
+			foreach (string alias in store.Aliases)
+			{
+				if (!store.IsKeyEntry(alias))
+					continue;
+				RsaPrivateCrtKeyParameters key = (RsaPrivateCrtKeyParameters)store.GetKey(alias).Key;
+				return new RemoteEndpoint(Join(store.GetCertificate(alias).Certificate.GetEncoded(), key, flags));
+			}
+			if (read != null)
+				return new RemoteEndpoint(read);
+			throw new CertificateException("No private key in the PKCS#12 data");
 		}
 
 		public void SetPrivateKeyFromPVKFile(string file, string password)
