@@ -423,6 +423,26 @@ namespace Tests
       }
     }
 
+    [Fact]
+    public void AForwardToAClosedPortEndsOnlyItsOwnChannel()
+    {
+      // paramiko sends on each forward to the closed port until the server closes its channel,
+      // then reads the server's own banner through a forward on the same connection
+      const string script = "import sys, paramiko\n" +
+        "t = paramiko.Transport(('127.0.0.1', int(sys.argv[1])))\n" +
+        "o = t.get_security_options(); o.kex = ['diffie-hellman-group14-sha1']; o.ciphers = ['aes128-cbc']; o.key_types = ['ssh-rsa']\n" +
+        "t.connect(username='test', password='test')\n" +
+        "for i in range(3):\n" +
+        "  c = t.open_channel('direct-tcpip', ('127.0.0.1', int(sys.argv[2])), ('127.0.0.1', 0))\n" +
+        "  try:\n" +
+        "    while True: c.sendall(b'x')\n" +
+        "  except OSError: pass\n" +
+        "print(t.open_channel('direct-tcpip', ('127.0.0.1', int(sys.argv[1])), ('127.0.0.1', 0)).recv(64).decode())\n";
+      var result = Run("/usr/bin/python3", "-c \"" + script + "\" " + server.SftpPort + " " + ServerTests.FreePort(), null, null);
+      Assert.True(result.Item1 == 0, result.Item2 + server.Log);
+      Assert.Contains("SSH-2.0-", result.Item2);
+    }
+
     /// <summary>
     /// The text of the channel data that arrives until it holds <paramref name="expected"/>.
     /// </summary>

@@ -156,7 +156,7 @@ namespace TcpForwarding
         public void Write(byte[] data, int offset, int count)
         {
             // Before the connection is up, data is appended to pendingData under pendingLock and
-            // sent later by OnConnect.
+            // sent later by OnConnect; once the socket is closed it is dropped.
             if(connected) {
 		        try {
 		            socket.BeginSend(data, offset, count, SocketFlags.None, new AsyncCallback(OnSendComplete), count);
@@ -167,7 +167,8 @@ namespace TcpForwarding
 		        }
             } else {
                 lock(pendingLock) {
-                    pendingData.Write(data, offset, count);
+                    if(pendingData != null)
+                        pendingData.Write(data, offset, count);
                 }
             }
         }
@@ -215,8 +216,10 @@ namespace TcpForwarding
                 }
                 // pendingData becomes null after this, so Write must not buffer again once the
                 // socket is closed.
-                pendingData.Close();
-                pendingData = null;
+                lock(pendingLock) {
+                    pendingData.Close();
+                    pendingData = null;
+                }
             } catch (Exception) {
             }
 		}
