@@ -315,7 +315,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Licensing
                 "0011010001040097BEC4C3BF19A537AFFFA37FCB881A3AA6DF99F12A6068F87199463CBE7414BDA33E49266C485F613510AE63CF735295D9B2513AD29D3419FEF76D0BA7F97E97152218DA5A4050B780894F1BED760FE5327CC27A8A0EB55089D94FD8A9E3BA248FEBCB39218BBD5FCFD07425E4EF1B5DC169F1AFBDD831769C8E86D45F99B6E7",
                 activationKey,
                 machineID);
-            if (!item.IsDecrypted())
+            if (!item.IsMachineValid())
             {
                 item = new ActivationKeys.ActivationKeyReader(
                     "0011010001040081FC3EFE8095FB65477D474EBF3B51C44D681E179104861ABD99A98947B8D1059681239E88E7BACB9A2F27F0CF1B179F18214674CCF734860303EA0904FA14CB6D0652EF1031BF25A8F2BBD59C0653E4CB7BD745B0AAFA5AC734CBAAC919263D9F5027C0206D184F6AEF5574A593DC0F0820C28B7F55FFEE76C3F47498311F17",
@@ -324,7 +324,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Licensing
             }
             // The key is rejected when neither value yields an active license. Nothing is stored
             // in that case.
-            if (!item.IsDecrypted())
+            if (!item.IsMachineValid())
             {
                 MessageBoxes.MessageDialog.Show(this, "Corrupt license.  Please contact support (support@vendor.example).",
                     "License Error",
