@@ -17,7 +17,7 @@ namespace Tests
   public class HttpServerFixture : IDisposable
   {
     public readonly string Dir;
-    public readonly int Port;
+    public readonly int Port, AdminPort = ServerTests.FreePort();
     private readonly Process process;
     private readonly StringBuilder output = new StringBuilder();
 
@@ -36,6 +36,7 @@ namespace Tests
       string sql = System.IO.File.ReadAllText(Path.Combine(TestSupport.RepoRoot, "config", "config.sql")) +
         string.Format("UPDATE [Site] SET PortFTP={0}, PortSFTP={1}, PortHTTP={2}, PortHTTPS={3}, PortFTPSImplicit={4}, HTTPBasicAuth={5};",
           ServerTests.FreePort(), ServerTests.FreePort(), Port, ServerTests.FreePort(), ServerTests.FreePort(), basicAuth ? 1 : 0) +
+        string.Format("UPDATE [Site] SET HTTPEnabled=1, PortHTTP={0} WHERE System=1;", AdminPort) +
         string.Format("UPDATE [Node] SET Configuration='{0}' WHERE Name='Login';", Path.Combine(webapps, "login")) +
         string.Format("UPDATE [Node] SET Configuration='{0}' WHERE Name='FileManager';", Path.Combine(webapps, "files"));
       string config = Path.Combine(Dir, "config.db");
@@ -115,9 +116,9 @@ namespace Tests
     /// Sends one request (a new connection each time) and reads the response; HEAD responses
     /// have no body whatever their Content-Length says.
     /// </summary>
-    public static HttpReply Send(int port, string method, string path, string headers = "", byte[] body = null, bool chunked = false)
+    public static HttpReply Send(int port, string method, string path, string headers = "", byte[] body = null, bool chunked = false, IPAddress from = null)
     {
-      using (var client = new TcpClient())
+      using (var client = from == null ? new TcpClient() : new TcpClient(new IPEndPoint(from, 0)))
       {
         client.Connect(IPAddress.Loopback, port);
         client.ReceiveTimeout = 30000;
@@ -337,6 +338,17 @@ namespace Tests
         Encoding.ASCII.GetBytes("6\r\nchunk \r\nb;ext=1\r\nis complete\r\n0\r\n\r\n"), true);
       Assert.Equal(201, put.Status);
       Assert.Equal("chunk is complete", System.IO.File.ReadAllText(server.HomeFile("chunked.txt")));
+    }
+
+    [Fact]
+    public void TheUnlicensedServersAdminSiteWithoutRemoteAdminRefusesAnotherMachine()
+    {
+      // 127.0.0.2 is on the loopback but not an address of this machine's interfaces, so the
+      // server takes it for another machine.
+      HttpReply refused = HttpReply.Send(server.AdminPort, "GET", "/", TestAuth, null, false, IPAddress.Parse("127.0.0.2"));
+      Assert.Equal(503, refused.Status);
+      Assert.Contains("Restricted Mode - local connections only", refused.Text);
+      Assert.NotEqual(503, HttpReply.Send(server.AdminPort, "GET", "/", TestAuth).Status);
     }
   }
 

@@ -770,7 +770,7 @@ namespace Http.Connections
             HttpServerContext context = (HttpServerContext)sender;
             ConnectionState2 request = e.GetState();
 
-            if (Site.Server.IsRestrictedMode && !Site.IsSystemSite &&
+            if (Site.Server.IsRestrictedMode && !Site.AllowRemoteAdmin() &&
                 !LocalAddress.IsAddressLocal(request.RemoteEndPoint.Address,
                     Site.Server.GetNetworkInfo().MachineIPAddresses))
             {
