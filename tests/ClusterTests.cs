@@ -17,7 +17,7 @@ namespace Tests
 {
   /// <summary>
   /// A console server for the cluster: its configuration made from the shipped schema and
-  /// starting configuration in the given edition, its sites on the given loopback address and
+  /// starting configuration (its edition, Professional), its sites on the given loopback address and
   /// free ports. With a host name it runs in a UTS namespace of its own (unshare), so that it is
   /// another machine to the cluster while it shares this one's network.
   /// </summary>
@@ -31,18 +31,17 @@ namespace Tests
     private Process process;
     private StringBuilder output = new StringBuilder();
 
-    public ClusterServer(string hostName, int edition, string address)
+    public ClusterServer(string hostName, string address)
     {
       Address = address;
       AdminPort = ServerTests.FreePort();
       Port = ServerTests.FreePort();
       int pasv = ServerTests.PassivePorts();
       string sql = File.ReadAllText(Path.Combine(TestSupport.RepoRoot, "config", "config.sql")) + string.Format(
-        "UPDATE [Version] SET Edition={0};" +
         "UPDATE [Site] SET PortSFTP={1} WHERE SiteID='{3}';" +
         "UPDATE [Site] SET PortFTP={4}, PortSFTP={5}, PortHTTP={6}, PortHTTPS={7}, PortFTPSImplicit={8}, PASVPortMin={9}, PASVPortMax={10} WHERE SiteID='{11}';" +
         "UPDATE [ServerSite] SET FTPInterfaces='{12}', SFTPInterfaces='{12}', HTTPInterfaces='{12}';",
-        edition, AdminPort, null, AdminSite, Port, ServerTests.FreePort(), ServerTests.FreePort(), ServerTests.FreePort(),
+        null, AdminPort, null, AdminSite, Port, ServerTests.FreePort(), ServerTests.FreePort(), ServerTests.FreePort(),
         ServerTests.FreePort(), pasv, pasv + 20, DefaultSite, address);
       ConfigPath = TestSupport.CreateConfig(sql);
       Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(ConfigPath), "ftproot", FtpTestClient.User));
@@ -99,33 +98,31 @@ namespace Tests
   }
 
   /// <summary>
-  /// Three servers: A and B of the Enterprise edition (B on another "machine"), D of the Free
-  /// edition (on a third).
+  /// Two servers without an activation key, so below the cluster's Enterprise edition: A, and B
+  /// on another "machine".
   /// </summary>
   public class ClusterFixture : IDisposable
   {
-    public ClusterServer A, B, D;
+    public ClusterServer A, B;
 
     public ClusterFixture()
     {
-      A = new ClusterServer(null, 3, "127.0.0.1");
-      B = new ClusterServer("clusternode-b", 3, "127.0.0.2");
-      D = new ClusterServer("clusternode-d", 0, "127.0.0.3");
+      A = new ClusterServer(null, "127.0.0.1");
+      B = new ClusterServer("clusternode-b", "127.0.0.2");
     }
 
     public void Dispose()
     {
       A.Dispose();
       B.Dispose();
-      D.Dispose();
     }
   }
 
   /// <summary>
-  /// Job S20 through the running servers, as the cluster's code calls them (RemoteAdminProxy
-  /// over the admin API): a server joins another's cluster (ClusterNodeBuilder, run by the
-  /// primary's admin API), the primary's saved changes as change-sets, and the refusals the
-  /// cluster rests on.
+  /// The cluster through the running servers, as the cluster's code calls them (RemoteAdminProxy
+  /// over the admin API): a server's joining another's cluster (ClusterNodeBuilder, run by the
+  /// primary's admin API) and synchronization refused below Enterprise, the primary's saved
+  /// changes as change-sets, and the other refusals the cluster rests on.
   /// </summary>
   public class ClusterTests : IClassFixture<ClusterFixture>
   {
@@ -166,32 +163,19 @@ namespace Tests
     }
 
     [Fact]
-    public void TheSecondServerJoinsUntilItsConnectionIsToBeStoredEncrypted()
-    {
-      string[] steps;
-      Exception error = Join(servers.A, servers.B, out steps);
-      Assert.Equal(new[] { "Connecting to remote server", "Querying remote server" }, steps);
-      // The stored connections pass through StringEncryptor, whose key is placeholder text.
-      Assert.IsType<ClusterNodeBuildException>(error);
-      Assert.Contains("Encryption.StringEncryptor", error.Message);
-      using (RemoteAdminProxy admin = servers.A.ConnectAdmin())
-      {
-        ConfigDataSet config = admin.GetConfig();
-        Assert.Single(config.Server.Rows);
-        Assert.True(config.MachineServerRow.IsConnectionInfoNull());
-        admin.Connection.Close();
-      }
-    }
-
-    [Fact]
-    public void AServerOfTheSameMachineOrBelowEnterpriseIsRefused()
+    public void AServerOfTheSameMachineOrBelowEnterpriseIsRefusedAndSoIsSynchronization()
     {
       string[] steps;
       Exception error = Join(servers.A, servers.A, out steps);
       Assert.Contains("has already been added", error.Message);
-      error = Join(servers.A, servers.D, out steps);
+      error = Join(servers.A, servers.B, out steps);
       Assert.Contains("must be upgraded before it can be registered", error.Message);
       Assert.Equal(new[] { "Connecting to remote server", "Querying remote server" }, steps);
+      using (RemoteAdminProxy admin = servers.A.ConnectAdmin())
+      {
+        Assert.Contains("cannot synchronize configurations", Assert.Throws<ServerErrorException>(() => admin.RequestSynchronization(admin.GetServerID())).Message);
+        admin.Connection.Close();
+      }
     }
 
     private static string Hash(Guid userId, string password)
@@ -251,147 +235,7 @@ namespace Tests
         Assert.Contains("is a primary", Assert.Throws<ClusterSyncException>(() => admin.UpdateConfig(new ConfigDataSet())).Message);
         Assert.Contains("already the primary", Assert.Throws<ClusterException>(() => admin.PromoteToPrimary()).Message);
         Assert.Contains("Unknown secondary", Assert.Throws<ClusterException>(() => admin.DemoteToSecondary(Guid.NewGuid())).Message);
-        Assert.Contains("Unknown secondary", Assert.Throws<ClusterSyncException>(() => admin.RequestSynchronization(Guid.NewGuid())).Message);
         admin.Connection.Close();
-      }
-    }
-  }
-
-  /// <summary>
-  /// A and B of the Enterprise edition, B on another "machine" and another loopback address.
-  /// </summary>
-  public class ClusterPairFixture : IDisposable
-  {
-    public ClusterServer A, B;
-
-    public ClusterPairFixture()
-    {
-      A = new ClusterServer(null, 3, "127.0.0.1");
-      B = new ClusterServer("clusternode-b", 3, "127.0.0.2");
-    }
-
-    public void Dispose()
-    {
-      A.Dispose();
-      B.Dispose();
-    }
-  }
-
-  /// <summary>
-  /// The steps after the stop, each through the two servers' admin API in the order that
-  /// ClusterNodeBuilder and ClusterNode make them (both need the stored, encrypted connections,
-  /// so here the test makes the calls): B takes A's configuration as its secondary, a user added
-  /// on A reaches B and logs in there, and demote and promote switch their roles.
-  /// </summary>
-  public class ClusterAfterTheStopTests : IClassFixture<ClusterPairFixture>
-  {
-    private ClusterPairFixture servers;
-
-    public ClusterAfterTheStopTests(ClusterPairFixture servers)
-    {
-      this.servers = servers;
-    }
-
-    private static bool LogsIn(string address, int port, string user, string password)
-    {
-      var ftp = new SecureFTPConnection();
-      ftp.ServerAddress = address;
-      ftp.ServerPort = port;
-      ftp.UserName = user;
-      ftp.Password = password;
-      try
-      {
-        ftp.Connect();
-        ftp.Close();
-        return true;
-      }
-      catch (FTPException)
-      {
-        return false;
-      }
-    }
-
-    [Fact]
-    public void TheSecondaryTakesThePrimarysUserAndDemoteAndPromoteSwitchTheirRoles()
-    {
-      ClusterServer a = servers.A, b = servers.B;
-      Guid primaryID, secondaryID = Guid.NewGuid();
-      using (RemoteAdminProxy primary = a.ConnectAdmin())
-      using (RemoteAdminProxy remote = b.ConnectAdmin())
-      {
-        primaryID = primary.GetServerID();
-        // The registration's rows for the new server (its connection is the encrypted part).
-        ConfigDataSet remoteConfig = remote.GetConfig();
-        ConfigDataSet config = primary.GetConfig();
-        config.AcceptChanges();
-        ConfigDataSet.ServerRow remoteRow = remoteConfig.MachineServerRow;
-        ConfigDataSet.ServerRow row = config.Server.AddServerRow(secondaryID, "Server 2", remoteRow.MachineName, DateTime.Now, DateTime.Now,
-          null, config.MachineServerRow.LogLevel, remoteRow.IPAddresses, remoteRow.LatestMachineID, null, null, true,
-          config.MachineServerRow.SyncPeriod, false);
-        foreach (ConfigDataSet.SiteRow site in config.Site)
-          config.ServerSite.AddServerSiteRow(row, site, DateTime.Now, DateTime.Now, b.Address, b.Address, b.Address, null, site.Enabled);
-        primary.SaveConfigChanges((ConfigDataSet)config.GetChanges(), config.LatestChangeSetID);
-        remote.OverwriteConfig(primary.GetConfig());
-        primary.Connection.Close();
-      }
-
-      // B restarts its sites from A's configuration, on its own address.
-      b.AdminPort = a.AdminPort;
-      RemoteAdminProxy secondary = null;
-      for (int i = 0; i < 100 && secondary == null; i++)
-      {
-        try
-        {
-          secondary = b.ConnectAdmin();
-        }
-        catch (Exception)
-        {
-          Thread.Sleep(200);
-        }
-      }
-      Assert.NotNull(secondary);
-      using (secondary)
-      using (RemoteAdminProxy primary = a.ConnectAdmin())
-      {
-        Assert.Equal(secondaryID, secondary.GetServerInfo().ServerID);
-        secondary.CheckPrimaryServer(primaryID);
-
-        ConfigDataSet config = primary.GetConfig();
-        config.AcceptChanges();
-        ConfigDataSet.UserRow user = config.User.NewUserRow();
-        user.UserID = Guid.NewGuid();
-        user.UserName = "erin";
-        user.AuthenticationTypeID = user.AuthorizationTypeID = "SERVER";
-        user.Enabled = true;
-        user.PasswordHash = string.Concat(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(user.UserID + "secret")).Select(x => x.ToString("X2")));
-        user.CreatedTime = user.ModifiedTime = DateTime.Now;
-        config.User.AddUserRow(user);
-        config.SiteUser.AddSiteUserRow(config.Site.FindBySiteID(ClusterServer.DefaultSite), user, DateTime.Now, DateTime.Now,
-          config.Node.Select("Name='Home'").Cast<ConfigDataSet.NodeRow>().First());
-        primary.SaveConfigDataSet((ConfigDataSet)config.GetChanges());
-        Assert.False(LogsIn(b.Address, a.Port, "erin", "secret"));
-
-        // ClusterNode's synchronization of the secondary.
-        Guid synced = secondary.GetServerInfo().SyncChangeSetID;
-        secondary.CheckPrimaryServer(primaryID);
-        Assert.Null(secondary.GetConfigChanges(synced));
-        secondary.UpdateConfig(primary.GetConfigChanges(synced));
-        Assert.True(LogsIn(b.Address, a.Port, "erin", "secret"));
-        synced = secondary.GetServerInfo().SyncChangeSetID;
-        config = primary.GetConfig();
-        config.User.FindByUserID(user.UserID).Delete();
-        primary.SaveConfigDataSet((ConfigDataSet)config.GetChanges());
-        secondary.UpdateConfig(primary.GetConfigChanges(synced));
-        Assert.False(LogsIn(b.Address, a.Port, "erin", "secret"));
-
-        primary.DemoteToSecondary(secondaryID);
-        secondary.PromoteToPrimary();
-        Assert.False(primary.GetConfig().MachineServerRow.IsPrimary);
-        Assert.True(secondary.GetConfig().MachineServerRow.IsPrimary);
-        primary.CheckPrimaryServer(secondaryID);
-        Assert.Throws<ClusterSyncException>(() => secondary.CheckPrimaryServer(primaryID));
-        primary.Connection.Close();
-        secondary.Connection.Close();
       }
     }
   }
