@@ -63,9 +63,9 @@ namespace Tests
   }
 
   /// <summary>
-  /// Jobs S15 and S19 through the running server: the admin API called as the manager calls it
-  /// (SOAP64 over the client library's InvokeAdminCommand), with the protocols, permissions and
-  /// IP filter rules it rests on.
+  /// The admin API through the running server: called as the manager calls it (SOAP64 over the
+  /// client library's InvokeAdminCommand), with the protocols, permissions and IP filter rules it
+  /// rests on.
   /// </summary>
   public class AdminApiTests : IClassFixture<AdminServerFixture>
   {

@@ -81,7 +81,7 @@ INSERT INTO [Authenticator] (SiteID, PlugInID, UserID, Configuration, Enabled, P
   }
 
   /// <summary>
-  /// Job S17: users the site does not hold, logged in through its authenticators on the running
+  /// Authenticators: users the site does not hold, logged in through its authenticators on the running
   /// server.
   /// </summary>
   public class AuthenticatorTests : IClassFixture<AuthenticatorFixture>

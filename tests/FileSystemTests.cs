@@ -16,7 +16,7 @@ namespace Tests
   }
 
   /// <summary>
-  /// Job S18: the other file systems, through the running server.
+  /// The other file systems, through the running server.
   /// </summary>
   public class FileSystemTests : IClassFixture<ArchiveSiteFixture>
   {

@@ -222,7 +222,8 @@ namespace Tests
   }
 
   /// <summary>
-  /// Jobs S2 to S6 and S8 through one running server, with the rules they rest on.
+  /// FTP listing, transfers, file management, session and SITE commands through one running
+  /// server, with the rules they rest on.
   /// </summary>
   public class FtpServerTests : IClassFixture<FtpServerFixture>
   {
@@ -448,7 +449,7 @@ namespace Tests
   }
 
   /// <summary>
-  /// The site's listing format and the user's quota (jobs S2 and S4).
+  /// The site's listing format and the user's quota.
   /// </summary>
   public class FtpSiteSettingsTests : IClassFixture<FtpWindowsSiteFixture>
   {
@@ -499,7 +500,7 @@ namespace Tests
   }
 
   /// <summary>
-  /// Job S1: login, failed logins and auto-ban.
+  /// FTP login, failed logins and auto-ban.
   /// </summary>
   public class FtpLoginTests : IClassFixture<FtpAutoBanFixture>
   {

@@ -23,7 +23,7 @@ namespace Tests
   }
 
   /// <summary>
-  /// Job S21: the log file with its levels and tags, and the log level the configuration sets.
+  /// Logging: the log file with its levels and tags, and the log level the configuration sets.
   /// </summary>
   public class LoggingTests : IClassFixture<FtpServerFixture>, IClassFixture<WarnLevelFixture>
   {

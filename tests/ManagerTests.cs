@@ -126,9 +126,9 @@ namespace Tests
   public class ManagerCollection : ICollectionFixture<ManagerFixture> { }
 
   /// <summary>
-  /// The manager (P4, M1-M6) through its own classes: the connection preset from the command
-  /// line and made by the connect dialog, each screen edited through its controls and applied to
-  /// the running server, and the rules the screens rest on.
+  /// The manager and its configuration screens through its own classes: the connection preset
+  /// from the command line and made by the connect dialog, each screen edited through its controls
+  /// and applied to the running server, and the rules the screens rest on.
   /// </summary>
   [Collection("Manager")]
   public class ManagerTests

@@ -15,10 +15,10 @@ using Xunit;
 namespace Tests
 {
   /// <summary>
-  /// The manager's tool screens (M7-M11) and the client library's Windows Forms controls (C12)
-  /// in the manager that the "Manager" collection connects to its running server: each screen
-  /// opened by a click on the main window's navigation bar, its dialogs answered as a user
-  /// answers them.
+  /// The manager's tool screens (logs, monitoring, admin access, licensing, debug) and the client
+  /// library's Windows Forms controls in the manager that the "Manager" collection connects to its
+  /// running server: each screen opened by a click on the main window's navigation bar, its
+  /// dialogs answered as a user answers them.
   /// </summary>
   [Collection("Manager")]
   public class ManagerToolsTests : IDisposable

@@ -151,7 +151,7 @@ namespace Tests
   }
 
   /// <summary>
-  /// Job S16: the e-mail and audit triggers, fired by the site's start, logins, transfers and
+  /// The e-mail and audit triggers, fired by the site's start, logins, transfers and
   /// folder changes of the running server; then the rules they rest on.
   /// </summary>
   public class TriggerTests : IClassFixture<TriggerFixture>

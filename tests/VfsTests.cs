@@ -251,7 +251,7 @@ namespace Tests
   }
 
   /// <summary>
-  /// Job S1: logins are checked against the site's users.
+  /// Logins are checked against the site's users.
   /// </summary>
   public class FtpUserRulesTests : IClassFixture<FtpUserRulesFixture>
   {

@@ -1,5 +1,5 @@
-// Stand-in for Jint's old 0.9 API over the served Jint package, written from the callers (recall no
-// Jint 0.9 source). Describes the piece of script that was running: where it starts and its text.
+// Stand-in for Jint's old 0.9 API over the served Jint package, written from the callers.
+// Describes the piece of script that was running: where it starts and its text.
 namespace Jint.Debugger
 {
     public class SourceCodeDescriptor

@@ -1,5 +1,5 @@
-// Stand-in for Jint's old 0.9 API over the served Jint package, written from the callers (recall no
-// Jint 0.9 source). The callers type the host functions they hand to scripts with these delegates;
+// Stand-in for Jint's old 0.9 API over the served Jint package, written from the callers.
+// The callers type the host functions they hand to scripts with these delegates;
 // the engine reads each parameter type to convert the script's arguments.
 namespace Jint.Delegates
 {

@@ -1,5 +1,5 @@
-// Stand-in for Jint's old 0.9 API over the served Jint package, written from the callers (recall no
-// Jint 0.9 source). JintException is what callers catch from a script: JintCompileException when the
+// Stand-in for Jint's old 0.9 API over the served Jint package, written from the callers.
+// JintException is what callers catch from a script: JintCompileException when the
 // served parser refuses the text, JintRuntimeException when the running script throws (Value is the
 // thrown value). JsException is thrown by host code to raise an exception inside the script.
 using System;

@@ -1,5 +1,5 @@
-// Stand-in for Jint's old 0.9 API over the served Jint package, written from the callers (recall no
-// Jint 0.9 source). A Program is a script parsed once by the served parser and run as often as a
+// Stand-in for Jint's old 0.9 API over the served Jint package, written from the callers.
+// A Program is a script parsed once by the served parser and run as often as a
 // caller likes; an Identifier names a variable for ExecutionVisitor.Visit to look up.
 namespace Jint.Expressions
 {

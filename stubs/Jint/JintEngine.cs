@@ -1,5 +1,5 @@
-// Stand-in for Jint's old 0.9 API over the served Jint package, written from the callers (recall no
-// Jint 0.9 source). JintEngine runs scripts on one engine of the served package: Run parses (through
+// Stand-in for Jint's old 0.9 API over the served Jint package, written from the callers.
+// JintEngine runs scripts on one engine of the served package: Run parses (through
 // the overridable CompileProgram) and executes, CallFunction calls a script function, SetFunction and
 // the Global constructors turn CLR delegates into script functions whose arguments are converted to
 // the delegate's parameter types. Values cross as the Js* wrappers of Jint.Native, or as plain CLR

@@ -1,5 +1,5 @@
-// Stand-in for Jint's old 0.9 API over the served Jint package, written from the callers (recall no
-// Jint 0.9 source). Each Js* object stands for one value of the served engine: objects, arrays,
+// Stand-in for Jint's old 0.9 API over the served Jint package, written from the callers.
+// Each Js* object stands for one value of the served engine: objects, arrays,
 // functions and dates wrap the served engine's own instance (one wrapper per instance, so callers can
 // key dictionaries by it), and strings, numbers and booleans carry the primitive. A JsObject made with
 // `new JsObject()` keeps its properties until it is first handed to an engine, then becomes a real
