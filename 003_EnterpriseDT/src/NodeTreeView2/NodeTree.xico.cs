@@ -63,9 +63,6 @@ namespace NodeTreeView2 {
         }
 
         /// <summary>
-        /// Gets whether or not the Owner column is visible
-        /// </summary>
-        /// <summary>
         /// Whether folders marked hidden are listed (system folders never are).
         /// </summary>
         public bool ShowHiddenNodes {
@@ -73,6 +70,9 @@ namespace NodeTreeView2 {
             set { nodeBindingSource.Filter = value ? "NOT System" : "NOT System AND NOT Hidden"; }
         }
 
+        /// <summary>
+        /// Gets whether or not the Owner column is visible
+        /// </summary>
         public bool IsOwnerColumnVisible() {
             return colOwner.Visible;
         }

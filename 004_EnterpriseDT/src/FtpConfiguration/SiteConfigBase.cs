@@ -104,9 +104,6 @@ namespace FtpConfiguration
         }
 
         /// <summary>
-        /// Whether a zip file in a folder can be entered as a folder (archive navigation).
-        /// </summary>
-        /// <summary>
         /// Whether the site shares files: it serves the share web app, enabled.
         /// </summary>
         public bool IsSharingEnabled()
@@ -119,6 +116,9 @@ namespace FtpConfiguration
             return false;
         }
 
+        /// <summary>
+        /// Whether a zip file in a folder can be entered as a folder (archive navigation).
+        /// </summary>
         public bool IsArchiveNavEnabled()
         {
             return siteRow.ArchiveNavEnabled;

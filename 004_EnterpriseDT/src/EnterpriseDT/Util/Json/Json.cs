@@ -78,9 +78,6 @@ namespace EnterpriseDT.Util.Json
 	}
 
 	/// <summary>
-	/// Represents the json array.
-	/// </summary>
-	/// <summary>
 	/// JSON-RPC error to be returned: {"id": 0, "error": {"code": ..., "message": ..., "data": ...}}.
 	/// </summary>
 	public class JsonRpcError : JsonRpcResponse
@@ -109,6 +106,9 @@ namespace EnterpriseDT.Util.Json
 		}
 	}
 
+	/// <summary>
+	/// Represents the json array.
+	/// </summary>
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	[GeneratedCode("simple-json", "1.0.0")]
 	public class JsonArray : List<object>

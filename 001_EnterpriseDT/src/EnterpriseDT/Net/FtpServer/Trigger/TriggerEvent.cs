@@ -85,9 +85,6 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
         } 
 
         /// <summary>
-        /// Gets the type of event
-        /// </summary>
-        /// <summary>
         /// An event of the server or a site, with no session; the text names the site or the
         /// error.
         /// </summary>
@@ -171,6 +168,9 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
             get { return exception; }
         }
 
+        /// <summary>
+        /// Gets the type of event
+        /// </summary>
         public TriggerEventType EventType 
         {
             // Events are immutable once built. Receivers can read the type, session and paths but

@@ -16,15 +16,15 @@ namespace EnterpriseDT.Net.FtpServer.Config {
         }
 
         /// <summary>
-        /// A table with the tables it depends on (ParentTo) and those that depend on it (ChildTo).
-        /// </summary>
-        /// <summary>
         /// The sites other than the system (administration) sites.
         /// </summary>
         internal SiteRow[] NonSystemSites {
             get { return (SiteRow[])this.Site.Select("System = false"); }
         }
 
+        /// <summary>
+        /// A table with the tables it depends on (ParentTo) and those that depend on it (ChildTo).
+        /// </summary>
         private class TableDependencyNode {
             internal DataTable t;
             internal List<TableDependencyNode> ParentTo = new List<TableDependencyNode>();

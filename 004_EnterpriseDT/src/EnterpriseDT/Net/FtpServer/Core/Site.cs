@@ -93,9 +93,6 @@ namespace EnterpriseDT.Net.FtpServer.Core
         }
 
         /// <summary>
-        /// The site's counters of logins and transfers.
-        /// </summary>
-        /// <summary>
         /// The site's SSH settings (SFTP, SCP, shell and forwarding).
         /// </summary>
         internal SshServerConfiguration SFTPConfiguration
@@ -103,6 +100,9 @@ namespace EnterpriseDT.Net.FtpServer.Core
             get { return sftpConfiguration; }
         }
 
+        /// <summary>
+        /// The site's counters of logins and transfers.
+        /// </summary>
         internal SiteMonitor GetMonitor()
         {
             return monitor;
