@@ -95,6 +95,7 @@ namespace Tests
     {
       control = new TcpClient();
       control.Connect(IPAddress.Loopback, port);
+      control.ReceiveTimeout = 60000;
       stream = control.GetStream();
       reader = new StreamReader(stream, Encoding.UTF8);
       Greeting = ReadReply();
@@ -153,7 +154,7 @@ namespace Tests
       string reply = Send("PASV");
       Assert.Equal(227, Code(reply));
       Match m = Regex.Match(reply, @"(\d+),(\d+),(\d+),(\d+),(\d+),(\d+)");
-      var data = new TcpClient();
+      var data = new TcpClient { ReceiveTimeout = 60000 };
       data.Connect(IPAddress.Parse(string.Join(".", m.Groups[1].Value, m.Groups[2].Value, m.Groups[3].Value, m.Groups[4].Value)),
         int.Parse(m.Groups[5].Value) * 256 + int.Parse(m.Groups[6].Value));
       return data;
@@ -416,6 +417,22 @@ namespace Tests
         string reply;
         Assert.Null(ftp.Retrieve("RETR nosuchfile", out reply));
         Assert.Equal(550, FtpTestClient.Code(reply));
+      }
+    }
+
+    [Fact]
+    public void RefusedTransferLeavesTheNextOneInStep()
+    {
+      File.WriteAllText(Path.Combine(server.UserDir, "next.txt"), "next");
+      using (FtpTestClient ftp = LoggedIn())
+      {
+        // the client opens the data connection before its command, as Python's ftplib does
+        string reply;
+        Assert.Null(ftp.Retrieve("RETR missing.txt", out reply));
+        Assert.Equal(550, FtpTestClient.Code(reply));
+        Assert.Equal("next", Encoding.ASCII.GetString(ftp.Retrieve("RETR next.txt", out reply)));
+        Assert.Equal(226, FtpTestClient.Code(reply));
+        Assert.Equal(200, FtpTestClient.Code(ftp.Send("NOOP")));
       }
     }
 

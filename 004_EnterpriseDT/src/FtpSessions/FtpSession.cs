@@ -50,8 +50,8 @@ namespace FtpSessions
 
     /// <summary>
     /// The passive wait timer is cancelled before the lock is taken, so a pending timeout cannot
-    /// release a transfer set up after this call. The data channel only stops accepting and is kept
-    /// for reuse; Close3 closes it.
+    /// release a transfer set up after this call. The data channel stops accepting and lets go of a
+    /// connection still waiting for its command; it is kept for reuse and Close3 closes it.
     /// </summary>
     internal void ReleaseTransferResources()
     {
@@ -61,6 +61,7 @@ namespace FtpSessions
         if (dataChannel != null)
         {
           dataChannel.StopAccepting();
+          dataChannel.CancelWait();
         }
         if (transferCommand != null)
         {

@@ -137,6 +137,7 @@ namespace PassiveMode
 					// connection's IP.
 					this.ValidateDataChannelAddress(csocket);
 					this.session.CancelPassiveWaitTimeout();
+					ManualResetEvent ready = this.commandReady;
 					if (this.log.DebugEnabled)
 					{
 						this.log.Debug("TimeoutPassiveWait: {0}", this.session.Site.FTPConfiguration.TimeoutPassiveWait);
@@ -145,20 +146,25 @@ namespace PassiveMode
 					{
 						// Waits for the transfer command or a cancel. A timeout of zero or less
 						// waits with no limit.
-						if (!this.commandReady.WaitOne(this.session.Site.FTPConfiguration.TimeoutPassiveWait, false))
+						if (!ready.WaitOne(this.session.Site.FTPConfiguration.TimeoutPassiveWait, false))
 						{
 							throw new TimeoutException("Timed out waiting for RETR/STOR/LIST/APPE command");
 						}
 					}
 					else
 					{
-						this.commandReady.WaitOne();
+						ready.WaitOne();
 					}
-					// CancelWait also sets the event, so a cancelled wait reaches here without
-					// starting a transfer.
-					if (!this.cancelled)
+					// CancelWait also sets the event, so a cancelled wait, or one whose PASV a later
+					// PASV replaced, reaches here without starting a transfer and its connection is
+					// closed.
+					if (!this.cancelled && ready == this.commandReady)
 					{
 						this.command.StartTransfer(csocket);
+					}
+					else
+					{
+						csocket.Close();
 					}
 				}
 				catch (Exception ex)
@@ -199,9 +205,9 @@ namespace PassiveMode
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void ExpectConnection()
 		{
-			// Resets the event before setting pasvSent, so a command left from an earlier transfer
-			// cannot release the next connection.
-			this.commandReady.Reset();
+			// A new event before setting pasvSent, so a command left from an earlier transfer
+			// cannot release the next connection, nor the next command a connection left waiting.
+			this.commandReady = new ManualResetEvent(false);
 			this.cancelled = false;
 			this.pasvSent = true;
 			this.ResumeAccepting();
