@@ -13,8 +13,8 @@ namespace Tests
   /// <summary>
   /// FTPS and HTTPS on the console server started from the shipped configuration, whose
   /// file-transfer site holds a self-signed certificate: curl as the client (its -k accepts the
-  /// certificate), and for CCC a client on the SSL library's socket, in the order the server
-  /// closes TLS.
+  /// certificate), and for CCC and the end of an upload a client on the SSL library's socket, in
+  /// the order the server closes TLS.
   /// </summary>
   public class FtpsTests
   {
@@ -105,6 +105,39 @@ namespace Tests
         Assert.StartsWith("200", Reply(control));
         Assert.StartsWith("257", Command(control, "PWD"));
         Assert.StartsWith("221", Command(control, "QUIT"));
+      });
+    }
+
+    [Fact]
+    public void ServerClosesItsDataConnectionAfterAnUpload()
+    {
+      int ftp, implicitPort;
+      string config = Config("", out ftp, out implicitPort);
+      string folder = UserFolder(config);
+      ServerTests.RunConsole(config, ftp, () =>
+      {
+        SecureSocket control = Connect(ftp);
+        Assert.StartsWith("234", Command(control, "AUTH TLS"));
+        var context = new SslContext(SecureProtocol.Tls12);
+        context.CredentialsVerification = CredentialVerification.None;
+        control.StartSsl(context);
+        Assert.StartsWith("331", Command(control, "USER test"));
+        Assert.StartsWith("230", Command(control, "PASS test"));
+        Assert.StartsWith("200", Command(control, "PBSZ 0"));
+        foreach (string level in new[] { "C", "P" })
+        {
+          Assert.StartsWith("200", Command(control, "PROT " + level));
+          string[] pasv = Command(control, "PASV").Split('(', ')')[1].Split(',');
+          var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp) { ReceiveTimeout = 20000 };
+          socket.Connect(IPAddress.Loopback, int.Parse(pasv[4]) * 256 + int.Parse(pasv[5]));
+          Assert.StartsWith("150", Command(control, "STOR closed" + level + ".txt"));
+          var data = new SecureSocket(socket, level == "P" ? context : new SslContext(SecureProtocol.None), null);
+          data.Send(Encoding.ASCII.GetBytes("uploaded"), 0, 8);
+          // the client ends its side and waits for the server's close (TLS's close notification first)
+          data.EndClose(data.BeginClose(30000, null, null));
+          Assert.StartsWith("226", Reply(control));
+          Assert.Equal("uploaded", File.ReadAllText(Path.Combine(folder, "closed" + level + ".txt")));
+        }
       });
     }
 

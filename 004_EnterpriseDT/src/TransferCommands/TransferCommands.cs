@@ -230,6 +230,19 @@ namespace TransferCommands
 						this.secureSocket.BeginClose(new AsyncCallback(this.OnSecureCloseComplete), this.secureSocket);
 					}
 				}
+				else if (this.secureSocket != null)
+				{
+					// The client has ended the upload: its close notification is answered and the
+					// socket closed without waiting.
+					try
+					{
+						this.secureSocket.ShutdownSSL(SecureProtocol.None);
+					}
+					finally
+					{
+						this.secureSocket.Close();
+					}
+				}
 			}
 			catch (Exception ex)
 			{
