@@ -274,6 +274,7 @@ namespace Tests
         Assert.StartsWith("200-[", sessions);
         Assert.Matches("\"IsAdminConnection\": true,?\n", sessions);
         Assert.EndsWith("\n200 ]", sessions);
+        Assert.Matches("\"Description\": null,?\n", client.Send("SITE GetConfigDataSet"));
         Assert.Equal(501, FtpTestClient.Code(client.Send("SITE KillSession " + AdminServerFixture.AdminSite + " nonumber")));
       }
       var request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + server.HttpPort + "/Command");

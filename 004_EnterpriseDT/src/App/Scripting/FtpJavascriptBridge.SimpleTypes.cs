@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Data;
 using System.Reflection;
 
 namespace App.Scripting
@@ -10,7 +11,9 @@ namespace App.Scripting
         /// <summary>
         /// A value as plain data for JSON: strings, numbers, booleans and dates stay as they
         /// are, a Guid becomes its text, a dictionary an object and a collection an array of
-        /// converted values; any other object becomes an object of its public properties.
+        /// converted values; a data set becomes an object of its tables' rows and a row an object
+        /// of its columns (a null column is null); any other object becomes an object of its
+        /// public properties.
         /// </summary>
         internal static object ToSimpleType(object value)
         {
@@ -18,6 +21,20 @@ namespace App.Scripting
                 return value;
             if (value is Guid || value.GetType().IsEnum)
                 return value.ToString();
+            if (value is DataSet)
+            {
+                Dictionary<string, object> tables = new Dictionary<string, object>();
+                foreach (DataTable table in ((DataSet)value).Tables)
+                    tables[table.TableName] = ToSimpleType(table.Rows);
+                return tables;
+            }
+            if (value is DataRow)
+            {
+                Dictionary<string, object> columns = new Dictionary<string, object>();
+                foreach (DataColumn column in ((DataRow)value).Table.Columns)
+                    columns[column.ColumnName] = ((DataRow)value).IsNull(column) ? null : ToSimpleType(((DataRow)value)[column]);
+                return columns;
+            }
             if (value is IDictionary)
             {
                 Dictionary<string, object> map = new Dictionary<string, object>();
