@@ -137,6 +137,7 @@ namespace Tests
         Assert.Equal(AdminServerFixture.DefaultSite, session.SiteID);
         Assert.Equal("FTP", session.Protocol);
         Assert.False(session.IsAdminConnection);
+        Assert.True(session.LoginTime >= session.ConnectTime);
         Assert.True(((SessionInfo[])Call(ftp, "GetActiveSessions", AdminServerFixture.AdminSite)).Single().IsAdminConnection);
         Call(ftp, "KillSession", session.SiteID, session.SessionID);
         Assert.Null(client.ReadReply());

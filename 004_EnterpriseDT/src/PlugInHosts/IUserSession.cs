@@ -42,6 +42,7 @@ namespace PlugInHosts
         private DateTime lastActivity = DateTime.Now;
         private DateTime lastFileTransfer = DateTime.Now;
         private DateTime startTime = DateTime.Now;
+        private DateTime loginTime;
         private bool closed;
 
         private FtpUser user;
@@ -144,7 +145,7 @@ namespace PlugInHosts
 
         internal virtual void SetLoggedIn(bool value)
         {
-            loggedIn = value;
+            Authenticated = value;
             if (value)
             {
                 CancelLoginTimeout();
@@ -154,12 +155,25 @@ namespace PlugInHosts
 
         /// <summary>
         /// Whether the session has logged in, for the protocol sessions that keep their own login
-        /// steps.
+        /// steps; logging in records the time.
         /// </summary>
         protected bool Authenticated
         {
             get { return loggedIn; }
-            set { loggedIn = value; }
+            set
+            {
+                loggedIn = value;
+                if (value)
+                    loginTime = DateTime.Now;
+            }
+        }
+
+        /// <summary>
+        /// When the session last logged in; DateTime.MinValue before it has.
+        /// </summary>
+        internal DateTime LoginTime
+        {
+            get { return loginTime; }
         }
 
         /// <summary>

@@ -200,6 +200,7 @@ namespace EnterpriseDT.Net.FtpServer.Admin
                     info.SiteID = site.SiteID;
                     info.SiteName = site.Name;
                     info.ConnectTime = session.StartTime;
+                    info.LoginTime = session.LoginTime;
                     info.UserName = session.UserName;
                     info.Protocol = connection.GetProtocolName();
                     info.IsAdminConnection = site.IsSystemSite;
