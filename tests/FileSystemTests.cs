@@ -10,7 +10,11 @@ namespace Tests
   /// </summary>
   public class ArchiveSiteFixture : FtpServerFixture
   {
-    public ArchiveSiteFixture() : base("UPDATE [Version] SET Edition=1; UPDATE [Site] SET ArchiveNavEnabled=1;")
+    public static readonly string Extension = Path.Combine(Path.GetTempPath(), "edt-tests-extension.jss");
+
+    public ArchiveSiteFixture() : base("UPDATE [Version] SET Edition=1; UPDATE [Site] SET ArchiveNavEnabled=1;" +
+      "INSERT INTO [PlugIn] (PlugInID, PlugInTypeID, Name, ClassName, System, ConfigurationPath, CreatedTime, ModifiedTime) VALUES " +
+      "('a3b2c1d0-0000-4000-8000-000000000901', '1', 'Extension', 'EnterpriseDT.Net.FtpServer.Extensions.Javascript.CustomCommandScript', 0, '" + Extension + "', '2026-01-01', '2026-01-01');")
     {
     }
   }
@@ -50,7 +54,7 @@ namespace Tests
     }
 
     [Fact]
-    public void AdminFolderListsAndServesTheLogFiles()
+    public void AdminFolderListsAndServesTheLogFilesAndExtensions()
     {
       using (FtpTestClient ftp = server.Connect())
       {
@@ -66,6 +70,9 @@ namespace Tests
         Assert.Equal(226, FtpTestClient.Code(reply));
         Assert.Contains("Logged in FTP-", log);
         Assert.Equal(550, FtpTestClient.Code(ftp.Send("DELE /Admin/log/Diagnostics.log")));
+        File.WriteAllText(ArchiveSiteFixture.Extension, "function hello() { return 1; }");
+        Assert.Matches(@"(?m)^-\S+ .* a3b2c1d0-0000-4000-8000-000000000901\r?$", Encoding.ASCII.GetString(ftp.Retrieve("LIST /Admin/extensions", out reply)));
+        Assert.Equal(226, FtpTestClient.Code(reply));
       }
       using (FtpTestClient ftp = server.Connect())
       {

@@ -67,8 +67,8 @@ namespace EnterpriseDT.Util
 		}
 
 		/// <summary>
-		/// The part before the last '/': "/a/b.txt" gives "/a", "/b.txt" gives "/" and "b.txt"
-		/// gives "".
+		/// The part before the last '/': "/a/b.txt" gives "/a" and "/b.txt" gives "/"; a path
+		/// without a '/', such as "b.txt", is given back unchanged.
 		/// </summary>
 		public static string GetFolderPath(string path)
 		{
@@ -76,7 +76,7 @@ namespace EnterpriseDT.Util
 				return null;
 			int i = path.LastIndexOf(SeparatorChar);
 			if (i < 0)
-				return "";
+				return path;
 			return i == 0 ? SeparatorChar.ToString() : path.Substring(0, i);
 		}
 

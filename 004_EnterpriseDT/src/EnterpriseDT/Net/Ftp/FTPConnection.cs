@@ -1473,7 +1473,7 @@ namespace EnterpriseDT.Net.Ftp
 				{
 					files = activeClient.DirDetails(directory);
 					string basePath = AbsoluteRemotePath(directory == null || directory.IndexOfAny(WildcardFilter.WILDCARDS) < 0
-						? directory : PathUtil.GetFolderPath(directory));
+						? directory : directory.Substring(0, directory.LastIndexOf('/') + 1));
 					foreach (FTPFile file in files)
 					{
 						if (file.Path == null)
