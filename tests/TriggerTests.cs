@@ -5,6 +5,10 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using EnterpriseDT.Net.Ftp;
+using EnterpriseDT.Net.FtpServer.Admin;
+using EnterpriseDT.Net.FtpServer.Config;
+using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.Trigger;
 using EnterpriseDT.Net.FtpServer.Utility.Crontab.Descriptor;
 using Xunit;
@@ -111,7 +115,7 @@ namespace Tests
       TimerLog = pendingTimerLog;
     }
 
-    private static string Notification(int id, string subject, string message, string pathFilter, params string[] events)
+    internal static string Notification(int id, string subject, string message, string pathFilter, params string[] events)
     {
       string xml = string.Format("<EmailNotification><EmailNotificationID>{0}</EmailNotificationID><EmailConfigID>0</EmailConfigID>" +
         "<Name>N{0}</Name><From>server@example.com</From><To>admin@example.com, ops@example.com</To><Subject>{1}</Subject>" +
@@ -213,6 +217,29 @@ namespace Tests
       Assert.Contains("\tDefault Site\t127.0.0.1\ttest\tCreateFolder\t/Home/test/" + name + "\t", audit);
       Assert.Contains("\tDefault Site\t127.0.0.1\ttest\tUploadFile\t/Home/test/" + name + ".dat\t10\t", audit);
       Assert.Matches("\tDefault Site\t127.0.0.1\ttest\tLogIn\t\\*+\tFTP\t" + server.Port + "\t", audit);
+    }
+
+    [Fact]
+    public void ANotificationSavedThroughTheApiSendsMailAtOnce()
+    {
+      string name = Guid.NewGuid().ToString("N");
+      using (var ftp = new SecureFTPConnection { ServerAddress = "127.0.0.1", ServerPort = server.Port, UserName = "admin", Password = "admin" })
+      {
+        ftp.Connect();
+        var config = (ConfigDataSet)RemoteMethodInvoker.InvokeBySOAP(ftp, typeof(IRemoteAccess), "Admin API", "GetConfigDataSet");
+        var email = (ConfigDataSet.PlugInRow)config.PlugIn.Select("Name='EmailTrigger'")[0];
+        email.Configuration = email.Configuration.Replace("</TriggerDataSet>", TriggerFixture.Notification(5, "Downloaded %FileName%", "", "", "DownloadFile") + "</TriggerDataSet>");
+        RemoteMethodInvoker.InvokeBySOAP(ftp, typeof(IRemoteAccess), "Admin API", "SaveConfigDataSet", config.GetChanges());
+      }
+      using (FtpTestClient ftp = server.Connect())
+      {
+        Assert.Equal(230, ftp.Login());
+        Assert.Equal(226, FtpTestClient.Code(ftp.Store("STOR " + name + ".dat", new byte[1])));
+        string reply;
+        ftp.Retrieve("RETR " + name + ".dat", out reply);
+        Assert.Equal(226, FtpTestClient.Code(reply));
+      }
+      Assert.NotNull(server.Smtp.WaitFor("Subject: Downloaded " + name + ".dat"));
     }
 
     [Fact]

@@ -124,6 +124,14 @@ namespace EnterpriseDT.Net.FtpServer.Core
             }
         }
 
+        private void OnPlugInRowChanged( object sender, System.Data.DataRowChangeEventArgs e )
+        {
+            if ( e.Action == System.Data.DataRowAction.Commit || e.Row.RowState == System.Data.DataRowState.Deleted || e.Row.RowState == System.Data.DataRowState.Detached
+                || ((ConfigDataSet.PlugInRow)e.Row).PlugInTypeID != PlugIns.PlugInManager.TriggerType.ToString() )
+                return;
+            triggerManager.ReloadTriggers();
+        }
+
         #region OnUnhandledException
 
         internal void OnUnhandledException( object sender, UnhandledExceptionEventArgs e )
@@ -200,8 +208,10 @@ namespace EnterpriseDT.Net.FtpServer.Core
                 {
                     log.Error( e );
                 }
-                // A level saved later (the manager's Logs view, through the admin API) applies at once.
+                // A level saved later (the manager's Logs view, through the admin API) applies at once,
+                // as do the triggers' settings (the manager's Events view).
                 configDataSet.Server.RowChanged += OnServerRowChanged;
+                configDataSet.PlugIn.RowChanged += OnPlugInRowChanged;
                 
                 // Check license
                 log.Debug( "Checking license" );
