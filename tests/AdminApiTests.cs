@@ -137,6 +137,7 @@ namespace Tests
         Assert.Equal(AdminServerFixture.DefaultSite, session.SiteID);
         Assert.Equal("FTP", session.Protocol);
         Assert.False(session.IsAdminConnection);
+        Assert.True(session.LoginTime >= session.ConnectTime);
         Assert.True(((SessionInfo[])Call(ftp, "GetActiveSessions", AdminServerFixture.AdminSite)).Single().IsAdminConnection);
         Call(ftp, "KillSession", session.SiteID, session.SessionID);
         Assert.Null(client.ReadReply());
@@ -274,6 +275,7 @@ namespace Tests
         Assert.StartsWith("200-[", sessions);
         Assert.Matches("\"IsAdminConnection\": true,?\n", sessions);
         Assert.EndsWith("\n200 ]", sessions);
+        Assert.Matches("\"Description\": null,?\n", client.Send("SITE GetConfigDataSet"));
         Assert.Equal(501, FtpTestClient.Code(client.Send("SITE KillSession " + AdminServerFixture.AdminSite + " nonumber")));
       }
       var request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + server.HttpPort + "/Command");
