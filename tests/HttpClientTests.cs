@@ -44,5 +44,26 @@ namespace Tests
         Assert.ThrowsAny<FileTransferException>(() => c.DownloadFile(local + ".none", "/Home/test/hello.txt"));
       }
     }
+
+    [Fact]
+    public void HttpRequestsAfterUploadsGetTheirAnswers()
+    {
+      string local = Path.Combine(server.Dir, "small.txt");
+      File.WriteAllText(local, "text\n");
+      using (SecureFTPConnection c = SshClientTests.Connection(FileTransferProtocol.HTTP, server.Port, "test", "test"))
+      {
+        c.Connect();
+        c.ChangeWorkingDirectory("/Home/test");
+        // two uploads of each type: as many as the connections the client keeps per server
+        foreach (FTPTransferType type in new[] { FTPTransferType.ASCII, FTPTransferType.BINARY })
+        {
+          c.TransferType = type;
+          c.UploadFile(local, "a-" + type);
+          c.UploadFile(local, "b-" + type);
+        }
+        Assert.Contains(c.GetFileInfos(), f => f.Name == "b-BINARY");
+        c.Close();
+      }
+    }
   }
 }

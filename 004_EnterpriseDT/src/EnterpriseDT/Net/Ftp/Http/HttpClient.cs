@@ -1829,6 +1829,7 @@ namespace EnterpriseDT.Net.Ftp.Http
             // get cookies
             if (webResponse.Cookies.Count > 0)
                 cookies = webResponse.Cookies;
+            webResponse.Close();
         }
 
         /// <summary>
@@ -2007,6 +2008,7 @@ namespace EnterpriseDT.Net.Ftp.Http
             // get cookies
             if (webResponse.Cookies.Count > 0)
                 cookies = webResponse.Cookies;
+            webResponse.Close();
         }
 
         #region Session control methods
