@@ -264,6 +264,42 @@ namespace Tests
     }
 
     [Fact]
+    public void SftpSettingsSavedAndLoadedConnectAgain()
+    {
+      string knownHosts = LocalFile(new byte[0]), saved = knownHosts + ".xml";
+      var hosts = new KnownHostsManager();
+      using (SecureFTPConnection c = SshClientTests.Connection(FileTransferProtocol.SFTP, server.SftpPort, "test", "test"))
+      {
+        c.ServerValidation = SecureFTPServerValidationType.Callback;
+        c.ValidatingServer += (s, e) => { hosts.Add("127.0.0.1", e.SSHPublicKey); e.IsValid = true; };
+        c.Connect();
+        c.Close();
+      }
+      hosts.WriteKnownHosts(knownHosts);
+      Assert.StartsWith("127.0.0.1 ssh-rsa ", File.ReadAllText(knownHosts));
+      // saved without server validation, and with the known-hosts file of the server's ssh-rsa key
+      foreach (bool validate in new[] { false, true })
+      {
+        using (SecureFTPConnection c = SshClientTests.Connection(FileTransferProtocol.SFTP, server.SftpPort, "test", "test"))
+        {
+          if (validate)
+          {
+            c.ServerValidation = SecureFTPServerValidationType.Automatic;
+            c.KnownHosts.LoadKnownHosts(knownHosts);
+          }
+          c.Save(saved);
+        }
+        using (var loaded = new SecureFTPConnection())
+        {
+          loaded.Load(saved);
+          loaded.Connect();
+          Assert.Equal("/Home/test", loaded.ServerDirectory);
+          loaded.Close();
+        }
+      }
+    }
+
+    [Fact]
     public void ScpCopiesUpAndDownOnOpenSshAndTheProjectServer()
     {
       byte[] content = RandomBytes(700000);

@@ -591,7 +591,8 @@ namespace EnterpriseDT.Net.Ftp
 		{
 			get
 			{
-				return sslFTPClient.ServerValidation;
+				// the SSH clients' own value (their default is None) for SFTP and SCP
+				return ftpType == FileTransferProtocol.SFTP || ftpType == FileTransferProtocol.SCP ? sshFTPClient.ServerValidation : sslFTPClient.ServerValidation;
 			}
 			set
 			{

@@ -513,7 +513,8 @@ namespace EnterpriseDT.Net.Ftp.Ssh {
       }
       set {
         CheckConnection(false);
-        Profile.SetHostKeyAlgorithms(SshKeyMapping.HostKeyAlgorithmConverter.ToTallelioAlgorithms(value));
+        if (value != PreferredHostKeyAlgorithms) // the same algorithms keep their order of preference
+          Profile.SetHostKeyAlgorithms(SshKeyMapping.HostKeyAlgorithmConverter.ToTallelioAlgorithms(value));
       }
     }
     
@@ -560,7 +561,8 @@ namespace EnterpriseDT.Net.Ftp.Ssh {
       }
       set {
         CheckConnection(false);
-        Profile.SetCipherAlgorithms(CipherMapping.CipherConverter.ToTallelioCiphers(value));
+        if (value != PreferredCipherAlgorithms) // the same algorithms keep their order of preference
+          Profile.SetCipherAlgorithms(CipherMapping.CipherConverter.ToTallelioCiphers(value));
       }
     }
     
@@ -575,7 +577,8 @@ namespace EnterpriseDT.Net.Ftp.Ssh {
       }
       set {
         CheckConnection(false);
-        Profile.SetKeyExchangeMethods(SshKeyExchange.KeyExchangeAlgorithmConverter.ToTallelioKeyExchangeMethods(value));
+        if (value != PreferredKeyExchangeMethods) // the same algorithms keep their order of preference
+          Profile.SetKeyExchangeMethods(SshKeyExchange.KeyExchangeAlgorithmConverter.ToTallelioKeyExchangeMethods(value));
       }
     }
     
