@@ -388,6 +388,32 @@ namespace Tests
     }
 
     [Fact]
+    public void ExampleProgramExitsAfterAFailedFxp()
+    {
+      using (var projectServer = new FtpServerFixture())
+      {
+        var info = new ProcessStartInfo("mono", string.Format("FtpClientExample.exe ftp://{0}:{1}@127.0.0.1:{2} fxp ftp://anonymous:x@127.0.0.1:{3} missing.bin /pub/copy.bin",
+          FtpTestClient.User, FtpTestClient.Password, projectServer.Port, server.Port))
+        { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = TestSupport.OutputDir };
+        using (Process program = Process.Start(info))
+        {
+          string error = "";
+          program.OutputDataReceived += (s, e) => { };
+          program.ErrorDataReceived += (s, e) => error += e.Data;
+          program.BeginOutputReadLine();
+          program.BeginErrorReadLine();
+          bool exited = program.WaitForExit(120000);
+          if (!exited)
+            program.Kill();
+          Assert.True(exited, "the example program did not exit after the failed transfer");
+          program.WaitForExit();
+          Assert.Equal(1, program.ExitCode);
+          Assert.Contains("File does not exist", error);
+        }
+      }
+    }
+
+    [Fact]
     public void SettingsAreSavedAsXmlAndLoadedBack()
     {
       string file = Path.Combine(local, "connection.xml");

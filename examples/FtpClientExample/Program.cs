@@ -114,7 +114,8 @@ class FtpClientExample
             case "fxp":
                 SecureFTPConnection target = Open(a[i + 1]);
                 target.Connect();
-                ftp.EndTransferFileFXP(ftp.BeginTransferFileFXP(target, a[i + 2], a[i + 3], null, null));
+                try { ftp.EndTransferFileFXP(ftp.BeginTransferFileFXP(target, a[i + 2], a[i + 3], null, null)); }
+                catch { target.Close(true); throw; }
                 target.Close();
                 i += 3;
                 break;
