@@ -237,10 +237,15 @@ namespace FtpTaskProcessing
 						}
 						// The worker keeps its connection and drains matching queued tasks before
 						// releasing it.
-						task = GetNextTask(isMainConnection);
+						// Released with the queue locked: a task queued meanwhile is taken here.
+						lock (taskQ)
+						{
+							task = GetNextTask(isMainConnection);
+							if (task == null)
+								connectionPool.Release(c);
+						}
 					}
 					while (task != null);
-					connectionPool.Release(c);
 				}
 				catch (Exception t)
 				{
