@@ -15,10 +15,10 @@ using Xunit;
 namespace Tests
 {
   /// <summary>
-  /// The manager's tool screens (M7-M11) and the client library's Windows Forms controls (C12)
-  /// in the manager that the "Manager" collection connects to its running server: each screen
-  /// opened by a click on the main window's navigation bar, its dialogs answered as a user
-  /// answers them.
+  /// The manager's tool screens (M7-M11), the file system screen's dialogs (M2) and the client
+  /// library's Windows Forms controls (C12) in the manager that the "Manager" collection connects
+  /// to its running server: each screen opened by a click on the main window's navigation bar, its
+  /// dialogs answered as a user answers them.
   /// </summary>
   [Collection("Manager")]
   public class ManagerToolsTests : IDisposable
@@ -192,6 +192,30 @@ namespace Tests
         manager.Apply();
         using (var ftp = new SecureFTPConnection { ServerAddress = "127.0.0.1", ServerPort = manager.AdminPort, UserName = "admin", Password = next })
           ftp.Connect();
+      }
+    }
+
+    [Fact]
+    public void FoldersAddedAndDeletedOnTheFileSystemScreenLeaveTheOthersInTheTree()
+    {
+      answer = dialog => dialog.DialogResult = DialogResult.Yes; // "Are you sure you want to delete ...?"
+      ViewBase view = Open("File System");
+      var tree = Field<DevExpress.XtraTreeList.TreeList>(view, "fileTree");
+      Func<string[]> roots = () => manager.OnGui(() => tree.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray());
+      string[] before = roots();
+      for (int i = 0; i < 2; i++)
+      {
+        Click(view, "newRootFolder");
+        manager.OnGui(() => Field<ContextMenuStrip>(view, "contextMenuStrip1").Items.Cast<ToolStripItem>().Single(item => item.Text == "Virtual folder").PerformClick());
+      }
+      string[] added = roots();
+      Assert.Equal(before.Length + 2, added.Length);
+      // the newer root folder, then the other one: the remaining folders stay, one of them focused
+      for (int i = 1; i <= 2; i++)
+      {
+        Click(view, "deleteFolder");
+        Assert.Equal(added.Take(added.Length - i), roots());
+        Assert.NotNull(manager.OnGui(() => tree.FocusedNode));
       }
     }
 

@@ -180,6 +180,9 @@ namespace DevExpress.XtraTreeList
       object focusedKey = FocusedNode == null ? null : FocusedNode.Key;
       syncing = true;
       BeginUpdate();
+      // With no selection, clearing the nodes selects none of them (Mono selects the neighbour
+      // of a removed selected node, which may be the node of a deleted record).
+      SelectedNode = null;
       Nodes.Clear();
       Dictionary<object, TreeListNode> byKey = new Dictionary<object, TreeListNode>();
       List<TreeListNode> all = new List<TreeListNode>();
