@@ -278,6 +278,20 @@ namespace Tests
     }
 
     [Fact]
+    public void TheLinkThatAddsAGroupIsAboveTheGridsScrollBarWhereAClickReachesIt()
+    {
+      GroupManView view = manager.Open<GroupManView>();
+      manager.OnGui(() =>
+      {
+        var grid = Field<DevExpress.XtraGrid.GridControl>(view, "groupGrid");
+        grid.Refresh(); // the grid shows its scroll bars when it is drawn
+        LinkLabel link = grid.Controls.OfType<LinkLabel>().Single(l => l.Text == "Click here to add a new group.");
+        Assert.True(grid.Controls.OfType<HScrollBar>().Single().Visible, "the grid is narrower than its columns");
+        Assert.Same(link, grid.GetChildAtPoint(new System.Drawing.Point(link.Left + 10, link.Top + link.Height / 2)));
+      });
+    }
+
+    [Fact]
     public void StrongPasswordsTickedOnTheSecurityScreenAreTheServersPolicy()
     {
       SecurityView view = manager.Open<SecurityView>();

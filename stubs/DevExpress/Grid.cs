@@ -50,7 +50,8 @@ namespace DevExpress.XtraGrid
     protected override void OnLayout(LayoutEventArgs e)
     {
       base.OnLayout(e);
-      newItemLink.SetBounds(1, ClientSize.Height - 19, ClientSize.Width - 2, 18);
+      // above the horizontal scroll bar when that shows, as the bar is drawn over the link
+      newItemLink.SetBounds(1, (HorizontalScrollBar.Visible ? HorizontalScrollBar.Top : ClientSize.Height) - 19, ClientSize.Width - 2, 18);
     }
 
     /// <summary>The rows of the data source, in the order shown.</summary>
