@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using EnterpriseDT.Net.Ftp;
 using EnterpriseDT.Net.Ftp.Forms;
 using EnterpriseDT.Net.FtpServer.Admin;
+using EnterpriseDT.Net.FtpServer.Config;
 using EnterpriseDT.Net.FtpServer.Manager.View;
 using EnterpriseDT.Net.FtpServer.Manager.View.Monitoring;
 using Xunit;
@@ -193,6 +194,16 @@ namespace Tests
         using (var ftp = new SecureFTPConnection { ServerAddress = "127.0.0.1", ServerPort = manager.AdminPort, UserName = "admin", Password = next })
           ftp.Connect();
       }
+    }
+
+    [Fact]
+    public void AnEmailAddressTypedOnTheAdminAccessScreenIsTheAdministrators()
+    {
+      ViewBase view = Open("Admin Access");
+      manager.OnGui(() => Field<DevExpress.XtraEditors.TextEdit>(view, "textEdit3").Text = "admin@example.test");
+      var apply = Field<DevExpress.XtraEditors.SimpleButton>(manager.Main, "saveConfig");
+      Until(() => apply.Enabled, "change pending");
+      Assert.Equal("admin@example.test", manager.Apply().User.Rows.Cast<ConfigDataSet.UserRow>().Single(u => u.UserName == "admin").Email);
     }
 
     [Fact]

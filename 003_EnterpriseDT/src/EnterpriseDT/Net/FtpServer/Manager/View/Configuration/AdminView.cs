@@ -122,6 +122,12 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 			helpBrowser1.Topic = "Admin.Password";
 		}
 
+		private void OnAdminDetailsChanged(object sender, EventArgs e)
+		{
+			// the bound box holds the row in an edit; the change counts once it ends
+			adminBindingSource.EndEdit();
+		}
+
 		/// <summary>
 		/// Change admin's password
 		/// </summary>
@@ -387,6 +393,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 			this.textEdit2.Name = "textEdit2";
 			this.textEdit2.Size = new System.Drawing.Size(110, 20);
 			this.textEdit2.TabIndex = 4;
+			this.textEdit2.EditValueChanged += new System.EventHandler(this.OnAdminDetailsChanged);
 			// 
 			// labelControl4
 			// 
@@ -403,6 +410,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 			this.textEdit3.Name = "textEdit3";
 			this.textEdit3.Size = new System.Drawing.Size(175, 20);
 			this.textEdit3.TabIndex = 3;
+			this.textEdit3.EditValueChanged += new System.EventHandler(this.OnAdminDetailsChanged);
 			// 
 			// AdminView
 			// 
