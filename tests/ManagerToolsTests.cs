@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using EnterpriseDT.Net.Ftp;
 using EnterpriseDT.Net.Ftp.Forms;
 using EnterpriseDT.Net.FtpServer.Admin;
+using EnterpriseDT.Net.FtpServer.Config;
 using EnterpriseDT.Net.FtpServer.Manager.View;
 using EnterpriseDT.Net.FtpServer.Manager.View.Monitoring;
 using Xunit;
@@ -15,9 +16,10 @@ using Xunit;
 namespace Tests
 {
   /// <summary>
-  /// The manager's tool screens (logs, monitoring, admin access, licensing, debug) and the client
-  /// library's Windows Forms controls in the manager that the "Manager" collection connects to its
-  /// running server: each screen opened by a click on the main window's navigation bar, its
+  /// The manager's tool screens (logs, monitoring, admin access, licensing, debug), the file
+  /// system screen's dialogs and the client library's Windows Forms controls in the manager that
+  /// the "Manager" collection connects to its running server: each screen opened by a click on
+  /// the main window's navigation bar, its
   /// dialogs answered as a user answers them.
   /// </summary>
   [Collection("Manager")]
@@ -192,6 +194,40 @@ namespace Tests
         manager.Apply();
         using (var ftp = new SecureFTPConnection { ServerAddress = "127.0.0.1", ServerPort = manager.AdminPort, UserName = "admin", Password = next })
           ftp.Connect();
+      }
+    }
+
+    [Fact]
+    public void AnEmailAddressTypedOnTheAdminAccessScreenIsTheAdministrators()
+    {
+      ViewBase view = Open("Admin Access");
+      manager.OnGui(() => Field<DevExpress.XtraEditors.TextEdit>(view, "textEdit3").Text = "admin@example.test");
+      var apply = Field<DevExpress.XtraEditors.SimpleButton>(manager.Main, "saveConfig");
+      Until(() => apply.Enabled, "change pending");
+      Assert.Equal("admin@example.test", manager.Apply().User.Rows.Cast<ConfigDataSet.UserRow>().Single(u => u.UserName == "admin").Email);
+    }
+
+    [Fact]
+    public void FoldersAddedAndDeletedOnTheFileSystemScreenLeaveTheOthersInTheTree()
+    {
+      answer = dialog => dialog.DialogResult = DialogResult.Yes; // "Are you sure you want to delete ...?"
+      ViewBase view = Open("File System");
+      var tree = Field<DevExpress.XtraTreeList.TreeList>(view, "fileTree");
+      Func<string[]> roots = () => manager.OnGui(() => tree.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray());
+      string[] before = roots();
+      for (int i = 0; i < 2; i++)
+      {
+        Click(view, "newRootFolder");
+        manager.OnGui(() => Field<ContextMenuStrip>(view, "contextMenuStrip1").Items.Cast<ToolStripItem>().Single(item => item.Text == "Virtual folder").PerformClick());
+      }
+      string[] added = roots();
+      Assert.Equal(before.Length + 2, added.Length);
+      // the newer root folder, then the other one: the remaining folders stay, one of them focused
+      for (int i = 1; i <= 2; i++)
+      {
+        Click(view, "deleteFolder");
+        Assert.Equal(added.Take(added.Length - i), roots());
+        Assert.NotNull(manager.OnGui(() => tree.FocusedNode));
       }
     }
 
