@@ -91,13 +91,8 @@ namespace Tests
       UserFolder(config);
       ServerTests.RunConsole(config, ftp, () =>
       {
-        SecureSocket control = Connect(ftp);
-        Assert.StartsWith("234", Command(control, "AUTH TLS"));
         var context = new SslContext(SecureProtocol.Tls12);
-        context.CredentialsVerification = CredentialVerification.None;
-        control.StartSsl(context);
-        Assert.StartsWith("331", Command(control, "USER test"));
-        Assert.StartsWith("230", Command(control, "PASS test"));
+        SecureSocket control = LogInOverTls(ftp, context);
         Assert.Equal(SecureProtocol.Tls12, control.Protocol);
 
         Send(control, "CCC");
@@ -116,13 +111,8 @@ namespace Tests
       string folder = UserFolder(config);
       ServerTests.RunConsole(config, ftp, () =>
       {
-        SecureSocket control = Connect(ftp);
-        Assert.StartsWith("234", Command(control, "AUTH TLS"));
         var context = new SslContext(SecureProtocol.Tls12);
-        context.CredentialsVerification = CredentialVerification.None;
-        control.StartSsl(context);
-        Assert.StartsWith("331", Command(control, "USER test"));
-        Assert.StartsWith("230", Command(control, "PASS test"));
+        SecureSocket control = LogInOverTls(ftp, context);
         Assert.StartsWith("200", Command(control, "PBSZ 0"));
         foreach (string level in new[] { "C", "P" })
         {
@@ -153,6 +143,18 @@ namespace Tests
         Assert.Contains("SSL connection using TLSv1.2", log);
         Assert.Contains("over https", log);
       });
+    }
+
+    /// <summary>Logs test in on the control connection after AUTH TLS with the given context.</summary>
+    private static SecureSocket LogInOverTls(int ftp, SslContext context)
+    {
+      SecureSocket control = Connect(ftp);
+      Assert.StartsWith("234", Command(control, "AUTH TLS"));
+      context.CredentialsVerification = CredentialVerification.None;
+      control.StartSsl(context);
+      Assert.StartsWith("331", Command(control, "USER test"));
+      Assert.StartsWith("230", Command(control, "PASS test"));
+      return control;
     }
 
     private static string Config(string sql, out int ftp, out int implicitPort)

@@ -28,11 +28,12 @@ namespace App.Scripting
                     tables[table.TableName] = ToSimpleType(table.Rows);
                 return tables;
             }
-            if (value is DataRow)
+            DataRow row = value as DataRow;
+            if (row != null)
             {
                 Dictionary<string, object> columns = new Dictionary<string, object>();
-                foreach (DataColumn column in ((DataRow)value).Table.Columns)
-                    columns[column.ColumnName] = ((DataRow)value).IsNull(column) ? null : ToSimpleType(((DataRow)value)[column]);
+                foreach (DataColumn column in row.Table.Columns)
+                    columns[column.ColumnName] = row.IsNull(column) ? null : ToSimpleType(row[column]);
                 return columns;
             }
             if (value is IDictionary)
