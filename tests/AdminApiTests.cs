@@ -15,6 +15,7 @@ using EnterpriseDT.Net.FtpServer.Admin;
 using EnterpriseDT.Net.FtpServer.Config;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.Ssh.Tallelio.PKI;
+using EnterpriseDT.Util.Json;
 using Xunit;
 
 namespace Tests
@@ -97,6 +98,22 @@ namespace Tests
     private static string Hash(Guid userId, string password)
     {
       return string.Concat(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(userId + password)).Select(b => b.ToString("X2")));
+    }
+
+    /// <summary>
+    /// A JSON-RPC call posted as admin to the Default Site's /Command; the answer's text.
+    /// </summary>
+    private string JsonRpc(string call)
+    {
+      var request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + server.HttpPort + "/Command");
+      request.Method = "POST";
+      request.ContentType = "application/json";
+      request.Credentials = new NetworkCredential("admin", "admin");
+      byte[] body = Encoding.UTF8.GetBytes(call);
+      using (Stream stream = request.GetRequestStream())
+        stream.Write(body, 0, body.Length);
+      using (var response = new StreamReader(request.GetResponse().GetResponseStream()))
+        return response.ReadToEnd();
     }
 
     [Fact]
@@ -278,15 +295,20 @@ namespace Tests
         Assert.Matches("\"Description\": null,?\n", client.Send("SITE GetConfigDataSet"));
         Assert.Equal(501, FtpTestClient.Code(client.Send("SITE KillSession " + AdminServerFixture.AdminSite + " nonumber")));
       }
-      var request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + server.HttpPort + "/Command");
-      request.Method = "POST";
-      request.ContentType = "application/json";
-      request.Credentials = new NetworkCredential("admin", "admin");
-      byte[] body = Encoding.UTF8.GetBytes("{\"jsonrpc\":\"2.0\",\"method\":\"UnbanAllAddresses\",\"params\":[\"" + AdminServerFixture.DefaultSite + "\"],\"id\":1}");
-      using (Stream stream = request.GetRequestStream())
-        stream.Write(body, 0, body.Length);
-      using (var response = new StreamReader(request.GetResponse().GetResponseStream()))
-        Assert.DoesNotContain("error", response.ReadToEnd());
+      Assert.DoesNotContain("error", JsonRpc("{\"jsonrpc\":\"2.0\",\"method\":\"UnbanAllAddresses\",\"params\":[\"" + AdminServerFixture.DefaultSite + "\"],\"id\":1}"));
+    }
+
+    [Fact]
+    public void JsonRpcGivesADataSetAsThePlainTextRouteGivesIt()
+    {
+      string plain;
+      using (var client = new FtpTestClient(server.AdminPort))
+      {
+        Assert.Equal(230, client.Login("admin", "admin"));
+        plain = Regex.Replace(client.Send("SITE GetConfigDataSet"), "^200[- ]", "", RegexOptions.Multiline);
+      }
+      var reply = (JsonObject)JsonSerializer.DeserializeObject(JsonRpc("{\"method\":\"GetConfigDataSet\",\"params\":[],\"id\":1}"));
+      Assert.Equal(JsonSerializer.SerializeObject(JsonSerializer.DeserializeObject(plain)), JsonSerializer.SerializeObject(reply["result"]));
     }
 
     [Fact]

@@ -144,7 +144,7 @@ namespace App.Scripting
 				}
 				else
 				{
-					jsonRpcResponse = new JsonRpcResult(result);
+					jsonRpcResponse = new JsonRpcResult(ToSimpleType(result));
 				}
 			}
 			response.SetResponseText(jsonRpcResponse.ToString());
