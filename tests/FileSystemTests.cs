@@ -12,7 +12,7 @@ namespace Tests
   {
     public static readonly string Extension = Path.Combine(Path.GetTempPath(), "edt-tests-extension.jss");
 
-    public ArchiveSiteFixture() : base("UPDATE [Version] SET Edition=1; UPDATE [Site] SET ArchiveNavEnabled=1;" +
+    public ArchiveSiteFixture() : base("UPDATE [Version] SET Edition=2; UPDATE [Site] SET ArchiveNavEnabled=1;" +
       "INSERT INTO [PlugIn] (PlugInID, PlugInTypeID, Name, ClassName, System, ConfigurationPath, CreatedTime, ModifiedTime) VALUES " +
       "('a3b2c1d0-0000-4000-8000-000000000901', '1', 'Extension', 'EnterpriseDT.Net.FtpServer.Extensions.Javascript.CustomCommandScript', 0, '" + Extension + "', '2026-01-01', '2026-01-01');")
     {
@@ -78,6 +78,19 @@ namespace Tests
       {
         Assert.Equal(230, ftp.Login());
         Assert.Equal(550, FtpTestClient.Code(ftp.Send("CWD /Admin")));
+      }
+    }
+
+    [Fact]
+    public void AdminUserListNamesEachUsersAuthenticationMethod()
+    {
+      using (FtpTestClient ftp = server.Connect())
+      {
+        Assert.Equal(230, ftp.Login("admin", "admin"));
+        string reply;
+        string list = Encoding.UTF8.GetString(ftp.Retrieve("RETR /Admin/user/listWithPasswords.xml", out reply));
+        Assert.Equal(226, FtpTestClient.Code(reply));
+        Assert.Matches("<User UserName=\"test\" [^>]*AuthenticationMethod=\"Non-Windows\"", list);
       }
     }
   }

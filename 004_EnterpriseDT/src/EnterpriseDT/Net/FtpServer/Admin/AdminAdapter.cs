@@ -844,7 +844,7 @@ namespace EnterpriseDT.Net.FtpServer.Admin
                     _userNode.SetAttribute("ExpiryDate", _user.ExpiryDate.ToString());
                 }
 
-                _userNode.SetAttribute("AuthenticationMethod", _user.GetPlatform().ToString());
+                _userNode.SetAttribute("AuthenticationMethod", _user.GetPlatform().Name);
                 if (_user.FullName != null)
                 {
                     _userNode.SetAttribute("FullName", _user.FullName);
