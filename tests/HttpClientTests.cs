@@ -65,5 +65,27 @@ namespace Tests
         c.Close();
       }
     }
+
+    [Fact]
+    public void HttpUploadReplacesAnExistingFile()
+    {
+      string first = Path.Combine(server.Dir, "first.txt"), second = Path.Combine(server.Dir, "second.txt");
+      File.WriteAllText(first, "first");
+      File.WriteAllText(second, "second");
+      using (SecureFTPConnection c = SshClientTests.Connection(FileTransferProtocol.HTTP, server.Port, "test", "test"))
+      {
+        c.Connect();
+        c.ChangeWorkingDirectory("/Home/test");
+        // the server answers 201 for a new file and 200 for one it replaces
+        foreach (FTPTransferType type in new[] { FTPTransferType.ASCII, FTPTransferType.BINARY })
+        {
+          c.TransferType = type;
+          c.UploadFile(first, "over-" + type);
+          c.UploadFile(second, "over-" + type);
+          Assert.Equal("second", File.ReadAllText(server.HomeFile("over-" + type)).TrimEnd());
+        }
+        c.Close();
+      }
+    }
   }
 }

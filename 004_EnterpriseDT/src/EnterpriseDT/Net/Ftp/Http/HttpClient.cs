@@ -1810,9 +1810,10 @@ namespace EnterpriseDT.Net.Ftp.Http
             try {
                 webResponse = webRequest.Open();
                 CheckResponse(webResponse);
-                // Only 201 Created counts as success. A server that answers 200 OK or 204 No
-                // Content to a PUT makes this throw.
-                if (webResponse.StatusCode() != HttpStatusCode.Created) {
+                // 201 Created (a new file), 200 OK or 204 No Content (an existing file replaced)
+                // count as success.
+                if (webResponse.StatusCode() != HttpStatusCode.Created && webResponse.StatusCode() != HttpStatusCode.OK &&
+                    webResponse.StatusCode() != HttpStatusCode.NoContent) {
                     throw new FTPException("Failed to upload file '" + remoteFile + "': " + webResponse.ContentType());
                 }
             }
@@ -1990,8 +1991,9 @@ namespace EnterpriseDT.Net.Ftp.Http
             try {
                 webResponse = webRequest.Open();
                 CheckResponse(webResponse);
-                // Same rule as the text upload: only 201 Created is accepted.
-                if (webResponse.StatusCode() != HttpStatusCode.Created) {
+                // Same rule as the text upload: 201 Created, 200 OK and 204 No Content are accepted.
+                if (webResponse.StatusCode() != HttpStatusCode.Created && webResponse.StatusCode() != HttpStatusCode.OK &&
+                    webResponse.StatusCode() != HttpStatusCode.NoContent) {
                     throw new FTPException("Failed to upload file '" + remoteFile + "': " + webResponse.ContentType());
                 }
             }
