@@ -276,6 +276,36 @@ namespace Tests
     }
 
     [Fact]
+    public void AWorkerAbortedAfterItsTaskDoesNotFailTheTaskAgain()
+    {
+      using (SecureFTPConnection c = server.Connection())
+      {
+        var errors = new List<string>();
+        var queuedDone = new ManualResetEvent(false);
+        // without fall-back the worker's failure fails the queued tasks, after the failed one
+        c.ConcurrentTransferSettings.FallBackToMainConnection = false;
+        c.Error += (s, e) => { lock (errors) errors.Add(e.SyncMethodName); };
+        c.TaskCompleted += (s, e) =>
+        {
+          if (e.MethodIdentifier == MethodIdentifier.Connect)
+          {
+            // queued, as the worker still holds the connection; then the worker is aborted
+            // after completing its task, as Close(true) can abort it
+            c.BeginGetFileInfos(null, null);
+            Thread.CurrentThread.Abort();
+          }
+          else
+            queuedDone.Set();
+        };
+        IAsyncResult connect = c.BeginConnect(null, null);
+        Assert.True(queuedDone.WaitOne(20000));
+        lock (errors)
+          Assert.Equal(new[] { "GetFileInfos" }, errors);
+        c.EndConnect(connect);
+      }
+    }
+
+    [Fact]
     public void ConcurrentTransfersRunOnCopiesOfTheConnection()
     {
       using (SecureFTPConnection c = server.Connection())

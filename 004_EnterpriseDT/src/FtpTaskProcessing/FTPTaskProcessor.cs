@@ -256,13 +256,14 @@ namespace FtpTaskProcessing
 						{
 							connectionPool.ReleaseExpectedLease(c);
 						}
-						//No connection, throw exception or retry task
-						if ((connectionPool.AutoRequeue && connectionPool.Count > 0) ||
-							(connectionPool.FallBackToMainConnection && connectionPool.Count == 0))
+						//No connection, throw exception or retry task; a task completed before the worker
+						//failed (e.g. was aborted) is neither run nor failed again
+						if (!task.IsCompleted && ((connectionPool.AutoRequeue && connectionPool.Count > 0) ||
+							(connectionPool.FallBackToMainConnection && connectionPool.Count == 0)))
 						{
 							BeginTask(task, true);
 						}
-						else
+						else if (!task.IsCompleted)
 						{
 							FailTask(task, t);
 						}
