@@ -208,6 +208,34 @@ namespace Tests
     }
 
     [Fact]
+    public void ANameTypedOnTheAdminAccessScreenRenamesTheAdministratorWhenItsBoxIsLeft()
+    {
+      ViewBase view = Open("Admin Access");
+      var name = Field<DevExpress.XtraEditors.TextEdit>(view, "administratorEdit");
+      var apply = Field<DevExpress.XtraEditors.SimpleButton>(manager.Main, "saveConfig");
+      var admin = manager.OnGui(() => ServerHost.AdminServerLink.GetInstance().GetConfigData().User.Rows.Cast<ConfigDataSet.UserRow>().Single(u => u.UserName == "admin"));
+      // renamed, then named back for the other tests; typed letter by letter ("tester" passes
+      // through the test user's name), the row keeps its name until the box is left
+      foreach (string next in new[] { "tester", "admin" })
+      {
+        string before = manager.OnGui(() => admin.UserName);
+        manager.OnGui(() =>
+        {
+          name.Focus();
+          name.Text = "";
+          foreach (char letter in next)
+            name.Text += letter;
+        });
+        Assert.Equal(before, manager.OnGui(() => admin.UserName));
+        manager.OnGui(() => Field<DevExpress.XtraEditors.TextEdit>(view, "textEdit3").Focus());
+        Until(() => apply.Enabled, "change pending");
+        Assert.Equal(next, manager.Apply().User.Rows.Cast<ConfigDataSet.UserRow>().Single(u => u.UserID == admin.UserID).UserName);
+        using (var ftp = new SecureFTPConnection { ServerAddress = "127.0.0.1", ServerPort = manager.AdminPort, UserName = next, Password = "admin" })
+          ftp.Connect();
+      }
+    }
+
+    [Fact]
     public void FoldersAddedAndDeletedOnTheFileSystemScreenLeaveTheOthersInTheTree()
     {
       answer = dialog => dialog.DialogResult = DialogResult.Yes; // "Are you sure you want to delete ...?"

@@ -51,6 +51,16 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 
 		#endregion
 
+		/// <summary>
+		/// Binds the view; the administrator's name is written when its box is left, not at each
+		/// keystroke (a name typed letter by letter can pass through another user's name)
+		/// </summary>
+		public override void SetDataSources()
+		{
+			base.SetDataSources();
+			administratorEdit.DataBindings[0].DataSourceUpdateMode = DataSourceUpdateMode.Never;
+		}
+
 		#region EventHandlers
 
 		/// <summary>
@@ -120,6 +130,13 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 		private void OnChangePasswordHover(object sender, EventArgs e)
 		{
 			helpBrowser1.Topic = "Admin.Password";
+		}
+
+		private void OnAdministratorLeave(object sender, EventArgs e)
+		{
+			// the typed name goes to the row, and the edit the row may be held in ends
+			administratorEdit.DataBindings[0].WriteValue();
+			adminBindingSource.EndEdit();
 		}
 
 		private void OnAdminDetailsChanged(object sender, EventArgs e)
@@ -328,6 +345,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 			this.administratorEdit.Size = new System.Drawing.Size(100, 20);
 			this.administratorEdit.TabIndex = 1;
 			this.administratorEdit.Enter += new System.EventHandler(this.OnAdministratorEnter);
+			this.administratorEdit.Leave += new System.EventHandler(this.OnAdministratorLeave);
 			// 
 			// adminBindingSource
 			// 
