@@ -200,8 +200,19 @@ namespace Tests
     [Fact]
     public void AnEmailAddressTypedOnTheAdminAccessScreenIsTheAdministrators()
     {
+      var admin = manager.OnGui(() => ServerHost.AdminServerLink.GetInstance().GetConfigData().User.Rows.Cast<ConfigDataSet.UserRow>().Single(u => u.UserName == "admin"));
+      Func<string> state = () => manager.OnGui(() => admin.RowState + " " + admin.ModifiedTime.Ticks);
+      string before = state();
       ViewBase view = Open("Admin Access");
-      manager.OnGui(() => Field<DevExpress.XtraEditors.TextEdit>(view, "textEdit3").Text = "admin@example.test");
+      // opening the screen changes nothing; the address counts once its box is left
+      Assert.Equal(before, state());
+      manager.OnGui(() =>
+      {
+        var email = Field<DevExpress.XtraEditors.TextEdit>(view, "textEdit3");
+        email.Focus();
+        email.Text = "admin@example.test";
+        Field<DevExpress.XtraEditors.TextEdit>(view, "textEdit2").Focus();
+      });
       var apply = Field<DevExpress.XtraEditors.SimpleButton>(manager.Main, "saveConfig");
       Until(() => apply.Enabled, "change pending");
       Assert.Equal("admin@example.test", manager.Apply().User.Rows.Cast<ConfigDataSet.UserRow>().Single(u => u.UserName == "admin").Email);

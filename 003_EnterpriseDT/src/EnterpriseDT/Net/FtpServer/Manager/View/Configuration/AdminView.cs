@@ -411,7 +411,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 			this.textEdit2.Name = "textEdit2";
 			this.textEdit2.Size = new System.Drawing.Size(110, 20);
 			this.textEdit2.TabIndex = 4;
-			this.textEdit2.EditValueChanged += new System.EventHandler(this.OnAdminDetailsChanged);
+			this.textEdit2.Leave += new System.EventHandler(this.OnAdminDetailsChanged);
 			// 
 			// labelControl4
 			// 
@@ -428,7 +428,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 			this.textEdit3.Name = "textEdit3";
 			this.textEdit3.Size = new System.Drawing.Size(175, 20);
 			this.textEdit3.TabIndex = 3;
-			this.textEdit3.EditValueChanged += new System.EventHandler(this.OnAdminDetailsChanged);
+			this.textEdit3.Leave += new System.EventHandler(this.OnAdminDetailsChanged);
 			// 
 			// AdminView
 			// 
