@@ -54,7 +54,7 @@ namespace Tests
     }
 
     [Fact]
-    public void AdminFolderListsAndServesTheLogFilesAndExtensions()
+    public void AdminFolderListsAndServesTheLogFilesExtensionsAndUserList()
     {
       using (FtpTestClient ftp = server.Connect())
       {
@@ -73,24 +73,15 @@ namespace Tests
         File.WriteAllText(ArchiveSiteFixture.Extension, "function hello() { return 1; }");
         Assert.Matches(@"(?m)^-\S+ .* a3b2c1d0-0000-4000-8000-000000000901\r?$", Encoding.ASCII.GetString(ftp.Retrieve("LIST /Admin/extensions", out reply)));
         Assert.Equal(226, FtpTestClient.Code(reply));
+        // each user's authentication method by its name
+        string list = Encoding.UTF8.GetString(ftp.Retrieve("RETR /Admin/user/listWithPasswords.xml", out reply));
+        Assert.Equal(226, FtpTestClient.Code(reply));
+        Assert.Matches("<User UserName=\"test\" [^>]*AuthenticationMethod=\"Non-Windows\"", list);
       }
       using (FtpTestClient ftp = server.Connect())
       {
         Assert.Equal(230, ftp.Login());
         Assert.Equal(550, FtpTestClient.Code(ftp.Send("CWD /Admin")));
-      }
-    }
-
-    [Fact]
-    public void AdminUserListNamesEachUsersAuthenticationMethod()
-    {
-      using (FtpTestClient ftp = server.Connect())
-      {
-        Assert.Equal(230, ftp.Login("admin", "admin"));
-        string reply;
-        string list = Encoding.UTF8.GetString(ftp.Retrieve("RETR /Admin/user/listWithPasswords.xml", out reply));
-        Assert.Equal(226, FtpTestClient.Code(reply));
-        Assert.Matches("<User UserName=\"test\" [^>]*AuthenticationMethod=\"Non-Windows\"", list);
       }
     }
   }

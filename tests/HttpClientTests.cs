@@ -48,27 +48,6 @@ namespace Tests
     [Fact]
     public void HttpRequestsAfterUploadsGetTheirAnswers()
     {
-      string local = Path.Combine(server.Dir, "small.txt");
-      File.WriteAllText(local, "text\n");
-      using (SecureFTPConnection c = SshClientTests.Connection(FileTransferProtocol.HTTP, server.Port, "test", "test"))
-      {
-        c.Connect();
-        c.ChangeWorkingDirectory("/Home/test");
-        // two uploads of each type: as many as the connections the client keeps per server
-        foreach (FTPTransferType type in new[] { FTPTransferType.ASCII, FTPTransferType.BINARY })
-        {
-          c.TransferType = type;
-          c.UploadFile(local, "a-" + type);
-          c.UploadFile(local, "b-" + type);
-        }
-        Assert.Contains(c.GetFileInfos(), f => f.Name == "b-BINARY");
-        c.Close();
-      }
-    }
-
-    [Fact]
-    public void HttpUploadReplacesAnExistingFile()
-    {
       string first = Path.Combine(server.Dir, "first.txt"), second = Path.Combine(server.Dir, "second.txt");
       File.WriteAllText(first, "first");
       File.WriteAllText(second, "second");
@@ -76,7 +55,8 @@ namespace Tests
       {
         c.Connect();
         c.ChangeWorkingDirectory("/Home/test");
-        // the server answers 201 for a new file and 200 for one it replaces
+        // two uploads of each type: as many as the connections the client keeps per server; the
+        // second replaces the first, which the server answers with 200 rather than 201
         foreach (FTPTransferType type in new[] { FTPTransferType.ASCII, FTPTransferType.BINARY })
         {
           c.TransferType = type;
@@ -84,6 +64,7 @@ namespace Tests
           c.UploadFile(second, "over-" + type);
           Assert.Equal("second", File.ReadAllText(server.HomeFile("over-" + type)).TrimEnd());
         }
+        Assert.Contains(c.GetFileInfos(), f => f.Name == "over-BINARY");
         c.Close();
       }
     }
