@@ -305,6 +305,79 @@ namespace Tests
       }
     }
 
+    /// <summary>A download's destination that runs an action at its first write.</summary>
+    private sealed class HeldStream : MemoryStream
+    {
+      public Action FirstWrite;
+
+      public override void Write(byte[] buffer, int offset, int count)
+      {
+        Action held = FirstWrite;
+        FirstWrite = null;
+        if (held != null)
+          held();
+        base.Write(buffer, offset, count);
+      }
+    }
+
+    [Fact]
+    public void ADownloadTaskAndTheGuiThreadBothFinishWhenEachWaitsForTheOther()
+    {
+      TestSupport.EnsureDisplay();
+      byte[] content = RandomBytes(20000, 12);
+      server.WriteFile("held.bin", content);
+      var ready = new ManualResetEvent(false);
+      System.Windows.Forms.Control window = null;
+      var gui = new Thread(() =>
+      {
+        window = new System.Windows.Forms.Control();
+        window.CreateControl();
+        ready.Set();
+        System.Windows.Forms.Application.Run();
+      });
+      gui.SetApartmentState(ApartmentState.STA);
+      gui.IsBackground = true;
+      gui.Start();
+      ready.WaitOne();
+      using (SecureFTPConnection c = server.Connection())
+      {
+        c.ParentControl = window;
+        c.Connect();
+        Thread downloadedOn = null;
+        c.Downloaded += (s, e) => downloadedOn = Thread.CurrentThread;
+        var calling = new ManualResetEvent(false);
+        var called = new ManualResetEvent(false);
+        // while the task holds the connection, the GUI thread calls an admin command on it
+        Exception answer = null;
+        var destination = new HeldStream();
+        destination.FirstWrite = () =>
+        {
+          window.BeginInvoke(new Action(() =>
+          {
+            calling.Set();
+            answer = Record.Exception(() => c.InvokeAdminCommand("HELP"));
+            called.Set();
+          }));
+          calling.WaitOne();
+        };
+        IAsyncResult download = c.BeginDownloadStream(destination, "/pub/held.bin", null, null);
+        bool finished = called.WaitOne(30000) && download.AsyncWaitHandle.WaitOne(30000);
+        if (!finished)
+          gui.Interrupt();
+        Assert.True(finished, "the task and the GUI thread wait for each other");
+        c.EndDownloadStream(download);
+        Assert.Equal(content, destination.ToArray());
+        Assert.Same(gui, downloadedOn);
+        // the server's answer to the anonymous user's SITE command
+        Assert.Equal(550, Assert.IsType<FTPException>(answer).ReplyCode);
+        // a task's cancelable event: the handler's answer on the GUI thread reaches the task
+        c.ServerDirectoryChanging += (s, e) => e.Cancel = Thread.CurrentThread == gui;
+        Assert.False(c.EndChangeWorkingDirectory(c.BeginChangeWorkingDirectory("pub", null, null)));
+        Assert.Equal("/", c.ServerDirectory);
+      }
+      window.BeginInvoke(new Action(System.Windows.Forms.Application.ExitThread));
+    }
+
     [Fact]
     public void ConcurrentTransfersRunOnCopiesOfTheConnection()
     {

@@ -5,6 +5,7 @@ using System.IO;
 using System.Net;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using EnterpriseDT.Util;
 using EnterpriseDT.Util.Debug;
@@ -1838,12 +1839,39 @@ namespace EnterpriseDT.Net.Ftp
 		/// Runs an event handler, on the GUI thread if preferred and there is one. Messages,
 		/// progress, listings and errors hand nothing back, so a worker holding the connection
 		/// does not wait for the GUI thread, which may itself be waiting for the connection.
+		/// For other events the worker waits, but lets go of the connection until the handler
+		/// has run (no exchange with the server is under way when they are raised).
 		/// </summary>
 		protected virtual void InvokeEventHandler(bool preferGuiThread, Delegate eventHandler, object sender, EventArgs e)
 		{
 			bool notification = e is FTPMessageEventArgs || e is BytesTransferredEventArgs
 				|| e is FTPDirectoryListEventArgs || e is FTPErrorEventArgs;
-			InvokeEventHandler(preferGuiThread, notification, eventHandler, sender, e);
+			Control gui = preferGuiThread && useGuiThread && !notification && Monitor.IsEntered(clientLock) ? GuiControl(parentControl) : null;
+			if (gui == null || !gui.InvokeRequired)
+			{
+				InvokeEventHandler(preferGuiThread, notification, eventHandler, sender, e);
+				return;
+			}
+			if (e is FTPEventArgs)
+				((FTPEventArgs)e).IsGuiThread = true;
+			bool done = false;
+			gui.BeginInvoke(new MethodInvoker(delegate
+			{
+				try
+				{
+					InvokeEventHandler(preferGuiThread, false, eventHandler, sender, e);
+				}
+				finally
+				{
+					lock (clientLock)
+					{
+						done = true;
+						Monitor.PulseAll(clientLock);
+					}
+				}
+			}));
+			while (!done)
+				Monitor.Wait(clientLock);
 		}
 
 		/// <summary>
