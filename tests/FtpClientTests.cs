@@ -327,13 +327,15 @@ namespace Tests
       byte[] content = RandomBytes(20000, 12);
       server.WriteFile("held.bin", content);
       var ready = new ManualResetEvent(false);
-      System.Windows.Forms.Control window = null;
+      System.Windows.Forms.Form window = null;
+      // a form's own loop, which ends when it closes (Mono's Application.ExitThread ends the
+      // process's first GUI thread, leaving this one reading the display's events)
       var gui = new Thread(() =>
       {
-        window = new System.Windows.Forms.Control();
+        window = new System.Windows.Forms.Form();
         window.CreateControl();
         ready.Set();
-        System.Windows.Forms.Application.Run();
+        System.Windows.Forms.Application.Run(window);
       });
       gui.SetApartmentState(ApartmentState.STA);
       gui.IsBackground = true;
@@ -375,7 +377,8 @@ namespace Tests
         Assert.False(c.EndChangeWorkingDirectory(c.BeginChangeWorkingDirectory("pub", null, null)));
         Assert.Equal("/", c.ServerDirectory);
       }
-      window.BeginInvoke(new Action(System.Windows.Forms.Application.ExitThread));
+      window.BeginInvoke(new Action(window.Close));
+      gui.Join(30000);
     }
 
     [Fact]
