@@ -299,8 +299,10 @@ namespace Tests
         };
         IAsyncResult connect = c.BeginConnect(null, null);
         Assert.True(queuedDone.WaitOne(20000));
+        // Mono delivers the abort when the worker leaves its finally block or later, so the queued
+        // task fails or, if the worker has taken it by then, runs; the completed one never fails
         lock (errors)
-          Assert.Equal(new[] { "GetFileInfos" }, errors);
+          Assert.DoesNotContain("Connect", errors);
         c.EndConnect(connect);
       }
     }
