@@ -77,6 +77,8 @@ namespace PublicKeys
 			Array.Copy(_signature, r.Length, s, 0, s.Length);
 			BigInteger R = new BigInteger(r);
 			BigInteger S = new BigInteger(s);
+			BigInteger Zero = new BigInteger(new byte[1]);
+			if(R <= Zero || R >= SubPrime || S <= Zero || S >= SubPrime) throw new VerifyException("DSA: failed to verify");
 
 			BigInteger W = S.modInverse(SubPrime);
 			BigInteger U1 = new BigInteger(_hash) * W % SubPrime;
