@@ -411,7 +411,7 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
 					// Wildcards are translated after escaping, so the "." and ".*" they produce
 					// are not escaped themselves.
 					pathFilterPattern = pathFilterPattern.Replace(TemplateTokens.MULTIPLE_CHARACTER_WILDCARD, ".*");
-					pathFilterPattern = pathFilterPattern.Replace(TemplateTokens.SINGLE_CHARACTER_WILDCARD, ".");
+					pathFilterPattern = "^" + pathFilterPattern.Replace(TemplateTokens.SINGLE_CHARACTER_WILDCARD, ".") + "$";
 				}
 
 				Regex regex = new Regex(pathFilterPattern, RegexOptions.IgnoreCase | RegexOptions.Compiled);
