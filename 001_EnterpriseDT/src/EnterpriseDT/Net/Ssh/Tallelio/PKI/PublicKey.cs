@@ -50,8 +50,9 @@ namespace EnterpriseDT.Net.Ssh.Tallelio.PKI
 
 			// Get key bytes
 			SshDataWriter keyWriter = new SshDataWriter() ;
-			// Only the key body is hashed, without the algorithm name that
-			// FormatBase64EncodedPublicKeyBody puts in front.
+			// The whole key blob is hashed, starting with the algorithm name as
+			// FormatBase64EncodedPublicKeyBody writes it.
+			keyWriter.WriteString(AlgorithmNames.GetName(Algorithm)) ;
 			WriteKeyBody(keyWriter) ;
 			byte[] bytes = keyWriter.ToByteArray();																	
 
