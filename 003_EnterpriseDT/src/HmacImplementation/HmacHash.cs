@@ -10,7 +10,7 @@ namespace HmacImplementation {
 		bool disposed;
 		int BLOCK_SIZE;
 		// Constructors
-		public HmacHash(SwitchState hash) : this(hash, (byte[])null) {}
+		public HmacHash(SwitchState hash) : this(hash, new byte[0]) {}
 		public HmacHash(SwitchState hash, byte[] rgbKey) {
 			if(rgbKey == null)
 				throw new ArgumentNullException();

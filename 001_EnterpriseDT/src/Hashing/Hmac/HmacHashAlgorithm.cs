@@ -18,7 +18,7 @@ namespace Hashing.Hmac {
 		/// </summary>
 		/// <param name="hash">the hash function to be used
 		/// </param>
-		public HmacHashAlgorithm(yUf5f5qXBch1HBgMWYD.aW9IfaqiDlijZQUo1bM hash) : this(hash, null) {}
+		public HmacHashAlgorithm(yUf5f5qXBch1HBgMWYD.aW9IfaqiDlijZQUo1bM hash) : this(hash, new byte[0]) {}
 
 		/// <summary> Create a new HMAC generator with a given 
 		/// cryptographic hash function and a key.
