@@ -224,7 +224,11 @@ internal class SiteRunner
         {
             foreach (ClientConnection item2 in item)
             {
-                list.Add(item2.Su1eHHdmD());
+                UserSession session = item2.Su1eHHdmD();
+                if (session != null)
+                {
+                    list.Add(session);
+                }
             }
         }
 
