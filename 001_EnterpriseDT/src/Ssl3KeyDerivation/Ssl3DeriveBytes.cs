@@ -145,11 +145,11 @@ namespace Ssl3KeyDerivation
             if (!disposed) {
                 disposed = true;
                 // zeroize secrets here
-                md5.Clear();
-                sha.Clear();
-                Array.Clear(pool, 0, pool.Length);
-                Array.Clear(buf, 0, buf.Length);
-                Array.Clear(seed, 0, seed.Length);
+                if (md5 != null) md5.Clear();
+                if (sha != null) sha.Clear();
+                if (pool != null) Array.Clear(pool, 0, pool.Length);
+                if (buf != null) Array.Clear(buf, 0, buf.Length);
+                if (seed != null) Array.Clear(seed, 0, seed.Length);
             }
         }
 
