@@ -201,8 +201,8 @@ namespace WindowsUsers
 					// The escaped filter is cut to at most 104 characters, after escaping.
 					if (extraFilter.Length > 104)
 						extraFilter = extraFilter.Substring(0, 104);
-					//escape any open parathenesis - make sure it works if it has already been escaped
-					extraFilter = extraFilter.Replace("(", "@((").Replace("(", "@))");
+					//escape any open or close parathenesis - make sure it works if it has already been escaped
+					extraFilter = extraFilter.Replace("(", "@((").Replace(")", "@))");
 					// The value is placed in a sAMAccountName clause, so it narrows the user
 					// filter. A null extraFilter leaves the filter empty and matches every person
 					// user.
