@@ -50,6 +50,7 @@ namespace EnterpriseDT.Net.FtpServer
                 // Gracefully quit on Ctrl+C
                 Console.CancelKeyPress += delegate( object sender , ConsoleCancelEventArgs e) 
                 {
+                    e.Cancel = true;
                     if (server != null) 
                     {
                         server.Stop();

@@ -88,6 +88,7 @@ namespace EnterpriseDT.Net.FtpServer.Console
 				}
 				System.Console.CancelKeyPress += (object sender, ConsoleCancelEventArgs e) =>
 				{
+					e.Cancel = true;
 					foreach (var server in servers)
 					{
 						server.Stop();
