@@ -545,7 +545,9 @@ namespace EnterpriseDT.Net.Ftp.Forms
 					else {
 						// A path that is not rooted or does not exist turns the box red instead of
 						// changing directory.
-						textBoxBackColor = directoryTextBox.BackColor;
+						if (directoryTextBox.BackColor != ERROR_COLOR) {
+							textBoxBackColor = directoryTextBox.BackColor;
+						}
 						directoryTextBox.BackColor = ERROR_COLOR;
 					}
 				}
@@ -617,9 +619,11 @@ namespace EnterpriseDT.Net.Ftp.Forms
 			try {
 				if (File.Exists(e.FullPath)) {
 					FileInfo fi = new FileInfo(e.FullPath);
-					fileListView.Items.Add( CreateListViewItem(fi.Name, false, fi.Length, fi.LastWriteTime) );
+					if (this.ShowFile(fi.Name, fi.Length, fi.LastWriteTime)) {
+						fileListView.Items.Add( CreateListViewItem(fi.Name, false, fi.Length, fi.LastWriteTime) );
+					}
 				}
-				else if (Directory.Exists(e.FullPath)) {
+				else if (Directory.Exists(e.FullPath) && ShowDirectories) {
 					DirectoryInfo di = new DirectoryInfo(e.FullPath);
 					ListViewItem lvi = fileListView.Items.Add( CreateListViewItem(di.Name, true, 0, di.LastWriteTime) );
 					// A folder made through OnCreateDirectory is selected and opened for editing
