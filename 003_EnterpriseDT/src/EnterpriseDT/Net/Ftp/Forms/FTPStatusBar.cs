@@ -1244,7 +1244,10 @@ namespace EnterpriseDT.Net.Ftp.Forms
 									// arithmetic. For example, 250,000 of 1,000,000 bytes gives
 									// 25000000 / 1000000 = 25. The earlier check means
 									// totalFileSize is at least zero here but may be exactly zero.
-									percentageLabel.Text = ((int) (numBytes * 100 / totalFileSize)) + "%";
+									if (totalFileSize > 0)
+									{
+										percentageLabel.Text = ((int) (numBytes * 100 / totalFileSize)) + "%";
+									}
 								
 									// The old estimate is left in place when the remaining time
 									// rounds down to zero or below, for example when a resume
