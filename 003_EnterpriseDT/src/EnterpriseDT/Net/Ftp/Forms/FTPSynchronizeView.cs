@@ -1587,7 +1587,7 @@ namespace EnterpriseDT.Net.Ftp.Forms
 				if (serverDir == transferDir)
 				{
 					Connection.BeginGetLastWriteTime(
-						e.RemotePath, new AsyncCallback(OnLastWriteTime), e.RemotePath);
+						e.RemotePath, new AsyncCallback(OnLastWriteTime), e.RemoteFileName);
 				}
 			}
 		}
@@ -2226,13 +2226,13 @@ namespace EnterpriseDT.Net.Ftp.Forms
 			foreach (Regex filterReg in this.fileNameRegExps)
 			{
 				// As an inclusion filter a name passes when any pattern matches; when excluding,
-				// it passes as soon as any pattern does not match it.
-				if (excludeFilesInFilter != filterReg.IsMatch (text))
+				// it fails as soon as any pattern matches it.
+				if (filterReg.IsMatch (text))
 				{
-					return true;
+					return !excludeFilesInFilter;
 				}
 			}
-			return false;
+			return excludeFilesInFilter;
 		}
 		/// <summary>
 		/// Compare the dates, taking into consideration whether seconds are shown in some file-listings.
