@@ -994,7 +994,7 @@ namespace EnterpriseDT.Net.Ftp.Ssh {
         GetFileAttrs(remotePath);
                 
         istream = new ReadStream(sessionChannelInfo.OpenFile(remotePath, FXF_READ, null));                                     
-        if (resumePoint > 0) {
+        if (localPath != null && resumePoint > 0) {
           LOG.Debug("Resuming get transfer => skipping " + resumePoint + " bytes");
           istream.Seek(resumePoint, SeekOrigin.Begin);
         }//fi
