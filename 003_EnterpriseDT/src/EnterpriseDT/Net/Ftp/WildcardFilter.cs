@@ -148,7 +148,11 @@ namespace EnterpriseDT.Net.Ftp
           if (!star) 
           { if (!name.Substring(j).StartsWith(tokens[i])) return false; }
           else 
-          { if ((j = name.IndexOf(tokens[i], j)) < 0) return false; }
+          {
+            int k = (i == tokens.Length - 1) ? name.LastIndexOf(tokens[i]) : name.IndexOf(tokens[i], j);
+            if (k < j) return false;
+            j = k;
+          }
           j    += tokens[i].Length;
           star  = false;
         }
