@@ -140,7 +140,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
         /// method fail for that column.
         /// </summary>
         private static string GetDefaultValue(DataColumn c) {
-			if (c.DefaultValue == null) {
+			if (c.DefaultValue == null || c.DefaultValue == DBNull.Value) {
 				return null;
 			}
 			
