@@ -606,7 +606,7 @@ namespace EnterpriseDT.Net.FtpServer.Config {
 
 		private string[] SplitInterfaces(string addressesList) {
 			addressesList = addressesList.Replace("\r", "");
-			return addressesList.Split(new char[] {',', ' ', ';', '\t', '\n'});
+			return addressesList.Split(new char[] {',', ' ', ';', '\t', '\n'}, StringSplitOptions.RemoveEmptyEntries);
 		}
 
 		private string JoinInterfaces(string[] values) {
