@@ -50,7 +50,11 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem.Windows
 
 		public bool IsUserDependent(FileSystemNode node)
 		{
-			return false;
+			// A path that holds the user-name or domain macro resolves to a different folder
+			// for each user.
+			return node.Configuration != null
+				&& (node.Configuration.Contains(MacroConstants.MacroNames.UserNameToken)
+					|| node.Configuration.Contains(MacroConstants.MacroNames.DomainNameToken));
 		}
 
 		public override bool ShowConfigDialog(IWin32Window parent, IFileSystemNode node)

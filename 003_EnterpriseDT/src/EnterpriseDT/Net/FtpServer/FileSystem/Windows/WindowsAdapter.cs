@@ -80,7 +80,11 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem.Windows
 
 		public bool IsUserDependent(FileSystemNode node)
 		{
-			return false;
+			// A path that holds the user-name or domain macro resolves to a different folder
+			// for each user.
+			return node.Configuration != null
+				&& (node.Configuration.Contains(MacroConstants.MacroNames.USERNAME)
+					|| node.Configuration.Contains(MacroConstants.MacroNames.DOMAIN));
 		}
 
 		public bool ShowConfigDialog(IWin32Window parent, FileSystemNode node)
