@@ -499,7 +499,10 @@ namespace EnterpriseDT.Net.FtpServer.Manager {
 		/// <param name="siteID"></param>
 		public void ShowSiteConfig(Guid siteID) {
 			ShowSiteView();
-			((SiteManView)ActiveView).SelectSite(siteID);
+			SiteManView siteView = ActiveView as SiteManView;
+			if (siteView != null) {
+				siteView.SelectSite(siteID);
+			}
 		}
 		/// <summary>
 		/// Shows the site configuration view
@@ -514,7 +517,10 @@ namespace EnterpriseDT.Net.FtpServer.Manager {
 		/// <param name="serverID">The server to which the new site should be added</param>
 		public void AddSite(Guid serverID) {
 			SetView(typeof(SiteManView));
-			((SiteManView)ActiveView).AddSite(serverID);
+			SiteManView siteView = ActiveView as SiteManView;
+			if (siteView != null) {
+				siteView.AddSite(serverID);
+			}
 		}
 
 		/// <summary>
@@ -524,7 +530,10 @@ namespace EnterpriseDT.Net.FtpServer.Manager {
 		/// <param name="userID"></param>
 		public void ShowUserConfig(Guid userID) {
 			SetView(typeof(UserManView));
-			((UserManView)ActiveView).SelectUser(userID);
+			UserManView userView = ActiveView as UserManView;
+			if (userView != null) {
+				userView.SelectUser(userID);
+			}
 		}
 
 		/// <summary>
@@ -534,7 +543,10 @@ namespace EnterpriseDT.Net.FtpServer.Manager {
 		/// <param name="siteID"></param>
 		public void AddUser(Guid siteID) {
 			SetView(typeof(UserManView));
-			((UserManView)ActiveView).AddUser(siteID);
+			UserManView userView = ActiveView as UserManView;
+			if (userView != null) {
+				userView.AddUser(siteID);
+			}
 		}
 
 		private void MainForm_SizeChanged(object sender, System.EventArgs e) {
@@ -767,7 +779,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager {
 				}
 
 				string versionString = (string)e.Result;
-				Regex regex = new Regex(@"^.*(?<major>\d)\.(?<middle>\d)\.(?<minor>\d).*$");
+				Regex regex = new Regex(@"(?<major>\d+)\.(?<middle>\d+)\.(?<minor>\d+)");
 				Match match = regex.Match(versionString);
 
 				if (match.Success) {
