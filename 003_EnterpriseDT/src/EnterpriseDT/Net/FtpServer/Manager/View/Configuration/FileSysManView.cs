@@ -90,7 +90,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 			if (node == null)
 				return null;
 			if (node.Tag == null)
-				node.Tag = global::ServerHost.AdminServerLink.GetInstance().GetFileSystem().GetNode(global::ServerHost.AdminServerLink.GetInstance().GetSession(), FocusedNodeRow.NodeID);
+				node.Tag = global::ServerHost.AdminServerLink.GetInstance().GetFileSystem().GetNode(global::ServerHost.AdminServerLink.GetInstance().GetSession(), ((ConfigDataSet.NodeRow)((DataRowView)fileTree.GetDataRecordByNode(node)).Row).NodeID);
 			return (FileSystemNode)node.Tag;
 		}
 
@@ -294,7 +294,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Configuration
 				// The Windows-permissions category is shown only when the plug-in type's namespace
 				// is the Windows file-system namespace. For every other storage type the first
 				// category is relabelled as covering all users.
-				if (plugIn.GetType().Namespace == "EnterpriseDT.Net.FtpServer.FileSystem.Windows")
+				if (plugIn != null && plugIn.GetType().Namespace == "EnterpriseDT.Net.FtpServer.FileSystem.Windows")
 				{
 					catAccessNonWin.Properties.Caption = "Access (non-Windows users)";
 					catAccessWin.Properties.Caption = "Access (Windows users)";
