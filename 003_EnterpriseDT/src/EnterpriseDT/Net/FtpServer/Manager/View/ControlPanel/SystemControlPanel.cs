@@ -82,7 +82,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.ControlPanel
             // Surplus tiles are dropped from the end. RemoveAt always uses the row count, because
             // each removal shrinks Controls; e.g. with 2 rows and 4 tiles, index 2 is removed
             // twice.
-            for (int i = this.serverBindingSource.Count; i < this.serverPanel.Controls.Count; i++)
+            while (this.serverPanel.Controls.Count > this.serverBindingSource.Count)
             {
                 this.serverPanel.Controls.RemoveAt(this.serverBindingSource.Count);
             }
@@ -109,7 +109,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.ControlPanel
                 ctrl.SetPosition(i);
             }
 
-            for (int i = this.siteBindingSource.Count; i < this.sitePanel.Controls.Count; i++)
+            while (this.sitePanel.Controls.Count > this.siteBindingSource.Count)
             {
                 this.sitePanel.Controls.RemoveAt(this.siteBindingSource.Count);
             }
@@ -136,7 +136,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.ControlPanel
                 ctrl.SetPosition(i);
             }
 
-            for (int i = this.userBindingSource.Count; i < this.userPanel.Controls.Count; i++)
+            while (this.userPanel.Controls.Count > this.userBindingSource.Count)
             {
                 this.userPanel.Controls.RemoveAt(this.userBindingSource.Count);
             }
