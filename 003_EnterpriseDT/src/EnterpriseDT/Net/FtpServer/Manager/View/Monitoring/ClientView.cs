@@ -125,10 +125,14 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Monitoring
                     "Closing", MessageBoxButtons.YesNoCancel, 
                     MessageBoxIcon.Question );
 
-                // The save goes straight to the remembered path without showing a dialog.
+                // The save goes straight to the remembered path without showing a dialog, or
+                // through the Save dialog when no path is remembered.
                 if ( dr == DialogResult.Yes )
                 {
-                    this.ftpConnection1.Save(TestClientSettingsFile);
+                    if (TestClientSettingsFile != null)
+                        this.ftpConnection1.Save(TestClientSettingsFile);
+                    else
+                        this.ftpConnectionController1.Save();
                 }
                 else if ( dr == DialogResult.Cancel )
                 {
@@ -514,6 +518,9 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Monitoring
             this.ftpConnection1.ParentControl = this.ftpRemoteFileList2;
             this.ftpConnection1.ServerCommonName = "localhost";
             this.ftpConnection1.UseGuiThreadIfAvailable = true;
+            this.ftpConnection1.Connected += this.ftpConnection1_Connected;
+            this.ftpConnection1.Closed += this.ftpConnection1_Disconnected;
+            this.ftpConnection1.PropertyChanged += this.ftpConnection1_PropertyChanged;
             // 
             // ftpLocalFileList2
             // 
@@ -1160,6 +1167,8 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Monitoring
             this.ftpConnectionController1.SaveDialog.DefaultExt = "ftp";
             this.ftpConnectionController1.SaveDialog.Filter = "FTP Files (*.ftp)|*.ftp|All Files (*.*)|*.*";
             this.ftpConnectionController1.SaveDialog.Title = "Save FTP Server Details";
+            this.ftpConnectionController1.Loaded += this.ftpConnectionController1_Loaded;
+            this.ftpConnectionController1.Saved += this.ftpConnectorController1_Saved;
             // 
             // simpleButton1
             // 
