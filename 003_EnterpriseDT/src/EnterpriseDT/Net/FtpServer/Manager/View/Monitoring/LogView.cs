@@ -402,6 +402,8 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Monitoring
         {
             try
             {
+                ServerHost.AdminServerLink.GetInstance().GetConnection().EndDownloadFile(ar);
+
                 MessageBoxes.MessageDialog.Show(this,
                     "Log file has been saved to " + ar.AsyncState,
                     "Log File Saved", MessageBoxIcon.Asterisk, "logFileSaved");
