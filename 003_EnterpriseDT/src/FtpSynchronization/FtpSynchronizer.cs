@@ -185,7 +185,18 @@ namespace FtpSynchronization
 		private void OnServerDirList(IAsyncResult ar)
 		{
 			SyncTask task = (SyncTask) ar.AsyncState;
-            FTPFile[] serverFiles = task.Connection.EndGetFileInfos(ar);
+            FTPFile[] serverFiles;
+            try
+            {
+                serverFiles = task.Connection.EndGetFileInfos(ar);
+            }
+            catch (Exception e)
+            {
+                Cancel();
+                task.Connection.TaskProcessor.FailTask(task, e);
+                task.Connection.TaskProcessor.CompleteTask(task, task.Connection);
+                return;
+            }
             OnServerDirList(task, serverFiles);
         }
 
@@ -331,10 +342,10 @@ namespace FtpSynchronization
             {
                 foreach (FTPFile file in files)
                 {
-                    // Relative keys come from removing the prefix wherever it occurs and turning
+                    // Relative keys come from removing the prefix from the start of the path and turning
                     // backslashes into slashes, e.g. prefix "/site/" and path "/site/img/a.gif"
                     // give "img/a.gif", so local and server entries pair on the same key.
-                    string relativePath = file.Path.Replace(prefix, "").Replace("\\", "/");
+                    string relativePath = (file.Path.StartsWith(prefix) ? file.Path.Substring(prefix.Length) : file.Path).Replace("\\", "/");
                     filesMap[relativePath] = file;
                     if (file.Dir)
                     {
@@ -475,6 +486,9 @@ namespace FtpSynchronization
 
         private void Synchronize(SyncTask task, ArrayList updates, Hashtable actions, Hashtable parentDirCreationStatus)
         {
+            // An extra count is held while the loop starts transfers, so the counter can't reach
+            // zero before every transfer has been started.
+            task.counter.Increment();
             foreach (FTPFileSyncPair pair in updates)
             {
                 FTPSyncFileAction syncAction = (FTPSyncFileAction) actions[pair];
@@ -538,12 +552,9 @@ namespace FtpSynchronization
                         throw;
                 }
             }
-            // When every action was skipped, done in place or failed before starting, the counter
-            // never goes back to zero, so completion has to be raised here directly.
-            if (task.counter.TotalCount == 0)
-            {	// no transfers were initiated
-                OnSynchronized(task);
-            }
+            // The extra count is released here, so completion is raised once, either now when no
+            // transfers are still running or when the last one ends.
+            task.counter.Decrement();
         }
 
 		#region Transfer methods
@@ -849,15 +860,21 @@ namespace FtpSynchronization
             else
             {
                 match = false;
+                bool excluded = false;
                 foreach (Regex regex in rules.GetCompiledFilters())
                 {
                     // A file matches when any pattern's result equals IncludeFilesInFilter; with
-                    // exclusion (false), a file is kept if even one pattern fails to match it.
+                    // exclusion (false), a file matched by any pattern is left out.
                     if (rules.IncludeFilesInFilter == regex.IsMatch(file.Name)) 
                     {	
                         match = true;	
                     }
+                    else if (!rules.IncludeFilesInFilter)
+                    {
+                        excluded = true;
+                    }
                 }
+                if (excluded) match = false;
             }
 			return match;
 		}
