@@ -141,12 +141,15 @@ namespace FtpTaskProcessing
 			}
 			//else we need to check if its using the pool.
 			FTPTask pooledTask = pool.DeEnqueueTask(taskID);
-			// A task taken back from the pool only raises the cancelled event here. No exception
-			// is set and CompleteTask is not called.
+			// A task taken back from the pool raises the cancelled event here, then gets the
+			// cancellation exception and is completed.
 			if (pooledTask != null)
 			{
 				//since we're not using the queue... we have to do some finishing of tasks here
 				client.OnTaskCancelled(new FTPTaskEventArgs(pooledTask));
+				pooledTask.SetException(
+					new FTPTaskCancelledException("Task cancelled."));
+				CompleteTask(pooledTask, client);
 				return true;
 			}
 			return false;
@@ -276,6 +279,7 @@ namespace FtpTaskProcessing
 							if(locker != null) 
 							{
 								locker.Release(client);
+								locker = null;
 							}
 							Monitor.Exit(client);
 						}
@@ -317,6 +321,7 @@ namespace FtpTaskProcessing
 				{
 					//otherwise decide what to do with the task.
 					FailTask(task, e);
+					CompleteTask(task, conn);
 				}
 
 				//if here, then the thread failed
