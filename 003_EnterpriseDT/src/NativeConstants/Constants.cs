@@ -282,7 +282,7 @@ namespace NativeConstants
 		/// text must not gain spaces or leading zeros.
 		/// </summary>
 		public const string OidCommonName = "2.5.4.3";
-		public const string OidEmailAddress = "1.2.840.113549.1.9.2";
+		public const string OidEmailAddress = "1.2.840.113549.1.9.1";
 		public const string OidOrganization = "2.5.4.10";
 		public const string GuidInterface = "{48959A69-B181-4cdd-B135-7565701307C5}";
 
