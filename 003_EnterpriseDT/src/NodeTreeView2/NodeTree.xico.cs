@@ -99,7 +99,8 @@ namespace NodeTreeView2 {
         private string GetOwnerName(Guid ownerID) {
             // Reads the current config data on each call, so a user's name change shows the next
             // time the cell is drawn.
-            return ServerHost.AdminServerLink.GetInstance().GetConfigData().User.FindByUserID(ownerID).UserName;
+            ConfigDataSet.UserRow user = ServerHost.AdminServerLink.GetInstance().GetConfigData().User.FindByUserID(ownerID);
+            return (user != null) ? user.UserName : "(none)";
         }
 
         /// <summary>
