@@ -213,7 +213,7 @@ namespace ServerStatus
 					// cannot change while the worker is querying that machine.
 					machineNameEdit.Enabled = false;
 					status.Text = "Checking...";
-					bwInstalled.RunWorkerAsync();
+					bwInstalled.RunWorkerAsync(machineName);
 				}
 			}
 		}
@@ -272,7 +272,10 @@ namespace ServerStatus
 
 		private void dataSetBindingSource_CurrentChanged(object sender, System.EventArgs e)
 		{
-			RefreshServiceStatus();
+			if (GetCurrentPosition() >= 0)
+			{
+				RefreshServiceStatus();
+			}
 		}
 
 		/// <summary>
@@ -284,7 +287,7 @@ namespace ServerStatus
 			// progress.
 			if (Visible && !Singletons.InstanceHolder.GetInstance().IsEmbedded() && !bwInstalled.IsBusy)
 			{
-				bwInstalled.RunWorkerAsync();
+				bwInstalled.RunWorkerAsync(serviceController.MachineName);
 			}
 		}
 		
@@ -295,12 +298,16 @@ namespace ServerStatus
 		{
 			// Any failure to query the service, such as it not existing on that machine or the
 			// machine being unreachable, is treated as not installed.
+			e.Result = e.Argument;
 			try
 			{
-				// Refresh is needed because ServiceController caches Status; without it the same
-				// state would be reported on every tick.
-				serviceController.Refresh();
-				serviceStatus = serviceController.Status;
+				using (ServiceController controller = new ServiceController(serviceController.ServiceName, (string) e.Argument))
+				{
+					// Refresh is needed because ServiceController caches Status; without it the same
+					// state would be reported on every tick.
+					controller.Refresh();
+					serviceStatus = controller.Status;
+				}
 				bIsInstalled = true;
 			}
 			catch
@@ -315,6 +322,12 @@ namespace ServerStatus
 		/// </summary>
 		private void bwInstalled_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
 		{
+			if ((string) e.Result != serviceController.MachineName)
+			{
+				bwInstalled.RunWorkerAsync(serviceController.MachineName);
+				return;
+			}
+
 			machineNameEdit.Enabled = true;
 
 			if (bIsInstalled)
