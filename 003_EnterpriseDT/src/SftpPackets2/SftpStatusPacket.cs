@@ -169,7 +169,7 @@ namespace SftpPackets2
                 // The length counts the type byte, request id and error code, plus a 4-byte prefix
                 // and the bytes of each string. For example, message "No such file" (12 bytes)
                 // with an empty language gives 1+4+4+4+12+4+0 = 29.
-                writer.BQ3D8HIrQ(1 + 4 + 4 + byteMsg.Length + 4 + byteLang.Length);
+                writer.BQ3D8HIrQ(1 + 4 + 4 + 4 + byteMsg.Length + 4 + byteLang.Length);
             }
             else
             {
