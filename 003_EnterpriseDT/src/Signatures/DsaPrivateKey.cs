@@ -74,8 +74,7 @@ namespace Signatures {
             EnterpriseDT.Util.BigInteger x;
             // x is redrawn until it lies between 1 and q.
             do {
-                x = new EnterpriseDT.Util.BigInteger();
-                x.genRandomBits(q.bitCount(), random);
+                x = CreateNonce(q);
             } while (x < one || x > q);
             EnterpriseDT.Util.BigInteger y = g.modPow(x, p);
             return new DsaPrivateKey(p, g, q, y, x);
