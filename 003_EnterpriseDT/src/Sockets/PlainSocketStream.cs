@@ -39,7 +39,7 @@ internal PlainSocketStream(Socket s,Mtx0Z1N6qK9fHKMUMg4.StreamContext h):base(h)
 /// <summary>
     /// Closes the current stream and frees all resources associated with the current stream.
     /// </summary>
-    internal override void Close(){socket.Close();closed=true;}
+    internal override void Close(){closed=true;socket.Close();}
 /// <summary>
 /// Begins the asynchronous read callback-chain.
 /// </summary>
@@ -51,11 +51,11 @@ internal void BeginReceiving(){socket.BeginReceive(receiveBuffer,0,receiveBuffer
 /// <summary>
     /// The callback that is invoked when the asynchronous read operation completes.
     /// </summary>
-    private void OnReceive(IAsyncResult result){try{int received=socket.EndReceive(result);log.Debug("RepeatCallback received "+received+" bytes");if(received>0){jf.WN5oCyEsMi(receiveBuffer,0,received);socket.BeginReceive(receiveBuffer,0,receiveBuffer.Length,SocketFlags.None,new AsyncCallback(OnReceive),null);}else if(received<0){socket.BeginReceive(receiveBuffer,0,receiveBuffer.Length,SocketFlags.None,new AsyncCallback(OnReceive),null);}else{jf.OnClosed();}}catch(Exception e){if(e is SocketException&&((SocketException)e).ErrorCode==995){socket.BeginReceive(receiveBuffer,0,receiveBuffer.Length,SocketFlags.None,new AsyncCallback(OnReceive),null);}else if(!closed){jf.OnError(e,e.Message);}else{jf.OnClosed();}}}
+    private void OnReceive(IAsyncResult result){try{int received=socket.EndReceive(result);log.Debug("RepeatCallback received "+received+" bytes");if(received>0){jf.WN5oCyEsMi(receiveBuffer,0,received);socket.BeginReceive(receiveBuffer,0,receiveBuffer.Length,SocketFlags.None,new AsyncCallback(OnReceive),null);}else if(received<0){socket.BeginReceive(receiveBuffer,0,receiveBuffer.Length,SocketFlags.None,new AsyncCallback(OnReceive),null);}else{jf.OnClosed();}}catch(Exception e){if(!closed&&e is SocketException&&((SocketException)e).ErrorCode==995){socket.BeginReceive(receiveBuffer,0,receiveBuffer.Length,SocketFlags.None,new AsyncCallback(OnReceive),null);}else if(!closed){jf.OnError(e,e.Message);}else{jf.OnClosed();}}}
 /// <summary>
 /// One logger is shared by every instance. It is set before any instance is created, so OnReceive
 /// can always log. Each completed receive starts the next one. A zero-byte receive reports the
-/// socket as closed. Error code 995 (an aborted operation) starts another receive instead of
-/// reporting an error.
+/// socket as closed. Error code 995 (an aborted operation) starts another receive while the
+/// stream is open instead of reporting an error; after Close it reports the socket as closed.
 /// </summary>
 static PlainSocketStream(){log=Logger.GetLogger("PlainSocket");}}}
