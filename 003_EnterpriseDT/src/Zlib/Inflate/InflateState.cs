@@ -188,7 +188,7 @@ namespace Zlib.Inflate {
 						stream.total_in++;
 						// Four bytes form a big-endian 32-bit value, one per state, so input may
 						// end between any of them.
-						stream.K9LOIyPMu.Checksum = ((stream.next_in[stream.next_in_index++]) & 0xff) << 24 & unchecked((int) 0xff000000);
+						stream.K9LOIyPMu.Checksum = ((long) ((stream.next_in[stream.next_in_index++]) & 0xff) << 24) & 0xff000000L;
 						stream.K9LOIyPMu.Mode = StateDict3;
 						
 						goto case StateDict3;
