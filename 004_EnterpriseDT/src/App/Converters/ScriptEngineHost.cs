@@ -187,7 +187,7 @@ namespace App.Converters {
         public JsInstance ConvertToJsInstance(object value) {
             if (value is IDictionary)
                 return ConvertDictionary((IDictionary)value);
-            if (value is IList)
+            if (value is IList && !(value is byte[]))
                 return ConvertList((IList)value);
             return this.ToJsValue(value);
         }
@@ -201,7 +201,7 @@ namespace App.Converters {
                 obj = dictionary[key];
                 if (obj is IDictionary)
                     (result)[key] = ConvertDictionary((IDictionary)obj);
-                else if (obj is IList)
+                else if (obj is IList && !(obj is byte[]))
                     (result)[key] = ConvertList((IList)obj);
                 else
                     (result)[key] = this.ToJsValue(obj);
@@ -215,7 +215,7 @@ namespace App.Converters {
                 object value = list[i];
                 if (value is IDictionary)
                     result.put(i, ConvertDictionary((IDictionary)value));
-                else if (value is IList)
+                else if (value is IList && !(value is byte[]))
                     result.put(i, ConvertList((IList)value));
                 else
                     result.put(i, this.ToJsValue(value));
