@@ -80,6 +80,7 @@ namespace App.Scripting
 						a.Add(ConvertJsValue(value, dictionary));
 					}
 				}
+				dictionary.Remove(jsObject);
 				return a;
 			}
 			else 
@@ -104,6 +105,7 @@ namespace App.Scripting
 						o[key] = ConvertJsValue(value, dictionary);
 					}
 				}
+				dictionary.Remove(jsObject);
 				return o;
 			}
 		}
@@ -191,7 +193,7 @@ namespace App.Scripting
 						if (!(val is JsLiteral))
 							throw new JsException (engine.ToJsValue ("Values of http config.params must be an object"));
 						p += p.Contains ("?") ? "&" : "?";
-						p += key + "=" + val;
+						p += HttpUtility.UrlEncode (key) + "=" + HttpUtility.UrlEncode (val.ToString ());
 					}
 				}
 
@@ -453,9 +455,12 @@ namespace App.Scripting
 				using (Stream stream = Path.GetReadStream(us)) {
 					// Read the whole file contents in one hit.
 					byte[] buffer = new byte[size];
-					// A single Read may return fewer bytes than requested; only the count actually
-					// read is encoded.
-					var count = stream.Read (buffer, 0, buffer.Length);
+					// Reads repeat until the buffer is full or the stream ends; only the count
+					// actually read is encoded.
+					var count = 0;
+					int read;
+					while (count < buffer.Length && (read = stream.Read (buffer, count, buffer.Length - count)) > 0)
+						count += read;
 					var text = Convert.ToBase64String (buffer, 0, count);
 					return text;
 				}
