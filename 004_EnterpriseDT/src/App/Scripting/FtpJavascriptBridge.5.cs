@@ -94,7 +94,8 @@ namespace App.Scripting
 
 						smtpClient.EnableSsl = enableSsl;
 
-						MailMessage msg = new MailMessage ();
+						using (MailMessage msg = new MailMessage ())
+						{
 
 						msg.From = new MailAddress (from);
 						msg.To.Add (to);
@@ -205,6 +206,7 @@ namespace App.Scripting
 						smtpClient.Send (msg);
 						log.Debug("Sent mail from {0} to {1} using SMTP server {2}:{3} - {4}", 
 							from, to, smtpHost, smtpPort, subject);
+						}
 					}
 				}
 				catch (Exception e)
