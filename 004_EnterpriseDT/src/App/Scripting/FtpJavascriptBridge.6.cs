@@ -46,7 +46,7 @@ internal partial class FtpJavascriptBridge {
    Jint.Native.JsArray children = engine.CreateJsArray();
    // The row filter is built from a Guid's text, which contains no quotes, so no escaping is
    // needed here.
-   foreach (EnterpriseDT.Net.FtpServer.Config.ConfigDataSet.NodeRow child in config.Node.Select("ParentNodeID='" + nodeRow.ParentNodeID + "'")) {
+   foreach (EnterpriseDT.Net.FtpServer.Config.ConfigDataSet.NodeRow child in config.Node.Select("ParentNodeID='" + nodeRow.NodeID + "'")) {
     children.put(children.Length, CreateNodeObject(engine, child, config));
    }
    return children;
