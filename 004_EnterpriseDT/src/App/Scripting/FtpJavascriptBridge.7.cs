@@ -89,6 +89,8 @@ namespace App.Scripting
                 // enum type before assignment.
                 if (property.PropertyType.IsEnum && value is string)
                     value = Enum.Parse(property.PropertyType, (string)value);
+                else if (value is double && property.PropertyType.IsPrimitive)
+                    value = Convert.ChangeType(value, property.PropertyType);
 
                 property.SetValue(ftp, value, new object[] { });
             }
