@@ -344,9 +344,9 @@ namespace App.Web.FileHandling
                         // below turns that into InternalServerException.
                         DateTime ifMS = DateTime.Parse(request.GetHeaders()["if-Modified-Since"]);
 
-                        // A 304 status here skips sending the body below, although the stream has
-                        // already been opened.
-                        if (ifMS.CompareTo(lastModified) <= 0)
+                        // A 304 status here skips sending the body below; the stream already
+                        // opened is closed there instead.
+                        if (ifMS.CompareTo(lastModified) >= 0)
                             response.SetStatusCode(HttpStatusCode.NotModified);
                     }
 
@@ -410,6 +410,19 @@ namespace App.Web.FileHandling
                         // Log the transfer once the file has been sent
                         if (request.GetMethod() != "HEAD")
                             context.UserSession.Site.GetMonitor().Increment(MonitorCounter.FilesDownloaded, MonitorProtocol.HTTP);
+                    }
+                    else if (fileStr != null)
+                    {
+                        try
+                        {
+                            fileStr.Close();
+                            if (bi != null)
+                                bi(context.UserSession, fileStr, null);
+                        }
+                        catch (Exception e3)
+                        {
+                            log.Warn("failed to close stream: " + e3.Message);
+                        }
                     }
 
                     return true;
@@ -629,7 +642,7 @@ namespace App.Web.FileHandling
 
                 // bytesTransferred counts only bytes already written, so these checks apply before
                 // this callback's data is added.
-                if (bytesTransferred > responseLength)
+                if (responseLength >= 0 && bytesTransferred > responseLength)
                 {
                     log.Error("Bytes transferred > responseLength");
 
@@ -655,7 +668,7 @@ namespace App.Web.FileHandling
                     // The next read is sized to what remains after this chunk. Example: length
                     // 200000, 131072 already sent, 65536 just read gives min(3392, 65536) = 3392;
                     // 0 or less means no further read.
-                    int readlen = (int) Math.Min(responseLength - bytesTransferred - numRead, SendBufferSize);
+                    int readlen = responseLength < 0 ? SendBufferSize : (int) Math.Min(responseLength - bytesTransferred - numRead, SendBufferSize);
 
                     if (readlen > 0)
                     {
