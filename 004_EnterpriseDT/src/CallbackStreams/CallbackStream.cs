@@ -473,11 +473,12 @@ namespace CallbackStreams
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Close()
 		{
-			// Close only invokes the callback. Any cleanup is up to the caller's handler.
+			// Close invokes the callback, then the base Close, which runs Dispose(true).
 			if (onClose != null)
 			{
 				onClose();
 			}
+			base.Close();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
