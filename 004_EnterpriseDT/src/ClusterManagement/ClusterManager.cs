@@ -267,8 +267,8 @@ namespace ClusterManagement
                         try
                         {
                             Logger.SetTag(logTag);
-                            // Only a successful WaitForSync increments the count and sets the
-                            // signal. A node whose wait throws is logged and never counted.
+                            // A successful WaitForSync increments the count and sets the
+                            // signal. A node whose wait throws is logged and counted as well.
                             node.WaitForSync();
                             lock (joinLock)
                             {
@@ -282,6 +282,11 @@ namespace ClusterManagement
                         catch (Exception ex)
                         {
                             log.Error(ex);
+                            lock (joinLock)
+                            {
+                                haveJoinedCount++;
+                            }
+                            signal.Set();
                         }
                         finally
                         {
