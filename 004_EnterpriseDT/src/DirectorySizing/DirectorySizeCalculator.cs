@@ -86,7 +86,10 @@ namespace DirectorySizing
             }
             catch (Exception error)
             {
-                state.callback(directoryPath, totalSize, error);
+                if (state.callback != null)
+                {
+                    state.callback(directoryPath, totalSize, error);
+                }
             }
             finally
             {
@@ -107,6 +110,11 @@ namespace DirectorySizing
             try
             {
                 findHandle = FindFirstFile(searchPath, ref findData);
+                if (findHandle == new System.IntPtr(-1))
+                {
+                    findHandle = System.IntPtr.Zero;
+                    throw new IOException("Unable to read directory " + directory);
+                }
                 do
                 {
                     if ((findData.Attributes & 16) != 0)
