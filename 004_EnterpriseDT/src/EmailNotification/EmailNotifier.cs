@@ -101,6 +101,7 @@ namespace EmailNotification {
                     EmailNotifier.log.Warn("Message queue full ({0} messages): discarding oldest message ('{1}'). Check SMTP settings and SMTP server.", (Exception) null, new object[] { 1000, oldest.Subject });
                 }
                 this.messageQueue.Enqueue(message);
+                this.queueEmpty.Reset();
                 this.messageAvailable.Set();
                 // The worker thread is started lazily on the first message and at most once,
                 // because the flag is checked under the queue lock.
