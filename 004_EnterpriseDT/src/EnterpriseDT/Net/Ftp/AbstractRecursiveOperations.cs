@@ -1361,11 +1361,11 @@ namespace EnterpriseDT.Net.Ftp
 			System.Threading.Monitor.Enter(tempObject = cancelLock);
 			try
 			{
-				// After Cancel, this throws at every later check. The flag is only written back to
-				// false on the path where it is already false, so one Cancel also stops operations
-				// started afterwards.
+				// After Cancel, this throws at the next check. The flag is written back to false
+				// before throwing, so operations started afterwards are not stopped by it.
 				if (cancelled)
 				{
+					cancelled = false;
 					throw new FTPTransferCancelledException("Synchronize operation cancelled.", 0);
 				}
 				cancelled = false;
