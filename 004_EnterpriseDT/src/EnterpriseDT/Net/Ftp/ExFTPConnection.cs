@@ -317,11 +317,8 @@ namespace EnterpriseDT.Net.Ftp
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ExFTPConnection(SerializationInfo information, StreamingContext context)
+            : this()
         {
-            this.log = Logger.GetLogger("ExFTPConnection");
-            this.currentTaskLock = new Object();
-            this.httpClient = new HttpClient();
-
             // The rest of the state is restored from the XML string stored by GetObjectData.
             ReadXml(information.GetString("XML"));
         }
@@ -2507,7 +2504,19 @@ namespace EnterpriseDT.Net.Ftp
                 // always throw exception if no retry
                 if (retryCount == 0) 
                 {
-                    base.DownloadFile(localPath, remoteFile);
+                    if (((object)Protocol).Equals((object)FileTransferProtocol.HTTP))
+                    {
+                        ((HttpClient)ActiveClient).HttpMethod = transferParams.HttpMethod;
+                        ((HttpClient)ActiveClient).HttpParameters.Clear();
+                        ((HttpClient)ActiveClient).HttpParameters.Add(
+                            transferParams.HttpParameters);
+                    }
+                    base.DownloadFile(localPath, remoteFile, writeMode);
+                    if (((object)Protocol).Equals((object)FileTransferProtocol.HTTP))
+                    {
+                        ((HttpClient)ActiveClient).HttpMethod = HttpMethod.GET;
+                        ((HttpClient)ActiveClient).HttpParameters.Clear();
+                    }
                 } else
                 {
                     // Attempts are counted the same way as in SyncUploadFile: RetryCount 3 allows
@@ -2805,7 +2814,7 @@ namespace EnterpriseDT.Net.Ftp
         public virtual IAsyncResult BeginDownloadFile(string localPath, string remoteFile, AsyncCallback callback, object state)
         {
             return BeginTask(MethodIdentifier.DownloadFile, true, callback, state, 
-                localPath, remoteFile, WriteMode.Overwrite, null);
+                localPath, remoteFile, WriteMode.Overwrite, new TransferParameters());
         }
 
         /// <summary>
@@ -2816,7 +2825,7 @@ namespace EnterpriseDT.Net.Ftp
             AsyncCallback callback, object state)
         {
             return BeginTask(MethodIdentifier.DownloadFile, true, callback, state,
-                localPath, remoteFile, writeMode, null);
+                localPath, remoteFile, writeMode, new TransferParameters());
         }
 
         /// <summary>
