@@ -57,7 +57,7 @@ namespace EnterpriseDT.Net.Ftp
                 {
                     tmrProcessingDelay.Stop();
 
-                    if (!value)
+                    if (value)
                     {
                         tmrProcessingDelay.Stop();
                         enableRaisingEvents = value;
@@ -66,7 +66,7 @@ namespace EnterpriseDT.Net.Ftp
                             ftpConnection != null &&
                             ftpConnection.IsConnected)
                         {
-                            // force one more refresh: poll stopping
+                            // force one more refresh: poll restarting
                             ftpConnection.BeginGetFileInfos(
                                 null, null);
                         }
