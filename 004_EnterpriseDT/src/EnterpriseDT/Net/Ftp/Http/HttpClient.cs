@@ -88,8 +88,8 @@ namespace EnterpriseDT.Net.Ftp.Http
         /// </summary>
         private int transferBufferSize = 65535; // 64K
         /// <summary>
-        /// The start position of a resumed download. It is zeroed when each transfer starts and
-        /// again when a binary transfer ends.
+        /// The start position of a resumed download. It is zeroed when each transfer starts, unless
+        /// a resume is pending, and again when a binary transfer ends.
         /// </summary>
         private long startOffset = 0;
         /// <summary>
@@ -600,8 +600,8 @@ namespace EnterpriseDT.Net.Ftp.Http
             }
 
             // Clears a cancel request left from an earlier transfer, so a CancelTransfer call made
-            // before this point is discarded. It also zeroes startOffset; resuming is left as it
-            // was.
+            // before this point is discarded. It also zeroes startOffset unless a resume is
+            // pending; resuming is left as it was.
             InitCancelResume();
 
             try
@@ -688,12 +688,14 @@ namespace EnterpriseDT.Net.Ftp.Http
         }
 
         /// <summary>
-        /// Resets the per-transfer state: the cancel flag and the start offset.
+        /// Resets the per-transfer state: the cancel flag, and the start offset unless a resume is
+        /// pending.
         /// </summary>
         private void InitCancelResume()
         {
             this.cancelTransferFlag = false;
-            this.startOffset = 0;
+            if (!resuming)
+                this.startOffset = 0;
         }
 
         /// <summary>
@@ -703,6 +705,7 @@ namespace EnterpriseDT.Net.Ftp.Http
         private void CleanupXfer()
         {
             InitCancelResume();
+            this.startOffset = 0;
         }
 
         /// <summary>
@@ -853,10 +856,12 @@ namespace EnterpriseDT.Net.Ftp.Http
                 // response".
                 CheckResponse(webResponse);
                 log.Error(we.Message, we);
+                if (localWriter != null) localWriter.Close();
                 throw new FTPException(we.Message, we);
             }
             catch (Exception ex) {
                 log.Error(ex.Message, ex);
+                if (localWriter != null) localWriter.Close();
                 throw new FTPException(ex.Message, ex);
             }
 
@@ -1159,12 +1164,14 @@ namespace EnterpriseDT.Net.Ftp.Http
             catch (WebException we) {
                 CheckResponse(webResponse);
                 log.Error(we.Message, we);
+                if (localStream != null) localStream.Close();
                 throw new FTPException(we.Message, we);
             }
             catch (Exception ex) {
                 // The FTPException thrown above for a bad status is caught here too. It reaches
                 // the caller wrapped in a second FTPException with the same message.
                 log.Error(ex.Message, ex);
+                if (localStream != null) localStream.Close();
                 throw new FTPException(ex.Message, ex);
             }
 
@@ -2029,6 +2036,8 @@ namespace EnterpriseDT.Net.Ftp.Http
                 int i = currentDirectory.LastIndexOf('/');
                 if (i > 0)
                     currentDirectory = currentDirectory.Substring(0, i);
+                else if (i == 0)
+                    currentDirectory = "/";
             }
         }
 
