@@ -799,6 +799,7 @@ namespace EnterpriseDT.Net.Ftp
 
 			if (Enum.IsDefined(typeof(SecurityProtocolType), 3072)) // Tls12
 			{
+				spt = (SecurityProtocolType)0;
 				foreach (SSLFTPSSLVersion v in Enum.GetValues(typeof(SSLFTPSSLVersion))) 
 				{					
 					if (v >= actualMin) // start when we reach min version
@@ -1038,7 +1039,7 @@ namespace EnterpriseDT.Net.Ftp
 
 					log.Debug("Switching command channel to unencrypted");
 					sslFTPClient.Pbsz(0);
-					sslFTPClient.Prot(SSLFTPDataProtectionType.Clear);
+					sslFTPClient.Prot(value ? SSLFTPDataProtectionType.Clear : SSLFTPDataProtectionType.Private);
 
 					log.Debug("Setting UseUnencryptedData=" + value);
 					useUnencryptedData = value;
