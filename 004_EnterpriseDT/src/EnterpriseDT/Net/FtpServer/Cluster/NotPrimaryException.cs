@@ -24,7 +24,7 @@ using EnterpriseDT.Net.FtpServer.Cluster;
          /// </summary>
          public override void GetObjectData(SerializationInfo info, StreamingContext context)
          {
-             info.AddValue("Message", this.Message);
+             base.GetObjectData(info, context);
              info.AddValue("ConnectionInfo", this.connectionInfo);
              
          }
