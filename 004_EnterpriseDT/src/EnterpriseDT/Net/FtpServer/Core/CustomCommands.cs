@@ -45,11 +45,10 @@ namespace EnterpriseDT.Net.FtpServer.Core
             List<CustomCommandInfo> acctInfo = new List<CustomCommandInfo>();
             // DeclaredOnly restricts the list to methods declared on the given type itself, so
             // inherited members such as Initialize and Dispose never appear. Every declared
-            // method, including private helpers and property accessors, becomes an entry.
+            // public method becomes an entry, matching what Invoke can call.
             BindingFlags flags = BindingFlags.DeclaredOnly
                                  | BindingFlags.Instance
-                                 | BindingFlags.Public
-                                 | BindingFlags.NonPublic;
+                                 | BindingFlags.Public;
             foreach (MethodInfo m in type.GetMethods(flags))
             {
                 acctInfo.Add(new CustomCommandInfo(m));
