@@ -67,7 +67,7 @@ namespace EnterpriseDT.Net.FtpServer.Core
 				bf.Serialize(resultStream, m);
 				// Encode the result in Base64 to allow it to be used with
 				// text based remote administration invocation
-				string s64 = Convert.ToBase64String(resultStream.GetBuffer());
+				string s64 = Convert.ToBase64String(resultStream.GetBuffer(), 0, (int)resultStream.Length);
 				// Invoke the identified command
 				result = ftp.InvokeAdminCommand("SOAP64", s64);
 			}
