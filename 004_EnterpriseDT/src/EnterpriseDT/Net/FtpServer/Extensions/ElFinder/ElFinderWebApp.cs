@@ -145,9 +145,10 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.ElFinder
             if (response.Tag != null)
             {
                 // Tag holds the response from the previous call on this response. The new entries
-                // are appended to it before the current response replaces it.
+                // are appended to it, and the merged response is sent and kept.
                 AddResponse previousResponse = (AddResponse)response.Tag;
                 previousResponse.Added.AddRange(uploadResponse.Added);
+                uploadResponse = previousResponse;
             }
             response.SetResponseText(JsonSerializer.SerializeObject(uploadResponse));
             response.ContentType = "text/html";
