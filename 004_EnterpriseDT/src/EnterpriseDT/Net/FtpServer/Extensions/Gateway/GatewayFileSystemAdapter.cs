@@ -5,6 +5,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Gateway
 	using System.Text;
 	using System.Configuration;
 	using System.Collections.Generic;
+	using System.Text.RegularExpressions;
 	
 	using EnterpriseDT.Util.Debug;
 	using EnterpriseDT.Net.Ftp;
@@ -334,13 +335,17 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Gateway
             {
                 var gc = GetConnection(session, node);
                 var ftpFiles = gc.ListFiles(path);
-                // There is one entry per listed item, in listing order. An empty listing gives an
-                // empty array.
-                var fileInfos = new VirtualFileInfo[ftpFiles.Length];
+                // There is one entry per listed item matching the pattern, in listing order. An
+                // empty listing gives an empty array.
+                var fileInfos = new List<VirtualFileInfo>(ftpFiles.Length);
 
                 for (int i = 0; i < ftpFiles.Length; i++)
                 {
                     FTPFile ftpFile = ftpFiles[i];
+                    if (!MatchesPattern(ftpFile.Name, pattern))
+                    {
+                        continue;
+                    }
                     var fileInfo = new VirtualFileInfo();
                     
                     fileInfo.Name = ftpFile.Name;
@@ -351,10 +356,10 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Gateway
                     fileInfo.CreationTime = ftpFile.LastModified;
                     fileInfo.LastWriteTime = ftpFile.LastModified;
 
-                    fileInfos[i] = fileInfo;
+                    fileInfos.Add(fileInfo);
                 }
 
-                return fileInfos;
+                return fileInfos.ToArray();
             }
             catch (FTPException e)
             {
@@ -365,6 +370,19 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Gateway
             {
                 throw new ServerErrorException(e, e.Message);
             }
+        }
+
+        /// <summary>
+        /// Returns true if the name matches the wildcard pattern; an empty pattern matches all
+        /// </summary>
+        private static bool MatchesPattern(string name, string pattern)
+        {
+            if (String.IsNullOrEmpty(pattern))
+            {
+                return true;
+            }
+            string regex = "^" + Regex.Escape(pattern).Replace("\\*", ".*").Replace("\\?", ".") + "$";
+            return Regex.IsMatch(name ?? String.Empty, regex, RegexOptions.IgnoreCase);
         }
 
         /// <summary>
