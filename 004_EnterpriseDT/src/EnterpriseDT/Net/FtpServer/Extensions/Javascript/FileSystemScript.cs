@@ -296,7 +296,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript
             // the primary adapter.
             if (ExecuteJSGeneralFunc("read", session, out var result, path, session, node) && result != null && ! (result is JsNull) && ! (result is JsUndefined))
             {
-                return (Stream)result;
+                return result is string ? System.IO.File.OpenRead((string)result) : (Stream)result;
             }
             else
             {
@@ -352,7 +352,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript
             // OnWriteStreamClosed.
             if (ExecuteJSGeneralFunc("onWriteBegin", session, out var result, path, session, node))
             {
-                return (Stream)result;
+                return result is string ? System.IO.File.OpenWrite((string)result) : (Stream)result;
             }
             else
             {
@@ -456,7 +456,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript
                 var files = (VirtualFileInfo[]) result;
                 // A listing filtered by pattern is stored under the same key as a full one, so
                 // later lookups see only the entries this pattern returned.
-                _getFileInfosCache[path] = files;
+                if (files != null) _getFileInfosCache[path] = files;
                 return files;
             }
             else
@@ -788,7 +788,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript
                     }
                     else if (rtnResult is string)
                     {
-                        rtnJSResult = System.IO.File.OpenWrite((string)rtnResult);
+                        rtnJSResult = (string)rtnResult;
                     }
                     else if (rtnResult is JsObject)
                     {
