@@ -279,7 +279,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 		private static void DeserializeLinkData(string path, out uint userHash, out int nameHash)
 		{
 			// Pad any missing '=' at the end
-			for (; path.Length % 3 != 0; path += "=")
+			for (; path.Length % 4 != 0; path += "=")
 			{ }
 
 			path = path.Replace("-", "/").Replace(" ", "+");
