@@ -238,7 +238,7 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
 			// Upper-casing first makes the lookup ignore case, so "setup.msi" and "SETUP.MSI" are
 			// treated alike.
 			filename = filename.ToUpper();
-			string extension = Path.GetExtension(filename);
+			string extension = Path.GetExtension(filename).TrimStart('.');
 
 			// Any extension not in the table, or no extension at all, returns false.
 			if ( executableExtensions.ContainsKey(extension) )
