@@ -21,12 +21,15 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem.Windows
 		internal override string ResolveNodePath(ISession session, 
 			IFileSystemNode node, string path)
 		{
-			// Only three forms of path reach the file: "" for the containing folder, the bare file
-			// name, or that name with a leading slash; anything else is not found.
-			var actualPath = base.ResolveNodePath(session, node, path);
+			// Only four forms of path reach the file: "" or "/" for the containing folder, the bare
+			// file name, or that name with a leading slash; anything else is not found.
+			var actualPath = base.ResolveNodePath(session, node, "");
 			string fileName = Path.GetFileName(actualPath);
-			if (path != "" && path != fileName && path != "/" + fileName) {
+			if (path != "" && path != "/" && path != fileName && path != "/" + fileName) {
 				throw new VirtualFileNotFoundException(path);
+			}
+			if (path.StartsWith("/")) {
+				path = path.Substring(1);
 			}
 			// A rooted path would make Path.Combine discard the folder, so it is rejected.
 			if (path != null && path.Length > 0 && Path.IsPathRooted(path)) {
@@ -96,7 +99,7 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem.Windows
 			// entry; an empty array means nothing matched.
 			VirtualFileInfo[] infos = base.GetFileInfos(session, node, "", pattern);
 			foreach (VirtualFileInfo i in infos) {
-				if (i.Name == Path.GetFileName(pathToFile)) {
+				if (i.Name == Path.GetFileName(base.ResolveNodePath(session, node, ""))) {
 					return new VirtualFileInfo[] { i };
 				}
 			}
