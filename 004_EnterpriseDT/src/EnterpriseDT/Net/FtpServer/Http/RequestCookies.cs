@@ -35,14 +35,15 @@ namespace EnterpriseDT.Net.FtpServer.Http
                 // Each pair is split at its first '=', so "a=b=c" gives name "a" and value "b=c".
                 int index = aCookie.IndexOf('=');
                 // Pairs with no name or no value are skipped, so "x=1; =2; y=" yields only x. A
-                // value of only spaces passes this check, but AddCookie then rejects it with an
-                // ArgumentException.
+                // name or value of only spaces is skipped as well.
                 if( index > 0 && index < aCookie.Length-1)
                 {
-                    this.AddCookie(new RequestCookie(
-                        aCookie.Substring(0, index).Trim(),
-                        aCookie.Substring(index+1).Trim())
-                    );
+                    string name = aCookie.Substring(0, index).Trim();
+                    string value = aCookie.Substring(index+1).Trim();
+                    if (name.Length > 0 && value.Length > 0)
+                    {
+                        this.AddCookie(new RequestCookie(name, value));
+                    }
                 }
             }
         }
