@@ -148,6 +148,14 @@ namespace EnterpriseDT.Net.FtpServer.Http
             // The path is decoded before it is compared and cut, so "/files/my%20doc.txt" becomes
             // "/files/my doc.txt".
             string decodedUriPath = Uri.UnescapeDataString(uriPath);
+            // Paths that step up to a parent directory are not supported.
+            foreach (string segment in decodedUriPath.Split('/', '\\'))
+            {
+                if (segment == "..")
+                {
+                    return null;
+                }
+            }
 
             string homePath = this.GetHomePath(Session);
             if (homePath != null)
