@@ -122,6 +122,7 @@ namespace EnterpriseDT.Net.FtpServer.Http.WebApps
 						commandArgs = arguments.ToArray();
 					}
 
+					session.Site.ThrottleAPICall(request.Uri.AbsolutePath + "." + method, -1);
 					result = ExecuteCommand(
 						commandProcessor,
 						method,
