@@ -32,7 +32,8 @@ namespace EnterpriseDT.Net.FtpServer.Http.WebApps
 			if (IsBasicAuthentication)
 			{
 				string redirectArg = request["redirect"];
-				if (redirectArg != null)
+				if (redirectArg != null && redirectArg.StartsWith("/")
+					&& !redirectArg.StartsWith("//") && !redirectArg.StartsWith("/\\"))
 				{
 					logger.Debug("LoginWebApp set redirectUrl from request argument");
 					response.RedirectUrl = redirectArg;
