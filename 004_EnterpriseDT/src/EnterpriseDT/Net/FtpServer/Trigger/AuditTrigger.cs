@@ -72,7 +72,9 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
               pl.Header = "";
               pl.Footer = "";
               pl.ConversionPattern ="%date{dd MMM yyyy HH:mm:ss}\t%message\t%newline";
+              pl.ActivateOptions();
             }
+            a.ActivateOptions();
           }
         }
       } 
