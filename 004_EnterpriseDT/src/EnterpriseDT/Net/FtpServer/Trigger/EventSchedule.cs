@@ -119,9 +119,9 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
                 ParseSpecificTimesString(pattern, ref times);
                 foreach (DateTime dt in times)
                 {
-                    // Fixed timestamps are compared with the current clock, not baseTime, and at
+                    // Fixed timestamps are compared with baseTime, and at
                     // most all of them are returned regardless of n.
-                    if (dt > DateTime.Now)
+                    if (dt > baseTime)
                     {
                         list.Add(dt);
                     }
