@@ -219,9 +219,12 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
 			if (!m_joiner.WaitForZero(PROCESS_JOIN_TIMEOUT_S * 1000))
 			{
 				// Triggers haven't finished so explicitly kill remaining children
-				foreach (Process proc in m_runningProcesses)
+				lock (m_runningProcesses)
 				{
-					KillProcess(proc, String.Format("Server stop timeout ({0}s)", PROCESS_JOIN_TIMEOUT_S));
+					foreach (Process proc in m_runningProcesses)
+					{
+						KillProcess(proc, String.Format("Server stop timeout ({0}s)", PROCESS_JOIN_TIMEOUT_S));
+					}
 				}
 			}
 
