@@ -84,7 +84,7 @@ namespace EnterpriseDT.Net.FtpServer.Utility
             }
             else
             {
-                runner();
+                asyncRunner();
             }
         }
 
