@@ -73,14 +73,14 @@ namespace EnterpriseDT.Net.FtpServer.Utility
             XmlDocument oDoc = new XmlDocument();
             oDoc.Load(this.m_configFile);
             // XmlDocument.Load throws on a missing file or malformed XML. Any document whose first
-            // node is not a FileZillaServer element is rejected before anything is read from it.
-            if (oDoc.FirstChild.LocalName != "FileZillaServer") {
+            // element is not a FileZillaServer element is rejected before anything is read from it.
+            if (oDoc.DocumentElement.LocalName != "FileZillaServer") {
                 throw new Exception("Not a Filezilla configuration file");
             }
             // Sections are handled in file order, and unknown ones are ignored. The user and group
             // lists are only appended to, so calling this twice on one instance lists everyone
             // twice.
-            foreach (XmlNode node in oDoc.FirstChild.ChildNodes) {
+            foreach (XmlNode node in oDoc.DocumentElement.ChildNodes) {
                 if (node.LocalName == "Settings") {
                     ParseSettings(node);
                 }
