@@ -89,6 +89,7 @@ namespace FileHttpPut
                                         BufferedStream inputStream = null;
                                         try
                                             {
+                                                fileStream.SetLength(0);
                                                 // Site-configured headers are applied to every
                                                 // successful upload.
                                                 response.SetHeaders(context.UserSession.Site.HTTPConfiguration.GetHttpHeaders());
@@ -126,6 +127,7 @@ namespace FileHttpPut
                                                     "Put failed: " +
                                                     ex.Message
                                                 );
+                                                throw;
                                             }
                                         finally
                                             {
