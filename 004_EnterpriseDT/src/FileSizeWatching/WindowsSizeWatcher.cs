@@ -82,6 +82,15 @@ namespace FileSizeWatching
             }
             log.Debug("Disposing watcher {0}", watchedPath);
             calculator.Stop();
+            lock(syncLock)
+            {
+                if (recalculationTimer != null)
+                {
+                    recalculationTimer.Stop();
+                    recalculationTimer.Dispose();
+                    recalculationTimer = null;
+                }
+            }
             if (watcher != null)
             {
                 CloseWatcher();
@@ -166,6 +175,11 @@ namespace FileSizeWatching
                 if (error != null)
                 {
                     log.Error("Error while calculating size of {0} after finding {1} bytes", error, path, size);
+                    lock(syncLock)
+                    {
+                        calculationPending = false;
+                        CreateWinWatcher();
+                    }
                     return;
                 }
                 log.Debug("Total size of {0} = {1} bytes", watchedPath, size);
