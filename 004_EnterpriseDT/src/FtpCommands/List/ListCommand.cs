@@ -54,7 +54,7 @@ namespace FtpCommands.List
 		/// Windows-style date column, e.g. "03-05-19  02:07PM"; the AM/PM designator depends on the
 		/// session culture.
 		/// </summary>
-		private static readonly string FORMATSTRING_WINDOWS = "MM'-'dd'-'yy'  'HH:mmtt";
+		private static readonly string FORMATSTRING_WINDOWS = "MM'-'dd'-'yy'  'hh:mmtt";
 
 		/// <summary>
 		/// Logging writer.
