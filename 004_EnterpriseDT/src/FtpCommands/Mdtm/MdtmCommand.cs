@@ -66,6 +66,8 @@ namespace FtpCommands.Mdtm
 		internal override FtpReply Process(FtpSession state, string commandLine, string param2)
 		{
 			string timestamp, pathname;
+			if (param2 == null)
+				return CreateResponse(state.GetState(), FTPResponseCode.C_501_SyntaxErrorInParameters, MessageID.MissingArgument, param2);
 			// MDTM with a leading timestamp sets the time, as MFMT does, instead of reporting it.
 			if (CheckTimestampAndCallMfmt(param2, out timestamp, out pathname))
 				return SetModifiedTime(state, commandLine, param2, timestamp, pathname);
