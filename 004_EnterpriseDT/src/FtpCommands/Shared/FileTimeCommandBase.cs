@@ -46,7 +46,7 @@ namespace FtpCommands.Shared
 				// The parsed UTC time is stored as local time. The value read back afterwards is
 				// what gets reported, so the reply reflects what the file system actually kept.
 				fileInfo.SetModifiedTime(state, date.ToLocalTime());
-				date = fileInfo.GetModifiedTime(state);
+				date = fileInfo.GetModifiedTime(state).ToUniversalTime();
 
 				return CreateResponse(state.GetState(), FTPResponseCode.C_213_FileStatus, MessageID.SetFileTimestamp, 
 					date.ToString("yyyyMMddHHmmss"), folder);
