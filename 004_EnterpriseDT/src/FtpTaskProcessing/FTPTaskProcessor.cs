@@ -228,6 +228,7 @@ namespace FtpTaskProcessing
 								if (lease != null)
 								{
 									lease.ReturnConnection(mainConnection);
+									lease = null;
 								}
 								Monitor.Exit(mainConnection);
 							}
@@ -266,6 +267,7 @@ namespace FtpTaskProcessing
 						else if (!task.IsCompleted)
 						{
 							FailTask(task, t);
+							CompleteTask(task, c);
 						}
 						//Connection lost
 						if (!mainConnection.IsConnected || (connectionPool.HasNoMainConnection() && !connectionPool.FallBackToMainConnection))
