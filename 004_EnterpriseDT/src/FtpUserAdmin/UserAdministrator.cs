@@ -153,9 +153,11 @@ namespace FtpUserAdmin
                 {
                     user.FullName = fullName;
                 }
-                // Unlike FullName, a null description is written to the row rather than keeping
-                // the current value.
-                user.Description = description;
+                // As with FullName, a null description keeps the current value.
+                if (description != null)
+                {
+                    user.Description = description;
+                }
                 if (password != null) {
                     if (hash) {
                         user.PasswordHash = password;
