@@ -340,7 +340,7 @@ namespace Http.Connections
                         if (referer.Host == request.Url.Host)
                         {
                             path = System.Web.HttpUtility.UrlDecode(referer.AbsolutePath);
-                            return context.WebApp.RequiresAuthentication(path);
+                            return requiresAuth || context.WebApp.RequiresAuthentication(path);
                         }
                     }
                     catch (Exception e)
