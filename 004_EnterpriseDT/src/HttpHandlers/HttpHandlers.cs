@@ -66,9 +66,11 @@ namespace HttpHandlers
 
           throw new BadRequestException("Illegal path");
 
-        // The token check above is made on the still-escaped AbsolutePath. The mapping uses the
-        // unescaped LocalPath.
+        // The token check is made on the still-escaped AbsolutePath and again on the unescaped
+        // text that the mapping uses, so an encoded form such as %252e%252e is caught too.
         var text = Uri.UnescapeDataString(uri.LocalPath);
+        if (ContainsAny(text, ExcludedTokens))
+          throw new BadRequestException("Illegal path");
         return LocalRoot + text.Substring(UrlPrefix.Length);
       }
 
@@ -136,7 +138,7 @@ namespace t6UL97GItgGv7E4twEa
       // folder events are watched separately, each through its own notify filter.
       fileWatcher = new FileSystemWatcher(directory);
       fileWatcher.Filter = "*.json";
-      fileWatcher.NotifyFilter = NotifyFilters.FileName;
+      fileWatcher.NotifyFilter = NotifyFilters.FileName | NotifyFilters.LastWrite;
       fileWatcher.IncludeSubdirectories = true;
       fileWatcher.EnableRaisingEvents = false;
       fileWatcher.Changed += OnJsonFileChanged;
