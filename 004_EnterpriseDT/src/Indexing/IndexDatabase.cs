@@ -159,6 +159,7 @@ namespace Indexing {
         /// themselves are kept.
         /// </summary>
         internal void Clear() {
+            lock (m_indexDirectories)
             using (Session2 session
                     = new Session2(this)) {
                 m_logger.Info("Clearing index file " + m_filePath);
@@ -372,10 +373,10 @@ namespace Indexing {
         internal void RemoveFilesUnder(string fileRef) {
             using (Session2 session = new Session2(this)) {
                 using (SqlCeCommand command = m_connection.CreateCommand()) {
-                    // Quotes are doubled in the pattern even though it is bound as a parameter,
-                    // and % and _ inside fileRef still act as LIKE wildcards; "dir/" matches every
-                    // ref that starts with "dir/".
-                    command.Parameters.Add("@FileRefPattern", EscapeQuotes(fileRef) + "%");
+                    // The pattern is bound as a parameter, so quotes are not doubled; % and _
+                    // inside fileRef still act as LIKE wildcards; "dir/" matches every ref that
+                    // starts with "dir/".
+                    command.Parameters.Add("@FileRefPattern", fileRef + "%");
 
                     command.CommandText = "DELETE FROM Strings WHERE FileRef LIKE @FileRefPattern;";
                     int count = command.ExecuteNonQuery();
@@ -425,6 +426,8 @@ namespace Indexing {
             }
 
             lock (m_indexDirectories) {
+                // Opening a session loads the stored indices if no session has done so yet.
+                using (new Session2(this)) { }
                 JsonIndexDefinition directory = null;
                 foreach (JsonIndexDefinition dir in m_indexDirectories) {
                     // Only the first index with this query is used; indices that differ only by
@@ -528,6 +531,7 @@ namespace Indexing {
                 // Dispose releases it, so every Session2 must be disposed on the same thread that
                 // created it, or the exit will fail.
                 System.Threading.Monitor.Enter(owner.m_sync);
+                try {
 
                 string dataSource = "Data Source=" + owner.m_filePath;
                 // A missing file means a new database: the schema is created and the (empty) index
@@ -567,6 +571,10 @@ namespace Indexing {
                 } else if (owner.m_connection.State != ConnectionState.Open) {
                     m_logger.Debug("Opening index DB connection");
                     owner.m_connection.Open();
+                }
+                } catch {
+                    System.Threading.Monitor.Exit(owner.m_sync);
+                    throw;
                 }
             }
 
