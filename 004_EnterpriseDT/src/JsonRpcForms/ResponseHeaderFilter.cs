@@ -101,7 +101,7 @@ namespace JsonRpcForms
                     input.Add(KEY_PARAMS, JsonSerializer.SerializeObject(v));
                 }
             }
-            if (obj.TryGetValue(KEY_ID, out v))
+            if (obj.TryGetValue(KEY_ID, out v) && v != null)
             {
                 input.Add(KEY_ID, v.ToString());
             }
