@@ -111,6 +111,7 @@ namespace RealtimeLogging
         public void RemoveMessageReceived(LogMessageEventHandler handler)
         {
             receiverCount--;
+            if (receiverCount <= 0) exitEvent.Set();
             // The channel stops when the last receiver leaves; the handler is removed after, so a
             // closing message can still reach it.
             SetActive(receiverCount > 0);
@@ -370,8 +371,9 @@ namespace RealtimeLogging
             {
                 logger.Error("Error while connecting for realtime logging", ex);
 
-                // Retries connecting every 5 seconds until exitEvent is signalled.
-                if (!exitEvent.WaitOne(5000, false))
+                // Retries connecting every 5 seconds while receivers remain; exitEvent ends the wait early.
+                exitEvent.WaitOne(5000, false);
+                if (receiverCount > 0)
                 {
                     logger.Debug("Reconnecting for realtime logging");
                     Connect();
@@ -379,6 +381,8 @@ namespace RealtimeLogging
                 else
                 {
                     logger.Debug("Exiting realtime logging");
+                    active = false;
+                    SetStatus(LogChannelStatus.Stopped);
                 }
             }
         }
