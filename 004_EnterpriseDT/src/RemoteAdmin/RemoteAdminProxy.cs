@@ -564,7 +564,8 @@ namespace RemoteAdmin
 			{
 				log.Error(ex);
 				// This path throws before anything is sent to the server, so configSaveEnabled
-				// stays true and the user can retry. The isSaving flag is not cleared here.
+				// stays true and the user can retry. The isSaving flag is cleared here.
+				isSaving = false;
 				throw new ConfigSaveException(false, ex,
 					"Error while preparing to save configuration changes");
 			}
@@ -583,7 +584,7 @@ namespace RemoteAdmin
 
 				EnterpriseDT.Net.FtpServer.Config.ConfigDataSet serverChanges = null;
 				// This is set before fetching server changes so a RefreshConfigAsync started
-				// meanwhile returns at once. Both flags are cleared only in the GUI delegate's
+				// meanwhile returns at once. Both flags are cleared in the GUI delegate's
 				// finally block, after the merge has run or failed.
 				updateInProgress = true;
 
@@ -663,6 +664,7 @@ namespace RemoteAdmin
 				// Any other failure after the changes were sent disables saving, as the local and
 				// server states may no longer match.
 				configSaveEnabled = false;
+				updateInProgress = false;
 				log.Error(ex);
 
 				throw new ConfigSaveException(true, ex,
@@ -907,8 +909,8 @@ namespace RemoteAdmin
 			catch (Exception ex)
 			{
 				// A socket error means the connection is unusable, so it is closed to force the
-				// reconnect below. ifDisconnectThenReconnect is not consulted: any call retries
-				// exactly once when the connection is down.
+				// reconnect below. When the connection is down it is reopened, and the call is
+				// retried once only if ifDisconnectThenReconnect is set.
 				if (ex is System.Net.Sockets.SocketException)
 				{
 					try
@@ -925,7 +927,8 @@ namespace RemoteAdmin
 					try
 					{
 						ftp.Connect();
-						return InvokeBySOAP(plugIn, methodName, methodArguments);
+						if (ifDisconnectThenReconnect)
+							return InvokeBySOAP(plugIn, methodName, methodArguments);
 					}
 					catch
 					{
