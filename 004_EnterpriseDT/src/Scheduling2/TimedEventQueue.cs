@@ -377,11 +377,13 @@ namespace Scheduling2
             // until the deadline or a signal, then checks again.
             if (refresh)
             {
-              // Once the deadline has passed, waitFor is not positive and the loop spins without
-              // waiting until ClearDeadline or Start resets refresh.
+              // Once the deadline has passed, waitFor is not positive and the deadline is cleared
+              // so queued events are raised again.
               int waitFor = (int)(refreshTime - DateTime.Now).TotalMilliseconds;
               if (waitFor > 0)
                 WaitForEvent(waitFor);
+              else
+                refresh = false;
 
               // Fall down to loop back in and regenerate either 
               // timeout or first event.
