@@ -107,6 +107,9 @@ namespace ScpServer
         // Close permitted signal
         private System.Threading.ManualResetEvent closePermitted = new System.Threading.ManualResetEvent(true);
 
+        // Guards the end-of-file confirmation against the closing of the write stream
+        private readonly object endOfFileLock = new object();
+
         // Logging object
         private Logger log = Logger.GetLogger("SCPServer");
 
@@ -462,7 +465,7 @@ namespace ScpServer
 
                 // Directories are announced with length 0 and the same fixed mode; their entries
                 // follow and an "E" line closes them.
-                string msg = "D0644 0 " + dir.Name + "\n";
+                string msg = "D0755 0 " + dir.Name + "\n";
                 channelRequest.SendData(Encoding.ASCII.GetBytes(msg));
 
                 this.state = TransferState.SEND_DIR_CONTENTS;
@@ -754,8 +757,8 @@ namespace ScpServer
                     closeFileStream();
                     // After the last data block a zero byte marks end of file; the client's reply
                     // then moves on through sendEndOfDir.
-                    ForceCloseOk();
                     this.state = TransferState.SENDING_BUFFER_COMPLETE;
+                    ForceCloseOk();
                 }
 
             }
@@ -1122,13 +1125,16 @@ namespace ScpServer
                 {
                     // If the stream is already closed the last write has finished and the ok can
                     // go now; otherwise the write callback sends it once the write completes.
-                    if (this.currentInputStream == null)
+                    lock (endOfFileLock)
                     {
-                        ForceCloseOk();
-                    }
-                    else
-                    {
-                        isWriteCompleted = true;
+                        if (this.currentInputStream == null)
+                        {
+                            ForceCloseOk();
+                        }
+                        else
+                        {
+                            isWriteCompleted = true;
+                        }
                     }
                 }
                 else
@@ -1211,16 +1217,19 @@ namespace ScpServer
                 // away.
                 writeComplete.Set();
 
-                if (shouldClose) // last write
+                lock (endOfFileLock)
                 {
-                    closeFileStream();
-                }
-                // The end byte arrived while this write was pending, so the ok delayed in
-                // passDataReceived is sent here.
-                if (isWriteCompleted)
-                {
+                    if (shouldClose) // last write
+                    {
+                        closeFileStream();
+                    }
+                    // The end byte arrived while this write was pending, so the ok delayed in
+                    // passDataReceived is sent here.
+                    if (isWriteCompleted)
+                    {
 
-                    ForceCloseOk();
+                        ForceCloseOk();
+                    }
                 }
             }
             catch (Exception e)

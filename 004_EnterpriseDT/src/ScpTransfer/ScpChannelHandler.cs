@@ -637,8 +637,8 @@ namespace ScpTransfer {
 				{
 					// Closes stream and notifies Virtual File System Callback
 					closeStream( null );
-                    sendOK();
 					_sourceStatus = SourceStatus.WaitForFileDataOK;
+                    sendOK();
 				}
 			}
 			catch( Exception e )
