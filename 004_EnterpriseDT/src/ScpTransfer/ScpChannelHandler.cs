@@ -379,7 +379,7 @@ namespace ScpTransfer {
 				if (_preserveTime) {
 					command.Append(getTime(local.GetModifiedTime(cc))).Append("\n");
 				}
-				command.Append("D0644 0 ").Append(local.Name).Append("\n");
+				command.Append("D0755 0 ").Append(local.Name).Append("\n");
 				_scpCallback.Write(Encoding.ASCII.GetBytes(command.ToString()));
 				_sourceStatus = SourceStatus.WaitForEndDirnameOK;
 			} else  {
