@@ -255,6 +255,7 @@ namespace ScriptExtensions
 		private void LoadScript(string script)
 		{
 			ScriptRunState info;
+			ScriptEngineHost previous = engine;
 			// The state table is shared with other plug-ins, so lookups take its lock. The indexer
 			// expects an entry for extensionId to exist already.
 			lock (PlugIns.PlugInManager.GetPlugInStates()) {
@@ -294,9 +295,11 @@ namespace ScriptExtensions
 				info.Exception = ex;
 				logger.Error("Error initializing plug-in {0}", ex, displayName);
 			} finally {
-				// The engine is disposed on every path, so the engine field keeps a disposed
-				// instance after any load.
-				engine.Dispose();
+				// The replaced engine is disposed on every path, so the engine field keeps the
+				// instance created by this load.
+				if (previous != null && previous != engine) {
+					previous.Dispose();
+				}
 			}
 		}
 
