@@ -206,9 +206,9 @@ namespace ServerCore
 			// The session state takes its secure flag from the connection that carried this login
 			// request.
 			GetSessionState().SetSecure(((HttpConnection) Connection).IsSecure());
-			// Temporary is set from rememberMe as passed, so the same flag also picks the
+			// Temporary is the inverse of rememberMe, the same flag that also picks the
 			// persistent cookie below.
-			GetSessionState().SetTemporary(rememberMe);
+			GetSessionState().SetTemporary(!rememberMe);
 
 			// save the login-tag
 			GetSessionState()["__authtag"] = newSession;
