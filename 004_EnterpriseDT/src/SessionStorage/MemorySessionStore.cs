@@ -51,15 +51,17 @@ namespace SessionStorage
                     if (!activeSessions.ContainsKey(sessionID))
                         return null;
 
-                    // Each lookup renews the session's id, so the dictionary key no longer matches
-                    // GetId; the caller has to save the session again under its new id so the
+                    // Each lookup renews the session's id and removes the old key from the store;
+                    // the caller has to save the session again under its new id so the
                     // renewed cookie can be found.
-                    activeSessions[sessionID].SetLastAccessed(DateTime.Now);
+                    HttpSession found = activeSessions[sessionID];
+                    found.SetLastAccessed(DateTime.Now);
                     if (sessionID.Length > 0) {
                         // Thwart Session Hijacking
-                        activeSessions[sessionID].ChangeId(Guid.NewGuid().ToString());
+                        found.ChangeId(Guid.NewGuid().ToString());
+                        activeSessions.Remove(sessionID);
                     }
-                    return activeSessions[sessionID];
+                    return found;
                 }
             }
         }
@@ -116,6 +118,7 @@ namespace SessionStorage
             
             lock (activeSessions)
             {
+                List<string> expiredKeys = new List<string>();
                 foreach (KeyValuePair<string, HttpSession> kv in activeSessions)
                 {
                     try
@@ -147,16 +150,18 @@ namespace SessionStorage
                             kv.Value.ClearAll(true);
 
                             // Removing an entry while enumerating invalidates the enumerator, so
-                            // the loop stops after one removal; at most one session expires per
-                            // timer tick.
-                            this.activeSessions.Remove(kv.Key);
-                            break;
+                            // expired keys are collected and removed after the loop.
+                            expiredKeys.Add(kv.Key);
                         }
                     }
                     catch (Exception er)
                     {
                         log.Error(er);
                     }
+                }
+                foreach (string key in expiredKeys)
+                {
+                    this.activeSessions.Remove(key);
                 }
             }
         }
