@@ -935,7 +935,7 @@ namespace PlugInHosts
             }
         }
 
-        private long GetFolderSize(VirtualFile folder)
+        internal long GetFolderSize(VirtualFile folder)
         {
             long size = 0;
             foreach (VirtualFileInfo info in folder.GetFileInfos(this, null))

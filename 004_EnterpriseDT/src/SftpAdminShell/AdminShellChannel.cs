@@ -343,7 +343,13 @@ namespace SftpAdminShell
 						}
 						else if (file.DirectoryExists(session))
 						{
+							bool quotaApplies = session.HasQuota() && session.IsDataFolder(file);
+							long size = quotaApplies ? session.GetFolderSize(file) : 0L;
 							file.DeleteDirectory(session, true);
+							if (quotaApplies)
+							{
+								session.ChangeQuota(-size);
+							}
 							exitStatus = 0;
 							terminal.SendText(terminal.GetNewLine());
 							string message = string.Format("rm: removed '{0}'", file.Name);

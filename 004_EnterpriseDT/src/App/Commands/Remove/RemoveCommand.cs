@@ -59,7 +59,13 @@ namespace App.Commands.Remove
 					}
 					else if (resource.DirectoryExists(context))
 					{
+                        bool charge = context.HasQuota() && context.IsDataFolder(resource);
+                        long existingSpace = charge ? context.GetFolderSize(resource) : 0;
 						resource.DeleteDirectory(context, true);
+                        if (charge)
+                        {
+                            context.ChangeQuota(-existingSpace);
+                        }
                         returnCode = 0;
                         string returnMessage = String.Format("rm: removed '{0}'", resource.Name);
 						logger.Debug( returnMessage );
