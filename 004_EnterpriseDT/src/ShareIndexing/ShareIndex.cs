@@ -142,9 +142,10 @@ namespace ShareIndexing
             string encoded = Convert.ToBase64String(encrypted).Replace("/", "-").Replace("=", "");
             wrap.SharePath = VirtualFile.Combine(shareRoot, encoded);
 
+            RemoveItem(FindByPath(wrap.FilePath));
             items.Add(wrap.JsonObject);
-            // The indexer overwrites any entry with the same id or path in the maps, while the
-            // JSON list keeps the old object as well.
+            // An earlier entry for the same path is removed first; the indexer overwrites any entry
+            // with the same id in the maps, while the JSON list keeps the old object as well.
             itemsById[wrap.ShareID] = itemsByPath[wrap.FilePath] = wrap;
 
             return wrap;
