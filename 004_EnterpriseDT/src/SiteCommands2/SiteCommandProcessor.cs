@@ -429,7 +429,7 @@ namespace SiteCommands2
 
 		DateTime ParseDate(string strInput)
 		{
-			Regex dateRegex = new Regex("(?<y>[0-9]{1,4})[-/](?<M>[0-9]{1,2})[-/](?<d>[0-9]{1,2})([ T]+(?<h>[0-9]{1,2})\\:(?<m>[0-9]{1,2})\\:(?<s>[0-9]{1,2}))?");
+			Regex dateRegex = new Regex("(?<y>[0-9]{1,4})[-/](?<M>[0-9]{1,2})[-/](?<d>[0-9]{1,2})([ T]+(?<h>[0-9]{1,2})\\:(?<m>[0-9]{1,2})(\\:(?<s>[0-9]{1,2}))?)?");
 			Match dateMatch = dateRegex.Match(strInput);
 			if (!dateMatch.Success) {
 				throw new FormatException("Date must be in the format 'y-M-d h:m:s'");
