@@ -212,7 +212,7 @@ namespace Ssh.Javascript {
 				case 1002:{ // down
 					if (commandHistory.Count > 0) {
 						if (historyIndex < 0) {
-							historyIndex = 1;
+							historyIndex = 0;
 						}
 						if (historyIndex == commandHistory.Count) {
 							if (pendingCommand.Length > 0) {
