@@ -405,9 +405,8 @@ namespace TransferBuffers
 			// Closing first wakes any blocked reader, and it throws here if an error was
 			// registered.
 			Close2();
-			// Unlike the reads and writes, this waits for the timeout value as given, with no
-			// special case for zero or less.
-			if (! completeEvent.WaitOne(timeout, false)) 
+			// Like the reads and writes, a timeout of zero or less waits with no limit.
+			if (timeout > 0 ? ! completeEvent.WaitOne(timeout, false) : ! completeEvent.WaitOne()) 
 			{
 				log.Error("TransferBuffer read timeout (" + this.timeout + " ms)!");
 				throw new IOException("Timed out while waiting for buffer to be read");
