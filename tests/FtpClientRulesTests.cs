@@ -102,6 +102,12 @@ namespace Tests
     }
 
     [Fact]
+    public void AStarFindsTheLiteralThatEndsTheName()
+    {
+      Assert.True(new WildcardFilter("*.bak").Accept("site.bak.bak"));
+    }
+
+    [Fact]
     public void SynchronizationFollowsItsRules()
     {
       using (var server = new Vsftpd())
