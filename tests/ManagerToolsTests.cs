@@ -370,5 +370,31 @@ namespace Tests
       manager.OnGui(window.Dispose);
       Directory.Delete(local, true);
     }
+
+    [Fact]
+    public void SynchronizeViewLeavesOutNamesThatMatchAnyExcludedPattern()
+    {
+      string local = Path.Combine(Path.GetTempPath(), "edt-exclude-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(local);
+      foreach (string name in new[] { "keep.txt", "build.log", "cache.tmp" })
+        File.WriteAllText(Path.Combine(local, name), name);
+      var ftp = new SecureFTPConnection { ServerAddress = "127.0.0.1", ServerPort = manager.Port, UserName = "admin", Password = "admin", LocalDirectory = local };
+      var window = manager.OnGui(() => new Form());
+      var sync = manager.OnGui(() => new FTPSynchronizeView { ExcludeFilesInFilter = true, FileNameFilter = "*.log;*.tmp" });
+      manager.OnGui(() =>
+      {
+        sync.Connection = ftp;
+        window.Controls.Add(sync);
+        window.Show();
+      });
+      ftp.Connect();
+      manager.OnGui(sync.RefreshList);
+      Until(() => sync.Items.Cast<ListViewItem>().Any(item => item.Text == "keep.txt"), "synchronize view lists keep.txt");
+      Assert.DoesNotContain(manager.OnGui(() => sync.Items.Cast<ListViewItem>().Select(item => item.Text).ToList()),
+        name => name == "build.log" || name == "cache.tmp");
+      ftp.Close();
+      manager.OnGui(window.Dispose);
+      Directory.Delete(local, true);
+    }
   }
 }
