@@ -142,6 +142,26 @@ namespace Tests
     }
 
     [Fact]
+    public void AnExclusionFilterOfTwoPatternsLeavesOutAFileThatEitherMatches()
+    {
+      using (var server = new Vsftpd())
+      using (SecureFTPConnection c = server.Connection())
+      {
+        string folder = Path.Combine(server.Dir, "local");
+        Directory.CreateDirectory(folder);
+        foreach (string name in new[] { "a.txt", "b.log", "c.tmp" })
+          File.WriteAllText(Path.Combine(folder, name), name);
+        c.Connect();
+        var rules = new FTPSyncRules { Direction = TransferDirection.UPLOAD, FileNameFilter = "*.log,*.tmp", IncludeFilesInFilter = false };
+        c.Synchronize(folder, "/pub", rules);
+        Assert.True(File.Exists(Path.Combine(server.Pub, "a.txt")));
+        Assert.False(File.Exists(Path.Combine(server.Pub, "b.log")));
+        Assert.False(File.Exists(Path.Combine(server.Pub, "c.tmp")));
+        c.Close();
+      }
+    }
+
+    [Fact]
     public void PathsAndChecksums()
     {
       Assert.Equal("/pub/a.txt", PathUtil.Combine("/pub", "a.txt"));
