@@ -235,6 +235,25 @@ namespace Tests
     }
 
     [Fact]
+    public void EachFolderOnTheFileSystemScreenIsItsOwnNodeWhileAnotherIsFocused()
+    {
+      FileSysManView view = manager.Open<FileSysManView>();
+      manager.OnGui(() =>
+      {
+        var tree = Field<DevExpress.XtraTreeList.TreeList>(view, "fileTree");
+        Func<TreeNodeCollection, DevExpress.XtraTreeList.Nodes.TreeListNode[]> all = null;
+        all = nodes => nodes.Cast<DevExpress.XtraTreeList.Nodes.TreeListNode>().SelectMany(n => new[] { n }.Concat(all(n.Nodes))).ToArray();
+        DevExpress.XtraTreeList.Nodes.TreeListNode[] folders = all(tree.Nodes);
+        Func<DevExpress.XtraTreeList.Nodes.TreeListNode, ConfigDataSet.NodeRow> row = n => (ConfigDataSet.NodeRow)((DataRowView)tree.GetDataRecordByNode(n)).Row;
+        tree.FocusedNode = folders.Single(n => row(n).Name == "Home");
+        MethodInfo node = typeof(FileSysManView).GetMethod("GetFileSystemNode", BindingFlags.NonPublic | BindingFlags.Instance);
+        Assert.True(folders.Length > 1);
+        foreach (var folder in folders)
+          Assert.Equal(row(folder).NodeID, ((EnterpriseDT.Net.FtpServer.FileSystem.FileSystemNode)node.Invoke(view, new object[] { folder })).Identifier);
+      });
+    }
+
+    [Fact]
     public void APasswordSetOnTheUsersScreenIsTheOneTheUserLogsInWith()
     {
       UserManView view = manager.Open<UserManView>();
