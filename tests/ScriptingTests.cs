@@ -336,6 +336,16 @@ namespace Tests
       Assert.Throws<ArgumentException>(() => engine.ToJsValue<decimal>(1m));
     }
 
+    [Fact]
+    public void AnObjectReachedTwiceWithoutACycleComesBackBothTimes()
+    {
+      var engine = new ScriptEngineHost();
+      engine.Run("var shared = { n: 1 }; var pair = { first: shared, second: shared };", null);
+      var back = (Dictionary<string, object>)FtpJavascriptBridge.ToClrObject(engine.GetGlobalScope()["pair"]);
+      Assert.Equal(1.0, ((Dictionary<string, object>)back["first"])["n"]);
+      Assert.Equal(1.0, ((Dictionary<string, object>)back["second"])["n"]);
+    }
+
     public class Target
     {
       public string Repeat(string text, int count)
