@@ -346,6 +346,14 @@ namespace Tests
       Assert.Equal(1.0, ((Dictionary<string, object>)back["second"])["n"]);
     }
 
+    [Fact]
+    public void ByteArraysInValuesReachScriptsAsByteObjects()
+    {
+      var engine = new ScriptEngineHost();
+      var value = (JsObject)engine.ConvertToJsInstance(new Dictionary<string, object> { { "data", new byte[] { 104, 105 } } });
+      Assert.Equal(2.0, ((JsObject)value["data"])["length"].ToNumber());
+    }
+
     public class Target
     {
       public string Repeat(string text, int count)
