@@ -208,6 +208,14 @@ namespace Tests
     }
 
     [Fact]
+    public void AFileChangedSinceTheClientsCopyIsSentAgain()
+    {
+      HttpReply file = Send("GET", "/Home/test/hello.txt", TestAuth + "If-Modified-Since: Sat, 01 Jan 2000 00:00:00 GMT\r\n");
+      Assert.Equal(200, file.Status);
+      Assert.Equal("Hello over HTTP\n", file.Text);
+    }
+
+    [Fact]
     public void BasicAuthenticationListsAFolderGetsAFileAndPutsOne()
     {
       HttpReply denied = Send("GET", "/Home/test/");
