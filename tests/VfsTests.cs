@@ -38,7 +38,15 @@ namespace Tests
         "INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [OwnerID], [GroupID], [Permissions], [Configuration], [CreatedTime], [ModifiedTime]) " +
         string.Format("VALUES ('a3b2c1d0-0000-4000-8000-000000000103', 'a3b2c1d0-0000-4000-8000-000000000101', 'other', " +
           "'a3b2c1d0-0000-4000-8000-000000000202', 'a3b2c1d0-0000-4000-8000-000000000603', 'a3b2c1d0-0000-4000-8000-000000000301', '700', '{0}', '2026-01-01', '2026-01-01');",
-          Path.Combine(root, "other"));
+          Path.Combine(root, "other")) +
+        // a folder that shows one file of Home (the file adapter)
+        "INSERT INTO [PlugIn] ([PlugInID], [PlugInTypeID], [Name], [ClassName], [System], [CreatedTime], [ModifiedTime]) " +
+        "VALUES ('a3b2c1d0-0000-4000-8000-000000000590', 'FileSystem', 'Windows file', 'EnterpriseDT.Net.FtpServer.FileSystem.Windows.FileAdapter', 1, '2026-01-01', '2026-01-01');" +
+        "INSERT INTO [NodeType] ([NodeTypeID], [PlugInID], [Name]) VALUES ('a3b2c1d0-0000-4000-8000-000000000290', 'a3b2c1d0-0000-4000-8000-000000000590', 'Windows file');" +
+        "INSERT INTO [Node] ([NodeID], [ParentNodeID], [Name], [NodeTypeID], [OwnerID], [GroupID], [Permissions], [Configuration], [CreatedTime], [ModifiedTime]) " +
+        string.Format("VALUES ('a3b2c1d0-0000-4000-8000-000000000190', NULL, 'One', 'a3b2c1d0-0000-4000-8000-000000000290', " +
+          "'a3b2c1d0-0000-4000-8000-000000000601', 'a3b2c1d0-0000-4000-8000-000000000301', '755', '{0}', '2026-01-01', '2026-01-01');",
+          Path.Combine(root, "readme.txt"));
       server = new Server(TestSupport.CreateConfig(sql));
       server.Start(false);
       site = server.GetSites().First(s => s.Name == "Default Site");
@@ -119,6 +127,16 @@ namespace Tests
       Assert.Equal("/sub", session.GetWorkingDirectory());
       Assert.Equal("/Home/test", session.GetVirtualFile("/../..").FullPath);
       Assert.Equal("/Home/test/x", session.GetVirtualFile("/x").FullPath);
+    }
+
+    [Fact]
+    public void AFileFolderListsAndServesItsOneFile()
+    {
+      ServerSession session = LogIn("test", "test");
+      VirtualFile folder = session.GetVirtualFile("/One");
+      Assert.Equal(new[] { "readme.txt" }, folder.GetFileInfos(session, null).Select(info => info.Name).ToArray());
+      using (var reader = new StreamReader(session.GetVirtualFile("/One/readme.txt").GetReadStream(session)))
+        Assert.Equal("shared", reader.ReadToEnd());
     }
 
     [Fact]
