@@ -123,6 +123,20 @@ INSERT INTO [Authenticator] (SiteID, PlugInID, UserID, Configuration, Enabled, P
     }
 
     [Fact]
+    public void GatewayListingWithAPatternListsOnlyTheMatchingFiles()
+    {
+      using (FtpTestClient ftp = server.Connect())
+      {
+        Assert.Equal(230, ftp.Login("remote", "remotepw"));
+        string reply;
+        string listing = Encoding.ASCII.GetString(ftp.Retrieve("NLST *.txt", out reply));
+        Assert.Equal(226, FtpTestClient.Code(reply));
+        Assert.Contains("r.txt", listing);
+        Assert.DoesNotContain("sub", listing);
+      }
+    }
+
+    [Fact]
     public void SiteUsersComeFirstThenTheAuthenticatorsInTheirOrder()
     {
       // test is the site's own; the gateway, which takes every name, would refuse it
