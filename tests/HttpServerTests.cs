@@ -441,5 +441,13 @@ namespace Tests
       Assert.Equal("a=b", cookies["theme"].Value);
       Assert.Null(cookies["empty"]);
     }
+
+    [Fact]
+    public void ACookieOfOnlySpacesIsSkippedAndTheOthersAreRead()
+    {
+      var cookies = new EnterpriseDT.Net.FtpServer.Http.RequestCookies("theme= ; __cftp_sessid_http=abc");
+      Assert.Equal(1, cookies.Count);
+      Assert.Equal("abc", cookies["__cftp_sessid_http"].Value);
+    }
   }
 }
