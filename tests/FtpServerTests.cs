@@ -412,6 +412,7 @@ namespace Tests
         Assert.Equal(501, FtpTestClient.Code(ftp.Send("TYPE X")));
         Assert.Equal(550, FtpTestClient.Code(ftp.Send("CWD nosuchdir")));
         Assert.Equal(550, FtpTestClient.Code(ftp.Send("SIZE nosuchfile")));
+        Assert.Equal("501 Missing argument", ftp.Send("MDTM"));
         Assert.Equal(501, FtpTestClient.Code(ftp.Send("PORT 1,2,3")));
         Assert.Equal(504, FtpTestClient.Code(ftp.Send("PORT 10,0,0,1,4,1")));
         Assert.Equal(504, FtpTestClient.Code(ftp.Send("PORT 127,0,0,1,3,255")));
