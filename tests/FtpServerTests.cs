@@ -399,6 +399,19 @@ namespace Tests
     }
 
     [Fact]
+    public void SiteUsermodWithoutACommentKeepsTheDescription()
+    {
+      using (FtpTestClient ftp = LoggedIn("admin", "admin"))
+      {
+        Assert.Equal("200 New user dave created successfully", ftp.Send("SITE useradd -c tester -r first dave"));
+        Assert.Equal("200 User dave modified successfully", ftp.Send("SITE usermod -r second dave"));
+        var stored = new EnterpriseDT.Net.FtpServer.Config.ClusterHost(Path.Combine(Path.GetDirectoryName(server.Root), "config.db"), null).Load();
+        Assert.Equal("tester", stored.User.Select("UserName='dave'").Single()["Description"]);
+        Assert.Equal("200 User dave deleted successfully", ftp.Send("SITE userdel dave"));
+      }
+    }
+
+    [Fact]
     public void CommandsOutOfPlaceOrWithBadArgumentsAreRefused()
     {
       using (FtpTestClient ftp = server.Connect())
