@@ -507,6 +507,21 @@ namespace Tests
     }
 
     [Fact]
+    public void ListingShowsAnAfternoonTimeOnTheTwelveHourClock()
+    {
+      string file = Path.Combine(server.UserDir, "pm.txt");
+      File.WriteAllText(file, "1");
+      File.SetLastWriteTime(file, new DateTime(2020, 3, 5, 14, 7, 0));
+      using (FtpTestClient ftp = server.Connect())
+      {
+        Assert.Equal(230, ftp.Login());
+        string reply;
+        string list = Encoding.UTF8.GetString(ftp.Retrieve("LIST", out reply));
+        Assert.Contains("03-05-20  02:07PM", list);
+      }
+    }
+
+    [Fact]
     public void UploadBeyondTheQuotaIsRefused()
     {
       using (FtpTestClient ftp = server.Connect())
