@@ -238,5 +238,23 @@ namespace Tests
         admin.Connection.Close();
       }
     }
+
+    [Fact]
+    public void APausedQueueRunsItsEventsOnceThePauseHasPassed()
+    {
+      var queue = new Scheduling2.TimedEventThread(new EnterpriseDT.Util.Debug.LogTag("test"));
+      var ran = new ManualResetEvent(false);
+      queue.Start();
+      try
+      {
+        queue.SetDeadline(1);
+        queue.Schedule(0, "sync", () => ran.Set());
+        Assert.True(ran.WaitOne(30000));
+      }
+      finally
+      {
+        queue.Stop();
+      }
+    }
   }
 }
