@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -448,6 +449,31 @@ namespace Tests
       var cookies = new EnterpriseDT.Net.FtpServer.Http.RequestCookies("theme= ; __cftp_sessid_http=abc");
       Assert.Equal(1, cookies.Count);
       Assert.Equal("abc", cookies["__cftp_sessid_http"].Value);
+    }
+
+    [Fact]
+    public void SessionsIdlePastTheTimeoutAllExpireAtOnce()
+    {
+      var host = new EnterpriseDT.Net.FtpServer.Core.Server(TestSupport.CreateConfig(
+        System.IO.File.ReadAllText(Path.Combine(TestSupport.RepoRoot, "config", "config.sql"))));
+      host.Start(false);
+      try
+      {
+        var store = new SessionStorage.MemorySessionStore(host.GetSites().First(s => s.Name == "Default Site"));
+        store.StopExpiryTimer();
+        var idle = new[] { store.CreateSession(), store.CreateSession(), store.CreateSession() };
+        foreach (var session in idle)
+        {
+          session.SetLastRequestTime(DateTime.Now.AddDays(-1));
+          store.SaveSession(session);
+        }
+        store.ExpireOldSessions();
+        Assert.All(idle, session => Assert.Null(store.FindSession(session.GetId())));
+      }
+      finally
+      {
+        host.Stop();
+      }
     }
   }
 }
