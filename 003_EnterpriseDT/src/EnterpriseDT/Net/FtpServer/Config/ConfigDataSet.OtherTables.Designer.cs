@@ -1,4 +1,4 @@
-// Members of the typed ConfigDataSet that the other slices (ConfigDataSet.cs, .2 to .5 and the
+// Members of the typed ConfigDataSet that the other slices (ConfigDataSet.cs, its named pieces and the
 // Designer files) name or that the server's code calls, in the same generated style: the tables,
 // columns, rows, relations and events that no other slice holds.
 namespace EnterpriseDT.Net.FtpServer.Config {
