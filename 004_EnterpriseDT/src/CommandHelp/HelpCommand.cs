@@ -8,7 +8,7 @@ namespace CommandHelp {
     using App.Shell;
     using App.Commands.Quit;
     using SiteCommands2;
-    using RaxQ3FxB3dsRokN49Um;
+    using ShellSiteCommands;
     using gHUiEaxmuGYcEUlCOeI;
 
     internal class HelpCommand : UnixShell {

@@ -35,7 +35,7 @@ namespace App.Terminal
         private String prompt;
         private bool closeOnExit;
         private bool isWindowsUser;
-        protected RaxQ3FxB3dsRokN49Um.CommandRegistry DefaultCommand;
+        protected ShellSiteCommands.CommandRegistry DefaultCommand;
         protected Dictionary<String, App.Shell.ShellCommand> Commands = new Dictionary<String, App.Shell.ShellCommand>();
         private Process process;
         private App.Shell.ShellCommand activeCommand;
@@ -121,8 +121,8 @@ namespace App.Terminal
 
         protected virtual void RegisterCommands()
         {
-            this.DefaultCommand = new RaxQ3FxB3dsRokN49Um.CommandRegistry();
-            this.RegisterCommand( new RaxQ3FxB3dsRokN49Um.CommandRegistry() );
+            this.DefaultCommand = new ShellSiteCommands.CommandRegistry();
+            this.RegisterCommand( new ShellSiteCommands.CommandRegistry() );
             this.RegisterCommand( new MBk3wOxrauhGL6DBP2U.ListCommand() );
             this.RegisterCommand( new MoveCommands.MoveCommand() );
             this.RegisterCommand( new App.Commands.Remove.RemoveCommand() );

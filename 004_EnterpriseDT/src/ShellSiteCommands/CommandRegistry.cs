@@ -6,7 +6,7 @@ using EnterpriseDT.Util.Debug;
 using SiteCommandModels;
 using SiteCommands2;
 
-namespace RaxQ3FxB3dsRokN49Um
+namespace ShellSiteCommands
 {
     /// <summary>
     /// Runs the SITE commands the user may use (custom commands, and the admin commands for
