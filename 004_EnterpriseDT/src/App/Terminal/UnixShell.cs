@@ -123,7 +123,7 @@ namespace App.Terminal
         {
             this.DefaultCommand = new ShellSiteCommands.CommandRegistry();
             this.RegisterCommand( new ShellSiteCommands.CommandRegistry() );
-            this.RegisterCommand( new MBk3wOxrauhGL6DBP2U.ListCommand() );
+            this.RegisterCommand( new ShellListCommands.ListCommand() );
             this.RegisterCommand( new MoveCommands.MoveCommand() );
             this.RegisterCommand( new App.Commands.Remove.RemoveCommand() );
             this.RegisterCommand( new App.Commands.MakeDirectory.MakeDirectoryCommand() );

@@ -7,7 +7,7 @@ using App.Shell;
 using App.Terminal;
 using App.Sessions;
 
-namespace MBk3wOxrauhGL6DBP2U
+namespace ShellListCommands
 {
 	internal class ListCommand : ShellCommand
 	{
