@@ -130,7 +130,7 @@ namespace App.Terminal
             this.RegisterCommand( new App.Commands.ChangeDirectory.ChangeDirectoryCommand() );
             this.RegisterCommand( new App.Commands.PrintWorkingDirectory.PrintWorkingDirectoryCommand() );
             this.RegisterCommand( new App.Commands.Quota.QuotaCommand() );
-            this.RegisterCommand( new RxVeYmxfdqBJq6oC1sc.CpCommand() );
+            this.RegisterCommand( new ShellCopyCommands.CpCommand() );
             this.RegisterCommand( new App.Commands.Quit.QuitCommand() );
             this.RegisterCommand( new Mpy12Ux5EOU73xep36K.BuiltinCommand10() );
             this.RegisterCommand( new App.Commands.ChangePassword.ChangePasswordCommand() );

@@ -6,7 +6,7 @@ using App.Terminal;
 using Directories2;
 using EnterpriseDT.Util.Debug;
 
-namespace RxVeYmxfdqBJq6oC1sc
+namespace ShellCopyCommands
 {
 	internal class CpCommand : ShellCommand
 	{
