@@ -2,7 +2,7 @@ using App.Sessions;
 using App.Shell;
 using App.Terminal;
 
-namespace Mpy12Ux5EOU73xep36K
+namespace ShellClearCommands
 {
     /// <summary>
     /// clear: clears the terminal and puts the prompt at the top.
