@@ -9,7 +9,7 @@ namespace CommandHelp {
     using App.Commands.Quit;
     using SiteCommands2;
     using ShellSiteCommands;
-    using gHUiEaxmuGYcEUlCOeI;
+    using ShellHelpCommands;
 
     internal class HelpCommand : UnixShell {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

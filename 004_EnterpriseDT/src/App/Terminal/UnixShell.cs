@@ -134,7 +134,7 @@ namespace App.Terminal
             this.RegisterCommand( new App.Commands.Quit.QuitCommand() );
             this.RegisterCommand( new ShellClearCommands.BuiltinCommand10() );
             this.RegisterCommand( new App.Commands.ChangePassword.ChangePasswordCommand() );
-            this.RegisterCommand( new gHUiEaxmuGYcEUlCOeI.BuiltinCommand12() );
+            this.RegisterCommand( new ShellHelpCommands.BuiltinCommand12() );
         }
 
         protected void RegisterCommand(App.Shell.ShellCommand command)

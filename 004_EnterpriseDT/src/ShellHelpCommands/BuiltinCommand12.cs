@@ -2,7 +2,7 @@ using App.Sessions;
 using App.Shell;
 using App.Terminal;
 
-namespace gHUiEaxmuGYcEUlCOeI
+namespace ShellHelpCommands
 {
     /// <summary>
     /// help: lists the shell's commands, or shows how one is used.
