@@ -594,7 +594,7 @@ namespace Tests
         w.WriteInt32(0);
         w.WriteInt32(86400);
       });
-      var set = (QOQPMJHZdgAJJIhLWcY.SetStatRequest)SftpServerMessages.SftpServerMessageFactory.Create(setstat, 4, setstat.Length - 4);
+      var set = (SftpSetStatRequests.SetStatRequest)SftpServerMessages.SftpServerMessageFactory.Create(setstat, 4, setstat.Length - 4);
       Assert.True(set.GetAttributes().HasPermissions());
       Assert.Equal(new DateTime(1970, 1, 2, 0, 0, 0, DateTimeKind.Utc), set.GetAttributes().GetModifyDate());
       Assert.Equal("-rwxr-xr-x", set.GetAttributes().GetPermissionString());

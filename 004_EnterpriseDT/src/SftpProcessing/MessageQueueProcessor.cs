@@ -128,7 +128,7 @@ namespace SftpProcessing
 							this.ProcessWrite((vOElKLxwXhTQg03TQku.WriteRequest)message, fileDetails);
 							continue;
 						}
-						if (message is QOQPMJHZdgAJJIhLWcY.SetStatRequest || message is hroKtFHvvL36pjBevBW.FSetStatRequest)
+						if (message is SftpSetStatRequests.SetStatRequest || message is hroKtFHvvL36pjBevBW.FSetStatRequest)
 						{
 							this.ProcessSetStat(request);
 							continue;
@@ -394,13 +394,13 @@ namespace SftpProcessing
 
 		internal void ApplySetStat(SFTPMessage a, VirtualFile b)
 		{
-			if (a is QOQPMJHZdgAJJIhLWcY.SetStatRequest)
+			if (a is SftpSetStatRequests.SetStatRequest)
 			{
 				MessageQueueProcessor.log.Debug("Processing FXP_SETSTAT request id {0}", new object[]
 				{
 					a.GetRequestId()
 				});
-				QOQPMJHZdgAJJIhLWcY.SetStatRequest setStatRequest = (QOQPMJHZdgAJJIhLWcY.SetStatRequest)a;
+				SftpSetStatRequests.SetStatRequest setStatRequest = (SftpSetStatRequests.SetStatRequest)a;
 				this.server.SetAttributes(setStatRequest.GetRequestId(), setStatRequest.GetAttributes(), b, false);
 				return;
 			}

@@ -7,7 +7,7 @@ using EnterpriseDT.Net.FtpServer.FileSystem;
 using EnterpriseDT.Util.Debug;
 using hroKtFHvvL36pjBevBW;
 using PlugIns;
-using QOQPMJHZdgAJJIhLWcY;
+using SftpSetStatRequests;
 using s7Ka9ZHnINHv4p1wZ2G;
 using Sftp.Attributes;
 using SftpFileHandles;

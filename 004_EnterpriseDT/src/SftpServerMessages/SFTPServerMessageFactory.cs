@@ -4,7 +4,7 @@ using EnterpriseDT.Net.Ftp.Ssh;
 using s7Ka9ZHnINHv4p1wZ2G;
 using vOElKLxwXhTQg03TQku;
 using uOr9ArHJmfjZYPJG8VD;
-using QOQPMJHZdgAJJIhLWcY;
+using SftpSetStatRequests;
 using hroKtFHvvL36pjBevBW;
 
 namespace SftpServerMessages

@@ -2,7 +2,7 @@ using EnterpriseDT.Net.Ssh.Tallelio.SSHC;
 using Sftp.Attributes;
 using SftpServerMessages;
 
-namespace QOQPMJHZdgAJJIhLWcY
+namespace SftpSetStatRequests
 {
     /// <summary>
     /// SSH_FXP_SETSTAT: new attributes for the file at a path.
