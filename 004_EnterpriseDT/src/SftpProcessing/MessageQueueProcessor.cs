@@ -128,7 +128,7 @@ namespace SftpProcessing
 							this.ProcessWrite((vOElKLxwXhTQg03TQku.WriteRequest)message, fileDetails);
 							continue;
 						}
-						if (message is SftpSetStatRequests.SetStatRequest || message is hroKtFHvvL36pjBevBW.FSetStatRequest)
+						if (message is SftpSetStatRequests.SetStatRequest || message is SftpFSetStatRequests.FSetStatRequest)
 						{
 							this.ProcessSetStat(request);
 							continue;
@@ -404,13 +404,13 @@ namespace SftpProcessing
 				this.server.SetAttributes(setStatRequest.GetRequestId(), setStatRequest.GetAttributes(), b, false);
 				return;
 			}
-			if (a is hroKtFHvvL36pjBevBW.FSetStatRequest)
+			if (a is SftpFSetStatRequests.FSetStatRequest)
 			{
 				MessageQueueProcessor.log.Debug("Processing FXP_FSETSTAT request id {0}", new object[]
 				{
 					a.GetRequestId()
 				});
-				hroKtFHvvL36pjBevBW.FSetStatRequest fSetStatRequest = (hroKtFHvvL36pjBevBW.FSetStatRequest)a;
+				SftpFSetStatRequests.FSetStatRequest fSetStatRequest = (SftpFSetStatRequests.FSetStatRequest)a;
 				this.server.SetAttributes(fSetStatRequest.GetRequestId(), fSetStatRequest.GetAttributes(), b, false);
 				return;
 			}

@@ -5,7 +5,7 @@ using DirectoryListings;
 using EnterpriseDT.Net.Ftp.Ssh;
 using EnterpriseDT.Net.FtpServer.FileSystem;
 using EnterpriseDT.Util.Debug;
-using hroKtFHvvL36pjBevBW;
+using SftpFSetStatRequests;
 using PlugIns;
 using SftpSetStatRequests;
 using s7Ka9ZHnINHv4p1wZ2G;

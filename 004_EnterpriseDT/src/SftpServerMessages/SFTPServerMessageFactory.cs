@@ -5,7 +5,7 @@ using s7Ka9ZHnINHv4p1wZ2G;
 using vOElKLxwXhTQg03TQku;
 using uOr9ArHJmfjZYPJG8VD;
 using SftpSetStatRequests;
-using hroKtFHvvL36pjBevBW;
+using SftpFSetStatRequests;
 
 namespace SftpServerMessages
 {

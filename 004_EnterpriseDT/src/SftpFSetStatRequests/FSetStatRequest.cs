@@ -2,7 +2,7 @@ using EnterpriseDT.Net.Ssh.Tallelio.SSHC;
 using Sftp.Attributes;
 using SftpServerMessages;
 
-namespace hroKtFHvvL36pjBevBW
+namespace SftpFSetStatRequests
 {
     /// <summary>
     /// SSH_FXP_FSETSTAT: new attributes for an open file.
