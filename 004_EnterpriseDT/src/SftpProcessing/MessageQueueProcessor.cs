@@ -118,9 +118,9 @@ namespace SftpProcessing
 					{
 						SFTPMessage message = request.Message;
 						OpenFileHandle fileDetails = request.FileDetails;
-						if (message is s7Ka9ZHnINHv4p1wZ2G.ReadRequest)
+						if (message is SftpReadRequests.ReadRequest)
 						{
-							this.ProcessRead((s7Ka9ZHnINHv4p1wZ2G.ReadRequest)message, fileDetails);
+							this.ProcessRead((SftpReadRequests.ReadRequest)message, fileDetails);
 							continue;
 						}
 						if (message is vOElKLxwXhTQg03TQku.WriteRequest)
@@ -182,7 +182,7 @@ namespace SftpProcessing
 			return result;
 		}
 
-		private void ProcessRead(s7Ka9ZHnINHv4p1wZ2G.ReadRequest a, OpenFileHandle b)
+		private void ProcessRead(SftpReadRequests.ReadRequest a, OpenFileHandle b)
 		{
 			try
 			{

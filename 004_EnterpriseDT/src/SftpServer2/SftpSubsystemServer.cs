@@ -8,7 +8,7 @@ using EnterpriseDT.Util.Debug;
 using SftpFSetStatRequests;
 using PlugIns;
 using SftpSetStatRequests;
-using s7Ka9ZHnINHv4p1wZ2G;
+using SftpReadRequests;
 using Sftp.Attributes;
 using SftpFileHandles;
 using SftpMessages;

@@ -1,7 +1,7 @@
 using System.Text;
 using EnterpriseDT.Util.Debug;
 using EnterpriseDT.Net.Ftp.Ssh;
-using s7Ka9ZHnINHv4p1wZ2G;
+using SftpReadRequests;
 using vOElKLxwXhTQg03TQku;
 using uOr9ArHJmfjZYPJG8VD;
 using SftpSetStatRequests;

@@ -1,7 +1,7 @@
 using EnterpriseDT.Net.Ssh.Tallelio.SSHC;
 using SftpServerMessages;
 
-namespace s7Ka9ZHnINHv4p1wZ2G
+namespace SftpReadRequests
 {
     /// <summary>
     /// SSH_FXP_READ: up to Length bytes of an open file from an offset.
