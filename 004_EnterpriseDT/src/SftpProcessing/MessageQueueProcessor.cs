@@ -133,7 +133,7 @@ namespace SftpProcessing
 							this.ProcessSetStat(request);
 							continue;
 						}
-						if (message is uOr9ArHJmfjZYPJG8VD.CloseRequest)
+						if (message is SftpCloseRequests.CloseRequest)
 						{
 							this.ProcessClose(request);
 							continue;

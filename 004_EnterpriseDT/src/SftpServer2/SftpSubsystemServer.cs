@@ -23,7 +23,7 @@ using System.IO;
 using System.Text;
 using System.Threading;
 using Transport.Channels;
-using uOr9ArHJmfjZYPJG8VD;
+using SftpCloseRequests;
 using vOElKLxwXhTQg03TQku;
 
 namespace SftpServer2

@@ -3,7 +3,7 @@ using EnterpriseDT.Util.Debug;
 using EnterpriseDT.Net.Ftp.Ssh;
 using SftpReadRequests;
 using vOElKLxwXhTQg03TQku;
-using uOr9ArHJmfjZYPJG8VD;
+using SftpCloseRequests;
 using SftpSetStatRequests;
 using SftpFSetStatRequests;
 

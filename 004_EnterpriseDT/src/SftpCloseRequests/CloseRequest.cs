@@ -1,7 +1,7 @@
 using EnterpriseDT.Net.Ssh.Tallelio.SSHC;
 using SftpServerMessages;
 
-namespace uOr9ArHJmfjZYPJG8VD
+namespace SftpCloseRequests
 {
     /// <summary>
     /// SSH_FXP_CLOSE: closes a file or directory handle.
