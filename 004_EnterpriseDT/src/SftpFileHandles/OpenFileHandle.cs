@@ -3,7 +3,7 @@ using Directories2;
 using SftpServer2;
 using EnterpriseDT.Util.Debug;
 using System.IO;
-using vOElKLxwXhTQg03TQku;
+using SftpWriteRequests;
 using EnterpriseDT.Net.FtpServer.Core;
 namespace SftpFileHandles
 {

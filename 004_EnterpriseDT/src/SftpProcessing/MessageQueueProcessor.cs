@@ -10,7 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
-using vOElKLxwXhTQg03TQku;
+using SftpWriteRequests;
 using SftpQueuing;
 namespace SftpProcessing
 {
@@ -123,9 +123,9 @@ namespace SftpProcessing
 							this.ProcessRead((SftpReadRequests.ReadRequest)message, fileDetails);
 							continue;
 						}
-						if (message is vOElKLxwXhTQg03TQku.WriteRequest)
+						if (message is SftpWriteRequests.WriteRequest)
 						{
-							this.ProcessWrite((vOElKLxwXhTQg03TQku.WriteRequest)message, fileDetails);
+							this.ProcessWrite((SftpWriteRequests.WriteRequest)message, fileDetails);
 							continue;
 						}
 						if (message is SftpSetStatRequests.SetStatRequest || message is SftpFSetStatRequests.FSetStatRequest)
@@ -248,7 +248,7 @@ namespace SftpProcessing
 			}
 		}
 
-		private void ProcessWrite(vOElKLxwXhTQg03TQku.WriteRequest a, OpenFileHandle b)
+		private void ProcessWrite(SftpWriteRequests.WriteRequest a, OpenFileHandle b)
 		{
 			try
 			{

@@ -24,7 +24,7 @@ using System.Text;
 using System.Threading;
 using Transport.Channels;
 using SftpCloseRequests;
-using vOElKLxwXhTQg03TQku;
+using SftpWriteRequests;
 
 namespace SftpServer2
 {

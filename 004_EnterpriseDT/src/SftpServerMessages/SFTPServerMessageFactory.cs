@@ -2,7 +2,7 @@ using System.Text;
 using EnterpriseDT.Util.Debug;
 using EnterpriseDT.Net.Ftp.Ssh;
 using SftpReadRequests;
-using vOElKLxwXhTQg03TQku;
+using SftpWriteRequests;
 using SftpCloseRequests;
 using SftpSetStatRequests;
 using SftpFSetStatRequests;

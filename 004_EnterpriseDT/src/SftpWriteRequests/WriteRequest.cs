@@ -1,7 +1,7 @@
 using EnterpriseDT.Net.Ssh.Tallelio.SSHC;
 using SftpServerMessages;
 
-namespace vOElKLxwXhTQg03TQku
+namespace SftpWriteRequests
 {
     /// <summary>
     /// SSH_FXP_WRITE: data for an open file at an offset.
