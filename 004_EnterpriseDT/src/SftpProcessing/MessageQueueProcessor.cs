@@ -2,7 +2,7 @@ using EnterpriseDT.Net.Ftp.Ssh;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.FileSystem;
 using SftpFileHandles;
-using jAPJKMHrtdFK4r47SPl;
+using SftpDataReplies;
 using Directories2;
 using EnterpriseDT.Util.Debug;
 using SftpServer2;

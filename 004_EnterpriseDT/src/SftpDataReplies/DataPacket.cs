@@ -1,7 +1,7 @@
 using EnterpriseDT.Net.Ssh.Tallelio.SSHC;
 using SftpServerMessages;
 
-namespace jAPJKMHrtdFK4r47SPl
+namespace SftpDataReplies
 {
     /// <summary>
     /// SSH_FXP_DATA: the bytes read for a READ request.
