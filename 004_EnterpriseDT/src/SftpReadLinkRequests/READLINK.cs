@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using EnterpriseDT.Net.Ftp.Ssh;
 
-namespace G8lOQnnrSO6WEOOiLjR
+namespace SftpReadLinkRequests
 {
     /// <summary>
     /// Summary description for READLINK
