@@ -8,7 +8,7 @@ using EnterpriseDT.Util.Debug;
 using EnterpriseDT.Net.FtpServer;
 using EnterpriseDT.Net.FtpServer.Http;
 using UserSessions;
-using M2B8GTQP5S76P15WYvv;
+using MultipartReading;
 using App.Scripting;
 using EnterpriseDT.Net.FtpServer.Core;
 using Directories2;

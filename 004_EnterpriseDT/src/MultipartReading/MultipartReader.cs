@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 
-namespace M2B8GTQP5S76P15WYvv
+namespace MultipartReading
 {
     /// <summary>
     /// Reads the part headers of a multipart/form-data body. The data of each part is read by
