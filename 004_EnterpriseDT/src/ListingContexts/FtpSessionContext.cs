@@ -1,7 +1,7 @@
 using System.Collections;
 using EnterpriseDT.Net.Ftp;
 
-namespace VA4LBMjmifCfxGhTjSQ
+namespace ListingContexts
 {
 	/// <summary>
 	/// State kept while a directory listing is built.
