@@ -14,7 +14,7 @@ using EnterpriseDT.Net.FtpServer.FileSystem;
 using EnterpriseDT.Net.FtpServer.Http.Javascript;
 using EnterpriseDT.Util.Debug;
 using EnterpriseDT.Util.Json;
-using f2SDgm7M770fEAPVHBt;
+using UserSessionContexts;
 using Jint;
 using Jint.Native;
 using SessionContracts;

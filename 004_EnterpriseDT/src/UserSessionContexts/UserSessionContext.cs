@@ -1,7 +1,7 @@
 using PlugInHosts;
 using Users2;
 
-namespace f2SDgm7M770fEAPVHBt
+namespace UserSessionContexts
 {
     /// <summary>
     /// A session that acts as another user (the owner of a file a script reaches) from the same
