@@ -322,7 +322,7 @@ namespace FtpUserAdmin
             user.AuthenticationTypeID = windowsUser ?
                 PlatformKind.WINDOWS.ID : PlatformKind.SERVER.ID;
             user.AuthorizationTypeID = windowsUser ?
-                lwLlj4rge3gqgSI3j7.AuthorizationType.WINDOWS.ID : lwLlj4rge3gqgSI3j7.AuthorizationType.SERVER.ID;
+                UserAuthorizationTypes.AuthorizationType.WINDOWS.ID : UserAuthorizationTypes.AuthorizationType.SERVER.ID;
             ds.User.AddUserRow(user);
             // Enable the user on each non-system site
             foreach (ConfigDataSet.SiteRow siteRow in ds.Site) {

@@ -140,12 +140,12 @@ internal static class AuthenticationTypes {
 /// </summary>
 internal static class AuthorizationTypes {
     internal static void Initialize(EnterpriseDT.Net.FtpServer.Config.ConfigDataSet ds) {
-        foreach (var kind in new[] { lwLlj4rge3gqgSI3j7.AuthorizationType.SERVER, lwLlj4rge3gqgSI3j7.AuthorizationType.WINDOWS }) {
+        foreach (var kind in new[] { UserAuthorizationTypes.AuthorizationType.SERVER, UserAuthorizationTypes.AuthorizationType.WINDOWS }) {
             if (ds.AuthorizationType.FindByAuthorizationTypeID(kind.ID) == null) {
                 var row = ds.AuthorizationType.NewAuthorizationTypeRow();
                 row.AuthorizationTypeID = kind.ID;
                 row.Name = kind.Name;
-                row.IsDefault = kind == lwLlj4rge3gqgSI3j7.AuthorizationType.DEFAULT;
+                row.IsDefault = kind == UserAuthorizationTypes.AuthorizationType.DEFAULT;
                 ds.AuthorizationType.AddAuthorizationTypeRow(row);
             }
         }

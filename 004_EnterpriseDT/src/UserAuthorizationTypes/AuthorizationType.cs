@@ -1,6 +1,6 @@
 using System;
 
-namespace lwLlj4rge3gqgSI3j7
+namespace UserAuthorizationTypes
 {
     internal class AuthorizationType
     {
