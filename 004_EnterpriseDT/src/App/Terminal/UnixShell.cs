@@ -132,7 +132,7 @@ namespace App.Terminal
             this.RegisterCommand( new App.Commands.Quota.QuotaCommand() );
             this.RegisterCommand( new ShellCopyCommands.CpCommand() );
             this.RegisterCommand( new App.Commands.Quit.QuitCommand() );
-            this.RegisterCommand( new ShellClearCommands.BuiltinCommand10() );
+            this.RegisterCommand( new ShellClearCommands.ClearCommand() );
             this.RegisterCommand( new App.Commands.ChangePassword.ChangePasswordCommand() );
             this.RegisterCommand( new ShellHelpCommands.BuiltinCommand12() );
         }

@@ -7,7 +7,7 @@ namespace ShellClearCommands
     /// <summary>
     /// clear: clears the terminal and puts the prompt at the top.
     /// </summary>
-    internal class BuiltinCommand10 : ShellCommand
+    internal class ClearCommand : ShellCommand
     {
         private static string[] aliases = { "clear", "cls" };
 
