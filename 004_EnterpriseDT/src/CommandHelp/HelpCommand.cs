@@ -106,7 +106,7 @@ namespace CommandHelp {
         protected override void RegisterCommands() {
             DefaultCommand = new CommandRegistry();
             RegisterCommand(new QuitCommand());
-            RegisterCommand(new BuiltinCommand12());
+            RegisterCommand(new ShellHelpCommand());
         }
     }
 }

@@ -134,7 +134,7 @@ namespace App.Terminal
             this.RegisterCommand( new App.Commands.Quit.QuitCommand() );
             this.RegisterCommand( new ShellClearCommands.ClearCommand() );
             this.RegisterCommand( new App.Commands.ChangePassword.ChangePasswordCommand() );
-            this.RegisterCommand( new ShellHelpCommands.BuiltinCommand12() );
+            this.RegisterCommand( new ShellHelpCommands.ShellHelpCommand() );
         }
 
         protected void RegisterCommand(App.Shell.ShellCommand command)

@@ -7,7 +7,7 @@ namespace ShellHelpCommands
     /// <summary>
     /// help: lists the shell's commands, or shows how one is used.
     /// </summary>
-    internal class BuiltinCommand12 : ShellCommand
+    internal class ShellHelpCommand : ShellCommand
     {
         private static string[] aliases = { "help", "?" };
 
