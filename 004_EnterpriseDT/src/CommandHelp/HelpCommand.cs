@@ -104,7 +104,7 @@ namespace CommandHelp {
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected override void RegisterCommands() {
-            DefaultCommand = new CommandRegistry();
+            DefaultCommand = new ShellSiteCommand();
             RegisterCommand(new QuitCommand());
             RegisterCommand(new ShellHelpCommand());
         }

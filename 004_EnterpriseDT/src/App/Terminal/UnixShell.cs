@@ -35,7 +35,7 @@ namespace App.Terminal
         private String prompt;
         private bool closeOnExit;
         private bool isWindowsUser;
-        protected ShellSiteCommands.CommandRegistry DefaultCommand;
+        protected ShellSiteCommands.ShellSiteCommand DefaultCommand;
         protected Dictionary<String, App.Shell.ShellCommand> Commands = new Dictionary<String, App.Shell.ShellCommand>();
         private Process process;
         private App.Shell.ShellCommand activeCommand;
@@ -121,8 +121,8 @@ namespace App.Terminal
 
         protected virtual void RegisterCommands()
         {
-            this.DefaultCommand = new ShellSiteCommands.CommandRegistry();
-            this.RegisterCommand( new ShellSiteCommands.CommandRegistry() );
+            this.DefaultCommand = new ShellSiteCommands.ShellSiteCommand();
+            this.RegisterCommand( new ShellSiteCommands.ShellSiteCommand() );
             this.RegisterCommand( new ShellListCommands.ListCommand() );
             this.RegisterCommand( new MoveCommands.MoveCommand() );
             this.RegisterCommand( new App.Commands.Remove.RemoveCommand() );

@@ -13,7 +13,7 @@ namespace ShellSiteCommands
     /// administrators) from the shell: a line that names one, or "site" followed by one. It is
     /// the shell's command for names no other command has.
     /// </summary>
-    internal class CommandRegistry : ShellCommand
+    internal class ShellSiteCommand : ShellCommand
     {
         private static Logger log = Logger.GetLogger("CommandRegistry");
 
