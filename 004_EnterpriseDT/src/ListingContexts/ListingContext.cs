@@ -6,7 +6,7 @@ namespace ListingContexts
 	/// <summary>
 	/// State kept while a directory listing is built.
 	/// </summary>
-	internal class FtpSessionContext
+	internal class ListingContext
 	{
 		/// <summary>
 		/// All fields start null; whoever builds the listing must set them.
