@@ -126,11 +126,11 @@ namespace MultipartForms
                 bool done = false;
                 object state = new List<string>();
                 while (!done && 
-                       (element = reader.o5gI7ecVBLF()) != null)
+                       (element = reader.ReadNextPart()) != null)
                 {
                     // Store form values in memory
-                    if (element.ENuI7SEEau8 == null &&
-                        element.ssCI76ix1t6 != null)
+                    if (element.FileName == null &&
+                        element.Name != null)
                     {
                         // This is a regular value (no file)
                         using (var memStream = new MemoryStream())
@@ -143,37 +143,37 @@ namespace MultipartForms
                             var str = Encoding.UTF8.GetString(memStream.ToArray());
                             memStream.Close();
 
-                            form.Add(element.ssCI76ix1t6, str);
+                            form.Add(element.Name, str);
                         }
                         continue;
                     }
 
                     log.Debug("Found element: {0} - {1}", 
-                              element.ssCI76ix1t6, element.ENuI7SEEau8);
+                              element.Name, element.FileName);
 
-                    if (string.IsNullOrEmpty(element.ssCI76ix1t6))
+                    if (string.IsNullOrEmpty(element.Name))
                     {
                         throw new BadRequestException(
                             "Error parsing request. Missing value name.\nElement: "+element );
                     }
 
-                    if (string.IsNullOrEmpty(element.ENuI7SEEau8))
+                    if (string.IsNullOrEmpty(element.FileName))
                     {
                         throw new BadRequestException("Error parsing request. Missing filename");
                     }
 
-                    if (string.IsNullOrEmpty(element.NicI79IH0Oj))
+                    if (string.IsNullOrEmpty(element.ContentType))
                     {
                         throw new BadRequestException("Error parsing request. Value '"
-                                                      + element.ssCI76ix1t6
+                                                      + element.Name
                                                       + "' lacks a content type.");
                     }
 
                     // Always value is a file
 
                     var file = form.AddFile(
-                        element.ssCI76ix1t6, element.ENuI7SEEau8, 
-                        element.NicI79IH0Oj);
+                        element.Name, element.FileName, 
+                        element.ContentType);
 
                     using (ftpSession.Impersonate())
                     {
@@ -222,7 +222,7 @@ namespace MultipartForms
                         var fsStream = new System.IO.BufferedStream(
 							f.GetWriteStream(ftpSession, EnterpriseDT.Net.FtpServer.FileSystem.VirtualFileMode.Create));
 
-                        log.Debug("Writing file: {0}", element.ENuI7SEEau8);
+                        log.Debug("Writing file: {0}", element.FileName);
                         Exception ex = null;
                         try
                         {
@@ -237,12 +237,12 @@ namespace MultipartForms
                             // Flush all data
                             fsStream.Flush();
                             log.Debug("Finished writing file: {0}", 
-                                element.ENuI7SEEau8);
+                                element.FileName);
                         }
                         catch (Exception e)
                         {
                             log.Error("Error writing file " 
-                                      + element.ENuI7SEEau8 + " : " + e.Message);
+                                      + element.FileName + " : " + e.Message);
                             ex = e;
                         }
                         finally
@@ -359,7 +359,7 @@ namespace MultipartForms
             HttpUserSession session, ref long byteCount, bool append)
         {
             bool _done = false;
-            var decoder = new MimeBoundaryParser(reader.OQeI7M89vUu());
+            var decoder = new MimeBoundaryParser(reader.GetBoundaryBytes());
 
             byte[] buffer = new byte[64 * 1024];
             do

@@ -7,7 +7,7 @@ namespace MultipartReading
     /// <summary>
     /// Reads the part headers of a multipart/form-data body. The data of each part is read by
     /// the caller (through MimeBoundary.MimeBoundaryParser with the bytes of
-    /// OQeI7M89vUu), which leaves the stream at the headers of the next part; the first call
+    /// GetBoundaryBytes), which leaves the stream at the headers of the next part; the first call
     /// skips the preamble up to the first boundary line.
     /// </summary>
     internal class MultipartReader
@@ -28,7 +28,7 @@ namespace MultipartReading
         /// The boundary as the part parser matches it: after the line break and the dashes that
         /// lead a boundary line, so without the boundary's own leading dashes.
         /// </summary>
-        internal byte[] OQeI7M89vUu()
+        internal byte[] GetBoundaryBytes()
         {
             return Encoding.ASCII.GetBytes(boundary.TrimStart('-'));
         }
@@ -36,7 +36,7 @@ namespace MultipartReading
         /// <summary>
         /// Reads the headers of the next part; null at the end of the body.
         /// </summary>
-        internal MultipartPart o5gI7ecVBLF()
+        internal MultipartPart ReadNextPart()
         {
             if (!stream.CanRead)
                 return null;
@@ -64,11 +64,11 @@ namespace MultipartReading
                 string value = line.Substring(colon + 1).Trim();
                 if (name == "content-disposition")
                 {
-                    part.ssCI76ix1t6 = GetParameter(value, "name");
-                    part.ENuI7SEEau8 = GetParameter(value, "filename");
+                    part.Name = GetParameter(value, "name");
+                    part.FileName = GetParameter(value, "filename");
                 }
                 else if (name == "content-type")
-                    part.NicI79IH0Oj = value;
+                    part.ContentType = value;
             }
             return any ? part : null;
         }
@@ -118,13 +118,13 @@ namespace MultipartReading
         /// </summary>
         internal class MultipartPart
         {
-            internal string ssCI76ix1t6;
-            internal string ENuI7SEEau8;
-            internal string NicI79IH0Oj;
+            internal string Name;
+            internal string FileName;
+            internal string ContentType;
 
             public override string ToString()
             {
-                return string.Format("name={0}, filename={1}, content-type={2}", ssCI76ix1t6, ENuI7SEEau8, NicI79IH0Oj);
+                return string.Format("name={0}, filename={1}, content-type={2}", Name, FileName, ContentType);
             }
         }
     }
