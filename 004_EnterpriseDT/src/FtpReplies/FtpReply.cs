@@ -17,7 +17,7 @@ namespace FtpReplies
     private Messages.IMessageTranslator translator;
     private EnterpriseDT.Net.FtpServer.Core.MessageID messageId;
     private object[] messageArgs;
-    private bool multiline;
+    private bool disconnect;
     private EnterpriseDT.Net.FtpServer.Ftp.CommandState commandState;
     private EnterpriseDT.Net.FtpServer.Ftp.SecurityAction securityAction;
     private bool codeRepeated;
@@ -43,22 +43,22 @@ namespace FtpReplies
       this.translator = translator;
       this.messageId = messageId;
       this.messageArgs = messageArgs;
-      multiline = false;
+      disconnect = false;
     }
 
     /// <summary>
-    /// Sets multiline after the base constructor, which always resets it to false.
+    /// Sets disconnect after the base constructor, which always resets it to false.
     /// </summary>
-    internal FtpReply(Messages.IMessageTranslator translator, EnterpriseDT.Net.FtpServer.Ftp.CommandState state, EnterpriseDT.Net.FtpServer.Ftp.FTPResponseCode code, bool multiline, EnterpriseDT.Net.FtpServer.Core.MessageID messageId, params object[] messageArgs)
+    internal FtpReply(Messages.IMessageTranslator translator, EnterpriseDT.Net.FtpServer.Ftp.CommandState state, EnterpriseDT.Net.FtpServer.Ftp.FTPResponseCode code, bool disconnect, EnterpriseDT.Net.FtpServer.Core.MessageID messageId, params object[] messageArgs)
       : this(translator, state, code, messageId, messageArgs)
     {
-      this.multiline = multiline;
+      this.disconnect = disconnect;
     }
 
-    internal FtpReply(Messages.IMessageTranslator translator, EnterpriseDT.Net.FtpServer.Ftp.CommandState state, EnterpriseDT.Net.FtpServer.Ftp.FTPResponseCode code, bool multiline, EnterpriseDT.Net.FtpServer.Ftp.SecurityAction securityAction, EnterpriseDT.Net.FtpServer.Core.MessageID messageId, params object[] messageArgs)
+    internal FtpReply(Messages.IMessageTranslator translator, EnterpriseDT.Net.FtpServer.Ftp.CommandState state, EnterpriseDT.Net.FtpServer.Ftp.FTPResponseCode code, bool disconnect, EnterpriseDT.Net.FtpServer.Ftp.SecurityAction securityAction, EnterpriseDT.Net.FtpServer.Core.MessageID messageId, params object[] messageArgs)
       : this(translator, state, code, messageId, messageArgs)
     {
-      this.multiline = multiline;
+      this.disconnect = disconnect;
       this.securityAction = securityAction;
     }
 
@@ -134,9 +134,9 @@ namespace FtpReplies
       return commandState;
     }
 
-    internal bool IsMultiline()
+    internal bool IsDisconnect()
     {
-      return multiline;
+      return disconnect;
     }
 
     internal EnterpriseDT.Net.FtpServer.Ftp.SecurityAction GetSecurityAction()

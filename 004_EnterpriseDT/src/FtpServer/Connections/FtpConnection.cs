@@ -467,7 +467,7 @@ namespace FtpServer.Connections
                 // deal with three states - closing the connection because a logout has
                 // been requested, securing the connection because it needs to be upgraded 
                 // to SSL/TLS, or removing SSL/TLS again.
-                if ((response.IsMultiline()) || TestQuit()) 
+                if ((response.IsDisconnect()) || TestQuit()) 
 				{
 					log.Debug("closing connection");
                     Close();
@@ -643,7 +643,7 @@ namespace FtpServer.Connections
 
 					// if this is a closing context, don't receive
 					// another request, as socket is closed down.
-					if (context.IsMultiline() || TestQuit())
+					if (context.IsDisconnect() || TestQuit())
 						return; 
 				} 
 			
