@@ -333,7 +333,7 @@ namespace Users2
                     name = name.Substring(i + 1);
                 }
                 log.Debug("Searching domain {0} for user {1}", domain, name);
-                return Impersonation2.WindowsImpersonator.GetWindowsIdentity(domain, name, password);
+                return Impersonation.WindowsImpersonator.GetWindowsIdentity(domain, name, password);
             }
             if (!SaltedMd5PasswordCreator.VerifyHash(PasswordHash, UserID.ToString(), password))
                 throw new ServerException("Incorrect password");

@@ -265,7 +265,7 @@ namespace Ftp.Users {
 					
 					log.Debug("Searching domain {0} for user {1}", domain, user);
 					
-					WindowsIdentity ident = Impersonation2.WindowsImpersonator.GetWindowsIdentity(domain, user, password);
+					WindowsIdentity ident = Impersonation.WindowsImpersonator.GetWindowsIdentity(domain, user, password);
 					
 					return new Impersonation.ImpersonatedUser(this, ident); 
 				}

@@ -85,7 +85,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.AWU
 		{
 			if (authInfo.AuthenticationMethod == AuthenticationMethod.Password)
 			{
-				logonInfo = Impersonation2.WindowsImpersonator.GetWindowsIdentity(domain, WindowsUserHelper.GetWindowsUsername(windowsUser), authInfo.Password);
+				logonInfo = Impersonation.WindowsImpersonator.GetWindowsIdentity(domain, WindowsUserHelper.GetWindowsUsername(windowsUser), authInfo.Password);
 				authInfo.IsValidUserName = true;
 				if (_userGroups == null || _userGroups.Count == 0)
 				{

@@ -6,7 +6,7 @@ using System.Web;
 using EnterpriseDT.Net.FtpServer.Utility;
 using EnterpriseDT.Util.Debug;
 
-namespace Impersonation2;
+namespace Impersonation;
 
 /// <summary>
 /// Provides functionality to temporarily switch to the security context of
