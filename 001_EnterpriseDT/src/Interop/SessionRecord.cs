@@ -5,7 +5,7 @@ using EnterpriseDT.Net.FtpServer.Data;
 using EnterpriseDT.Net.FtpServer.FileSystem.Database;
 using EnterpriseDT.Util.Debug;
 
-namespace Interop2;
+namespace Interop;
 
 /// <summary>
 /// Pairs a session identifier and status with a native handle.
