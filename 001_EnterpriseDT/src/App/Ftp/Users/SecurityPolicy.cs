@@ -104,7 +104,7 @@ namespace App.Ftp.Users
 				groups = new string[] { };
 			}
 
-			return new WindowsUsers2.WindowsDefaultUser(this, new L9CSKXJbHJqLndFq9tG.ServerConfig(row), groups, name, domain);
+			return new WindowsUsers.WindowsDefaultUser(this, new L9CSKXJbHJqLndFq9tG.ServerConfig(row), groups, name, domain);
 		}
 
 

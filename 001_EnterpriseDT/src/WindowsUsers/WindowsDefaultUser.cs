@@ -14,7 +14,7 @@ using EnterpriseDT.Net.Ssh.Tallelio.SSH;
 using System.Runtime.CompilerServices;
 
 
-namespace WindowsUsers2 {
+namespace WindowsUsers {
 	internal class WindowsDefaultUser: Ftp.Users.FtpUserBase {
 		#region Data Members
 
