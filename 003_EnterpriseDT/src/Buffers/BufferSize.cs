@@ -1,4 +1,4 @@
-namespace Buffers2
+namespace Buffers
 {
     /// <summary>
     /// Empty is 0, so it is also default(BufferSize).
