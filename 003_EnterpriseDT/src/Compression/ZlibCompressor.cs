@@ -1,5 +1,5 @@
 namespace Compression {
-    internal class ZlibCompressor : Compression2.ICompressor {
+    internal class ZlibCompressor : ICompressor {
         /// <summary>
         /// Every instance shares the 16 KB size for its output chunks and initial stream capacity.
         /// </summary>

@@ -31,7 +31,7 @@ namespace SshSessions
 		protected int Port;
 		// The connection params in private form
 		protected SshAuthConfig Config;
-        internal Compression2.ICompressor Tunnel;
+        internal Compression.ICompressor Tunnel;
         internal BlockCiphers.BlockTransformBase BlockTransform;
 		// List of Channel objects 
         protected System.Collections.ArrayList Channels;

@@ -1,6 +1,6 @@
 using EnterpriseDT.Net.Ftp.Ssh;
 
-namespace Compression2
+namespace Compression
 {
     internal interface ICompressor
     {
