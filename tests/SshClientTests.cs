@@ -367,7 +367,7 @@ namespace Tests
       Run("ssh-keygen", "-q -t rsa -b 1024 -N \"\" -f " + plain);
       Run("puttygen", pem + " --old-passphrase " + pass + " -O private --ppk-param version=2 --new-passphrase " + pass + " -o " + pem + ".ppk");
       Run("puttygen", pem + " --old-passphrase " + pass + " -O private-sshcom --new-passphrase " + pass + " -o " + pem + ".sshcom");
-      var keys = new Keys2.PrivateKeyFactory();
+      var keys = new PrivateKeys.PrivateKeyFactory();
       var factory = new PublicKeyFactory();
       PublicKey pemPublic = factory.ReadPublicKeyFile(pem + ".pub");
       foreach (string file in new[] { pem, pem + ".ppk", pem + ".sshcom" })

@@ -291,7 +291,7 @@ internal class SSHSession : IKeyExchangeHost, Core.Listeners.ISessionListener, I
 	/// </summary>
 	private KeyPair LoadPrivateKey()
 	{
-		Keys2.PrivateKeyFactory keys = new Keys2.PrivateKeyFactory();
+		PrivateKeys.PrivateKeyFactory keys = new PrivateKeys.PrivateKeyFactory();
 		if (profile.GetPrivateKeyBytes() != null)
 			return keys.ReadKey(profile.GetPrivateKeyBytes(), profile.GetPrivateKeyPassphrase());
 		return keys.ReadKeyFile(profile.GetPrivateKeyFile(), profile.GetPrivateKeyPassphrase());

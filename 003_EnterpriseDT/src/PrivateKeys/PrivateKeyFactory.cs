@@ -1,4 +1,4 @@
-namespace Keys2 {
+namespace PrivateKeys {
     internal class PrivateKeyFactory {
         private static EnterpriseDT.Util.Debug.Logger log;
         public PrivateKeyFactory() {
