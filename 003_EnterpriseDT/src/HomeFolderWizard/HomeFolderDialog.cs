@@ -9,7 +9,7 @@ using EnterpriseDT.Net.FtpServer.FileSystem;
 using DevExpress.XtraEditors;
 using ServerHost;
 using MessageBoxes;
-using NodeTreeView2;
+using NodeTrees;
 
 namespace HomeFolderWizard {
 	internal class HomeFolderDialog : Form {	

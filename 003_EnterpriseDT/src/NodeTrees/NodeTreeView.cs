@@ -9,7 +9,7 @@ using EnterpriseDT.Util;
 using EnterpriseDT.Net.FtpServer.FileSystem;
 using EnterpriseDT.Net.FtpServer.Config;
 
-namespace NodeTreeView2 {
+namespace NodeTrees {
     /// <summary>
     /// Tree of the server's file-system nodes and their owners.
     /// </summary>
