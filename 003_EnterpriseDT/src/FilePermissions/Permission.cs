@@ -1,6 +1,6 @@
 using System;
 
-namespace Permissions2
+namespace FilePermissions
 {
     /// <summary>
     /// ReadWriteExecute is Read | Write | Execute (1+2+4 = 7). AllExtended is Hidden | ReadOnly |
