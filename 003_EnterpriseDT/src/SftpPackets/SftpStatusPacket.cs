@@ -5,7 +5,7 @@ using EnterpriseDT.Util;
 using EnterpriseDT.Net.Ssh;
 using EnterpriseDT.Net.Ssh.Tallelio.SSHC;
 using EnterpriseDT.Net.Ssh.Tallelio.Util;
-namespace SftpPackets2
+namespace SftpPackets
 {
 	/// <summary>
 	/// The SSH_FXP_STATUS reply. Message type 101 goes to the base class and is the first byte
