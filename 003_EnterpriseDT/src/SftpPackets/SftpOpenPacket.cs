@@ -2,7 +2,7 @@ using System;
 using EnterpriseDT.Net.Ssh.Tallelio.SSHC;
 using System.Text;
 
-namespace SftpPackets3
+namespace SftpPackets
 {
     /// <summary>
     /// OpenFile (SSH_FXP_OPEN) message as defined in the Sftp protocol.
