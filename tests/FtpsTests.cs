@@ -5,7 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using EnterpriseDT.Mentalis.Security.Ssl;
-using Sockets2;
+using Sockets;
 using Xunit;
 
 namespace Tests

@@ -13,7 +13,7 @@ using Org.BouncyCastle.Asn1.Nist;
 using Org.BouncyCastle.Asn1.Pkcs;
 using Org.BouncyCastle.Pkcs;
 using Org.BouncyCastle.Security;
-using Sockets2;
+using Sockets;
 using Xunit;
 
 namespace Tests

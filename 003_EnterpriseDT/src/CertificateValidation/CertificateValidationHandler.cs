@@ -2,7 +2,7 @@ using Chains;
 using EnterpriseDT.Mentalis.Security.Certificates;
 using Endpoints;
 using Errors;
-using Sockets2;
+using Sockets;
 
 namespace CertificateValidation
 {

@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using Sockets2;
+using Sockets;
 
 namespace SocketStreams
 {

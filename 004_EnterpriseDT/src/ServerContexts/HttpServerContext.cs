@@ -11,7 +11,7 @@ using EnterpriseDT.Net.FtpServer.Http;
 using EnterpriseDT.Util.Debug;
 using Http.Connections;
 using Requests;
-using Sockets2;
+using Sockets;
 using StateEvents;
 
 namespace ServerContexts

@@ -14,7 +14,7 @@ using EnterpriseDT.Util.Debug;
 using FtpReplies;
 using FtpServer.Commands;
 using FtpSessions;
-using Sockets2;
+using Sockets;
 using SocketStreams;
 
 namespace TransferCommands

@@ -5,7 +5,7 @@ using System.Net.Sockets;
 using Endpoints;
 using EnterpriseDT.Mentalis.Security.Ssl;
 using EnterpriseDT.Util.Debug;
-using Sockets2;
+using Sockets;
 using SocketStreams;
 
 namespace EnterpriseDT.Net

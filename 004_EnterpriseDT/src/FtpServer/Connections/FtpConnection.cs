@@ -9,7 +9,7 @@ using EnterpriseDT.Net.FtpServer.Ftp;
 using EnterpriseDT.Util.Debug;
 using System.IO;
 using Connections2;
-using Sockets2;
+using Sockets;
 using FtpSessions;
 using FtpCommandProcessing;
 using FtpReplies;

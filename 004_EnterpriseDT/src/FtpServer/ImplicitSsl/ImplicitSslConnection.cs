@@ -5,7 +5,7 @@ using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.Ftp;
 using EnterpriseDT.Util.Debug;
 using FtpServer.Connections;
-using Sockets2;
+using Sockets;
 
 namespace FtpServer.ImplicitSsl
 {

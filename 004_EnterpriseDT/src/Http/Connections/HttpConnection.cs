@@ -30,7 +30,7 @@ using MultipartForms;
 using ServerContexts;
 using ServerCore;
 using App.Logout;
-using Sockets2;
+using Sockets;
 using SocketStreams;
 using StateEvents;
 using Transports;

@@ -904,7 +904,7 @@ namespace EnterpriseDT.Net.Ftp.Ssl
         /// <param name="verification">Receives the validation result.</param>
         /// <param name="status">Status of the certificate check.</param>
         private void OnValidateServer(
-            Sockets2.SecureSocket socket, 
+            Sockets.SecureSocket socket, 
             Endpoints.RemoteEndpoint certificate, 
             Chains.CertificateChain chain, 
             Errors.ValidationError verification,

@@ -1,4 +1,4 @@
-namespace Sockets2
+namespace Sockets
 {
 	/// <summary>
 	/// Raised by a secure socket after it has sent or received the given number of plain bytes.

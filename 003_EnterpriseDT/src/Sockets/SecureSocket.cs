@@ -18,7 +18,7 @@ using Endpoints;
 using Errors;
 using States;
 
-namespace Sockets2
+namespace Sockets
 {
 	/// <summary>
 	/// A connected socket that carries plain data until TLS is started on it, and plain data again
