@@ -16,7 +16,7 @@ using BasicAuthentication;
 using BindingTemplates;
 using JsonRpcForms;
 using Connections2;
-using App.Filters2;
+using App.Filters;
 using FileHttpPut;
 using FileServer.Handlers;
 using UrlEncodedForms;

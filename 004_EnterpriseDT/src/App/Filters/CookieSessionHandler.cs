@@ -1,4 +1,4 @@
-namespace App.Filters2
+namespace App.Filters
 {
     class CookieSessionHandler : Processing.IProcessor
     {
