@@ -4,7 +4,7 @@ using System.IO;
 using System.Net;
 using System.Security.Principal;
 using System.Threading;
-using Connections2;
+using ClientConnections;
 using Directories2;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.FileSystem;

@@ -3,7 +3,7 @@ using EnterpriseDT.Util.Debug;
 using EnterpriseDT.Net.FtpServer.Core;
 using App.Scripting;
 using ClientSessions;
-using Connections2;
+using ClientConnections;
 using Directories2;
 using Http.Connections;
 using Requests;

@@ -39,6 +39,6 @@ namespace SessionContracts
         /// <summary>
         /// The connection the session logged in through; null for a session of the server itself.
         /// </summary>
-        Connections2.ConnectionBase GetAuthenticator();
+        ClientConnections.ConnectionBase GetAuthenticator();
     }
 }

@@ -15,7 +15,7 @@ using SshAuthentication2;
 
 namespace SftpServer
 {
-	internal partial class SftpConnection : Connections2.ConnectionBase,
+	internal partial class SftpConnection : ClientConnections.ConnectionBase,
 	Core.Listeners.ISessionListener, Core.Callbacks.IConnectionCallbacks
 	{
 		/// <summary>

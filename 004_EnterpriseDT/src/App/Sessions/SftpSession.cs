@@ -14,7 +14,7 @@ namespace App.Sessions
     using EnterpriseDT.Net.Ftp.Ssh;
     using EnterpriseDT.Net.FtpServer.Core;
     using PlugInHosts;
-    using Connections2;
+    using ClientConnections;
     using Directories2;
     using SftpServer;
 

@@ -8,7 +8,7 @@ using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.Ftp;
 using EnterpriseDT.Util.Debug;
 using System.IO;
-using Connections2;
+using ClientConnections;
 using Sockets;
 using FtpSessions;
 using FtpCommandProcessing;

@@ -15,7 +15,7 @@ using BandwidthControl;
 using BasicAuthentication;
 using BindingTemplates;
 using JsonRpcForms;
-using Connections2;
+using ClientConnections;
 using App.Filters;
 using FileHttpPut;
 using FileServer.Handlers;

@@ -6,7 +6,7 @@ using System.Net;
 using System.Security.AccessControl;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Principal;
-using Connections2;
+using ClientConnections;
 using EnterpriseDT.Net.FtpServer.Config;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.FileSystem.Windows;

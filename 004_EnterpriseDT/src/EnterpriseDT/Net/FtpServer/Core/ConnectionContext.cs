@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Connections2;
+using ClientConnections;
 using PassiveMode;
 
 namespace EnterpriseDT.Net.FtpServer.Core

@@ -19,7 +19,7 @@ namespace EnterpriseDT.Net.FtpServer.Http
 
         private Site site;
         private PlugInHosts.IUserSession session;
-        private Connections2.ConnectionBase connection;
+        private ClientConnections.ConnectionBase connection;
         private ConfigDataSet.SiteWebAppRow siteWebAppRow;
 
         public override void Initialize(IPlugInInfo info)
@@ -30,7 +30,7 @@ namespace EnterpriseDT.Net.FtpServer.Http
             // or differently typed object fails here rather than later.
             site = (Site)info.ObjectProvider.GetObject("site");
             session = (PlugInHosts.IUserSession)info.ObjectProvider.GetObject("session");
-            connection = (Connections2.ConnectionBase)info.ObjectProvider.GetObject("connection");
+            connection = (ClientConnections.ConnectionBase)info.ObjectProvider.GetObject("connection");
         }
         /// <summary>
         /// Checks if <paramref name="path">the path</paramref> requires authentication. When not requiring authentication, access to paths is evaluated using the anonymous-user.

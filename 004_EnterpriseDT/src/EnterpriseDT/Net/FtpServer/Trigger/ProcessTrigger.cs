@@ -21,7 +21,7 @@ using Scheduling;
 using Scheduling2;
 using PlugInHosts;
 using SessionContracts;
-using Connections2;
+using ClientConnections;
 using Users2;
 using FtpSessions2;
 using App.Converters;

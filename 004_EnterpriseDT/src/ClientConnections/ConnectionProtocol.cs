@@ -1,6 +1,6 @@
 using EnterpriseDT.Net.FtpServer.Core;
 
-namespace Connections2
+namespace ClientConnections
 {
     /// <summary>
     /// Lets a connection's protocol be marked as secured or not, as TLS starts and stops.

@@ -2,7 +2,7 @@ using System.Net;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Util.Debug;
 
-namespace Connections2
+namespace ClientConnections
 {
     /// <summary>
     /// One client connection of a site: the protocol connections (FTP, SFTP, HTTP) derive from
