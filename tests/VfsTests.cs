@@ -7,7 +7,7 @@ using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.FileSystem;
 using EnterpriseDT.Util.Debug;
 using FtpServer.FolderAdmin;
-using FtpSessions2;
+using FtpSessions;
 using Xunit;
 
 namespace Tests

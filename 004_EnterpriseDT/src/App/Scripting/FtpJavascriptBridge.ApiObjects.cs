@@ -20,7 +20,7 @@ using DatabaseAccess;
 using DatabaseConnections;
 using DatabaseTransactions;
 using Directories2;
-using FtpSessions2;
+using FtpSessions;
 using PlugInHosts;
 
 namespace App.Scripting

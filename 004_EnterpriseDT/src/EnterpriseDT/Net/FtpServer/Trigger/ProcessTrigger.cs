@@ -23,7 +23,7 @@ using PlugInHosts;
 using SessionContracts;
 using ClientConnections;
 using Users2;
-using FtpSessions2;
+using FtpSessions;
 using App.Converters;
 using App.Scripting;
 

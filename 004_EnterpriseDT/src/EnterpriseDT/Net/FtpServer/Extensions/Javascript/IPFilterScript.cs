@@ -4,7 +4,7 @@ using EnterpriseDT.Net.Ftp;
 using EnterpriseDT.Net.FtpServer.Core;
 using App.Converters;
 using FilterPlugins;
-using FtpSessions2;
+using FtpSessions;
 using PlugInHosts;
 using PlugIns;
 using ScriptExtensions;

@@ -3,7 +3,7 @@ using EnterpriseDT.Util.Debug;
 using EnterpriseDT.Net.FtpServer.Core;
 using PlugInHosts;
 
-namespace FtpSessions2
+namespace FtpSessions
 {
     /// <summary>
     /// Session type that passes its site, endpoints and security log tag straight to the base
