@@ -33,7 +33,7 @@ namespace FileHttpPut
                         System.Runtime.CompilerServices.MethodImplOptions.NoInlining
                     )]
                 public override bool Process(Requests.ConnectionState2 request,
-                                            Responses2.HttpResponse response,
+                                            HttpResponses.HttpResponse response,
                                             ServerCore.WebAppContext context)
                     {
                         // Returning false instead of throwing leaves the request free for another

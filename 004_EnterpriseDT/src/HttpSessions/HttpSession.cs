@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using EnterpriseDT.Net.FtpServer.Http;
 using EnterpriseDT.Net.FtpServer;
 using Http.Connections;
-using Responses2;
+using HttpResponses;
 using UserSessions;
 
 namespace HttpSessions

@@ -5,6 +5,6 @@ namespace Processing
     /// </summary>
     internal interface IProcessor
     {
-        bool Process(Requests.ConnectionState2 request, Responses2.HttpResponse response, HttpSessions.HttpSession context, UserSessions.HttpUserSession fs);
+        bool Process(Requests.ConnectionState2 request, HttpResponses.HttpResponse response, HttpSessions.HttpSession context, UserSessions.HttpUserSession fs);
     }
 }

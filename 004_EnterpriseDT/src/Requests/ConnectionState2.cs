@@ -5,7 +5,7 @@ using System.Net;
 using System.Text;
 using EnterpriseDT.Net.FtpServer.Http;
 using RequestPipelines;
-using Responses2;
+using HttpResponses;
 using ServerContexts;
 using ServerCore;
 

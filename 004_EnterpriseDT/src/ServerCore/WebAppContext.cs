@@ -33,7 +33,7 @@ namespace ServerCore
 		private ConnectionState2 _request;
 
 		// the HTTP response
-		private Responses2.HttpResponse _response;
+		private HttpResponses.HttpResponse _response;
 
 		// the session information associated with this HTTP context
 		private HttpSessions.HttpSession _sessionState;
@@ -158,7 +158,7 @@ namespace ServerCore
 		/// <summary>
 		/// Gets the HTTP response
 		/// </summary>
-		public Responses2.HttpResponse HttpResponse
+		public HttpResponses.HttpResponse HttpResponse
 		{
 			get { return _response; }
 			set { _response = value; }

@@ -6,7 +6,7 @@ namespace App.Filters
         {
         }
 
-        public virtual bool Process(Requests.ConnectionState2 request, Responses2.HttpResponse response, HttpSessions.HttpSession context, UserSessions.HttpUserSession fs)
+        public virtual bool Process(Requests.ConnectionState2 request, HttpResponses.HttpResponse response, HttpSessions.HttpSession context, UserSessions.HttpUserSession fs)
         {
             // Method names are compared case-sensitively, so "get" is rejected too. DELETE,
             // OPTIONS and the like get 405 with no body.

@@ -9,7 +9,7 @@ namespace App.Logout
             strURLMatch = "/logout";
         }
 
-        public virtual bool Process(Requests.ConnectionState2 request, Responses2.HttpResponse response, HttpSessions.HttpSession context, UserSessions.HttpUserSession fs)
+        public virtual bool Process(Requests.ConnectionState2 request, HttpResponses.HttpResponse response, HttpSessions.HttpSession context, UserSessions.HttpUserSession fs)
         {
             // Matching ignores case under the current culture, so "/Logout" also ends the session;
             // any other path returns false and is left to later processors.

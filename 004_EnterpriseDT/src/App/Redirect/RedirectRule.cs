@@ -51,7 +51,7 @@ namespace App.Redirect
             return permanent;
         }
 
-        public virtual bool Process(Requests.ConnectionState2 request, Responses2.HttpResponse response, HttpSessions.HttpSession context, UserSessions.HttpUserSession fs)
+        public virtual bool Process(Requests.ConnectionState2 request, HttpResponses.HttpResponse response, HttpSessions.HttpSession context, UserSessions.HttpUserSession fs)
         {
             // This is an exact, case-sensitive match: "/a/" does not match a rule for "/a".
             if (request.GetUri().AbsolutePath == this.GetFromPath())

@@ -13,7 +13,7 @@ namespace FileServer.Handlers
         protected string[] BlockedFragments;
 
 
-        public abstract bool Process(Requests.ConnectionState2 connection, Responses2.HttpResponse response,
+        public abstract bool Process(Requests.ConnectionState2 connection, HttpResponses.HttpResponse response,
             ServerCore.WebAppContext context);
 
 

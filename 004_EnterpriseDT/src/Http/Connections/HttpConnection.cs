@@ -25,7 +25,7 @@ using HttpSessions;
 using Processing;
 using RequestPipelines;
 using Requests;
-using Responses2;
+using HttpResponses;
 using MultipartForms;
 using ServerContexts;
 using ServerCore;

@@ -2,7 +2,7 @@ namespace Http.Processors
 {
     using EnterpriseDT.Net.FtpServer.Core;
     using Requests;
-    using Responses2;
+    using HttpResponses;
     using HttpSessions;
     using ServerCore;
 

@@ -89,7 +89,7 @@ namespace App.Web.FileHandling
         /// <param name="response">Where the reponse is written.</param>
         /// <param name="context">Context for the request.</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override bool Process(Requests.ConnectionState2 request, Responses2.HttpResponse response,
+        public override bool Process(Requests.ConnectionState2 request, HttpResponses.HttpResponse response,
                                   ServerCore.WebAppContext context)
         {
             // Only GET, HEAD and POST are handled; returning false lets another handler take the
@@ -474,7 +474,7 @@ namespace App.Web.FileHandling
         /// Sends either a redirect or a generated HTML listing for a directory; it never serves an
         /// index file itself.
         /// </summary>
-        private void ServeDirectory(Requests.ConnectionState2 request, Responses2.HttpResponse response, string path, SessionContracts.ISessionContext session, Directories2.VirtualFile dir)
+        private void ServeDirectory(Requests.ConnectionState2 request, HttpResponses.HttpResponse response, string path, SessionContracts.ISessionContext session, Directories2.VirtualFile dir)
         {
             if (!path.EndsWith("/"))
             {
@@ -559,7 +559,7 @@ namespace App.Web.FileHandling
         /// <param name="path">The path of the file.</param>
         /// <param name="session">The user session.</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void SendFile(Directories2.VirtualFile file, Stream fileStr, Responses2.HttpResponse response, string path, UserSessions.HttpUserSession session)
+        private void SendFile(Directories2.VirtualFile file, Stream fileStr, HttpResponses.HttpResponse response, string path, UserSessions.HttpUserSession session)
         {
             // SendFile blocks the calling thread until the background read and write loop sets
             // allSent or records an error.
@@ -796,7 +796,7 @@ namespace App.Web.FileHandling
             private Stream fileStr;
             private byte[] buffer;
 
-            private Responses2.HttpResponse response;
+            private HttpResponses.HttpResponse response;
 
             private PlugInHosts.IUserSession session;
 
@@ -815,7 +815,7 @@ namespace App.Web.FileHandling
             /// <param name="response">The response to write to</param>
             /// <param name="session">The session</param>
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal TransferState(Directories2.VirtualFile file, ManualResetEvent allSent, ManualResetEvent writeCompleted, Stream fileStr, byte[] buffer, Responses2.HttpResponse response,
+            internal TransferState(Directories2.VirtualFile file, ManualResetEvent allSent, ManualResetEvent writeCompleted, Stream fileStr, byte[] buffer, HttpResponses.HttpResponse response,
                                      PlugInHosts.IUserSession session)
             {
                 this.file = file;
@@ -874,7 +874,7 @@ namespace App.Web.FileHandling
                 return buffer;
             }
 
-            internal Responses2.HttpResponse Response
+            internal HttpResponses.HttpResponse Response
             {
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 get { return response; }

@@ -8,7 +8,7 @@ using EnterpriseDT.Net.FtpServer.Http;
 using Requests;
 using ServerContexts;
 
-namespace Responses2
+namespace HttpResponses
 {
     /// <summary>
     /// The response to one request. What is written before a content length is set is kept and
