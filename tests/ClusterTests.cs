@@ -242,7 +242,7 @@ namespace Tests
     [Fact]
     public void APausedQueueRunsItsEventsOnceThePauseHasPassed()
     {
-      var queue = new Scheduling2.TimedEventThread(new EnterpriseDT.Util.Debug.LogTag("test"));
+      var queue = new Scheduling.TimedEventThread(new EnterpriseDT.Util.Debug.LogTag("test"));
       var ran = new ManualResetEvent(false);
       queue.Start();
       try

@@ -298,7 +298,7 @@ namespace FtpSessions
           timeoutLogin,
           Name
         });
-        Scheduling2.TimedEventThread timedEvents = ServerContext.Server.GetTimedEventThread();
+        Scheduling.TimedEventThread timedEvents = ServerContext.Server.GetTimedEventThread();
         int time = timeoutLogin;
         string desc = GetLoginTimeoutName();
         if (runner == null)

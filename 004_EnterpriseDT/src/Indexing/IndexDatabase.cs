@@ -12,7 +12,7 @@ using Jint;
 using Jint.Native;
 
 using JsonDbIndexing;
-using Scheduling2;
+using Scheduling;
 
 
 namespace Indexing {

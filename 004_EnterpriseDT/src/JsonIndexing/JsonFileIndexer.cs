@@ -11,7 +11,7 @@ namespace JsonIndexing {
     using JsonDb;
     using Indexing;
     using ScriptEngineHost = App.Converters.ScriptEngineHost;
-    using TimedEventThread = Scheduling2.TimedEventThread;
+    using TimedEventThread = Scheduling.TimedEventThread;
     using JsonIndexDefinition = JsonDbIndexing.JsonIndexDefinition;
 
     internal class JsonFileIndexer {

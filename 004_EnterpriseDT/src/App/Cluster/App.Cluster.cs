@@ -12,7 +12,7 @@ using ClusterServices;
 using ConfigDataSetMerging;
 using Encryption;
 using RemoteAdmin;
-using Scheduling2;
+using Scheduling;
 
 namespace App.Cluster
 {

@@ -13,7 +13,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using ActivationKeys;
 using Messages;
-using Scheduling2;
+using Scheduling;
 using Transports;
 using UserStores;
 

@@ -18,7 +18,6 @@ using EnterpriseDT.Net.FtpServer.Utility;
 using EnterpriseDT.Util.Debug;
 
 using Scheduling;
-using Scheduling2;
 using PlugInHosts;
 using SessionContracts;
 using ClientConnections;

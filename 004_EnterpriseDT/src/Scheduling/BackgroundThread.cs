@@ -1,6 +1,6 @@
 using System.Threading;
 
-namespace Scheduling2
+namespace Scheduling
 {
     /// <summary>
     /// A named background thread that runs until Stop is called: its loop checks IsAlive.

@@ -5,7 +5,7 @@ using System.Threading;
 using EnterpriseDT.Util.Debug;
 using EnterpriseDT.Net.FtpServer.Utility;
 
-namespace Scheduling2
+namespace Scheduling
 {
   /// <summary>
   /// Event queue that raises queued events on the thread pool once their time has come.

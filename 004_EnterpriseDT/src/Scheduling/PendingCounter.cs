@@ -1,6 +1,6 @@
 using System.Threading;
 
-namespace Scheduling2
+namespace Scheduling
 {
     /// <summary>
     /// Counts pieces of work still running (counter += n when they start, counter-- as each ends)
