@@ -1,6 +1,6 @@
 using System;
 using Directories2;
-using SftpServer2;
+using SftpServer;
 using EnterpriseDT.Util.Debug;
 using System.IO;
 using SftpWriteRequests;

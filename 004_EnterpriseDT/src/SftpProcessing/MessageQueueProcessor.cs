@@ -5,7 +5,7 @@ using SftpFileHandles;
 using SftpDataReplies;
 using Directories2;
 using EnterpriseDT.Util.Debug;
-using SftpServer2;
+using SftpServer;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -245,7 +245,7 @@ namespace SshServerChannels
                         log.Warn("Subsystem {0} refused", subsystem);
                         return false;
                     }
-                    receiver = new SftpServer2.SftpSubsystemServer(connection.Site.Server.PlugInManager, this, Session, connection.LogTag);
+                    receiver = new SftpServer.SftpSubsystemServer(connection.Site.Server.PlugInManager, this, Session, connection.LogTag);
                     return true;
                 case "exec":
                     string command = Encoding.UTF8.GetString(reader.ReadString());

@@ -26,7 +26,7 @@ using Transport.Channels;
 using SftpCloseRequests;
 using SftpWriteRequests;
 
-namespace SftpServer2
+namespace SftpServer
 {
     /// <summary>
     /// Serves one SFTP subsystem channel: each decoded request is answered with a status, handle,
