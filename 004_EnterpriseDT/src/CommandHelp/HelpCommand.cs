@@ -7,7 +7,7 @@ namespace CommandHelp {
     using App.Sessions;
     using App.Shell;
     using App.Commands.Quit;
-    using SiteCommands2;
+    using SiteCommandProcessing;
     using ShellSiteCommands;
     using ShellHelpCommands;
 

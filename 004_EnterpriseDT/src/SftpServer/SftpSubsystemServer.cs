@@ -15,7 +15,7 @@ using SftpMessages;
 using SftpProcessing;
 using SftpQueuing;
 using SftpServerMessages;
-using SiteCommands2;
+using SiteCommandProcessing;
 using SshServerChannels;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,7 @@ using App.Shell;
 using App.Terminal;
 using EnterpriseDT.Util.Debug;
 using SiteCommandModels;
-using SiteCommands2;
+using SiteCommandProcessing;
 
 namespace ShellSiteCommands
 {

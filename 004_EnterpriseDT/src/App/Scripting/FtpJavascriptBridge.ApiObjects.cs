@@ -13,7 +13,7 @@ using EnterpriseDT.Net.FtpServer.Config;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.Http.Javascript;
 using App.Converters;
-using SiteCommands2;
+using SiteCommandProcessing;
 using Transactions.Callbacks;
 using ClientSessions;
 using DatabaseAccess;

@@ -6,7 +6,7 @@ using EnterpriseDT.Net.FtpServer;
 using FtpReplies;
 using FtpServer.Commands;
 using FtpSessions;
-using SiteCommands2;
+using SiteCommandProcessing;
 
 
 namespace App.Commands.Site

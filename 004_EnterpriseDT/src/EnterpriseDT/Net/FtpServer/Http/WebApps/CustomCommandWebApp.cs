@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using PlugIns;
 using UserSessions;
-using SiteCommands2;
+using SiteCommandProcessing;
 using App.Scripting;
 
 namespace EnterpriseDT.Net.FtpServer.Http.WebApps

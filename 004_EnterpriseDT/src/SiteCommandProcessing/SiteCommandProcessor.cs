@@ -15,7 +15,7 @@ using PlugInHosts;
 using SiteCommandModels;
 using App.Scripting;
 
-namespace SiteCommands2
+namespace SiteCommandProcessing
 {
 	class SiteCommandProcessor
 	{
