@@ -11,7 +11,7 @@ using Nk = EnterpriseDT.Net.FtpServer.Core;
 using LocalAddress = EnterpriseDT.Net.FtpServer.Utility.LocalAddress;
 using EnterpriseDT.Net.FtpServer.SFtp;
 using Ssh.Packets;
-using SshAuthentication2;
+using SshAuthentication;
 
 namespace SftpServer
 {

@@ -11,7 +11,6 @@ namespace SshAuthentication {
     using EnterpriseDT.Net.FtpServer.FileSystem;
 
     using Ssh.Packets;
-    using SshAuthentication2;
 
     internal class AuthenticationMethods {
         private static Logger log;

@@ -3,7 +3,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using Ssh.Packets;
 
-namespace SshAuthentication2
+namespace SshAuthentication
 {
     internal class SshAuthContext
     {
