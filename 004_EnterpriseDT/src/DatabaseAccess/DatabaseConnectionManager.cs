@@ -123,7 +123,7 @@ namespace DatabaseAccess
 
             // Permissions are checked for the file's owner rather than for the session user, and
             // the owner needs both read and write.
-            Users2.FtpUser owner = worker.UserSession.Site.UserManager.GetUserByID(file.Node.GetAppliedPermissions(session).OwnerID);
+            Users.FtpUser owner = worker.UserSession.Site.UserManager.GetUserByID(file.Node.GetAppliedPermissions(session).OwnerID);
             EffectivePermissions permissions = worker.UserSession.Site.UserManager.GetEffectivePermissions(
                 owner, file, session, session.Site);
             if (!permissions[PermissionBits.FileRead] || !permissions[PermissionBits.FileWrite])

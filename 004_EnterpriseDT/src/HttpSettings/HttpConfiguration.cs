@@ -9,7 +9,7 @@ using EnterpriseDT.Net.FtpServer.Config;
 using System.IO;
 using System.Net.Sockets;
 using ServerCore;
-using Users2;
+using Users;
 
 namespace HttpSettings
 {

@@ -6,7 +6,7 @@ using EnterpriseDT.Util.Debug;
 using FtpServer.Commands;
 using FtpSessions;
 using FtpReplies;
-using Users2;
+using Users;
 
 namespace LoginCommands
 {

@@ -70,7 +70,7 @@ namespace PassiveMode
         /// <summary>
         /// The user whose connections this listener accepts; none for a site's listener.
         /// </summary>
-        protected virtual Users2.FtpUser User
+        protected virtual Users.FtpUser User
         {
             get { return null; }
         }

@@ -7,7 +7,7 @@ using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Util.Debug;
 using FtpSessions;
 using TransferCommands;
-using Users2;
+using Users;
 
 namespace PassiveMode
 {

@@ -13,7 +13,7 @@ using EnterpriseDT.Util.Debug;
 using Messages;
 using SessionContracts;
 using Transports;
-using Users2;
+using Users;
 using UserStores;
 
 namespace PlugInHosts

@@ -190,7 +190,7 @@ namespace ServerCore
 			Guid ownerid = file.Node.GetAppliedPermissions(UserSession).OwnerID;
 
 			// get the user-manager corresponding to the owner-id
-			Users2.FtpUser mgr = UserSession.UserManager.GetUserByID(ownerid);
+			Users.FtpUser mgr = UserSession.UserManager.GetUserByID(ownerid);
 
 			// try login and retrieve/create the user session on successful login-attempt
 			HttpUserSession newSession = ((HttpConnection) Connection).LoginWithContext(username, password, mgr);

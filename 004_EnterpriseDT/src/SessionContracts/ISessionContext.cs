@@ -3,7 +3,7 @@ using Directories2;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Util.Debug;
 using Transports;
-using Users2;
+using Users;
 using UserStores;
 
 namespace SessionContracts

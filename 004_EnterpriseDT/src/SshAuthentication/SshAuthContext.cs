@@ -113,7 +113,7 @@ namespace SshAuthentication
                 this.connection.Disconnect(EnterpriseDT.Net.Ssh.Tallelio.SSHCV2.DisconnectReason.SSH_DISCONNECT_SERVICE_NOT_AVAILABLE, str);
                 return;
             }
-            Users2.FtpUser user = this.ValidateUser(userName, session);
+            Users.FtpUser user = this.ValidateUser(userName, session);
             // The user's own method limits are applied only once per context, on the first request
             // that resolves a user. A user allowed All leaves the site's methods untouched.
             if (user != null && user.GetAuthenticationTypes() != EnterpriseDT.Net.Ssh.SSHAuthenticationType.All && !this.userMethodsApplied)
@@ -243,11 +243,11 @@ namespace SshAuthentication
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private Users2.FtpUser ValidateUser(string userName, PlugInHosts.IUserSession session)
+        private Users.FtpUser ValidateUser(string userName, PlugInHosts.IUserSession session)
         {
             // Checks run in a fixed order, and the first one that fails returns null after a
             // warning. The session's user name is set only when all of them pass.
-            Users2.FtpUser user = this.connection.Site.UserManager.GetUser(this.connection.Site, this.connection.Session, userName);
+            Users.FtpUser user = this.connection.Site.UserManager.GetUser(this.connection.Site, this.connection.Session, userName);
             if (user == null)
             {
                 log.Warn("User {0} not found", new object[]

@@ -224,7 +224,7 @@ namespace SshServerChannels
         {
             log.Debug("Channel {0}: request {1}", localId, request);
             SftpConfiguration.SshServerConfiguration configuration = connection.Configuration;
-            Users2.FtpUser user = Session.User;
+            Users.FtpUser user = Session.User;
             if (receiver != null && IsStartRequest(request))
             {
                 log.Warn("Channel {0} already runs {1}", localId, receiver.Name());

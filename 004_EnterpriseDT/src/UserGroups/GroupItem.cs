@@ -2,7 +2,7 @@ namespace UserGroups {
     using EnterpriseDT.Net.FtpServer.Config;
     using GroupRow = EnterpriseDT.Net.FtpServer.Config.ConfigDataSet.GroupRow;
     using EnterpriseDT.Util.Debug;
-    using Users2;
+    using Users;
     using System;
 
     /// <summary>

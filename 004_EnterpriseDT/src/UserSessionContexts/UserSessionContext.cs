@@ -1,5 +1,5 @@
 using PlugInHosts;
-using Users2;
+using Users;
 
 namespace UserSessionContexts
 {

@@ -8,7 +8,7 @@ using EnterpriseDT.Util.Debug;
 using PlugInHosts;
 using Directories2;
 using Http.Connections;
-using Users2;
+using Users;
 
 namespace UserSessions {
     class HttpUserSession : IUserSession

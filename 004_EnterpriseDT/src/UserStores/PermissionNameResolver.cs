@@ -7,7 +7,7 @@ using EnterpriseDT.Net.FtpServer.FileSystem;
 using EnterpriseDT.Util.Debug;
 using PlugInHosts;
 using UserGroups;
-using Users2;
+using Users;
 
 namespace UserStores
 {

@@ -49,7 +49,7 @@ namespace App.Scripting
         {
             if (username == null)
                 throw new AuthenticationException("No user-name provided");
-            Users2.FtpUser user = userSession.UserManager.GetUser(userSession.Site, userSession, username);
+            Users.FtpUser user = userSession.UserManager.GetUser(userSession.Site, userSession, username);
             if (user == null)
                 throw new AuthenticationException("Unknown user - " + username);
             userSession.User = user;

@@ -148,7 +148,7 @@ namespace FtpServer.FolderAdmin
 			// A null owner is rejected rather than clearing the owner.
 			if (owner != null)
 			{
-				Users2.FtpUser user = this.server.UserManager.GetUser(this.sessionContext.Site, null, owner);
+				Users.FtpUser user = this.server.UserManager.GetUser(this.sessionContext.Site, null, owner);
 				if (user == null)
 				{
 					throw new ConfigException("Unknown user '{0}'", new object[]
@@ -499,7 +499,7 @@ namespace FtpServer.FolderAdmin
 			System.Nullable<System.Guid> ownerId = default(System.Nullable<System.Guid>);
 			if (owner != null)
 			{
-				Users2.FtpUser user = this.server.UserManager.GetUser(this.sessionContext.Site, null, owner);
+				Users.FtpUser user = this.server.UserManager.GetUser(this.sessionContext.Site, null, owner);
 				if (user == null)
 				{
 					throw new ConfigException("Unknown user '{0}'", new object[]

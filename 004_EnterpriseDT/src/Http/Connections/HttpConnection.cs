@@ -35,7 +35,7 @@ using SocketStreams;
 using StateEvents;
 using Transports;
 using UserSessions;
-using Users2;
+using Users;
 
 namespace Http.Connections
 {

@@ -7,7 +7,7 @@ using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Util.Debug;
 using FtpReplies;
 using FtpSessions;
-using Users2;
+using Users;
 using EnterpriseDT.Net.FtpServer.Ftp;
 using EnterpriseDT.Net.FtpServer.FileSystem;
 

@@ -834,7 +834,7 @@ namespace EnterpriseDT.Net.FtpServer.Admin
             _doc.AppendChild(_usersNode);
 
             EnterpriseDT.Net.FtpServer.Core.Server _server = ((SessionContracts.ISessionContext)session).Site.Server;
-            foreach (Users2.FtpUser _user in _server.UserManager.GetUsers())
+            foreach (Users.FtpUser _user in _server.UserManager.GetUsers())
             {
                 System.Xml.XmlElement _userNode = _doc.CreateElement("User");
                 _userNode.SetAttribute("UserName", _user.UserName);

@@ -2,7 +2,7 @@ using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Util.Debug;
 using EnterpriseDT.Net.FtpServer.Config;
 using SessionContracts;
-using Users2;
+using Users;
 
 namespace EnterpriseDT.Net.FtpServer.Admin
 {

@@ -308,7 +308,7 @@ namespace EnterpriseDT.Net.FtpServer.Http
                     return false;
 
                 // is the anonymous user allowed to use http
-                Users2.FtpUser anonymous = site.UserManager.GetAnonymousUser(site);
+                Users.FtpUser anonymous = site.UserManager.GetAnonymousUser(site);
 
                 if (!anonymous.Enabled)
                 {

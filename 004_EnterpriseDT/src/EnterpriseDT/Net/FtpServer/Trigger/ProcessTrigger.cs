@@ -21,7 +21,7 @@ using Scheduling;
 using PlugInHosts;
 using SessionContracts;
 using ClientConnections;
-using Users2;
+using Users;
 using FtpSessions;
 using App.Converters;
 using App.Scripting;

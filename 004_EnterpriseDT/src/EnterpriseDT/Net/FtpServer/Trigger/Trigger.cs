@@ -90,7 +90,7 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
 					  
 					// The owner comes from the OwnerID of the permissions applied to this session.
 					// A null user makes the next line throw into the catch.
-					Users2.FtpUser ownerUser= 
+					Users.FtpUser ownerUser= 
 						session.Site.Server.UserManager.GetUserByID(elementInfo.Node.GetAppliedPermissions(session).OwnerID); 
 					
 					scriptableReplacements.AddValue
@@ -299,7 +299,7 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
 								Directories2.VirtualFile elementInfo= 
 								  session.Site.Server.GetVirtualFileSystem().GetFile(session, targetVirtualPath);
 								  
-								Users2.FtpUser ownerUser= 
+								Users.FtpUser ownerUser= 
 									session.Site.Server.UserManager.GetUserByID(elementInfo.Node.GetAppliedPermissions(session).OwnerID); 
 								  
 								result.Replace("%OwnerEmail%", 

@@ -8,7 +8,7 @@ using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Util;
 using Directories2;
 using SessionContracts;
-using Users2;
+using Users;
 
 
 namespace EnterpriseDT.Net.FtpServer.FileSystem.Windows

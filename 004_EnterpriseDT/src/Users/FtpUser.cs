@@ -10,7 +10,7 @@ using EnterpriseDT.Util.Debug;
 using Platforms;
 using UserGroups;
 
-namespace Users2
+namespace Users
 {
     /// <summary>
     /// A user of the configuration (its User row) as a session logs in with it: the protocols it
