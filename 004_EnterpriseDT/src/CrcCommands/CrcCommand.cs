@@ -7,7 +7,7 @@ using EnterpriseDT.Util.Debug;
 using FtpServer.Commands;
 using FtpSessions;
 using FtpReplies;
-using Directories2;
+using VirtualFiles;
 
 namespace CrcCommands
 {

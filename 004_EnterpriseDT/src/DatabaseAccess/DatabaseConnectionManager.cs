@@ -16,7 +16,7 @@ using EnterpriseDT.Net.FtpServer.FileSystem;
 using App.Converters;
 using ClientSessions;
 using DatabaseConnections;
-using Directories2;
+using VirtualFiles;
 using PlugInHosts;
 
 namespace DatabaseAccess

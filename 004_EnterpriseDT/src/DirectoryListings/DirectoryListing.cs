@@ -16,8 +16,8 @@ namespace DirectoryListings
 		/// Starts at zero and only grows; nothing here bounds it by the size of the file list.
 		/// </summary>
 		int count;
-		readonly Directories2.VirtualFile path;
-		internal DirectoryListing(Directories2.VirtualFile a)
+		readonly VirtualFiles.VirtualFile path;
+		internal DirectoryListing(VirtualFiles.VirtualFile a)
 			{
 			path = a;
 			}
@@ -42,7 +42,7 @@ namespace DirectoryListings
 			{
 			count ++;
 			}
-		internal Directories2.VirtualFile Path
+		internal VirtualFiles.VirtualFile Path
 			{
 			get
 				{

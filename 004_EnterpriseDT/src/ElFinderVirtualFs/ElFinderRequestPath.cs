@@ -8,15 +8,15 @@ namespace ElFinderVirtualFs
     /// </summary>
     internal class ElFinderRequestPath : FullPath
     {
-        private readonly Directories2.VirtualFile virtualPath;
+        private readonly VirtualFiles.VirtualFile virtualPath;
 
-        internal ElFinderRequestPath(Directories2.VirtualFile virtualPath, Root root, string relativePath)
+        internal ElFinderRequestPath(VirtualFiles.VirtualFile virtualPath, Root root, string relativePath)
             : base(root, relativePath)
         {
             this.virtualPath = virtualPath;
         }
 
-        internal Directories2.VirtualFile VirtualPath
+        internal VirtualFiles.VirtualFile VirtualPath
         {
             get { return virtualPath; }
         }

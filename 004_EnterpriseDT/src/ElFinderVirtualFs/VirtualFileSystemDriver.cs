@@ -61,11 +61,11 @@ namespace ElFinderVirtualFs
 
 			var virtualPath = abstractpath.GetFullPath().Substring(root.GetDirectoryPath().Length).Replace('\\', '/');
 
-			return new ElFinderRequestPath(abstractpath, root, Directories2.VirtualFile.CreateRelativePath(root.Alias, virtualPath));
+			return new ElFinderRequestPath(abstractpath, root, VirtualFiles.VirtualFile.CreateRelativePath(root.Alias, virtualPath));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private static void CheckWithinRoot(Directories2.VirtualFile file, EnterpriseDT.Net.FtpServer.Extensions.ElFinder.Root rootBase)
+		private static void CheckWithinRoot(VirtualFiles.VirtualFile file, EnterpriseDT.Net.FtpServer.Extensions.ElFinder.Root rootBase)
 		{
 			var rootPath = ((EnterpriseDT.Net.FtpServer.Extensions.ElFinder.VirtualRoot)rootBase).GetDirectoryPath();
 			var fullPath = file.GetFullPath();
@@ -163,7 +163,7 @@ namespace ElFinderVirtualFs
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private List<EnterpriseDT.Net.FtpServer.Extensions.ElFinder.DTO.DTOBase> GetDirectoryItems(EnterpriseDT.Net.FtpServer.Extensions.ElFinder.Root rootBase, Directories2.VirtualFile directory)
+		private List<EnterpriseDT.Net.FtpServer.Extensions.ElFinder.DTO.DTOBase> GetDirectoryItems(EnterpriseDT.Net.FtpServer.Extensions.ElFinder.Root rootBase, VirtualFiles.VirtualFile directory)
 		{
 			var root = (EnterpriseDT.Net.FtpServer.Extensions.ElFinder.VirtualRoot)rootBase;
 
@@ -376,7 +376,7 @@ namespace ElFinderVirtualFs
 				bool file = false;
 				bool dir = false;
 
-				Directories2.VirtualFile toPath2;
+				VirtualFiles.VirtualFile toPath2;
 				toPath2 = fileSystem.GetFile(session, newPath);
 				CheckWithinRoot(toPath2, path2.Root);
 
@@ -443,7 +443,7 @@ namespace ElFinderVirtualFs
 				var ext = EnterpriseDT.Util.PathUtil.GetExtension(path.Name);
 				var filename = EnterpriseDT.Util.PathUtil.GetFileNameWithoutExtension(path.Name);
 
-				Directories2.VirtualFile destinationPath = null;
+				VirtualFiles.VirtualFile destinationPath = null;
 
 				for (int i = 1; i < 100; ++i)
 				{
@@ -480,7 +480,7 @@ namespace ElFinderVirtualFs
 		/// The entry of a file or folder as its folder lists it (VirtualFile.GetFileInfo describes
 		/// a path as the "." entry of a folder).
 		/// </summary>
-		private EnterpriseDT.Net.FtpServer.FileSystem.VirtualFileInfo EntryInfo(Directories2.VirtualFile file)
+		private EnterpriseDT.Net.FtpServer.FileSystem.VirtualFileInfo EntryInfo(VirtualFiles.VirtualFile file)
 		{
 			var parent = file.GetParent(session);
 			if (parent != null)
@@ -571,7 +571,7 @@ namespace ElFinderVirtualFs
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private EnterpriseDT.Net.FtpServer.Extensions.ElFinder.DTO.DTOBase CreateItemDto(Directories2.VirtualFile directory, EnterpriseDT.Net.FtpServer.FileSystem.VirtualFileInfo info, EnterpriseDT.Net.FtpServer.Extensions.ElFinder.Root root)
+		private EnterpriseDT.Net.FtpServer.Extensions.ElFinder.DTO.DTOBase CreateItemDto(VirtualFiles.VirtualFile directory, EnterpriseDT.Net.FtpServer.FileSystem.VirtualFileInfo info, EnterpriseDT.Net.FtpServer.Extensions.ElFinder.Root root)
 		{
 			var subpath = EnterpriseDT.Util.PathUtil.Combine(directory.GetFullPath(), info.Name);
 			var vpath = fileSystem.GetFile(session, subpath);
@@ -588,13 +588,13 @@ namespace ElFinderVirtualFs
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private EnterpriseDT.Net.FtpServer.Extensions.ElFinder.DTO.DTOBase CreateDirectoryDto(Directories2.VirtualFile path, EnterpriseDT.Net.FtpServer.Extensions.ElFinder.Root rootBase)
+		private EnterpriseDT.Net.FtpServer.Extensions.ElFinder.DTO.DTOBase CreateDirectoryDto(VirtualFiles.VirtualFile path, EnterpriseDT.Net.FtpServer.Extensions.ElFinder.Root rootBase)
 		{
 			return CreateDirectoryDto(path, rootBase, null);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private EnterpriseDT.Net.FtpServer.Extensions.ElFinder.DTO.DTOBase CreateDirectoryDto(Directories2.VirtualFile path, EnterpriseDT.Net.FtpServer.Extensions.ElFinder.Root rootBase, DateTime? lastWriteTimeUtc)
+		private EnterpriseDT.Net.FtpServer.Extensions.ElFinder.DTO.DTOBase CreateDirectoryDto(VirtualFiles.VirtualFile path, EnterpriseDT.Net.FtpServer.Extensions.ElFinder.Root rootBase, DateTime? lastWriteTimeUtc)
 		{
 			var root = (EnterpriseDT.Net.FtpServer.Extensions.ElFinder.VirtualRoot)rootBase;
 
@@ -619,7 +619,7 @@ namespace ElFinderVirtualFs
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private ElFinderDto.ElFinderDirectoryInfo CreateDirectoryInfo(Directories2.VirtualFile directory, EnterpriseDT.Net.FtpServer.Extensions.ElFinder.VirtualRoot root, DateTime? lastWriteTimeUtc)
+		private ElFinderDto.ElFinderDirectoryInfo CreateDirectoryInfo(VirtualFiles.VirtualFile directory, EnterpriseDT.Net.FtpServer.Extensions.ElFinder.VirtualRoot root, DateTime? lastWriteTimeUtc)
 		{
 			var parentPath = directory.GetParent(session);
 			var path = parentPath.GetFullPath().Substring(root.GetDirectoryPath().Length);
@@ -658,7 +658,7 @@ namespace ElFinderVirtualFs
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private byte HasChildren(Directories2.VirtualFile directory)
+		private byte HasChildren(VirtualFiles.VirtualFile directory)
 		{
 			try
 			{
@@ -672,7 +672,7 @@ namespace ElFinderVirtualFs
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private ElFinder.Volume.VolumeInfo CreateVolumeInfo(Directories2.VirtualFile directory, EnterpriseDT.Net.FtpServer.Extensions.ElFinder.Root root, DateTime? lastWriteTimeUtc)
+		private ElFinder.Volume.VolumeInfo CreateVolumeInfo(VirtualFiles.VirtualFile directory, EnterpriseDT.Net.FtpServer.Extensions.ElFinder.Root root, DateTime? lastWriteTimeUtc)
 		{
 			var di = new ElFinder.Volume.VolumeInfo();
 
@@ -707,13 +707,13 @@ namespace ElFinderVirtualFs
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private EnterpriseDT.Net.FtpServer.Extensions.ElFinder.DTO.DTOBase CreateFileDto(Directories2.VirtualFile file, EnterpriseDT.Net.FtpServer.Extensions.ElFinder.Root root)
+		private EnterpriseDT.Net.FtpServer.Extensions.ElFinder.DTO.DTOBase CreateFileDto(VirtualFiles.VirtualFile file, EnterpriseDT.Net.FtpServer.Extensions.ElFinder.Root root)
 		{
 			return CreateFileDto(EntryInfo(file), file.GetParent(session), root);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private EnterpriseDT.Net.FtpServer.Extensions.ElFinder.DTO.DTOBase CreateFileDto(EnterpriseDT.Net.FtpServer.FileSystem.VirtualFileInfo info, Directories2.VirtualFile directory, EnterpriseDT.Net.FtpServer.Extensions.ElFinder.Root rootBase)
+		private EnterpriseDT.Net.FtpServer.Extensions.ElFinder.DTO.DTOBase CreateFileDto(EnterpriseDT.Net.FtpServer.FileSystem.VirtualFileInfo info, VirtualFiles.VirtualFile directory, EnterpriseDT.Net.FtpServer.Extensions.ElFinder.Root rootBase)
 		{
 			var root = (EnterpriseDT.Net.FtpServer.Extensions.ElFinder.VirtualRoot)rootBase;
 			var ext = EnterpriseDT.Util.PathUtil.GetExtension(info.Name);

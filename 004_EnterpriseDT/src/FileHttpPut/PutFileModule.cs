@@ -58,7 +58,7 @@ namespace FileHttpPut
                                 using (context.UserSession.Impersonate())
                                     {
                                         Stream fileStream = null;
-                                        Directories2.VirtualFile file =
+                                        VirtualFiles.VirtualFile file =
                                             context.UserSession.GetVirtualFile(
                                                 path
                                             );

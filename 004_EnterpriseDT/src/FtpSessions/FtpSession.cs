@@ -20,7 +20,7 @@ namespace FtpSessions
     private TransferCommands.TransferCommand transferCommand;
     private System.Globalization.CultureInfo culture;
     private long transferOffset;
-    private Directories2.VirtualFile securityMode;
+    private VirtualFiles.VirtualFile securityMode;
     private System.DateTime lastTransferTime;
 
     internal FtpSession(EnterpriseDT.Net.FtpServer.Core.Site site, FtpServer.Connections.FtpConnection connection)
@@ -181,12 +181,12 @@ namespace FtpSessions
       }
     }
 
-    internal Directories2.VirtualFile GetSecurityMode()
+    internal VirtualFiles.VirtualFile GetSecurityMode()
     {
       return securityMode;
     }
 
-    internal void SetSecurityMode(Directories2.VirtualFile value)
+    internal void SetSecurityMode(VirtualFiles.VirtualFile value)
     {
       securityMode = value;
     }

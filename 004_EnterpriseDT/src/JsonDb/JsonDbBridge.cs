@@ -6,7 +6,7 @@ using App.Converters;
 using App.ScriptBinding;
 using App.Scripting;
 using ClientSessions;
-using Directories2;
+using VirtualFiles;
 using EnterpriseDT.Net.FtpServer.FileSystem;
 using EnterpriseDT.Net.FtpServer.Http.Javascript;
 using EnterpriseDT.Util;

@@ -89,7 +89,7 @@ namespace MoveCommands
 				if(result == 0)
 				try
 				{
-					Directories2.VirtualFile vDir = session.GetVirtualFile(source);
+					VirtualFiles.VirtualFile vDir = session.GetVirtualFile(source);
 
 					if(!vDir.FileExists(session) &&
 						!vDir.DirectoryExists(session))
@@ -105,7 +105,7 @@ namespace MoveCommands
 					}
 					else
 					{
-						Directories2.VirtualFile vtargetDir = session.GetVirtualFile(target);
+						VirtualFiles.VirtualFile vtargetDir = session.GetVirtualFile(target);
 
 						// If the target is an existing directory, the source moves into it and
 						// keeps its own name.

@@ -11,7 +11,7 @@ using UserSessions;
 using MultipartReading;
 using App.Scripting;
 using EnterpriseDT.Net.FtpServer.Core;
-using Directories2;
+using VirtualFiles;
 using Http.Decoders;
 using MimeBoundary;
 

@@ -5,7 +5,7 @@ using System.Net;
 using System.Security.Principal;
 using System.Threading;
 using ClientConnections;
-using Directories2;
+using VirtualFiles;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.FileSystem;
 using EnterpriseDT.Net.FtpServer.Utility;

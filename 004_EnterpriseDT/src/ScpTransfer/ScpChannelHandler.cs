@@ -53,7 +53,7 @@ namespace ScpTransfer {
 		private bool _commandMode;
 		private bool _sentOk;
 		private long _bytesTransferred;
-		private Directories2.VirtualFile _uploadFile;
+		private VirtualFiles.VirtualFile _uploadFile;
 		private bool _adjustQuota;
 
 		private bool _isClosed;
@@ -182,7 +182,7 @@ namespace ScpTransfer {
 					_name = _name.Substring( 1 );
 			}
 
-			Directories2.VirtualFile dest = cc.GetVirtualFile(_name);
+			VirtualFiles.VirtualFile dest = cc.GetVirtualFile(_name);
 			if (_download)	{
 				if (_recursive) {
 					// When the recursive target is a plain file, the request falls back to a
@@ -206,7 +206,7 @@ namespace ScpTransfer {
 				}
 
 				// Change the member context to the requested directory
-				Directories2.VirtualFile target = dest.GetParent(cc);
+				VirtualFiles.VirtualFile target = dest.GetParent(cc);
 				if (target.DirectoryExists(cc)) {
 					cc.ChangeWorkingDirectory(cc.GetUserRootRelativePath(target.GetFullPath()));
 					if (_log.DebugEnabled)
@@ -253,7 +253,7 @@ namespace ScpTransfer {
 						SendError( errmsg );
 					} 
 				} else {
-					Directories2.VirtualFile target = dest.GetParent(cc);
+					VirtualFiles.VirtualFile target = dest.GetParent(cc);
 					if (target.DirectoryExists(cc)) {
 						cc.ChangeWorkingDirectory(cc.GetUserRootRelativePath(target.GetFullPath()));
 						if (_log.DebugEnabled)
@@ -348,7 +348,7 @@ namespace ScpTransfer {
 		}
 
 		private void writeFile(String file) {
-			Directories2.VirtualFile local = cc.GetVirtualFile(file);
+			VirtualFiles.VirtualFile local = cc.GetVirtualFile(file);
 			if (local.FileExists(cc)) {
 				_log.Debug("Sending file '" + local.Name + "'");
 
@@ -371,7 +371,7 @@ namespace ScpTransfer {
 		}
 
 		private void writeDir() {
-			Directories2.VirtualFile local = cc.GetVirtualFile(_destDir.GetFile().Name);
+			VirtualFiles.VirtualFile local = cc.GetVirtualFile(_destDir.GetFile().Name);
 			if (local.DirectoryExists(cc)) {
 				_log.Debug("Sending dir '" + local.Name + "'");
 
@@ -549,7 +549,7 @@ namespace ScpTransfer {
 		// when we receive an OK from the client after sending a directory
 		private void sendNextDirMember() {
 			try {
-				Directories2.VirtualFile local = cc.GetVirtualFile(_destDir.GetFile().Name);
+				VirtualFiles.VirtualFile local = cc.GetVirtualFile(_destDir.GetFile().Name);
 				List<VirtualFileInfo> arr = local.GetFileInfos(cc, null);
 
 				_destDir.SetChildren(nodeVector(_destDir, arr));
@@ -717,7 +717,7 @@ namespace ScpTransfer {
 						_subDirectoryDepth --;
 						
 						try {
-							Directories2.VirtualFile current = cc.GetCurrentWorkingDirectory();
+							VirtualFiles.VirtualFile current = cc.GetCurrentWorkingDirectory();
 						
 							if( _preserveTime )
 							{
@@ -852,7 +852,7 @@ namespace ScpTransfer {
 					} else {
 
 						try {
-							Directories2.VirtualFile dir = cc.GetVirtualFile(_fileName);
+							VirtualFiles.VirtualFile dir = cc.GetVirtualFile(_fileName);
 							if (_preserveTime) {
 								// The time is stored by full path and applied when the matching E
 								// arrives. Creating files inside the directory would change its

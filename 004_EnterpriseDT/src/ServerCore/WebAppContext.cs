@@ -4,7 +4,7 @@ using EnterpriseDT.Net.FtpServer.Core;
 using App.Scripting;
 using ClientSessions;
 using ClientConnections;
-using Directories2;
+using VirtualFiles;
 using Http.Connections;
 using Requests;
 using Transports;

@@ -1,5 +1,5 @@
 using System.Net;
-using Directories2;
+using VirtualFiles;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Util.Debug;
 using Transports;

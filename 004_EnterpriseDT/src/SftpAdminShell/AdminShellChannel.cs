@@ -5,7 +5,7 @@ using System.Text;
 using EnterpriseDT.Net.FtpServer.FileSystem;
 using EnterpriseDT.Util.Debug;
 using App.Sessions;
-using Directories2;
+using VirtualFiles;
 using ScpTransfer;
 using SshServerChannels;
 using Terminal;

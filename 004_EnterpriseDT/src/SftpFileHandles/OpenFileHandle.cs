@@ -1,5 +1,5 @@
 using System;
-using Directories2;
+using VirtualFiles;
 using SftpServer;
 using EnterpriseDT.Util.Debug;
 using System.IO;

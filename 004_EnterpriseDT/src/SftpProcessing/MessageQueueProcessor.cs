@@ -3,7 +3,7 @@ using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.FileSystem;
 using SftpFileHandles;
 using SftpDataReplies;
-using Directories2;
+using VirtualFiles;
 using EnterpriseDT.Util.Debug;
 using SftpServer;
 using System;

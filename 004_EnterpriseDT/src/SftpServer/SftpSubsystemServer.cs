@@ -1,6 +1,6 @@
 using App.Sessions;
 using AttributeCaching;
-using Directories2;
+using VirtualFiles;
 using DirectoryListings;
 using EnterpriseDT.Net.Ftp.Ssh;
 using EnterpriseDT.Net.FtpServer.FileSystem;

@@ -10,7 +10,7 @@ using System.Text.RegularExpressions;
 using EnterpriseDT.Net.FtpServer.Extensions.Share;
 using EnterpriseDT.Net.FtpServer.Core;
 using Encryption;
-using Directories2;
+using VirtualFiles;
 
 namespace ShareIndexing
 {

@@ -3,7 +3,7 @@ using System.Text;
 using App.Sessions;
 using App.Shell;
 using App.Terminal;
-using Directories2;
+using VirtualFiles;
 using EnterpriseDT.Util.Debug;
 
 namespace ShellCopyCommands

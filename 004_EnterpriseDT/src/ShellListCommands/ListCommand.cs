@@ -40,7 +40,7 @@ namespace ShellListCommands
 			string path = "";
 			try
 			{
-				Directories2.VirtualFile virtualDirectory = session.GetCurrentWorkingDirectory();
+				VirtualFiles.VirtualFile virtualDirectory = session.GetCurrentWorkingDirectory();
                 System.Text.StringBuilder fileInfo = null;
 
 				// An empty path is passed on as it is when there are no arguments.
@@ -58,7 +58,7 @@ namespace ShellListCommands
 				// info about the parent directory
 				try
 				{
-					Directories2.VirtualFile parentDirectory = virtualDirectory.GetParent(session);
+					VirtualFiles.VirtualFile parentDirectory = virtualDirectory.GetParent(session);
 					vfile = parentDirectory.GetFileInfo(session);
 					// The name is replaced on the info returned for the parent so the row prints
 					// as "..".

@@ -4,7 +4,7 @@ using EnterpriseDT.Net.FtpServer.Config;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.FileSystem;
 using EnterpriseDT.Util.Debug;
-using Directories2;
+using VirtualFiles;
 
 namespace Transports
 {

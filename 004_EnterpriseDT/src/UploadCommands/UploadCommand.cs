@@ -9,7 +9,7 @@ using EnterpriseDT.Util.Debug;
 using TransferCommands;
 using FtpSessions;
 using FtpReplies;
-using Directories2;
+using VirtualFiles;
 
 namespace UploadCommands
 {

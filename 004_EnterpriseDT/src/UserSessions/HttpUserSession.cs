@@ -6,7 +6,7 @@ using EnterpriseDT.Net.FtpServer.Http;
 using System.Net.Sockets;
 using EnterpriseDT.Util.Debug;
 using PlugInHosts;
-using Directories2;
+using VirtualFiles;
 using Http.Connections;
 using Users;
 

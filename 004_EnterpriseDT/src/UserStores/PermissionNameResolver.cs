@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Directories2;
+using VirtualFiles;
 using EnterpriseDT.Net.FtpServer.Config;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.FileSystem;

@@ -19,7 +19,7 @@ using ClientSessions;
 using DatabaseAccess;
 using DatabaseConnections;
 using DatabaseTransactions;
-using Directories2;
+using VirtualFiles;
 using FtpSessions;
 using PlugInHosts;
 

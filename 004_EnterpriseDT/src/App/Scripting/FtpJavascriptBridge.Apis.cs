@@ -95,7 +95,7 @@ namespace App.Scripting
 			{
 				path = PathUtil.Combine(getWorkDir(), path);
 			}
-			Directories2.VirtualFile virtualFile = context.UserSession.GetTransport().GetFile(context.UserSession, path);
+			VirtualFiles.VirtualFile virtualFile = context.UserSession.GetTransport().GetFile(context.UserSession, path);
 			// Missing data is passed as the script null rather than a CLR null, so the renderer
 			// always receives a non-null model.
 			object dataObject = (data != null) ? FtpJavascriptBridge.ToClrObject(data) : JsNull.Instance;
@@ -246,7 +246,7 @@ namespace App.Scripting
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private static JsObject CreateFileObjectFromInfo(Directories2.VirtualFile virtualFile, VirtualFileInfo vfi, ClientSessions.IClientSession context, ScriptEngineHost engine, string workDir)
+		private static JsObject CreateFileObjectFromInfo(VirtualFiles.VirtualFile virtualFile, VirtualFileInfo vfi, ClientSessions.IClientSession context, ScriptEngineHost engine, string workDir)
 		{
 			_ = context.UserSession.Site.FileSystem;
 			FtpJavascriptBridge.FileEntryWrapper fileInfo = new FtpJavascriptBridge.FileEntryWrapper(context, virtualFile, vfi, engine);
@@ -379,14 +379,14 @@ namespace App.Scripting
 		/// folder, and absolute paths are used unchanged.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private static Directories2.VirtualFile ResolveFile(Transports.VirtualFileSystem fileSystem, ISession session, string workDir, JsString path)
+		private static VirtualFiles.VirtualFile ResolveFile(Transports.VirtualFileSystem fileSystem, ISession session, string workDir, JsString path)
 		{
 			string text = path.ToString();
 			if (PathUtil.IsRelative(text))
 			{
 				text = PathUtil.Combine(workDir, text);
 			}
-			Directories2.VirtualFile virtualFile = fileSystem.GetFile(session, text);
+			VirtualFiles.VirtualFile virtualFile = fileSystem.GetFile(session, text);
 			return virtualFile;
 		}
 

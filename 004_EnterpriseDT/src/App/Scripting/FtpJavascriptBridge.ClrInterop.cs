@@ -9,7 +9,7 @@ using System.Web;
 using App.Converters;
 using App.ScriptBinding;
 using ClientSessions;
-using Directories2;
+using VirtualFiles;
 using EnterpriseDT.Net.FtpServer.FileSystem;
 using EnterpriseDT.Net.FtpServer.Http.Javascript;
 using EnterpriseDT.Util.Debug;

@@ -16,7 +16,7 @@ using App.Converters;
 
 namespace App.Scripting {
     internal partial class FtpJavascriptBridge {
-        object HandlePostRequest(ScriptEngineHost engine, WebAppRequest request, Directories2.VirtualFile file) {
+        object HandlePostRequest(ScriptEngineHost engine, WebAppRequest request, VirtualFiles.VirtualFile file) {
             string methodName;
             if ((request["method"] != null)) {
                 methodName = request["method"];
@@ -121,7 +121,7 @@ namespace App.Scripting {
             }
         }
 
-        string ReadScriptFile(Directories2.VirtualFile file) {
+        string ReadScriptFile(VirtualFiles.VirtualFile file) {
             using (StreamReader reader = new StreamReader(file.GetReadStream(this.host.UserSession)))
                 return reader.ReadToEnd();
         }

@@ -48,7 +48,7 @@ namespace App.Scripting
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static bool IsJavascriptAccessAllowed(PlugInHosts.IUserSession session, Directories2.VirtualFile file, string path)
+		public static bool IsJavascriptAccessAllowed(PlugInHosts.IUserSession session, VirtualFiles.VirtualFile file, string path)
 		{
 			var site = session.Site;
 			// Editions below Professional never run server-side scripts, whatever the file or user
@@ -77,7 +77,7 @@ namespace App.Scripting
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public bool ExecuteScript(WebAppRequest request, WebAppResponse response, Directories2.VirtualFile file)
+		public bool ExecuteScript(WebAppRequest request, WebAppResponse response, VirtualFiles.VirtualFile file)
 		{
 			bool flag = false;
 			// Clear any download left over so only this script can set one.
@@ -199,7 +199,7 @@ namespace App.Scripting
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal object InvokeScriptFunction(WebAppRequest request, WebAppResponse response, Directories2.VirtualFile file, bool mustExist, string functionName, params string[] parameters)
+		internal object InvokeScriptFunction(WebAppRequest request, WebAppResponse response, VirtualFiles.VirtualFile file, bool mustExist, string functionName, params string[] parameters)
 		{
 			ScriptEngineHost sx = RunScript(request, response, file.GetFullPath());
 			IndexFunctionsByName(sx);
@@ -574,7 +574,7 @@ namespace App.Scripting
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		object ProcessJsonRpc(ScriptEngineHost engine, WebAppRequest request, Directories2.VirtualFile file)
+		object ProcessJsonRpc(ScriptEngineHost engine, WebAppRequest request, VirtualFiles.VirtualFile file)
 		{
 			FtpJavascriptBridge.InvocationState state = new FtpJavascriptBridge.InvocationState();
 			state.engine = engine;

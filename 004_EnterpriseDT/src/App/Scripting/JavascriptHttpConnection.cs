@@ -204,7 +204,7 @@ namespace App.Scripting
 			// another folder.
 			if (newName.Contains("/"))
 				throw new JavascriptException("New file-name must not contain '/'");
-			Directories2.VirtualFile newFile = wrapper.Path.GetParent(session).NewChild(session, newName);
+			VirtualFiles.VirtualFile newFile = wrapper.Path.GetParent(session).NewChild(session, newName);
 			wrapper.Path.MoveTo(session, newFile);
 			return FtpJavascriptBridge.CreateFileObjectFromPath(newFile.GetFullPath(), context, engine, workDir);
 		}
@@ -334,7 +334,7 @@ namespace App.Scripting
 			{
 				if (PathUtil.IsRelative(path))
 					path = PathUtil.Combine(baseDir, path);
-				Directories2.VirtualFile file = fileSystem.GetFile(session, path);
+				VirtualFiles.VirtualFile file = fileSystem.GetFile(session, path);
 				// Limit size of included files
 				long size = file.Length(session);
 				if (size > 1048576)
@@ -566,7 +566,7 @@ namespace App.Scripting
 		{
 			// The key file is resolved through the session's transport, and the path is stored
 			// only after the file has been found and is about to be read.
-			Directories2.VirtualFile file = context.GetTransport().GetFile(session, s);
+			VirtualFiles.VirtualFile file = context.GetTransport().GetFile(session, s);
 			// Load the private key
 			if (!file.FileExists(session))
 				throw new VirtualFileNotFoundException(s);
@@ -634,7 +634,7 @@ namespace App.Scripting
 			if (!hasConnected)
 				connect();
 			// Open local file as an input stream
-			Directories2.VirtualFile localFile = FtpJavascriptBridge.ResolveFile(fileSystem, session, localDirectory, localPath);
+			VirtualFiles.VirtualFile localFile = FtpJavascriptBridge.ResolveFile(fileSystem, session, localDirectory, localPath);
 			// Default the remote filename if not set
 			if (remotePath == null)
 				remotePath = (JsString) engine.ToJsValue<string>(PathUtil.GetFileName(localPath.ToString()));
@@ -653,7 +653,7 @@ namespace App.Scripting
 			if (!hasConnected)
 				connect();
 			// Open local file as an output stream
-			Directories2.VirtualFile localFile = FtpJavascriptBridge.ResolveFile(fileSystem, session, localDirectory, localPath);
+			VirtualFiles.VirtualFile localFile = FtpJavascriptBridge.ResolveFile(fileSystem, session, localDirectory, localPath);
 			// Get the data
 			ftp.DownloadStream(localFile.Open(session, VirtualFileMode.OpenOrCreate), remotePath.ToString());
 			return ftpObject.GetScriptObject();

@@ -15,7 +15,7 @@ namespace App.Sessions
     using EnterpriseDT.Net.FtpServer.Core;
     using PlugInHosts;
     using ClientConnections;
-    using Directories2;
+    using VirtualFiles;
     using SftpServer;
 
     /// <summary>

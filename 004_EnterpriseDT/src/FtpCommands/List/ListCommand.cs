@@ -12,7 +12,7 @@ using EnterpriseDT.Net.FtpServer.Ftp;
 using EnterpriseDT.Net.FtpServer.FileSystem;
 using EnterpriseDT.Net.Zlib;
 
-using Directories2;
+using VirtualFiles;
 using FtpReplies;
 using FtpSessions;
 using ListingFormats;

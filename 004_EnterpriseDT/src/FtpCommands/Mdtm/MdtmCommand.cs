@@ -4,7 +4,7 @@ using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.Ftp;
 using EnterpriseDT.Net.FtpServer.FileSystem;
 
-using Directories2;
+using VirtualFiles;
 using FtpCommands.Shared;
 using FtpReplies;
 using FtpSessions;

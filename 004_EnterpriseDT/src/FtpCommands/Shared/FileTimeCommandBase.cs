@@ -5,7 +5,7 @@ using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.Ftp;
 using EnterpriseDT.Net.FtpServer.FileSystem;
 
-using Directories2;
+using VirtualFiles;
 using FtpReplies;
 using FtpServer.Commands;
 using FtpSessions;

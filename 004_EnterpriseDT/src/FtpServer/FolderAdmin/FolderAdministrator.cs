@@ -52,7 +52,7 @@ namespace FtpServer.FolderAdmin
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal void AddVirtualFolder(string path, string owner, string group)
 		{
-			Directories2.VirtualFile folder = this.fileSystem.GetFile(this.sessionContext, path);
+			VirtualFiles.VirtualFile folder = this.fileSystem.GetFile(this.sessionContext, path);
 			System.Nullable<System.Guid> parentId = this.GetParentNodeId(folder);
 			this.CreateNodeRow(SystemGuids.VirtualFolder, parentId, folder.Name, null, owner, group);
 		}
@@ -60,7 +60,7 @@ namespace FtpServer.FolderAdmin
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal void AddWindowsFolder(string path, string windowsPath, string owner, string group, bool createDirectory)
 		{
-			Directories2.VirtualFile folder = this.fileSystem.GetFile(this.sessionContext, path);
+			VirtualFiles.VirtualFile folder = this.fileSystem.GetFile(this.sessionContext, path);
 			System.Nullable<System.Guid> parentId = this.GetParentNodeId(folder);
 			this.CreateNodeRow(SystemGuids.WindowsFolder, parentId, folder.Name, windowsPath, owner, group);
 			if (createDirectory)
@@ -96,7 +96,7 @@ namespace FtpServer.FolderAdmin
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal void AddNetworkMacroFolder(string path, string configuration, string owner, string group)
 		{
-			Directories2.VirtualFile folder = this.fileSystem.GetFile(this.sessionContext, path);
+			VirtualFiles.VirtualFile folder = this.fileSystem.GetFile(this.sessionContext, path);
 			System.Nullable<System.Guid> parentId = this.GetParentNodeId(folder);
 			this.CreateNodeRow(SystemGuids.NetworkMacroFolder, parentId, folder.Name, configuration, owner, group);
 		}
@@ -104,7 +104,7 @@ namespace FtpServer.FolderAdmin
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal void SetFolderConfiguration(string path, string configuration)
 		{
-			Directories2.VirtualFile folder = this.fileSystem.GetFile(this.sessionContext, path);
+			VirtualFiles.VirtualFile folder = this.fileSystem.GetFile(this.sessionContext, path);
 			if (!folder.IsVirtualFolder())
 			{
 				throw new ConfigException("Folder '{0}' is not a virtual folder", new object[]
@@ -127,7 +127,7 @@ namespace FtpServer.FolderAdmin
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal void SetFolderOwner(string path, string owner)
 		{
-			Directories2.VirtualFile folder = this.fileSystem.GetFile(this.sessionContext, path);
+			VirtualFiles.VirtualFile folder = this.fileSystem.GetFile(this.sessionContext, path);
 			if (!folder.IsVirtualFolder())
 			{
 				throw new ConfigException("Folder '{0}' is not a virtual folder", new object[]
@@ -168,7 +168,7 @@ namespace FtpServer.FolderAdmin
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal void SetFolderGroup(string path, string groupName)
 		{
-			Directories2.VirtualFile folder = this.fileSystem.GetFile(this.sessionContext, path);
+			VirtualFiles.VirtualFile folder = this.fileSystem.GetFile(this.sessionContext, path);
 			if (!folder.IsVirtualFolder())
 			{
 				throw new ConfigException("Folder '{0}' is not a virtual folder", new object[]
@@ -204,7 +204,7 @@ namespace FtpServer.FolderAdmin
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal void SetFolderPermissions(string path, string permissionSpec)
 		{
-			Directories2.VirtualFile folder = this.fileSystem.GetFile(this.sessionContext, path);
+			VirtualFiles.VirtualFile folder = this.fileSystem.GetFile(this.sessionContext, path);
 			if (!folder.IsVirtualFolder())
 			{
 				throw new ConfigException("Folder '{0}' is not a virtual folder", new object[]
@@ -298,7 +298,7 @@ namespace FtpServer.FolderAdmin
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal void ChangePermission(string path, string permissionSpec)
 		{
-			Directories2.VirtualFile folder = this.fileSystem.GetFile(this.sessionContext, path);
+			VirtualFiles.VirtualFile folder = this.fileSystem.GetFile(this.sessionContext, path);
 			if (!folder.IsVirtualFolder())
 			{
 				throw new ConfigException("Folder '{0}' is not a virtual folder", new object[]
@@ -428,7 +428,7 @@ namespace FtpServer.FolderAdmin
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal void DeleteFolder(string path)
 		{
-			Directories2.VirtualFile folder = this.fileSystem.GetFile(this.sessionContext, path);
+			VirtualFiles.VirtualFile folder = this.fileSystem.GetFile(this.sessionContext, path);
 			if (!folder.IsVirtualFolder())
 			{
 				throw new ConfigException("Folder '{0}' is not a virtual folder", new object[]
@@ -474,9 +474,9 @@ namespace FtpServer.FolderAdmin
 		}
 		
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private System.Nullable<System.Guid> GetParentNodeId(Directories2.VirtualFile folder)
+		private System.Nullable<System.Guid> GetParentNodeId(VirtualFiles.VirtualFile folder)
 		{
-			Directories2.VirtualFile parent = folder.GetParent(this.sessionContext);
+			VirtualFiles.VirtualFile parent = folder.GetParent(this.sessionContext);
 			// The parent must pass W77q53rll6, otherwise no row is created.
 			if (!parent.IsVirtualFolder())
 			{

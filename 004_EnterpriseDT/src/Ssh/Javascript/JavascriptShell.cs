@@ -91,9 +91,9 @@ namespace Ssh.Javascript {
 			engine.AllowClr(true);
 			engine.DisableSecurity();
 			try {
-				String scriptPath = Directories2.VirtualFile.Combine(
+				String scriptPath = VirtualFiles.VirtualFile.Combine(
 						Session.HomeDirectory.GetFullPath(), ".jssrc");
-				Directories2.VirtualFile scriptFile = Session.GetTransport().GetFile(Session, scriptPath);
+				VirtualFiles.VirtualFile scriptFile = Session.GetTransport().GetFile(Session, scriptPath);
 				if (scriptFile.Exists(Session)) {
 					Log.Debug("Executing .jssrc");
 					using(var sr = new System.IO.StreamReader(scriptFile.GetReadStream(Session))) {

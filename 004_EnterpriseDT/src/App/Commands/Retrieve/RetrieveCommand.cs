@@ -7,7 +7,7 @@ using EnterpriseDT.Net.FtpServer.FileSystem;
 using EnterpriseDT.Net.FtpServer.Ftp;
 using EnterpriseDT.Net.FtpServer;
 using EnterpriseDT.Net.Zlib;
-using Directories2;
+using VirtualFiles;
 using FtpReplies;
 using FtpSessions;
 using TransferCommands;

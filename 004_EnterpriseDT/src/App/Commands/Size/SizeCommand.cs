@@ -3,7 +3,7 @@ using EnterpriseDT.Util.Debug;
 using EnterpriseDT.Net.FtpServer.FileSystem;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.Ftp;
-using Directories2;
+using VirtualFiles;
 using FtpReplies;
 using FtpServer.Commands;
 using FtpSessions;

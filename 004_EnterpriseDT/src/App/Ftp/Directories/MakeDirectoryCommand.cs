@@ -5,7 +5,7 @@ namespace App.Ftp.Directories
 using FtpServer.Commands;
 using FtpReplies;
 using FtpSessions;
-using Directories2;
+using VirtualFiles;
 using EnterpriseDT.Util.Debug;
 using EnterpriseDT.Net.FtpServer.Ftp;
 using EnterpriseDT.Net.FtpServer.Core;

@@ -262,7 +262,7 @@ namespace App.Web.FileHandling
 
                         if (forceDownload)
                         {
-                            string delimiters = Directories2.VirtualFile.Separator;
+                            string delimiters = VirtualFiles.VirtualFile.Separator;
 
                             // The leaf name is cut at one separator character, so a file system
                             // with a multi-character delimiter cannot be used for attachments.
@@ -474,7 +474,7 @@ namespace App.Web.FileHandling
         /// Sends either a redirect or a generated HTML listing for a directory; it never serves an
         /// index file itself.
         /// </summary>
-        private void ServeDirectory(Requests.ConnectionState2 request, HttpResponses.HttpResponse response, string path, SessionContracts.ISessionContext session, Directories2.VirtualFile dir)
+        private void ServeDirectory(Requests.ConnectionState2 request, HttpResponses.HttpResponse response, string path, SessionContracts.ISessionContext session, VirtualFiles.VirtualFile dir)
         {
             if (!path.EndsWith("/"))
             {
@@ -513,7 +513,7 @@ namespace App.Web.FileHandling
         /// Generates the HTML directory listing.
         /// </summary>
         /// <returns>HTML string</returns>
-        private string GenerateListing(SessionContracts.ISessionContext session, string folderPath, Directories2.VirtualFile dir)
+        private string GenerateListing(SessionContracts.ISessionContext session, string folderPath, VirtualFiles.VirtualFile dir)
         {
             var templ = session.GetTransport().GetListingTemplate();
 
@@ -559,7 +559,7 @@ namespace App.Web.FileHandling
         /// <param name="path">The path of the file.</param>
         /// <param name="session">The user session.</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void SendFile(Directories2.VirtualFile file, Stream fileStr, HttpResponses.HttpResponse response, string path, UserSessions.HttpUserSession session)
+        private void SendFile(VirtualFiles.VirtualFile file, Stream fileStr, HttpResponses.HttpResponse response, string path, UserSessions.HttpUserSession session)
         {
             // SendFile blocks the calling thread until the background read and write loop sets
             // allSent or records an error.
@@ -802,7 +802,7 @@ namespace App.Web.FileHandling
 
             private Exception exception;
 
-            private Directories2.VirtualFile file;
+            private VirtualFiles.VirtualFile file;
 
             /// <summary>
             /// Creates a new instance of <see cref="TransferState"/>.
@@ -815,7 +815,7 @@ namespace App.Web.FileHandling
             /// <param name="response">The response to write to</param>
             /// <param name="session">The session</param>
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal TransferState(Directories2.VirtualFile file, ManualResetEvent allSent, ManualResetEvent writeCompleted, Stream fileStr, byte[] buffer, HttpResponses.HttpResponse response,
+            internal TransferState(VirtualFiles.VirtualFile file, ManualResetEvent allSent, ManualResetEvent writeCompleted, Stream fileStr, byte[] buffer, HttpResponses.HttpResponse response,
                                      PlugInHosts.IUserSession session)
             {
                 this.file = file;
@@ -924,7 +924,7 @@ namespace App.Web.FileHandling
                 }
             }
 
-            internal Directories2.VirtualFile File
+            internal VirtualFiles.VirtualFile File
             {
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 get { return file; }
@@ -951,7 +951,7 @@ namespace App.Web.FileHandling
         /// </summary>
         private sealed class DownloadState
         {
-            public Directories2.VirtualFile fileToDownload;
+            public VirtualFiles.VirtualFile fileToDownload;
 
             public StaticFileHandler owner;
 

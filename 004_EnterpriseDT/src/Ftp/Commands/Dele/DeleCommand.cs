@@ -1,5 +1,5 @@
 using System;
-using Directories2;
+using VirtualFiles;
 using EnterpriseDT.Net.FtpServer.FileSystem;
 using EnterpriseDT.Net.FtpServer.Ftp;
 using EnterpriseDT.Net.FtpServer.Core;

@@ -42,7 +42,7 @@ namespace Ftp.Commands.RemoveDirectory
 			try 
 			{
 				// get directory and check it exists
-				Directories2.VirtualFile directory = ftpSession.GetVirtualFile(argument);
+				VirtualFiles.VirtualFile directory = ftpSession.GetVirtualFile(argument);
 				// check if file, not allowed
 				if (directory.FileExists(ftpSession)) 
 				{

@@ -57,7 +57,7 @@ namespace Ftp.Commands.Rename
 					ftpSession.GetState() == EnterpriseDT.Net.FtpServer.Ftp.CommandState.AwaitCommand) {
 					// An argument that neither is a file nor a directory is refused before
 					// anything is stored, so the session never enters Rename for it.
-					Directories2.VirtualFile file = ftpSession.GetVirtualFile(argument);
+					VirtualFiles.VirtualFile file = ftpSession.GetVirtualFile(argument);
 
 					// Ensure user has permissions for this file/directory
 					if (!file.FileExists(ftpSession) && 
@@ -93,7 +93,7 @@ namespace Ftp.Commands.Rename
 							ftpSession.GetSecurityMode().GetRequestedPath());
 					}
 					// this file is the new file, where the rename file is going.
-					Directories2.VirtualFile newFile = 
+					VirtualFiles.VirtualFile newFile = 
 						ftpSession.GetVirtualFile(argument);
 
 					// Only the target's name is checked against the allowed list; the source name

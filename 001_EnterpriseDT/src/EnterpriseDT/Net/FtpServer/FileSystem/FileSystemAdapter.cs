@@ -3,7 +3,7 @@ using System.IO;
 
 using EnterpriseDT.Net.FtpServer.Core;
 using FileSizeWatching;
-using Directories2;
+using VirtualFiles;
 using Transports;
 
 namespace EnterpriseDT.Net.FtpServer.FileSystem

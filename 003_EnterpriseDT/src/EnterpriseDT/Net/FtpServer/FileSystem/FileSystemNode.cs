@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.Config;
 using EnterpriseDT.Util.Debug;
-using Directories2;
+using VirtualFiles;
 using Transports;
 
 namespace EnterpriseDT.Net.FtpServer.FileSystem

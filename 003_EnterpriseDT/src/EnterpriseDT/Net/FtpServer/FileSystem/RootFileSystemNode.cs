@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Net.FtpServer.Config;
-using Directories2;
+using VirtualFiles;
 using Transports;
 
 namespace EnterpriseDT.Net.FtpServer.FileSystem

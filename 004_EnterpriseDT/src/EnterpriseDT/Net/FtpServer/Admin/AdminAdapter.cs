@@ -146,7 +146,7 @@ namespace EnterpriseDT.Net.FtpServer.Admin
             }
 
             Config.ConfigDataSet _config = ((SessionContracts.ISessionContext)session).Site.Server.GetConfigSet();
-            List<string> _children = Directories2.VirtualFile.ExplodePath(path);
+            List<string> _children = VirtualFiles.VirtualFile.ExplodePath(path);
             if (_children.Count == 2 && _children[0] == CONFIG_DIRECTORY && _config.Tables.Contains(_children[1]))
             {
                 return true;
@@ -194,7 +194,7 @@ namespace EnterpriseDT.Net.FtpServer.Admin
 
                 return GetStream(GetUserList(session, true));
             }
-            List<string> _children = Directories2.VirtualFile.ExplodePath(path);
+            List<string> _children = VirtualFiles.VirtualFile.ExplodePath(path);
             if (_children[0] == CONFIG_DIRECTORY)
             {
                 if (_children[1] == CONFIG_FILE)
@@ -455,7 +455,7 @@ namespace EnterpriseDT.Net.FtpServer.Admin
             }
             else if (path.StartsWith(CONFIG_DIRECTORY + "/"))
             {
-                List<string> _children = Directories2.VirtualFile.ExplodePath(path);
+                List<string> _children = VirtualFiles.VirtualFile.ExplodePath(path);
                 if (_children.Count == 2)
                 {
                     EnterpriseDT.Net.FtpServer.Config.ConfigDataSet _config = ((SessionContracts.ISessionContext)session).Site.Server.GetConfigSet();
@@ -597,7 +597,7 @@ namespace EnterpriseDT.Net.FtpServer.Admin
                 }
             }
 
-            List<string> _children = Directories2.VirtualFile.ExplodePath(path);
+            List<string> _children = VirtualFiles.VirtualFile.ExplodePath(path);
             if (_children[0] == CONFIG_DIRECTORY)
             {
                 if (_children[1] == CONFIG_FILE)
@@ -729,7 +729,7 @@ namespace EnterpriseDT.Net.FtpServer.Admin
 
         private DataRow GetRow(EnterpriseDT.Net.FtpServer.Core.ISession session, string path)
         {
-            List<string> _children = Directories2.VirtualFile.ExplodePath(path);
+            List<string> _children = VirtualFiles.VirtualFile.ExplodePath(path);
             return GetRow(session, _children);
         }
 

@@ -2,7 +2,7 @@ using System;
 using EnterpriseDT.Net.Ftp;
 using EnterpriseDT.Util.Debug;
 using EnterpriseDT.Util;
-using Directories2;
+using VirtualFiles;
 using SessionContracts;
 
 namespace EnterpriseDT.Net.FtpServer.Core

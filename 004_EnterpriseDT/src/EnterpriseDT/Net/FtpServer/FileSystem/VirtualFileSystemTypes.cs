@@ -46,7 +46,7 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem
         /// <summary>
         /// The file the error concerns, where the thrower knows it.
         /// </summary>
-        public Directories2.VirtualFile VirtualPath { get; set; }
+        public VirtualFiles.VirtualFile VirtualPath { get; set; }
 
         public VirtualFileSystemException(string messageFormat, params object[] messageArgs)
             : base(messageArgs != null && messageArgs.Length > 0 ? String.Format(messageFormat, messageArgs) : messageFormat)

@@ -57,7 +57,7 @@ namespace EnterpriseDT.Net.FtpServer.Http
                     path = fsPath;
                 }
 
-                Directories2.VirtualFile file = session.GetVirtualFile(path);
+                VirtualFiles.VirtualFile file = session.GetVirtualFile(path);
                 // no authentication required when the file can be read by the anonymous user
                 if (session.GetFilePermissions(file)[PermissionBits.FileRead])
                 {
@@ -74,7 +74,7 @@ namespace EnterpriseDT.Net.FtpServer.Http
                         foreach (string indexName in App.Web.FileHandling.StaticFileHandler.IndexFileNames)
                         {
                             string indexFilePath = PathUtil.Combine(path, indexName);
-                            Directories2.VirtualFile indexFile = session.GetVirtualFile(indexFilePath);
+                            VirtualFiles.VirtualFile indexFile = session.GetVirtualFile(indexFilePath);
                             if (session.GetFilePermissions(indexFile)[PermissionBits.FileRead])
                             {
                                 logger.Debug("Doesn't require authentication because {0} has read-permission for index file {1}", Session.UserName, indexFile.FullPath);
@@ -181,7 +181,7 @@ namespace EnterpriseDT.Net.FtpServer.Http
                     // to the parent, stripping the trailing-separator will real zip-root-path
                     uriPathAdditional = PathUtil.EnsureTrailingSeparator(uriPathAdditional);
                 }
-                return Directories2.VirtualFile.Combine(homePath, uriPathAdditional);
+                return VirtualFiles.VirtualFile.Combine(homePath, uriPathAdditional);
             }
             return null;
         }

@@ -85,7 +85,7 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
 				// Any failure in the lookups below goes to the catch, which adds every file
 				// property again as "???", whether or not it was already set.
 				try{
-					Directories2.VirtualFile elementInfo= 
+					VirtualFiles.VirtualFile elementInfo= 
 					  session.Site.Server.GetVirtualFileSystem().GetFile(session, targetVirtualPath);
 					  
 					// The owner comes from the OwnerID of the permissions applied to this session.
@@ -119,16 +119,16 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
 					  (  GetWindowsFilePath(targetVirtualPath,session)  ));
 					scriptableReplacements.AddValue(cleanEventName("%FileName%"), 
 					  replacements.ToJsValue
-					  (  Directories2.VirtualFile.GetFileName(targetVirtualPath) ));
+					  (  VirtualFiles.VirtualFile.GetFileName(targetVirtualPath) ));
 					scriptableReplacements.AddValue(cleanEventName("%FilePath%"), 
 					  replacements.ToJsValue(targetVirtualPath));
 					scriptableReplacements.AddValue(cleanEventName("%FolderPath%"), 
 					  replacements.ToJsValue
-					  (  Directories2.VirtualFile.GetFolderPath(targetVirtualPath) ));					
+					  (  VirtualFiles.VirtualFile.GetFolderPath(targetVirtualPath) ));					
 					// Holds the same value as folderPath, just as virtualPath repeats filePath.
 					scriptableReplacements.AddValue(cleanEventName("%VirtualFolder%"), 
 					replacements.ToJsValue
-					  (  Directories2.VirtualFile.GetFolderPath(targetVirtualPath) ));
+					  (  VirtualFiles.VirtualFile.GetFolderPath(targetVirtualPath) ));
 					scriptableReplacements.AddValue(cleanEventName("%VirtualPath%"), 
 					  replacements.ToJsValue(targetVirtualPath));
 					scriptableReplacements.AddValue(cleanEventName("%TransferStatus%"), 
@@ -296,7 +296,7 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
 					if (session != null) {
 						if(targetVirtualPath!=null && targetVirtualPath.Trim()!=""){
 							try{
-								Directories2.VirtualFile elementInfo= 
+								VirtualFiles.VirtualFile elementInfo= 
 								  session.Site.Server.GetVirtualFileSystem().GetFile(session, targetVirtualPath);
 								  
 								Users.FtpUser ownerUser= 
@@ -311,12 +311,12 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
 								  
 								result.Replace("%WindowsFolder%", GetFolderPath(targetVirtualPath,session) );
 								result.Replace("%WindowsPath%", GetWindowsFilePath(targetVirtualPath,session) );
-								result.Replace("%FileName%", Directories2.VirtualFile.GetFileName(targetVirtualPath));
+								result.Replace("%FileName%", VirtualFiles.VirtualFile.GetFileName(targetVirtualPath));
 								result.Replace("%FilePath%", targetVirtualPath);
 								result.Replace("%FolderPath%", 
-								  Directories2.VirtualFile.GetFolderPath(targetVirtualPath));
+								  VirtualFiles.VirtualFile.GetFolderPath(targetVirtualPath));
 								result.Replace("%VirtualFolder%", 
-								  Directories2.VirtualFile.GetFolderPath(targetVirtualPath));
+								  VirtualFiles.VirtualFile.GetFolderPath(targetVirtualPath));
 								result.Replace("%VirtualPath%", targetVirtualPath);
 								
 								

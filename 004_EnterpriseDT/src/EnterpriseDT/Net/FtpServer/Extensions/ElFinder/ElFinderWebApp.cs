@@ -46,7 +46,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.ElFinder
 
         private void AddRoot(Transports.VirtualFileSystem serverConfiguration, ElFinderVirtualFs.VirtualFileSystemDriver config, string userFullHomePath)
         {
-            Directories2.VirtualFile rootHome = serverConfiguration.GetFile(Session, userFullHomePath);
+            VirtualFiles.VirtualFile rootHome = serverConfiguration.GetFile(Session, userFullHomePath);
             string volumeAlias = Session.GetUserRootRelativePath(userFullHomePath);
             volumeAlias = PathUtil.EnsureTrailingSeparator(volumeAlias);
             VirtualRoot root = new VirtualRoot(Session, rootHome, volumeAlias);
@@ -62,7 +62,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.ElFinder
                 ConfigureConnector();
             }
             // does the request-url equal this WebApp-path /elfinder?
-            string webAppConnectorPath = Directories2.VirtualFile.Combine(this.Path, "elfinder").ToLower();
+            string webAppConnectorPath = VirtualFiles.VirtualFile.Combine(this.Path, "elfinder").ToLower();
             if (request.Uri.AbsolutePath.ToLower() == webAppConnectorPath)
             {
                 // process the request

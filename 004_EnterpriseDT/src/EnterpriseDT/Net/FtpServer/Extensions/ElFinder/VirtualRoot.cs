@@ -4,7 +4,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.ElFinder
 {
 	using System;
 	using global::System.Runtime.CompilerServices;
-	using Directories2;
+	using VirtualFiles;
 
 	public class VirtualRoot : Root
 	{

@@ -11,7 +11,7 @@ using Jint.Native;
 using App.Converters;
 using App.ScriptBinding;
 using CallbackStreams;
-using Directories2;
+using VirtualFiles;
 using FileSizeWatching;
 using FtpServer.FileSystemHooks;
 using FtpServer.WindowsFolders;

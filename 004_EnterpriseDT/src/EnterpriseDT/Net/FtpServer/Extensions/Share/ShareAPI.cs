@@ -178,7 +178,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 			{
 				ShareIndex shareIndex = GetShareIndex(Session);
 				ItemWrapper itemWrapper = GetItem(filePath, shareIndex, true);
-				Directories2.VirtualFile shareFolder = GetUserShareFolder(Session);
+				VirtualFiles.VirtualFile shareFolder = GetUserShareFolder(Session);
 				// Returns the current item without saving when nothing would change: same enabled
 				// state, not re-enabling an expired link, and no expiry given or the same one.
 				bool unchanged = itemWrapper.Shares.Shares().Enabled == enableLinkSharing
@@ -239,10 +239,10 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 			return itemWrapper;
 		}
 
-		private JsonObject CreateItemJson(Directories2.VirtualFile shareFolder, ItemWrapper item)
+		private JsonObject CreateItemJson(VirtualFiles.VirtualFile shareFolder, ItemWrapper item)
 		{
 			JsonObject jsonObject = item.JsonObject.Clone();
-			Directories2.VirtualFile file = shareFolder.NewChild(Session, item.FilePath);
+			VirtualFiles.VirtualFile file = shareFolder.NewChild(Session, item.FilePath);
 			bool flag = file.FileExists(Session);
 			// A size of -1 and a date of DateTime.MinValue stand in for the file when the check
 			// above fails.
@@ -261,7 +261,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 			try
 			{
 				ShareIndex shareIndex = GetShareIndex(Session);
-				Directories2.VirtualFile shareFolder = GetUserShareFolder(Session);
+				VirtualFiles.VirtualFile shareFolder = GetUserShareFolder(Session);
 				JsonArray jsonArray = new JsonArray();
 				foreach (ItemWrapper item in shareIndex.FindByPattern(pattern))
 				{
@@ -359,7 +359,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 			// The edition, site and user checks run before any index access, so every method that
 			// loads the index gets them; GetServerTime and GetShareDirectoryPaths do not.
 			CheckSharingAvailable();
-			Directories2.VirtualFile shareFolder = GetUserShareFolder(session);
+			VirtualFiles.VirtualFile shareFolder = GetUserShareFolder(session);
 			// The index lives as index.json inside the user's share folder on disk.
 			string file = Path.Combine(shareFolder.GetRealPath(session), "index.json");
 			return new ShareIndex(session, file);
@@ -386,9 +386,9 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 			return 1;
 		}
 
-		private Directories2.VirtualFile GetGlobalShareFolder(SessionContracts.ISessionContext session)
+		private VirtualFiles.VirtualFile GetGlobalShareFolder(SessionContracts.ISessionContext session)
 		{
-			Directories2.VirtualFile shareFolder;
+			VirtualFiles.VirtualFile shareFolder;
 			try
 			{
 				shareFolder = Server.GetVirtualFileSystem().GetFile(session, SystemGuids.ShareFolder, null);
@@ -405,9 +405,9 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 			return shareFolder;
 		}
 
-		private Directories2.VirtualFile GetUserShareFolder(SessionContracts.ISessionContext session)
+		private VirtualFiles.VirtualFile GetUserShareFolder(SessionContracts.ISessionContext session)
 		{
-			Directories2.VirtualFile shareFolder = session.HomeDirectory.NewChild(session, "Shares");
+			VirtualFiles.VirtualFile shareFolder = session.HomeDirectory.NewChild(session, "Shares");
 			using (ContextScopeFactory.GetInstance().CreateScope())
 			{
 				if (!shareFolder.IsVirtualFolder())

@@ -24,7 +24,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Share
 				SessionContracts.ISessionContext session = (SessionContracts.ISessionContext)this.Session;
 
 				var fsManager = session.GetTransport();
-				Directories2.VirtualFile mountNode = fsManager.GetFile(session, fsPath);
+				VirtualFiles.VirtualFile mountNode = fsManager.GetFile(session, fsPath);
 				FileSystemAdapter adapter = mountNode.Node.GetAdapter(session);
 				if (adapter is ShareFolderAdapter)
 				{

@@ -6,7 +6,7 @@ using EnterpriseDT.Util.Debug;
 using System.Security.AccessControl;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Util;
-using Directories2;
+using VirtualFiles;
 using SessionContracts;
 using Users;
 

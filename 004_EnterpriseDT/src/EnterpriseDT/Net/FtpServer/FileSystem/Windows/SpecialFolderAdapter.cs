@@ -22,7 +22,7 @@ namespace EnterpriseDT.Net.FtpServer.FileSystem.Windows
             }
 
             // Fix path seperator
-            virtualPath = virtualPath.Replace(Directories2.VirtualFile.GetSeparatorChar(), Path.DirectorySeparatorChar);
+            virtualPath = virtualPath.Replace(VirtualFiles.VirtualFile.GetSeparatorChar(), Path.DirectorySeparatorChar);
 
             // Check there isn't attempt to access outside node
             if (virtualPath.Length > 0 && Path.IsPathRooted(virtualPath))

@@ -2,7 +2,7 @@ using System;
 using EnterpriseDT.Util;
 using EnterpriseDT.Net.FtpServer.Core;
 using EnterpriseDT.Util.Debug;
-using Directories2;
+using VirtualFiles;
 using UserSessions;
 
 

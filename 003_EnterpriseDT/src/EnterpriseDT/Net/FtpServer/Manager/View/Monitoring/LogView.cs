@@ -142,7 +142,7 @@ namespace EnterpriseDT.Net.FtpServer.Manager.View.Monitoring
             // compared with the root.
             if (!newDir.StartsWith("/"))
             {
-                newDir = Directories2.VirtualFile.Combine(
+                newDir = VirtualFiles.VirtualFile.Combine(
                     ServerHost.AdminServerLink.GetInstance().GetConnection().ServerDirectory,
                     e.NewDirectory);
             }

@@ -12,7 +12,7 @@ using EnterpriseDT.Net.FtpServer.FileSystem;
 using Transports;
 using InvalidOperationException = EnterpriseDT.Net.FtpServer.FileSystem.InvalidOperationException;
 
-namespace Directories2
+namespace VirtualFiles
 {
 	/// <summary>
 	/// A file or folder of the virtual file system: its path split into elements and tied to the
