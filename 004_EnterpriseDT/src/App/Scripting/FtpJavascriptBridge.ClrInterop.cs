@@ -237,7 +237,7 @@ namespace App.Scripting
 									HttpUtility.UrlEncode (val.ToString ());
 						}
 					} else if (data is JsObject || data is JsBoolean || data is JsNumber || !(n == null) && n.ToLower().Contains ("json")) {
-						var o = um8IEaltGDF (data);
+						var o = ToJsonValue (data);
 						body = JsonSerializer.SerializeObject (o);
 						if (n == null)
 							n = "application/json";
@@ -429,7 +429,7 @@ namespace App.Scripting
 
 			public void WriteJson (JsInstance value) {
 				var us = UserSession;
-				var o = um8IEaltGDF (value);
+				var o = ToJsonValue (value);
 				WriteAllText (JsonSerializer.SerializeObject (o, JsonFormat.Pretty));
 			}
 

@@ -89,7 +89,7 @@ namespace App.Scripting
 			if (result is JsInstance)
 			{
 				// Script values are converted to plain values before serialising.
-				result = um8IEaltGDF(result);
+				result = ToJsonValue(result);
 			}
 			JsonRpcResponse jsonRpcResponse;
 			if (result is JsonRpcResponse)
@@ -127,12 +127,12 @@ namespace App.Scripting
 							var jsObject = (JsObject)ex.UserData;
 							foreach (string key in jsObject.GetKeys())
 							{
-								jsonObject.Add(key, um8IEaltGDF(jsObject[key]));
+								jsonObject.Add(key, ToJsonValue(jsObject[key]));
 							}
 						}
 						else
 						{
-							jsonObject.Add("arguments", um8IEaltGDF(ex.UserData));
+							jsonObject.Add("arguments", ToJsonValue(ex.UserData));
 						}
 					}
 					// The script error's own code and message are kept in the JSON-RPC error.
@@ -154,13 +154,13 @@ namespace App.Scripting
 		/// A script value as a plain value for JSON: objects become JsonObject, arrays JsonArray,
 		/// other values their CLR value; anything else is returned as it is.
 		/// </summary>
-		static object um8IEaltGDF(object value)
+		static object ToJsonValue(object value)
 		{
 			if (value is JsArray)
 			{
 				var array = new JsonArray();
 				foreach (JsInstance item in ((JsArray)value).GetValues())
-					array.Add(um8IEaltGDF(item));
+					array.Add(ToJsonValue(item));
 				return array;
 			}
 			if (value is JsFunction)
@@ -170,7 +170,7 @@ namespace App.Scripting
 				var jsObject = (JsObject)value;
 				var members = new JsonObject();
 				foreach (string key in jsObject.GetKeys())
-					members[key] = um8IEaltGDF(jsObject[key]);
+					members[key] = ToJsonValue(jsObject[key]);
 				return members;
 			}
 			if (value is JsNull || value is JsUndefined)
