@@ -30,7 +30,7 @@ namespace TransferCommands
 			return this.transferring;
 		}
 
-		private void XWIbTWVenf9(bool value)
+		private void SetTransferring(bool value)
 		{
 			this.transferring = value;
 		}
@@ -54,19 +54,19 @@ namespace TransferCommands
 		{
 			// Set before Execute: a passive data connection that is already open starts the
 			// transfer on another thread, whose callbacks stop when the flag is clear.
-			this.XWIbTWVenf9(true);
+			this.SetTransferring(true);
 			FtpReply reply = this.Execute(session, command, arguments);
 			// Only a transfer that is still in progress waits for its reply to be sent. Any other
 			// result frees the session's transfer resources at once.
 			if (reply.GetCommandState() == CommandState.Transferring)
 			{
 				reply.add_Changed(new EventHandler(this.OnResponseSent));
-				this.XWIbTWVenf9(true);
+				this.SetTransferring(true);
 			}
 			else
 			{
 				session.ReleaseTransferResources();
-				this.XWIbTWVenf9(false);
+				this.SetTransferring(false);
 			}
 			return reply;
 		}
