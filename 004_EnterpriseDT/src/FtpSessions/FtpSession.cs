@@ -96,7 +96,7 @@ namespace FtpSessions
       return lastTransferTime;
     }
 
-    internal void jRrKWIc65F(System.DateTime value)
+    internal void SetLastTransferTime(System.DateTime value)
     {
       lastTransferTime = value;
     }

@@ -130,7 +130,7 @@ namespace TransferCommands
 				return this.CreateResponse(CommandState.AwaitCommand, FTPResponseCode.C_425_CantOpenDataConnection, MessageID.CantOpenData, new object[0]);
 			}
 			this.startTime = DateTime.Now;
-			this.session.jRrKWIc65F(DateTime.Now);
+			this.session.SetLastTransferTime(DateTime.Now);
 			TransferCommand.log.Debug("CreateSocket succeeded");
 			// Null means the setup succeeded and the reply is sent later.
 			return null;
