@@ -85,7 +85,7 @@ namespace PassiveMode
 				{
 					this.listenSocket.Listen(this.backlog);
 					// Keeps the bound port so the close path and the warning log can name it.
-					this.Yfwf5ECSAO = ((IPEndPoint)this.listenSocket.LocalEndPoint).Port;
+					this.boundPort = ((IPEndPoint)this.listenSocket.LocalEndPoint).Port;
 					this.StartAccepting(this.listenSocket);
 				}
 			}
@@ -119,7 +119,7 @@ namespace PassiveMode
 			this.pasvSent = false;
 			if (unexpected)
 			{
-				this.log.Warn("Connection attempt on PASV port {0} without PASV sent - disconnecting", this.Yfwf5ECSAO);
+				this.log.Warn("Connection attempt on PASV port {0} without PASV sent - disconnecting", this.boundPort);
 				try
 				{
 					csocket.Close();
@@ -216,7 +216,7 @@ namespace PassiveMode
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal override void Close()
 		{
-			this.log.Debug("Closing listening socket on port " + this.Yfwf5ECSAO);
+			this.log.Debug("Closing listening socket on port " + this.boundPort);
 			lock (this)
 			{
 				if (this.listenSocket != null)
@@ -226,7 +226,7 @@ namespace PassiveMode
 					this.StopAccepting();
 				}
 				// Returns the port even if the socket was already closed.
-				this.session.Site.FTPConfiguration.ReleasePassivePort(this.Yfwf5ECSAO);
+				this.session.Site.FTPConfiguration.ReleasePassivePort(this.boundPort);
 			}
 		}
 
@@ -283,6 +283,6 @@ namespace PassiveMode
 		/// <summary>
 		/// The port the listener is bound to.
 		/// </summary>
-		private int Yfwf5ECSAO;
+		private int boundPort;
 	}
 }
