@@ -369,7 +369,7 @@ namespace RemoteAdmin
 		public void Dispose()
 		{
 			if (ipFilterResolver != null)
-				ipFilterResolver.sZSb5IBPVbT();
+				ipFilterResolver.Release();
 		}
 
 		//-----------------------------------------------------

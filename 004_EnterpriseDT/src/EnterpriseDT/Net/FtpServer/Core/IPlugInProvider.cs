@@ -17,11 +17,11 @@ namespace EnterpriseDT.Net.FtpServer.Core
     }
 
     /// <summary>
-    /// Resolves the host names of IP filter rules; released (sZSb5IBPVbT) when its owner is
+    /// Resolves the host names of IP filter rules; released when its owner is
     /// disposed.
     /// </summary>
     public interface IIpFilterResolver
     {
-        void sZSb5IBPVbT();
+        void Release();
     }
 }
