@@ -477,7 +477,7 @@ namespace FtpServer.FolderAdmin
 		private System.Nullable<System.Guid> GetParentNodeId(VirtualFiles.VirtualFile folder)
 		{
 			VirtualFiles.VirtualFile parent = folder.GetParent(this.sessionContext);
-			// The parent must pass W77q53rll6, otherwise no row is created.
+			// The parent must be a virtual folder, otherwise no row is created.
 			if (!parent.IsVirtualFolder())
 			{
 				throw new ConfigException("Parent folder '{0}' does not exist", new object[]
