@@ -216,7 +216,7 @@ namespace FtpGateway
 		/// Provide a log tag object for this connection class
 		/// </summary>
 		/// <returns>ILogTag</returns>
-		public ILogTag GetLogTag2()
+		public ILogTag GetLogTag()
 		{
 			return this.fLogTag;
 		}

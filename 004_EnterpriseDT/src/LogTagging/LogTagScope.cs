@@ -26,7 +26,7 @@ namespace LogTagging
 			// The tag is cleared before setting the new one so that the connection's tag replaces
 			// the caller's rather than being combined with it.
 			Logger.ClearTag();
-			Logger.SetTag(connection.GetLogTag2());
+			Logger.SetTag(connection.GetLogTag());
 		}
 
 		/// <summary>
