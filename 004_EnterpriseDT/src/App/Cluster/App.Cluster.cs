@@ -638,7 +638,7 @@ namespace App.Cluster
         /// The flag is kept even when there is no connection. GetServerInfo applies it on the next
         /// connect.
         /// </summary>
-        public void SetTestMode2(bool testMode)
+        public void SetTestMode(bool testMode)
         {
             m_testMode = testMode;
 
