@@ -41,7 +41,7 @@ namespace SftpMessages
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal override byte[] ToByteArray2()
+        internal override byte[] ToByteArray()
         {
             byte[] array = this.attributes.ToBytes();
             SshPacketBuilder builder = new SshPacketBuilder();

@@ -681,7 +681,7 @@ namespace SftpServer
 
         internal void SendMessage(SFTPMessage message)
         {
-            channel.Write(message.ToByteArray2());
+            channel.Write(message.ToByteArray());
         }
 
         internal void HandleReadFile(ReadRequest request)

@@ -16,7 +16,7 @@ namespace SftpServerMessages
             SetRequestId(requestId);
         }
 
-        internal override byte[] ToByteArray2()
+        internal override byte[] ToByteArray()
         {
             SshDataWriter body = new SshDataWriter();
             body.WriteByte(GetMessageType());
@@ -44,7 +44,7 @@ namespace SftpServerMessages
 
         internal override string Name { get { return "SSH_FXP_VERSION"; } }
 
-        internal override byte[] ToByteArray2()
+        internal override byte[] ToByteArray()
         {
             SshDataWriter writer = new SshDataWriter();
             writer.WriteInt32(5);
@@ -84,7 +84,7 @@ namespace SftpServerMessages
         internal byte[] ToByteArray(int clientVersion)
         {
             version = clientVersion;
-            return ToByteArray2();
+            return ToByteArray();
         }
 
         protected override void WriteFields(SshDataWriter writer)

@@ -63,7 +63,7 @@ namespace EnterpriseDT.Net.Ftp.Ssh
     /// Returns a byte representation of the message. The inherited classes that implement this
     /// method must meaning fully implement this method.
     /// </summary>
-    internal virtual byte[] ToByteArray2 () {
+    internal virtual byte[] ToByteArray () {
       // Every concrete message that is written out must override this. The base version always
       // throws, and its message says ToByteArray().
       throw new System.NotImplementedException( "ToByteArray()" );
