@@ -119,13 +119,13 @@ internal class SiteRunner
     {
         // The file system and security policy come from the shared server, not from this site's
         // own row.
-        return server.tt();
+        return server.GetVirtualFileSystem();
     }
 
     [System.Runtime.CompilerServices.SpecialName]
     internal SecurityPolicy SecurityPolicy()
     {
-        return server.tu();
+        return server.GetUserManager();
     }
 
     [System.Runtime.CompilerServices.SpecialName]
@@ -174,7 +174,7 @@ internal class SiteRunner
 
     internal FileSystemNode GetHomeNode(ISession session)
     {
-        return server.tt().GetNode(session, siteRow.DefaultHomeDirID);
+        return server.GetVirtualFileSystem().GetNode(session, siteRow.DefaultHomeDirID);
     }
 
     internal void Start()
