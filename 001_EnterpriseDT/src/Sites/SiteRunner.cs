@@ -183,7 +183,7 @@ internal class SiteRunner
         // start with no group of this kind.
         if (IpRules().SntEZ56AB() || IpRules().c0pn3WbHL())
         {
-            groups.oZa7JrsA8(new ConnectionGroup(this, new ClientEndpoint(IpRules().PISsFLscd()), FtpAddresses()));
+            groups.AddListener(new ConnectionGroup(this, new ClientEndpoint(IpRules().PISsFLscd()), FtpAddresses()));
         }
 
         // The second condition also requires a configuration edition of at least 2; on lower
@@ -191,18 +191,18 @@ internal class SiteRunner
         bool flag = TransferPolicy().bWTOGDlvj() && !((int)ConfigStore.Instance.DataSet.ConfigEdition < 2);
         if (TransferPolicy().VpoMVRgYa() || flag)
         {
-            groups.oZa7JrsA8(new ConnectionGroup(this, new ServerEndpoint(TransferPolicy().qin3VaekI()), SftpAddresses()));
+            groups.AddListener(new ConnectionGroup(this, new ServerEndpoint(TransferPolicy().qin3VaekI()), SftpAddresses()));
         }
 
         // Groups are registered first and started together afterwards.
-        groups.apjqJsiJd();
+        groups.StartListeners();
         log.Info("Site {0} started", Name());
     }
 
     internal void Stop()
     {
-        groups.drCTTWPQi();
-        groups.GLIWWCZds();
+        groups.CloseListeners();
+        groups.ClearListeners();
         log.Info("Site {0} stopped", Name());
     }
 
