@@ -18,7 +18,7 @@ namespace Hashing.Hmac {
 		/// </summary>
 		/// <param name="hash">the hash function to be used
 		/// </param>
-		public HmacHashAlgorithm(yUf5f5qXBch1HBgMWYD.aW9IfaqiDlijZQUo1bM hash) : this(hash, new byte[0]) {}
+		public HmacHashAlgorithm(Switches.SwitchState hash) : this(hash, new byte[0]) {}
 
 		/// <summary> Create a new HMAC generator with a given 
 		/// cryptographic hash function and a key.
@@ -27,7 +27,7 @@ namespace Hashing.Hmac {
 		/// </param>
 		/// <param name="rgbKey">some key bytes
 		/// </param>
-		public HmacHashAlgorithm(yUf5f5qXBch1HBgMWYD.aW9IfaqiDlijZQUo1bM hash, byte[] rgbKey) {
+		public HmacHashAlgorithm(Switches.SwitchState hash, byte[] rgbKey) {
 			if (rgbKey == null) {
 				throw new System.ArgumentNullException();
 			}
