@@ -10,10 +10,10 @@ namespace App.Security.Certificates
 	/// Wraps a freshly opened native store that member stores are linked into. storeList mirrors
 	/// the members so the copy constructor can relink them.
 	/// </summary>
-	class CertificateStoreCollection:vKxr2suf5heP8NqmVM.CertificateStore
+	class CertificateStoreCollection:CertificateStore
 	{
 		// Methods: Public
-		public CertificateStoreCollection(vKxr2suf5heP8NqmVM.CertificateStore[] stores)
+		public CertificateStoreCollection(CertificateStore[] stores)
 			: base(E0TxxpTrLNucHRlbhSA.CertificateNativeMethods.CertOpenStore(new IntPtr(0xb), 0, 0, 0, null), false)
 		{
 			int num;
@@ -58,13 +58,13 @@ namespace App.Security.Certificates
 			this.storeList = new ArrayList(collection.storeList);
 			for (int i = 0; i < this.storeList.Count; i++)
 			{
-				if (E0TxxpTrLNucHRlbhSA.CertificateNativeMethods.CertAddStoreToCollection(this.GetHandle(), ((vKxr2suf5heP8NqmVM.CertificateStore)this.storeList[i]).GetHandle(), 0, 0) == 0)
+				if (E0TxxpTrLNucHRlbhSA.CertificateNativeMethods.CertAddStoreToCollection(this.GetHandle(), ((CertificateStore)this.storeList[i]).GetHandle(), 0, 0) == 0)
 				{
 					throw new EnterpriseDT.Mentalis.Security.Certificates.CertificateException("Could not add the store to the collection.");
 				}
 			}
 		}
-		public void AddStore(vKxr2suf5heP8NqmVM.CertificateStore store)
+		public void AddStore(CertificateStore store)
 		{
 			if (store == null)
 			{
@@ -81,7 +81,7 @@ namespace App.Security.Certificates
 			// The list is updated only after the native link succeeds.
 			this.storeList.Add(store);
 		}
-		public void RemoveStore(vKxr2suf5heP8NqmVM.CertificateStore store)
+		public void RemoveStore(CertificateStore store)
 		{
 			if (store == null)
 			{
