@@ -11,37 +11,37 @@ namespace Crypto.TripleDes {
             first = new DesCipher();
             second = new DesCipher();
             third = new DesCipher();
-            first.xe(key, 0);
-            second.xe(key, 8);
-            third.xe(key, 16);
+            first.SetKey(key, 0);
+            second.SetKey(key, 8);
+            third.SetKey(key, 16);
         }
         public TripleDesCipher(byte[] key, byte[] iv) {
             first = new DesCipher();
             // Every stage gets the same IV, and each gets it before its key.
-            first.xd(iv);
+            first.SetIV(iv);
             second = new DesCipher();
-            second.xd(iv);
+            second.SetIV(iv);
             third = new DesCipher();
-            third.xd(iv);
-            first.xe(key, 0);
-            second.xe(key, 8);
-            third.xe(key, 16);
+            third.SetIV(iv);
+            first.SetKey(key, 0);
+            second.SetKey(key, 8);
+            third.SetKey(key, 16);
         }
         public void Encrypt(byte[] input, int inputOffset, int length, byte[] output, int outputOffset) {
             byte[] block = new byte[8];
             // Works in 8-byte steps. A length that is not a multiple of 8 still reads and writes a
             // full final block.
             for (int i = 0; i < length; i += 8) {
-                first.McWwFOqbv(input, inputOffset + i, 8, output, outputOffset + i);
+                first.Encrypt(input, inputOffset + i, 8, output, outputOffset + i);
                 // The middle stage writes to a scratch block so that it never reads and writes the
                 // same output bytes in one call.
-                second.xh(output, outputOffset + i, 8, block, 0);
-                third.McWwFOqbv(block, 0, 8, output, outputOffset + i);
+                second.Decrypt(output, outputOffset + i, 8, block, 0);
+                third.Encrypt(block, 0, 8, output, outputOffset + i);
                 // Each stage is given the finished ciphertext block. Decrypt passes its input
                 // ciphertext at the same point, so both directions update from identical bytes.
-                first.F30qeNZmP(output, outputOffset + i);
-                second.F30qeNZmP(output, outputOffset + i);
-                third.F30qeNZmP(output, outputOffset + i);
+                first.UpdateFeedback(output, outputOffset + i);
+                second.UpdateFeedback(output, outputOffset + i);
+                third.UpdateFeedback(output, outputOffset + i);
             }
         }
         public void Decrypt(byte[] input, int inputOffset, int length, byte[] output, int outputOffset) {
@@ -49,12 +49,12 @@ namespace Crypto.TripleDes {
             for (int i = 0; i < length; i += 8) {
                 // Runs the stages in reverse order with the two step methods swapped, so this
                 // sequence must mirror Encrypt exactly.
-                third.xh(input, inputOffset + i, 8, output, outputOffset + i);
-                second.McWwFOqbv(output, outputOffset + i, 8, block, 0);
-                first.xh(block, 0, 8, output, outputOffset + i);
-                third.F30qeNZmP(input, inputOffset + i);
-                second.F30qeNZmP(input, inputOffset + i);
-                first.F30qeNZmP(input, inputOffset + i);
+                third.Decrypt(input, inputOffset + i, 8, output, outputOffset + i);
+                second.Encrypt(output, outputOffset + i, 8, block, 0);
+                first.Decrypt(block, 0, 8, output, outputOffset + i);
+                third.UpdateFeedback(input, inputOffset + i);
+                second.UpdateFeedback(input, inputOffset + i);
+                first.UpdateFeedback(input, inputOffset + i);
             }
         }
         public int BlockSize {
