@@ -5,14 +5,14 @@ namespace Queries {
         /// Type code 7 identifies this message on the wire.
         /// </summary>
         internal LStatRequest(int requestId, string path) : base((byte)7) {
-            azv(requestId);
+            SetRequestId(requestId);
             this.path = path;
         }
         /// <summary>
         /// Fields are read in the order Serialize writes them: request id, then path.
         /// </summary>
         internal LStatRequest(EnterpriseDT.Net.Ssh.Tallelio.SSHC.SSHDataReader reader, int length) : base((byte)7, length) {
-            azv(reader.ReadInt32());
+            SetRequestId(reader.ReadInt32());
             path = System.Text.Encoding.UTF8.GetString(reader.ReadString());
         }
         static LStatRequest() {
@@ -26,15 +26,15 @@ namespace Queries {
             return path;
         }
         internal override byte[] Serialize() {
-            n1ouqAesN91yOJff6IN.o844CvegPhQCVlISGJa writer = new n1ouqAesN91yOJff6IN.o844CvegPhQCVlISGJa();
+            PacketWriter writer = new PacketWriter();
             byte[] pathBytes = System.Text.Encoding.UTF8.GetBytes(path);
             // The length prefix is 9 fixed bytes plus the UTF-8 path length; a 5-byte path gives
             // 14.
-            writer.BQ3D8HIrQ(9 + pathBytes.Length);
-            writer.awf(g8Pn9VpF2());
-            writer.BQ3D8HIrQ(OvAM8AQkP());
-            writer.oHbwYxttm(pathBytes);
-            return writer.Girb4ux0x();
+            writer.WriteInt32(9 + pathBytes.Length);
+            writer.WriteByte(GetMessageType());
+            writer.WriteInt32(GetRequestId());
+            writer.WriteString(pathBytes);
+            return writer.ToArray();
         }
         public override string ToString() {
             System.Text.StringBuilder builder = new System.Text.StringBuilder(base.ToString());
