@@ -6,7 +6,7 @@ namespace Messages {
         /// Type code 9 identifies this message on the wire.
         /// </summary>
         public SetStatRequest(int requestId, string path, b2JVAD6f0kupsVdf5Ab.RemoteFileInfo attrs) : base((byte)9) {
-            azv(requestId);
+            SetRequestId(requestId);
             this.path = path;
             attributes = attrs;
         }
@@ -14,7 +14,7 @@ namespace Messages {
         /// Fields are read in the order Serialize writes them: request id, path, then attributes.
         /// </summary>
         internal SetStatRequest(EnterpriseDT.Net.Ssh.Tallelio.SSHC.SSHDataReader reader, int length) : base((byte)9, length) {
-            azv(reader.ReadInt32());
+            SetRequestId(reader.ReadInt32());
             // Paths are UTF-8 on the wire both ways, so non-ASCII names survive a round trip.
             path = System.Text.Encoding.UTF8.GetString(reader.ReadString());
             attributes = new b2JVAD6f0kupsVdf5Ab.RemoteFileInfo(reader);
@@ -33,17 +33,17 @@ namespace Messages {
             return attributes;
         }
         internal override byte[] Serialize() {
-            n1ouqAesN91yOJff6IN.o844CvegPhQCVlISGJa writer = new n1ouqAesN91yOJff6IN.o844CvegPhQCVlISGJa();
+            PacketWriter writer = new PacketWriter();
             byte[] pathBytes = System.Text.Encoding.UTF8.GetBytes(path);
             byte[] attributeBytes = attributes.y1tQW9sLG();
             // The length prefix covers 9 fixed bytes plus the path bytes and the encoded
             // attributes, and must be computed from the same byte arrays that are written.
-            writer.BQ3D8HIrQ(9 + pathBytes.Length + attributeBytes.Length);
-            writer.awf(g8Pn9VpF2());
-            writer.BQ3D8HIrQ(OvAM8AQkP());
-            writer.oHbwYxttm(pathBytes);
+            writer.WriteInt32(9 + pathBytes.Length + attributeBytes.Length);
+            writer.WriteByte(GetMessageType());
+            writer.WriteInt32(GetRequestId());
+            writer.WriteString(pathBytes);
             writer.ig0nKu3l9(attributeBytes);
-            return writer.Girb4ux0x();
+            return writer.ToArray();
         }
         public override string ToString() {
             System.Text.StringBuilder builder = new System.Text.StringBuilder(base.ToString());
