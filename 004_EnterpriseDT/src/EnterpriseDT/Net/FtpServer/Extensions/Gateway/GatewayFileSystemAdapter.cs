@@ -5,7 +5,6 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Gateway
 	using System.Text;
 	using System.Configuration;
 	using System.Collections.Generic;
-	using System.Text.RegularExpressions;
 	
 	using EnterpriseDT.Util.Debug;
 	using EnterpriseDT.Net.Ftp;
@@ -342,7 +341,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Gateway
                 for (int i = 0; i < ftpFiles.Length; i++)
                 {
                     FTPFile ftpFile = ftpFiles[i];
-                    if (!MatchesPattern(ftpFile.Name, pattern))
+                    if (!String.IsNullOrEmpty(pattern) && !new FileMatching.FileNameMatcher().Matches(pattern, ftpFile.Name))
                     {
                         continue;
                     }
@@ -370,19 +369,6 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Gateway
             {
                 throw new ServerErrorException(e, e.Message);
             }
-        }
-
-        /// <summary>
-        /// Returns true if the name matches the wildcard pattern; an empty pattern matches all
-        /// </summary>
-        private static bool MatchesPattern(string name, string pattern)
-        {
-            if (String.IsNullOrEmpty(pattern))
-            {
-                return true;
-            }
-            string regex = "^" + Regex.Escape(pattern).Replace("\\*", ".*").Replace("\\?", ".") + "$";
-            return Regex.IsMatch(name ?? String.Empty, regex, RegexOptions.IgnoreCase);
         }
 
         /// <summary>
