@@ -142,10 +142,13 @@ namespace EnterpriseDT.Net.FtpServer
                         throw new ConfigException("Database user query does not contain user-name"+
                             " macro, '%UserName%'.");
 
-                    // do not run a user-name containing an apostrophe through the db      2003-05-19
-                    string safeUserName = userInfo.UserName.Replace("'", "''"); 
+                    // the user-name goes to the db as a parameter, where the macro stood (with or
+                    // without quotes); OleDb and ODBC mark parameters by position, the others by name
+                    bool positional = string.Equals(providerName, "System.Data.OleDb", StringComparison.OrdinalIgnoreCase)
+                        || string.Equals(providerName, "System.Data.Odbc", StringComparison.OrdinalIgnoreCase);
+                    string safeUserName = positional ? "?" : "@UserName";
 
-                    string checkQuery = query.Replace("%UserName%", safeUserName);
+                    string checkQuery = query.Replace("'%UserName%'", "%UserName%").Replace("%UserName%", safeUserName);
 
                     logger.Debug(
                         "DatabaseAuthenticator.CheckUserName: checkQuery={0}", checkQuery);
@@ -159,6 +162,14 @@ namespace EnterpriseDT.Net.FtpServer
                     DbCommand selectCommand = factory.CreateCommand();
                     selectCommand.Connection = connection;
                     selectCommand.CommandText = checkQuery;
+                    int markers = positional ? query.Split(new string[] { "%UserName%" }, StringSplitOptions.None).Length - 1 : 1;
+                    for (int i = 0; i < markers; i++)
+                    {
+                        DbParameter userNameParameter = factory.CreateParameter();
+                        userNameParameter.ParameterName = positional ? "UserName" + i : safeUserName;
+                        userNameParameter.Value = userInfo.UserName;
+                        selectCommand.Parameters.Add(userNameParameter);
+                    }
 
                     DbDataAdapter dataAdapter = factory.CreateDataAdapter();
                     dataAdapter.SelectCommand = selectCommand;
