@@ -61,6 +61,9 @@ namespace EnterpriseDT.Net.FtpServer.Core
 			SoapCommandMessage m = new SoapCommandMessage(plugInName, methodInfo, methodArguments);
 			SoapFormatter bf = new SoapFormatter();
 			bf.SurrogateSelector = DateTimeSurrogate.CreateSelector();
+			// The reply comes from the network: as on the server's side, only the low level of
+			// types is deserialized.
+			bf.FilterLevel = TypeFilterLevel.Low;
 			string result = "";			
 			using (resultStream = new MemoryStream())
 			{
