@@ -54,6 +54,8 @@ namespace Timeouts
 
         internal void Start()
         {
+            // Set before the worker starts, so that a Stop right after Start is not undone by it.
+            keepProcessing = true;
             workerThread = new Thread(new ThreadStart(TimeoutThreadExecute));
             workerThread.Start();
         }
@@ -159,8 +161,6 @@ namespace Timeouts
         /// </summary>
         private void TimeoutThreadExecute()
         {
-            keepProcessing = true;
-
             while (keepProcessing)
             {
                 try
