@@ -94,9 +94,17 @@ namespace App.Ftp.Design {
                         pfxArguments[1] = new CodePrimitiveExpression(certificate.CertFilePassword);
                         arguments = pfxArguments;
                     }
+                    else
+                    {
+                        // Any other extension is loaded by CreateFromFile, which tries each format.
+                        methodName = "CreateFromFile";
+                        CodeExpression[] fileArguments = new CodeExpression[2];
+                        fileArguments[0] = new CodePrimitiveExpression(certificate.CertFile);
+                        fileArguments[1] = new CodePrimitiveExpression(certificate.CertFilePassword);
+                        arguments = fileArguments;
+                    }
                 }
             }
-            // If the extension is not CER, PEM or PFX, methodName and arguments stay null here.
             CodeTypeReferenceExpression certificateType = new CodeTypeReferenceExpression(typeof(SSLFTPCertificate));
             CodeMethodInvokeExpression create = new CodeMethodInvokeExpression(certificateType, methodName, arguments);
             CodePropertyReferenceExpression property = new CodePropertyReferenceExpression(target, "ClientCertificate");
