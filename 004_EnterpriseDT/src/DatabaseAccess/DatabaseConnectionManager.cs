@@ -121,13 +121,10 @@ namespace DatabaseAccess
             if (!(file.Node.NodeType.GetFileSystemAdapter(session) is WindowsAdapter))
                 throw new IncompatibleAdapterException("SQL Server Compact databases must be in Windows folders.");
 
-            // Permissions are checked for the file's owner rather than for the session user, and
-            // the owner needs both read and write.
-            Users.FtpUser owner = worker.UserSession.Site.UserManager.GetUserByID(file.Node.GetAppliedPermissions(session).OwnerID);
-            EffectivePermissions permissions = worker.UserSession.Site.UserManager.GetEffectivePermissions(
-                owner, file, session, session.Site);
+            // Permissions are checked for the session user, who needs both read and write.
+            EffectivePermissions permissions = session.GetFilePermissions(file);
             if (!permissions[PermissionBits.FileRead] || !permissions[PermissionBits.FileWrite])
-                throw new VirtualFilePermissionException("The owner of {0} doesn't have read and write permissions.", 
+                throw new VirtualFilePermissionException("The user doesn't have read and write permissions on {0}.", 
                     file.GetFullPath());
 
             string discDBName = file.GetRealPath(session);
