@@ -250,6 +250,14 @@ namespace Tests
     }
 
     [Fact]
+    public void AScriptCannotOpenADatabaseInAFolderItsUserMayNotWrite()
+    {
+      // /Home is written by admin only; its owner admin may, but the script's user test may not
+      File.WriteAllText(Path.Combine(server.Dir, "ftproot", "test", "db.jss"), "system.openDatabaseSync('sqlite:/Home/shared.sqlite', '1.0');\nresponse.write('opened');\n");
+      Assert.Contains("doesn't have read and write permissions", HttpReply.Send(server.HttpPort, "GET", "/Home/test/db.jss", TestAuth).Text);
+    }
+
+    [Fact]
     public void ScriptErrorsReachTheCallerAsTheHandlerReportsThem()
     {
       // a value a function throws becomes a JSON-RPC error with the thrown code
