@@ -369,16 +369,16 @@ namespace App.Cluster
 
                 lock (m_mainConfigData)
                 {
+                    // Merging on top of changes not yet committed would put them into this
+                    // change set and then RejectChanges could discard them, so the run stops
+                    // here.
+                    if (m_mainConfigData.HasChanges())
+                    {
+                        throw new ServerErrorException("Config has remnant changes.");
+                    }
+
                     try
                     {
-                        // Merging on top of changes not yet committed would put them into this
-                        // change set and then RejectChanges could discard them, so the run stops
-                        // here.
-                        if (m_mainConfigData.HasChanges())
-                        {
-                            throw new ServerErrorException("Config has remnant changes.");
-                        }
-
                         if (!remoteChangedPrimary)
                         {
                             // The secondary reports the change set ID it last synced to. If this
