@@ -226,6 +226,41 @@ namespace Tests
     }
 
     [Fact]
+    public void ASyncRunLeavesTheEditsNotYetSavedInThePrimarysConfig()
+    {
+      using (var smtp = new SmtpListener())
+      {
+        // The e-mail trigger reports each failed sync run, so its mail marks the run's end.
+        string email = "<TriggerDataSet><EmailConfig><EmailConfigID>0</EmailConfigID><SmtpAddress>127.0.0.1</SmtpAddress><SmtpPort>" + smtp.Port +
+          "</SmtpPort></EmailConfig>" + TriggerFixture.Notification(1, "%Event%", "", "", "ClusterSyncFailed") + "</TriggerDataSet>";
+        var server = new Server(TestSupport.CreateConfig(File.ReadAllText(Path.Combine(TestSupport.RepoRoot, "config", "config.sql")) +
+          string.Format("UPDATE [PlugIn] SET Configuration='{0}' WHERE Name='EmailTrigger';", email)));
+        server.Start(false);
+        try
+        {
+          ConfigDataSet config = server.ConfigStore.GetConfigDataSet();
+          lock (config)
+          {
+            // A secondary added and saved on this primary is synchronized one period later; the
+            // run waits for this lock, so it finds the edit that another user has not saved yet.
+            config.Server.AddServerRow(Guid.NewGuid(), "Secondary", null, DateTime.Now, DateTime.Now, null, null, null, null, null, null, true, 1000, false);
+            server.ConfigStore.Save(true);
+            config.Site.FindBySiteID(ClusterServer.DefaultSite).WelcomeMessage = "Not saved yet";
+          }
+          Assert.NotNull(smtp.WaitFor("Subject: ClusterSyncFailed"));
+          lock (config)
+            Assert.Equal("Not saved yet", config.Site.FindBySiteID(ClusterServer.DefaultSite).WelcomeMessage);
+        }
+        finally
+        {
+          server.Stop();
+          // Stop leaves the e-mail sender's thread running.
+          server.EmailProcessor.Dispose();
+        }
+      }
+    }
+
+    [Fact]
     public void AServerOutsideAClusterRefusesTheCallsOfASecondary()
     {
       using (RemoteAdminProxy admin = servers.A.ConnectAdmin())
