@@ -651,7 +651,12 @@ namespace App.Terminal
         public void RedrawLine()
         {
             // Moves back to the start of the line, erases, rewrites the line, then steps back to
-            // the cursor. Example: line length 8 with cursor 5 steps back 3.
+            // the cursor. Example: line length 8 with cursor 5 steps back 3. With echo off nothing
+            // of the line was shown, so nothing is sent, e.g. for password entry.
+            if (!this.echoInput)
+            {
+                return;
+            }
             terminal.MoveCursorRight(this.previousCursorPosition);
             terminal.SendEraseScreen();
             terminal.SendText(this.line.ToString());
