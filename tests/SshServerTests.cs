@@ -482,6 +482,23 @@ namespace Tests
     }
 
     [Fact]
+    public void APasswordEditedAtThePasswdPromptIsNotShown()
+    {
+      using (var client = new SshTestClient(server.SftpPort, "SSH-2.0-PasswdTest"))
+      {
+        Assert.Equal(52, client.Login("test", "password", "test")[0]);
+        int channel = client.OpenSession(2 * 1024 * 1024, 32768, "pty-req", "xterm");
+        client.Send(w => { w.WriteByte(98); w.WriteInt32(channel); w.WriteString("shell"); w.WriteBool(true); });
+        SendData(client, channel, "passwd\n");
+        ReadUntil(client, "Current password: ");
+        SendData(client, channel, "Zq9Zq9X\u007fZq9\n");
+        string output = ReadUntil(client, "Wrong password");
+        Assert.Contains("Wrong password", output);
+        Assert.DoesNotContain("Zq9", output);
+      }
+    }
+
+    [Fact]
     public void ServerDataStaysWithinTheClientsWindowAndPacketSize()
     {
       byte[] content = RandomBytes(20000);
