@@ -146,9 +146,9 @@ namespace EnterpriseDT.Net.FtpServer
                     // without quotes); OleDb and ODBC mark parameters by position, the others by name
                     bool positional = string.Equals(providerName, "System.Data.OleDb", StringComparison.OrdinalIgnoreCase)
                         || string.Equals(providerName, "System.Data.Odbc", StringComparison.OrdinalIgnoreCase);
-                    string safeUserName = positional ? "?" : "@UserName";
+                    string userNameMarker = positional ? "?" : "@UserName";
 
-                    string checkQuery = query.Replace("'%UserName%'", "%UserName%").Replace("%UserName%", safeUserName);
+                    string checkQuery = query.Replace("'%UserName%'", "%UserName%").Replace("%UserName%", userNameMarker);
 
                     logger.Debug(
                         "DatabaseAuthenticator.CheckUserName: checkQuery={0}", checkQuery);
@@ -166,7 +166,7 @@ namespace EnterpriseDT.Net.FtpServer
                     for (int i = 0; i < markers; i++)
                     {
                         DbParameter userNameParameter = factory.CreateParameter();
-                        userNameParameter.ParameterName = positional ? "UserName" + i : safeUserName;
+                        userNameParameter.ParameterName = positional ? "UserName" + i : userNameMarker;
                         userNameParameter.Value = userInfo.UserName;
                         selectCommand.Parameters.Add(userNameParameter);
                     }
