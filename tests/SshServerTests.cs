@@ -361,6 +361,8 @@ namespace Tests
       var exec = WithPassword("test", "ssh", "-p " + server.SftpPort + " test@127.0.0.1 pwd", null, null);
       Assert.True(exec.Item1 == 0, exec.Item2);
       Assert.StartsWith("/Home/test", exec.Item2.TrimStart());
+      var failed = WithPassword("test", "ssh", "-p " + server.SftpPort + " test@127.0.0.1 \"nosuch\npwd\"", null, null);
+      Assert.True(failed.Item1 == 1, failed.Item2);
     }
 
     [Fact]

@@ -477,6 +477,7 @@ namespace App.Terminal
                         this.CloseSuccess3();
                         return;
                     }
+                    this.exitStatus = failedStatus;
                     this.CloseWithError();
                 }
             }
@@ -733,7 +734,8 @@ namespace App.Terminal
         {
             Logger.Info("CloseError(status=" + this.exitStatus + ")");
             this.StopProcess();
-            // The stored exitStatus of the last command is sent, not a fixed error code.
+            // The stored exitStatus is sent, not a fixed error code; RunScript stores the failing
+            // line's status there first.
             this.channel.SendExitStatus(exitStatus);
             this.channel.CloseIfOpen();
         }

@@ -292,6 +292,7 @@ namespace Ssh.Javascript {
 				if (status == 0) {
 					CloseSuccessfully();
 				} else {
+					exitStatus = status;
 					CloseWithError();
 				}
 			}
