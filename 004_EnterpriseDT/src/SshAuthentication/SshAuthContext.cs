@@ -180,7 +180,8 @@ namespace SshAuthentication
                 }
             }
             // CanRetry and MustChangePassword keep the method on offer. Every other result drops
-            // it from the list sent in later failure replies.
+            // it from the list sent in later failure replies; only the unsuccessful ones count as
+            // a failed login.
             switch (authenticateResult)
             {
                 case SshAuthentication.AuthenticationMethods.AuthenticateResult.CanRetry:
@@ -188,7 +189,8 @@ namespace SshAuthentication
                     break;
                 default:
                     PlugInHosts.IUserSession attemptSession = this.connection.Session;
-                    attemptSession.SetLoginAttempts(attemptSession.GetLoginAttempts() + 1);
+                    if (authenticateResult != SshAuthentication.AuthenticationMethods.AuthenticateResult.Success && authenticateResult != SshAuthentication.AuthenticationMethods.AuthenticateResult.Partial)
+                        attemptSession.SetLoginAttempts(attemptSession.GetLoginAttempts() + 1);
                     this.authMethods.RemoveMethod(methodName);
                     log.Debug("Removed authentication method '" + methodName + "'");
                     break;
