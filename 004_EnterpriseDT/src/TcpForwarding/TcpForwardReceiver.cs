@@ -66,11 +66,10 @@ namespace TcpForwarding
                 // exit.
                 Logger.SetTag(logTag);
                 socket.EndConnect(result);
-                connected = true;
 
-                // The connected flag is set before this lock, so a Write racing with this block
-                // sends directly; data buffered before the flag was set is flushed here in one
-                // send.
+                // The connected flag is set under this lock after the buffered data is flushed
+                // in one send, so a Write racing with this block either buffers before the flush
+                // or sends after it.
                 lock(pendingLock) {
                     if(pendingData.Length > 0) {
                         byte[] data = pendingData.ToArray();
@@ -78,6 +77,7 @@ namespace TcpForwarding
                         pendingData = new MemoryStream();
                         socket.BeginSend(data, 0, data.Length, SocketFlags.None, new AsyncCallback(OnSendComplete), data.Length);
                     }
+                    connected = true;
                 }
 
                 socket.BeginReceive(receiveBuffer, 0, receiveBuffer.Length, SocketFlags.None, new AsyncCallback(OnReceive), null);
@@ -155,18 +155,19 @@ namespace TcpForwarding
 
         public void Write(byte[] data, int offset, int count)
         {
-            // Before the connection is up, data is appended to pendingData under pendingLock and
-            // sent later by OnConnect; once the socket is closed it is dropped.
-            if(connected) {
-		        try {
-		            socket.BeginSend(data, offset, count, SocketFlags.None, new AsyncCallback(OnSendComplete), count);
-		        } catch(Exception ex) {
-		            log.Error("send failed", ex);
-                    exitStatus = 1;
-                    CloseWithError();
-		        }
-            } else {
-                lock(pendingLock) {
+            // The connected flag is read under pendingLock: before the connection is up, data is
+            // appended to pendingData and sent by OnConnect ahead of later data; once the socket
+            // is closed it is dropped.
+            lock(pendingLock) {
+                if(connected) {
+		            try {
+		                socket.BeginSend(data, offset, count, SocketFlags.None, new AsyncCallback(OnSendComplete), count);
+		            } catch(Exception ex) {
+		                log.Error("send failed", ex);
+                        exitStatus = 1;
+                        CloseWithError();
+		            }
+                } else {
                     if(pendingData != null)
                         pendingData.Write(data, offset, count);
                 }
