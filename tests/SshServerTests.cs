@@ -21,11 +21,13 @@ namespace Tests
     public int SftpPort;
     public string KeyFile;
 
-    public SshServerFixture() : this(ServerTests.FreePort(), NewUserKey()) { }
+    public SshServerFixture() : this("") { }
 
-    private SshServerFixture(int sftpPort, string keyFile)
+    protected SshServerFixture(string extraSql) : this(ServerTests.FreePort(), NewUserKey(), extraSql) { }
+
+    private SshServerFixture(int sftpPort, string keyFile, string extraSql)
       : base(string.Format("UPDATE [Site] SET PortSFTP={0} WHERE [Name]='Default Site'; UPDATE [User] SET SSHPublicKeyRSA='{1}' WHERE UserName='test';",
-          sftpPort, File.ReadAllText(keyFile + ".pub").Trim()))
+          sftpPort, File.ReadAllText(keyFile + ".pub").Trim()) + extraSql)
     {
       SftpPort = sftpPort;
       KeyFile = keyFile;
@@ -39,6 +41,14 @@ namespace Tests
       Assert.Equal(0, SshServerTests.Run("ssh-keygen", "-q -t rsa -b 2048 -N \"\" -f \"" + key + "\"", null, null).Item1);
       return key;
     }
+  }
+
+  /// <summary>
+  /// The SSH server with the test user held to a storage quota of 100000 bytes.
+  /// </summary>
+  public class SshQuotaFixture : SshServerFixture
+  {
+    public SshQuotaFixture() : base("UPDATE [User] SET QuotaStorage=100000 WHERE UserName='test';") { }
   }
 
   /// <summary>
@@ -215,7 +225,7 @@ namespace Tests
     }
   }
 
-  public class SshServerTests : IClassFixture<SshServerFixture>
+  public class SshServerTests : IClassFixture<SshServerFixture>, IClassFixture<SshQuotaFixture>
   {
     /// <summary>
     /// What OpenSSH needs for the algorithms the server offers (SHA-1 key exchange, ssh-rsa host
@@ -226,10 +236,12 @@ namespace Tests
       "-o PubkeyAcceptedAlgorithms=+ssh-rsa";
 
     private SshServerFixture server;
+    private SshQuotaFixture quotaServer;
 
-    public SshServerTests(SshServerFixture server)
+    public SshServerTests(SshServerFixture server, SshQuotaFixture quotaServer)
     {
       this.server = server;
+      this.quotaServer = quotaServer;
     }
 
     /// <summary>
@@ -300,6 +312,17 @@ namespace Tests
       Assert.Contains("Remote working directory: /Home/test\n", result.Item2);
       Assert.False(Directory.Exists(Path.Combine(server.UserDir, "folder")));
       Assert.False(File.Exists(Path.Combine(server.UserDir, "up.bin")));
+    }
+
+    [Fact]
+    public void SftpOverwritesAFileWithinTheQuotaItsOldSizeHeld()
+    {
+      string dir = LocalDir();
+      byte[] content = RandomBytes(60000);
+      File.WriteAllBytes(Path.Combine(dir, "q.bin"), content);
+      var result = WithPassword("test", "sftp", "-P " + quotaServer.SftpPort + " test@127.0.0.1", "put q.bin\nput q.bin\n", dir);
+      Assert.True(result.Item1 == 0, result.Item2 + quotaServer.Log);
+      Assert.Equal(content, File.ReadAllBytes(Path.Combine(quotaServer.UserDir, "q.bin")));
     }
 
     [Fact]

@@ -556,7 +556,6 @@ namespace SftpServer
                     if ((request.GetFlags() & 16) == 16)
                     {
                         mode = VirtualFileMode.Create;
-                        length = 0;
                     }
                 }
             }
