@@ -325,6 +325,32 @@ namespace Tests
       Assert.Equal(content, File.ReadAllBytes(Path.Combine(quotaServer.UserDir, "q.bin")));
     }
 
+    /// <summary>
+    /// Runs a paramiko script as the test user against the SFTP server; the script's sftp
+    /// client is s.
+    /// </summary>
+    private Tuple<int, string> Paramiko(string script)
+    {
+      script = "import sys, paramiko\n" +
+        "t = paramiko.Transport(('127.0.0.1', int(sys.argv[1])))\n" +
+        "o = t.get_security_options(); o.kex = ['diffie-hellman-group14-sha1']; o.ciphers = ['aes128-cbc']; o.key_types = ['ssh-rsa']\n" +
+        "t.connect(username='test', password='test')\n" +
+        "s = paramiko.SFTPClient.from_transport(t)\n" + script;
+      return Run("/usr/bin/python3", "-c \"" + script + "\" " + server.SftpPort, null, null);
+    }
+
+    [Fact]
+    public void ASetStatOnAnOpenFileWaitsForThatFilesClose()
+    {
+      var result = Paramiko("a = s.open('stat-a.txt', 'w'); b = s.open('stat-b.txt', 'w')\n" +
+        "a.write(b'a'); a.flush(); b.write(b'b'); b.flush()\n" +
+        "s.utime('stat-a.txt', (86400, 86400))\n" +
+        "b.close(); a.close()\n");
+      Assert.True(result.Item1 == 0, result.Item2 + server.Log);
+      Assert.Equal(new DateTime(1970, 1, 2, 0, 0, 0, DateTimeKind.Utc), File.GetLastWriteTimeUtc(Path.Combine(server.UserDir, "stat-a.txt")));
+      Assert.True(File.GetLastWriteTimeUtc(Path.Combine(server.UserDir, "stat-b.txt")).Year > 1970);
+    }
+
     [Fact]
     public void SftpLogsInWithTheUsersPublicKey()
     {

@@ -21,7 +21,7 @@ namespace SftpProcessing
 
 		private List<QueuedRequest> requests;
 
-		private Queue<SFTPMessage> deferredMessages;
+		private Queue<QueuedRequest> deferredMessages;
 
 		private SftpSubsystemServer server;
 
@@ -48,7 +48,7 @@ namespace SftpProcessing
 		{
 			this.messageAvailable = new ManualResetEvent(false);
 			this.requests = new List<QueuedRequest>();
-			this.deferredMessages = new Queue<SFTPMessage>();
+			this.deferredMessages = new Queue<QueuedRequest>();
 			this.server = server;
 		}
 
@@ -340,7 +340,7 @@ namespace SftpProcessing
 				{
 					if (this.server.GetPathHandles().ContainsKey(a.FileDetails.Path.GetFullPath()))
 					{
-						this.deferredMessages.Enqueue(a.Message);
+						this.deferredMessages.Enqueue(a);
 					}
 					else
 					{
@@ -385,10 +385,17 @@ namespace SftpProcessing
 		internal void FlushDeferredMessages(OpenFileHandle a)
 		{
 			MessageQueueProcessor.log.Debug(this.deferredMessages.Count + " remaining messages to process");
-			while (this.deferredMessages.Count > 0)
+			for (int count = this.deferredMessages.Count; count > 0; count--)
 			{
-				SFTPMessage message = this.deferredMessages.Dequeue();
-				this.ApplySetStat(message, a.Path);
+				QueuedRequest request = this.deferredMessages.Dequeue();
+				if (request.FileDetails.Path.GetFullPath() == a.Path.GetFullPath())
+				{
+					this.ApplySetStat(request.Message, a.Path);
+				}
+				else
+				{
+					this.deferredMessages.Enqueue(request);
+				}
 			}
 		}
 
