@@ -352,6 +352,18 @@ namespace Tests
     }
 
     [Fact]
+    public void AFileThatCannotBeWrittenOutAtItsCloseFailsTheClose()
+    {
+      // a file on a full disk: what is written stays in the stream's buffer until the close
+      Directory.CreateDirectory(Path.Combine(server.UserDir, "full"));
+      Run("ln", "-sf /dev/full \"" + Path.Combine(server.UserDir, "full", "full.bin") + "\"", null, null);
+      string dir = LocalDir();
+      File.WriteAllText(Path.Combine(dir, "data.txt"), "data");
+      var result = WithPassword("test", "sftp", "-P " + server.SftpPort + " test@127.0.0.1", "put data.txt full/full.bin\n", dir);
+      Assert.True(result.Item2.Contains("Failure"), result.Item2 + server.Log);
+    }
+
+    [Fact]
     public void SftpLogsInWithTheUsersPublicKey()
     {
       File.WriteAllText(Path.Combine(server.UserDir, "key.txt"), "key");

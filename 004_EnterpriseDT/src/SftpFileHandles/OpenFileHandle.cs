@@ -164,6 +164,7 @@ namespace SftpFileHandles
 			}
 			catch (Exception ex)
 			{
+				this.exception = ex;
 				OpenFileHandle.log.Warn("Error closing stream: " + ex.Message);
 			}
 			try

@@ -374,7 +374,14 @@ namespace SftpProcessing
 				}
 				MessageQueueProcessor.log.Log(Level.DEBUG, "Removed file handle " + fileDetails.GetHandleId(), new object[0]);
 				this.server.Session.Site.GetMonitor().Increment((!fileDetails.Read) ? MonitorCounter.FilesUploaded : MonitorCounter.FilesDownloaded, MonitorProtocol.SSH);
-				this.server.SendStatus(message.GetRequestId(), 0, "Handle closed");
+				if (fileDetails.Exception != null)
+				{
+					this.server.SendStatus(message.GetRequestId(), 4, "close error");
+				}
+				else
+				{
+					this.server.SendStatus(message.GetRequestId(), 0, "Handle closed");
+				}
 			}
 			catch (Exception exception)
 			{
