@@ -124,8 +124,8 @@ namespace App.Ftp.Design {
             SSLFTPCertificate certificate = connection.ServerValidationCertificate;
             CodeExpression[] arguments = null;
             string methodName = null;
-            // Server-validation certificates only recognise CER and PEM; no private key is
-            // attached.
+            // Server-validation certificates recognise CER and PEM by name; any other file is
+            // loaded by CreateFromFile, as the connection loads it. No private key is attached.
             if (certificate.CertFile.ToUpper().EndsWith(".CER"))
             {
                 methodName = "CreateFromCER";
@@ -141,6 +141,13 @@ namespace App.Ftp.Design {
                     CodeExpression[] pemArguments = new CodeExpression[1];
                     pemArguments[0] = new CodePrimitiveExpression(certificate.CertFile);
                     arguments = pemArguments;
+                }
+                else
+                {
+                    methodName = "CreateFromFile";
+                    CodeExpression[] fileArguments = new CodeExpression[1];
+                    fileArguments[0] = new CodePrimitiveExpression(certificate.CertFile);
+                    arguments = fileArguments;
                 }
             }
             CodeTypeReferenceExpression certificateType = new CodeTypeReferenceExpression(typeof(SSLFTPCertificate));
