@@ -100,7 +100,7 @@ namespace Tests
   /// <summary>
   /// A server whose e-mail trigger sends to the test's SMTP listener (on site start, login, the
   /// upload of a .txt file and a new folder), whose audit trigger is on, and whose process
-  /// trigger has a timed rule (each second, a line in TimerLog).
+  /// trigger has timed rules (each second, a line in TimerLog; and one due in 2099).
   /// </summary>
   public class TriggerFixture : FtpServerFixture, IDisposable
   {
@@ -140,7 +140,10 @@ namespace Tests
       string processes = "<TriggerDataSet><ProcessConfig><ProcessConfigID>1</ProcessConfigID></ProcessConfig><ProcessRule><ProcessRuleID>1</ProcessRuleID>" +
         "<ProcessConfigID>1</ProcessConfigID><Name>tick</Name><ProcessType>0</ProcessType><ProcessPath>/bin/sh</ProcessPath>" +
         "<Arguments>-c \"echo %Event% &gt;&gt; " + pendingTimerLog + "\"</Arguments><Schedule>cron * * * * * ?</Schedule></ProcessRule>" +
-        "<ProcessEvent><ProcessRuleID>1</ProcessRuleID><EventType>Timer</EventType></ProcessEvent></TriggerDataSet>";
+        "<ProcessRule><ProcessRuleID>2</ProcessRuleID><ProcessConfigID>1</ProcessConfigID><Name>far</Name><ProcessType>0</ProcessType><ProcessPath>/bin/sh</ProcessPath>" +
+        "<Arguments>-c \"echo Far &gt;&gt; " + pendingTimerLog + "\"</Arguments><Schedule>timestamps:2099-01-02T03:04:05</Schedule></ProcessRule>" +
+        "<ProcessEvent><ProcessRuleID>1</ProcessRuleID><EventType>Timer</EventType></ProcessEvent>" +
+        "<ProcessEvent><ProcessRuleID>2</ProcessRuleID><EventType>Timer</EventType></ProcessEvent></TriggerDataSet>";
       return string.Format("UPDATE [PlugIn] SET Configuration='{0}' WHERE Name='EmailTrigger'; UPDATE [PlugIn] SET Configuration='{1}' WHERE Name='AuditTrigger';" +
         "INSERT INTO [PlugIn] (PlugInID, PlugInTypeID, Name, ClassName, System, Configuration, CreatedTime, ModifiedTime) " +
         "VALUES ('a3b2c1d0-0000-4000-8000-000000000905', '2', 'Processes', 'EnterpriseDT.Net.FtpServer.Trigger.ProcessTrigger', 0, '{2}', '2026-01-01', '2026-01-01');",
@@ -253,6 +256,8 @@ namespace Tests
           log = File.ReadAllText(server.TimerLog);
       }
       Assert.StartsWith("Timer\n", log);
+      // The rule due in 2099 (beyond an int of milliseconds) has not run.
+      Assert.DoesNotContain("Far", log);
     }
 
     [Fact]

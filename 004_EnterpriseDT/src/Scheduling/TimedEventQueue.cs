@@ -86,9 +86,10 @@ namespace Scheduling
       /// </summary>
       internal int GetRemainingMilliseconds()
       {
-        // Example: due 1500 ms from now gives 1500; an overdue event gives a negative value. The
-        // cast to int truncates the fraction.
-        return (int)(GetDueTime() - DateTime.Now).TotalMilliseconds;
+        // Example: due 1500 ms from now gives 1500; an overdue event gives a negative value; one
+        // due later than int.MaxValue ms (about 24.8 days) gives int.MaxValue. The cast to int
+        // truncates the fraction.
+        return (int)Math.Min((GetDueTime() - DateTime.Now).TotalMilliseconds, int.MaxValue);
       }
 
       /// <summary>
@@ -243,7 +244,7 @@ namespace Scheduling
     /// <param name="timeout"></param>
     /// <param name="id"></param>
     /// <param name="runner"></param>
-		internal void Schedule(int timeout, String id, Runner runner)
+		internal void Schedule(long timeout, String id, Runner runner)
     {
       ScheduleWithState(timeout, id, runner, null);
     }
@@ -254,7 +255,7 @@ namespace Scheduling
     /// <param name="timeout"></param>
     /// <param name="id"></param>
     /// <param name="runner"></param>
-		internal void ScheduleWithState(int timeout, String id, Runner runner, Object state)
+		internal void ScheduleWithState(long timeout, String id, Runner runner, Object state)
     {
       // A null id is rejected here because the sorted id dictionary cannot take a null key.
       if (id == null) throw new ArgumentNullException("eventID");
@@ -284,7 +285,7 @@ namespace Scheduling
     /// <param name="id"></param>
     /// <param name="runner"></param>
     /// <param name="state"></param>
-		private void AddEvent(String id, int waitTime, EnterpriseDT.Net.FtpServer.Utility.Runner runner, Object state)
+		private void AddEvent(String id, long waitTime, EnterpriseDT.Net.FtpServer.Utility.Runner runner, Object state)
     {
       // Both dictionaries are changed under the one lock on timeoutList so they always hold the
       // same entries.
@@ -394,8 +395,9 @@ namespace Scheduling
               int waitFor = ev.GetRemainingMilliseconds();
               // A non-positive wait means the event is already due. Otherwise WaitForEvent returns
               // true only on timeout; a signal (new event, cancel, deadline change) skips raising
-              // this event, and the loop re-reads the earliest entry.
-              if (waitFor <= 0 || WaitForEvent(waitFor))
+              // this event, and the loop re-reads the earliest entry, as it does after a wait cut
+              // to int.MaxValue.
+              if (waitFor <= 0 || WaitForEvent(waitFor) && waitFor < int.MaxValue)
               {
                 // The entry is removed before it is queued, so a Schedule with the same id from
                 // inside the callback adds a fresh entry instead of having it dropped.

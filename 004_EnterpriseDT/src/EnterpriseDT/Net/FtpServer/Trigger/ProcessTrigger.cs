@@ -245,7 +245,7 @@ namespace EnterpriseDT.Net.FtpServer.Trigger
 
 			TimeSpan ts = nextScheduled.Value - DateTime.Now;
 			m_log.Debug("Event {1} ({0}) due at {2} (in {3}s)", ruleRow.ProcessRuleID, ruleRow.Name, nextScheduled.Value.ToString("yyyy-MM-dd HH:mm:ss"), Math.Round(ts.TotalSeconds, 0));
-			m_scheduler.Schedule((int)ts.TotalMilliseconds, ruleRow.ProcessRuleID.ToString(), delegate()
+			m_scheduler.Schedule((long)ts.TotalMilliseconds, ruleRow.ProcessRuleID.ToString(), delegate()
 			{
 				Runner runner = null;
 				try
