@@ -19,7 +19,7 @@ namespace App.Security
                 password,
                 saltBytes,
                 iterations).GetBytes(keyLength);
-            return System.Text.Encoding.UTF8.GetString(keyBytes);
+            return System.Convert.ToBase64String(keyBytes);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(
