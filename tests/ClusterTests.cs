@@ -135,7 +135,7 @@ namespace Tests
 
     /// <summary>
     /// Runs the registration of the remote server on the local one, step by step, and returns
-    /// the steps it reported and the error that ended it.
+    /// the steps it reported and the error that ended it (after aborting it in the same session).
     /// </summary>
     private static Exception Join(ClusterServer local, ClusterServer remote, out string[] steps)
     {
@@ -153,6 +153,7 @@ namespace Tests
         catch (Exception e)
         {
           steps = done.ToArray();
+          admin.ClusterNodeBuildAbort();
           return e;
         }
         finally

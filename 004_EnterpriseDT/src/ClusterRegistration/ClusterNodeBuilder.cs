@@ -610,8 +610,12 @@ namespace ClusterRegistration
 			this.connectionToRemoteServer = null;
 
 			// Disposing the iterator runs any pending finally blocks inside GetSteps; steps is
-			// null afterwards, so a later NextStatus before completion throws.
-			steps.Dispose();
+			// null afterwards, so a later NextStatus before completion throws, and a later Abort
+			// (after completion or a failed step) has nothing left to dispose.
+			if (steps != null)
+			{
+				steps.Dispose();
+			}
 			steps = null;
 		}
 		#endregion
