@@ -364,6 +364,17 @@ namespace Tests
     }
 
     [Fact]
+    public void FeatLeavesTheSessionInItsLoginStep()
+    {
+      using (FtpTestClient ftp = server.Connect())
+      {
+        Assert.Equal(331, FtpTestClient.Code(ftp.Send("USER " + FtpTestClient.User)));
+        Assert.Equal(211, FtpTestClient.Code(ftp.Send("FEAT")));
+        Assert.Equal(230, FtpTestClient.Code(ftp.Send("PASS " + FtpTestClient.Password)));
+      }
+    }
+
+    [Fact]
     public void SiteRunsTheUsersCustomCommands()
     {
       File.WriteAllText(Path.Combine(server.UserDir, "crc.txt"), "hello");

@@ -41,7 +41,7 @@ namespace Ftp.Commands.Feat
         {
             // The 211 reply takes the whole feature list as one message argument. FEAT ignores its
             // argument and does not change the session state.
-            return CreateResponse(CommandState.AwaitCommand,
+            return CreateResponse(session.GetState(),
                 FTPResponseCode.C_211_SystemStatus,
                 MessageID.Features,
                 new object[]{ commandProcessor.SYSTStatus()});
