@@ -679,4 +679,45 @@ namespace Tests
       }
     }
   }
+
+  /// <summary>
+  /// The console server with the Default Site's SFTP port on a free port and the test user held
+  /// to a storage quota of 100 bytes.
+  /// </summary>
+  public class SshQuotaFixture : FtpServerFixture
+  {
+    public int SftpPort;
+
+    public SshQuotaFixture() : this(ServerTests.FreePort()) { }
+
+    private SshQuotaFixture(int sftpPort)
+      : base(string.Format("UPDATE [Site] SET PortSFTP={0} WHERE [Name]='Default Site'; UPDATE [User] SET QuotaStorage=100 WHERE UserName='test';", sftpPort))
+    {
+      SftpPort = sftpPort;
+    }
+  }
+
+  public class SshQuotaTests : IClassFixture<SshQuotaFixture>
+  {
+    private SshQuotaFixture server;
+
+    public SshQuotaTests(SshQuotaFixture server)
+    {
+      this.server = server;
+    }
+
+    [Fact]
+    public void ShellCopiesAreHeldToTheQuota()
+    {
+      // the second copy to q1.bin fails, as the file is there, and takes no quota
+      File.WriteAllBytes(Path.Combine(server.UserDir, "q.bin"), new byte[30]);
+      var result = SshServerTests.Run("sshpass", "-p test ssh " + SshServerTests.Options + " -tt -p " + server.SftpPort + " test@127.0.0.1",
+        "cp q.bin q1.bin\ncp q.bin q1.bin\ncp q.bin q2.bin\ncp q.bin q3.bin\nquota\nexit\n", null);
+      Assert.True(result.Item1 == 0, result.Item2 + server.Log);
+      Assert.Contains("cp: cannot copy 'q.bin' to q3.bin: Storage quota of 100 bytes reached", result.Item2);
+      Assert.Contains("Used: 90 bytes", result.Item2);
+      Assert.True(File.Exists(Path.Combine(server.UserDir, "q2.bin")));
+      Assert.False(File.Exists(Path.Combine(server.UserDir, "q3.bin")));
+    }
+  }
 }

@@ -117,12 +117,25 @@ namespace ShellCopyCommands
 							destRes = destRes.NewChild(context, srcRes.Name);
 						}
 
+                        // A copy that does not fit the quota is refused before it is made, and
+                        // one that fails gives back what it was counted
+                        long counted = 0;
                         if (context.HasQuota() && context.IsDataFolder(destRes))
                         {
-                            context.ChangeQuota(srcRes.Length(context));
+                            counted = srcRes.Length(context);
+                            context.ReserveQuota(counted);
                         }
 
-                        srcRes.CopyTo( context, destRes );
+                        try
+                        {
+                            srcRes.CopyTo( context, destRes );
+                        }
+                        catch
+                        {
+                            if (counted != 0)
+                                context.ChangeQuota(-counted);
+                            throw;
+                        }
                         returnCode = 0;
 						string returnMessage = String.Format("cp: copied '{0}' to {1}", source, target  );
 						logger.Debug( returnMessage );
