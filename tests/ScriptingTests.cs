@@ -61,7 +61,8 @@ namespace Tests
         "function authenticate(name, password) { return password == name.split('').reverse().join(''); }\n");
       File.WriteAllText(Path.Combine(Dir, "folder.js"),
         "function getFileInfos(path, pattern, session) { return [{ name: 'a.txt', length: ('a.txt for ' + session.userName).length }]; }\n" +
-        "function read(path, session) { return { text: path.substring(path.lastIndexOf('/') + 1) + ' for ' + session.userName }; }\n");
+        "function read(path, session) { return { text: path.substring(path.lastIndexOf('/') + 1) + ' for ' + session.userName }; }\n" +
+        "function onWriteBegin(path, session, node) { return { type: 'text' }; }\n");
       // a program and an inline script run on uploads of proc.txt, with the event's values
       string processes = "<TriggerDataSet><ProcessConfig><ProcessConfigID>1</ProcessConfigID></ProcessConfig>" +
         Rule(1, 0, "<ProcessPath>/bin/sh</ProcessPath><Arguments>-c \"echo %Event% %VirtualPath% %TransferStatus% &gt;&gt; " + Path.Combine(Dir, "process.log") + "\"</Arguments>") +
@@ -282,6 +283,44 @@ namespace Tests
     public ScriptFilterServerFixture()
       : base(PlugIn("IPFilter", "ScriptFilter", "EnterpriseDT.Net.FtpServer.Extensions.Javascript.IPFilterScript", "$DIR/filter.js", "903"))
     {
+    }
+  }
+
+  /// <summary>
+  /// The script server with the test user held to a storage quota of 1000 bytes.
+  /// </summary>
+  public class ScriptQuotaServerFixture : ScriptServerFixture
+  {
+    public ScriptQuotaServerFixture()
+      : base("UPDATE [User] SET QuotaStorage=1000 WHERE UserName='test';")
+    {
+    }
+  }
+
+  public class ScriptQuotaTests : IClassFixture<ScriptQuotaServerFixture>
+  {
+    private ScriptQuotaServerFixture server;
+
+    public ScriptQuotaTests(ScriptQuotaServerFixture server)
+    {
+      this.server = server;
+    }
+
+    [Fact]
+    public void ARestartTheScriptFolderCannotTakeLeavesItsFileCountedInTheQuota()
+    {
+      long local = 0;
+      foreach (FileInfo file in new DirectoryInfo(Path.Combine(server.Dir, "ftproot", "test")).GetFiles())
+        local += file.Length;
+      using (FtpTestClient ftp = new FtpTestClient(server.FtpPort))
+      {
+        Assert.Equal(230, ftp.Login());
+        Assert.Equal(350, FtpTestClient.Code(ftp.Send("REST 5")));
+        // the script's write stream cannot seek
+        Assert.Equal(550, FtpTestClient.Code(ftp.Store("STOR scripted/a.txt", new byte[1])));
+        // with the script's 14-byte a.txt still counted, this is 7 bytes over the quota
+        Assert.Equal(552, FtpTestClient.Code(ftp.Store("STOR over.bin", new byte[1000 - local - 14 + 7])));
+      }
     }
   }
 

@@ -175,6 +175,12 @@ namespace UploadCommands
 						if(!outStream.CanSeek)
 						{
 							log.Debug("stream doesn't support RESTART " + file.GetFullPath());
+
+							// the file keeps its length, so the quota counts it again
+							if (monitorProgress)
+							{
+								context.ChangeQuota(autoOffset);
+							}
 							return CreateResponse(
 								CommandState.AwaitCommand,
 								FTPResponseCode.C_550_TLSRequired,
