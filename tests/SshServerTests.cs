@@ -325,6 +325,33 @@ namespace Tests
       Assert.Equal(content, File.ReadAllBytes(Path.Combine(quotaServer.UserDir, "q.bin")));
     }
 
+    [Fact]
+    public void ShellCopiesAreHeldToTheQuota()
+    {
+      // a file of a quarter of what is left: two copies fit and a third does not; the second copy
+      // onto c1.bin fails, as the file is there, and takes no quota
+      long used = 0;
+      foreach (FileInfo file in new DirectoryInfo(quotaServer.UserDir).GetFiles("*", SearchOption.AllDirectories))
+        used += file.Length;
+      long size = (100000 - used) / 4 + 1;
+      File.WriteAllBytes(Path.Combine(quotaServer.UserDir, "c.bin"), new byte[size]);
+      try
+      {
+        var result = Run("sshpass", "-p test ssh " + Options + " -tt -p " + quotaServer.SftpPort + " test@127.0.0.1",
+          "cp c.bin c1.bin\ncp c.bin c1.bin\ncp c.bin c2.bin\ncp c.bin c3.bin\nquota\nexit\n", null);
+        Assert.True(result.Item1 == 0, result.Item2 + quotaServer.Log);
+        Assert.Contains("cp: cannot copy 'c.bin' to c3.bin: Storage quota of 100000 bytes reached", result.Item2);
+        Assert.Contains(string.Format("Used: {0:#,###,###,###,###,##0} bytes", used + 3 * size), result.Item2);
+        Assert.True(File.Exists(Path.Combine(quotaServer.UserDir, "c2.bin")));
+        Assert.False(File.Exists(Path.Combine(quotaServer.UserDir, "c3.bin")));
+      }
+      finally
+      {
+        foreach (string name in new[] { "c.bin", "c1.bin", "c2.bin" })
+          File.Delete(Path.Combine(quotaServer.UserDir, name));
+      }
+    }
+
     /// <summary>
     /// Runs a paramiko script as the test user against the SFTP server; the script's sftp
     /// client is s.
@@ -740,47 +767,6 @@ namespace Tests
         else
           ((PublicKeys.DsaKey)key.PublicKey).Verify(loaded.Sign(data), hash);
       }
-    }
-  }
-
-  /// <summary>
-  /// The console server with the Default Site's SFTP port on a free port and the test user held
-  /// to a storage quota of 100 bytes.
-  /// </summary>
-  public class SshQuotaFixture : FtpServerFixture
-  {
-    public int SftpPort;
-
-    public SshQuotaFixture() : this(ServerTests.FreePort()) { }
-
-    private SshQuotaFixture(int sftpPort)
-      : base(string.Format("UPDATE [Site] SET PortSFTP={0} WHERE [Name]='Default Site'; UPDATE [User] SET QuotaStorage=100 WHERE UserName='test';", sftpPort))
-    {
-      SftpPort = sftpPort;
-    }
-  }
-
-  public class SshQuotaTests : IClassFixture<SshQuotaFixture>
-  {
-    private SshQuotaFixture server;
-
-    public SshQuotaTests(SshQuotaFixture server)
-    {
-      this.server = server;
-    }
-
-    [Fact]
-    public void ShellCopiesAreHeldToTheQuota()
-    {
-      // the second copy to q1.bin fails, as the file is there, and takes no quota
-      File.WriteAllBytes(Path.Combine(server.UserDir, "q.bin"), new byte[30]);
-      var result = SshServerTests.Run("sshpass", "-p test ssh " + SshServerTests.Options + " -tt -p " + server.SftpPort + " test@127.0.0.1",
-        "cp q.bin q1.bin\ncp q.bin q1.bin\ncp q.bin q2.bin\ncp q.bin q3.bin\nquota\nexit\n", null);
-      Assert.True(result.Item1 == 0, result.Item2 + server.Log);
-      Assert.Contains("cp: cannot copy 'q.bin' to q3.bin: Storage quota of 100 bytes reached", result.Item2);
-      Assert.Contains("Used: 90 bytes", result.Item2);
-      Assert.True(File.Exists(Path.Combine(server.UserDir, "q2.bin")));
-      Assert.False(File.Exists(Path.Combine(server.UserDir, "q3.bin")));
     }
   }
 }
