@@ -258,6 +258,14 @@ namespace Tests
     }
 
     [Fact]
+    public void AScriptFileIsAFolderOnlyWhereOneIs()
+    {
+      File.WriteAllText(Path.Combine(server.Dir, "ftproot", "test", "isfolder.jss"),
+        "response.write(new File('missing').isFolder + ' ' + new File('/Home/test').isFolder + ' ' + new File('hello.txt').isFolder);\n");
+      Assert.Equal("false true false", HttpReply.Send(server.HttpPort, "GET", "/Home/test/isfolder.jss", TestAuth).Text);
+    }
+
+    [Fact]
     public void ScriptErrorsReachTheCallerAsTheHandlerReportsThem()
     {
       // a value a function throws becomes a JSON-RPC error with the thrown code

@@ -45,9 +45,9 @@ namespace App.Scripting
 		}
 
 		/// <summary>
-		/// Errors are logged and reported as true, so a path that cannot be checked counts as an
-		/// existing folder. A path that is neither file nor folder throws into the same catch and
-		/// also yields true.
+		/// Errors are logged and reported as false, so a path that cannot be checked counts as no
+		/// folder. A path that is neither file nor folder throws into the same catch and also
+		/// yields false.
 		/// </summary>
 		public bool FolderExists()
 		{
@@ -62,12 +62,12 @@ namespace App.Scripting
 			} catch (Exception e)
 			{
 				log.Warn("Could not access file/folder, {0}: {1}", new object[] { wrapper.Path, e.Message });
-				return true;
+				return false;
 			}
 		}
 
 		/// <summary>
-		/// Unlike FolderExists, any failure or a missing path yields false.
+		/// Like FolderExists, any failure or a missing path yields false.
 		/// </summary>
 		public bool FileExists()
 		{
