@@ -59,9 +59,19 @@ namespace Tests
       File.WriteAllText(Path.Combine(Dir, "auth.js"),
         "function checkUserName(name) { return name.indexOf('js') == 0; }\n" +
         "function authenticate(name, password) { return password == name.split('').reverse().join(''); }\n");
+      // a.txt, and what is uploaded there until it is deleted
       File.WriteAllText(Path.Combine(Dir, "folder.js"),
-        "function getFileInfos(path, pattern, session) { return [{ name: 'a.txt', length: ('a.txt for ' + session.userName).length }]; }\n" +
-        "function read(path, session) { return { text: path.substring(path.lastIndexOf('/') + 1) + ' for ' + session.userName }; }\n");
+        "var files = {};\n" +
+        "function name(path) { return path.substring(path.lastIndexOf('/') + 1); }\n" +
+        "function getFileInfos(path, pattern, session) {\n" +
+        "  var list = [{ name: 'a.txt', length: ('a.txt for ' + session.userName).length }];\n" +
+        "  for (var n in files) list.push({ name: n, length: files[n].length });\n" +
+        "  return list;\n" +
+        "}\n" +
+        "function read(path, session) { return { text: files[name(path)] || name(path) + ' for ' + session.userName }; }\n" +
+        "function onWriteBegin(path, session) { return { type: 'text' }; }\n" +
+        "function write(path, text, length, session) { files[name(path)] = text; }\n" +
+        "function deleteFile(path, session) { delete files[name(path)]; }\n");
       // a program and an inline script run on uploads of proc.txt, with the event's values
       string processes = "<TriggerDataSet><ProcessConfig><ProcessConfigID>1</ProcessConfigID></ProcessConfig>" +
         Rule(1, 0, "<ProcessPath>/bin/sh</ProcessPath><Arguments>-c \"echo %Event% %VirtualPath% %TransferStatus% &gt;&gt; " + Path.Combine(Dir, "process.log") + "\"</Arguments>") +
@@ -231,6 +241,21 @@ namespace Tests
         Assert.Equal("a.txt", Encoding.UTF8.GetString(ftp.Retrieve("NLST scripted", out reply)).Trim());
         Assert.Equal("a.txt for test", Encoding.UTF8.GetString(ftp.Retrieve("RETR scripted/a.txt", out reply)));
         Assert.Equal(226, FtpTestClient.Code(reply));
+      }
+    }
+
+    [Fact]
+    public void AScriptFolderAnswersForAFileAsItIsAfterAChange()
+    {
+      using (FtpTestClient ftp = new FtpTestClient(server.FtpPort))
+      {
+        ftp.Login();
+        Assert.Equal(226, FtpTestClient.Code(ftp.Store("STOR scripted/b.txt", Encoding.UTF8.GetBytes("12345"))));
+        Assert.Equal("213 5", ftp.Send("SIZE scripted/b.txt"));
+        Assert.Equal(226, FtpTestClient.Code(ftp.Store("STOR scripted/b.txt", Encoding.UTF8.GetBytes("123456789"))));
+        Assert.Equal("213 9", ftp.Send("SIZE scripted/b.txt"));
+        Assert.Equal(250, FtpTestClient.Code(ftp.Send("DELE scripted/b.txt")));
+        Assert.Equal(550, FtpTestClient.Code(ftp.Send("SIZE scripted/b.txt")));
       }
     }
 

@@ -38,7 +38,8 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript
         /// <summary>
         /// Holds only listings produced by the script's getFileInfos, keyed by folder path alone.
         /// Session, node and pattern are not part of the key, and a later listing of the same path
-        /// replaces the earlier one. Nothing in this class removes entries.
+        /// replaces the earlier one. A write, time change, delete, move or copy through this
+        /// adapter clears it, so later queries list the folder again.
         /// </summary>
         private Dictionary<string, VirtualFileInfo[]> _getFileInfosCache = new Dictionary<string, VirtualFileInfo[]>();
 
@@ -374,6 +375,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript
             // base.write does nothing; the script's global write receives the data. Once it runs,
             // the primary adapter's OnWriteStreamClosed is not called.
             _baseObject.AddFunction("write", writeEndExecutor);
+            _getFileInfosCache.Clear();
 
             // Streams built by createWriteStreamFromObservable carry the Tag dictionary read
             // below. When no script write function exists, the stream goes to the primary adapter.
@@ -569,6 +571,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript
             };
 
             _baseObject.AddFunction("setModifiedTime", executor);
+            _getFileInfosCache.Clear();
 
             // The script's return value is ignored. Defining setModifiedTime at all suppresses the
             // primary call.
@@ -615,6 +618,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript
             };
 
             _baseObject.AddFunction("deleteFile", executor);
+            _getFileInfosCache.Clear();
 
             if (!ExecuteJSGeneralFunc("deleteFile", session, path, session, node))
             {
@@ -637,6 +641,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript
             };
 
             _baseObject.AddFunction("deleteDirectory", executor);
+            _getFileInfosCache.Clear();
 
             if (!ExecuteJSGeneralFunc("deleteDirectory", session, path, session, node))
             {
@@ -665,6 +670,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript
             };
 
             _baseObject.AddFunction("moveFile", executor);
+            _getFileInfosCache.Clear();
 
             // A null result is accepted as success, with a warning. base.moveFile does not pass
             // the primary adapter's bool back to the script.
@@ -707,6 +713,7 @@ namespace EnterpriseDT.Net.FtpServer.Extensions.Javascript
             };
 
             _baseObject.AddFunction("copyFile", executor);
+            _getFileInfosCache.Clear();
 
             // Same null rule as MoveFile; base.copyFile also returns nothing to the script.
             if (ExecuteJSGeneralFunc("copyFile", session, out var result, fromPath, toPath, session, fromNode, toNode))
