@@ -291,6 +291,25 @@ namespace Tests
     }
 
     [Fact]
+    public void AnUploadPagesScriptLeavesNoFtpConnectionOpen()
+    {
+      File.WriteAllText(Path.Combine(server.Dir, "ftproot", "test", "upload.jss"),
+        "function getUploadPath(name, type) {\n" +
+        "  new Ftp('127.0.0.1', 'test', 'test', 'ftp', " + server.FtpPort + ").connect();\n" +
+        "  return '/Home/test/uploaded-' + name;\n" +
+        "}\n");
+      byte[] body = Encoding.ASCII.GetBytes("--b0undary\r\nContent-Disposition: form-data; name=\"file\"; filename=\"f.txt\"\r\n" +
+        "Content-Type: text/plain\r\n\r\npayload\r\n--b0undary--\r\n");
+      HttpReply.Send(server.HttpPort, "POST", "/Home/test/upload.jss", TestAuth + "Content-Type: multipart/form-data; boundary=b0undary\r\n", body);
+      Assert.Equal("payload", File.ReadAllText(Path.Combine(server.Dir, "ftproot", "test", "uploaded-f.txt")));
+      // the script's connection closes with its engine: none to the FTP port is still established (state 01)
+      string port = ":" + server.FtpPort.ToString("X4");
+      Func<string[], bool> toFtp = f => f.Length > 3 && f[3] == "01" && (f[1].EndsWith(port) || f[2].EndsWith(port));
+      Func<string, int> established = table => Array.FindAll(File.ReadAllLines(table), l => toFtp(l.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))).Length;
+      Assert.Equal(0, established("/proc/net/tcp") + established("/proc/net/tcp6"));
+    }
+
+    [Fact]
     public void ScriptErrorsReachTheCallerAsTheHandlerReportsThem()
     {
       // a value a function throws becomes a JSON-RPC error with the thrown code

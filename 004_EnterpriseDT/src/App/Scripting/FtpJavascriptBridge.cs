@@ -201,32 +201,34 @@ namespace App.Scripting
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal object InvokeScriptFunction(WebAppRequest request, WebAppResponse response, VirtualFiles.VirtualFile file, bool mustExist, string functionName, params string[] parameters)
 		{
-			ScriptEngineHost sx = RunScript(request, response, file.GetFullPath());
-			IndexFunctionsByName(sx);
-
-			string str = ReadScriptFile(file);
-			object obj = sx.Run(str, file.GetFullPath());
-
-			// A missing function is checked before the global-return and response rules. With
-			// mustExist false, a script without the function gives null even if it returned a
-			// value.
-			if (sx.GetGlobalFunction(functionName) == null)
+			using (ScriptEngineHost sx = RunScript(request, response, file.GetFullPath()))
 			{
-				if (mustExist)
+				IndexFunctionsByName(sx);
+
+				string str = ReadScriptFile(file);
+				object obj = sx.Run(str, file.GetFullPath());
+
+				// A missing function is checked before the global-return and response rules. With
+				// mustExist false, a script without the function gives null even if it returned a
+				// value.
+				if (sx.GetGlobalFunction(functionName) == null)
 				{
-					throw new JavascriptException("Script in {0} does not contain function {1}.", file.GetFullPath(), functionName);
+					if (mustExist)
+					{
+						throw new JavascriptException("Script in {0} does not contain function {1}.", file.GetFullPath(), functionName);
+					}
+					return null;
 				}
-				return null;
+				if (obj != null)
+				{
+					throw new JavascriptException("Script in {0} must not have a global return.", file.GetFullPath());
+				}
+				if (response.HasContent())
+				{
+					throw new JavascriptException("Script in {0} must not write a response.", file.GetFullPath());
+				}
+				return sx.CallFunction(functionName, parameters);
 			}
-			if (obj != null)
-			{
-				throw new JavascriptException("Script in {0} must not have a global return.", file.GetFullPath());
-			}
-			if (response.HasContent())
-			{
-				throw new JavascriptException("Script in {0} must not write a response.", file.GetFullPath());
-			}
-			return sx.CallFunction(functionName, parameters);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
