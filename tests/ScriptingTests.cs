@@ -310,6 +310,16 @@ namespace Tests
     }
 
     [Fact]
+    public void AScriptsFtpDownloadReplacesTheLocalFile()
+    {
+      File.WriteAllText(Path.Combine(server.Dir, "ftproot", "test", "download.jss"),
+        "new File('local.txt').writeText('a longer text than hello.txt');\n" +
+        "new Ftp('127.0.0.1', 'test', 'test', 'ftp', " + server.FtpPort + ").download('hello.txt', 'local.txt').close();\n" +
+        "response.write(new File('local.txt').readText());\n");
+      Assert.Equal("hi there", HttpReply.Send(server.HttpPort, "GET", "/Home/test/download.jss", TestAuth).Text);
+    }
+
+    [Fact]
     public void ScriptErrorsReachTheCallerAsTheHandlerReportsThem()
     {
       // a value a function throws becomes a JSON-RPC error with the thrown code

@@ -655,7 +655,7 @@ namespace App.Scripting
 			// Open local file as an output stream
 			VirtualFiles.VirtualFile localFile = FtpJavascriptBridge.ResolveFile(fileSystem, session, localDirectory, localPath);
 			// Get the data
-			ftp.DownloadStream(localFile.Open(session, VirtualFileMode.OpenOrCreate), remotePath.ToString());
+			ftp.DownloadStream(localFile.Open(session, VirtualFileMode.Create), remotePath.ToString());
 			return ftpObject.GetScriptObject();
 		}
 
