@@ -59,10 +59,19 @@ namespace Tests
       File.WriteAllText(Path.Combine(Dir, "auth.js"),
         "function checkUserName(name) { return name.indexOf('js') == 0; }\n" +
         "function authenticate(name, password) { return password == name.split('').reverse().join(''); }\n");
+      // a.txt, and what is uploaded there until it is deleted
       File.WriteAllText(Path.Combine(Dir, "folder.js"),
-        "function getFileInfos(path, pattern, session) { return [{ name: 'a.txt', length: ('a.txt for ' + session.userName).length }]; }\n" +
-        "function read(path, session) { return { text: path.substring(path.lastIndexOf('/') + 1) + ' for ' + session.userName }; }\n" +
-        "function onWriteBegin(path, session, node) { return { type: 'text' }; }\n");
+        "var files = {};\n" +
+        "function name(path) { return path.substring(path.lastIndexOf('/') + 1); }\n" +
+        "function getFileInfos(path, pattern, session) {\n" +
+        "  var list = [{ name: 'a.txt', length: ('a.txt for ' + session.userName).length }];\n" +
+        "  for (var n in files) list.push({ name: n, length: files[n].length });\n" +
+        "  return list;\n" +
+        "}\n" +
+        "function read(path, session) { return { text: files[name(path)] || name(path) + ' for ' + session.userName }; }\n" +
+        "function onWriteBegin(path, session) { return { type: 'text' }; }\n" +
+        "function write(path, text, length, session) { files[name(path)] = text; }\n" +
+        "function deleteFile(path, session) { delete files[name(path)]; }\n");
       // a program and an inline script run on uploads of proc.txt, with the event's values
       string processes = "<TriggerDataSet><ProcessConfig><ProcessConfigID>1</ProcessConfigID></ProcessConfig>" +
         Rule(1, 0, "<ProcessPath>/bin/sh</ProcessPath><Arguments>-c \"echo %Event% %VirtualPath% %TransferStatus% &gt;&gt; " + Path.Combine(Dir, "process.log") + "\"</Arguments>") +
@@ -236,6 +245,21 @@ namespace Tests
     }
 
     [Fact]
+    public void AScriptFolderAnswersForAFileAsItIsAfterAChange()
+    {
+      using (FtpTestClient ftp = new FtpTestClient(server.FtpPort))
+      {
+        ftp.Login();
+        Assert.Equal(226, FtpTestClient.Code(ftp.Store("STOR scripted/b.txt", Encoding.UTF8.GetBytes("12345"))));
+        Assert.Equal("213 5", ftp.Send("SIZE scripted/b.txt"));
+        Assert.Equal(226, FtpTestClient.Code(ftp.Store("STOR scripted/b.txt", Encoding.UTF8.GetBytes("123456789"))));
+        Assert.Equal("213 9", ftp.Send("SIZE scripted/b.txt"));
+        Assert.Equal(250, FtpTestClient.Code(ftp.Send("DELE scripted/b.txt")));
+        Assert.Equal(550, FtpTestClient.Code(ftp.Send("SIZE scripted/b.txt")));
+      }
+    }
+
+    [Fact]
     public void TheJavascriptShellEvaluatesAnExpression()
     {
       var result = SshServerTests.Run("sshpass", "-p admin ssh " + SshServerTests.Options + " -p " + server.SftpPort + " admin@127.0.0.1 \"6 * 7\"", null, null);
@@ -256,6 +280,43 @@ namespace Tests
       // /Home is written by admin only; its owner admin may, but the script's user test may not
       File.WriteAllText(Path.Combine(server.Dir, "ftproot", "test", "db.jss"), "system.openDatabaseSync('sqlite:/Home/shared.sqlite', '1.0');\nresponse.write('opened');\n");
       Assert.Contains("doesn't have read and write permissions", HttpReply.Send(server.HttpPort, "GET", "/Home/test/db.jss", TestAuth).Text);
+    }
+
+    [Fact]
+    public void AScriptFileIsAFolderOnlyWhereOneIs()
+    {
+      File.WriteAllText(Path.Combine(server.Dir, "ftproot", "test", "isfolder.jss"),
+        "response.write(new File('missing').isFolder + ' ' + new File('/Home/test').isFolder + ' ' + new File('hello.txt').isFolder);\n");
+      Assert.Equal("false true false", HttpReply.Send(server.HttpPort, "GET", "/Home/test/isfolder.jss", TestAuth).Text);
+    }
+
+    [Fact]
+    public void AnUploadPagesScriptLeavesNoFtpConnectionOpen()
+    {
+      File.WriteAllText(Path.Combine(server.Dir, "ftproot", "test", "upload.jss"),
+        "function getUploadPath(name, type) {\n" +
+        "  new Ftp('127.0.0.1', 'test', 'test', 'ftp', " + server.FtpPort + ").connect();\n" +
+        "  return '/Home/test/uploaded-' + name;\n" +
+        "}\n");
+      byte[] body = Encoding.ASCII.GetBytes("--b0undary\r\nContent-Disposition: form-data; name=\"file\"; filename=\"f.txt\"\r\n" +
+        "Content-Type: text/plain\r\n\r\npayload\r\n--b0undary--\r\n");
+      HttpReply.Send(server.HttpPort, "POST", "/Home/test/upload.jss", TestAuth + "Content-Type: multipart/form-data; boundary=b0undary\r\n", body);
+      Assert.Equal("payload", File.ReadAllText(Path.Combine(server.Dir, "ftproot", "test", "uploaded-f.txt")));
+      // the script's connection closes with its engine: none to the FTP port is still established (state 01)
+      string port = ":" + server.FtpPort.ToString("X4");
+      Func<string[], bool> toFtp = f => f.Length > 3 && f[3] == "01" && (f[1].EndsWith(port) || f[2].EndsWith(port));
+      Func<string, int> established = table => Array.FindAll(File.ReadAllLines(table), l => toFtp(l.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))).Length;
+      Assert.Equal(0, established("/proc/net/tcp") + established("/proc/net/tcp6"));
+    }
+
+    [Fact]
+    public void AScriptsFtpDownloadReplacesTheLocalFile()
+    {
+      File.WriteAllText(Path.Combine(server.Dir, "ftproot", "test", "download.jss"),
+        "new File('local.txt').writeText('a longer text than hello.txt');\n" +
+        "new Ftp('127.0.0.1', 'test', 'test', 'ftp', " + server.FtpPort + ").download('hello.txt', 'local.txt').close();\n" +
+        "response.write(new File('local.txt').readText());\n");
+      Assert.Equal("hi there", HttpReply.Send(server.HttpPort, "GET", "/Home/test/download.jss", TestAuth).Text);
     }
 
     [Fact]
