@@ -323,6 +323,21 @@ namespace Tests
     }
 
     [Fact]
+    public void PastingAnItemIntoItsOwnFolderKeepsIt()
+    {
+      System.IO.File.WriteAllText(server.HomeFile("pasted.txt"), "stays");
+      HttpReply open = Send("GET", "/Files/elfinder?cmd=open&init=1", TestAuth);
+      string home = System.Text.RegularExpressions.Regex.Match(open.Text, "\"cwd\":\\{[^}]*\"hash\":\"([^\"]+)\"").Groups[1].Value;
+      string file = System.Text.RegularExpressions.Regex.Match(open.Text, "\"name\":\"pasted.txt\",\"hash\":\"([^\"]+)\"").Groups[1].Value;
+      foreach (string cut in new[] { "0", "1" })
+      {
+        HttpReply paste = Send("GET", "/Files/elfinder?cmd=paste&src=" + home + "&dst=" + home + "&targets%5B%5D=" + file + "&cut=" + cut, TestAuth);
+        Assert.DoesNotContain("\"error\"", paste.Text);
+        Assert.Equal("stays", System.IO.File.ReadAllText(server.HomeFile("pasted.txt")));
+      }
+    }
+
+    [Fact]
     public void ACustomCommandAnswersOverJsonRpc()
     {
       byte[] call = Encoding.ASCII.GetBytes("{\"jsonrpc\":\"2.0\",\"method\":\"xcrc\",\"params\":[\"/Home/test/hello.txt\"],\"id\":1}");

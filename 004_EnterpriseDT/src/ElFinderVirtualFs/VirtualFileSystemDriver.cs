@@ -388,6 +388,11 @@ namespace ElFinderVirtualFs
 					throw new EnterpriseDT.Net.FtpServer.FileSystem.VirtualNotFoundException(t2.GetFullPath());
 				}
 
+				if (toPath2.GetFullPath() == t2.GetFullPath())
+				{
+					continue;
+				}
+
 				if (toPath2.DirectoryExists(session))
 				{
 					toPath2.DeleteDirectory(session);
