@@ -518,7 +518,10 @@ namespace ElFinderVirtualFs
 
 			using (var s = path.GetReadStream(session))
 			{
-				img = System.Drawing.Image.FromStream(s);
+				var ms = new System.IO.MemoryStream();
+				s.CopyTo(ms);
+				ms.Position = 0;
+				img = System.Drawing.Image.FromStream(ms);
 			}
 
 			var newSize = CalculateRotatedSize(width, height, degree);
