@@ -26,7 +26,7 @@ namespace Tests
     {
     }
 
-    protected HttpServerFixture(bool basicAuth)
+    protected HttpServerFixture(bool basicAuth, string moreSql = "")
     {
       Dir = Path.Combine(Path.GetTempPath(), "edt-http-" + Guid.NewGuid().ToString("N"));
       Directory.CreateDirectory(Path.Combine(Dir, "ftproot", "test", "site"));
@@ -39,7 +39,7 @@ namespace Tests
           ServerTests.FreePort(), ServerTests.FreePort(), Port, ServerTests.FreePort(), ServerTests.FreePort(), basicAuth ? 1 : 0) +
         string.Format("UPDATE [Site] SET HTTPEnabled=1, PortHTTP={0} WHERE System=1;", AdminPort) +
         string.Format("UPDATE [Node] SET Configuration='{0}' WHERE Name='Login';", Path.Combine(webapps, "login")) +
-        string.Format("UPDATE [Node] SET Configuration='{0}' WHERE Name='FileManager';", Path.Combine(webapps, "files"));
+        string.Format("UPDATE [Node] SET Configuration='{0}' WHERE Name='FileManager';", Path.Combine(webapps, "files")) + moreSql;
       string config = Path.Combine(Dir, "config.db");
       System.IO.File.Move(TestSupport.CreateConfig(sql), config);
       var info = new ProcessStartInfo("mono", "\"" + Path.Combine(TestSupport.OutputDir, "ServerConsole.exe") + "\" \"" + config + "\"")
@@ -411,6 +411,42 @@ namespace Tests
       Assert.Equal("Hello over HTTP\n", login.Text);
       Assert.Equal(200, HttpReply.Send(server.Port, "GET", "/Home/test/", "Cookie: " + login.SessionCookie + "\r\n").Status);
       Assert.Equal(302, HttpReply.Send(server.Port, "GET", "/Home/test/", "Authorization: Basic dGVzdDp3cm9uZw==\r\n").Status);
+    }
+  }
+
+  /// <summary>
+  /// A site that also lets anonymous HTTP users in: the user anonymous, whose home is /Home.
+  /// </summary>
+  public class HttpAnonymousFixture : HttpServerFixture
+  {
+    public HttpAnonymousFixture() : base(true,
+      "INSERT INTO [User] ([UserID], [UserName], [AuthenticationTypeID], [AuthorizationTypeID]) VALUES ('a3b2c1d0-0000-4000-8000-000000000699', 'anonymous', 'SERVER', 'SERVER');" +
+      "INSERT INTO [Membership] ([UserID], [GroupID]) VALUES ('a3b2c1d0-0000-4000-8000-000000000699', 'a3b2c1d0-0000-4000-8000-000000000301');" +
+      "INSERT INTO [SiteUser] ([SiteID], [UserID], [NodeID], [Enabled]) VALUES ('a3b2c1d0-0000-4000-8000-000000000011', 'a3b2c1d0-0000-4000-8000-000000000699', 'a3b2c1d0-0000-4000-8000-000000000101', 1);" +
+      "UPDATE [Site] SET AnonymousUserID='a3b2c1d0-0000-4000-8000-000000000699', AnonymousHTTPEnabled=1 WHERE Name='Default Site';")
+    {
+      System.IO.File.WriteAllText(Path.Combine(Dir, "ftproot", "public.txt"), "for all");
+    }
+  }
+
+  public class HttpAnonymousTests : IClassFixture<HttpAnonymousFixture>
+  {
+    private readonly HttpAnonymousFixture server;
+
+    public HttpAnonymousTests(HttpAnonymousFixture server)
+    {
+      this.server = server;
+    }
+
+    [Fact]
+    public void AnonymousUsersGetTheirHomeAndALoggedInUserTheFullPaths()
+    {
+      HttpReply anonymous = HttpReply.Send(server.Port, "GET", "/public.txt");
+      Assert.Equal(200, anonymous.Status);
+      Assert.Equal("for all", anonymous.Text);
+      HttpReply user = HttpReply.Send(server.Port, "GET", "/Home/test/hello.txt", "Authorization: Basic dGVzdDp0ZXN0\r\n");
+      Assert.Equal(200, user.Status);
+      Assert.Equal("Hello over HTTP\n", user.Text);
     }
   }
 

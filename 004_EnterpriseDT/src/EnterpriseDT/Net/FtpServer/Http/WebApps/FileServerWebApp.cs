@@ -49,7 +49,7 @@ namespace EnterpriseDT.Net.FtpServer.Http.WebApps
 			string rel = path.StartsWith("/") ? path.Substring(1) : path;
 			string rero = path.StartsWith("/") ? path : "/" + path;
 
-			if (session.IsAnonymous || session.Site.HTTPConfiguration.IsAnonymousHttpEnabled())
+			if (session.IsAnonymous && session.Site.HTTPConfiguration.IsAnonymousHttpEnabled())
 			{
 				if (path == "/")
 				{
