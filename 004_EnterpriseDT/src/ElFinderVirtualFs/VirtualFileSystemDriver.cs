@@ -388,6 +388,11 @@ namespace ElFinderVirtualFs
 					throw new EnterpriseDT.Net.FtpServer.FileSystem.VirtualNotFoundException(t2.GetFullPath());
 				}
 
+				if (toPath2.GetFullPath() == t2.GetFullPath())
+				{
+					continue;
+				}
+
 				if (toPath2.DirectoryExists(session))
 				{
 					toPath2.DeleteDirectory(session);
@@ -513,7 +518,10 @@ namespace ElFinderVirtualFs
 
 			using (var s = path.GetReadStream(session))
 			{
-				img = System.Drawing.Image.FromStream(s);
+				var ms = new System.IO.MemoryStream();
+				s.CopyTo(ms);
+				ms.Position = 0;
+				img = System.Drawing.Image.FromStream(ms);
 			}
 
 			var newSize = CalculateRotatedSize(width, height, degree);
