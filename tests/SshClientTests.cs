@@ -181,7 +181,7 @@ namespace Tests
         c.ChangeOwner(int.Parse(Shell("id -u " + OpenSshFixture.User)), "file.txt");
         c.ChangeGroup(gid, "file.txt");
         Assert.Equal(gid.ToString(), Shell("stat -c %g " + path));
-        c.CreateSymbolicLink(folder + "/link.txt", "file.txt");
+        c.CreateSymbolicLink("link.txt", "file.txt");
         Assert.Equal("file.txt", Shell("readlink " + openSsh.Home + "/" + folder + "/link.txt"));
         FTPFile link = c.GetFileInfos().Single(f => f.Name == "link.txt");
         Assert.True(link.Link);

@@ -1418,8 +1418,8 @@ namespace EnterpriseDT.Net.Ftp.Ssh
         /// <summary>
         /// Creates a symbolic link.
         /// </summary>
-        /// <param name="path">The path to link to.</param>
-        /// <param name="link">The link.</param>
+        /// <param name="path">The path of the link to create.</param>
+        /// <param name="link">The path the link points to.</param>
         /// <exception cref="FTPException"></exception>
         public void CreateSymbolicLink(string path, string link)
         {
@@ -1427,10 +1427,12 @@ namespace EnterpriseDT.Net.Ftp.Ssh
 
             log.Debug("CreateSymbolicLink(" + path + "," + link + ")");
 
-            ResolveRemotePath(path);
+            string remotePath = ResolveRemotePath(path);
             ResolveRemotePath(link);
 
-            sftpSession.CreateLink(path, link);
+            // The target is sent as given: the server stores it in the link, and a relative
+            // target is then read from the link's folder.
+            sftpSession.CreateLink(remotePath, link);
         }
 
 
