@@ -352,6 +352,26 @@ namespace Tests
       }
     }
 
+    [Fact]
+    public void TheShellsRmLeavesAFolderThatIsNotEmpty()
+    {
+      string folder = Path.Combine(quotaServer.UserDir, "kept");
+      Directory.CreateDirectory(folder);
+      File.WriteAllBytes(Path.Combine(folder, "k.bin"), new byte[1000]);
+      try
+      {
+        var result = WithPassword("test", "ssh", "-p " + quotaServer.SftpPort + " test@127.0.0.1 \"rm kept\"", null, null);
+        Assert.True(result.Item1 == 1, result.Item2 + quotaServer.Log);
+        Assert.Contains("rm: cannot remove 'kept': ", result.Item2);
+        Assert.True(File.Exists(Path.Combine(folder, "k.bin")));
+      }
+      finally
+      {
+        if (Directory.Exists(folder))
+          Directory.Delete(folder, true);
+      }
+    }
+
     /// <summary>
     /// Runs a paramiko script as the test user against the SFTP server; the script's sftp
     /// client is s.

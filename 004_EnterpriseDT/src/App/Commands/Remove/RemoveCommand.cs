@@ -61,7 +61,7 @@ namespace App.Commands.Remove
 					{
                         bool charge = context.HasQuota() && context.IsDataFolder(resource);
                         long existingSpace = charge ? context.GetFolderSize(resource) : 0;
-						resource.DeleteDirectory(context, true);
+						resource.DeleteDirectory(context, false);
                         if (charge)
                         {
                             context.ChangeQuota(-existingSpace);
