@@ -320,6 +320,16 @@ namespace Tests
     }
 
     [Fact]
+    public void AScriptPostsAJsonStringAsItIs()
+    {
+      // the string already holds the JSON-RPC call that page.jss answers
+      File.WriteAllText(Path.Combine(server.Dir, "ftproot", "test", "post.jss"),
+        "response.write(http.post('http://127.0.0.1:" + server.HttpPort + "/Home/test/page.jss', '{\"method\":\"add\",\"params\":[2,3],\"id\":1}',\n" +
+        "  { contentType: 'application/json', headers: { Authorization: 'Basic dGVzdDp0ZXN0' } }).body);\n");
+      Assert.Equal("{\"id\":0,\"result\":5}", HttpReply.Send(server.HttpPort, "GET", "/Home/test/post.jss", TestAuth).Text);
+    }
+
+    [Fact]
     public void ScriptErrorsReachTheCallerAsTheHandlerReportsThem()
     {
       // a value a function throws becomes a JSON-RPC error with the thrown code

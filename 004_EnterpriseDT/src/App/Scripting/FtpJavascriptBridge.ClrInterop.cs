@@ -224,8 +224,8 @@ namespace App.Scripting
 						n = config ["contentType"].ToString ();
 					string body = null;
 
-					// For simple types convert to JSON
-					if (data is JsObject && n != null && n.ToLower().Contains("x-www-form-urlencoded")) {
+					// For simple types convert to JSON; a string is a JsObject too, but is sent as it is
+					if (data is JsObject && !(data is JsString) && n != null && n.ToLower().Contains("x-www-form-urlencoded")) {
 						var o = (JsObject)data;
 						body = "";
 						foreach (string name in o.GetKeys()) {
@@ -236,7 +236,7 @@ namespace App.Scripting
 								body += HttpUtility.UrlEncode (name) + "=" + 
 									HttpUtility.UrlEncode (val.ToString ());
 						}
-					} else if (data is JsObject || data is JsBoolean || data is JsNumber || !(n == null) && n.ToLower().Contains ("json")) {
+					} else if (!(data is JsString) && (data is JsObject || data is JsBoolean || data is JsNumber || !(n == null) && n.ToLower().Contains ("json"))) {
 						var o = ToJsonValue (data);
 						body = JsonSerializer.SerializeObject (o);
 						if (n == null)
