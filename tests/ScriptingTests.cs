@@ -330,6 +330,13 @@ namespace Tests
     }
 
     [Fact]
+    public void AScriptFilesUrlIsItsPathOnTheRequestsHost()
+    {
+      File.WriteAllText(Path.Combine(server.Dir, "ftproot", "test", "url.jss"), "response.write(new File('hello.txt').toURL());\n");
+      Assert.Equal("http://localhost:" + server.HttpPort + "/Home/test/hello.txt", HttpReply.Send(server.HttpPort, "GET", "/Home/test/url.jss", TestAuth).Text);
+    }
+
+    [Fact]
     public void ScriptErrorsReachTheCallerAsTheHandlerReportsThem()
     {
       // a value a function throws becomes a JSON-RPC error with the thrown code

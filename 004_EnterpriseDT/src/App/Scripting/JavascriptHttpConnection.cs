@@ -251,9 +251,9 @@ namespace App.Scripting
 		public JsString GetUrl()
 		{
 			Uri uri = context.GetUri();
-			// The request path inside the current request URI is replaced with this file's full
-			// path, so scheme, host and port come from the current request.
-			return (JsString) engine.ToJsValue<string>(uri.OriginalString.Replace(uri.LocalPath, wrapper.Path.GetFullPath()));
+			// The current request URI's path is replaced with this file's full path, so scheme,
+			// host and port come from the current request.
+			return (JsString) engine.ToJsValue<string>(uri.GetLeftPart(UriPartial.Authority) + wrapper.Path.GetFullPath());
 		}
 
 		public JsInstance GetMetadata()
