@@ -338,6 +338,29 @@ namespace Tests
     }
 
     [Fact]
+    public void TheFileManagerResizesAnImageToTheGivenSize()
+    {
+      using (var image = new System.Drawing.Bitmap(40, 20))
+      {
+        using (var g = System.Drawing.Graphics.FromImage(image))
+        {
+          g.Clear(System.Drawing.Color.Red);
+          g.FillRectangle(System.Drawing.Brushes.Blue, 20, 10, 20, 10);
+        }
+        image.Save(server.HomeFile("resized.png"), System.Drawing.Imaging.ImageFormat.Png);
+      }
+      HttpReply open = Send("GET", "/Files/elfinder?cmd=open&init=1", TestAuth);
+      string file = System.Text.RegularExpressions.Regex.Match(open.Text, "\"name\":\"resized.png\",\"hash\":\"([^\"]+)\"").Groups[1].Value;
+      Assert.DoesNotContain("\"error\"", Send("GET", "/Files/elfinder?cmd=resize&mode=resize&width=20&height=10&target=" + file, TestAuth).Text);
+      using (var resized = new System.Drawing.Bitmap(new MemoryStream(System.IO.File.ReadAllBytes(server.HomeFile("resized.png")))))
+      {
+        Assert.Equal(new System.Drawing.Size(20, 10), resized.Size);
+        // the blue bottom-right quarter of the image is scaled, not cut away
+        Assert.Equal(System.Drawing.Color.Blue.ToArgb(), resized.GetPixel(15, 7).ToArgb());
+      }
+    }
+
+    [Fact]
     public void ACustomCommandAnswersOverJsonRpc()
     {
       byte[] call = Encoding.ASCII.GetBytes("{\"jsonrpc\":\"2.0\",\"method\":\"xcrc\",\"params\":[\"/Home/test/hello.txt\"],\"id\":1}");

@@ -544,7 +544,7 @@ namespace ElFinderVirtualFs
 
 					g2.Transform = mtx;
 				}
-				g2.DrawImage(img, new System.Drawing.Rectangle(0, 0, width, height), new System.Drawing.Rectangle(x, y, width, height), System.Drawing.GraphicsUnit.Pixel);
+				g2.DrawImage(img, new System.Drawing.Rectangle(0, 0, width, height), mode == "resize" ? new System.Drawing.Rectangle(0, 0, img.Width, img.Height) : new System.Drawing.Rectangle(x, y, width, height), System.Drawing.GraphicsUnit.Pixel);
 			}
 			using (var s = path.Open(session, EnterpriseDT.Net.FtpServer.FileSystem.VirtualFileMode.Create))
 			{
