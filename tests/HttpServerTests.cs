@@ -279,6 +279,15 @@ namespace Tests
     }
 
     [Fact]
+    public void AMultipartPostWithACharsetBeforeTheBoundaryUploads()
+    {
+      string body = "--formboundary\r\nContent-Disposition: form-data; name=\"upfile\"; filename=\"charset.txt\"\r\nContent-Type: text/plain\r\n\r\nsent with a charset\r\n--formboundary--\r\n";
+      HttpReply reply = Send("POST", "/Home/test/", TestAuth + "Content-Type: multipart/form-data; charset=utf-8; boundary=formboundary\r\n", Encoding.ASCII.GetBytes(body));
+      Assert.Equal(200, reply.Status);
+      Assert.Equal("sent with a charset", System.IO.File.ReadAllText(server.HomeFile("charset.txt")));
+    }
+
+    [Fact]
     public void AFolderWithAnIndexFileServesIt()
     {
       HttpReply redirect = Send("GET", "/Home/test/site", TestAuth);

@@ -84,12 +84,12 @@ namespace MultipartForms
 			}
 
             // Retrieve boundary from content type header
-			int boundaryStart = contentType.IndexOf("=");
+			int boundaryStart = contentType.IndexOf("boundary=", StringComparison.OrdinalIgnoreCase);
 			if (boundaryStart == - 1)
 			{
 				throw new InvalidDataException("Missing boundary in content type.");
 			}
-			string boundary = contentType.Substring(boundaryStart + 1).Trim();
+			string boundary = contentType.Substring(boundaryStart + "boundary=".Length).Split(';')[0].Trim();
 
 		    // Scan content and store found values
 			var reader = new MultipartReader(stream, boundary, encoding);
