@@ -279,6 +279,15 @@ namespace Tests
     }
 
     [Fact]
+    public void AMultipartPostWithACharsetBeforeTheBoundaryUploads()
+    {
+      string body = "--formboundary\r\nContent-Disposition: form-data; name=\"upfile\"; filename=\"charset.txt\"\r\nContent-Type: text/plain\r\n\r\nsent with a charset\r\n--formboundary--\r\n";
+      HttpReply reply = Send("POST", "/Home/test/", TestAuth + "Content-Type: multipart/form-data; charset=utf-8; boundary=formboundary\r\n", Encoding.ASCII.GetBytes(body));
+      Assert.Equal(200, reply.Status);
+      Assert.Equal("sent with a charset", System.IO.File.ReadAllText(server.HomeFile("charset.txt")));
+    }
+
+    [Fact]
     public void AFolderWithAnIndexFileServesIt()
     {
       HttpReply redirect = Send("GET", "/Home/test/site", TestAuth);
@@ -334,6 +343,29 @@ namespace Tests
         HttpReply paste = Send("GET", "/Files/elfinder?cmd=paste&src=" + home + "&dst=" + home + "&targets%5B%5D=" + file + "&cut=" + cut, TestAuth);
         Assert.DoesNotContain("\"error\"", paste.Text);
         Assert.Equal("stays", System.IO.File.ReadAllText(server.HomeFile("pasted.txt")));
+      }
+    }
+
+    [Fact]
+    public void TheFileManagerResizesAnImageToTheGivenSize()
+    {
+      using (var image = new System.Drawing.Bitmap(40, 20))
+      {
+        using (var g = System.Drawing.Graphics.FromImage(image))
+        {
+          g.Clear(System.Drawing.Color.Red);
+          g.FillRectangle(System.Drawing.Brushes.Blue, 20, 10, 20, 10);
+        }
+        image.Save(server.HomeFile("resized.png"), System.Drawing.Imaging.ImageFormat.Png);
+      }
+      HttpReply open = Send("GET", "/Files/elfinder?cmd=open&init=1", TestAuth);
+      string file = System.Text.RegularExpressions.Regex.Match(open.Text, "\"name\":\"resized.png\",\"hash\":\"([^\"]+)\"").Groups[1].Value;
+      Assert.DoesNotContain("\"error\"", Send("GET", "/Files/elfinder?cmd=resize&mode=resize&width=20&height=10&target=" + file, TestAuth).Text);
+      using (var resized = new System.Drawing.Bitmap(new MemoryStream(System.IO.File.ReadAllBytes(server.HomeFile("resized.png")))))
+      {
+        Assert.Equal(new System.Drawing.Size(20, 10), resized.Size);
+        // the blue bottom-right quarter of the image is scaled, not cut away
+        Assert.Equal(System.Drawing.Color.Blue.ToArgb(), resized.GetPixel(15, 7).ToArgb());
       }
     }
 
